@@ -1,0 +1,14 @@
+namespace GarroDex.Interfaces
+{
+    /// <summary>
+    /// Fault is -1 and Unknown is 0, so a default-initialised status reads as Unknown.
+    /// </summary>
+    public enum WiFiClientConnectionStatus
+    {
+        Fault = -1,
+        Unknown,
+        Disconnected,
+        Scanning,
+        Connected
+    }
+}

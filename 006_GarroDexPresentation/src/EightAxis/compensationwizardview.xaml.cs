@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace GarroDex.Presentation.EightAxis
+{
+    public partial class CompensationWizardView : UserControl
+    {
+        public CompensationWizardView()
+        {
+            InitializeComponent();
+        }
+    }
+}

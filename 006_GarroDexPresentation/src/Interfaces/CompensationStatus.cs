@@ -1,0 +1,17 @@
+namespace GarroDex.Presentation.Interfaces
+{
+    /// <summary>
+    /// Possible compensation status.
+    /// </summary>
+    public enum CompensationStatus
+    {
+        /// <summary>
+        /// None is the default value, so an unset status reads as None.
+        /// </summary>
+        None,
+        Evaluating,
+        Success,
+        Failed,
+        Invalid
+    }
+}

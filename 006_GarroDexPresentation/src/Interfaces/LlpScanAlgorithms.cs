@@ -1,0 +1,20 @@
+namespace GarroDex.Presentation.Interfaces
+{
+    public enum LlpScanAlgorithms
+    {
+        /// <summary>
+        /// FixedExposure is the only member not named as an automatic mode.
+        /// </summary>
+        FixedExposure,    
+        AutoExposureHighQuality,
+        AutoExposureMidQuality,
+        AutoExposureLowQuality,
+        AutoFull,
+        AutoNormal,
+        AutoHighlyReflective,
+        AutoPlasticReflective,
+        AutoMetalReflective,
+        AutoHighContrast,
+        AutoHdr
+    }
+}

@@ -1,0 +1,32 @@
+using System.Reflection;
+using GarviTor.Licensing.Utilities;
+using GarviTor.Tools.AdjustToControl.ToolCommon;
+using GarviTor.General.ConsoleApplications;
+
+namespace GarviTor.Tools.StaticPointFinder.Tool
+{
+    public class StaticPointFinderTool : StaticPointFinderToolBase
+    {
+        #region Constructors
+
+        public StaticPointFinderTool() : base(new StaticPointFinderToolInfo())
+        {
+            // Name and description come from the executing assembly, so a renamed or re-versioned
+            // build shows its own name and version in help output without code changes.
+            m_CommandLineParser.Name = Assembly.GetExecutingAssembly().GetName().Name;
+            m_CommandLineParser.Description = $"Static Point Finder Version: {ConsoleUtilites.TryGetInformationalVersion(Assembly.GetExecutingAssembly())}";
+        }
+        #endregion
+
+        #region Execution
+
+        private static void Main(string[] args)
+        {
+            // Parsing, licence checking and the static-point search all happen in the base class;
+            // this only starts it.
+            new StaticPointFinderTool().RunCommandLine(args);
+        }
+       
+        #endregion
+    }
+}

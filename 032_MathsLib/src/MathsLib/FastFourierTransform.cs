@@ -1,0 +1,195 @@
+using System;
+using System.Linq;
+using MathNet.Numerics;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using MathNet.Numerics.IntegralTransforms;
+
+namespace MathsLib {
+    // Methods for FFT space, operating on complex algebra
+    [RequireQualifiedAccess]
+    public static partial class FastFourierTransform {
+
+        /// <summary>
+        /// Forward FFT of a real array of doubles
+        /// </summary>
+        /// <param name="array">Input array of doubles</param>
+        /// <returns>Fast Fourier transform of input</returns>
+        /// <exception cref="ArgumentNullException"></exception>
+        public static System.Numerics.Complex[] realToComplexFFT(Double[] array) {
+            // Null is rejected before any allocation, so callers get an argument error rather than
+            // a failure inside the transform.
+            if(array == null)
+                throw new ArgumentNullException("array");
+
+            // The complex copy has the same length as the input; an empty input gives an empty
+            // array and is passed on unchanged in size.
+            System.Numerics.Complex[] complex = new System.Numerics.Complex[array.Length];
+
+            // Each sample becomes a complex value with zero imaginary part, so the transform sees
+            // a purely real signal.
+            for(int i = 0; i < complex.Length; ++i)
+                complex[i] = new System.Numerics.Complex(array[i], 0);
+
+            return complexToComplexFFT(complex);
+        }
+
+        /// <summary>
+        /// Inverse FFT of a complex array of complex values
+        /// </summary>
+        /// <param name="array">Input array of complex values</param>
+        /// <returns>Inverse FFT of the input</returns>
+        /// <exception cref="ArgumentNullException"></exception>
+        public static Double[] complexToRealIFFT(System.Numerics.Complex[] array) {
+            // The inverse transform is taken first; the null check below runs on its result, not
+            // on the argument itself.
+            System.Numerics.Complex[] dres = complexToComplexIFFT(array);
+
+            if(dres == null)
+                throw new ArgumentNullException("array");
+
+            // Only the real part of each value is kept and any imaginary remainder is dropped.
+            // This is exact only when the spectrum came from a real signal.
+            Double[] result = new Double[dres.Length];
+
+            for(int i = 0; i < result.Length; ++i)
+                result[i] = dres[i].Real;
+
+            return result;
+        }
+
+        /// <summary>
+        /// Forward FFT in a 2d complex array
+        /// </summary>
+        /// <param name="array">2d complex array input</param>
+        /// <returns>2d FFT of the input array</returns>
+        public static System.Numerics.Complex[,] complexToComplexFFT2(System.Numerics.Complex[,] array) {
+            System.Numerics.Complex[,] copy = Array2DModule.Copy(array);
+            System.Numerics.Complex[,] second = Array2DModule.Copy(array);
+
+            // First, FFT every column
+            foreach(var col in Enumerable.Range(0, array.GetLength(0)))
+                Fourier.Forward(Enumerable.Range(array.GetLowerBound(0), array.GetLength(0)).Select((i) => array[i, col]).ToArray());
+
+            // Then FFT every row
+            foreach(var row in Enumerable.Range(0, array.GetLength(1)))
+                Fourier.Forward(Enumerable.Range(array.GetLowerBound(1), array.GetLength(1)).Select((i) => array[row, i]).ToArray());
+
+            return Array2D.map2<System.Numerics.Complex, System.Numerics.Complex, System.Numerics.Complex>(
+                ComplexMultiplier.Instance,
+                copy,
+                second
+             );
+        }
+
+        /// <summary>
+        /// Forward FFT in a 2d complex array
+        /// </summary>
+        /// <param name="array">2d complex array input</param>
+        /// <returns>2d FFT of the input array</returns>
+        public static System.Numerics.Complex[,] realToComplexFFT2(Double[,] array) {
+            // Each real cell is lifted to a complex value with zero imaginary part, keeping the
+            // grid's shape, before the complex 2D path is used.
+            return complexToComplexFFT2(
+                Array2DModule.Map<double, System.Numerics.Complex>(RealToComplexConverter.Instance, array)
+            );
+        }
+
+        /// <summary>
+        /// Inverse FFT in a 2d complex array
+        /// </summary>
+        /// <param name="array">2d complex array input</param>
+        /// <returns>2d inverse FFT of the input array</returns>
+        public static System.Numerics.Complex[,] complexToComplexIFFT2(System.Numerics.Complex[,] array) {
+            System.Numerics.Complex[,] copy = Array2DModule.Copy(array);
+            System.Numerics.Complex[,] second = Array2DModule.Copy(array);
+
+            // Input complex 2d space to invert
+            foreach(var col in Enumerable.Range(0, array.GetLength(0)))
+                Fourier.Inverse(Enumerable.Range(array.GetLowerBound(0), array.GetLength(0)).Select((i) => array[i, col]).ToArray());
+
+            // Then invert every row
+            foreach(var row in Enumerable.Range(0, array.GetLength(1)))
+                Fourier.Inverse(Enumerable.Range(array.GetLowerBound(1), array.GetLength(1)).Select((i) => array[row, i]).ToArray());
+
+            return Array2D.map2<System.Numerics.Complex, System.Numerics.Complex, System.Numerics.Complex>(
+                ComplexProductOperator.Instance,
+                copy,
+                second
+            );
+        }
+
+        /// <summary>
+        /// Real part of every value in a 2d complex space
+        /// </summary>
+        /// <param name="array">2d complex array input</param>
+        /// <returns>2d array of the real parts of the input array</returns>
+        public static Double[,] complexToRealIFFT2(System.Numerics.Complex[,] array) {
+            // The imaginary parts are discarded, and the output has the same dimensions as the
+            // input.
+            return Array2DModule.Map<System.Numerics.Complex, double>(
+                RealPartExtractor.Instance, array
+            );
+        }
+
+        /// <summary>
+        /// Pairwise complex product used with map2, which requires both grids to have identical
+        /// dimensions.
+        /// </summary>
+        internal sealed class ComplexMultiplier : OptimizedClosures.FSharpFunc<System.Numerics.Complex, System.Numerics.Complex, System.Numerics.Complex> {
+            internal ComplexMultiplier() {
+            }
+
+            public override System.Numerics.Complex Invoke(System.Numerics.Complex x, System.Numerics.Complex y) {
+                return x * y;
+            }
+
+            /// <summary>
+            /// Stateless, so one shared instance serves every call.
+            /// </summary>
+            internal static readonly ComplexMultiplier Instance = new ComplexMultiplier();
+        }
+
+        /// <summary>
+        /// Maps a real to the complex value v + 0i.
+        /// </summary>
+        internal sealed class RealToComplexConverter : FSharpFunc<double, System.Numerics.Complex> {
+            internal RealToComplexConverter() {
+            }
+
+            public override System.Numerics.Complex Invoke(double v) {
+                return new System.Numerics.Complex(v, 0);
+            }
+
+            internal static readonly RealToComplexConverter Instance = new RealToComplexConverter();
+        }
+
+        /// <summary>
+        /// Pairwise complex product, also applied with map2 over grids of equal size.
+        /// </summary>
+        internal sealed class ComplexProductOperator : OptimizedClosures.FSharpFunc<System.Numerics.Complex, System.Numerics.Complex, System.Numerics.Complex> {
+            internal ComplexProductOperator() {
+            }
+
+            public override System.Numerics.Complex Invoke(System.Numerics.Complex x, System.Numerics.Complex y) {
+                return x * y;
+            }
+
+            internal static readonly ComplexProductOperator Instance = new ComplexProductOperator();
+        }
+
+        /// <summary>
+        /// Projects a complex value to its real part.
+        /// </summary>
+        internal sealed class RealPartExtractor : FSharpFunc<System.Numerics.Complex, double> {
+            internal RealPartExtractor() {
+            }
+
+            public override double Invoke(System.Numerics.Complex v) {
+                return v.Real;
+            }
+
+            internal static readonly RealPartExtractor Instance = new RealPartExtractor();
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using Adapters;
+using Microsoft.FSharp.Control;
+using Microsoft.FSharp.Core;
+
+namespace MathsLib
+{
+    public class MailBoxRandom
+    {
+        internal FSharpMailboxProcessor<RNGMessage> processor;
+
+        /// <summary>
+        /// Each call blocks until the mailbox agent replies, so all draws are serialised through
+        /// one agent and callers on different threads never share generator state directly.
+        /// </summary>
+        public int Next()
+        {
+            return processor.PostAndReply<int>(RngAgentSupport.NextIntRequest.Instance, null);
+        }
+
+        public int Next(int max)
+        {
+            return processor.PostAndReply<int>(new RngAgentSupport.NextUpToRequest(max), null);
+        }
+
+        public int Next(int min, int max)
+        {
+            return processor.PostAndReply<int>(new RngAgentSupport.NextInRangeRequest(min, max), null);
+        }
+
+        public double NextDouble()
+        {
+            return processor.PostAndReply<double>(FuncConvert.FromFunc<FSharpAsyncReplyChannel<double>, RNGMessage>(n => RNGMessage.NewNextDouble(n)), null);
+        }
+
+        /// <summary>
+        /// Post does not wait for a reply, so this can return before the agent has written into the
+        /// buffer.
+        /// </summary>
+        public void NextBytes(byte[] buffer)
+        {
+            processor.Post(RNGMessage.NewNextBytes(buffer));
+        }
+    }
+}

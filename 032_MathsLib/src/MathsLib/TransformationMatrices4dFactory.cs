@@ -1,0 +1,18 @@
+namespace MathsLib
+{
+    public static class TransformationMatrices4dFactory
+    {
+        /// <summary>
+        /// The product is Rz(yaw)·Ry(pitch)·Rx(roll); matrix products do not commute, so reordering
+        /// these steps gives a different rotation.
+        /// </summary>
+        public static RealMatrix CreateZYXRotation(Angle yaw, Angle pitch, Angle roll)
+        {
+            var rz1 = TransformationMatrices4d.createRoatationAboutZ(yaw);
+            var ry = TransformationMatrices4d.createRoatationAboutY(pitch);
+            var rz1xry = new RealMatrix(RealMatrixOps.multiplyMatrix(rz1.matrix, ry.matrix));
+            var rx = TransformationMatrices4d.createRoatationAboutX(roll);
+            return new RealMatrix(RealMatrixOps.multiplyMatrix(rz1xry.matrix, rx.matrix));
+        }
+    }
+}

@@ -1,0 +1,222 @@
+using GarviTor.Classifiers;
+using GarviTor.General.Comparers;
+using GarviTor.General.Logging;
+using GarviTor.Licensing.Utilities;
+using GarviTor.Revo.DataProcessing;
+using GarviTor.Spatial;
+using GarviTor.Spatial.DataStructures;
+using GarviTor.Utilities.FileHandling;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GarviTor.Tools.RangeFiltering.Common
+{
+    public class RangeFilter : LicensedClassifier<PointCloudData>
+    {
+        private readonly string m_ZebTrajectoryFile;
+
+        private readonly double m_MinFilterRange;
+
+        private readonly double m_MaxFilterRange = double.MaxValue;
+
+        private static readonly Logger m_Logger = new Logger("Range Filter");
+
+        /// <summary>
+        /// The filter reads each point's position and GPS time, so both fields must be present.
+        /// </summary>
+        public static readonly LasPointDataTypes[] RequiredDataTypes = new LasPointDataTypes[2]
+        {
+            LasPointDataTypes.XYZ,
+            LasPointDataTypes.GpsTime
+        };
+
+        private RangeFilter(string zebTrajectoryFile, double minFilterRange, double maxFilterRange, ClassifierParameters classifierParameters, Logger logger)
+         : base((ApplicationLicenceInfo)new RangeFilterToolInfo(), classifierParameters, logger)
+        {
+            m_ZebTrajectoryFile = zebTrajectoryFile;
+            m_MinFilterRange = minFilterRange;
+            m_MaxFilterRange = maxFilterRange;
+        }
+
+        public static RangeFilter CreateRangeFilter(Dictionary<string, string> parameterDefinitions, Logger logger)
+        {
+            // A null result means the parameters were missing or invalid.
+            if (!GetParametersFromPipelineStrings(parameterDefinitions, out var zebTrajectoryFile, out var minFilterRange, out var maxFilterRange, out var classifierParameters))
+            {
+                return null;
+            }
+
+            // Equal or reversed limits, for example min 100 and max 80, are replaced by 0 to 120
+            // m. A missing maxRange stays at double.MaxValue, so giving only a minimum passes this
+            // check.
+            if (maxFilterRange <= minFilterRange)
+            {
+                m_Logger.Warning(string.Format("Invalid filter range of {0}m - {1}m. Reverting to default range 0m - 120m.", minFilterRange, maxFilterRange));
+                minFilterRange = 0.0;
+                maxFilterRange = 120.0;
+            }
+
+            return new RangeFilter(zebTrajectoryFile, minFilterRange, maxFilterRange, classifierParameters, logger);
+        }
+
+        public static bool RangeFilterParameterVerification(Dictionary<string, string> parameterPairs)
+        {
+            // This runs the same parsing and validation as creation but does not apply the
+            // default-range fallback.
+            return GetParametersFromPipelineStrings(parameterPairs, out var _, out var _, out var _, out var _);
+        }
+
+        private static bool GetParametersFromPipelineStrings(Dictionary<string, string> parameterPairs, out string zebTrajectoryFile, out double minFilterRange, out double maxFilterRange, out ClassifierParameters classifierParameters)
+        {
+            zebTrajectoryFile = "";
+            minFilterRange = 0.0;
+            maxFilterRange = double.MaxValue;
+            classifierParameters = new ClassifierParameters();
+            if (parameterPairs == null)
+            {
+                return false;
+            }
+
+            double? num = null;
+            double? num2 = null;
+            string fileErrorMessage = null;
+            string parameterErrorMessage = null;
+            foreach (KeyValuePair<string, string> parameterPair in parameterPairs)
+            {
+                // One empty key or value rejects the whole parameter set.
+                if (string.IsNullOrEmpty(parameterPair.Key) || string.IsNullOrEmpty(parameterPair.Value))
+                {
+                    return false;
+                }
+
+                if (parameterPair.Key == "trajectoryFilePath")
+                {
+                    if (!FileUtilities.ValidateFileForReading(parameterPair.Value, "trajectory", ref fileErrorMessage))
+                    {
+                        return false;
+                    }
+
+                    zebTrajectoryFile = parameterPair.Value;
+                }
+                else if (parameterPair.Key == "minRange")
+                {
+                    if (!double.TryParse(parameterPair.Value, out var result))
+                    {
+                        return false;
+                    }
+
+                    num = result;
+                    minFilterRange = result;
+                }
+                else if (parameterPair.Key == "maxRange")
+                {
+                    if (!double.TryParse(parameterPair.Value, out var result2))
+                    {
+                        return false;
+                    }
+
+                    num2 = result2;
+                    maxFilterRange = result2;
+                }
+                else if (!classifierParameters.SetParameterFromFileStrings(parameterPair, ref parameterErrorMessage))
+                {
+                    return false;
+                }
+            }
+
+            // A trajectory path and at least one of minRange or maxRange are required. Negative
+            // limits are rejected here, but their order is checked only by CreateRangeFilter.
+            if (string.IsNullOrEmpty(zebTrajectoryFile) || (!num.HasValue && !num2.HasValue) || minFilterRange < 0.0 || maxFilterRange < 0.0)
+            {
+                return false;
+            }
+
+            return true;
+        }
+
+        protected override bool FindRetainedIndices(ref PointCloudData cloudPoints, out string errorMessage)
+        {
+            m_Logger?.Info("Starting range filtering...");
+            m_Logger?.Info("Reading trajectory file...");
+            // On failure the trajectory reader's error message is passed back unchanged.
+            if (!RevoTrajectoryPoint.CreateFromFile(m_ZebTrajectoryFile, out var trajectoryPoints, out errorMessage))
+            {
+                return false;
+            }
+
+            m_Logger?.Info("Filtering data by range...");
+            m_IndicesToRetain = FilterCloudPoints(ref cloudPoints, trajectoryPoints, out var numberOfRetainedIndices);
+            m_NumberOfRetainedIndices = numberOfRetainedIndices;
+            return true;
+        }
+
+        private int[] FilterCloudPoints(ref PointCloudData cloudPoints, RevoTrajectoryPoint[] trajectoryPoints, out int numberOfRetainedIndices)
+        {
+            double[] gpsTime = cloudPoints.GpsTime;
+            numberOfRetainedIndices = 0;
+            // Sorting the active indices by GPS time lets the trajectory cursor below move only
+            // forward, and lets points before or after the trajectory be skipped or end the loop.
+            Array.Sort(m_Classifier.ActiveIndices, 0, m_Classifier.ActiveIndicesCount, new DoubleArrayAscendingComparer(gpsTime));
+            List<double> trajectoryTimes = trajectoryPoints.Select((RevoTrajectoryPoint x) => x.TimeStamp).ToList();
+            int num = trajectoryPoints.Count() - 1;
+            List<int> list = new List<int>(m_Classifier.ActiveIndicesCount);
+            int num2 = 0;
+            for (int i = 0; i < m_Classifier.ActiveIndicesCount; i++)
+            {
+                int num3 = m_Classifier.ActiveIndices[i];
+                double num4 = cloudPoints.GpsTime[num3];
+                // Points older than the first trajectory sample have no enclosing interval and are
+                // left out.
+                if (num4 < trajectoryTimes[0])
+                {
+                    continue;
+                }
+
+                // The points are sorted, so every later point is also past the last trajectory
+                // sample.
+                if (num4 > trajectoryTimes[num])
+                {
+                    break;
+                }
+
+                // The cursor stops at the first sample whose time is not less than the point's
+                // time, or at the last sample.
+                while (num2 < num && num4 > trajectoryTimes[num2])
+                {
+                    num2++;
+                }
+
+                int num5 = num2;
+                // On an exact time match the sample at the cursor is used. Otherwise the cursor is
+                // above index 0 here, because equality with the first time is handled above, so
+                // the index num2 - 1 is valid.
+                if (num4 != trajectoryTimes[num2])
+                {
+                    // This picks the nearer of the two bracketing samples. For example, with
+                    // samples at 10.0 and 11.0 and a point at 10.3, the gaps are 0.3 and 0.7, so
+                    // sample 10.0 is used.
+                    double num6 = num4 - trajectoryTimes[num2 - 1];
+                    double num7 = trajectoryTimes[num2] - num4;
+                    if (num6 < num7)
+                    {
+                        num5--;
+                    }
+                }
+
+                double num8 = trajectoryPoints[num5].X - cloudPoints.XValues[num3];
+                double num9 = trajectoryPoints[num5].Y - cloudPoints.YValues[num3];
+                double num10 = trajectoryPoints[num5].Z - cloudPoints.ZValues[num3];
+                double num11 = Math.Sqrt(num8 * num8 + num9 * num9 + num10 * num10);
+                // Both range bounds are inclusive.
+                if (num11 >= m_MinFilterRange && num11 <= m_MaxFilterRange)
+                {
+                    numberOfRetainedIndices++;
+                    list.Add(i);
+                }
+            }
+
+            return list.ToArray();
+        }
+    }
+}

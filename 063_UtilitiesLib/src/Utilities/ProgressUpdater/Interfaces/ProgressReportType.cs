@@ -1,0 +1,11 @@
+namespace Utilities.ProgressUpdater.Interfaces
+{
+    /// <summary>
+    /// Perpetual is the default value, 0.
+    /// </summary>
+    public enum ProgressReportType
+    {
+        Perpetual,
+        Percentage,
+    }
+}

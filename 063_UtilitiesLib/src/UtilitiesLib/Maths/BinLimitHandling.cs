@@ -1,0 +1,13 @@
+namespace UtilitiesLib.Maths
+{
+    /// <summary>
+    /// This sets how values outside the bin limits are handled.
+    /// </summary>
+    public enum BinLimitHandling
+    {
+        HardLimit,
+        OutOfLimitCombined,
+        OutOfLimitIndependent,
+        Exclusive
+    };
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Files.Sdk.Services
+{
+    internal class UploadFailedException : Exception
+    {
+        public UploadFailedException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,103 @@
+using System;
+using System.Runtime.Serialization;
+
+using MathsLib;
+
+namespace PointsLib.ControlPoints.ShapeData
+{
+    /// <summary>
+    /// Calculated facing angles for flat targets; each angle throws on read until it is set.
+    /// </summary>
+    [DataContract]
+    public class CalculatedFacingShapeData : FacingShapeData, ICalculatedShapeData
+    {
+        [DataMember(Name = "IsHorizontalFacingAngleCalculated")]
+        public bool IsHorizontalFacingAngleCalculated
+        {
+            get;
+            private set;
+        }
+
+        [DataMember(Name = "IsVetricalFacingAngleCalculated")]
+        public bool IsVetricalFacingAngleCalculated
+        {
+            get;
+            private set;
+        }
+
+        public override Angle HorizontalFacingAngle
+        {
+            get
+            {
+                if (!IsHorizontalFacingAngleCalculated)
+                {
+                    throw new InvalidOperationException("Vaule not calculated");
+                }
+
+                return base.HorizontalFacingAngle;
+            }
+            set
+            {
+                base.HorizontalFacingAngle = value;
+                IsHorizontalFacingAngleCalculated = true;
+            }
+        }
+
+        public override Angle VetricalFacingAngle
+        {
+            get
+            {
+                if (!IsVetricalFacingAngleCalculated)
+                {
+                    throw new InvalidOperationException("Vaule not calculated");
+                }
+
+                return base.VetricalFacingAngle;
+            }
+            set
+            {
+                base.VetricalFacingAngle = value;
+                IsVetricalFacingAngleCalculated = true;
+            }
+        }
+
+        public CalculatedFacingShapeData()
+        {
+            IsHorizontalFacingAngleCalculated = false;
+            IsVetricalFacingAngleCalculated = false;
+        }
+
+        /// <summary>
+        /// Both angles are always set together, so after this call both flags are true.
+        /// </summary>
+        public void updateAngles(Vector3d facing, Vector3d direction_of_scanner)
+        {
+            if (facing == null)
+            {
+                throw new ArgumentNullException("facing");
+            }
+
+            if (direction_of_scanner == null)
+            {
+                throw new ArgumentNullException("direction_of_scanner");
+            }
+
+            HorizontalFacingAngle = VectorAngleConversion.GetHorizontalFacingAngle(facing, direction_of_scanner);
+
+            VetricalFacingAngle = VectorAngleConversion.GetVerticalFacingAngle(facing, direction_of_scanner);
+        }
+
+        public ICalculatedShapeData DeepClone()
+        {
+            // Reading the angles throws if either has not been calculated, so a fresh instance
+            // cannot be cloned.
+            return new CalculatedFacingShapeData()
+            {
+                HorizontalFacingAngle = HorizontalFacingAngle,
+                VetricalFacingAngle = VetricalFacingAngle,
+                IsHorizontalFacingAngleCalculated = IsHorizontalFacingAngleCalculated,
+                IsVetricalFacingAngleCalculated = IsVetricalFacingAngleCalculated
+            };
+        }
+    }
+}

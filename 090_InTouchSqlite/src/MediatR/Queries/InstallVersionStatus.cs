@@ -1,0 +1,13 @@
+namespace InTouch.Sqlite.MediatR.Queries
+{
+    /// <summary>
+    /// Result of checking whether a version may be installed given the versions already present.
+    /// </summary>
+    public enum InstallVersionStatus
+    {
+        CanInstall,
+        AlreadyInstalled,
+        HigherVersionInstalled,
+        DowngradeRejected
+    }
+}

@@ -1,0 +1,17 @@
+namespace InTouch.Sqlite.MediatR.Queries
+{
+    /// <summary>
+    /// Reason an application can or cannot be uninstalled.
+    /// </summary>
+    public enum UninstallStatus
+    {
+        CanUninstall,
+        AppNotFound,
+        NoVersionInstalled,
+        NoVersionStaged,
+        /// <summary>
+        /// Other installed applications still declare this one as related.
+        /// </summary>
+        ExistsAppsThatDependOn
+    }
+}

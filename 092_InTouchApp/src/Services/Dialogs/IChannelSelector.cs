@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+using InTouch.DataServicesV2.Api.Sdk.Infrastructure;
+
+namespace InTouch.App.Services.Dialogs;
+
+internal interface IChannelSelector
+{
+    /// <summary>
+    /// Unnamed three-string tuple, so callers rely on position, not names.
+    /// </summary>
+    Task<(string, string, string)> SelectChannelFor(string app);
+}

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace UserInterfaceLibrary.CustomWPFControls
+{
+    /// <summary>
+    /// Its appearance comes from its XAML style.
+    /// </summary>
+    public class CancellationButton : Button
+    {
+        public CancellationButton()
+        {
+        }
+    }
+}

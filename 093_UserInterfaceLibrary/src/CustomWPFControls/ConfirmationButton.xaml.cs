@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace UserInterfaceLibrary.CustomWPFControls
+{
+    /// <summary>
+    /// Its appearance comes from its XAML style.
+    /// </summary>
+    public class ConfirmationButton : Button
+    {
+        public ConfirmationButton()
+        {
+
+        }
+    }
+}

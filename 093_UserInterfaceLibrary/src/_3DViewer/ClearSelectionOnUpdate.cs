@@ -1,0 +1,17 @@
+namespace UserInterfaceLibrary._3DViewer
+{
+	/// <summary>
+	/// Instructions to clear any existing selection when the data is updated.
+	/// </summary>
+	public sealed class ClearSelectionOnUpdate : ILayerUpdateBehaviour
+	{
+		/// <summary>
+		/// Double dispatch: the visitor's overload for this type decides how a layer clears its
+		/// selection when its data is updated.
+		/// </summary>
+		public void Accept(ILayerUpdateBehaviourVisitor visitor)
+		{
+			visitor.Visit(this);
+		}
+	}
+}

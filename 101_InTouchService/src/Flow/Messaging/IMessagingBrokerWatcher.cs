@@ -1,0 +1,7 @@
+namespace InTouch.Service.Flow.Messaging
+{
+    public interface IMessagingBrokerWatcher
+    {
+        void Start();
+    }
+}

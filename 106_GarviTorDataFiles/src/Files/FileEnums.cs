@@ -1,0 +1,27 @@
+using System.ComponentModel;
+
+namespace GarviTor.DataFiles.Files
+{
+    public enum ScanType
+    {
+        Mobile,
+        Static,
+        Unknown
+    }
+
+    public enum ReferencePointType
+    {
+        /// <summary>
+        /// Description attributes hold the display text for each point type, as distinct from the
+        /// member names.
+        /// </summary>
+        [Description("Reference User Event")]
+        ReferenceEvent,
+        [Description("Static User Event")]
+        StaticEvent,
+        [Description("Stationary Period")]
+        StationaryPeriod,
+        [Description("Reflective Target")]
+        ReflectiveTarget
+    }
+}

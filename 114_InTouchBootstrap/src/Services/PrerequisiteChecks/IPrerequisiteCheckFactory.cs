@@ -1,0 +1,6 @@
+namespace InTouch.Bootstrap.Services.PrerequisiteChecks;
+
+public interface IPrerequisiteCheckFactory
+{
+    IPrerequisiteCheck CreatePrerequisiteCheck(Prerequisite prerequisite);
+}

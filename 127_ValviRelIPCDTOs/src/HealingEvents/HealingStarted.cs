@@ -1,0 +1,17 @@
+using ValviRel.DTO.IPC;
+
+namespace ValviRel.IPC.DTOs.HealingEvents
+{
+    /// <summary>
+    /// Notification that system healing has started
+    /// </summary>
+    [System.Serializable]
+    public class HealingStarted : IQueueMessage
+    {
+
+        /// <inheritdoc cref="HealingStarted" />
+        public HealingStarted()
+        {
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using ValviRel.DTO.IPC;
+
+namespace ValviRel.IPC.DTOs.UninstallEvents
+{
+    /// <summary>
+    /// Notification that the system is starting the uninstallation
+    /// </summary>
+    [System.Serializable]
+    public class SystemUninstallStarted : IQueueMessage
+    {
+        /// <inheritdoc cref="SystemUninstallStarted" />
+        public SystemUninstallStarted()
+        {
+        }
+    }
+}

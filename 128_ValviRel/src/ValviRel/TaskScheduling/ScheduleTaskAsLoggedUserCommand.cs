@@ -1,0 +1,24 @@
+using System;
+using System.IO;
+using System.Threading;
+using ValviRel.MediatR.Definitions;
+
+namespace ValviRel.TaskScheduling
+{
+	/// <summary>
+	/// Command asking for one run of Program with Args through the task scheduler under the
+	/// built-in users group.
+	/// </summary>
+	public class ScheduleTaskAsLoggedUserCommand : ICommand<(TaskSchedulerResult result, int code)>
+	{
+		public FileInfo Program { get; }
+		public string Args { get; }
+		public TimeSpan Timeout { get; }
+		public ScheduleTaskAsLoggedUserCommand(FileInfo program, string args, TimeSpan timeout)
+		{
+			Program = program;
+			Args = args;
+			Timeout = timeout;
+		}
+	}
+}

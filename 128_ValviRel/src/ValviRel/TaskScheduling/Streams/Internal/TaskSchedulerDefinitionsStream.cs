@@ -1,0 +1,11 @@
+using Flow.Reactive.Streams.Ephemeral;
+
+namespace ValviRel.TaskScheduling.Streams.Internal
+{
+    /// <summary>
+    /// Event stream carrying task definitions that are built but not registered yet.
+    /// </summary>
+    internal class TaskSchedulerDefinitionsStream : EventsStream<TaskSchedulerDefinition>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace ValviRel.TaskScheduling;
+
+/// <summary>
+/// Explicit values keep the numbers fixed if members are reordered.
+/// </summary>
+public enum TaskSchedulerResult
+{
+    Success = 0,
+    NotAdmin = 1,
+    Failure = 2
+}

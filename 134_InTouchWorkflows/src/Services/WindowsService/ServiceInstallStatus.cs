@@ -1,0 +1,12 @@
+namespace InTouch.Workflows.Services.WindowsService
+{
+    internal enum ServiceInstallStatus
+    {
+        /// <summary>
+        /// Internal to this assembly.
+        /// </summary>
+        Installed,
+        NotInstalled,
+        Disabled
+    }
+}

@@ -1,0 +1,12 @@
+namespace ValviRel.DataServicesV2.Api.Contracts.V1.Builds.Requests;
+
+using System.Collections.Generic;
+
+public class CommitBuildManifestsRequest
+{
+    #region Properties
+
+    public IEnumerable<CommitBuildManifestsRequest> CommitBuildManifests { get; set; }
+
+    #endregion
+}

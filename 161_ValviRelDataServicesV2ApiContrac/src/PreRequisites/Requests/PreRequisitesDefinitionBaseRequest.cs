@@ -1,0 +1,38 @@
+namespace ValviRel.DataServicesV2.Api.Contracts.V1.PreRequisites.Requests;
+
+/// <summary>
+/// Abstract: a concrete request either refers to an existing file by functional hash or sends a new
+/// FileRequest.
+/// </summary>
+public abstract class PreRequisitesDefinitionBaseRequest
+{
+    #region Properties
+
+    public string Name { get; set; }
+
+    public PreRequisiteType Type { get; set; }
+
+    public string Description { get; set; }
+
+    public string Version { get; set; }
+
+    public string Args { get; set; }
+
+    public int[] AcceptableExitCodes { get; set; }
+
+    public int[] RestartExitCodes { get; set; }
+
+    public bool RequiresElevatedPrivileges { get; set; }
+
+    public RegistryValidationType RegistryValidationType { get; set; }
+
+    public string RegistryPath { get; set; }
+
+    public string RegistryKey { get; set; }
+
+    public string RegistryKeyValue { get; set; }
+
+    public DebugLogType DebugLogType { get; set; }
+
+    #endregion
+}

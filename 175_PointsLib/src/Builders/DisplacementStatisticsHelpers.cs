@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+using MathsLib;
+using PointsLib.Monitoring;
+using PointsLib.Units;
+using Tuple = System.Tuple;
+
+// ReSharper disable once CheckNamespace
+
+namespace Builders
+{
+    using FS = Microsoft.FSharp.Core;
+    using Microsoft.FSharp.Core;
+    using Microsoft.FSharp.Collections;
+    internal static class DisplacementStatisticsHelpers
+    {
+        /// <summary>
+        /// Field-by-field equality in which two NaN doubles count as equal, so statistics holding
+        /// NaN still compare equal to themselves.
+        /// </summary>
+        internal static bool DisplacementStatisticsEquals(DisplacementStatistics @this, DisplacementStatistics obj, Unit unitVar)
+        {
+            if (@this.minimumDisplacementVector.Equals(obj.minimumDisplacementVector))
+            {
+                if (@this.averageDisplacementVector.Equals(obj.averageDisplacementVector))
+                {
+                    if (@this.maximumDisplacementVector.Equals(obj.maximumDisplacementVector))
+                    {
+                        double num = @this.projectedMovementValue;
+                        double other = obj.projectedMovementValue;
+                        int num2;
+
+                        // The first case is plain equality; if this value is NaN, it matches only
+                        // when the other value is NaN as well.
+                        if (num == other)
+                            num2 = 1;
+                        else if (num != num)
+                            num2 = !(other == other) ? 1 : 0;
+                        else
+                            num2 = 0;
+
+                        if (num2 != 0)
+                        {
+                            num = @this.projectedStandardDevValue;
+                            other = obj.projectedStandardDevValue;
+                            int num3;
+
+                            if (num == other)
+                                num3 = 1;
+                            else if (num != num)
+                                num3 = !(other == other) ? 1 : 0;
+                            else
+                                num3 = 0;
+
+                            if (num3 != 0)
+                            {
+                                Angle result = @this.averageTiltAngle;
+
+                                if (result.Equals(obj.averageTiltAngle))
+                                {
+                                    if (@this.matchedCountValue == obj.matchedCountValue)
+                                        return true;
+                                    else
+                                        return false;
+                                }
+                                else
+                                    return false;
+                            }
+                            else
+                                return false;
+                        }
+                        else
+                            return false;
+                    }
+                    else
+                        return false;
+                }
+                else
+                    return false;
+            }
+            else
+                return false;
+        }
+
+        /// <summary>
+        /// Gives the angle between the displacement and Zhat in degrees, for example π/2 radians
+        /// becomes 90.
+        /// </summary>
+        internal static double AngleFromZhatDegrees(IDisplacedPoint pt) => pt.Displacement.AngleBetween(Vector3d.Zhat).InPositiveRadians * 180 / Math.PI;
+
+        [Serializable]
+        internal sealed class TimeSelector : FSharpFunc<Tuple<DateTime, DisplacementStatistics>, DateTime>
+        {
+            internal static readonly TimeSelector Instance = new TimeSelector();
+
+            internal TimeSelector()
+            {
+            }
+
+            public override DateTime Invoke(Tuple<DateTime, DisplacementStatistics> tupledArg)
+            {
+                return tupledArg.Item1;
+            }
+        }
+
+        [Serializable]
+        internal sealed class KeyValuePairToTuple : FSharpFunc<KeyValuePair<DateTime, DisplacementStatistics>, Tuple<DateTime, DisplacementStatistics>>
+        {
+            internal static readonly KeyValuePairToTuple Instance = new KeyValuePairToTuple();
+
+            internal KeyValuePairToTuple()
+            {
+            }
+
+            public override Tuple<DateTime, DisplacementStatistics> Invoke(KeyValuePair<DateTime, DisplacementStatistics> odj)
+            {
+                return new Tuple<DateTime, DisplacementStatistics>(odj.Key, odj.Value);
+            }
+        }
+
+        /// <summary>
+        /// Pairs the midpoint time between two displacement samples with the change in movement (in metres)
+        /// between them divided by the elapsed time (in seconds).
+        /// </summary>
+        [Serializable]
+        internal sealed class DisplacementRateCalculator : FSharpFunc<Tuple<Tuple<DateTime, DisplacementStatistics>, Tuple<DateTime, DisplacementStatistics>>, Tuple<DateTime, DisplacementRateStatistics>>
+        {
+            internal static readonly DisplacementRateCalculator Instance = new DisplacementRateCalculator();
+
+            internal DisplacementRateCalculator()
+            {
+            }
+
+            public override Tuple<DateTime, DisplacementRateStatistics> Invoke(Tuple<Tuple<DateTime, DisplacementStatistics>, Tuple<DateTime, DisplacementStatistics>> tupledArg)
+            {
+                var statsT1 = tupledArg.Item1;
+                var statsT2 = tupledArg.Item2;
+                // A negative span, where the second sample comes first, produces a midpoint before
+                // the first time and flips the sign of the rate.
+                var timeSpan = statsT2.Item1 - statsT1.Item1;
+                // Halving the ticks places t midway between the samples, for example samples at
+                // 10:00 and 10:10 give 10:05.
+                var t = statsT1.Item1 + new TimeSpan(timeSpan.Ticks / 2);
+
+                var displacementt2 = Distance.NewMetres(statsT2.Item2.projectedMovementValue).InMetres.UnitValue;
+                var displacementt1 = Distance.NewMetres(statsT1.Item2.projectedMovementValue).InMetres.UnitValue;
+
+                // The rate is the change in metres per second, for example 0.02 m to 0.05 m over
+                // 600 s gives 0.00005. Equal times divide by zero seconds and give infinity or
+                // NaN.
+                var velocityStats = new DisplacementRateStatistics((displacementt2 - displacementt1) / timeSpan.TotalSeconds);
+                return new Tuple<DateTime, DisplacementRateStatistics>(t, velocityStats);
+            }
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Runtime;
+using System.Runtime.CompilerServices;
+using Microsoft.FSharp.Core;
+
+namespace PointsLib.Maths
+{
+    [global::Microsoft.FSharp.Core.CompilationMapping((global::Microsoft.FSharp.Core.SourceConstructFlags)7)]
+    public static class Planes
+    {
+        [global::Microsoft.FSharp.Core.CompilationArgumentCounts(new int[]
+		{
+			1,
+			1
+		})]
+        public static double distance(Plane plane, I3DCoordinate point)
+        {
+            global::MathsLib.Vector3d vector3d = point.AsVector3d();
+            global::MathsLib.Vector3d vector3d2 = plane.planePoint.AsVector3d();
+            // The normal is normalised again here, so the result stays a true perpendicular
+            // distance even if the stored normal is not unit length. Abs makes it independent of
+            // which side the point lies on.
+            return Math.Abs((vector3d - vector3d2).Dot(plane.normalisedNormal.Normalised));
+        }
+
+        [global::Microsoft.FSharp.Core.CompilationArgumentCounts(new int[]
+		{
+			1,
+			1
+		})]
+        public static Line lineOfIntersection(Plane plane1, Plane plane2)
+        {
+            double num = plane1.normalisedNormal.Dot(plane2.normalisedNormal);
+            // The cross product of the two normals lies in both planes and gives the direction of
+            // their shared line.
+            global::MathsLib.Vector3d vector3d = plane1.normalisedNormal.Cross(plane2.normalisedNormal).Normalised;
+            I3DCoordinate item = plane1.planePoint.AddVector(plane1.planePoint.AsVector3d().PerpendicularProjection(plane1.normalisedNormal));
+            I3DCoordinate i3DCoordinate = Lines.closestLinePointTo<I3DCoordinate>(new Line(item, vector3d), item);
+            // A normal dot product near zero means the normals are perpendicular. Within 1E-09 the
+            // line is returned.
+            if (Math.Abs(num) < 1E-09)
+            {
+                return new Line(i3DCoordinate, vector3d);
+            }
+            var ex = new ArgumentException("Planes are parallel");
+            throw ex;
+        }
+    }
+}

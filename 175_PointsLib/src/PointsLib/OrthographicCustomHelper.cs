@@ -1,0 +1,22 @@
+using System;
+using System.Linq;
+using MathsLib;
+using PointsLib.Maths;
+
+namespace PointsLib
+{
+    [Serializable]
+    public class OrthographicCustomHelper
+    {
+        internal OrientedPlane plane;
+        internal double[,] array;
+        internal RealMatrix matrix;
+
+        public VectorNd Solution(I3DCoordinate point)
+        {
+            // The offset is taken from the plane's point, so that point maps to the zero offset.
+            var vectorNd = new VectorNd(((Vector3d)point.AsVector3d() - (Vector3d)plane.planePoint.AsVector3d()).Elements.ToArray());
+            return matrix * vectorNd;
+        }
+    }
+}

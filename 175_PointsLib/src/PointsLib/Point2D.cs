@@ -1,0 +1,12 @@
+namespace PointsLib
+{
+    /// <summary>
+    /// Coordinates are internal fields, so only this assembly can set them.
+    /// </summary>
+    [System.Serializable]
+    public class Point2D : I2DCoordinate
+    {
+        internal double x;
+        internal double y;
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using PointsLib.Triangulations;
+
+namespace PointsLib
+{
+    internal static class Triangles
+    {
+        /// <summary>
+        /// Checks each corner in rotation and returns the smallest result as an Angle.
+        /// </summary>
+        internal static MathsLib.Angle minimumAngle(Triangle triangle)
+        {
+            var (first, second, third) = (triangle.FirstCorner, triangle.SecondCorner, triangle.ThirdCorner);
+            var angles = ListModule.Map(TriangleAngleFunc.Instance, ListModule.OfArray(new[]
+            {
+                Tuple.Create(first, second, third),
+                Tuple.Create(second, third, first),
+                Tuple.Create(third, first, second)
+            }));
+            var minimum = ListModule.Min(angles);
+            return new MathsLib.Angle(minimum);
+        }
+
+        internal static Triangle fromITriangle<T>(T triangle) where T : ITriangle =>
+            new Triangle(triangle.Vertex1, triangle.Vertex2, triangle.Vertex3);
+
+        [Serializable]
+        internal sealed class TriangleAngleFunc : FSharpFunc<Tuple<I3DCoordinate, I3DCoordinate, I3DCoordinate>, double>
+        {
+            internal static readonly TriangleAngleFunc Instance = new TriangleAngleFunc();
+
+            internal TriangleAngleFunc()
+            {
+            }
+
+            /// <summary>
+            /// Measures the angle between the displacement from 1 to 2 and the displacement from 2
+            /// to 3. This is the turn made at corner 2, not the interior angle there.
+            /// </summary>
+            public override double Invoke(Tuple<I3DCoordinate, I3DCoordinate, I3DCoordinate> tupledArg)
+            {
+                var displacement1 = CoordinateExtensionsFSharp.DisplacementToPoint(tupledArg.Item1, tupledArg.Item2);  // from 1 to 2
+                var displacement2 = CoordinateExtensionsFSharp.DisplacementToPoint(tupledArg.Item2, tupledArg.Item3);  // from 2 to 3
+                var angle1 = displacement1.AngleBetween(displacement2);
+                // The absolute value makes the result the same whichever direction the turn goes.
+                return Math.Abs(angle1.InRadians);
+            }
+        }
+    }
+}

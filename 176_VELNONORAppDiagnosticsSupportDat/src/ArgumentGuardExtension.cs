@@ -1,0 +1,13 @@
+using VELNONOR.Utils;
+
+namespace VELNONOR.AppDiagnostics.SupportData.Infrastructure
+{
+    public static class ArgumentGuardExtension
+    {
+        public static void ArgumentNotNullOrEmptyString(string argumentValue, string argumentName)
+        {
+            ArgumentGuard.ArgumentNotNull(argumentValue, argumentName);
+            ArgumentGuard.ArgumentNotNullOrEmptyString(argumentValue.Trim(), argumentName);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VELNONOR.AppDiagnostics.SupportData.Infrastructure.FileSupport
+{
+    public interface IDisplayName
+    {
+        string DisplayName { get; }
+    }
+}

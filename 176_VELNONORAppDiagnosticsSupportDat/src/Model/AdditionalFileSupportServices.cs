@@ -1,0 +1,6 @@
+namespace VELNONOR.AppDiagnostics.SupportData.Infrastructure.Model
+{
+    public class AdditionalFileSupportServices : FileSupportServices
+    {
+    }
+}
