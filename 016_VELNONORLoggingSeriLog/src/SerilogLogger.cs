@@ -69,10 +69,10 @@ namespace VELNONOR.Logging.SeriLog
                 case LogLevel.Debug:
                     return Serilog.Events.LogEventLevel.Debug;
 
-                case LogLevel.Information:
+                case LogLevel.Info:
                     return Serilog.Events.LogEventLevel.Information;
 
-                case LogLevel.Warning:
+                case LogLevel.Warn:
                     return Serilog.Events.LogEventLevel.Warning;
 
                 case LogLevel.Error:
