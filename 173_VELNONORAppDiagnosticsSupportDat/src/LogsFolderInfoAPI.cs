@@ -6,6 +6,7 @@ using VELNONOR.AppDiagnostics.SupportData.Logs.DataContracts;
 using VELNONOR.AppDiagnostics.SupportData.Logs.Installers;
 using VELNONOR.AppDiagnostics.SupportData.Logs.Services;
 using VELNONOR.Utils;
+using Velnonor.Logging;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;
@@ -101,7 +102,7 @@ namespace VELNONOR.AppDiagnostics.SupportData.Api.Services
             try
             {
                 var LogFolderInfo = new LogFolderInfo(applicationCode, logFolderPath);
-                success = (_logFolderInfoService.RegisterLogFolderPath(LogFolderInfo) == RegistryLogFolderPathResultStatus.Success);
+                success = (_logFolderInfoService.RegisterLogFolderPath(LogFolderInfo) == RegistryLogFolderPathResultStatus.Registered);
             }
             catch (Exception ex)
             {
@@ -125,8 +126,8 @@ namespace VELNONOR.AppDiagnostics.SupportData.Api.Services
             try
             {
                 var (resultStatus, logFolderInfo) = _logFolderInfoService.GetLogFolderPath(applicationCode);
-                // The path is taken only when the status is Success and the info is non-null.
-                if ((resultStatus == OperationResultStatus.Success) && (logFolderInfo != null))
+                // The path is taken only when the status is Found and the info is non-null.
+                if ((resultStatus == OperationResultStatus.Found) && (logFolderInfo != null))
                 {
                     logFolderPath = logFolderInfo.LogFolderPath;
                 }
@@ -161,7 +162,7 @@ namespace VELNONOR.AppDiagnostics.SupportData.Api.Services
                                                               AdditionalFileSupportServices additionalFileSupportServices = null)
         {
             // This guard sits outside the try, so a null argument throws to the caller instead of
-            // being turned into an Error result.
+            // being turned into a Faulted result.
             ArgumentGuard.ArgumentNotNull(fileGenerationInfo, nameof(fileGenerationInfo));
 
             try
@@ -171,9 +172,9 @@ namespace VELNONOR.AppDiagnostics.SupportData.Api.Services
             catch (Exception ex)
             {
                 Velnonor.Logging.Log.For(this).Error(ex);
-                // Errors become an Error result with an empty message, so the caller still
+                // Errors become a Faulted result with an empty message, so the caller still
                 // receives a result object.
-                return new SessionOperationResult(SessionOperationResult.OperationStatusResult.Error, string.Empty);
+                return new SessionOperationResult(SessionOperationResult.OperationStatusResult.Faulted, string.Empty);
             }
         }
     }

@@ -62,7 +62,7 @@ namespace VELNONOR.AppDiagnostics.SupportData.Files.FileSupport
         /// Lists the expected path even if generation failed, so the zip step must tolerate missing
         /// files.
         /// </summary>
-        public IEnumerable<(string filesToZipPath, bool removeSpecialPath, string specialPath)> CompressFile(
+        public IEnumerable<(string, bool, string)> CompressFile(
             FileGenerationInfo parameters, CancellationToken token, IProgress<double> progressReport = null)
         {
             var filesToZip = new List<(string filesToZipPath, bool removeSpecialPath, string specialPath)>();

@@ -55,7 +55,7 @@ namespace VELNONOR.AppDiagnostics.SupportData.Files.FileSupport
         /// <summary>
         /// Lists the expected .nfo path for the zip whether or not it was generated.
         /// </summary>
-        public IEnumerable<(string filesToZipPath, bool removeSpecialPath, string specialPath)> CompressFile(
+        public IEnumerable<(string, bool, string)> CompressFile(
             FileGenerationInfo parameters, CancellationToken token, IProgress<double> progressReport = null)
         {
             var filesToZip = new List<(string filesToZipPath, bool removeSpecialPath, string specialPath)>();

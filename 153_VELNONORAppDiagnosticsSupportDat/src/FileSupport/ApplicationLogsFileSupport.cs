@@ -26,7 +26,7 @@ namespace VELNONOR.AppDiagnostics.SupportData.Logs.FileSupport
 
         public string DisplayName => "Application Logs file";
 
-        public IEnumerable<(string filePath, bool isDirectory, string relativeTargetCompressedFile)> CompressFile(
+        public IEnumerable<(string, bool, string)> CompressFile(
             FileGenerationInfo parameters,
             CancellationToken token,
             IProgress<double> progressReport = null)

@@ -6,10 +6,10 @@ namespace VELNONOR.AppDiagnostics.SupportData.Infrastructure.Model
     {
         public enum SessionOperationCurrentStage
         {
-            Starting,
-            GeneratingFiles,
-            CompressingFiles,
-            Finished
+            Preparing,
+            Generating,
+            Compressing,
+            Completing
         }
 
         public SessionOperationCurrentStage CurrentStage { get; }
