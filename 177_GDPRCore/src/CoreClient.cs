@@ -14,13 +14,13 @@ namespace GDPR.Core
         private readonly IUserClassification _users;
         private readonly IWqlUserDataService _userDataService;
 
-        IObservable<(bool enabled, bool customized)> IGDPRCoreClient.GDPRFor(string app, string user) => SwitchByOS(app, Observable.Return(user));
+        IObservable<(bool choice, bool isChoiceInfluenced)> IGDPRCoreClient.GDPRFor(string app, string user) => SwitchByOS(app, Observable.Return(user));
 
-        public IObservable<(bool enabled, bool customized)> GDPRForCurrentUser(string app, IScheduler scheduler = null) => SwitchByOS(app, _userDataService.User);
+        public IObservable<(bool choice, bool isChoiceInfluenced)> GDPRForCurrentUser(string app, IScheduler scheduler = null) => SwitchByOS(app, _userDataService.User);
 
         public static TimeSpan UserMonitorRefreshRate => TimeSpan.FromSeconds(5);
 
-        public IObservable<(bool enabled, bool customized)> GDPRMonitoringUser(string app, IScheduler scheduler = null) => SwitchByOS(app, _userDataService.MonitorUser(scheduler ?? Scheduler.Default));
+        public IObservable<(bool choice, bool isChoiceInfluenced)> GDPRMonitoringUser(string app, IScheduler scheduler = null) => SwitchByOS(app, _userDataService.MonitorUser(scheduler ?? Scheduler.Default));
 
         public bool TryUpdate(string app, string user, bool choice) => _settingsManager.TryUpdate(app, user, choice);
 
