@@ -1,6 +1,6 @@
 using CommandLine;
 
-namespace ValviRel.Configurations.Host
+namespace InTouch.Configurations.Host
 {
     /// <summary>
     /// Abstract base; each tool derives its own options, inheriting the showCmd switch.

@@ -1,4 +1,4 @@
-namespace ValviRel.Domain
+namespace InTouch.Domain
 {
     /// <summary>
     /// Version is plain text; nothing here parses, validates or compares it.

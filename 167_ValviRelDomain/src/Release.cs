@@ -1,6 +1,6 @@
 using System;
 
-namespace ValviRel.Domain
+namespace InTouch.Domain
 {
     public class Release
     {

@@ -1,4 +1,4 @@
-namespace ValviRel.Domain
+namespace InTouch.Domain
 {
     public class ReleaseMetadata
     {

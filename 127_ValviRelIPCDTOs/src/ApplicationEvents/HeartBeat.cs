@@ -1,6 +1,6 @@
-using ValviRel.DTO.IPC;
+using InTouch.DTO.IPC;
 
-namespace ValviRel.IPC.DTOs.ApplicationEvents
+namespace InTouch.IPC.DTOs.ApplicationEvents
 {
     /// <summary>
     /// The command or query represents a process heart beat

@@ -1,6 +1,6 @@
-using ValviRel.DTO.IPC;
+using InTouch.DTO.IPC;
 
-namespace ValviRel.IPC.DTOs.ApplicationEvents
+namespace InTouch.IPC.DTOs.ApplicationEvents
 {
     /// <summary>
     /// Notification that the software is about to be rebooted

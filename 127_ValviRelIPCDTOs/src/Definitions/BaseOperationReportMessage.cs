@@ -1,9 +1,9 @@
 using System;
-using ValviRel.DTO;
-using ValviRel.DTO.IPC;
+using InTouch.DTO;
+using InTouch.DTO.IPC;
 using Newtonsoft.Json;
 
-namespace ValviRel.IPC.DTOs.Definitions
+namespace InTouch.IPC.DTOs.Definitions
 {
     /// <summary>
     /// Base notification reporting on the operation for a specific app

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace ValviRel.IPC.DTOs.Exceptions
+namespace InTouch.IPC.DTOs.Exceptions
 {
     /// <summary>
     /// Generic exception thrown when a workflow error occurs

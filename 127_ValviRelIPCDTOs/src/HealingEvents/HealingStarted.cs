@@ -1,6 +1,6 @@
-using ValviRel.DTO.IPC;
+using InTouch.DTO.IPC;
 
-namespace ValviRel.IPC.DTOs.HealingEvents
+namespace InTouch.IPC.DTOs.HealingEvents
 {
     /// <summary>
     /// Notification that system healing has started

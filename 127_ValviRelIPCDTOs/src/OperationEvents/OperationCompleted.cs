@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using ValviRel.DTO;
-using ValviRel.IPC.DTOs.Definitions;
+using InTouch.DTO;
+using InTouch.IPC.DTOs.Definitions;
 using Newtonsoft.Json;
 
-namespace ValviRel.IPC.DTOs.OperationEvents
+namespace InTouch.IPC.DTOs.OperationEvents
 {
     /// <summary>
     /// Notification informing that the operation for a specific app has just completed

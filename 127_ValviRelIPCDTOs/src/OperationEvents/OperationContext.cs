@@ -1,4 +1,4 @@
-namespace ValviRel.IPC.DTOs.OperationEvents
+namespace InTouch.IPC.DTOs.OperationEvents
 {
     /// <summary>
     /// Serializable for exchange between processes; values 0 to 5 follow declaration order, so

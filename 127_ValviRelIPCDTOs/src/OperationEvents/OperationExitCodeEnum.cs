@@ -1,4 +1,4 @@
-namespace ValviRel.IPC.DTOs.OperationEvents
+namespace InTouch.IPC.DTOs.OperationEvents
 {
     /// <summary>
     /// Numeric values cross process boundaries. Success is 0, Canceled 1, FailedUnexpectedly 3, and

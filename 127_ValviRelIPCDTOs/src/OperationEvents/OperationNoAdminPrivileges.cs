@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using ValviRel.DTO;
-using ValviRel.DTO.IPC;
+using InTouch.DTO;
+using InTouch.DTO.IPC;
 using Newtonsoft.Json;
 
-namespace ValviRel.IPC.DTOs.OperationEvents
+namespace InTouch.IPC.DTOs.OperationEvents
 {
     /// <summary>
     /// Notification informing that an operation failed because the service does not have administative privileges

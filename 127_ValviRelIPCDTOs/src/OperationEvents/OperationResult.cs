@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using ValviRel.DTO;
+using InTouch.DTO;
 
-namespace ValviRel.IPC.DTOs.OperationEvents
+namespace InTouch.IPC.DTOs.OperationEvents
 {
     /// <summary>
     /// Result of the operation for a specific app

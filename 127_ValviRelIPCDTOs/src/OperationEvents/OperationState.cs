@@ -1,4 +1,4 @@
-namespace ValviRel.IPC.DTOs.OperationEvents
+namespace InTouch.IPC.DTOs.OperationEvents
 {
     /// <summary>
     /// Enumerator state representing the state of an operation after finishing

@@ -1,9 +1,9 @@
 using System;
-using ValviRel.DTO;
-using ValviRel.IPC.DTOs.Definitions;
+using InTouch.DTO;
+using InTouch.IPC.DTOs.Definitions;
 using Newtonsoft.Json;
 
-namespace ValviRel.IPC.DTOs.OperationEvents
+namespace InTouch.IPC.DTOs.OperationEvents
 {
     /// <summary>
     /// Notification informing that the operation for a specific app just progressed

@@ -1,4 +1,4 @@
-namespace ValviRel.IPC.DTOs.OperationEvents
+namespace InTouch.IPC.DTOs.OperationEvents
 {
     /// <summary>
     /// An enumerator representing steps in the workflow 

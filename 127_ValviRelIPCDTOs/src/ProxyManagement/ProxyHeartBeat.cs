@@ -1,7 +1,7 @@
 using System;
-using ValviRel.DTO.IPC;
+using InTouch.DTO.IPC;
 
-namespace ValviRel.IPC.DTOs.ProxyManagement
+namespace InTouch.IPC.DTOs.ProxyManagement
 {
     /// <summary>
     /// The command or query represents a process heart beat

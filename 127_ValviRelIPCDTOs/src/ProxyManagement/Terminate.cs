@@ -1,7 +1,7 @@
 using System;
-using ValviRel.DTO.IPC;
+using InTouch.DTO.IPC;
 
-namespace ValviRel.IPC.DTOs.ProxyManagement
+namespace InTouch.IPC.DTOs.ProxyManagement
 {
     /// <summary>
     /// This command represents a request to terminate the proxy processes as soon as there are no connections

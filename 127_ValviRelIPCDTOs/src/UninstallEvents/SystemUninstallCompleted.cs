@@ -1,7 +1,7 @@
-using ValviRel.DTO;
-using ValviRel.DTO.IPC;
+using InTouch.DTO;
+using InTouch.DTO.IPC;
 
-namespace ValviRel.IPC.DTOs.UninstallEvents
+namespace InTouch.IPC.DTOs.UninstallEvents
 {
     /// <summary>
     /// Notification that the system is completing the uninstallation

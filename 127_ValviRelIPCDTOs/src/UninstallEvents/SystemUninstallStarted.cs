@@ -1,6 +1,6 @@
-using ValviRel.DTO.IPC;
+using InTouch.DTO.IPC;
 
-namespace ValviRel.IPC.DTOs.UninstallEvents
+namespace InTouch.IPC.DTOs.UninstallEvents
 {
     /// <summary>
     /// Notification that the system is starting the uninstallation

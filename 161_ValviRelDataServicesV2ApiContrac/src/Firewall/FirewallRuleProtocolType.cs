@@ -1,4 +1,4 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.Firewall;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.Firewall;
 
 public enum FirewallRuleProtocolType
 {

@@ -1,4 +1,4 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.PreRequisites;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.PreRequisites;
 
 public enum PreRequisiteType
 {

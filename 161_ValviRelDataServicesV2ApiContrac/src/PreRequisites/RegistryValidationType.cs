@@ -1,6 +1,6 @@
-using ValviRel.DataServicesV2.Api.Contracts.V1.PreRequisites.Requests;
+using InTouch.DataServicesV2.Api.Contracts.V1.PreRequisites.Requests;
 
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.PreRequisites;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.PreRequisites;
 
 public enum RegistryValidationType
 {

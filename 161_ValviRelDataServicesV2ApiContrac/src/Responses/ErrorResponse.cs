@@ -1,4 +1,4 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.Responses;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.Responses;
 
 using System.Collections.Generic;
 

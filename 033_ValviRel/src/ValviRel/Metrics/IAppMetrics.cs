@@ -1,6 +1,6 @@
 using System.Diagnostics;
 
-namespace ValviRel.Metrics;
+namespace InTouch.Metrics;
 
 /// <summary>
 /// A contract to report usage metrics of an external application.

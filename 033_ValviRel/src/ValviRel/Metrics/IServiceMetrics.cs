@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 
-namespace ValviRel.Metrics;
+namespace InTouch.Metrics;
 
 /// <summary>
 /// A contract implemented by other auxiliary services to collect and send metrics to the analytics service.

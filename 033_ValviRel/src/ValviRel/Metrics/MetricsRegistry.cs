@@ -1,6 +1,6 @@
 using StructureMap;
 
-namespace ValviRel.Metrics
+namespace InTouch.Metrics
 {
     public class MetricsRegistry : Registry
     {

@@ -4,7 +4,7 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 
-namespace ValviRel.Metrics
+namespace InTouch.Metrics
 {
     static class RegionIntrospection
     {

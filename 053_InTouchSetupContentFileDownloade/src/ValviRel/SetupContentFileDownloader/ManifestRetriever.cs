@@ -1,12 +1,12 @@
-using ValviRel.Conventions;
-using ValviRel.DataServicesClient.Client;
-using ValviRel.DataServicesClient.DTOs.Manifests;
-using ValviRel.DataServicesClient.MediatR.Queries;
-using ValviRel.FilesManagement.Services.FileSystem;
-using ValviRel.FilesManagement.Services.Hash;
-using ValviRel.MediatR.Definitions;
+using InTouch.Conventions;
+using InTouch.DataServicesClient.Client;
+using InTouch.DataServicesClient.DTOs.Manifests;
+using InTouch.DataServicesClient.MediatR.Queries;
+using InTouch.FilesManagement.Services.FileSystem;
+using InTouch.FilesManagement.Services.Hash;
+using InTouch.MediatR.Definitions;
 
-namespace ValviRel.SetupContentFileDownloader;
+namespace InTouch.SetupContentFileDownloader;
 
 internal class ManifestRetriever
 {
@@ -20,7 +20,7 @@ internal class ManifestRetriever
         IQueryHandler<GetManifestQuery, Manifest> getManifestQueryHandler,
         IDataServicesClient dataServiceClient,
         IHashCalculator hashCalculator,
-        IProvideValviRelFolderContext valvirelFileContextProvider,
+        IProvideInTouchFolderContext valvirelFileContextProvider,
         IFileSystemController fileSystemController)
     {
         _getManifestQueryHandler = getManifestQueryHandler;

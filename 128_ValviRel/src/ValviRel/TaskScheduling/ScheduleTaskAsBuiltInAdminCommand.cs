@@ -2,9 +2,9 @@ using System;
 using System.IO;
 using System.Security.Principal;
 using System.Threading;
-using ValviRel.MediatR.Definitions;
+using InTouch.MediatR.Definitions;
 
-namespace ValviRel.TaskScheduling
+namespace InTouch.TaskScheduling
 {
 	/// <summary>
 	/// Command asking for one run of Program with Args through the task scheduler under the

@@ -1,10 +1,10 @@
 using Velnonor.Logging;
 using Flow.Reactive;
-using ValviRel.MediatR.Definitions;
-using ValviRel.TaskScheduling.Commands;
-using ValviRel.TaskScheduling.Nanos;
-using ValviRel.TaskScheduling.Streams.Internal;
-using ValviRel.TaskScheduling.Streams.Public;
+using InTouch.MediatR.Definitions;
+using InTouch.TaskScheduling.Commands;
+using InTouch.TaskScheduling.Nanos;
+using InTouch.TaskScheduling.Streams.Internal;
+using InTouch.TaskScheduling.Streams.Public;
 using System;
 using System.Reactive;
 using System.Reactive.Linq;
@@ -13,7 +13,7 @@ using System.Security.Principal;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace ValviRel.TaskScheduling
+namespace InTouch.TaskScheduling
 {
 	/// <summary>
 	/// Result is NotAdmin for a RunAdminError, Failure for any other scheduling error, Success with

@@ -8,13 +8,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using Velnonor.Logging;
 using Flow.Reactive;
-using ValviRel.MediatR.Definitions;
-using ValviRel.TaskScheduling.Commands;
-using ValviRel.TaskScheduling.Nanos;
-using ValviRel.TaskScheduling.Streams.Internal;
-using ValviRel.TaskScheduling.Streams.Public;
+using InTouch.MediatR.Definitions;
+using InTouch.TaskScheduling.Commands;
+using InTouch.TaskScheduling.Nanos;
+using InTouch.TaskScheduling.Streams.Internal;
+using InTouch.TaskScheduling.Streams.Public;
 
-namespace ValviRel.TaskScheduling
+namespace InTouch.TaskScheduling
 {
     /// <summary>
     /// Runs only when someone is logged in; with nobody logged in it answers Failure with code -1

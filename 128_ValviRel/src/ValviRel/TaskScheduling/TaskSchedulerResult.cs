@@ -1,4 +1,4 @@
-namespace ValviRel.TaskScheduling;
+namespace InTouch.TaskScheduling;
 
 /// <summary>
 /// Explicit values keep the numbers fixed if members are reordered.

@@ -1,11 +1,11 @@
 using Velnonor.Logging;
 using Flow.Reactive.Streams;
 using Flow.Reactive.Streams.Middleware;
-using ValviRel.TaskScheduling.Commands;
-using ValviRel.TaskScheduling.Streams.Internal;
-using ValviRel.TaskScheduling.Streams.Public;
+using InTouch.TaskScheduling.Commands;
+using InTouch.TaskScheduling.Streams.Internal;
+using InTouch.TaskScheduling.Streams.Public;
 
-namespace ValviRel.TaskScheduling
+namespace InTouch.TaskScheduling
 {
 	/// <summary>
 	/// Logs the type name of each task-scheduling stream item as it passes and always returns the

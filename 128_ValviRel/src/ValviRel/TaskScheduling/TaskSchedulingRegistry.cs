@@ -1,7 +1,7 @@
 using Flow.Reactive.Streams.Middleware;
 using StructureMap;
 
-namespace ValviRel.TaskScheduling
+namespace InTouch.TaskScheduling
 {
 	public class TaskSchedulingRegistry : Registry
 	{

@@ -1,4 +1,4 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Responses;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Responses;
 
 /// <summary>
 /// Also the base of PreRequisitesDefinitionResponse, so new fields appear there too.

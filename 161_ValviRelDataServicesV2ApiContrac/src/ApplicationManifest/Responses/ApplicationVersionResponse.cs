@@ -1,4 +1,4 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Responses;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Responses;
 
 using System.Collections.Generic;
 

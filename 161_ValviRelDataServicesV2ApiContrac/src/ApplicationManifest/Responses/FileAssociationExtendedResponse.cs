@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Responses;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Responses;
 
 /// <summary>
 /// Mirrors FileAssociationExtendedRequest with response-side extension objects.

@@ -1,4 +1,4 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.Authorizations.Responses;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.Authorizations.Responses;
 
 public class StorageDownloadClientConfigurationResponse
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.Builds.Requests;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.Builds.Requests;
 
 public class FileAssociationExtendedRequest
 {

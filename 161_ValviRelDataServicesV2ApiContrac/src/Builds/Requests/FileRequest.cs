@@ -1,6 +1,6 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.Builds.Requests;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.Builds.Requests;
 
-using ValviRel.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Requests;
+using InTouch.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Requests;
 
 public class FileRequest
 {

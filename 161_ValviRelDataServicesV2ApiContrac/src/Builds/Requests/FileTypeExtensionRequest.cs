@@ -1,4 +1,4 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.Builds.Requests;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.Builds.Requests;
 
 /// <summary>
 /// Mirrored by FileTypeExtensionResponse; keep both in step.

@@ -1,6 +1,6 @@
-using ValviRel.DataServicesV2.Api.Contracts.V1.Firewall;
+using InTouch.DataServicesV2.Api.Contracts.V1.Firewall;
 
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.Builds.Requests;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.Builds.Requests;
 
 public class FirewallRuleRequest
 {

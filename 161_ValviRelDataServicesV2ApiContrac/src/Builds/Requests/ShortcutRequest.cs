@@ -1,4 +1,4 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.Builds.Requests;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.Builds.Requests;
 
 /// <summary>
 /// Same fields as ShortcutResponse; Args is one string, not an argument array.

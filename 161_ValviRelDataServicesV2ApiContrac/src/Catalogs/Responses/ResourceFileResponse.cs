@@ -1,4 +1,4 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.Catalogs.Responses;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.Catalogs.Responses;
 
 public class ResourceFileResponse
 {

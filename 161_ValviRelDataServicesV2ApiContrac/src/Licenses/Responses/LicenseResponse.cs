@@ -1,4 +1,4 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.Licenses.Responses;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.Licenses.Responses;
 
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.PreRequisites.Requests;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.PreRequisites.Requests;
 
 /// <summary>
 /// Abstract: a concrete request either refers to an existing file by functional hash or sends a new

@@ -1,6 +1,6 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.PreRequisites.Requests;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.PreRequisites.Requests;
 
-using ValviRel.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Requests;
+using InTouch.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Requests;
 
 public class PreRequisitesDefinitionExistingFileRequest : PreRequisitesDefinitionBaseRequest
 {

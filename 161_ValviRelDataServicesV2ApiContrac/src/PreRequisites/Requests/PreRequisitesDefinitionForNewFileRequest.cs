@@ -1,7 +1,7 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.PreRequisites.Requests;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.PreRequisites.Requests;
 
-using ValviRel.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Requests;
-using ValviRel.DataServicesV2.Api.Contracts.V1.Builds.Requests;
+using InTouch.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Requests;
+using InTouch.DataServicesV2.Api.Contracts.V1.Builds.Requests;
 
 public class PreRequisitesDefinitionForNewFileRequest : PreRequisitesDefinitionBaseRequest
 {

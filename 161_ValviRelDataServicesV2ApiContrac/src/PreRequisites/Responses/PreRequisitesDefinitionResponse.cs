@@ -1,6 +1,6 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.PreRequisites.Responses;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.PreRequisites.Responses;
 
-using ValviRel.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Responses;
+using InTouch.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Responses;
 
 /// <summary>
 /// Inherits file name, destination, hashes and size from ApplicationFileDependencyResponse, so each

@@ -1,4 +1,4 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.Requests.Queries;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.Requests.Queries;
 
 /// <summary>
 /// Has the same three fields as GetAppManifestQuery, in another namespace.

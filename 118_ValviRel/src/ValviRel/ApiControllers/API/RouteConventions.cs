@@ -1,4 +1,4 @@
-namespace ValviRel.ApiControllers.API;
+namespace InTouch.ApiControllers.API;
 
 public class RouteConventions
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace ValviRel.ApiControllers.Responses;
+namespace InTouch.ApiControllers.Responses;
 
 /// <summary>
 /// Wraps an entity with its hypermedia links.

@@ -1,4 +1,4 @@
-namespace ValviRel.ApiControllers.Responses;
+namespace InTouch.ApiControllers.Responses;
 
 public class RequestAcceptedResponse<T> : RequestGenericResponse<T>
     where T : struct

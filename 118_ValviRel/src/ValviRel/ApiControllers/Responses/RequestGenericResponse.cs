@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using ValviRel.ApiControllers.Domain;
+using InTouch.ApiControllers.Domain;
 
-namespace ValviRel.ApiControllers.Responses;
+namespace InTouch.ApiControllers.Responses;
 
 public class RequestGenericResponse<T>
     where T : struct

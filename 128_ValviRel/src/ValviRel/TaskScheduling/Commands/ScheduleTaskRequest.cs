@@ -5,7 +5,7 @@ using System.Threading;
 using Flow.Reactive.Streams.Ephemeral.Commands;
 using Microsoft.Win32.TaskScheduler;
 
-namespace ValviRel.TaskScheduling.Commands;
+namespace InTouch.TaskScheduling.Commands;
 
 internal class ScheduleTaskRequest : Command
 {

@@ -1,8 +1,8 @@
 using System;
 using System.IO;
-using ValviRel.TaskScheduling.Streams.Public;
+using InTouch.TaskScheduling.Streams.Public;
 
-namespace ValviRel.TaskScheduling.Nanos
+namespace InTouch.TaskScheduling.Nanos
 {
 	/// <summary>
 	/// Written when the program file is missing at scheduling time.

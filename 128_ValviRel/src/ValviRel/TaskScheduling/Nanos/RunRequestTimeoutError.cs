@@ -1,6 +1,6 @@
-using ValviRel.TaskScheduling.Streams.Public;
+using InTouch.TaskScheduling.Streams.Public;
 
-namespace ValviRel.TaskScheduling.Nanos
+namespace InTouch.TaskScheduling.Nanos
 {
 	/// <summary>
 	/// Written when a run request cannot finish before the scheduling timeout.

@@ -3,12 +3,12 @@ using System.Reactive;
 using System.Reactive.Linq;
 using Flow.Reactive.Services;
 using Flow.Reactive.Streams;
-using ValviRel.TaskScheduling.Commands;
-using ValviRel.TaskScheduling.Streams.Internal;
-using ValviRel.TaskScheduling.Streams.Public;
+using InTouch.TaskScheduling.Commands;
+using InTouch.TaskScheduling.Streams.Internal;
+using InTouch.TaskScheduling.Streams.Public;
 using Microsoft.Win32.TaskScheduler;
 
-namespace ValviRel.TaskScheduling.Nanos
+namespace InTouch.TaskScheduling.Nanos
 {
 	internal class ScheduleTaskRequestHandler : HandlerNano<ScheduleTaskRequest>
 	{
@@ -34,7 +34,7 @@ namespace ValviRel.TaskScheduling.Nanos
 		{
 			var definition = new TaskService().NewTask();
 
-			definition.RegistrationInfo.Description = "ValviRel deferred execution of " + request.App.Name;
+			definition.RegistrationInfo.Description = "InTouch deferred execution of " + request.App.Name;
 			
 			// The action runs the file name with its directory as working directory; a null
 			// directory is passed as null.

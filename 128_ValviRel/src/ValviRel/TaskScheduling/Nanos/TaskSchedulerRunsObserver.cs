@@ -3,15 +3,15 @@ using System.Reactive.Linq;
 using System.Security.Principal;
 using Velnonor.Logging;
 using Flow.Reactive.Services;
-using ValviRel.Logging;
-using ValviRel.OperatingSystem.Services.OSscanner;
-using ValviRel.OperatingSystem.Streams;
-using ValviRel.TaskScheduling.Streams.Internal;
-using ValviRel.TaskScheduling.Streams.Public;
+using InTouch.Logging;
+using InTouch.OperatingSystem.Services.OSscanner;
+using InTouch.OperatingSystem.Streams;
+using InTouch.TaskScheduling.Streams.Internal;
+using InTouch.TaskScheduling.Streams.Public;
 using Microsoft.Win32.TaskScheduler;
 using Task = Microsoft.Win32.TaskScheduler.Task;
 
-namespace ValviRel.TaskScheduling.Nanos;
+namespace InTouch.TaskScheduling.Nanos;
 
 public class RunFailedError(int errorCode, string id, TimeSpan interval, long attempt) : SchedulingError
 {

@@ -1,8 +1,8 @@
 using System;
-using ValviRel.Domain;
-using ValviRel.IPC.DTOs.OperationEvents;
+using InTouch.Domain;
+using InTouch.IPC.DTOs.OperationEvents;
 
-namespace ValviRel.Workflows.Extensions
+namespace InTouch.Workflows.Extensions
 {
     public static class OperationContextExtension
     {

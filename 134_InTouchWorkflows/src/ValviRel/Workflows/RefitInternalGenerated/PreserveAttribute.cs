@@ -1,6 +1,6 @@
 using System;
 
-namespace ValviRel.Workflows.RefitInternalGenerated {
+namespace InTouch.Workflows.RefitInternalGenerated {
     [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Constructor | AttributeTargets.Delegate | AttributeTargets.Enum | AttributeTargets.Event | AttributeTargets.Field | AttributeTargets.Interface | AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Struct)]
     

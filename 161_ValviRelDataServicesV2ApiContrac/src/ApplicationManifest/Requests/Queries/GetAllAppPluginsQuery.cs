@@ -1,4 +1,4 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Requests.Queries;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.ApplicationManifest.Requests.Queries;
 
 /// <summary>
 /// Like GetAppManifestQuery without the Plugins filter.

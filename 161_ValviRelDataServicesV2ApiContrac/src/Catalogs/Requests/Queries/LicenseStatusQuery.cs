@@ -1,4 +1,4 @@
-namespace ValviRel.DataServicesV2.Api.Contracts.V1.Catalogs.Requests.Queries;
+namespace InTouch.DataServicesV2.Api.Contracts.V1.Catalogs.Requests.Queries;
 
 public enum LicenseStatusQuery
 {

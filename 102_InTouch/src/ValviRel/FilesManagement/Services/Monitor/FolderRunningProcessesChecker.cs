@@ -1,4 +1,4 @@
-namespace ValviRel.FilesManagement.Services.Monitor
+namespace InTouch.FilesManagement.Services.Monitor
 {
     using System.Collections.Generic;
     using System.IO;

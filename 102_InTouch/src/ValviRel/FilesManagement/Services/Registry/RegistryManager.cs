@@ -1,11 +1,11 @@
-namespace ValviRel.FilesManagement.Services.Registry
+namespace InTouch.FilesManagement.Services.Registry
 {
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
     using Velnonor.Logging;
-    using ValviRel.Conventions;
-    using ValviRel.DataServicesClient.DTOs.Manifests;
+    using InTouch.Conventions;
+    using InTouch.DataServicesClient.DTOs.Manifests;
     using Microsoft.Win32;
     using Logging;
 
@@ -116,7 +116,7 @@ namespace ValviRel.FilesManagement.Services.Registry
         private List<string> FindAppOnUninstallRegistriesByDisplayNameAndReturnKeyValue(RegistryKey root, string appDisplayName, string subKeyName) 
         {
             List<string> result = new List<string>();
-            using var localMachineUninstallKeys = root.OpenSubKey(ValviRelRegistryConfigurations.UninstallRoot, RegistryKeyPermissionCheck.ReadSubTree);
+            using var localMachineUninstallKeys = root.OpenSubKey(InTouchRegistryConfigurations.UninstallRoot, RegistryKeyPermissionCheck.ReadSubTree);
             if (localMachineUninstallKeys is null) 
                 return result;
 
@@ -153,13 +153,13 @@ namespace ValviRel.FilesManagement.Services.Registry
         /// <para> tagdescription: For more information about where is searching at the Windows Registry go to:
     /// https://learn.microsoft.com/en-us/windows/win32/msi/uninstall-registry-key </para>
         /// </summary>
-        /// <param name="appsToLookFor"> List of Apps installed on the machine that will compare. DisplayName at Registry in <see cref="ValviRelRegistryConfigurations.UninstallRoot"/>. </param>
+        /// <param name="appsToLookFor"> List of Apps installed on the machine that will compare. DisplayName at Registry in <see cref="InTouchRegistryConfigurations.UninstallRoot"/>. </param>
         public IReadOnlyCollection<string> LookForAppsOnUninstallRegistryByDisplayName(IReadOnlyCollection<string> appsToLookFor)
         {
             var result = new List<string>();
 
             using var localMachineKey64Bits = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
-            using var localMachineUninstallKeys = localMachineKey64Bits.OpenSubKey(ValviRelRegistryConfigurations.UninstallRoot, RegistryKeyPermissionCheck.ReadSubTree);
+            using var localMachineUninstallKeys = localMachineKey64Bits.OpenSubKey(InTouchRegistryConfigurations.UninstallRoot, RegistryKeyPermissionCheck.ReadSubTree);
             if (localMachineUninstallKeys is null) 
                 return result;
 
@@ -198,7 +198,7 @@ namespace ValviRel.FilesManagement.Services.Registry
 
         private static void RegisterInAppPaths(FileSystemInfo exe)
         {
-            var key = ValviRelRegistryConfigurations.AppPaths(exe.Name);
+            var key = InTouchRegistryConfigurations.AppPaths(exe.Name);
             EnsureAndPurgeKey(key);
             // "(Default)" is turned into the unnamed default value by AddSubKey.
             AddSubKey(key, _defaultSubKey, exe.FullName);
@@ -206,7 +206,7 @@ namespace ValviRel.FilesManagement.Services.Registry
 
         private static void UnRegisterInAppPaths(string app)
         {
-            var key = ValviRelRegistryConfigurations.AppPaths(app);
+            var key = InTouchRegistryConfigurations.AppPaths(app);
             DeleteKey(key);
         }
 
@@ -215,7 +215,7 @@ namespace ValviRel.FilesManagement.Services.Registry
         {
             // Icon and exe paths are resolved under the versioned repository folder, not under the
             // exe's own location.
-            var appPath = ValviRelEnvironment.AppVersionRepositoryFolder(app, version);
+            var appPath = InTouchEnvironment.AppVersionRepositoryFolder(app, version);
 
             fileAssociations
                 .SelectMany(association => association.Extensions
@@ -316,7 +316,7 @@ namespace ValviRel.FilesManagement.Services.Registry
         private static void RegisterForUninstall(string app, string version, FileSystemInfo exe,
             string aboutUrl, string publisher, string uninstallCommand)
         {
-            var uninstallKey = ValviRelRegistryConfigurations.Uninstall(app);
+            var uninstallKey = InTouchRegistryConfigurations.Uninstall(app);
             
             EnsureAndPurgeKey(uninstallKey);
             
@@ -340,7 +340,7 @@ namespace ValviRel.FilesManagement.Services.Registry
 
         private static void UnRegisterUninstall(string app)
         {
-            var key = ValviRelRegistryConfigurations.Uninstall(app);
+            var key = InTouchRegistryConfigurations.Uninstall(app);
             DeleteKey(key);
         }
 

@@ -1,17 +1,17 @@
 // ReSharper disable RouteTemplates.RouteParameterConstraintNotResolved
 
 using System.Net;
-using ValviRel.ApiControllers.Domain;
-using ValviRel.ApiControllers.Responses;
-using ValviRel.Workflows.MediatR.Commands;
-using ValviRel.Workflows.MediatR.Queries;
-using ValviRel.Workflows.Services.OperationManager;
+using InTouch.ApiControllers.Domain;
+using InTouch.ApiControllers.Responses;
+using InTouch.Workflows.MediatR.Commands;
+using InTouch.Workflows.MediatR.Queries;
+using InTouch.Workflows.Services.OperationManager;
 using Microsoft.AspNetCore.Mvc;
-using RepairCommand = ValviRel.Workflows.MediatR.Commands.Repair.Command;
-using UninstallCommand = ValviRel.Workflows.MediatR.Commands.Uninstall.Command;
+using RepairCommand = InTouch.Workflows.MediatR.Commands.Repair.Command;
+using UninstallCommand = InTouch.Workflows.MediatR.Commands.Uninstall.Command;
 // ReSharper disable UnusedType.Global
 // ReSharper disable UnusedMember.Global
-namespace ValviRel.ApiControllers.API.v1;
+namespace InTouch.ApiControllers.API.v1;
 
 /// <summary>
 /// Контроллер для взаимодействия с менеджером приложений

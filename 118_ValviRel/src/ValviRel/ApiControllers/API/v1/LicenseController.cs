@@ -1,17 +1,17 @@
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using Flow.Reactive;
-using ValviRel.DTO;
-using ValviRel.Workflows.Flow.Library.Commands;
-using ValviRel.Workflows.Flow.Licenses.Streams;
+using InTouch.DTO;
+using InTouch.Workflows.Flow.Library.Commands;
+using InTouch.Workflows.Flow.Licenses.Streams;
 using Microsoft.AspNetCore.Mvc;
 
-namespace ValviRel.ApiControllers.API.v1
+namespace InTouch.ApiControllers.API.v1
 {
     /// <summary>
     /// Kept for existing clients; the refresh and status routes stay unchanged.
     /// </summary>
-    [Obsolete("Use RefreshValviRel Controller instead")]
+    [Obsolete("Use RefreshInTouch Controller instead")]
     [Route("api/v{version:apiVersion}/[controller]")]
     public class LicenseController : ControllerBase
     {
@@ -23,7 +23,7 @@ namespace ValviRel.ApiControllers.API.v1
             // ToTask awaits completion of the Send observable, so OkResult is returned only after
             // the command's stream completes.
             await _flow
-                .Send(new RefreshValviRelCommand())
+                .Send(new RefreshInTouchCommand())
                 .ToTask();
 
             return new OkResult();

@@ -3,10 +3,10 @@ using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using Velnonor.Logging;
 using Flow.Reactive;
-using ValviRel.DTO;
+using InTouch.DTO;
 using Microsoft.AspNetCore.Mvc;
 
-namespace ValviRel.ApiControllers.API.v2;
+namespace InTouch.ApiControllers.API.v2;
 
 [Route(RouteConventions.Default)]
 public class CatalogController : ControllerBase

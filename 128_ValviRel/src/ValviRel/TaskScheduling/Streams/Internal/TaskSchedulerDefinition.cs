@@ -3,7 +3,7 @@ using System.Threading;
 using Flow.Reactive.Streams.Ephemeral;
 using Microsoft.Win32.TaskScheduler;
 
-namespace ValviRel.TaskScheduling.Streams.Internal
+namespace InTouch.TaskScheduling.Streams.Internal
 {
 	/// <summary>
 	/// A task definition built for one request, with the data needed to register and run it.

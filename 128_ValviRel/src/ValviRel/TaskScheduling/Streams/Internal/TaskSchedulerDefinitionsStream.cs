@@ -1,6 +1,6 @@
 using Flow.Reactive.Streams.Ephemeral;
 
-namespace ValviRel.TaskScheduling.Streams.Internal
+namespace InTouch.TaskScheduling.Streams.Internal
 {
     /// <summary>
     /// Event stream carrying task definitions that are built but not registered yet.

@@ -1,7 +1,7 @@
 using Flow.Reactive.Streams.Persisted;
 using Microsoft.Win32.TaskScheduler;
 
-namespace ValviRel.TaskScheduling.Streams.Internal
+namespace InTouch.TaskScheduling.Streams.Internal
 {
 	internal class TaskSchedulerFolder : PersistedStreamData
 	{

@@ -1,6 +1,6 @@
 using Flow.Reactive.Streams.Persisted;
 
-namespace ValviRel.TaskScheduling.Streams.Internal
+namespace InTouch.TaskScheduling.Streams.Internal
 {
 	/// <summary>
 	/// Persisted stream holding the scheduler folder once it has been found.

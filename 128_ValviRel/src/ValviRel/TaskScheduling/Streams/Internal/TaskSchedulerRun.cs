@@ -2,7 +2,7 @@ using System;
 using Flow.Reactive.Streams.Ephemeral;
 using Microsoft.Win32.TaskScheduler;
 
-namespace ValviRel.TaskScheduling.Streams.Internal
+namespace InTouch.TaskScheduling.Streams.Internal
 {
 	/// <summary>
 	/// A started instance of a task, tied to its request Id and to the timeout for the run.

@@ -3,7 +3,7 @@ using System.Threading;
 using Flow.Reactive.Streams.Ephemeral;
 using Microsoft.Win32.TaskScheduler;
 
-namespace ValviRel.TaskScheduling.Streams.Internal
+namespace InTouch.TaskScheduling.Streams.Internal
 {
 	/// <summary>
 	/// A registered task with the request data that is needed to start it and to bound its run.

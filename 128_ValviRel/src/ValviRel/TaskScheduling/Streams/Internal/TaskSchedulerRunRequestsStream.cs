@@ -1,6 +1,6 @@
 using Flow.Reactive.Streams.Ephemeral;
 
-namespace ValviRel.TaskScheduling.Streams.Internal
+namespace InTouch.TaskScheduling.Streams.Internal
 {
     /// <summary>
     /// Event stream of registered tasks that are waiting to be started.

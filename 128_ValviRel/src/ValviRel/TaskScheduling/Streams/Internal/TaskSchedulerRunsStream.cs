@@ -1,6 +1,6 @@
 using Flow.Reactive.Streams.Ephemeral;
 
-namespace ValviRel.TaskScheduling.Streams.Internal
+namespace InTouch.TaskScheduling.Streams.Internal
 {
     /// <summary>
     /// Event stream of task instances that have started.

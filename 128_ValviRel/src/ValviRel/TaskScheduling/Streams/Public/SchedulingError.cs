@@ -1,6 +1,6 @@
 using Flow.Reactive.Streams.Ephemeral;
 
-namespace ValviRel.TaskScheduling.Streams.Public
+namespace InTouch.TaskScheduling.Streams.Public
 {
 	/// <summary>
 	/// Base for every scheduling failure; Code is negative and Reason is the text written to the

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Flow.Reactive.Streams.Persisted;
 
-namespace ValviRel.TaskScheduling.Streams.Public
+namespace InTouch.TaskScheduling.Streams.Public
 {
 	public class SchedulingErrors : PersistedStreamData
 	{

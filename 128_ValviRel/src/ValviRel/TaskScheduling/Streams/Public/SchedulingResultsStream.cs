@@ -1,6 +1,6 @@
 using Flow.Reactive.Streams.Persisted;
 
-namespace ValviRel.TaskScheduling.Streams.Public
+namespace InTouch.TaskScheduling.Streams.Public
 {
 	/// <summary>
 	/// Public persisted stream of exit codes, starting from an empty set.

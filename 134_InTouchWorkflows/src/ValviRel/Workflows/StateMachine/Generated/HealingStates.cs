@@ -1,9 +1,9 @@
-using ValviRel.IPC.DTOs.OperationEvents;
-using ValviRel.Workflows.MediatR;
-using ValviRel.Workflows.MediatR.Events;
-using ValviRel.Workflows.Services.Healing;
+using InTouch.IPC.DTOs.OperationEvents;
+using InTouch.Workflows.MediatR;
+using InTouch.Workflows.MediatR.Events;
+using InTouch.Workflows.Services.Healing;
 
-namespace ValviRel.Workflows.StateMachine.Generated;
+namespace InTouch.Workflows.StateMachine.Generated;
 
 /// <summary>
 /// Healing sequence. It runs ReadyForHealing, then six command steps, then HealCompleted. Every

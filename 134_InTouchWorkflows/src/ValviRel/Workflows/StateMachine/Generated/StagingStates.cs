@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using ValviRel.Domain;
-using ValviRel.IPC.DTOs.OperationEvents;
-using ValviRel.Workflows.MediatR;
-using ValviRel.Workflows.MediatR.Events;
+using InTouch.Domain;
+using InTouch.IPC.DTOs.OperationEvents;
+using InTouch.Workflows.MediatR;
+using InTouch.Workflows.MediatR.Events;
 
-namespace ValviRel.Workflows.StateMachine.Generated;
+namespace InTouch.Workflows.StateMachine.Generated;
 
 // DEV: Document States
 // 1) NotStaged - Initial

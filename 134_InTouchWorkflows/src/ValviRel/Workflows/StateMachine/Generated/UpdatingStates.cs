@@ -1,9 +1,9 @@
-using ValviRel.IPC.DTOs.OperationEvents;
-using ValviRel.Workflows.MediatR;
-using ValviRel.Workflows.MediatR.Events;
-using ValviRel.Workflows.Services.Update;
+using InTouch.IPC.DTOs.OperationEvents;
+using InTouch.Workflows.MediatR;
+using InTouch.Workflows.MediatR.Events;
+using InTouch.Workflows.Services.Update;
 
-namespace ValviRel.Workflows.StateMachine.Generated;
+namespace InTouch.Workflows.StateMachine.Generated;
 
 /// <summary>
 /// Update cycle states. ReadyForUpdate starts the cycle and AutoUpdateStopped ends it. Between

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
-using ValviRel.DTO;
+using InTouch.DTO;
 
-namespace ValviRel.Client.Clients.License
+namespace InTouch.Client.Clients.License
 {
 	/// <summary>
 	/// Both calls ask the remote license service and complete asynchronously.

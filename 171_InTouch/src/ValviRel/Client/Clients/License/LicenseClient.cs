@@ -4,13 +4,13 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Formatting;
 using System.Threading.Tasks;
-using ValviRel.DTO;
-using ValviRel.DataServicesClient.Client.HttpExtensions;
+using InTouch.DTO;
+using InTouch.DataServicesClient.Client.HttpExtensions;
 
 using Velnonor.Logging;
 using Newtonsoft.Json;
 
-namespace ValviRel.Client.Clients.License
+namespace InTouch.Client.Clients.License
 {
 	/// <summary>
 	/// Client to access service to retrieve licensed participant links

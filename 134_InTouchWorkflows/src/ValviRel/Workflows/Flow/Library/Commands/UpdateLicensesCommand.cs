@@ -1,6 +1,6 @@
 using Flow.Reactive.Streams.Ephemeral.Commands;
 
-namespace ValviRel.Workflows.Flow.Library.Commands
+namespace InTouch.Workflows.Flow.Library.Commands
 {
     public class UpdateLicensesCommand : Command
     {

@@ -1,22 +1,22 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using ValviRel.Domain;
-using ValviRel.MediatR.Definitions;
-using ValviRel.Sqlite.Repositories.Applications;
-using ValviRel.Workflows.Exceptions;
-using ValviRel.Workflows.Services.PreRequisites.Installer;
+using InTouch.Domain;
+using InTouch.MediatR.Definitions;
+using InTouch.Sqlite.Repositories.Applications;
+using InTouch.Workflows.Exceptions;
+using InTouch.Workflows.Services.PreRequisites.Installer;
 using Velnonor.Logging;
-using ValviRel.Workflows.StateMachine.Generated.InstallationStates;
+using InTouch.Workflows.StateMachine.Generated.InstallationStates;
 using System.Collections.Generic;
 using System.Linq;
-using ValviRel.DataServicesClient.DTOs.Manifests;
-using ValviRel.DTO;
-using ValviRel.IPC.Common;
-using ValviRel.IPC.DTOs.OperationEvents;
-using ValviRel.IPC.Publisher.Abstractions;
+using InTouch.DataServicesClient.DTOs.Manifests;
+using InTouch.DTO;
+using InTouch.IPC.Common;
+using InTouch.IPC.DTOs.OperationEvents;
+using InTouch.IPC.Publisher.Abstractions;
 
-namespace ValviRel.Workflows.MediatR.CommandHandlers.Install;
+namespace InTouch.Workflows.MediatR.CommandHandlers.Install;
 
 /// <summary>
 /// The publisher is created once per handler, from the factory, for the broadcast host.

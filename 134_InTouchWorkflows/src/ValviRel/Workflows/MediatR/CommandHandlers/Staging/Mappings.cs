@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using ValviRel.DataServicesClient.DTOs.Manifests;
+using InTouch.DataServicesClient.DTOs.Manifests;
 
 using FirewallProfiles = WindowsFirewallHelper.FirewallProfiles;
 using FirewallProtocol = WindowsFirewallHelper.FirewallProtocol;
 using FirewallDirection = WindowsFirewallHelper.FirewallDirection;
 
-namespace ValviRel.Workflows.MediatR.CommandHandlers.Staging
+namespace InTouch.Workflows.MediatR.CommandHandlers.Staging
 {
     internal class Mappings
     {
