@@ -9,7 +9,7 @@ namespace GarroDex.Server.ProbeManagement
     using System.Xml.Schema;
     using System.Xml.Serialization;
     using System.Xml.XPath;
-    using GarroDex.Server.Math;
+    using global::GarroDex.Server.Math;
     using Newtonsoft.Json;
 
     /// <summary>

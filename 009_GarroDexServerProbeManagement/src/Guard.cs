@@ -10,7 +10,7 @@ namespace GarroDex.Server.ProbeManagement
         /// <summary>
         /// Throws an <see cref="ArgumentNullException"/> if the specified object is 'null'
         /// </summary>
-        public static void Null(object value, string argumentName)
+        public static void Null(this object value, string argumentName)
         {
             if (value == null) throw new ArgumentNullException(argumentName);
         }
@@ -18,7 +18,7 @@ namespace GarroDex.Server.ProbeManagement
         /// <summary>
         /// Throws if the specified string is 'null', empty or contains only whitespace characters
         /// </summary>
-        public static void NullEmptyOrWhiteSpace(string value, string argumentName)
+        public static void NullEmptyOrWhiteSpace(this string value, string argumentName)
         {
             // The null check runs first, so a null value raises ArgumentNullException rather than
             // ArgumentException.

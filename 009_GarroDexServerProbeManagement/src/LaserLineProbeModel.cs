@@ -19,7 +19,11 @@ namespace GarroDex.Server.ProbeManagement
         V7R,
         V7P,
         V7S,
-        V7E
+        V7E,
+        /// <summary>
+        /// No model known. Kept last so the persisted ordinals above stay as they are.
+        /// </summary>
+        Undefined
     }
 
 }

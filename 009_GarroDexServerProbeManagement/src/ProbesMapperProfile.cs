@@ -11,6 +11,11 @@ namespace GarroDex.Server.ProbeManagement
     {
 		public ProbesMapperProfile()
         {
+			// Compensations from the record are added by the service through AddCompensation, one
+			// by one, so no map copies them into the probe's list.
+			CreateMap<ProbeDto, Probe>()
+				.IncludeAllDerived()
+				.ForMember(d => d.Compensations, opt => opt.Ignore());
 			CreateMap<ProbeDto, HardProbe>();
 			CreateMap<ProbeDto, TouchProbe>();
 			CreateMap<ProbeDto, SensorProbe>();

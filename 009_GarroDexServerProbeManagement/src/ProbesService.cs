@@ -1,11 +1,6 @@
 using System;
 using System.Linq;
 using AutoMapper;
-using VELNONOR.Common;
-using GarroDex.Common.Entities;
-using GarroDex.Server.Common;
-using GarroDex.Server.Domain;
-using GarroDex.Server.LaserLineProbeManagement;
 
 namespace GarroDex.Server.ProbeManagement
 {

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Web;
-using System.Web.Script.Serialization;
+using Newtonsoft.Json;
 
 namespace GarroDex.Server
 {
@@ -31,32 +30,28 @@ namespace GarroDex.Server
         {
             string logPath = GetLogPath(externalAxisSerialNumber);
 
-            JavaScriptSerializer serializer = new JavaScriptSerializer();
-
             // A missing log is first created as an empty JSON array, so a first read returns an
             // empty list.
             if (!File.Exists(logPath))
             {
                 List<EightAxisCompensation> log = new List<EightAxisCompensation>();
-                string json = serializer.Serialize(log);
+                string json = JsonConvert.SerializeObject(log);
                 File.WriteAllText(logPath, json);
             }
 
             string logFileContents = File.ReadAllText(logPath);
 
-            return serializer.Deserialize<List<EightAxisCompensation>>(logFileContents);
+            return JsonConvert.DeserializeObject<List<EightAxisCompensation>>(logFileContents);
         }
 
         public string GetLogString(string externalAxisSerialNumber)
         {
             string logPath = GetLogPath(externalAxisSerialNumber);
 
-            JavaScriptSerializer serializer = new JavaScriptSerializer();
-
             if (!File.Exists(logPath))
             {
                 List<EightAxisCompensation> log = new List<EightAxisCompensation>();
-                string json = serializer.Serialize(log);
+                string json = JsonConvert.SerializeObject(log);
                 File.WriteAllText(logPath, json);
             }
 
@@ -71,8 +66,7 @@ namespace GarroDex.Server
         {
             string logPath = GetLogPath(externalAxisSerialNumber);
 
-            JavaScriptSerializer serializer = new JavaScriptSerializer();
-            string json = serializer.Serialize(compensationList);
+            string json = JsonConvert.SerializeObject(compensationList);
 
             try
             {
