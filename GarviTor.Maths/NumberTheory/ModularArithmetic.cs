@@ -1,0 +1,15 @@
+namespace GarviTor.Maths.NumberTheory
+{
+    public static class ModularArithmetic
+    {
+        /// <summary>
+        /// The value reduced into 0..modulus-1, also for negative values (e.g. -1 mod 360 = 359),
+        /// so raster indices wrap round.
+        /// </summary>
+        public static int ModularReduction(int value, int modulus)
+        {
+            int remainder = value % modulus;
+            return remainder < 0 ? remainder + modulus : remainder;
+        }
+    }
+}
