@@ -1,0 +1,81 @@
+using System;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using Flow.Reactive.Streams;
+using Flow.Reactive.Streams.Persisted;
+
+namespace Flow.Reactive.Services.Message
+{
+    /// <summary>
+    /// Where the values of one data type travel: the module that declared it (null when nothing
+    /// declared it) and whether it is public.
+    /// </summary>
+    internal abstract class Channel
+    {
+        public string Module { get; }
+        public bool Public { get; }
+        public Type DataType { get; }
+
+        protected Channel(Type dataType, string module, bool isPublic)
+        {
+            DataType = dataType;
+            Module = module;
+            Public = isPublic;
+        }
+
+        /// <summary>
+        /// Readable by the nanos of its own module, and by anyone when public or undeclared.
+        /// </summary>
+        public bool VisibleTo(string module) => Public || Module == null || Module == module;
+
+        /// <summary>
+        /// Sets a new state; only a state channel has one.
+        /// </summary>
+        public virtual void ReplaceValue(object value) =>
+            throw new InvalidOperationException($"'{DataType.Name}' is not a state.");
+    }
+
+    /// <summary>
+    /// Commands and events: only the readers subscribed at the time receive a value.
+    /// </summary>
+    internal sealed class EventChannel<T> : Channel
+    {
+        private readonly Subject<T> _subject = new Subject<T>();
+
+        public EventChannel(string module, bool isPublic) : base(typeof(T), module, isPublic)
+        {
+        }
+
+        public IObservable<T> Values => _subject.AsObservable();
+
+        public void Publish(T value) => _subject.OnNext(value);
+    }
+
+    /// <summary>
+    /// A state: the latest value is replayed to each new reader and outlives flow restarts.
+    /// </summary>
+    internal sealed class StateChannel<T> : Channel where T : PersistedStreamData
+    {
+        private readonly PersistedStream<T> _stream;
+        private readonly BehaviorSubject<T> _subject;
+
+        public StateChannel(PersistedStream<T> stream, string module)
+            : base(typeof(T), module, stream.Public)
+        {
+            _stream = stream;
+            _subject = new BehaviorSubject<T>(stream.Load());
+        }
+
+        public T Current => _subject.Value;
+
+        public IObservable<T> Values => _subject.AsObservable();
+
+        public override void ReplaceValue(object value) => Replace((T)value);
+
+        public void Replace(T value)
+        {
+            _stream.Save(value);
+            _subject.OnNext(value);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace Flow.Reactive.Streams.Ephemeral
+{
+    /// <summary>
+    /// An event: delivered to the listeners connected at the time and not kept.
+    /// </summary>
+    public abstract class StreamData : IStreamData
+    {
+    }
+
+    /// <summary>
+    /// Declares an event stream of a module; only a public one can be listened to from outside it.
+    /// </summary>
+    public abstract class EventsStream<T> : IStream where T : IStreamData
+    {
+        public virtual bool Public => false;
+
+        public Type DataType => typeof(T);
+    }
+}

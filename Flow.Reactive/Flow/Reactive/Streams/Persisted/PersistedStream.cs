@@ -1,0 +1,36 @@
+using System;
+
+namespace Flow.Reactive.Streams.Persisted
+{
+    /// <summary>
+    /// A state: the flow keeps the latest value, hands it to every new reader and keeps it when the
+    /// flow is restarted.
+    /// </summary>
+    public abstract class PersistedStreamData : IStreamData
+    {
+    }
+
+    /// <summary>
+    /// Declares a state of a module and its value before any update.
+    /// </summary>
+    public abstract class PersistedStream<T> : IStream where T : PersistedStreamData
+    {
+        public abstract T InitialState { get; }
+
+        public virtual bool Public => false;
+
+        public Type DataType => typeof(T);
+
+        /// <summary>
+        /// The state the flow starts from.
+        /// </summary>
+        internal virtual T Load() => InitialState;
+
+        /// <summary>
+        /// Called after each update; a plain persisted stream keeps the state in memory only.
+        /// </summary>
+        internal virtual void Save(T state)
+        {
+        }
+    }
+}
