@@ -69,7 +69,7 @@ namespace GDPR.Core
 
         private IObservable<(bool enabled, bool customized)> GDPRForUser(string app, IObservable<string> userObservable) => userObservable.DistinctUntilChanged()
             .CombineLatest(_settingsManager.Settings, (user, settings) => settings.ChoiceFor(app, user))
-            .Select(choice => (choice.HasValue, choice.HasValue ? choice.Value : _users.DefaultGDPR()))
+            .Select(choice => (choice.HasValue ? choice.Value : _users.DefaultGDPR(), choice.HasValue))
             .DistinctUntilChanged();
     }
 }
