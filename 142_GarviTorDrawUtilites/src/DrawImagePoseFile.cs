@@ -3,8 +3,6 @@ using System.Linq;
 using System.Xml.Linq;
 using GarviTor.General.Extensions;
 using GarviTor.Spatial.DataStructures;
-using GarviTor.Spatial.Helpers;
-using GarviTor.Spatial.Helpers.SLAMHelpers;
 
 namespace GarviTor.DrawUtilites
 {
