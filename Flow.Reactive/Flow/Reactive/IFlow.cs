@@ -27,12 +27,12 @@ namespace Flow.Reactive
         IObservable<Unit> Send<TCommand>(TCommand command) where TCommand : Command;
 
         /// <summary>
-        /// The current value of a public state, then each new value.
+        /// The current value of a state, then each new value.
         /// </summary>
         IObservable<T> Query<T>() where T : PersistedStreamData;
 
         /// <summary>
-        /// The public events of a type from now on.
+        /// The events of a type from now on.
         /// </summary>
         IObservable<T> Listen<T>() where T : IStreamData;
     }

@@ -14,7 +14,7 @@ namespace Flow.Reactive.ReactiveProperty
     public static class ReactivePropertyExtensions
     {
         /// <summary>
-        /// A property that follows a value selected from a public state.
+        /// A property that follows a value selected from a state.
         /// </summary>
         public static ReactiveProperty<TResult> Bind<TResult, TData>(this IFlow flow, Func<TData, TResult> selector, CompositeDisposable disposables)
             where TData : PersistedStreamData =>

@@ -8,8 +8,8 @@ namespace Flow.Reactive.Streams
     }
 
     /// <summary>
-    /// A declared stream: the data type it carries and whether other modules and the flow's users
-    /// may read it.
+    /// A declared stream: the data type it carries and whether the nanos of other modules may read
+    /// it.
     /// </summary>
     public interface IStream
     {

@@ -24,9 +24,10 @@ namespace Flow.Reactive.Services.Message
         }
 
         /// <summary>
-        /// Readable by the nanos of its own module, and by anyone when public or undeclared.
+        /// Readable by the flow's users (no module), by the nanos of its own module, and by the nanos
+        /// of other modules when public or undeclared.
         /// </summary>
-        public bool VisibleTo(string module) => Public || Module == null || Module == module;
+        public bool VisibleTo(string module) => module == null || Public || Module == null || Module == module;
 
         /// <summary>
         /// Sets a new state; only a state channel has one.

@@ -10,7 +10,7 @@ namespace Flow.Reactive.Streams.Ephemeral
     }
 
     /// <summary>
-    /// Declares an event stream of a module; only a public one can be listened to from outside it.
+    /// Declares an event stream of a module; only a public one reaches the nanos of other modules.
     /// </summary>
     public abstract class EventsStream<T> : IStream where T : IStreamData
     {

@@ -11,7 +11,8 @@ namespace Flow.Reactive.Streams.Persisted
     }
 
     /// <summary>
-    /// Declares a state of a module and its value before any update.
+    /// Declares a state of a module and its value before any update; only a public one reaches
+    /// the nanos of other modules.
     /// </summary>
     public abstract class PersistedStream<T> : IStream where T : PersistedStreamData
     {

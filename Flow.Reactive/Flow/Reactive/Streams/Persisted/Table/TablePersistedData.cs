@@ -25,7 +25,7 @@ namespace Flow.Reactive.Streams.Persisted.Table
 
         public void UpdateOrInsert(TKey key, TValue value) => Rows[key] = value;
 
-        public void UpdateMultiple(IEnumerable<(TKey key, TValue data)> rows)
+        public void UpdateMultiple<TData>(IEnumerable<(TKey key, TData data)> rows) where TData : TValue
         {
             foreach (var (key, data) in rows)
             {
@@ -34,5 +34,7 @@ namespace Flow.Reactive.Streams.Persisted.Table
         }
 
         public bool Remove(TKey key) => Rows.Remove(key);
+
+        public void Clear() => Rows.Clear();
     }
 }
