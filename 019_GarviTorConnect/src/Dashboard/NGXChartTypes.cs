@@ -13,6 +13,8 @@ namespace GarviTor.Connect.Dashboard
         [Description("bar-vertical-2d")]
         BarChart,
         [Description("line-chart")]
-        LineChart
+        LineChart,
+        [Description("bar-vertical-2d")]
+        GroupedBarChart
     }
 }

@@ -52,10 +52,10 @@ namespace GarviTor.Connect.UIHelpers
                 return null;
             }
 
-            FileVersion fileVersion;
+            FileVersion fileVersion = default;
             // Only a version matching a FileVersion description is accepted. Format is not checked
             // here.
-            if (!metadataObj.Metadata.Version.EnumValueFromDescription(out fileVersion))
+            if (!metadataObj.Metadata.Version.EnumValueFromDescription(ref fileVersion))
             {
                 errorMessage = "Could not recognise the file version: " + metadataObj.Metadata.Version + ".";
                 return null;

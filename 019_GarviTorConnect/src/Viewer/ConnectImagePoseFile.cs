@@ -266,7 +266,24 @@ namespace GarviTor.Connect.Viewer
         {
             [Description("Standard")] Standard,
             [Description("StaticHiRes")] StaticHiRes,
-            [Description("POILoRes")] POILoRes
+            [Description("POILoRes")] POILoRes,
+            [Description("NORMAL")] NORMAL,
+            [Description("Low_LUX")] Low_LUX,
+            [Description("Thermal")] Thermal,
+            [Description("StaticImage")] StaticImage,
+            [Description("HighResolutionImage")] HighResolutionImage,
+            [Description("HighResImage")] HighResImage,
+            [Description("Hi")] Hi,
+            [Description("OdometryPath")] OdometryPath,
+            [Description("ExtendedRange")] ExtendedRange,
+            [Description("Centre")] Centre,
+            [Description("PointOfInterest")] PointOfInterest,
+            [Description("RGB")] RGB,
+            [Description("Vehicle")] Vehicle,
+            [Description("VideoFrame")] VideoFrame,
+            [Description("ArUco")] ArUco,
+            [Description("BF")] BF,
+            [Description("Base")] Base
         }
 
         #endregion

@@ -1,5 +1,4 @@
 using GarviTor.Spatial.DataStructures;
-using GarviTor.Typemaps;
 
 namespace GarviTor.Connect.Viewer
 {

@@ -17,6 +17,24 @@ namespace GarviTor.Connect.Viewer
         [Description("Orbis")]
         Orbis,
         [Description("Orbis 1.5")]
-        Orbis1p5
+        Orbis1p5,
+        [Description("Insta X3")]
+        InstaX3,
+        [Description("M1")]
+        M1,
+        [Description("Horizon X3")]
+        HorizonX3,
+        [Description("Viston")]
+        Viston,
+        [Description("Viz")]
+        Viz,
+        [Description("Ambition")]
+        Ambition,
+        [Description("Depth")]
+        Depth,
+        [Description("Splash Colour")]
+        SplashColour,
+        [Description("ENABLED")]
+        ENABLED
     }
 }

@@ -88,7 +88,8 @@ namespace GarviTor.Connect.Viewer
 
             // The path is validated only after the list checks, so invalid lists are reported
             // first.
-            if (!filePath.ValidateFilePath("Control Points", out errorMessage))
+            errorMessage = string.Empty;
+            if (!filePath.ValidateFilePath("Control Points", ref errorMessage))
             {
                 return false;
             }
