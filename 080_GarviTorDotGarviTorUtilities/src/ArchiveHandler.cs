@@ -216,7 +216,7 @@ namespace GarviTor.DotGarviTorUtilities
         {
             executablePath = "";
 
-            if( !ExternalFilesAndFolders.CheckForResourceInExecutablesFolder( "", s_ArchiverExe, out executablePath ) )
+            if( !ExternalFilesAndFolders.CheckForResourceInExecutablesFolder( "", s_ArchiverExe, ref executablePath ) )
             {
                 errorMessage = "Cannot locate .garvitor file archive extractor.";
                 return false;

@@ -82,7 +82,7 @@ namespace GarviTor.DotGarviTorUtilities
             }
             executablePath = "";
 
-            if( !ExternalFilesAndFolders.CheckForResourceInExecutablesFolder( "", s_ExporterExe, out executablePath ) )
+            if( !ExternalFilesAndFolders.CheckForResourceInExecutablesFolder( "", s_ExporterExe, ref executablePath ) )
             {
                 errorMessage = "Cannot locate .garvitor file sensor data extractor (ralnebex_export).";
                 return false;
