@@ -2,15 +2,16 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Numerics;
+using GarviTor.Maths.Quaternions;
 using MathNet.Numerics.LinearAlgebra;
 using Newtonsoft.Json;
 
 namespace GarviTor.Spatial.DataStructures
 {
 	/// <summary>
-	/// A position with an optional orientation, held both as roll, pitch and heading (degrees;
-	/// heading about Z, pitch about Y, roll about X, applied heading first) and as a unit
-	/// quaternion. Either form may be missing (null).
+	/// A position with an optional orientation, held both as roll, pitch and heading (degrees,
+	/// converted as QuaternionConversions does) and as a unit quaternion. Either form may be
+	/// missing (null).
 	/// </summary>
 	public class PoseData
 	{
@@ -199,21 +200,13 @@ namespace GarviTor.Spatial.DataStructures
 
 		internal static Quaternion QuaternionFromRPH(double roll, double pitch, double heading)
 		{
-			double r = roll * Math.PI / 360, p = pitch * Math.PI / 360, h = heading * Math.PI / 360;
-			double cr = Math.Cos(r), sr = Math.Sin(r), cp = Math.Cos(p), sp = Math.Sin(p), ch = Math.Cos(h), sh = Math.Sin(h);
-			return new Quaternion(
-				(float)(sr * cp * ch - cr * sp * sh),
-				(float)(cr * sp * ch + sr * cp * sh),
-				(float)(cr * cp * sh - sr * sp * ch),
-				(float)(cr * cp * ch + sr * sp * sh));
+			QuaternionConversions.QuaternionFromRPH(roll, pitch, heading, out Quaternion quaternion);
+			return quaternion;
 		}
 
 		internal static void RPHFromQuaternion(Quaternion q, out double roll, out double pitch, out double heading)
 		{
-			double w = q.W, x = q.X, y = q.Y, z = q.Z;
-			roll = Math.Atan2(2 * (w * x + y * z), 1 - 2 * (x * x + y * y)) * 180 / Math.PI;
-			pitch = Math.Asin(Math.Clamp(2 * (w * y - z * x), -1, 1)) * 180 / Math.PI;
-			heading = Math.Atan2(2 * (w * z + x * y), 1 - 2 * (y * y + z * z)) * 180 / Math.PI;
+			QuaternionConversions.RPHFromQuaternions(q, out roll, out pitch, out heading);
 		}
 	}
 }
