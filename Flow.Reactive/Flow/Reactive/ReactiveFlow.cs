@@ -79,31 +79,37 @@ namespace Flow.Reactive
                 }
             }
 
-            if (Started)
+            lock (_gate)
             {
-                foreach (var nano in Create(added).OrderBy(ConnectionOrder))
+                if (Started)
                 {
-                    Connect(nano, _connections);
+                    foreach (var nano in Create(added).OrderBy(ConnectionOrder))
+                    {
+                        Connect(nano, _connections);
+                    }
                 }
             }
         }
 
         public void Start()
         {
-            var connections = new CompositeDisposable();
-            var previous = _connections;
-            _connections = connections;
-            previous?.Dispose();
-
-            _activeMiddlewares = _middlewares().ToList();
-            if (_nanos.Count < _nanoTypes.Count)
+            lock (_gate)
             {
-                Create(_nanoTypes.Where(n => _nanos.All(nano => nano.GetType() != n.type)).ToList());
-            }
+                var connections = new CompositeDisposable();
+                var previous = _connections;
+                _connections = connections;
+                previous?.Dispose();
 
-            foreach (var nano in _nanos.OrderBy(ConnectionOrder).ToList())
-            {
-                Connect(nano, connections);
+                _activeMiddlewares = _middlewares().ToList();
+                if (_nanos.Count < _nanoTypes.Count)
+                {
+                    Create(_nanoTypes.Where(n => _nanos.All(nano => nano.GetType() != n.type)).ToList());
+                }
+
+                foreach (var nano in _nanos.OrderBy(ConnectionOrder).ToList())
+                {
+                    Connect(nano, connections);
+                }
             }
         }
 
