@@ -30,7 +30,8 @@ public class FlowTests : IDisposable
         await flow.Send(new AddCommand(2));
         await flow.Send(new AddCommand(3));
 
-        Assert.Equal(5, (await flow.Query<Total>().FirstAsync()).Value);
+        var five = await flow.Query<Total>().FirstAsync();
+        Assert.Equal(5, five.Value);
 
         // Restarting the flow (as the service does after an unhandled error) keeps every state,
         // and the handler is connected again.
@@ -39,6 +40,8 @@ public class FlowTests : IDisposable
         Assert.Equal(new[] { 2, 3 }, (await flow.Query<History>().FirstAsync()).Amounts);
         await flow.Send(new AddCommand(1));
         Assert.Equal(6, (await flow.Query<Total>().FirstAsync()).Value);
+        // An update makes a new value; the one read before stays as it was.
+        Assert.Equal(5, five.Value);
         container.Dispose();
 
         // A new flow reads the JSON stream back from its file; the in-memory state starts over.

@@ -143,14 +143,14 @@ namespace Flow.Reactive
         }
 
         /// <summary>
-        /// Changes a state in place and hands the changed state to its readers.
+        /// Changes a copy of the state and hands it to the readers as the new state.
         /// </summary>
         internal void Update<T>(string module, Action<T> update) where T : PersistedStreamData
         {
             lock (_gate)
             {
                 var channel = Visible(State<T>(), module);
-                var state = channel.Current;
+                var state = (T)channel.Current.Copy();
                 update(state);
                 channel.Replace(Intercept(state));
             }

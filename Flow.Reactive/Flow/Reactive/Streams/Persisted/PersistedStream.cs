@@ -4,10 +4,14 @@ namespace Flow.Reactive.Streams.Persisted
 {
     /// <summary>
     /// A state: the flow keeps the latest value, hands it to every new reader and keeps it when the
-    /// flow is restarted.
+    /// flow is restarted. Each update is made on a copy, so readers get a new value per update.
     /// </summary>
     public abstract class PersistedStreamData : IStreamData
     {
+        /// <summary>
+        /// A shallow copy: the members are shared until the update replaces them.
+        /// </summary>
+        internal virtual PersistedStreamData Copy() => (PersistedStreamData)MemberwiseClone();
     }
 
     /// <summary>

@@ -11,6 +11,16 @@ namespace Flow.Reactive.Streams.Persisted.Table
         public Dictionary<TKey, TValue> Rows { get; set; } = new Dictionary<TKey, TValue>();
 
         /// <summary>
+        /// The copy has its own rows, so adding or removing a row leaves the previous value as it was.
+        /// </summary>
+        internal override PersistedStreamData Copy()
+        {
+            var copy = (TablePersistedData<TKey, TValue>)base.Copy();
+            copy.Rows = new Dictionary<TKey, TValue>(Rows, Rows.Comparer);
+            return copy;
+        }
+
+        /// <summary>
         /// The row under the key, or the default value when there is none.
         /// </summary>
         public TValue GetData(TKey key) => Rows.TryGetValue(key, out var value) ? value : default;
