@@ -11,7 +11,8 @@ using Newtonsoft.Json;
 namespace InTouch.IPC.Publisher.Messaging
 {
     /// <summary>
-    /// Publishes a message as JSON on the MQTT topic "&lt;channel&gt;/&lt;message type name&gt;".
+    /// Publishes a message as JSON on the MQTT topic "&lt;channel&gt;/&lt;message type name&gt;", named
+    /// after the message's own type.
     /// </summary>
     internal sealed class MessagePublisher : IMessagePublisher
     {
@@ -29,7 +30,7 @@ namespace InTouch.IPC.Publisher.Messaging
             }
 
             var message = new MqttApplicationMessageBuilder()
-                .WithTopic(Broadcast.Topic(topic, typeof(T)))
+                .WithTopic(Broadcast.Topic(topic, payload?.GetType() ?? typeof(T)))
                 .WithPayload(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(payload)))
                 .WithQualityOfServiceLevel(MqttQualityOfServiceLevel.AtLeastOnce)
                 .Build();
