@@ -8,6 +8,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 
 using Serilog;
+using Log = Velnonor.Licensing.Logging.Log;
 
 namespace Velnonor.Licensing.Persistence
 {

@@ -8,6 +8,7 @@ using Polly;
 using Polly.Retry;
 
 using Serilog;
+using Log = Velnonor.Licensing.Logging.Log;
 
 using Context = Polly.Context;
 
