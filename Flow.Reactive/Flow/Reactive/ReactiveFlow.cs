@@ -6,6 +6,7 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using Flow.Reactive.Error;
 using Flow.Reactive.Middleware.Logging;
 using Flow.Reactive.Services;
@@ -34,6 +35,8 @@ namespace Flow.Reactive
         private readonly List<Nano> _nanos = new List<Nano>();
         private readonly Subject<Exception> _unhandled = new Subject<Exception>();
         private IReadOnlyList<IMiddleware> _activeMiddlewares = Array.Empty<IMiddleware>();
+        private readonly Queue<Action> _emissions = new Queue<Action>();
+        private bool _emitting;
         private CompositeDisposable _connections;
 
         /// <param name="createNano">builds a nano of the given type with its dependencies</param>
@@ -152,7 +155,7 @@ namespace Flow.Reactive
                 var channel = Visible(State<T>(), module);
                 var state = (T)channel.Current.Copy();
                 update(state);
-                channel.Replace(Intercept(state));
+                Emit(channel.Replace(Intercept(state)));
             }
         }
 
@@ -166,11 +169,47 @@ namespace Flow.Reactive
                 value = Intercept(value);
                 if (typeof(PersistedStreamData).IsAssignableFrom(typeof(T)) && _declarations.ContainsKey(typeof(T)))
                 {
-                    Visible(Channel(typeof(T)), module).ReplaceValue(value);
+                    Emit(Visible(Channel(typeof(T)), module).ReplaceValue(value));
                     return;
                 }
 
-                Visible(Events<T>(), module).Publish(value);
+                var events = Visible(Events<T>(), module);
+                Emit(() => events.Publish(value));
+            }
+        }
+
+        /// <summary>
+        /// Emissions run one after the other: one made while another is delivered waits for it to
+        /// end, so every reader sees the values in the order they were made.
+        /// </summary>
+        private void Emit(Action emission)
+        {
+            _emissions.Enqueue(emission);
+            if (_emitting)
+            {
+                return;
+            }
+
+            // A reader that throws does not hold back the emissions queued after it; the first
+            // error goes back to the caller once all are delivered.
+            _emitting = true;
+            Exception failure = null;
+            while (_emissions.Count > 0)
+            {
+                try
+                {
+                    _emissions.Dequeue()();
+                }
+                catch (Exception e)
+                {
+                    failure ??= e;
+                }
+            }
+
+            _emitting = false;
+            if (failure != null)
+            {
+                ExceptionDispatchInfo.Capture(failure).Throw();
             }
         }
 

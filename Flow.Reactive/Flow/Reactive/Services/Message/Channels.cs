@@ -32,7 +32,7 @@ namespace Flow.Reactive.Services.Message
         /// <summary>
         /// Sets a new state; only a state channel has one.
         /// </summary>
-        public virtual void ReplaceValue(object value) =>
+        public virtual Action ReplaceValue(object value) =>
             throw new InvalidOperationException($"'{DataType.Name}' is not a state.");
     }
 
@@ -53,7 +53,8 @@ namespace Flow.Reactive.Services.Message
     }
 
     /// <summary>
-    /// A state: the latest value is replayed to each new reader and outlives flow restarts.
+    /// A state: the latest value is replayed to each new reader and outlives flow restarts. A new
+    /// value is current at once; its readers get it when the flow emits it.
     /// </summary>
     internal sealed class StateChannel<T> : Channel where T : PersistedStreamData
     {
@@ -64,19 +65,24 @@ namespace Flow.Reactive.Services.Message
             : base(typeof(T), module, stream.Public)
         {
             _stream = stream;
-            _subject = new BehaviorSubject<T>(stream.Load());
+            Current = stream.Load();
+            _subject = new BehaviorSubject<T>(Current);
         }
 
-        public T Current => _subject.Value;
+        public T Current { get; private set; }
 
         public IObservable<T> Values => _subject.AsObservable();
 
-        public override void ReplaceValue(object value) => Replace((T)value);
+        public override Action ReplaceValue(object value) => Replace((T)value);
 
-        public void Replace(T value)
+        /// <summary>
+        /// Keeps the value as the current state and returns its emission.
+        /// </summary>
+        public Action Replace(T value)
         {
+            Current = value;
             _stream.Save(value);
-            _subject.OnNext(value);
+            return () => _subject.OnNext(value);
         }
     }
 }
