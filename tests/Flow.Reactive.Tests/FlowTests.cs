@@ -76,4 +76,20 @@ public class FlowTests : IDisposable
         Assert.Equal(2, errors.Count);
         container.Dispose();
     }
+
+    [Fact]
+    public async Task StateChangedByItsOwnReaderReachesEveryReaderInOrder()
+    {
+        var container = new Container();
+        container.AttachFlow(("Ordering", typeof(Ordering.Level).Assembly));
+        var flow = container.GetInstance<IFlow>();
+        var seen = new List<int>();
+        using var _ = flow.Query<Ordering.Level>().Subscribe(level => seen.Add(level.Value));
+
+        await flow.Send(new Ordering.RaiseCommand());
+
+        Assert.Equal(new[] { 0, 1, 2 }, seen);
+        Assert.Equal(2, (await flow.Query<Ordering.Level>().FirstAsync()).Value);
+        container.Dispose();
+    }
 }
