@@ -17,7 +17,7 @@ namespace Velnonor.Licensing.Communications
         public const string DefaultServiceAddress = "localhost:4550";
 
         /// <summary>
-        /// Address the Licensing Manager serves LicensingServerToAPI on.
+        /// Address the Licensing Manager serves LicensingServerToAppAPI on.
         /// </summary>
         public const string ManagerAddress = "localhost:4551";
 
