@@ -473,7 +473,7 @@ namespace GarviTor.Revo.ZebPanoAligner
         {
             // Gaps between consecutive times. At 100 Hz these are normally 10 ms, so anything over
             // 50 ms counts as a skip.
-            var timeDiffs = GarviTor.General.Extensions.CollectionExtensions.Diff(times).ToList();
+            var timeDiffs = times.Diff().ToList();
 
             if (timeDiffs.Any(x => x > s_MinTimeSkipThreshold))
             {
@@ -903,7 +903,7 @@ namespace GarviTor.Revo.ZebPanoAligner
             {
                 foreach(var trajectoryFile in trajectoryFiles)
                 {
-                    if (!RevoTrajectoryPoint.CreateFromFile(trajectoryFile, ref trajectoryPoints, ref errorMessage))
+                    if (!RevoTrajectoryPoint.CreateFromFile(trajectoryFile, out trajectoryPoints, out errorMessage))
                     {
                         throw new Exception(errorMessage);
                     }

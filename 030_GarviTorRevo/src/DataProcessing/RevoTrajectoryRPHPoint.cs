@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Numerics;
+using GarviTor.Maths.Quaternions;
+using GarviTor.Spatial;
+
+namespace GarviTor.Revo.DataProcessing
+{
+	/// <summary>
+	/// A trajectory sample with its orientation as roll, pitch and heading in degrees, converted
+	/// from the file's quaternion.
+	/// </summary>
+	public class RevoTrajectoryRPHPoint
+	{
+		public double TimeStamp { get; set; }
+		public double X { get; set; }
+		public double Y { get; set; }
+		public double Z { get; set; }
+		public double Roll { get; set; }
+		public double Pitch { get; set; }
+		public double Heading { get; set; }
+
+		public static bool CreateFromFile(string filePath, out RevoTrajectoryRPHPoint[] trajectoryPoints, out string errorMessage)
+		{
+			trajectoryPoints = null;
+			if (!RevoTrajectoryPoint.CreateFromFile(filePath, out var points, out errorMessage))
+				return false;
+			if (points.Any(p => !p.HasOrientation))
+			{
+				errorMessage = $"The trajectory file has no orientation for every point: {filePath}";
+				return false;
+			}
+			trajectoryPoints = points.Select(p =>
+			{
+				QuaternionConversions.RPHFromQuaternions(new Quaternion((float)p.QX, (float)p.QY, (float)p.QZ, (float)p.QW), out double roll, out double pitch, out double heading);
+				return new RevoTrajectoryRPHPoint { TimeStamp = p.TimeStamp, X = p.X, Y = p.Y, Z = p.Z, Roll = roll, Pitch = pitch, Heading = heading };
+			}).ToArray();
+			return true;
+		}
+
+		public static bool ReadTimeAndPoseFromFile(string filePath, out List<double> times, out List<XYZRPHPoint> poses, out string errorMessage)
+		{
+			times = null;
+			poses = null;
+			if (!CreateFromFile(filePath, out var points, out errorMessage))
+				return false;
+			times = points.Select(x => x.TimeStamp).ToList();
+			poses = points.Select(x => new XYZRPHPoint(x.X, x.Y, x.Z, x.Roll, x.Pitch, x.Heading)).ToList();
+			return true;
+		}
+	}
+}
