@@ -72,6 +72,7 @@ namespace GarroDex.Interfaces
     QuantumMax = 0x0C,
     GageMax = 0x0D,
     QuantumX = 0x0E,
+    Unknown
   }
 
   public interface IGarroDex
@@ -536,6 +537,7 @@ namespace GarroDex.Interfaces
     V7P = 0x0B,
     V7S = 0x0C,
     V7E = 0x0D,
+    VELNONOR_LLP_NOT_SUPPORTED
   }
 
   public enum VelnonorProbeModel
@@ -545,7 +547,8 @@ namespace GarroDex.Interfaces
     LaserLineProbe = 0x02,
     ConoProbe = 0x03,
     IntelligentProbe = 0x04,
-    SensorProbe = 0x05
+    SensorProbe = 0x05,
+    PROBE_UNKNOWN
   }
 
   /// <summary>
@@ -597,7 +600,8 @@ namespace GarroDex.Interfaces
     Blue = 0x00,
     Green = 0x01,
     Red = 0x02,
-    Other = 0x03
+    Other = 0x03,
+    VELNONOR_UNKNOWN
   }
   public enum VelnonorNetworkInterfaceType
   {
@@ -605,7 +609,8 @@ namespace GarroDex.Interfaces
     Ethernet = 0x01,
     GigabitEthernet = 0x02,
     Wireless80211 = 0x03,
-    Other = 0x04
+    Other = 0x04,
+    Unknown
   }
 
   public enum ErrorId
@@ -707,7 +712,8 @@ namespace GarroDex.Interfaces
     OneHalf = 0x01,
     OneFourth = 0x02,
     OneEighth = 0x03,
-    OneSixteenth = 0x04
+    OneSixteenth = 0x04,
+    VELNONOR_SCAN_DENSITY_NOT_SUPPORTED
   }
 
   public enum VelnonorScanRate
@@ -717,6 +723,7 @@ namespace GarroDex.Interfaces
     OneFourth = 0x02,
     OneEighth = 0x03,
     OneSixteenth = 0x04,
+    VELNONOR_SCAN_RATE_NOT_SUPPORTED
   }
 
   public enum VelnonorScanAlgorithm
@@ -741,8 +748,9 @@ namespace GarroDex.Interfaces
     /// AutomaticHdr also takes its value implicitly, as 11. The region directive only groups source
     /// lines and has no effect on the enum.
     /// </summary>
-    AutomaticHdr
+    AutomaticHdr,
     #endregion
+    VELNONOR_NOT_SUPPORTED
   }
 
   public enum VelnonorLaserLineProbeMode
@@ -750,6 +758,7 @@ namespace GarroDex.Interfaces
     Metrology = 0x00,
     Color = 0x01,
     GrayscaleLuminance = 0x02,
-    GrayscaleLuma = 0x03
+    GrayscaleLuma = 0x03,
+    VELNONOR_LLP_NOT_SUPPORTED
   }
 }

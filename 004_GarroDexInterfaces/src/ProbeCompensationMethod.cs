@@ -10,6 +10,7 @@ namespace GarroDex.Interfaces
         Sphere,
         LaserLineProbePlane,
         LaserLineProbePlaneGuided,
-        LaserLineProbeSphere
+        LaserLineProbeSphere,
+        VELNONOR_PROBE_COMP_TYPE_NONE
     }
 }

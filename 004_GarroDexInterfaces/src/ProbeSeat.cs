@@ -7,6 +7,7 @@ namespace GarroDex.Interfaces
     {
         None,
         Front,
-        Top
+        Top,
+        UNKNOWN
     }
 }

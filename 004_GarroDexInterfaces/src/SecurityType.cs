@@ -12,6 +12,7 @@ namespace GarroDex.Interfaces
         WpaPsk,
         WpaEap,
         Wpa2Psk,
-        Wpa2Eap
+        Wpa2Eap,
+        NotSecured
     }
 }

@@ -9,6 +9,7 @@ namespace GarroDex.Interfaces
         Unknown,
         Disabled,
         Enabled,
-        Configuring
+        Configuring,
+        Unavailable
     }
 }

@@ -10,6 +10,7 @@ namespace GarroDex.Interfaces
         WpaPskTkip,
         WpaPskCcmp,
         Wpa2PskTkip,
-        Wpa2PskCcmp
+        Wpa2PskCcmp,
+        WpaPreSharedKey
     }
 }

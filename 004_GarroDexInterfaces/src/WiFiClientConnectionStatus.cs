@@ -9,6 +9,7 @@ namespace GarroDex.Interfaces
         Unknown,
         Disconnected,
         Scanning,
-        Connected
+        Connected,
+        Unavailable
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using System.Management;
 using GarroDex.Interfaces;
 
 namespace GarroDex.Net

@@ -8,7 +8,7 @@ namespace GarroDex.Net
     /// Describes one network adapter on the host computer, filled in by the caller from the
     /// platform's adapter information.
     /// </summary>
-    internal class NetworkConfigurationHostAdapterImplementer : INetworkConfigurationHostAdapter
+    internal partial class NetworkConfigurationHostAdapterImplementer : INetworkConfigurationHostAdapter
     {
         private GarroDexApiSingleton the_api;
         private string adapter_name;

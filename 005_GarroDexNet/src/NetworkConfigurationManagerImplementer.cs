@@ -11,7 +11,7 @@ namespace GarroDex.Net
     /// <summary>
     /// Reads saved Bluetooth links from a per-user file and the registry, and lists serial ports.
     /// </summary>
-    internal class NetworkConfigurationManagerImplementer : INetworkConfigurationManager
+    internal partial class NetworkConfigurationManagerImplementer : INetworkConfigurationManager
     {
         private GarroDexApiSingleton the_api;
 

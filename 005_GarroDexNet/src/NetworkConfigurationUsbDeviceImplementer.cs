@@ -7,7 +7,7 @@ namespace GarroDex.Net
     /// Plain data holder for a device seen over USB; the Bluetooth, Wi-Fi and Ethernet device
     /// classes derive from it and reuse its description, firmware and model fields.
     /// </summary>
-    internal class NetworkConfigurationUsbDeviceImplementer : INetworkConfigurationUsbDevice
+    internal partial class NetworkConfigurationUsbDeviceImplementer : INetworkConfigurationUsbDevice
     {
         private GarroDexApiSingleton the_api;
         private string serial_number;

@@ -1,6 +1,5 @@
 namespace GarroDex.Net
 {
-    using System.Management;
 
     using GarroDex.Interfaces;
 

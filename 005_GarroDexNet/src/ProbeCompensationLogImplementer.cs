@@ -3,7 +3,7 @@ using GarroDex.Interfaces;
 
 namespace GarroDex.Net
 {
-    internal class ProbeCompensationLogImplementer : IProbeCompensationLog
+    internal partial class ProbeCompensationLogImplementer : IProbeCompensationLog
     {
         #region Attributes
 

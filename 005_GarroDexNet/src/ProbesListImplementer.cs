@@ -2,7 +2,7 @@ using GarroDex.Interfaces;
 
 namespace GarroDex.Net
 {
-    internal class ProbesListImplementer : IProbesList
+    internal partial class ProbesListImplementer : IProbesList
     {
         #region Attributes
 

@@ -1,4 +1,3 @@
-using System.Web.Script.Serialization;
 using GarroDex.Interfaces;
 
 namespace GarroDex.Net

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Web.Script.Serialization;
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;
 using GarroDex.Net.Serialization;
