@@ -6,7 +6,7 @@ namespace Flow.Rx.Extensions
 {
     /// <summary>
     /// Operators the flow users chain on observables: projections to inner observables with a chosen
-    /// flattening, fork-join of two sources and registration into a composite disposable.
+    /// flattening, and registration into a composite disposable.
     /// </summary>
     public static class RxExtensions
     {
@@ -27,12 +27,6 @@ namespace Flow.Rx.Extensions
         /// </summary>
         public static IObservable<TResult> SwitchSelect<TSource, TResult>(this IObservable<TSource> source, Func<TSource, IObservable<TResult>> selector) =>
             source.Select(selector).Switch();
-
-        /// <summary>
-        /// Waits for both sources to complete and combines their last values.
-        /// </summary>
-        public static IObservable<TResult> ForkJoin<TFirst, TSecond, TResult>(this IObservable<TFirst> first, IObservable<TSecond> second, Func<TFirst, TSecond, TResult> resultSelector) =>
-            first.LastAsync().Zip(second.LastAsync(), resultSelector);
 
         /// <summary>
         /// Adds the item to the composite when it is disposable (a subscription, a property) and

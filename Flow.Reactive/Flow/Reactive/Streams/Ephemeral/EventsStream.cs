@@ -7,6 +7,11 @@ namespace Flow.Reactive.Streams.Ephemeral
     /// </summary>
     public abstract class StreamData : IStreamData
     {
+        /// <summary>
+        /// A short text naming the event, for names and log lines; the type name unless the event
+        /// adds to it.
+        /// </summary>
+        public virtual string ShortFormat => GetType().Name;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 
 namespace Flow.Reactive.Streams.Persisted.Table
 {
@@ -10,6 +11,14 @@ namespace Flow.Reactive.Streams.Persisted.Table
     {
         public Dictionary<TKey, TValue> Rows { get; set; } = new Dictionary<TKey, TValue>();
 
+        private HashSet<TKey> _updatedKeys = new HashSet<TKey>();
+
+        /// <summary>
+        /// The keys inserted, changed or removed by the update that made this value.
+        /// </summary>
+        [JsonIgnore]
+        public IReadOnlyCollection<TKey> UpdatedKeys => _updatedKeys;
+
         /// <summary>
         /// The copy has its own rows, so adding or removing a row leaves the previous value as it was.
         /// </summary>
@@ -17,6 +26,7 @@ namespace Flow.Reactive.Streams.Persisted.Table
         {
             var copy = (TablePersistedData<TKey, TValue>)base.Copy();
             copy.Rows = new Dictionary<TKey, TValue>(Rows, Rows.Comparer);
+            copy._updatedKeys = new HashSet<TKey>(Rows.Comparer);
             return copy;
         }
 
@@ -33,18 +43,30 @@ namespace Flow.Reactive.Streams.Persisted.Table
 
         public IReadOnlyCollection<TValue> GetAllData() => Rows.Values.ToList();
 
-        public void UpdateOrInsert(TKey key, TValue value) => Rows[key] = value;
+        public void UpdateOrInsert(TKey key, TValue value)
+        {
+            Rows[key] = value;
+            _updatedKeys.Add(key);
+        }
 
         public void UpdateMultiple<TData>(IEnumerable<(TKey key, TData data)> rows) where TData : TValue
         {
             foreach (var (key, data) in rows)
             {
-                Rows[key] = data;
+                UpdateOrInsert(key, data);
             }
         }
 
-        public bool Remove(TKey key) => Rows.Remove(key);
+        public bool Remove(TKey key)
+        {
+            _updatedKeys.Add(key);
+            return Rows.Remove(key);
+        }
 
-        public void Clear() => Rows.Clear();
+        public void Clear()
+        {
+            _updatedKeys.UnionWith(Rows.Keys);
+            Rows.Clear();
+        }
     }
 }
