@@ -41,10 +41,8 @@ namespace Files.Sdk.Services
             var checkIfFileExistsOnStore = Observable.Return(
                 _fileChecker.ExistsOnStoreFullPath(fileToDownload.Hash, fileToDownload.StoreFullPath));
             
-            // Argument order here is (hash, path), the reverse of Downloader's call; both cannot
-            // match the same pruner signature.
-            var ensureFileIsValidOnStore = _filePruner.EnsureThereIsNoInvalidFile(fileToDownload.Hash,
-                    fileToDownload.StoreFullPath)
+            var ensureFileIsValidOnStore = _filePruner.EnsureThereIsNoInvalidFile(fileToDownload.StoreFullPath,
+                    fileToDownload.Hash)
                 .MergeSelect(ensuredWithSuccess =>
                     ensuredWithSuccess
                         ? CopyFromCache(fileToDownload)

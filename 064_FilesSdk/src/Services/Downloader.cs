@@ -35,7 +35,7 @@ namespace Files.Sdk.Services
         /// Follows the same flow as CacheDownloader, but fetches through a download client, then
         /// writes the bytes to the store.
         /// </summary>
-        public IObservable<(FileFinishedResult, DownloadQueueFile)> Download(DownloadQueueFile fileToDownload)
+        public IObservable<(FileFinishedResult result, DownloadQueueFile file)> Download(DownloadQueueFile fileToDownload)
         {
             // Evaluated eagerly when Download is called, hashing the existing store file if there
             // is one.

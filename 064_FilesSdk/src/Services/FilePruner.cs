@@ -3,7 +3,6 @@ using System.IO;
 using System.Reactive.Linq;
 using Flow.Rx.Extensions;
 using Flow.Rx.Extensions.Schedulers;
-using Files.Sdk.Contracts.Services;
 using Files.Sdk.Flow.Streams;
 using Files.Sdk.Public;
 

@@ -33,7 +33,7 @@ namespace Files.Sdk.Flow.Nanos
                     {
                         OperationStatus.Processing => Observable.Return(tuple.Item1)
                             .Update<Cancel, OperationsTable>(this, (cancel, operationsQueue) =>
-                                operationsQueue.RegisterOperationsCanceled(cancel.OperationId)),
+                                operationsQueue.RegisterOperationsCanceled(new[] { cancel.OperationId })),
                         OperationStatus.Canceled => Observable.Return(Unit.Default),
                         null => Observable.Return(Unit.Default).Notify<Unit, OperationFailure>(this, _ => new OperationFailure(
                             $"Cancel failed, operation {tuple.Item1.OperationId} not found", FailureType.OperationNotFound, 

@@ -1,6 +1,7 @@
 using Files.Sdk.Flow.Streams;
 using Files.Sdk.Flow.Streams.Internal;
 using Flow.Reactive.Services;
+using Flow.Rx.Extensions;
 using Flow.Rx.Extensions.Schedulers;
 using System;
 using System.Collections.Generic;

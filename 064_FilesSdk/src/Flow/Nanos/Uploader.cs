@@ -86,7 +86,7 @@ namespace Files.Sdk.Flow.Nanos
 
                     // The inner exception is preferred; only without one is a generic message
                     // built from the response content.
-                    throw response.Error.InnerException ?? new Exception($"Failed to register file {file.Hash} on context {file.Context} during upload. \n {response.Error.Content}");
+                    throw response.Error.InnerException ?? new Exception($"Failed to register file {file.Hash} on context {file.Context} during upload. \n {(response.Error as Refit.ApiException)?.Content}");
                 });
         }
     }

@@ -1,4 +1,3 @@
-using Files.Sdk.Operations;
 using Flow.Reactive.Streams.Ephemeral;
 
 namespace Files.Sdk.Flow.Streams

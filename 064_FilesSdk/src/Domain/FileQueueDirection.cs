@@ -1,0 +1,9 @@
+namespace Files.Sdk.Domain
+{
+    public enum FileQueueDirection
+    {
+        Download,
+        Upload,
+        Cache
+    }
+}

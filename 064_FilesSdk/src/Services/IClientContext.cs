@@ -1,0 +1,9 @@
+using System;
+
+namespace Files.Sdk.Services
+{
+    internal interface IClientContext
+    {
+        Guid Context { get; }
+    }
+}

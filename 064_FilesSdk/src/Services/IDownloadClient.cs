@@ -1,0 +1,11 @@
+using System;
+using System.Threading;
+using Files.Sdk.Domain;
+
+namespace Files.Sdk.Services
+{
+    internal interface IDownloadClient : IDisposable
+    {
+        IObservable<byte[]> Download(DownloadQueueFile file, CancellationToken cancellationToken);
+    }
+}
