@@ -10,7 +10,7 @@ namespace Adapters {
     using Microsoft.FSharp.Core.CompilerServices;
     using Operators = Microsoft.FSharp.Core.Operators;
     using MathsLib;
-    using MathsLib.Trigonometry;
+    using static MathsLib.Trigonometry;
 
     internal static class RngAgentSupport {
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]

@@ -5,7 +5,7 @@ using MathsLib.DataStructures;
 
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
-using Microsoft.FSharp.Core.OptimizedClosures;
+using static Microsoft.FSharp.Core.OptimizedClosures;
 
 using BinaryLeafTrees = MathsLib.DataStructures.BinaryLeafTrees;
 namespace Adapters {

@@ -7,7 +7,7 @@ namespace Adapters
     /// <summary>
     /// Pairs a singular value with its left singular vector.
     /// </summary>
-    internal static class SingularTriplets
+    internal static partial class SingularTriplets
     {
         /// <summary>
         /// The static constructor runs once per type. The shared flag makes sure native MKL is
@@ -18,7 +18,7 @@ namespace Adapters
             if (!LibraryConfig.isInitialised)
             {
                 LibraryConfig.isInitialised = true;
-                Control.UseNativeMKL();
+                Control.TryUseNativeMKL();
             }
         }
 

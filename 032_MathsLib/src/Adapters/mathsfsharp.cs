@@ -336,38 +336,6 @@ namespace Adapters
     }
   }
 }
-namespace System.Diagnostics.CodeAnalysis
-{
-  internal class DynamicDependencyAttribute : Attribute
-  {
-    private DynamicallyAccessedMemberTypes memberType;
-    private Type type;
-    [DebuggerNonUserCode]
-    public DynamicDependencyAttribute(DynamicallyAccessedMemberTypes MemberType, Type Type)
-    {
-      memberType = MemberType;
-      type = Type;
-    }
-    [DebuggerNonUserCode]
-    public Type Type
-    {
-      [DebuggerNonUserCode]
-      get
-      {
-        return type;
-      }
-    }
-    [DebuggerNonUserCode]
-    public DynamicallyAccessedMemberTypes MemberType
-    {
-      [DebuggerNonUserCode]
-      get
-      {
-        return memberType;
-      }
-    }
-  }
-}
 namespace MathsLib
 {
   [Serializable]
@@ -386,38 +354,8 @@ namespace MathsLib
   /// <summary>Represent the real Eigenvalue decomposition of a matrix M. </summary>
   [Serializable]
   [CompilationMapping(SourceConstructFlags.ObjectType)]
-  public class RealEigenDecomposition
+  public partial class RealEigenDecomposition
   {
     internal EigenDecomposition evd;
-  }
-}
-namespace System.Diagnostics.CodeAnalysis
-{
-  [Serializable]
-  [Flags]
-  internal enum DynamicallyAccessedMemberTypes : int {
-    /// <summary>
-    /// -1 sets every bit, which covers every flag, including any added later.
-    /// </summary>
-    All = -1,
-    None = 0,
-    PublicParameterlessConstructor = 0x1,
-    /// <summary>
-    /// 0x3 includes the PublicParameterlessConstructor bit 0x1, so asking for all public
-    /// constructors also covers the parameterless one.
-    /// </summary>
-    PublicConstructors = 0x3,
-    NonPublicConstructors = 0x4,
-    PublicMethods = 0x8,
-    NonPublicMethods = 0x10,
-    PublicFields = 0x20,
-    NonPublicFields = 0x40,
-    PublicNestedTypes = 0x80,
-    NonPublicNestedTypes = 0x100,
-    PublicProperties = 0x200,
-    NonPublicProperties = 0x400,
-    PublicEvents = 0x800,
-    NonPublicEvents = 0x1000,
-    Interfaces = 0x2000,
   }
 }

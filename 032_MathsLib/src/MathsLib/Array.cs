@@ -10,7 +10,7 @@ using static Microsoft.FSharp.Core.Operators.OperatorIntrinsics;
 
 namespace MathsLib
 {
-  public static class Array
+  public static partial class Array
   {
     /// <summary>
     /// Returns the middle value of the array after sorting it by the values themselves. The input
@@ -1521,7 +1521,7 @@ namespace MathsLib
       }
     }
 
-    public static class Specialised
+    public static partial class Specialised
     {
       internal sealed partial class SpecialisedMedianByFunction<T, N> : FSharpFunc<IEnumerable<T>, N>
       {

@@ -168,7 +168,7 @@ namespace MathsLib
 
         [CompilationMapping(SourceConstructFlags.UnionCase, 1)]
         public static EigenValues NewComplexEigenvalues(
-          IReadOnlyList<Complex> item)
+          IReadOnlyList<System.Numerics.Complex> item)
         {
             return new EigenValues.ComplexEigenvalues(item);
         }
@@ -233,7 +233,7 @@ namespace MathsLib
                     // Tag numbering, so changing Tag without changing this seed would break that
                     // link.
                     int hash = 1;
-                    hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<IReadOnlyList<Complex>>(comp, complexEigenvalues.item) + ((hash << 6) + (hash >> 2)));
+                    hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<IReadOnlyList<System.Numerics.Complex>>(comp, complexEigenvalues.item) + ((hash << 6) + (hash >> 2)));
                     return hash;
                 }
             }
@@ -266,7 +266,7 @@ namespace MathsLib
                     }
                     EigenValues.ComplexEigenvalues complexEigenvalues1 = (EigenValues.ComplexEigenvalues)this;
                     EigenValues.ComplexEigenvalues complexEigenvalues2 = (EigenValues.ComplexEigenvalues)eigenValues;
-                    return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IReadOnlyList<Complex>>(comp, complexEigenvalues1.item, complexEigenvalues2.item);
+                    return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IReadOnlyList<System.Numerics.Complex>>(comp, complexEigenvalues1.item, complexEigenvalues2.item);
                 }
                 return false;
             }
@@ -292,7 +292,7 @@ namespace MathsLib
                         }
                         EigenValues.ComplexEigenvalues complexEigenvalues1 = (EigenValues.ComplexEigenvalues)this;
                         EigenValues.ComplexEigenvalues complexEigenvalues2 = (EigenValues.ComplexEigenvalues)obj;
-                        return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<IReadOnlyList<Complex>>(complexEigenvalues1.item, complexEigenvalues2.item);
+                        return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<IReadOnlyList<System.Numerics.Complex>>(complexEigenvalues1.item, complexEigenvalues2.item);
                     }
                     return false;
                 }
@@ -346,18 +346,18 @@ namespace MathsLib
         public class ComplexEigenvalues : EigenValues
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal readonly IReadOnlyList<Complex> item;
+            internal readonly IReadOnlyList<System.Numerics.Complex> item;
 
             [DynamicDependency(DynamicallyAccessedMemberTypes.PublicFields | DynamicallyAccessedMemberTypes.NonPublicFields | DynamicallyAccessedMemberTypes.PublicProperties | DynamicallyAccessedMemberTypes.NonPublicProperties, typeof(EigenValues))]
             [DebuggerNonUserCode]
-            internal ComplexEigenvalues(IReadOnlyList<Complex> item)
+            internal ComplexEigenvalues(IReadOnlyList<System.Numerics.Complex> item)
             {
                 this.item = item;
             }
 
             [CompilationMapping(SourceConstructFlags.Field, 1, 0)]
             [DebuggerNonUserCode]
-            public IReadOnlyList<Complex> Item
+            public IReadOnlyList<System.Numerics.Complex> Item
             {
                 [DebuggerNonUserCode]
                 get
@@ -407,7 +407,7 @@ namespace MathsLib
 
             [CompilationMapping(SourceConstructFlags.Field, 1, 0)]
             [DebuggerNonUserCode]
-            public IReadOnlyList<Complex> Item
+            public IReadOnlyList<System.Numerics.Complex> Item
             {
                 [DebuggerNonUserCode]
                 get
@@ -533,7 +533,7 @@ namespace MathsLib
     /// </summary>
     [Serializable]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public class RealSingularValueDecomposition
+    public partial class RealSingularValueDecomposition
     {
         internal Svd svd;
 
@@ -559,7 +559,7 @@ namespace MathsLib
     /// </summary>
     [Serializable]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public class RealQRDecomposition
+    public partial class RealQRDecomposition
     {
         /// <summary>
         /// The fields are declared upper factor first, the reverse of the property order below.

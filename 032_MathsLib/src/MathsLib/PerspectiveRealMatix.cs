@@ -7,7 +7,7 @@ using Microsoft.FSharp.Core;
 
 namespace MathsLib
 {
-    [global::System.Runtime.CompilerServices.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Module)]
+    [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Module)]
     public static class PerspectiveRealMatix
     {
         

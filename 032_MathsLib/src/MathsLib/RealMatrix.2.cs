@@ -93,9 +93,9 @@ namespace MathsLib {
   /// </summary>
   public RealMatrix Pseudoinverse() {
     RealSingularValueDecomposition svd = new RealSingularValueDecomposition(RealMatrixOps.svd(matrix));
-    RealMatrix U = new RealMatrix(svd.svd.lu);
-    RealMatrix Sin = new RealMatrix(svd.svd.lw);
-    RealMatrix V = new RealMatrix(svd.svd.lv);
+    RealMatrix U = new RealMatrix(svd.svd.leftSingularVectors);
+    RealMatrix Sin = new RealMatrix(svd.svd.rightSingularVectors);
+    RealMatrix V = new RealMatrix(svd.svd.singularValues);
 
     // Scomp is built one row per column of V, using the singular values and V to give the
     // remaining factor of the product.

@@ -10,12 +10,12 @@ namespace MathsLib
     /// Every operation here accepts only the MathNet-backed case of realmatrix and throws for any
     /// other case, so callers must build matrices through NewMathNetNumericsMatrix.
     /// </summary>
-    internal static class RealMatrixOps
+    internal static partial class RealMatrixOps
     {
         /// <summary>Returns the row count of a matrix.</summary>
         /// <param name="matrix">The matrix to analyse.</param>
         /// <returns>The integer representing the row count of the matrix.</returns>
-        internal static int RowCount(realmatrix matrix)
+        internal static int rows(realmatrix matrix)
         {
             // A non-MathNet matrix is rejected before the row count is read, so the other methods
             // that call this inherit the same rejection.
@@ -40,7 +40,7 @@ namespace MathsLib
         {
             // The squareness check runs before the type check, so a non-MathNet matrix still fails
             // inside RowCount with LMathsException rather than with the not-square error.
-            if (RowCount(matrix) != columns(matrix))
+            if (rows(matrix) != columns(matrix))
                 throw new InvalidOperationException(Mathematics.MATRIX_NOT_SQUARE);
             if (!(matrix is realmatrix.MathNetNumericsMatrix mathNet))
                 throw new LMathsException("ILNumerics is not referenced and enabled in this build.  Use alternative maths provider.");
@@ -55,14 +55,14 @@ namespace MathsLib
         {
             // Both dimensions must match exactly: a 2x3 plus a 3x2 matrix fails even though the
             // element counts agree.
-            if (!(RowCount(matrixA) == RowCount(matrixB) && columns(matrixA) == columns(matrixB)))
+            if (!(rows(matrixA) == rows(matrixB) && columns(matrixA) == columns(matrixB)))
                 throw new ArgumentException(Mathematics.MATRIX_SIZE_MUST_MATCH);
             // Both operands must be MathNet-backed to reach the arithmetic, and the sum is wrapped
             // in a new realmatrix, so neither input is modified.
             if (matrixA is realmatrix.MathNetNumericsMatrix itemA && matrixB is realmatrix.MathNetNumericsMatrix itemB)
                 return realmatrix.NewMathNetNumericsMatrix(itemA.item + itemB.item); //outcome matches type switch
             // Any other pairing of cases reaches NotSupportedException instead.
-            if (!(matrixA is realmatrix.MathNetNumericsMatrix) && matrixB is realmatrix.ILNumericsMatrix)
+            if (!(matrixA is realmatrix.MathNetNumericsMatrix) && !(matrixB is realmatrix.MathNetNumericsMatrix))
                 throw new LMathsException("ILNumerics is not referenced and enabled in this build.  Use alternative maths provider.");
             throw new NotSupportedException();
         }
@@ -75,11 +75,11 @@ namespace MathsLib
         {
             // The same size rule as addition applies, and the result is a new matrix computed as
             // matrixA minus matrixB, so operand order matters.
-            if (!(RowCount(matrixA) == RowCount(matrixB) && columns(matrixA) == columns(matrixB)))
+            if (!(rows(matrixA) == rows(matrixB) && columns(matrixA) == columns(matrixB)))
                 throw new ArgumentException(Mathematics.MATRIX_SIZE_MUST_MATCH);
             if (matrixA is realmatrix.MathNetNumericsMatrix itemA && matrixB is realmatrix.MathNetNumericsMatrix itemB)
                 return realmatrix.NewMathNetNumericsMatrix(itemA.item - itemB.item); //outcome matches type switch
-            if (!(matrixA is realmatrix.MathNetNumericsMatrix) && matrixB is realmatrix.ILNumericsMatrix)
+            if (!(matrixA is realmatrix.MathNetNumericsMatrix) && !(matrixB is realmatrix.MathNetNumericsMatrix))
                 throw new LMathsException("ILNumerics is not referenced and enabled in this build.  Use alternative maths provider.");
             throw new NotSupportedException();
         }
@@ -93,11 +93,11 @@ namespace MathsLib
         {
             // The inner dimensions must agree. For example, a 2x3 times a 3x4 gives a 2x4 result,
             // while a 2x3 times a 2x3 throws.
-            if (columns(matrixA) != RowCount(matrixB))
+            if (columns(matrixA) != rows(matrixB))
                 throw new ArgumentException(Mathematics.MATRIX_COLUMNS_MUST_EQUAL_VECTOR_LENGTH);
             if (matrixA is realmatrix.MathNetNumericsMatrix itemA && matrixB is realmatrix.MathNetNumericsMatrix itemB)
                 return realmatrix.NewMathNetNumericsMatrix(itemA.item * itemB.item); //outcome matches type switch
-            if (!(matrixA is realmatrix.MathNetNumericsMatrix) && matrixB is realmatrix.ILNumericsMatrix)
+            if (!(matrixA is realmatrix.MathNetNumericsMatrix) && !(matrixB is realmatrix.MathNetNumericsMatrix))
                 throw new LMathsException("ILNumerics is not referenced and enabled in this build.  Use alternative maths provider.");
             throw new NotSupportedException();
         }
@@ -159,7 +159,7 @@ namespace MathsLib
         {
             // Left multiplication treats vec as a row vector: a 1xR vector times an RxC matrix
             // gives C entries.
-            if (RowCount(matrix) != vec.Length)
+            if (rows(matrix) != vec.Length)
                 throw new ArgumentException(Mathematics.MATRIX_ROWS_MUST_EQUAL_VECTOR_LENGTH);
             if (!(matrix is realmatrix.MathNetNumericsMatrix mathNet))
                 throw new NotSupportedException();
@@ -180,7 +180,7 @@ namespace MathsLib
         //singular value decomposition
         /// <summary>Performs the singular value decomposition operation on a matrix.</summary>
         /// <param name="matrix">The matrix to perform the decomposition on.</param>
-        internal static Svd DecomposeSvd(realmatrix matrix)
+        internal static Svd svd(realmatrix matrix)
         {
             if (!(matrix is realmatrix.MathNetNumericsMatrix mathNet))
                 throw new LMathsException("ILNumerics is not referenced and enabled in this build.  Use alternative maths provider.");
@@ -222,7 +222,7 @@ namespace MathsLib
         /// Thin QR: for an MxN input with M &gt;= N, Q is MxN and R is NxN, rather than the full
         /// MxM Q.
         /// </summary>
-        internal static QrFactors DecomposeQr(realmatrix matrix)
+        internal static QrFactors qr(realmatrix matrix)
         {
             if (!(matrix is realmatrix.MathNetNumericsMatrix mathNet))
                 throw new LMathsException("ILNumerics is not referenced and enabled in this build.  Use alternative maths provider.");

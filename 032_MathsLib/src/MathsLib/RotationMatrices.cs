@@ -59,7 +59,7 @@ namespace MathsLib{
  /// Each thread uses its own Random through ThreadLocal, so no instance is shared between threads.
  /// </summary>
  [Serializable]
- public class LockingRandom{
+ public partial class LockingRandom{
   internal static System.Random seedGenerator = new System.Random();
   internal System.Threading.ThreadLocal<System.Random> localGenerator;
 

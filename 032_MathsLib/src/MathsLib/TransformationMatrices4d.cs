@@ -12,7 +12,7 @@ namespace MathsLib
     /// Marked as an F# module so F# callers see these as module functions rather than static class
     /// members.
     /// </summary>
-    [global::System.Runtime.CompilerServices.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Module)]
+    [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Module)]
     public static class TransformationMatrices4d
     {
         public  static RealMatrix  createTranslation(Vector3d translation)

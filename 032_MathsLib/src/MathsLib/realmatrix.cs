@@ -10,41 +10,13 @@ using System;
 namespace MathsLib
 {
     /// <summary>
-    /// The real matrix type to which ILNumerics and MathNet matrices both correspond.
+    /// The real matrix type to which MathNet matrices correspond (the ILNumerics case is not built: that library is not served).
     /// </summary>
     ///  <exclude />
     [Serializable]
     [DebuggerDisplay("{__DebugDisplay(),nq}")]
     public abstract class realmatrix : IEquatable<realmatrix>, IStructuralEquatable
     {
-        /// <summary>
-        /// Union case 0, which wraps an ILNumerics array. Its Tag is 0.
-        /// </summary>
-        [Serializable]
-        [DebuggerDisplay("{__DebugDisplay(),nq}")]
-        [DebuggerTypeProxy(typeof(ILNumericsMatrixDebugView))]
-        public class ILNumericsMatrix : realmatrix
-        {
-            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal readonly ILArray<double> Native;
-
-            [DebuggerNonUserCode]
-            internal ILNumericsMatrix(ILArray<double> item)
-            {
-                this.Native = item;
-            }
-            [CompilationMapping(SourceConstructFlags.Field, 0, 0)]
-            [DebuggerNonUserCode]
-            public ILArray<double> Item
-            {
-                [DebuggerNonUserCode]
-                get
-                {
-                    return this.Native;
-                }
-            }
-        }
-
         /// <summary>
         /// Union case 1, which wraps a Math.NET matrix. Its Tag is 1.
         /// </summary>
@@ -54,12 +26,12 @@ namespace MathsLib
         public class MathNetNumericsMatrix : realmatrix
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal readonly MathNet.Numerics.LinearAlgebra.Matrix<double> Native;
+            internal readonly MathNet.Numerics.LinearAlgebra.Matrix<double> item;
 
             [DebuggerNonUserCode]
             internal MathNetNumericsMatrix(Matrix<double> item)
             {
-                this.Native = item;
+                this.item = item;
             }
             [CompilationMapping(SourceConstructFlags.Field, 1, 0)]
             [DebuggerNonUserCode]
@@ -68,7 +40,7 @@ namespace MathsLib
                 [DebuggerNonUserCode]
                 get
                 {
-                    return this.Native;
+                    return this.item;
                 }
             }
         }
@@ -76,27 +48,6 @@ namespace MathsLib
         /// <summary>
         /// Debugger proxies show the wrapped native matrix in place of the wrapper.
         /// </summary>
-        internal class ILNumericsMatrixDebugView
-        {
-            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal ILNumericsMatrix _obj;
-
-            [DebuggerNonUserCode]
-            public ILNumericsMatrixDebugView(ILNumericsMatrix obj)
-            {
-                this._obj = obj;
-            }
-            [CompilationMapping(SourceConstructFlags.Field, 0, 0)]
-            [DebuggerNonUserCode]
-            public ILArray<double> Item
-            {
-                [DebuggerNonUserCode]
-                get
-                {
-                    return this._obj.Native;
-                }
-            }
-        }
 
         internal class MathNetNumericsMatrixDebugView
         {
@@ -115,7 +66,7 @@ namespace MathsLib
                 [DebuggerNonUserCode]
                 get
                 {
-                    return this._obj.Native;
+                    return this._obj.item;
                 }
             }
         }
@@ -128,25 +79,6 @@ namespace MathsLib
         internal realmatrix()
         {
 
-        }
-
-        /// <exclude />
-        [CompilationMapping(SourceConstructFlags.UnionCase, 0)]
-        public static realmatrix NewILNumericsMatrix(ILArray<double> item)
-        {
-            return (realmatrix)new ILNumericsMatrix(item);
-        }
-
-        /// <exclude />
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        [DebuggerNonUserCode]
-        public bool IsILNumericsMatrix
-        {
-            [DebuggerNonUserCode]
-            get
-            {
-                return (object)this is ILNumericsMatrix;
-            }
         }
 
         /// <exclude />
@@ -176,8 +108,6 @@ namespace MathsLib
             [DebuggerNonUserCode]
             get
             {
-                // Any instance that is not the Math.NET case reports 0, which matches the
-                // ILNumerics case.
                 int num = (object)this is MathNetNumericsMatrix ? 1 : 0;
                 return num;
             }
@@ -204,26 +134,11 @@ namespace MathsLib
                 return 0;
 
             int num = 0;
-            if (this is ILNumericsMatrix)
             {
-                ILNumericsMatrix iLNumericsMatrix = (ILNumericsMatrix)this;
-
-
-                // The case tag is mixed into the seed, so equal native contents under different
-                // cases still tend to hash differently.
-                num = 0;
-                // The combine step has the form hash + golden-ratio constant + shifted seed. The
-                // constant −1640531527 is 0x9E3779B9 read as a signed int.
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<ILArray<double>>(comp, iLNumericsMatrix.Native) + ((num << 6) + (num >> 2)));
-            }
-            else
-            {
-                // With only two cases, anything that is not the ILNumerics case must be the
-                // Math.NET case, so this cast cannot fail.
                 MathNetNumericsMatrix mathNetNumericsMatrix = (MathNetNumericsMatrix)this;
 
                 num = 1;
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Matrix<double>>(comp, mathNetNumericsMatrix.Native) + ((num << 6) + (num >> 2)));
+                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Matrix<double>>(comp, mathNetNumericsMatrix.item) + ((num << 6) + (num >> 2)));
             }
          
             return num;
@@ -247,23 +162,13 @@ public sealed override int GetHashCode()
             // even when their values match.
             if ((num = ((object)this is MathNetNumericsMatrix ? 1 : 0)) == ((object)realmatrix is MathNetNumericsMatrix ? 1 : 0))
             {
-                if (this is ILNumericsMatrix)
-                {
-                    ILNumericsMatrix iLNumericsMatrix3 = (ILNumericsMatrix)this;
-                    ILNumericsMatrix iLNumericsMatrix4 = (ILNumericsMatrix)realmatrix;
-                    return
-
-                        LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<ILArray<double>>(comp, iLNumericsMatrix3.Native,
-                         iLNumericsMatrix4.Native);
-                }
-
                 MathNetNumericsMatrix mathNetNumericsMatrix3 = (MathNetNumericsMatrix)this;
                 MathNetNumericsMatrix mathNetNumericsMatrix4 = (MathNetNumericsMatrix)realmatrix;
 
                 return
 
-                    LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Matrix<double>>(comp, mathNetNumericsMatrix3.Native,
-                     mathNetNumericsMatrix4.Native);
+                    LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Matrix<double>>(comp, mathNetNumericsMatrix3.item,
+                     mathNetNumericsMatrix4.item);
             }
 
             return false;
@@ -286,22 +191,13 @@ public sealed override int GetHashCode()
             {
 
 
-                if (this is ILNumericsMatrix)
-                {
-                    ILNumericsMatrix iLNumericsMatrix1 = (ILNumericsMatrix)this;
-                    ILNumericsMatrix iLNumericsMatrix2 = (ILNumericsMatrix)(object)obj;
-                    return
-
-                        LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<ILArray<double>>(iLNumericsMatrix1.Native,
-                         iLNumericsMatrix2.Native);
-                }
                 MathNetNumericsMatrix mathNetNumericsMatrix1 = (MathNetNumericsMatrix)this;
                 MathNetNumericsMatrix mathNetNumericsMatrix2 = (MathNetNumericsMatrix)(object)obj;
                 return
 
 
-                    LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Matrix<double>>(mathNetNumericsMatrix1.Native,
-                     mathNetNumericsMatrix2.Native);
+                    LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Matrix<double>>(mathNetNumericsMatrix1.item,
+                     mathNetNumericsMatrix2.item);
             }
 
             return false;
