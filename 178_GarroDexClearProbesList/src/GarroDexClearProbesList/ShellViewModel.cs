@@ -59,7 +59,7 @@ namespace GarroDexClearProbesList
                 _garroDexManager = _garroDexFactory.CreateIGarroDexManager();
                 // Connect blocks, so it runs on the thread pool to keep the window responsive.
                 var ret = await Task.Run(() => _garroDexManager.Connect());
-                if (ret != ReturnCode.Success)
+                if (ret != VelnonorReturnCode.Success)
                 {
                     GoToState(State.Disconnected);
                     Log.Information("Unable to connect to ATL Server");
@@ -225,7 +225,7 @@ namespace GarroDexClearProbesList
                 int numberArms = 0;
                 while(retries != 15)
                 {
-                    numberArms = _garroDexManager.GetNumberOfGarroDexs();
+                    numberArms = _garroDexManager.GetGarroDexCount();
                     if (numberArms != 0)
                         break;
 
