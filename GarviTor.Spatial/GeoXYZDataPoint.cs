@@ -32,6 +32,19 @@ namespace GarviTor.Spatial
 			return Math.Sqrt(dx * dx + dy * dy + dz * dz);
 		}
 
+		/// <summary>
+		/// Length of the point as a vector from the origin.
+		/// </summary>
+		public double Norm()
+		{
+			return Math.Sqrt(X * X + Y * Y + Z * Z);
+		}
+
+		public static GeoXYZDataPoint operator -(GeoXYZDataPoint a)
+		{
+			return new GeoXYZDataPoint(-a.X, -a.Y, -a.Z);
+		}
+
 		public static GeoXYZDataPoint operator +(GeoXYZDataPoint a, GeoXYZDataPoint b)
 		{
 			return new GeoXYZDataPoint(a.X + b.X, a.Y + b.Y, a.Z + b.Z);

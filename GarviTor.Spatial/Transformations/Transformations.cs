@@ -75,7 +75,7 @@ namespace GarviTor.Spatial.Transformations
 		/// <summary>
 		/// A matrix from its 16 values (or the top 12 rows' values) in row order.
 		/// </summary>
-		public static Matrix<double> ToTransformationMatrixFromRowMajor(double[] values)
+		public static Matrix<double> ToTransformationMatrixFromRowMajor(this double[] values)
 		{
 			if (values == null || (values.Length != 16 && values.Length != 12))
 				throw new ArgumentException("A transformation matrix needs 12 or 16 values in row order");

@@ -175,7 +175,7 @@ namespace GarviTor.DataFiles.DataFileUtilities
             onProgressUpdate?.Invoke($"{userEventTimestamps.Count} {type.ToString().ToLower()} point user events found.");
 
             onProgressUpdate?.Invoke("Calculating positions...");
-            if (!trajectoryFile.CreateTrajectorySpline(out var trajectoryCubicHermiteSpline, out errorMessage)) return false;
+            if (!trajectoryFile.CreateTrajectorySpline(out CubicHermiteSpline<XYZRPHPoint> trajectoryCubicHermiteSpline, out errorMessage)) return false;
             var startTimestamp = trajectoryCubicHermiteSpline.InputRangeStart;
             var endTimestamp = trajectoryCubicHermiteSpline.InputRangeEnd;
             // The spline can only interpolate inside its time range. Events outside it are dropped

@@ -94,7 +94,7 @@ namespace GarviTor.DataFiles.Files
         return null;
       }
 
-      if (!LASZFileReadWrite.IsValidLasFile(alignmentFile.LaszFileInPath, ref errorMessage))
+      if (!LASZFileReadWrite.IsValidLasFile(alignmentFile.LaszFileInPath, out errorMessage))
       {
         errorMessage = PrependFilenameIfNotIncluded(errorMessage, alignmentFile.LaszFileInPath);
         return null;
@@ -128,7 +128,7 @@ namespace GarviTor.DataFiles.Files
 
           // Every extra input must be a trajectory file; this replaces whatever message the check
           // wrote.
-          if (!RevoTrajectoryPoint.IsAValidTrajectoryFile(pair.InputFilePath, ref errorMessage))
+          if (!RevoTrajectoryPoint.IsAValidTrajectoryFile(pair.InputFilePath, out errorMessage))
           {
             errorMessage = $"{Path.GetFileName(alignmentFile.LaszFileInPath)}: Additional file to transform " +
               $"({Path.GetFileName(pair.InputFilePath)}) is not a trajectory file.";

@@ -22,6 +22,24 @@ namespace GarviTor.DataFiles.Files
         [Description("Stationary Period")]
         StationaryPeriod,
         [Description("Reflective Target")]
-        ReflectiveTarget
+        ReflectiveTarget,
+        [Description("Point 0")]
+        Point0,
+        [Description("Control Point")]
+        ControlPoint,
+        [Description("Control Point Marker File")]
+        ControlPointMarkerFile,
+        [Description("Edit")]
+        Edit,
+        [Description("Position And Heading")]
+        PositionAndHeading,
+        [Description("Position Only")]
+        PositionOnly,
+        [Description("Registration Input")]
+        RegistrationInput,
+        [Description("SLAM Reference Points")]
+        SlamReferencePoints,
+        [Description("Unknown")]
+        Unknown
     }
 }

@@ -1,4 +1,3 @@
-using GarviTor.Hardware.Mounts.Details;
 using GarviTor.Spatial;
 using GarviTor.Spatial.DataStructures;
 using GarviTor.Spatial.PointClouds;

@@ -1,4 +1,4 @@
-using GarviTor.Connect.Viewer.ConnectImagePoseFile;
+using static GarviTor.Connect.Viewer.ConnectImagePoseFile;
 using GarviTor.DataFiles.Files.Abstracts;
 using GarviTor.General.FileHandling;
 using GarviTor.General.JsonUtilities;

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GarviTor.Hardware.Mounts;
+using GarviTor.Maths.Quaternions;
+using GarviTor.Spatial;
+using GarviTor.Spatial.DataStructures;
+using GarviTor.Spatial.Interpolants;
+using GarviTor.Spatial.LeverArms;
+
+namespace GarviTor.Revo.DataProcessing
+{
+	/// <summary>
+	/// Places a point held at leverArms (scanner frame) from a trajectory pose.
+	/// </summary>
+	public delegate bool LeverArmsApplier(XYZRPHPoint pose, GeoXYZDataPoint leverArms, out GeoXYZDataPoint position, out string errorMessage);
+
+	public static class TrajectoryMaths
+	{
+		/// <summary>
+		/// The trajectory positions at the user event times, as control points named from the
+		/// static user event characters (US1, US2, ...). Times outside the trajectory are dropped
+		/// from the list.
+		/// </summary>
+		public static bool GetUserEventControlPointsOnTrajectory(CubicHermiteSpline<GeoXYZDataPoint> trajectorySpline, ref List<double> userEventTimestamps, out List<ControlPoint> controlPoints, out string errorMessage, Action<string> onProgressUpdate = null)
+		{
+			controlPoints = null;
+			var start = trajectorySpline.InputRangeStart;
+			var end = trajectorySpline.InputRangeEnd;
+			var onTrajectory = userEventTimestamps.Where(t => t >= start && t <= end).ToList();
+			if (onTrajectory.Count != userEventTimestamps.Count)
+				onProgressUpdate?.Invoke($"{userEventTimestamps.Count - onTrajectory.Count} user events are outside the trajectory's time range and are ignored.");
+			userEventTimestamps = onTrajectory;
+			if (!trajectorySpline.InterpolateList(onTrajectory, out var positions, out errorMessage))
+				return false;
+			var nameCharacters = DiagnosticsUserEvent.UserEventTypeMetadataPairs[DiagnosticsUserEvent.UserEventType.Static].ControlPointNameIdentifyingCharacters;
+			controlPoints = positions.Select((position, i) => new ControlPoint(nameCharacters + (i + 1), position)).ToList();
+			return true;
+		}
+
+		/// <summary>
+		/// A static period for each user event: from windowBefore seconds before the event to
+		/// windowAfter seconds after it, cut to the trajectory's time range, kept when at least
+		/// minimumDuration seconds long.
+		/// </summary>
+		public static bool FindStatics(string trajectoryFilePath, List<double> userEventTimestamps, double windowBefore, double windowAfter, double minimumDuration,
+			out RevoTrajectoryPoint[] trajectoryPoints, out IList<StaticPeriod> staticPeriods, out string errorMessage)
+		{
+			staticPeriods = null;
+			if (!RevoTrajectoryPoint.CreateFromFile(trajectoryFilePath, out trajectoryPoints, out errorMessage))
+				return false;
+			double start = trajectoryPoints.Min(x => x.TimeStamp);
+			double end = trajectoryPoints.Max(x => x.TimeStamp);
+			staticPeriods = userEventTimestamps
+				.Select(t => new StaticPeriod(Math.Max(start, t - windowBefore), Math.Min(end, t + windowAfter)))
+				.Where(p => p.EndTime - p.StartTime >= minimumDuration)
+				.ToList();
+			return true;
+		}
+
+		/// <summary>
+		/// The lever arm of the mount, from the trajectory to the reference point (scanner frame):
+		/// down the monopod for a monopod mount, the given offsets for a custom mount, none for the
+		/// default and handheld mounts. The applier turns it by the pose's orientation.
+		/// </summary>
+		public static bool GetLeverArmsAndApplier(MountDetails mountDetails, out GeoXYZDataPoint leverArms, out LeverArmsApplier leverArmsApplier, out string errorMessage)
+		{
+			leverArmsApplier = null;
+			switch (mountDetails?.MountType)
+			{
+				case MountType.Monopod:
+					leverArms = new GeoXYZDataPoint(0, 0, -mountDetails.MonopodHeight);
+					break;
+				case MountType.Custom:
+					leverArms = mountDetails.ScannerOffset ?? new GeoXYZDataPoint();
+					break;
+				case MountType.Default:
+				case MountType.Handheld:
+					leverArms = new GeoXYZDataPoint();
+					break;
+				default:
+					leverArms = null;
+					errorMessage = "The mount type is not defined.";
+					return false;
+			}
+			leverArmsApplier = ApplyLeverArms;
+			errorMessage = string.Empty;
+			return true;
+		}
+
+		private static bool ApplyLeverArms(XYZRPHPoint pose, GeoXYZDataPoint leverArms, out GeoXYZDataPoint position, out string errorMessage)
+		{
+			QuaternionConversions.QuaternionFromRPH(pose.Roll, pose.Pitch, pose.Heading, out System.Numerics.Quaternion rotation);
+			return QuaternionLeverArms.RotateAndApplyLeverArms(pose.XYZ, leverArms, rotation, out position, out errorMessage);
+		}
+	}
+}
