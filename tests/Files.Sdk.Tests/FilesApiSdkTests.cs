@@ -1,0 +1,43 @@
+using Files.Api.Contracts.V1.FileContexts.Commands.CreateFileContext;
+using Files.Api.Sdk;
+using Files.Api.Sdk.DependencyInjection;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Files.Sdk.Tests;
+
+public class FilesApiSdkTests : IClassFixture<FilesApiServerFixture>
+{
+    private readonly FilesApiServerFixture _fixture;
+
+    public FilesApiSdkTests(FilesApiServerFixture fixture) => _fixture = fixture;
+
+    private IFilesSdkClient Client(string clientSecret = FilesApiServerFixture.ClientSecret)
+    {
+        var configuration = new ConfigurationBuilder().AddInMemoryCollection(_fixture.Settings(clientSecret)).Build();
+        var provider = new ServiceCollection().AddFilesApiSdk(configuration).BuildServiceProvider();
+        return provider.GetRequiredService<IFilesSdkClient>();
+    }
+
+    [Fact]
+    public async Task Refit_client_with_a_client_credentials_token_returns_the_dto()
+    {
+        var client = Client();
+        var id = Guid.NewGuid();
+
+        var created = await client.FilesContext.CreateAsync(new CreateFileContextCommandApi { Id = id, Name = "fonts" });
+        var read = await client.FilesContext.GetByIdAsync(id);
+
+        Assert.True(created.IsSuccessStatusCode);
+        Assert.Equal(id, read.Content!.Id);
+        Assert.Equal("fonts", read.Content.Name);
+    }
+
+    [Fact]
+    public async Task Refused_client_credentials_leave_the_call_unauthorized()
+    {
+        var response = await Client("wrong secret").FilesContext.GetByIdAsync(Guid.NewGuid());
+
+        Assert.Equal(System.Net.HttpStatusCode.Unauthorized, response.StatusCode);
+    }
+}
