@@ -1,0 +1,135 @@
+using System.Globalization;
+using GarviTor.DataFiles.DataFileUtilities;
+using GarviTor.DataFiles.Files;
+using GarviTor.Spatial;
+using GarviTor.Spatial.DataStructures;
+using GarviTor.Spatial.LASZ;
+using laszip.net;
+using MathNet.Numerics.LinearAlgebra;
+using Xunit;
+
+namespace GarviTor.Spatial.Tests
+{
+	public sealed class DataFileTests : IDisposable
+	{
+		private readonly string m_Folder = Directory.CreateTempSubdirectory("garvitor-files-").FullName;
+
+		public void Dispose() => Directory.Delete(m_Folder, true);
+
+		private static readonly Matrix<double> s_Shift = Matrix<double>.Build.DenseOfArray(new double[,]
+		{
+			{ 1, 0, 0, 10 },
+			{ 0, 1, 0, 20 },
+			{ 0, 0, 1, -5 },
+			{ 0, 0, 0, 1 },
+		});
+
+		[Fact]
+		public void LaszFileReadsWritesAndTransformsTestWrittenCloud()
+		{
+			var path = Path.Combine(m_Folder, "cloud.las");
+			var points = new List<PointCloudPoint>
+			{
+				new PointCloudPoint(5.5, 6.25, 7.0, 40, 2, 3, 10.5, new ushort[] { 1, 2, 3 }),
+				new PointCloudPoint(-1.0, 2.0, 3.5, 50, 5, 3, 11.5, new ushort[] { 4, 5, 6 }),
+			};
+			var header = new laszip_header { version_minor = 2, point_data_format = 3, x_scale_factor = 0.001, y_scale_factor = 0.001, z_scale_factor = 0.001 };
+			Assert.True(LASZFileReadWrite.WriteLASZFile(path, points, header, out var error), error);
+
+			var file = new LaszFile(path);
+			Assert.True(file.Read(out error), error);
+			Assert.Equal(2, file.FileContents.PointCloudFilePoints.Count);
+			Assert.Equal(-1.0, file.FileContents.PointCloudFilePoints[1].X, 6);
+			Assert.Equal(new ushort[] { 4, 5, 6 }, file.FileContents.PointCloudFilePoints[1].RGB);
+			Assert.Equal((byte)5, file.FileContents.PointCloudFilePoints[1].Classification);
+
+			var shiftedPath = Path.Combine(m_Folder, "shifted.las");
+			Assert.True(file.ReadTransformWrite(shiftedPath, s_Shift, out error), error);
+			var shifted = new LaszFile(shiftedPath);
+			Assert.True(shifted.Read(out error), error);
+			Assert.Equal(15.5, shifted.FileContents.PointCloudFilePoints[0].X, 6);
+			Assert.Equal(26.25, shifted.FileContents.PointCloudFilePoints[0].Y, 6);
+			Assert.Equal(2.0, shifted.FileContents.PointCloudFilePoints[0].Z, 6);
+			Assert.Equal(10.5, shifted.FileContents.PointCloudFilePoints[0].GpsTime);
+
+			// The same contents written under a .laz name are refused with laszip's reason.
+			var lazFile = new LaszFile(Path.Combine(m_Folder, "cloud.laz")) { FileContents = file.FileContents };
+			Assert.False(lazFile.Write(out error));
+			Assert.Contains("LAZ", error);
+		}
+
+		private string WriteTrajectory(string name)
+		{
+			// 100 to 110 s moving 1 m/s along x, turning 10 degrees of heading per second.
+			var lines = new List<string> { "% time x y z q0 q1 q2 q3" };
+			for (int i = 0; i <= 10; i++)
+			{
+				double half = i * 10 * Math.PI / 360;
+				lines.Add(string.Join(" ", new double[] { 100 + i, i, 2, 1, Math.Cos(half), 0, 0, Math.Sin(half) }.Select(v => v.ToString("R", CultureInfo.InvariantCulture))));
+			}
+			var path = Path.Combine(m_Folder, name);
+			File.WriteAllLines(path, lines);
+			return path;
+		}
+
+		[Fact]
+		public void StaticUserEventsArePlacedOnTheTestWrittenTrajectory()
+		{
+			var trajectoryPath = WriteTrajectory("trajectory.txt");
+			var diagnosticsPath = Path.Combine(m_Folder, "diagnostics.txt");
+			File.WriteAllLines(diagnosticsPath, new[]
+			{
+				"{diag: ['99.0', '1', 'scanner'], status: [{kv: ['Start static scan', '104.5']}]}",
+				"{diag: ['99.5', '2', 'scanner'], status: [{kv: ['Battery', '80']}]}",
+				"{diag: ['100.0', '3', 'scanner'], status: [{kv: ['Start static scan', '120.0']}]}",
+			});
+
+			Assert.True(UserEventUtilities.GetUserEventsOnTrajectory(DiagnosticsUserEvent.UserEventType.Static, diagnosticsPath, trajectoryPath, out var events, out var error), error);
+
+			// The event after the trajectory's end is dropped.
+			var userEvent = Assert.Single(events);
+			Assert.Equal(104.5, userEvent.Time);
+			Assert.Equal(4.5, userEvent.Position.X, 6);
+			Assert.Equal(2.0, userEvent.Position.Y, 6);
+			Assert.Equal(45.0, userEvent.Heading.Value, 3);
+		}
+
+		[Fact]
+		public void TrajectoryFileIsTransformedKeepingTimesAndTurningOrientation()
+		{
+			var trajectoryPath = WriteTrajectory("trajectory.txt");
+			Assert.True(TrajectoryFileHandlerFactory.ConstructHandler(trajectoryPath, out var trajectoryFile, out var error), error);
+			Assert.IsType<RevoTrajFile>(trajectoryFile);
+
+			// A quarter turn about Z and a shift.
+			var turn = Matrix<double>.Build.DenseOfArray(new double[,]
+			{
+				{ 0, -1, 0, 10 },
+				{ 1, 0, 0, 0 },
+				{ 0, 0, 1, 0 },
+				{ 0, 0, 0, 1 },
+			});
+			var outPath = Path.Combine(m_Folder, "turned.txt");
+			Assert.True(trajectoryFile.ReadTransformWrite(outPath, turn, out error), error);
+
+			var turned = new RevoTrajFile(outPath);
+			Assert.True(turned.Read(out error), error);
+			var point = turned.FileContents.TrajectoryPoints[3];
+			Assert.Equal(103, point.TimeStamp);
+			Assert.Equal(10 - 2, point.X, 6);
+			Assert.Equal(3, point.Y, 6);
+			Assert.Equal(1, point.Z, 6);
+			Assert.Equal(120, point.Heading0to360(), 3);
+		}
+
+		[Fact]
+		public void TransformFileRoundTrips()
+		{
+			var path = Path.Combine(m_Folder, "shift.json");
+			Assert.True(new TransformFile(path, "site", s_Shift).Write(out var error), error);
+			var file = new TransformFile(path);
+			Assert.True(file.Read(out error), error);
+			Assert.Equal(s_Shift, file.FileContents.TransformationMatrix);
+		}
+	}
+}
