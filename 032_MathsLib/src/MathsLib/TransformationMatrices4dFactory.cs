@@ -14,5 +14,13 @@ namespace MathsLib
             var rx = TransformationMatrices4d.createRoatationAboutX(roll);
             return new RealMatrix(RealMatrixOps.multiplyMatrix(rz1xry.matrix, rx.matrix));
         }
+
+        /// <summary>
+        /// The 4x4 matrix that moves column vectors (x, y, z, 1) by translation.
+        /// </summary>
+        public static RealMatrix CreateTranslationMatix(Vector3d translation)
+        {
+            return TransformationMatrices4d.createTranslation(translation);
+        }
     }
 }

@@ -31,7 +31,7 @@ namespace UtilitiesLib.DatabaseManager
         /// Databases created through SetupDefaultDatabase go under the common application data
         /// folder, shared by all users on the machine.
         /// </summary>
-        private static readonly string s_DefaultRootFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), s_CompanyFolderName);
+        private static readonly string s_DefaultRootFilePath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), s_CompanyFolderName);
 
         // Singleton
         private static DatabaseManager m_DatabaseManager;

@@ -11,7 +11,7 @@ namespace UtilitiesLib.DatabaseManager
     /// Wraps one NHibernate session and at most one open transaction at a time. Dispose flushes and
     /// closes the session, so an instance is not usable after Dispose.
     /// </summary>
-    public class DatabaseSession : IDisposable
+    public partial class DatabaseSession : IDisposable
     {
         protected ISession m_Session;
         protected ITransaction m_Transaction;

@@ -51,7 +51,7 @@ namespace UtilitiesLib.Encryption
         {
             switch (encryptionMethod)
             {
-                case EncryptionMethod.AES:
+                case EncryptionMethod.AESEncryption:
                     return AESEncryption(plainText, key);
                 default:
                     throw new CryptographicException("Invalid Encryption Method");
@@ -73,7 +73,7 @@ namespace UtilitiesLib.Encryption
         {
             switch (encryptionMethod)
             {
-                case EncryptionMethod.AES:
+                case EncryptionMethod.AESEncryption:
                     return AESDecryption(cipherText, key);
                 default:
                     throw new CryptographicException("Unknown Encryption Method");

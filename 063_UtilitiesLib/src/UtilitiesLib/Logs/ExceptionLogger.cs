@@ -11,6 +11,14 @@ namespace UtilitiesLib.Logs
         private const char s_IllegalDateTimeChar = ':';
         private const char s_ReplacementDateTimeChar = '_';
 
+        /// <summary>
+        /// Logs an exception that the caller has caught and dealt with.
+        /// </summary>
+        public static string ReportAndLogException(Exception ex)
+        {
+            return ReportAndLogException(ex, true);
+        }
+
         public static string ReportAndLogException(Exception ex, bool handled)
         {
             // UtcNow with the round-trip format gives file names that sort by time and do not
