@@ -6,7 +6,7 @@ namespace GarroDex.Presentation.Server.Interfaces
     /// <summary>
     /// Contract for a dialog that can report its closed state and be shown or hidden.
     /// </summary>
-    public interface IDialog : IDisposable, INotifyPropertyChanged
+    public interface IDialog : IDisposable, INotifyPropertyChanged, IWindowAware
     {
         string Title { get; }
 
