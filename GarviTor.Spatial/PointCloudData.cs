@@ -50,7 +50,8 @@ namespace GarviTor.Spatial
 		}
 
 		/// <summary>
-		/// Sets every present array to newCloudSize points, keeping the leading points.
+		/// Sets every present array to newCloudSize points, keeping the leading points; added
+		/// points get zero values and their own (black) colour array.
 		/// </summary>
 		public void ResizeArrays(int newCloudSize)
 		{
@@ -73,7 +74,10 @@ namespace GarviTor.Spatial
 			ZValues = Resize(ZValues, newCloudSize);
 			GpsTime = Resize(GpsTime, newCloudSize);
 			Intensity = Resize(Intensity, newCloudSize);
+			int oldRgbSize = RGB?.Length ?? 0;
 			RGB = Resize(RGB, newCloudSize);
+			for (int i = oldRgbSize; i < (RGB?.Length ?? 0); i++)
+				RGB[i] = new ushort[3];
 			Classifications = Resize(Classifications, newCloudSize);
 			NormalX = Resize(NormalX, newCloudSize);
 			NormalY = Resize(NormalY, newCloudSize);
