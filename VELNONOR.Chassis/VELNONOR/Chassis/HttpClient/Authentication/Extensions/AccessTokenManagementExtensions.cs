@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Duende.AccessTokenManagement;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace VELNONOR.Chassis.HttpClient.Authentication.Extensions
@@ -8,24 +7,15 @@ namespace VELNONOR.Chassis.HttpClient.Authentication.Extensions
     public static class AccessTokenManagementExtensions
     {
         /// <summary>
-        /// Registers each request as a named client-credentials client of the authority's token
-        /// endpoint (authority + /connect/token); tokens are fetched on first use and cached until
-        /// they expire.
+        /// Registers each request as a named client-credentials token of the authority's token
+        /// endpoint (authority + /connect/token); a token is fetched on first use and kept until it
+        /// is about to expire.
         /// </summary>
         public static IServiceCollection AddAccessTokenManagement(this IServiceCollection services, string authority, IEnumerable<CredentialsTokenRequest> requests)
         {
-            var tokenEndpoint = new Uri(authority.TrimEnd('/') + "/connect/token");
-            var builder = services.AddClientCredentialsTokenManagement();
-            foreach (var request in requests)
-            {
-                builder.AddClient(request.Name, client =>
-                {
-                    client.TokenEndpoint = tokenEndpoint;
-                    client.ClientId = ClientId.Parse(request.ClientId);
-                    client.ClientSecret = ClientSecret.Parse(request.ClientSecret);
-                    client.Scope = Scope.ParseOrDefault(request.Scopes);
-                });
-            }
+            var tokenEndpoint = authority.TrimEnd('/') + "/connect/token";
+            services.AddHttpClient(AccessTokens.HttpClientName);
+            services.AddSingleton(sp => new AccessTokens(sp.GetRequiredService<System.Net.Http.IHttpClientFactory>(), tokenEndpoint, requests));
             return services;
         }
     }

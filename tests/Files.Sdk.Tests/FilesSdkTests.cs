@@ -1,0 +1,100 @@
+using System.Security.Cryptography;
+using System.Text.Json;
+using System.Web;
+using Files.Api.Contracts.V1.FileContexts.Commands.CreateFileContext;
+using Files.Api.Contracts.V1.Files.Queries.GetFileByContextAndHash;
+using Files.Api.Sdk;
+using Files.Sdk.Domain;
+using Files.Sdk.Flow.Commands;
+using Files.Sdk.Installation;
+using Files.Sdk.Public;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.FileProviders;
+using Microsoft.Extensions.Hosting;
+using StructureMap;
+
+namespace Files.Sdk.Tests;
+
+public class FilesSdkTests : IClassFixture<FilesApiServerFixture>
+{
+    private readonly FilesApiServerFixture _fixture;
+
+    public FilesSdkTests(FilesApiServerFixture fixture) => _fixture = fixture;
+
+    /// <summary>
+    /// The SDK as a host installs it: its settings come from appsettings.json in the host's
+    /// content root.
+    /// </summary>
+    private IServiceProvider InstallSdk()
+    {
+        var contentRoot = Path.Combine(_fixture.Folder, "host_" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(contentRoot);
+        var settings = _fixture.Settings().ToDictionary(s => s.Key.Split(':')[1], s => s.Value);
+        File.WriteAllText(Path.Combine(contentRoot, "appsettings.json"), JsonSerializer.Serialize(new { FilesSdkCredentials = settings }));
+
+        var services = new ServiceCollection();
+        services.AddSingleton<IHostEnvironment>(new TestHostEnvironment { ContentRootPath = contentRoot, EnvironmentName = "Test" });
+        services.InstallFilesSdk();
+        return services.BuildServiceProvider();
+    }
+
+    private static async Task<Guid> NewContext(IServiceProvider provider)
+    {
+        var context = Guid.NewGuid();
+        var client = provider.GetRequiredService<IContainer>().GetInstance<IFilesSdkClient>();
+        var response = await client.FilesContext.CreateAsync(new CreateFileContextCommandApi { Id = context, Name = "tests" });
+        Assert.True(response.IsSuccessStatusCode);
+        return context;
+    }
+
+    private static string Sha(byte[] bytes) => Convert.ToBase64String(SHA1.HashData(bytes));
+
+    [Fact]
+    public async Task Uploaded_file_is_listed_and_downloads_back_by_hash()
+    {
+        var provider = InstallSdk();
+        var context = await NewContext(provider);
+        var bytes = RandomNumberGenerator.GetBytes(5000);
+        var hash = Sha(bytes);
+        var localFile = Path.Combine(_fixture.Folder, Guid.NewGuid().ToString("N") + ".bin");
+        File.WriteAllBytes(localFile, bytes);
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60));
+
+        await provider.GetRequiredService<IFilesSdkUploader>().UploadAsync(
+            new UploadCommand(new[] { new UploadFile(localFile, "fonts", ".bin", "1") }, context), timeout.Token);
+
+        var client = provider.GetRequiredService<IContainer>().GetInstance<IFilesSdkClient>();
+        var listed = await client.FilesContext.GetFilesByContextAndHashesAsync(context, new GetFilesByContextAndHashesQueryApi { Hashes = { hash } });
+        var file = Assert.Single(listed.Content!);
+        Assert.Equal(bytes.Length, file.SizeInBytes);
+        Assert.Equal("fonts", file.RelativePath);
+
+        var store = Path.Combine(_fixture.Folder, "store_" + Guid.NewGuid().ToString("N"));
+        await provider.GetRequiredService<IFilesSdkDownloader>().DownloadAsync(
+            new DownloadByHashCommand(new[] { hash }, context, store, null), timeout.Token);
+
+        Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(store, HttpUtility.UrlEncode(hash))));
+    }
+
+    [Fact]
+    public async Task Downloading_a_hash_the_api_does_not_know_fails()
+    {
+        var provider = InstallSdk();
+        var context = await NewContext(provider);
+        var store = Path.Combine(_fixture.Folder, "store_" + Guid.NewGuid().ToString("N"));
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60));
+
+        var error = await Assert.ThrowsAnyAsync<Exception>(() => provider.GetRequiredService<IFilesSdkDownloader>().DownloadAsync(
+            new DownloadByHashCommand(new[] { Sha(new byte[] { 1, 2, 3 }) }, context, store, null), timeout.Token));
+
+        Assert.Equal("DownloadFailedException", error.GetType().Name);
+    }
+
+    private class TestHostEnvironment : IHostEnvironment
+    {
+        public string EnvironmentName { get; set; }
+        public string ApplicationName { get; set; } = "Files.Sdk.Tests";
+        public string ContentRootPath { get; set; }
+        public IFileProvider ContentRootFileProvider { get; set; }
+    }
+}
