@@ -7,5 +7,6 @@ public enum AccessType
     /// </summary>
     Unknown = 0,
     Internal = 1,
-    Development = 2
+    Development = 2,
+    Public = 3
 }

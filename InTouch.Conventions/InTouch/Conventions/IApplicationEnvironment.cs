@@ -1,0 +1,10 @@
+namespace InTouch.Conventions;
+
+public interface IApplicationEnvironment
+{
+    InTouchProfile Profile { get; }
+
+    bool InDevelopment { get; }
+
+    Environments TargetEnvironment { get; }
+}
