@@ -304,6 +304,104 @@ namespace GarviTor.Spatial.LASZ
 			}
 		}
 
+		/// <summary>
+		/// Writes the input points at the given positions, in the given order, with the values the
+		/// cloud holds for them (coordinates, GPS time, intensity, colour and classification, where
+		/// the cloud has that array for every point); their other fields stay as read. With
+		/// updateOffsets the output offsets are centred on the extents of the points written.
+		/// </summary>
+		public static bool ReadWriteModifiedPointsToLASZFile(string inputFilePath, string outputFilePath, PointCloudData pointCloudData, ThreeDRange extents,
+			int[] indicesToWrite, ref string errorMessage, bool updateOffsets = true, Action<string> progressUpdate = null)
+		{
+			return ReadWriteReclassifyPointsToLASZFile(inputFilePath, outputFilePath, pointCloudData, extents, indicesToWrite, Array.Empty<int>(), ref errorMessage, updateOffsets, progressUpdate);
+		}
+
+		/// <summary>
+		/// As ReadWriteModifiedPointsToLASZFile, followed by the points at newPointIndices, which
+		/// only the cloud holds (points added after the file was read, at indices past its points).
+		/// </summary>
+		public static bool ReadWriteReclassifyPointsToLASZFile(string inputFilePath, string outputFilePath, PointCloudData pointCloudData, ThreeDRange extents,
+			int[] indicesToWrite, int[] newPointIndices, ref string errorMessage, bool updateOffsets = true, Action<string> progressUpdate = null)
+		{
+			var wanted = new HashSet<int>(indicesToWrite);
+			var originals = new Dictionary<int, laszip_point>(indicesToWrite.Length);
+			if (!ReadPoints(inputFilePath, 1, "input", progressUpdate, null, (i, point, h) =>
+			{
+				if (wanted.Contains(i))
+					originals[i] = CopyPoint(point);
+			}, out var header, out var error))
+			{
+				errorMessage = error;
+				return false;
+			}
+			var missing = indicesToWrite.FirstOrDefault(i => !originals.ContainsKey(i), -1);
+			if (missing >= 0)
+			{
+				errorMessage = $"Point index {missing} is not in {inputFilePath}";
+				return false;
+			}
+
+			var outputHeader = header.Clone();
+			if (updateOffsets && extents != null)
+			{
+				outputHeader.x_offset = Math.Round((extents.XMin + extents.XMax) / 2);
+				outputHeader.y_offset = Math.Round((extents.YMin + extents.YMax) / 2);
+				outputHeader.z_offset = Math.Round((extents.ZMin + extents.ZMax) / 2);
+			}
+			if (!OpenWriter(outputFilePath, outputHeader, out var writer, out error))
+			{
+				errorMessage = error;
+				return false;
+			}
+			try
+			{
+				progressUpdate?.Invoke($"Writing {indicesToWrite.Length + newPointIndices.Length:n0} points to {Path.GetFileName(outputFilePath)}...");
+				var written = indicesToWrite.Select(i => (Index: i, Point: originals[i]))
+					.Concat(newPointIndices.Select(i => (Index: i, Point: new laszip_point())));
+				var coordinates = new double[3];
+				foreach (var (index, point) in written)
+				{
+					writer.point = point;
+					if (Has(pointCloudData.XValues, index) && Has(pointCloudData.YValues, index) && Has(pointCloudData.ZValues, index))
+					{
+						coordinates[0] = pointCloudData.XValues[index];
+						coordinates[1] = pointCloudData.YValues[index];
+						coordinates[2] = pointCloudData.ZValues[index];
+						writer.laszip_set_coordinates(coordinates);
+					}
+					else if (updateOffsets)
+					{
+						// Same position, expressed with the new offsets.
+						coordinates[0] = point.XFromPoint(header);
+						coordinates[1] = point.YFromPoint(header);
+						coordinates[2] = point.ZFromPoint(header);
+						writer.laszip_set_coordinates(coordinates);
+					}
+					if (Has(pointCloudData.GpsTime, index))
+						point.gps_time = pointCloudData.GpsTime[index];
+					if (Has(pointCloudData.Intensity, index))
+						point.intensity = pointCloudData.Intensity[index];
+					if (Has(pointCloudData.RGB, index) && pointCloudData.RGB[index] != null)
+						Array.Copy(pointCloudData.RGB[index], point.rgb, Math.Min(3, pointCloudData.RGB[index].Length));
+					if (Has(pointCloudData.Classifications, index))
+						point.classification = pointCloudData.Classifications[index];
+					if (writer.laszip_write_point() != 0)
+					{
+						errorMessage = $"Failed to write point {index} to {outputFilePath}: {writer.laszip_get_error()}";
+						return false;
+					}
+				}
+				bool closed = CloseWriter(writer, out error);
+				writer = null;
+				errorMessage = error;
+				return closed;
+			}
+			finally
+			{
+				writer?.laszip_clean();
+			}
+		}
+
 		#endregion
 
 		#region Writing
@@ -525,6 +623,25 @@ namespace GarviTor.Spatial.LASZ
 			{
 				writer?.laszip_clean();
 			}
+		}
+
+		private static bool Has<TValue>(TValue[] values, int index) => values != null && index < values.Length;
+
+		private static laszip_point CopyPoint(laszip_point p)
+		{
+			return new laszip_point
+			{
+				X = p.X, Y = p.Y, Z = p.Z, intensity = p.intensity,
+				return_number = p.return_number, number_of_returns = p.number_of_returns,
+				scan_direction_flag = p.scan_direction_flag, edge_of_flight_line = p.edge_of_flight_line,
+				classification = p.classification, synthetic_flag = p.synthetic_flag, keypoint_flag = p.keypoint_flag, withheld_flag = p.withheld_flag,
+				scan_angle_rank = p.scan_angle_rank, user_data = p.user_data, point_source_ID = p.point_source_ID,
+				extended_scan_angle = p.extended_scan_angle, extended_scanner_channel = p.extended_scanner_channel,
+				extended_classification_flags = p.extended_classification_flags,
+				extended_return_number = p.extended_return_number, extended_number_of_returns = p.extended_number_of_returns,
+				gps_time = p.gps_time, rgb = (ushort[])p.rgb.Clone(), wave_packet = (byte[])p.wave_packet.Clone(),
+				num_extra_bytes = p.num_extra_bytes, extra_bytes = (byte[])p.extra_bytes?.Clone()
+			};
 		}
 
 		/// <summary>

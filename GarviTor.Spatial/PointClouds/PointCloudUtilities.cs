@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using GarviTor.Spatial.DataStructures;
 using MathNet.Numerics.LinearAlgebra;
+using MathNet.Spatial.Units;
 
 namespace GarviTor.Spatial.PointClouds
 {
@@ -45,6 +48,68 @@ namespace GarviTor.Spatial.PointClouds
 				xValues[indices[i]] += dx;
 				yValues[indices[i]] += dy;
 				zValues[indices[i]] += dz;
+			}
+		}
+
+		/// <summary>
+		/// Puts the first count points into the pose's frame: the pose's position becomes the
+		/// origin and its orientation the axes.
+		/// </summary>
+		public static void InPlaceSetAsOrigin(PoseData pose, double[] xValues, double[] yValues, double[] zValues, int count)
+		{
+			var toPose = Transformations.Transformations.CreateInvertedTransformationMatrix(pose);
+			for (int i = 0; i < count; i++)
+				PointUtilities.TransformBy(toPose, ref xValues[i], ref yValues[i], ref zValues[i]);
+		}
+
+		/// <summary>
+		/// As above for the first count points listed in indices.
+		/// </summary>
+		public static void InPlaceSetAsOrigin(PoseData pose, double[] xValues, double[] yValues, double[] zValues, int[] indices, int count)
+		{
+			var toPose = Transformations.Transformations.CreateInvertedTransformationMatrix(pose);
+			for (int i = 0; i < count; i++)
+				PointUtilities.TransformBy(toPose, ref xValues[indices[i]], ref yValues[indices[i]], ref zValues[indices[i]]);
+		}
+
+		/// <summary>
+		/// New arrays holding the points at the given indices, in that order.
+		/// </summary>
+		public static void OrderedCloudToSubCloud(double[] xValues, double[] yValues, double[] zValues, IList<int> indices, out double[] subX, out double[] subY, out double[] subZ)
+		{
+			subX = new double[indices.Count];
+			subY = new double[indices.Count];
+			subZ = new double[indices.Count];
+			for (int i = 0; i < indices.Count; i++)
+			{
+				subX[i] = xValues[indices[i]];
+				subY[i] = yValues[indices[i]];
+				subZ[i] = zValues[indices[i]];
+			}
+		}
+
+		/// <summary>
+		/// Azimuth (anticlockwise from +X), altitude (up from the XY plane) and range of the first
+		/// count points listed in indices, after adding translationFromOrigin when given.
+		/// </summary>
+		public static void ComputeSphericalCoordinatesFromCartesianCoordinates(double[] xValues, double[] yValues, double[] zValues, int[] indices, int count,
+			out Angle[] azimuthValues, out Angle[] altitudeValues, out double[] radiiValues, Vector<double> translationFromOrigin = null)
+		{
+			azimuthValues = new Angle[count];
+			altitudeValues = new Angle[count];
+			radiiValues = new double[count];
+			for (int i = 0; i < count; i++)
+			{
+				double x = xValues[indices[i]], y = yValues[indices[i]], z = zValues[indices[i]];
+				if (translationFromOrigin != null)
+				{
+					x += translationFromOrigin[0];
+					y += translationFromOrigin[1];
+					z += translationFromOrigin[2];
+				}
+				double range = Math.Sqrt(x * x + y * y + z * z);
+				Transformations.SphericalCoordinates.CartesianToSphericalCoordinate(x, y, z, range, out azimuthValues[i], out altitudeValues[i], Rasters.AzimuthType.STANDARD);
+				radiiValues[i] = range;
 			}
 		}
 	}

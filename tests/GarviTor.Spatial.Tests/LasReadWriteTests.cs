@@ -99,6 +99,36 @@ namespace GarviTor.Spatial.Tests
 		}
 
 		[Fact]
+		public void CleanedCloudIsWrittenInItsOrderWithAddedPoints()
+		{
+			var path = WriteSmallLas("small.las", 2, 3);
+			var reader = new AllDataPointReader();
+			Assert.True(LASZFileReadWrite.ReadLASZFile(path, reader, out _, out var error), error);
+			var cloud = reader.Points;
+
+			// Reclassify the last point, then add an interpolated point after the file's points.
+			cloud.Classifications[2] = 7;
+			cloud.ResizeArrays(4);
+			cloud.XValues[3] = 1003.0;
+			cloud.YValues[3] = 2003.0;
+			cloud.ZValues[3] = 13.0;
+			cloud.GpsTime[3] = 4.5;
+			cloud.Classifications[3] = 1;
+			var extents = ThreeDRange.Create(cloud.XValues, cloud.YValues, cloud.ZValues);
+
+			var outPath = Path.Combine(m_Folder, "cleaned.las");
+			error = string.Empty;
+			Assert.True(LASZFileReadWrite.ReadWriteReclassifyPointsToLASZFile(path, outPath, cloud, extents, new[] { 2, 0 }, new[] { 3 }, ref error), error);
+
+			Assert.True(LASZFileReadWrite.ReadLASZFile(outPath, out List<PointCloudPoint> points, out _, out error), error);
+			Assert.Equal(new[] { 1002.5, 1000.125, 1003.0 }, points.Select(p => Math.Round(p.X, 6)));
+			Assert.Equal(new byte[] { 7, 2, 1 }, points.Select(p => p.Classification));
+			Assert.Equal(new[] { 3.5, 1.5, 4.5 }, points.Select(p => p.GpsTime));
+			Assert.Equal(new ushort[] { 0, 0, 65535 }, points[0].RGB);
+			Assert.Equal(new ushort[] { 0, 0, 0 }, points[2].RGB);
+		}
+
+		[Fact]
 		public void IndexBeyondTheFileIsReported()
 		{
 			var path = WriteSmallLas("small.las", 2, 1);
