@@ -49,5 +49,28 @@ namespace GarviTor.Revo.DataProcessing
 			poses = points.Select(x => new XYZRPHPoint(x.X, x.Y, x.Z, x.Roll, x.Pitch, x.Heading)).ToList();
 			return true;
 		}
+
+		/// <summary>
+		/// The change of heading from each sample to the next (one fewer than the headings),
+		/// in degrees, taken the short way round.
+		/// </summary>
+		public static bool CreateDeltaHeading(double[] headings, out double[] deltaHeadings, ref string errorMessage)
+		{
+			deltaHeadings = null;
+			if (headings == null || headings.Length < 2)
+			{
+				errorMessage = "At least two headings are needed for heading changes.";
+				return false;
+			}
+			deltaHeadings = new double[headings.Length - 1];
+			for (int i = 0; i < deltaHeadings.Length; i++)
+			{
+				double delta = (headings[i + 1] - headings[i]) % 360;
+				if (delta > 180) delta -= 360;
+				if (delta <= -180) delta += 360;
+				deltaHeadings[i] = delta;
+			}
+			return true;
+		}
 	}
 }

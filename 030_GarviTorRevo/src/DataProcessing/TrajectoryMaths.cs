@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GarviTor.Hardware.Mounts;
+using GarviTor.Maths.DataProcessing;
 using GarviTor.Maths.Quaternions;
 using GarviTor.Spatial;
 using GarviTor.Spatial.DataStructures;
@@ -84,6 +85,39 @@ namespace GarviTor.Revo.DataProcessing
 					return false;
 			}
 			leverArmsApplier = ApplyLeverArms;
+			errorMessage = string.Empty;
+			return true;
+		}
+
+		/// <summary>
+		/// For each time (ascending, moved by timeOffset onto the trajectory's clock), the trajectory
+		/// sample closest in time, keyed by the time's index. Times outside the trajectory's time
+		/// span get no match.
+		/// </summary>
+		public static bool GetMatchedRevoData(double[] times, double timeOffset, RevoTrajectoryRPHPoint[] trajectoryPoints, out Dictionary<int, RevoTrajectoryRPHPoint> matchedPoints, out string errorMessage)
+		{
+			matchedPoints = null;
+			if (trajectoryPoints == null || trajectoryPoints.Length == 0)
+			{
+				errorMessage = "No trajectory points to match times to.";
+				return false;
+			}
+			var trajectoryTimes = trajectoryPoints.Select(x => x.TimeStamp).ToArray();
+			double start = trajectoryTimes[0], end = trajectoryTimes[trajectoryTimes.Length - 1];
+			matchedPoints = new Dictionary<int, RevoTrajectoryRPHPoint>();
+			int searchStart = 0, found = 0;
+			for (int i = 0; i < times.Length; i++)
+			{
+				double time = times[i] + timeOffset;
+				if (time < start || time > end)
+					continue;
+				if (!CollectionSearches.FindClosestPointInSortedArray(trajectoryTimes, time, ref found, ref searchStart))
+				{
+					errorMessage = $"Cannot place time {times[i]} on the trajectory.";
+					return false;
+				}
+				matchedPoints[i] = trajectoryPoints[found];
+			}
 			errorMessage = string.Empty;
 			return true;
 		}
