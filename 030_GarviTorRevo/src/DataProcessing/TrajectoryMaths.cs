@@ -122,6 +122,39 @@ namespace GarviTor.Revo.DataProcessing
 			return true;
 		}
 
+		/// <summary>
+		/// The reference points of the static positions: each moved by the mount's lever arm
+		/// turned by its orientation (see GetLeverArmsAndApplier); time and angles stay.
+		/// </summary>
+		public static bool ApplyScannerOffsets(MountDetails mountDetails, IList<StaticPoint> staticPoints, out IList<StaticPoint> offsetPoints, out string errorMessage)
+		{
+			return ApplyScannerOffsets(mountDetails, staticPoints.Select(x => (x.Time, new XYZRPHPoint(x.X, x.Y, x.Z, x.Roll, x.Pitch, x.Heading))), out offsetPoints, out errorMessage);
+		}
+
+		/// <summary>
+		/// As above for user events on the trajectory (events without angles count as level and facing +X).
+		/// </summary>
+		public static bool ApplyScannerOffsets(MountDetails mountDetails, IList<DiagnosticsUserEvent> userEvents, out IList<StaticPoint> offsetPoints, out string errorMessage)
+		{
+			return ApplyScannerOffsets(mountDetails, userEvents.Select(x => (x.Time, new XYZRPHPoint(x.Position.X, x.Position.Y, x.Position.Z, x.Roll ?? 0, x.Pitch ?? 0, x.Heading ?? 0))), out offsetPoints, out errorMessage);
+		}
+
+		private static bool ApplyScannerOffsets(MountDetails mountDetails, IEnumerable<(double Time, XYZRPHPoint Pose)> poses, out IList<StaticPoint> offsetPoints, out string errorMessage)
+		{
+			offsetPoints = null;
+			if (!GetLeverArmsAndApplier(mountDetails, out var leverArms, out var applier, out errorMessage))
+				return false;
+			var points = new List<StaticPoint>();
+			foreach (var (time, pose) in poses)
+			{
+				if (!applier(pose, leverArms, out var position, out errorMessage))
+					return false;
+				points.Add(new StaticPoint(time, position, pose.Roll, pose.Pitch, pose.Heading));
+			}
+			offsetPoints = points;
+			return true;
+		}
+
 		private static bool ApplyLeverArms(XYZRPHPoint pose, GeoXYZDataPoint leverArms, out GeoXYZDataPoint position, out string errorMessage)
 		{
 			QuaternionConversions.QuaternionFromRPH(pose.Roll, pose.Pitch, pose.Heading, out System.Numerics.Quaternion rotation);
