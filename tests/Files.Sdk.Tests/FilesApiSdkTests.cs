@@ -6,7 +6,8 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace Files.Sdk.Tests;
 
-public class FilesApiSdkTests : IClassFixture<FilesApiServerFixture>
+[Collection(FilesApiServerCollection.Name)]
+public class FilesApiSdkTests
 {
     private readonly FilesApiServerFixture _fixture;
 

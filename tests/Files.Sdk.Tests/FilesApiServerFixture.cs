@@ -2,7 +2,14 @@ namespace Files.Sdk.Tests;
 
 /// <summary>
 /// The Files API stand-in on 127.0.0.1 with a fresh folder, and the settings that point the SDK at it.
+/// One for all tests: the storage endpoint is a process-wide setting.
 /// </summary>
+[CollectionDefinition(Name)]
+public sealed class FilesApiServerCollection : ICollectionFixture<FilesApiServerFixture>
+{
+    public const string Name = "Files API stand-in";
+}
+
 public sealed class FilesApiServerFixture : IAsyncLifetime
 {
     public const string ClientId = "files-sdk";

@@ -15,7 +15,8 @@ using StructureMap;
 
 namespace Files.Sdk.Tests;
 
-public class FilesSdkTests : IClassFixture<FilesApiServerFixture>
+[Collection(FilesApiServerCollection.Name)]
+public class FilesSdkTests
 {
     private readonly FilesApiServerFixture _fixture;
 

@@ -70,7 +70,7 @@ namespace Files.Sdk.Flow.Nanos
                         return DownloadStrategySelector(command)
                             .Select(filesDetailsTuple => (filesDetailsTuple.operationId, filesDetailsTuple.commandId, filesDetailsTuple.files, error: (Exception) null))
                             .Catch<(string operationId, string commandId, List<QueueFile> files, Exception error), Exception>(ex =>
-                                Observable.Return((operationId: (string) null, command.CommandId, files: new List<QueueFile>(), ex)))
+                                Observable.Return((operationId: command.OperationId, command.CommandId, files: new List<QueueFile>(), ex)))
                             .MergeSelect(filesDetailsTuple => filesDetailsTuple.error == null ?
                                 UpsertDownloadOperation(filesDetailsTuple) :
                                 NotifyOperationFailure(filesDetailsTuple.operationId, filesDetailsTuple.commandId, FailureType.UnableToLoadFileDetails, $"Download '{filesDetailsTuple.operationId}' failed while loading files data: {filesDetailsTuple.error.Message}"));
@@ -182,8 +182,13 @@ namespace Files.Sdk.Flow.Nanos
                             // into an UnableToLoadFileDetails failure.
                             throw new Exception(apiResponse.Error.Message);
                         }
-                        // Only files the service returns are queued; a requested hash missing from
-                        // the response is silently left out.
+                        // A requested hash the service does not know fails the lookup like a failed
+                        // call, so the operation is not left waiting for a file that never comes.
+                        var unknownHashes = f.Except(apiResponse.Content.Select(file => file.Hash)).ToList();
+                        if (unknownHashes.Any())
+                        {
+                            throw new Exception($"Files not found: {string.Join(", ", unknownHashes)}");
+                        }
                         return apiResponse.Content.Select(file =>
                                 (QueueFile)(new DownloadQueueFile
                                 (
