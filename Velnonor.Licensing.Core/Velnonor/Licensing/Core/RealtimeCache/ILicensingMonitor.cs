@@ -1,6 +1,7 @@
+using Velnonor.Licensing.Core.Infrastructure;
 using Velnonor.Licensing.Core.Monitor;
 
-namespace Velnonor.Licensing.Core.Infrastructure
+namespace Velnonor.Licensing.Core.RealtimeCache
 {
     /// <summary>
     /// Watches the licensing service and reports licence and driver changes.
