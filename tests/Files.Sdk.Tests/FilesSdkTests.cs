@@ -91,6 +91,47 @@ public class FilesSdkTests
         Assert.Equal("DownloadFailedException", error.GetType().Name);
     }
 
+    [Fact]
+    public async Task A_file_held_in_the_cache_is_copied_into_the_store()
+    {
+        var provider = InstallSdk();
+        var bytes = RandomNumberGenerator.GetBytes(300);
+        var hash = Sha(bytes);
+        var cache = Path.Combine(_fixture.Folder, "cache_" + Guid.NewGuid().ToString("N"));
+        var store = Path.Combine(_fixture.Folder, "store_" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(cache);
+        File.WriteAllBytes(Path.Combine(cache, HttpUtility.UrlEncode(hash)), bytes);
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60));
+
+        await provider.GetRequiredService<IFilesSdkDownloader>().DownloadAsync(
+            new DownloadByHashCommand(new[] { hash }, Guid.NewGuid(), store, cache), timeout.Token);
+
+        Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(store, HttpUtility.UrlEncode(hash))));
+    }
+
+    [Fact]
+    public async Task Content_that_does_not_match_its_hash_is_not_stored()
+    {
+        var provider = InstallSdk();
+        var context = await NewContext(provider);
+        var bytes = RandomNumberGenerator.GetBytes(300);
+        var localFile = Path.Combine(_fixture.Folder, Guid.NewGuid().ToString("N") + ".bin");
+        File.WriteAllBytes(localFile, bytes);
+        var store = Path.Combine(_fixture.Folder, "store_" + Guid.NewGuid().ToString("N"));
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60));
+        await provider.GetRequiredService<IFilesSdkUploader>().UploadAsync(
+            new UploadCommand(new[] { new UploadFile(localFile, "fonts", ".bin", "1") }, context), timeout.Token);
+        // The bucket's copy changes behind the API's back.
+        foreach (var stored in Directory.GetFiles(Path.Combine(_fixture.Folder, "server", "storage"), context + "*"))
+            File.WriteAllBytes(stored, new byte[] { 9, 9, 9 });
+
+        var error = await Assert.ThrowsAnyAsync<Exception>(() => provider.GetRequiredService<IFilesSdkDownloader>().DownloadAsync(
+            new DownloadByHashCommand(new[] { Sha(bytes) }, context, store, null), timeout.Token));
+
+        Assert.Equal("DownloadFailedException", error.GetType().Name);
+        Assert.False(File.Exists(Path.Combine(store, HttpUtility.UrlEncode(Sha(bytes)))));
+    }
+
     private class TestHostEnvironment : IHostEnvironment
     {
         public string EnvironmentName { get; set; }
