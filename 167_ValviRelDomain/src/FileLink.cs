@@ -1,0 +1,7 @@
+namespace InTouch.Domain
+{
+    public class FileLink : Link
+    {
+        public string DestinationPath { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace InTouch.Domain
+{
+    public class PreRequisiteLink : Link
+    {
+    }
+}
