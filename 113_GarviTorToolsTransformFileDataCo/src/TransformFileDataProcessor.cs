@@ -28,9 +28,9 @@ namespace GarviTor.Tools.TransformFileData.Common
             for (var index = 0; index < m_DataFiles.Count; index++)
             {
                 string inputFilePath = m_DataFiles[index];
-                // Writes to "<dir>\<name>_registered<ext>", so "scan.fls" becomes
-                // "scan_registered.fls". The separator is hard-coded as a backslash.
-                string outputFilePath = consumeInputFiles ? inputFilePath : $@"{m_OutputDirectory}\{Path.GetFileNameWithoutExtension(inputFilePath)}_registered{Path.GetExtension(inputFilePath)}";
+                // Writes to "<dir>/<name>_registered<ext>", so "scan.fls" becomes
+                // "scan_registered.fls".
+                string outputFilePath = consumeInputFiles ? inputFilePath : Path.Combine(m_OutputDirectory, $"{Path.GetFileNameWithoutExtension(inputFilePath)}_registered{Path.GetExtension(inputFilePath)}");
                 // Stops at the first failing file. Files already processed keep their output.
                 if(!ApplyTransformToDataFile(inputFilePath, outputFilePath,transformationMatrix, index +1, m_DataFiles.Count, out errorMessage))
                     return false;
@@ -48,7 +48,7 @@ namespace GarviTor.Tools.TransformFileData.Common
             if (dataFile == null)
                 return false;
 
-            bool success = dataFile.ReadTransformWrite(outputFilePath, transformationMatrix, ref errorMessage);
+            bool success = dataFile.ReadTransformWrite(outputFilePath, transformationMatrix, out errorMessage);
 
             //cleanup 
             dataFile = null;

@@ -4,6 +4,7 @@ using GarviTor.DataFiles.Files;
 using GarviTor.Spatial;
 using GarviTor.Spatial.DataStructures;
 using GarviTor.Spatial.LASZ;
+using GarviTor.Tools.TransformFileData.Common;
 using laszip.net;
 using MathNet.Numerics.LinearAlgebra;
 using Xunit;
@@ -130,6 +131,30 @@ namespace GarviTor.Spatial.Tests
 			var file = new TransformFile(path);
 			Assert.True(file.Read(out error), error);
 			Assert.Equal(s_Shift, file.FileContents.TransformationMatrix);
+		}
+
+		[Fact]
+		public void TransformToolMovesEachDataFileIntoTheOutputFolder()
+		{
+			var transformPath = Path.Combine(m_Folder, "shift.json");
+			Assert.True(new TransformFile(transformPath, "site", s_Shift).Write(out var error), error);
+			var trajectoryPath = WriteTrajectory("trajectory.txt");
+			var cloudPath = Path.Combine(m_Folder, "cloud.las");
+			Assert.True(LASZFileReadWrite.WriteLASZFile(cloudPath, new List<PointCloudPoint> { new PointCloudPoint(1, 2, 3, 0, 0, 0, 100) },
+				new laszip_header { point_data_format = 1, x_scale_factor = 0.001, y_scale_factor = 0.001, z_scale_factor = 0.001 }, out error), error);
+			var outFolder = Directory.CreateDirectory(Path.Combine(m_Folder, "out")).FullName;
+
+			var processor = new TransformFileDataProcessor(transformPath, new List<string> { cloudPath, trajectoryPath }, outFolder, null);
+			Assert.True(processor.Process(out error), error);
+
+			var cloud = new LaszFile(Directory.GetFiles(outFolder, "*.las").Single());
+			Assert.True(cloud.Read(out error), error);
+			Assert.Equal(11, cloud.FileContents.PointCloudFilePoints[0].X, 6);
+			Assert.Equal(-2, cloud.FileContents.PointCloudFilePoints[0].Z, 6);
+			var trajectory = new RevoTrajFile(Directory.GetFiles(outFolder, "*.txt").Single());
+			Assert.True(trajectory.Read(out error), error);
+			Assert.Equal(10 + 4, trajectory.FileContents.TrajectoryPoints[4].X, 6);
+			Assert.Equal(22, trajectory.FileContents.TrajectoryPoints[4].Y, 6);
 		}
 	}
 }
