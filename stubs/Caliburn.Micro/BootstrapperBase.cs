@@ -1,5 +1,6 @@
 // Stand-in for Caliburn.Micro 3.x BootstrapperBase: hooks the WPF application's startup, exit
-// and dispatcher exceptions, asks the subclass for services, and shows the root view.
+// and dispatcher exceptions, fills IoC and AssemblySource from the subclass, and shows the root
+// view.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -35,7 +36,19 @@ namespace Caliburn.Micro
                 Application.DispatcherUnhandledException += OnUnhandledException;
             }
 
+            AssemblySource.Instance.AddRange(SelectAssemblies());
             Configure();
+            IoC.GetInstance = GetInstance;
+            IoC.GetAllInstances = GetAllInstances;
+            IoC.BuildUp = BuildUp;
+        }
+
+        /// <summary>
+        /// The assemblies views and view models are looked up in: the application's by default.
+        /// </summary>
+        protected virtual IEnumerable<System.Reflection.Assembly> SelectAssemblies()
+        {
+            return new[] { System.Reflection.Assembly.GetEntryAssembly() ?? GetType().Assembly };
         }
 
         protected virtual void Configure()
