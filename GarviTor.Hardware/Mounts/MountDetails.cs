@@ -127,14 +127,12 @@ namespace GarviTor.Hardware.Mounts
 		{
 			m_App = app;
 			string Long(string name) => string.IsNullOrEmpty(longSwitchPrefix) ? name : longSwitchPrefix + char.ToUpperInvariant(name[0]) + name.Substring(1);
-			string scannerTypes = string.Join(", ", Enum.GetNames(typeof(ScannerType)));
-			string mountTypes = string.Join(", ", Enum.GetNames(typeof(MountType)));
 
 			m_ScannerTypeOption = app.Option($"{scannerTypeShortSwitch}|--{Long("scannerType")} <{valueNamePrefix}ScannerType>",
-				$"[Optional]: Scanner type{of}: {scannerTypes}.", CommandOptionType.SingleValue)
+				$"[Optional]: Scanner type{of}.", CommandOptionType.SingleValue)
 				.Accepts(v => v.Values(true, Enum.GetNames(typeof(ScannerType))));
 			m_MountTypeOption = app.Option($"{mountTypeShortSwitch}|--{Long("mountType")} <{valueNamePrefix}MountType>",
-				$"[Optional]: Mount type{of}: {mountTypes}. Default {DefaultMountType}.", CommandOptionType.SingleValue)
+				$"[Optional]: Mount type{of}. Default {DefaultMountType}.", CommandOptionType.SingleValue)
 				.Accepts(v => v.Values(true, Enum.GetNames(typeof(MountType))));
 			m_MonopodHeightOption = app.Option($"{monopodHeightShortSwitch}|--{Long("monopodHeight")} <{valueNamePrefix}MonopodHeight>",
 				$"[Optional]: Monopod height (m){of}; needed for the Monopod mount.", CommandOptionType.SingleValue);

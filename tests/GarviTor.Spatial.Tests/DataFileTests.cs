@@ -5,6 +5,8 @@ using GarviTor.Spatial;
 using GarviTor.Spatial.DataStructures;
 using GarviTor.Spatial.LASZ;
 using GarviTor.Tools.TransformFileData.Common;
+using GarviTor.Hardware.Mounts;
+using GsRefMountChanger.Common;
 using laszip.net;
 using MathNet.Numerics.LinearAlgebra;
 using Xunit;
@@ -155,6 +157,34 @@ namespace GarviTor.Spatial.Tests
 			Assert.True(trajectory.Read(out error), error);
 			Assert.Equal(10 + 4, trajectory.FileContents.TrajectoryPoints[4].X, 6);
 			Assert.Equal(22, trajectory.FileContents.TrajectoryPoints[4].Y, 6);
+		}
+
+		[Fact]
+		public void MountChangeRebuildsStationaryPointsFromTheirTrajectoryPose()
+		{
+			var inPath = Path.Combine(m_Folder, "in.gs-ref");
+			File.WriteAllText(inPath, @"{""metadata"":{""format"":""reference-points"",""version"":""1.0"",""name"":""site""},
+				""mountDetails"":{""scannerType"":""Orbis"",""mountType"":""Default""},
+				""referencePoints"":[
+				  {""referencePointType"":""StationaryPeriod"",""name"":""S1"",
+				   ""trajectoryPointData"":{""x"":1,""y"":2,""z"":3,""roll"":0,""pitch"":90,""heading"":0,""time"":100},
+				   ""referencePointData"":{""x"":1,""y"":2,""z"":3}},
+				  {""referencePointType"":""ReflectiveTarget"",""name"":""T1"",""referencePointData"":{""x"":7,""y"":8,""z"":9}}]}");
+			var outPath = Path.Combine(m_Folder, "out.gs-ref");
+			var monopod = new MountDetails { ScannerType = GarviTor.Types.ScannerType.Orbis, MountType = MountType.Monopod, MonopodHeight = 1.5 };
+
+			Assert.True(new GsRefHandlerProcessor(inPath, monopod, outPath).Process(out var error), error);
+
+			var file = new GsRefJsonFile(outPath);
+			Assert.True(file.Read(out error), error);
+			Assert.Equal(MountType.Monopod, file.FileContents.MountDetails.MountType);
+			// Pitched by 90 degrees, the monopod reaches 1.5 m along the trajectory's -X.
+			var stationary = file.FileContents.ReferencePoints[0].ReferencePointData;
+			Assert.Equal(-0.5, stationary.X, 3);
+			Assert.Equal(2, stationary.Y, 3);
+			Assert.Equal(3, stationary.Z, 3);
+			var target = file.FileContents.ReferencePoints[1].ReferencePointData;
+			Assert.Equal(7, target.X);
 		}
 	}
 }
