@@ -383,7 +383,7 @@ namespace Builders
             public override bool Invoke(T pt)
             {
                 T pt2 = pt;
-                return (pt2.Reflectance + this.min) / this.diff > this.@this.threshold;
+                return (pt2.Reflectance - this.min) / this.diff > this.@this.threshold;
             }
         }
 
@@ -399,7 +399,7 @@ namespace Builders
             public override bool Invoke(T pt)
             {
                 T pt2 = pt;
-                return (pt2.Reflectance + this.min) / this.diff < this.@this.threshold;
+                return (pt2.Reflectance - this.min) / this.diff < this.@this.threshold;
             }
         }
 

@@ -1,7 +1,7 @@
 namespace PointsLib
 {
     [System.Serializable]
-    internal class ContainerIndexedPointSet3D<a> : global::PointsLib.ContainerPointSet3D<a>, global::PointsLib.I3DIndexedPointSet<a>
+    internal partial class ContainerIndexedPointSet3D<a> : global::PointsLib.ContainerPointSet3D<a>, global::PointsLib.I3DIndexedPointSet<a>
         where a : I3DCoordinate
     {
         a global::PointsLib.I3DIndexedPointSet<a>.this[int index]

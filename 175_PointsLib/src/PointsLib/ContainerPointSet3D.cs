@@ -7,7 +7,7 @@ using MathsLib;
 namespace PointsLib
 {
     [System.Serializable]
-    internal class ContainerPointSet3D<a>
+    internal partial class ContainerPointSet3D<a>
         : global::System.Collections.Generic.IEnumerable<a>
         , global::PointsLib.I3DPointSet<a>
         where a : I3DCoordinate

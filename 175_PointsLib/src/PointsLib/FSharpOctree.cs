@@ -352,7 +352,7 @@ namespace PointsLib
       [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
       [DebuggerDisplay("{__DebugDisplay(),nq}")]
       [CompilationMapping(SourceConstructFlags.SumType | SourceConstructFlags.NonPublicRepresentation)]
-      internal sealed class Axis : IEquatable<Axis>, IStructuralEquatable, IComparable<Axis>, IComparable, IStructuralComparable
+      internal sealed partial class Axis : IEquatable<Axis>, IStructuralEquatable, IComparable<Axis>, IComparable, IStructuralComparable
       {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal readonly int _tag;

@@ -6,7 +6,7 @@ using PointsLib.Maths;
 namespace PointsLib
 {
     [Serializable]
-    public class OrthographicCustomHelper
+    public partial class OrthographicCustomHelper
     {
         internal OrientedPlane plane;
         internal double[,] array;

@@ -4,7 +4,7 @@ namespace PointsLib
     /// Coordinates are internal fields, so only this assembly can set them.
     /// </summary>
     [System.Serializable]
-    public class Point2D : I2DCoordinate
+    public partial class Point2D : I2DCoordinate
     {
         internal double x;
         internal double y;

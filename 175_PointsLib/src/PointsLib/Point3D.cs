@@ -6,7 +6,7 @@ namespace PointsLib
     /// The position is held as one vector rather than three separate coordinates.
     /// </summary>
     [System.Serializable]
-    public class Point3D : I3DCoordinate
+    public partial class Point3D : I3DCoordinate
     {
         internal Vector3d vector;
     }

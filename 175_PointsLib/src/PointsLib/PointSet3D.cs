@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using FSharp.Collections.ParallelSeq;
+using System.Linq;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 using PointsLib.Monitoring;
@@ -117,9 +117,9 @@ namespace PointsLib {
                 return transformPointSetType(
                     FuncConvert.FromFunc<a[], I3DPointSet<T1>>(ipa =>
                         new ContainerPointSet3D<T1>(PointContainerType<T1>.NewPointArray(ArrayModule.Parallel.Map(expr, ipa)))),
-                    FuncConvert.FromFunc<HashSet<a>, I3DPointSet<T1>>(x => ofSeq(PSeqModule.map(expr, x))),
-                    FuncConvert.FromFunc<IDictionary<IMonitorable, a>, I3DPointSet<T1>>(dpd => ofSeq(PSeqModule.map(expr, dpd.Values))),
-                    FuncConvert.FromFunc<I3DPointSet<a>, I3DPointSet<T1>>(x => ofSeq(PSeqModule.map(expr, x))),
+                    FuncConvert.FromFunc<HashSet<a>, I3DPointSet<T1>>(x => ofSeq(x.AsParallel().Select(expr.Invoke))),
+                    FuncConvert.FromFunc<IDictionary<IMonitorable, a>, I3DPointSet<T1>>(dpd => ofSeq(dpd.Values.AsParallel().Select(expr.Invoke))),
+                    FuncConvert.FromFunc<I3DPointSet<a>, I3DPointSet<T1>>(x => ofSeq(x.AsParallel().Select(expr.Invoke))),
                     pSet);
             }
 
@@ -130,9 +130,9 @@ namespace PointsLib {
                 return transformPointSetType(
                     FuncConvert.FromFunc<a[], I3DPointSet<T1>>(ipa =>
                         new ContainerPointSet3D<T1>(PointContainerType<T1>.NewPointArray(ArrayModule.Parallel.Choose(expr, ipa)))),
-                    FuncConvert.FromFunc<HashSet<a>, I3DPointSet<T1>>(x => ofSeq(PSeqModule.choose(expr, x))),
-                    FuncConvert.FromFunc<IDictionary<IMonitorable, a>, I3DPointSet<T1>>(dpd => ofSeq(PSeqModule.choose(expr, dpd.Values))),
-                    FuncConvert.FromFunc<I3DPointSet<a>, I3DPointSet<T1>>(x => ofSeq(PSeqModule.choose(expr, x))),
+                    FuncConvert.FromFunc<HashSet<a>, I3DPointSet<T1>>(x => ofSeq(x.AsParallel().Select(expr.Invoke).Where(option => option != null).Select(option => option.Value))),
+                    FuncConvert.FromFunc<IDictionary<IMonitorable, a>, I3DPointSet<T1>>(dpd => ofSeq(dpd.Values.AsParallel().Select(expr.Invoke).Where(option => option != null).Select(option => option.Value))),
+                    FuncConvert.FromFunc<I3DPointSet<a>, I3DPointSet<T1>>(x => ofSeq(x.AsParallel().Select(expr.Invoke).Where(option => option != null).Select(option => option.Value))),
                     pSet);
             }
         }

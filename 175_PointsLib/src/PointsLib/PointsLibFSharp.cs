@@ -10,7 +10,7 @@ using Diagnostics = System.Diagnostics;
 namespace PointsLib
 {
     [CompilationMapping(SourceConstructFlags.Module)]
-    public static class Expressions
+    public static partial class Expressions
     {
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace PointsLib
   [Serializable]
   [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
   [Diagnostics.DebuggerDisplay("{__DebugDisplay(),nq}")]
-  [CompilationMapping(SourceConstructFlags.UnionType)]
+  [CompilationMapping(SourceConstructFlags.SumType)]
   public abstract class PassFail<a, b> : System.IEquatable<Expressions.PassFail<a, b>>, System.Collections.IStructuralEquatable, IComparable<Expressions.PassFail<a, b>>, System.IComparable, System.Collections.IStructuralComparable
   {
     /// <summary>

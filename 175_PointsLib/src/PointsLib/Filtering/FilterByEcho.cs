@@ -23,7 +23,7 @@ namespace PointsLib.Filtering
   /// echos and echoSet from the same list.
   /// </summary>
   [Serializable]
-  public class FilterByEcho<a> : IPointFilter<a> where a : ILaserPoint
+  public partial class FilterByEcho<a> : IPointFilter<a> where a : ILaserPoint
   {
     /// <summary>
     /// Keeps the parsed order and any duplicates so SerialiseToString writes back the same list;
@@ -39,7 +39,7 @@ namespace PointsLib.Filtering
         {
           // Echo values outside 0 to 5 are dropped even if echoSet holds them, so a cast such as
           // (LaserEcho)9 from parsed text can never pass.
-          LaserEcho echo = point.echo;
+          LaserEcho echo = point.Echo;
           int tag1 = (int)echo;
           bool flag1;
           switch (tag1)

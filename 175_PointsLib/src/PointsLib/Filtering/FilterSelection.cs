@@ -12,7 +12,7 @@ namespace PointsLib.Filtering
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
     [System.Diagnostics.DebuggerDisplay("{__DebugDisplay(),nq}")]
     [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.SumType)]
-    public sealed class FilterSelection : System.IEquatable<FilterSelection>, System.Collections.IStructuralEquatable, System.IComparable<FilterSelection>, System.IComparable, System.Collections.IStructuralComparable
+    public sealed partial class FilterSelection : System.IEquatable<FilterSelection>, System.Collections.IStructuralEquatable, System.IComparable<FilterSelection>, System.IComparable, System.Collections.IStructuralComparable
     {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         internal readonly int _tag;

@@ -44,7 +44,7 @@ namespace PointsLib.Filtering
         }
     }
 
-    internal static class FilterParsing
+    internal static partial class FilterParsing
     {
         internal static FSharpFunc<CharStream<Unit>, Reply<string>> charSnippet
         {

@@ -6,7 +6,7 @@ using Microsoft.FSharp.Core;
 namespace PointsLib.Maths
 {
     [System.Serializable]
-    public class ParametrizedPointTransformType<T> : TransformType<T, I3DCoordinate>
+    public partial class ParametrizedPointTransformType<T> : TransformType<T, I3DCoordinate>
     {
         /// <summary>
         /// Together with fromParameters, this converts a transform to and from a flat parameter

@@ -1,6 +1,4 @@
-using PointsLib.Constraints;
 using MathsLib;
-using MathsFSharp;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 using System;

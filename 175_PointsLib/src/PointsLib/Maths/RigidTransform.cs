@@ -232,10 +232,10 @@ namespace PointsLib.Maths
                 // The first pair supplies the origins. The directions to the second and third
                 // pairs' points form the X and Y reference directions, on each side independently.
                 return 
-                    RigidTransform.FromPointsWithOrientations(before, MathsLib.Geometry.CoordinateExtensionsFSharp.DisplacementToPoint(before, first), 
-                        MathsLib.Geometry.CoordinateExtensionsFSharp.DisplacementToPoint(before, third), after, 
-                        MathsLib.Geometry.CoordinateExtensionsFSharp.DisplacementToPoint(after, second), 
-                        MathsLib.Geometry.CoordinateExtensionsFSharp.DisplacementToPoint(after, fourth));
+                    RigidTransform.FromPointsWithOrientations(before, CoordinateExtensionsFSharp.DisplacementToPoint(before, first), 
+                        CoordinateExtensionsFSharp.DisplacementToPoint(before, third), after, 
+                        CoordinateExtensionsFSharp.DisplacementToPoint(after, second), 
+                        CoordinateExtensionsFSharp.DisplacementToPoint(after, fourth));
             }
             else
             {

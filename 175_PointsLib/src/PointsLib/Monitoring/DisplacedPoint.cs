@@ -444,7 +444,7 @@ namespace PointsLib
     /// </summary>
     /// <typeparam name="a">A displacement set entry that contains a monitoring reference and a target point</typeparam>
     [Serializable]
-    class ContainerDisplacedPointSet3D<a> : ContainerPointSet3D<a>, IDisplacedPointSet<a> where a: IDisplacedPoint
+    partial class ContainerDisplacedPointSet3D<a> : ContainerPointSet3D<a>, IDisplacedPointSet<a> where a: IDisplacedPoint
     {
         /// <summary>
         /// List of reference points used in displacermstn measurement

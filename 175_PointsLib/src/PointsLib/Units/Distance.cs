@@ -6,13 +6,7 @@ using Microsoft.FSharp.Core;
 
 namespace PointsLib.Units
 {
-    public interface IDimensionalUnit
-    {
-        string UnitSymbol { get; }
-        string UnitName { get; }
-        double UnitValue { get; }
-    }
-
+    // IDimensionalUnit is the contract of PointsLib.Interfaces (017); its copy here is not built.
     [Serializable]
     public abstract class Distance : IEquatable<Distance>, IStructuralEquatable, IComparable<Distance>, IComparable, IStructuralComparable, IDimensionalUnit
     {
@@ -80,7 +74,7 @@ namespace PointsLib.Units
             int tag = Tag;
             // The hash mixes the value's hash with the tag. Equal distances always share both, so
             // the hash agrees with Equals.
-            return -1640531527 + (HashCompare.GenericHashWithComparerIntrinsic<double>(comp, UnitValue) + ((tag << 6) + (tag >> 2)));
+            return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, UnitValue) + ((tag << 6) + (tag >> 2)));
         }
 
         public sealed override int GetHashCode()

@@ -1,5 +1,4 @@
 using PointsLib;
-using Maths;
 
 namespace PointsLib.DataStructures.FSharpOctree
 {
@@ -7,7 +6,8 @@ namespace PointsLib.DataStructures.FSharpOctree
     {
         internal static MinMax calculateBounds<TCoordinate>(TCoordinate position, Size dimensions) where TCoordinate : I3DCoordinate
         {
-            return new MinMax(position.X - dimensions.widthValue, position.X + dimensions.widthValue, position.Y - dimensions.heightValue, position.Y + dimensions.heightValue, position.Z - dimensions.depthValue, position.Z + dimensions.depthValue);
+            // The node is centred on position, so each bound lies half a dimension away.
+            return new MinMax(position.X - dimensions.widthValue / 2.0, position.X + dimensions.widthValue / 2.0, position.Y - dimensions.heightValue / 2.0, position.Y + dimensions.heightValue / 2.0, position.Z - dimensions.depthValue / 2.0, position.Z + dimensions.depthValue / 2.0);
         }
     }
 }
