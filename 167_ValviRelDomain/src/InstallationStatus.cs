@@ -58,7 +58,6 @@ namespace InTouch.Domain
         NotApplicable,
         NotVerified,
         Pending,
-        ReadyToBeProcessed,
         Registered,
         Removed,
         Repairable,

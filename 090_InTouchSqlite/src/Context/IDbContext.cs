@@ -1,4 +1,5 @@
 using InTouch.Domain;
+using File = InTouch.Domain.File;
 using Microsoft.EntityFrameworkCore;
 
 namespace InTouch.Sqlite.Context
@@ -7,7 +8,7 @@ namespace InTouch.Sqlite.Context
     /// Abstraction over InTouchContext so repositories can run against a file-backed or in-memory
     /// store.
     /// </summary>
-    public interface IDbContext : IDisposable
+    public interface IDbContext : IDisposable, IAsyncDisposable
     {
         DbSet<Application> Applications { get; }
         DbSet<Channel> Channels { get; }

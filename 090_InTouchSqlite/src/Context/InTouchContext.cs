@@ -2,6 +2,7 @@ using InTouch.Conventions;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using InTouch.Domain;
+using File = InTouch.Domain.File;
 using System.Security.AccessControl;
 using Microsoft.EntityFrameworkCore.Diagnostics;
 using Microsoft.EntityFrameworkCore.Infrastructure;

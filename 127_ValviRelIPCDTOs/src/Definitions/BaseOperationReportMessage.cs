@@ -2,6 +2,7 @@ using System;
 using InTouch.DTO;
 using InTouch.DTO.IPC;
 using Newtonsoft.Json;
+using OperationContext = InTouch.IPC.DTOs.OperationEvents.OperationContext;
 
 namespace InTouch.IPC.DTOs.Definitions
 {

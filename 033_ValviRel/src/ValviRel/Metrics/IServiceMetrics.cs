@@ -15,7 +15,7 @@ public interface IServiceMetrics
     /// <param name="id">The identifier.</param>
     /// <param name="resume">The status of the resume.</param>
     /// <param name="timer">The timer.</param>
-    void ReportNetworkPerformance(object payload, Guid id, (int Code, int Resume) resume, Stopwatch timer);
+    void ReportNetworkPerformance(object payload, Guid id, (int downloadedCount, int cachedCount) resume, Stopwatch timer);
 
     /// <summary>
     /// Reports the workflow success.

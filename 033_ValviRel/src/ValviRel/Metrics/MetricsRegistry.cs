@@ -1,3 +1,4 @@
+using InTouch.Metrics.Abstractions;
 using StructureMap;
 
 namespace InTouch.Metrics

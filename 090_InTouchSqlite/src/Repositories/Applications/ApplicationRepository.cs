@@ -200,7 +200,7 @@ internal class ApplicationRepository : BaseContextRepository, IApplicationReposi
         // blocks the install, e.g. a minimum of 2.0.0 against a requested 1.5.0 returns
         // DowngradeRejected.
         IEnumerable<StagingRecord> relatedAppsWithHigherVersionRequired = context.StagingRecords
-            .Where(stageRecord => stageRecord.Status == InstallationStatus.ReadyToBeProcessed)
+            .Where(stageRecord => stageRecord.Status == StageStatus.Staged)
             .SelectMany(stageRecord => stageRecord.InstalledVersion.RelatedApps, (stageRecord, appStagedVersionRelatedApp) => new { stageRecord, appStagedVersionRelatedApp })
             .Where(h => h.appStagedVersionRelatedApp.Application.Name == app)
             .Select(x => new
@@ -218,9 +218,9 @@ internal class ApplicationRepository : BaseContextRepository, IApplicationReposi
             return InstallVersionStatus.DowngradeRejected;
         }
 
-        // Only the first ReadyToBeProcessed record for the app is read, with no ordering, so this
+        // Only the first Staged record for the app is read, with no ordering, so this
         // assumes at most one staged record per app.
-        SemVersion? higherAppVersionStaged = context.StagingRecords.Where(stageRecord => stageRecord.Status == InstallationStatus.ReadyToBeProcessed && stageRecord.Application.Name == app).Select(stageRecord => stageRecord.InstalledVersion.SemanticVersion()).FirstOrDefault();
+        SemVersion? higherAppVersionStaged = context.StagingRecords.Where(stageRecord => stageRecord.Status == StageStatus.Staged && stageRecord.Application.Name == app).Select(stageRecord => stageRecord.InstalledVersion.SemanticVersion()).FirstOrDefault();
         // No staged version, or a staged one lower than the requested version, lets the install go
         // ahead; e.g. staged 1.2.0 and requested 1.3.0 gives CanInstall.
         if (higherAppVersionStaged == null || higherAppVersionStaged.CompareSortOrderTo(appVersionParsed) < 0)
@@ -255,8 +255,8 @@ internal class ApplicationRepository : BaseContextRepository, IApplicationReposi
             return (UninstallStatus.NoVersionInstalled, default);
         }
 
-        // SingleOrDefault throws if the app has more than one ReadyToBeProcessed record.
-        var appStagedVersion = context.StagingRecords.SingleOrDefault(sr => sr.Application.Name == app && sr.Status == InstallationStatus.ReadyToBeProcessed);
+        // SingleOrDefault throws if the app has more than one Staged record.
+        var appStagedVersion = context.StagingRecords.SingleOrDefault(sr => sr.Application.Name == app && sr.Status == StageStatus.Staged);
 
         if (appStagedVersion == null)
         {
@@ -265,7 +265,7 @@ internal class ApplicationRepository : BaseContextRepository, IApplicationReposi
 
         // Lists every other staged app whose related apps include this one; the names may repeat
         // when an app lists this one more than once.
-        var appsThatDepends = context.StagingRecords.Where(application => application.Application.Name != app && application.Status == InstallationStatus.ReadyToBeProcessed)
+        var appsThatDepends = context.StagingRecords.Where(application => application.Application.Name != app && application.Status == StageStatus.Staged)
             .SelectMany(application => application.InstalledVersion.RelatedApps, (application, relatedApp) => new { application, relatedApp })
             .Where(h => h.relatedApp.Application.Name == app)
             .Select(h => h.application).Select(x => x.Application.Name).ToList();
@@ -421,7 +421,7 @@ internal class ApplicationRepository : BaseContextRepository, IApplicationReposi
         // With no staged record this is the default id, which no stored version is expected to
         // have, so no version is excluded as staged.
         var stagedVersionId = context.StagingRecords
-            .Where(stagedApp => stagedApp.Application.Name == app && stagedApp.Status == InstallationStatus.ReadyToBeProcessed)
+            .Where(stagedApp => stagedApp.Application.Name == app && stagedApp.Status == StageStatus.Staged)
             .Select(stagedApp => stagedApp.InstalledVersion.Id)
             .SingleOrDefault();
 

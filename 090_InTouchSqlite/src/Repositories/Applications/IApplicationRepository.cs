@@ -20,7 +20,7 @@ public interface IApplicationRepository
     /// check in CanUninstallApp.
     /// </summary>
     Task RelateApps(string app, string version,
-         IReadOnlyCollection<(string appName, string channelName)> relatedApps);
+         IReadOnlyCollection<(string related, string minVersion)> relatedApps);
 
     Task RemoveAppRelations(string app, string version);
     /// <summary>
@@ -34,18 +34,18 @@ public interface IApplicationRepository
 
     Task UpdateInstalledVersionStatus(Manifest manifest, InstallationStatus newStatus);
     InstallVersionStatus CanInstallVersion(string app, string version);
-    (UninstallStatus canUninstall, IList<string> appsThatDependOnThis) CanUninstallApp(string app);
+    (UninstallStatus status, IList<string> appsThatDepends) CanUninstallApp(string app);
     ICollection<Manifest> GetManifestWithOutFilesAndChannelForInstalledVersions(string app, string versionFilter);
     /// <summary>
     /// Legacy and current file links are unlinked separately. The returned identifiers go to the
     /// matching orphan cleanup in IFilesRepository.
     /// </summary>
     Task<IEnumerable<string>> UnlinkLegacyFilesToVersion(string app, string version);
-    Task<IEnumerable<(Guid contextId, string fileHash)>> UnlinkFilesToVersion(string app, string version);
+    Task<IEnumerable<(Guid FileContextId, string FileHash)>> UnlinkFilesToVersion(string app, string version);
     /// <summary>
     /// One result per prerequisite file hash. This matches the unique index on version and hash.
     /// </summary>
-    Task LogPreRequisitesExecution(string app, string version, IEnumerable<(string fileHash, PreRequisiteResult result)> results);
+    Task LogPreRequisitesExecution(string app, string version, IEnumerable<(string FileHash, PreRequisiteResult Result)> results);
     Task RemovePreRequisitesExecutionLog(string app, string version);
     Task RemoveApp(string app, string version);
     ICollection<string> GetExecutablePathsForWindowsServices(string app);

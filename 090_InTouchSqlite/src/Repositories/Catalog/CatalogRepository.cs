@@ -11,6 +11,7 @@ using Microsoft.EntityFrameworkCore;
 using Velnonor.Logging;
 using InTouch.Sqlite.Services;
 using InstallationStatus = InTouch.Domain.InstallationStatus;
+using Resource = InTouch.DTO.Resource;
 
 namespace InTouch.Sqlite.Repositories.Catalog;
 

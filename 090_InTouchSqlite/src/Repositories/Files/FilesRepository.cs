@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using InTouch.Domain;
+using File = InTouch.Domain.File;
 using InTouch.Sqlite.Context;
 
 namespace InTouch.Sqlite.Repositories.Files

@@ -1,4 +1,5 @@
 using InTouch.Domain;
+using File = InTouch.Domain.File;
 
 namespace InTouch.Sqlite.Repositories.Files;
 
@@ -16,7 +17,7 @@ public interface IFilesRepository
     /// </summary>
     Task<List<string>> UnregisterOrphanLegacyFiles();
 
-    Task<List<string>> UnregisterOrphanFiles(IEnumerable<(Guid contextId, string fileHash)> filesToRemove);
+    Task<List<string>> UnregisterOrphanFiles(IEnumerable<(Guid ContextId, string Hash)> filesToRemove);
 
     List<File> GetOrphanLegacyFiles();
     List<FileV2> GetOrphanFiles();

@@ -30,15 +30,4 @@ public interface IHealingRepository
     IReadOnlyCollection<RunningOp> GetRootOperations(IEnumerable<RunningOp> operations);
 }
 
-/// <summary>
-/// ContextId together with Hash identifies a FileV2 record.
-/// </summary>
-public readonly record struct FileToValidate(Guid ContextId, string Hash, string Name);
-
-public readonly record struct RunningInstallation(string Application, string Version, string Channel, DateTimeOffset Timestamp);
-
-public readonly record struct RunningStage(string Application, string Version, string Channel, DateTimeOffset Timestamp, InstallationStatus Status);
-
-public readonly record struct PendingRestartApp(string Application);
-
 public readonly record struct FileHash(Guid ContextId, string Hash);

@@ -1,6 +1,7 @@
 using System.Linq.Expressions;
 using InTouch.Domain;
 using InTouch.DTO;
+using InstallationStatus = InTouch.Domain.InstallationStatus;
 using InTouch.Sqlite.Context;
 using Microsoft.EntityFrameworkCore;
 using static InTouch.Domain.InstalledVersionExtensions;

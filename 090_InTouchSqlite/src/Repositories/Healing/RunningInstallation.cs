@@ -1,5 +1,6 @@
 using InTouch.Domain;
 using InTouch.DTO;
+using InstallationStatus = InTouch.Domain.InstallationStatus;
 
 namespace InTouch.Sqlite.Repositories.Healing
 {

@@ -22,7 +22,7 @@ public interface IStageRepository
     /// <summary>
     /// Each entry flags versions that look installed outside the normal staging path.
     /// </summary>
-    ICollection<(string version, string channel, bool isLikelySideloaded)> GetVersionToRepair(string app, string version);
+    ICollection<(string Version, string Channel, bool Staged)> GetVersionToRepair(string app, string version);
     Task RemoveStageInfo(string app, string version);
-    (StagingResume? currentVersion, StagingResume? higherUnstagedVersion) GetStagingRecordsToRevert(string app);
+    (StagingResume CurrentVersion, StagingResume LastVersion) GetStagingRecordsToRevert(string app);
 }
