@@ -84,7 +84,7 @@ public class PhoneScannerSync
         // Load ZEB trajectory, and check how much data we have to work with
         m_ProgressUpdate?.Invoke("Processing trajectory data...");
 
-        if (!RevoTrajectoryRPHPoint.CreateFromFile(m_ZebTrajectoryFileIn, out m_ZebTrajectoryPoints, ref errorMessage))
+        if (!RevoTrajectoryRPHPoint.CreateFromFile(m_ZebTrajectoryFileIn, out m_ZebTrajectoryPoints, out errorMessage))
         {
             return false;
         }
@@ -365,7 +365,8 @@ public class PhoneScannerSync
             var gyroData = m_GyroData[i];
             // Each raw sample goes to its nearest slot; a later sample sharing a slot overwrites
             // the earlier rate, and a note is only replaced by a non-empty one.
-            var anyFound = CollectionSearches.FindClosestPointInSortedArray(times, gyroData.Time, out var foundIndex, out startSampleIndex);
+            var foundIndex = startSampleIndex;
+            var anyFound = CollectionSearches.FindClosestPointInSortedArray(times, gyroData.Time, ref foundIndex, ref startSampleIndex);
             if (!anyFound)
             {
                 errorMessage = "Error with gyro time data.";
