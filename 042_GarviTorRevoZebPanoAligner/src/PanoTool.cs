@@ -194,10 +194,10 @@ namespace GarviTor.Revo.ZebPanoAligner
                 switch (currentArgument.Key)
                 {
                     case CommandLineArguments.ThermalCamera:
-                        SelectedCameraType = ZebPanoInfo.CameraType.ThermalCamera;
+                        SelectedCameraType = ZebPanoInfo.CameraType.FlirThermal;
                         break;
                     case CommandLineArguments.TimeSynchedCamera:
-                        SelectedCameraType = ZebPanoInfo.CameraType.TimeSynchedCamera;
+                        SelectedCameraType = ZebPanoInfo.CameraType.TimeSynched;
                         break;
                     case CommandLineArguments.OutputFolder:
                         OutputFolder = parameter;

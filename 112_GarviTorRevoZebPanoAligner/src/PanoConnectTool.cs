@@ -93,12 +93,12 @@ public class PanoConnectTool:LicensedConsole
         // checks run before processing starts.
         var zebTrajInFileOption = app.Option($"{s_ZebTrajectoryFileShortSwitch}|{s_ZebTrajectoryFileLongSwitch} <ZEBTrajFileIn>", "The ZEB trajectory file.", 
                 CommandOptionType.SingleValue)
-            .IsRequired("You must provide a ZEB trajectory file path.")
+            .IsRequired(false, "You must provide a ZEB trajectory file path.")
             .Accepts(x=>x.RegularExpression(ConsoleUtilites.TrajFileExtensionRegex))
             .Accepts(x => x.ExistingFile());
         var imageFolderOption = app.Option($"{s_ImageFolderShortSwitch}|{s_ImageFolderLongSwitch} <ImageFolder>", "The folder containing the image files.", 
                 CommandOptionType.SingleValue)
-            .IsRequired("You must provide the path of the folder containing the images.")
+            .IsRequired(false, "You must provide the path of the folder containing the images.")
             .Accepts(x => x.ExistingDirectory());
         
         // Optional; when omitted, FloorFilePath stays null and is passed on as null to the
@@ -116,7 +116,7 @@ public class PanoConnectTool:LicensedConsole
         // Only a .xml or .XML extension is accepted; the file itself need not exist yet.
         var imagePositionFileOption = app.Option($"{s_ImagePositionFileOutShortSwitch}|{s_ImagePositionFileOutLongSwitch} <ImagePositionsFileOut>", "The path of the image positions output file.", 
                 CommandOptionType.SingleValue)
-            .IsRequired("You must provide the path of the image positions output file.")
+            .IsRequired(false, "You must provide the path of the image positions output file.")
             .Accepts(x => x.RegularExpression(".*\\.(xml|XML)$"))
             .Accepts(x => x.LegalFilePath());
 
@@ -149,10 +149,10 @@ public class PanoConnectTool:LicensedConsole
             // With both switches given, time synchronisation wins because it is assigned last;
             // with neither, the camera type keeps its default enum value.
             if(thermalCameraOption.HasValue())
-                SelectedCameraType = ZebPanoInfo.CameraType.THERMAL;
+                SelectedCameraType = ZebPanoInfo.CameraType.FlirThermal;
 
             if(timeSynchronisationOption.HasValue())
-                SelectedCameraType = ZebPanoInfo.CameraType.TIME_SYNCH;
+                SelectedCameraType = ZebPanoInfo.CameraType.TimeSynched;
 
             TrustedStorageFolder = trustedStorageOption.Value();
             return true;
