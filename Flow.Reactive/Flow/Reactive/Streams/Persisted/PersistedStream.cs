@@ -9,7 +9,8 @@ namespace Flow.Reactive.Streams.Persisted
     public abstract class PersistedStreamData : IStreamData
     {
         /// <summary>
-        /// A shallow copy: the members are shared until the update replaces them.
+        /// A shallow copy: collections and other objects it holds are shared with the value it was
+        /// copied from; properties the update sets belong to the copy.
         /// </summary>
         internal virtual PersistedStreamData Copy() => (PersistedStreamData)MemberwiseClone();
     }

@@ -11,13 +11,6 @@ namespace Flow.Reactive.Streams.Persisted
     {
         public List<T> Items { get; set; } = new List<T>();
 
-        internal override PersistedStreamData Copy()
-        {
-            var copy = (PersistedStreamDataCollection<T>)base.Copy();
-            copy.Items = new List<T>(Items);
-            return copy;
-        }
-
         public void Add(T item) => Items.Add(item);
 
         public void AddRange(IEnumerable<T> items) => Items.AddRange(items);

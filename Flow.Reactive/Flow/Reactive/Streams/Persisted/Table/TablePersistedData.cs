@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
@@ -5,11 +6,12 @@ using Newtonsoft.Json;
 namespace Flow.Reactive.Streams.Persisted.Table
 {
     /// <summary>
-    /// A state made of rows keyed by TKey.
+    /// A state made of rows keyed by TKey. The rows are shared by the values the updates make, so
+    /// a value read earlier sees the rows as they are now; each value has its own UpdatedKeys.
     /// </summary>
     public abstract class TablePersistedData<TKey, TValue> : PersistedStreamData
     {
-        public Dictionary<TKey, TValue> Rows { get; set; } = new Dictionary<TKey, TValue>();
+        public ConcurrentDictionary<TKey, TValue> Rows { get; set; } = new ConcurrentDictionary<TKey, TValue>();
 
         private HashSet<TKey> _updatedKeys = new HashSet<TKey>();
 
@@ -19,13 +21,9 @@ namespace Flow.Reactive.Streams.Persisted.Table
         [JsonIgnore]
         public IReadOnlyCollection<TKey> UpdatedKeys => _updatedKeys;
 
-        /// <summary>
-        /// The copy has its own rows, so adding or removing a row leaves the previous value as it was.
-        /// </summary>
         internal override PersistedStreamData Copy()
         {
             var copy = (TablePersistedData<TKey, TValue>)base.Copy();
-            copy.Rows = new Dictionary<TKey, TValue>(Rows, Rows.Comparer);
             copy._updatedKeys = new HashSet<TKey>(Rows.Comparer);
             return copy;
         }
@@ -60,7 +58,7 @@ namespace Flow.Reactive.Streams.Persisted.Table
         public bool Remove(TKey key)
         {
             _updatedKeys.Add(key);
-            return Rows.Remove(key);
+            return Rows.TryRemove(key, out _);
         }
 
         public void Clear()
