@@ -1,4 +1,4 @@
-using CircleSolver;
+using static GarroDex.Presentation.EightAxis.CircleSolver;
 using GarroDex.Presentation.DataModels.Prompts;
 using GarroDex.Presentation.Interfaces;
 using GarroDex.Presentation.Services;

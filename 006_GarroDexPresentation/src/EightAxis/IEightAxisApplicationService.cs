@@ -1,4 +1,3 @@
-using GarroDex.Presentation.External;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -23,6 +23,7 @@ using GarroDex.Presentation.ViewModels.Calibration;
 using GarroDex.Presentation.Views.Calibration;
 using Serilog;
 using EventArgs = System.EventArgs;
+using IHoleCompensationManager = GarroDex.Presentation.Services.IHoleCompensationManager;
 
 namespace GarroDex.Presentation.HoleCompensation
 {

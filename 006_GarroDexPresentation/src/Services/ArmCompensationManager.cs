@@ -4,7 +4,6 @@ namespace GarroDex.Presentation.Services
     using System.Threading.Tasks;
     using Core.Interfaces;
     using DataModels.Probe.Calibration;
-    using DataModels.SystemErrorDescription;
     using Helpers;
     using Interfaces;
     using Properties;
@@ -12,7 +11,6 @@ namespace GarroDex.Presentation.Services
 
     using GarroDex.Interfaces;
 
-    using UI.VFC.Factory;
 
     /// <summary>
     /// Wraps the device's user compensation manager and re-raises its events on the UI thread.

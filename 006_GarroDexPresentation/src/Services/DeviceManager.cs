@@ -16,7 +16,6 @@ using GarroDex.Presentation.Properties;
 using GarroDex.Presentation.StateMachines;
 using GarroDex.Presentation.StateMachines.Machines;
 using ArmCompensationSupport = GarroDex.Interfaces.ArmCompensationSupport;
-using EventArgs = GarroDex.Presentation.Core.Interfaces.EventArgs;
 using FlipAxisMode = GarroDex.Presentation.Interfaces.FlipAxisMode;
 
 namespace GarroDex.Presentation.Services

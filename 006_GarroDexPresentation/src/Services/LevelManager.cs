@@ -74,7 +74,7 @@ namespace GarroDex.Presentation.Services
             );
         }
 
-        private void OnLevelManagerLevelUpdate(object sender, Interfaces.LevelUpdateEventArgs e)
+        private void OnLevelManagerLevelUpdate(object sender, GarroDex.Interfaces.LevelUpdateEventArgs e)
         {
             // Device events may arrive on any thread; they are re-raised on the UI thread as
             // presentation-layer arguments so handlers can touch bound views.
@@ -100,6 +100,6 @@ namespace GarroDex.Presentation.Services
         }
 
         private IDeviceManager _deviceManager;
-        private Interfaces.ILevelManager _levelImplementer;
+        private GarroDex.Interfaces.ILevelManager _levelImplementer;
     }
 }

@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using GarroDex.Interfaces;
-using GarroDex.Presentation.Core.Models;
 using GarroDex.Presentation.Helpers;
 using GarroDex.Presentation.Interfaces;
 using GarroDex.Presentation.Properties;

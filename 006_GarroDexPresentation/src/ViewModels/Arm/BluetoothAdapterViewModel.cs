@@ -1,11 +1,9 @@
 using Autofac;
 using Caliburn.Micro;
 using GarroDex.Interfaces;
-using GarroDex.Presentation.Core.Plugins;
 using GarroDex.Presentation.DataModels;
 using GarroDex.Presentation.Factories;
 using GarroDex.Presentation.Helpers;
-using GarroDex.Presentation.Helpers.Extensions;
 using GarroDex.Presentation.Services;
 using GarroDex.Presentation.Interfaces;
 using GarroDex.Presentation.Messages;

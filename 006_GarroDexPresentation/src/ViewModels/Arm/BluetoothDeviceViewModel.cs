@@ -4,7 +4,6 @@ using GarroDex.Interfaces;
 using GarroDex.Presentation.DataModels;
 using GarroDex.Presentation.DataModels.Prompts;
 using GarroDex.Presentation.Helpers;
-using GarroDex.Presentation.Helpers.Extensions;
 using GarroDex.Presentation.Services;
 using GarroDex.Presentation.Interfaces;
 using GarroDex.Presentation.Messages;

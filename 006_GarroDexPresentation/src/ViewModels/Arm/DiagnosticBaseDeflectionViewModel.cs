@@ -15,6 +15,9 @@ using GarroDex.Presentation.Views;
 using OxyPlot.Series;
 using Serilog;
 using ILogger = Serilog.ILogger;
+using IBaseDeflectionManager = GarroDex.Presentation.Services.IBaseDeflectionManager;
+using BaseDeflectionUpdateEventArgs = GarroDex.Presentation.Services.BaseDeflectionUpdateEventArgs;
+using BaseDeflectionPointTakenEventArgs = GarroDex.Presentation.Services.BaseDeflectionPointTakenEventArgs;
 
 namespace GarroDex.Presentation.ViewModels.Arm
 {

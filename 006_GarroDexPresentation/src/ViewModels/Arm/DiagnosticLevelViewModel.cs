@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Velnonor.Graphics.Settings.Level;
 using Velnonor.Ux.DataModels;
 using GarroDex.Presentation.Attributes;
 using GarroDex.Presentation.Core.Services;
@@ -13,6 +12,8 @@ using Serilog;
 using System.Collections.ObjectModel;
 using GarroDex.Interfaces;
 using GarroDex.Presentation.Services;
+using LevelUpdateEventArgs = GarroDex.Presentation.Services.LevelUpdateEventArgs;
+using ILevelManager = GarroDex.Presentation.Services.ILevelManager;
 
 namespace GarroDex.Presentation.ViewModels.Arm
 {

@@ -12,6 +12,8 @@ using GarroDex.Presentation.Interfaces;
 using GarroDex.Presentation.Services;
 using GarroDex.Presentation.Views;
 using OxyPlot.Series;
+using TiltUpdateEventArgs = GarroDex.Presentation.Services.TiltUpdateEventArgs;
+using ITiltManager = GarroDex.Presentation.Services.ITiltManager;
 
 namespace GarroDex.Presentation.ViewModels.Arm
 {

@@ -18,7 +18,6 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using GarroDex.Presentation.Core.ViewModels;
-using GarroDex.Presentation.Core.Validation;
 using GarroDex.Presentation.Interfaces;
 using GarroDex.Presentation.ViewModels;
 using System.Net;

@@ -19,7 +19,6 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Linq;
 using GarroDex.Presentation.Core.Patterns;
-using GarroDex.Presentation.Extensions;
 
 namespace GarroDex.Presentation.ViewModels.Arm
 {

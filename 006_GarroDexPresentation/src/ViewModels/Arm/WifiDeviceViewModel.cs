@@ -6,7 +6,6 @@ using GarroDex.Presentation.Interfaces;
 using GarroDex.Presentation.Messages;
 using GarroDex.Presentation.Properties;
 using GarroDex.Presentation.Services;
-using GarroDex.Presentation.ViewModels.Dialogs;
 using Serilog;
 using System;
 using System.Threading.Tasks;

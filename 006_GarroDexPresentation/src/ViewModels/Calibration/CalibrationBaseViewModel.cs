@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using GarroDex.Presentation.Core.Interfaces;
 using GarroDex.Presentation.Core.ViewModels;
 using GarroDex.Presentation.DataModels.Probe;
-using GarroDex.Presentation.Extensions;
 using System.Collections.ObjectModel;
 using GarroDex.Presentation.DataModels.Prompts;
 using GarroDex.Presentation.Helpers;
@@ -11,7 +10,6 @@ using GarroDex.Presentation.Interfaces;
 using GarroDex.Presentation.Properties;
 using GarroDex.Presentation.Services;
 using Velnonor.Ux.ViewModels;
-using GarroDex.Presentation.Core.Utils;
 using GarroDex.Interfaces;
 
 namespace GarroDex.Presentation.ViewModels.Calibration

@@ -16,6 +16,7 @@ using GarroDex.Presentation.StateMachines;
 using Serilog;
 using EventArgs = GarroDex.Presentation.Core.Interfaces.EventArgs<int>;
 using RelayCommand = GarroDex.Presentation.Core.Patterns.RelayCommand;
+using IHardProbePlaneCompensationManager = GarroDex.Presentation.Services.IHardProbePlaneCompensationManager;
 
 namespace GarroDex.Presentation.ViewModels.Calibration
 {

@@ -22,6 +22,7 @@ namespace GarroDex.Presentation.ViewModels.Calibration
     using System.Threading.Tasks;
     using CompensationStatus = Interfaces.CompensationStatus;
     using GarroDex.Interfaces;
+    using ISpatManager = GarroDex.Presentation.Services.ISpatManager;
 
     [View(typeof(CalibrationHeaderView), Context = "Header")]
     public class SinglePointArticulationTestViewModel : CalibrationBaseViewModel, IHelpContext

@@ -14,17 +14,13 @@ using GarroDex.Presentation.DataModels.Prompts;
 using GarroDex.Presentation.Interfaces;
 using GarroDex.Presentation.Properties;
 using GarroDex.Presentation.Services;
-using GarroDex.Presentation.Services.Models;
 using GarroDex.Presentation.Views.Calibration;
 using Serilog;
 using Settings = GarroDex.Presentation.Properties.Settings;
-using Velnonor.Ux.Extensions;
-using GarroDex.Interfaces.Exceptions;
 using GarroDex.Presentation.Behaviors;
 using GarroDex.Presentation.DataModels;
-using GarroDex.Presentation.DataModels.Probe.Calibration.TwoAxes;
-using GarroDex.Presentation.Models;
 using GarroDex.Presentation.StateMachines;
+using ISphereCompensationManager = GarroDex.Presentation.Services.ISphereCompensationManager;
 
 namespace GarroDex.Presentation.ViewModels.Calibration
 {

@@ -1,10 +1,8 @@
 using AutoMapper;
 using Caliburn.Micro;
-using GarroDex.Presentation.Core.Extensions;
 using GarroDex.Presentation.Core.Patterns;
 using GarroDex.Presentation.Core.Services;
 using GarroDex.Presentation.Core.ViewModels;
-using GarroDex.Presentation.DataModels.Hardware;
 using GarroDex.Presentation.DataModels.Probe;
 using GarroDex.Presentation.DataModels.Prompts;
 using GarroDex.Presentation.Factories;

@@ -11,7 +11,6 @@ namespace GarroDex.Presentation.ViewModels.Probe
 
     using Core.Patterns;
     using Core.Services;
-    using Core.Extensions;
 
     using Interfaces;
 

@@ -8,7 +8,6 @@ using GarroDex.Presentation.Core.Patterns;
 using GarroDex.Presentation.Core.Services;
 using GarroDex.Presentation.Core.ViewModels;
 using GarroDex.Presentation.DataModels.Probe;
-using GarroDex.Presentation.Extensions;
 using GarroDex.Presentation.Properties;
 using GarroDex.Presentation.Services;
 using Serilog;

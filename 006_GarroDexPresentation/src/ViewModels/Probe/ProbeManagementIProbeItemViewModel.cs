@@ -4,17 +4,13 @@ namespace GarroDex.Presentation.ViewModels.Probe
 
     using Caliburn.Micro;
 
-    using Extensions;
 
-    using Velnonor.Extensions;
 
     using Velnonor.Ux.DataModels;
 
     using GarroDex.Interfaces;
-    using DataModels.GeneralSetup;
     using DataModels.Probe;
     using DataModels.Prompts;
-    using GarroDex.Controls;
 
     using Interfaces;
 

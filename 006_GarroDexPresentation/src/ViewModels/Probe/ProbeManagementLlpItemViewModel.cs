@@ -2,15 +2,12 @@ namespace GarroDex.Presentation.ViewModels.Probe
 {
     using Caliburn.Micro;
 
-    using Extensions;
 
-    using Velnonor.Extensions;
 
     using Velnonor.Ux.DataModels;
 
     using GarroDex.Interfaces;
 
-    using DataModels.GeneralSetup;
     using DataModels.Probe;
     using DataModels.Prompts;
 
