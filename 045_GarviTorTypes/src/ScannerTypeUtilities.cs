@@ -49,7 +49,7 @@ namespace GarviTor.Types
         /// <summary>
         /// Only Orbis records user events; every other value, including Unknown, returns false.
         /// </summary>
-        public static bool HasUserEvents(ScannerType type)
+        public static bool HasUserEvents(this ScannerType type)
         {
             return type == ScannerType.Orbis;
         }

@@ -144,7 +144,7 @@ namespace GarviTor.Tools.ExtractUserEvents.Tool
                     // The scanner type switch takes precedence. The .garvitor file is read only
                     // when no type was given on the command line, and the ignored out value is its
                     // error text.
-                    if (!string.IsNullOrEmpty(m_DotGarvitorFileIn) && DGSReader.GetScannerType(m_DotGarvitorFileIn, ref scannerType, ref ignore))
+                    if (!string.IsNullOrEmpty(m_DotGarvitorFileIn) && DGSReader.GetScannerType(m_DotGarvitorFileIn, out scannerType, out ignore))
                     {
                         WriteToStdOut($"Scanner type from .garvitor file is {scannerType.Description()}.");
                     }
@@ -233,7 +233,7 @@ namespace GarviTor.Tools.ExtractUserEvents.Tool
             // Write out a diagnostics file.
             string diagPath = Path.Combine(Path.GetDirectoryName(m_DotGarvitorFileIn), DiagnosticsFile.DefaultName);
             bool fileExtracted = false;
-            if (!handler.ExtractDiagnosticsFile(m_DotGarvitorFileIn, diagPath, ref fileExtracted, ref nonExceptionExtractError))
+            if (!handler.ExtractDiagnosticsFile(m_DotGarvitorFileIn, diagPath, out fileExtracted, out nonExceptionExtractError))
             {
                 errorMessage = "Cannot extract diagnostics file from .garvitor file.";
                 return false;

@@ -62,7 +62,7 @@ namespace GarviTor.Tools.ExtractUserEvents.Common
                 // Sends an empty progress update before each event type's lookup.
                 m_ProgressUpdate?.Invoke("");
 
-                if (!UserEventUtilities.GetUserEventsOnTrajectory(eventType, diagnosticsFile, trajectoryFile, ref userEventsOnTrajectory, ref errorMessage, m_ProgressUpdate))
+                if (!UserEventUtilities.GetUserEventsOnTrajectory(eventType, diagnosticsFile, trajectoryFile, out userEventsOnTrajectory, out errorMessage, m_ProgressUpdate))
                 {
                     return false;
                 }
@@ -92,12 +92,12 @@ namespace GarviTor.Tools.ExtractUserEvents.Common
                 return false;
             }
 
-            if (!diagnosticsFile.Read(ref errorMessage))
+            if (!diagnosticsFile.Read(out errorMessage))
             {
                 return false;
             }
 
-            if (!trajectoryFile.Read(ref errorMessage))
+            if (!trajectoryFile.Read(out errorMessage))
             {
                 return false;
             }
@@ -157,7 +157,7 @@ namespace GarviTor.Tools.ExtractUserEvents.Common
                     }
 
                     fileContents = new GsRefFileContents();
-                    if (!fileContents.CreateFromReferenceUserEvents(datasetName, mountDetails, (GeoXYZDataPoint)null, (List<string>)null, userEvents, staticPoints, ref errorMessage))
+                    if (!fileContents.CreateFromReferenceUserEvents(datasetName, mountDetails, (GeoXYZDataPoint)null, (List<string>)null, userEvents, staticPoints, out errorMessage))
                     {
                         return false;
                     }
@@ -171,7 +171,7 @@ namespace GarviTor.Tools.ExtractUserEvents.Common
             return new GsRefJsonFile(filePath)
             {
                 FileContents = fileContents
-            }.Write(ref errorMessage);
+            }.Write(out errorMessage);
         }
     }
 }

@@ -9,7 +9,20 @@ namespace GarviTor.Spatial.DataStructures
 	/// </summary>
 	public class DiagnosticsUserEvent
 	{
-		public enum UserEventType { Static, Reference, PointOfInterest, StaticControlPoint, ReferencePoint, ControlPointManual, Point, Waypoint }
+		/// <summary>
+		/// The two kinds of user event in the diagnostics log: the start of a static scan and a
+		/// point the user marks (a control point taken by hand). Static, ControlPointManual, Point
+		/// and Waypoint are other names callers use for them.
+		/// </summary>
+		public enum UserEventType
+		{
+			StaticControlPoint,
+			ReferencePoint,
+			Static = StaticControlPoint,
+			ControlPointManual = ReferencePoint,
+			Point = ReferencePoint,
+			Waypoint = ReferencePoint,
+		}
 
 		public UserEventType Type { get; }
 
@@ -44,19 +57,12 @@ namespace GarviTor.Spatial.DataStructures
 		}
 
 		/// <summary>
-		/// The static and reference kinds share the diagnostics messages of UserEvent; the control
-		/// point kinds are told apart by their own messages.
+		/// The diagnostics messages and names are those of UserEvent's static and reference kinds.
 		/// </summary>
 		public static Dictionary<UserEventType, UserEvent.UserEventMetadata> UserEventTypeMetadataPairs { get; } = new Dictionary<UserEventType, UserEvent.UserEventMetadata>()
 		{
-			{ UserEventType.Static, new UserEvent.UserEventMetadata("Start static scan", "US", "user-static") },
-			{ UserEventType.Reference, new UserEvent.UserEventMetadata("Set reference point", "UR", "user-reference") },
-			{ UserEventType.PointOfInterest, new UserEvent.UserEventMetadata("Set static image", "UI", "user-poi") },
-			{ UserEventType.StaticControlPoint, new UserEvent.UserEventMetadata("Start static scan", "SC", "user-static-control") },
-			{ UserEventType.ReferencePoint, new UserEvent.UserEventMetadata("Set reference point", "RP", "user-reference-point") },
-			{ UserEventType.ControlPointManual, new UserEvent.UserEventMetadata("Set control point", "CP", "user-control-point") },
-			{ UserEventType.Point, new UserEvent.UserEventMetadata("Set point", "UP", "user-point") },
-			{ UserEventType.Waypoint, new UserEvent.UserEventMetadata("Set waypoint", "WP", "user-waypoint") },
+			{ UserEventType.StaticControlPoint, UserEvent.UserEventTypeMetadataPairs[UserEvent.UserEventType.Static] },
+			{ UserEventType.ReferencePoint, UserEvent.UserEventTypeMetadataPairs[UserEvent.UserEventType.Reference] },
 		};
 	}
 }

@@ -7,6 +7,7 @@ using GarviTor.Spatial.LASZ;
 using GarviTor.Tools.TransformFileData.Common;
 using GarviTor.Hardware.Mounts;
 using GsRefMountChanger.Common;
+using GarviTor.Tools.ExtractUserEvents.Common;
 using laszip.net;
 using MathNet.Numerics.LinearAlgebra;
 using Xunit;
@@ -185,6 +186,36 @@ namespace GarviTor.Spatial.Tests
 			Assert.Equal(3, stationary.Z, 3);
 			var target = file.FileContents.ReferencePoints[1].ReferencePointData;
 			Assert.Equal(7, target.X);
+		}
+
+		[Fact]
+		public void UserEventsAreExtractedToReferencePointFiles()
+		{
+			var trajectoryPath = WriteTrajectory("trajectory.txt");
+			var diagnosticsPath = Path.Combine(m_Folder, "diagnostics.txt");
+			File.WriteAllLines(diagnosticsPath, new[]
+			{
+				"{diag: ['99.0', '1', 'scanner'], status: [{kv: ['Start static scan', '104.5']}]}",
+				"{diag: ['99.5', '2', 'scanner'], status: [{kv: ['Set reference point', '106.0']}]}",
+			});
+			var outFolder = Directory.CreateDirectory(Path.Combine(m_Folder, "events")).FullName;
+			var monopod = new MountDetails { ScannerType = GarviTor.Types.ScannerType.Orbis, MountType = MountType.Monopod, MonopodHeight = 1.2 };
+
+			Assert.True(new ExtractUserEventsProcessor(diagnosticsPath, trajectoryPath, monopod, outFolder, "site", null).Process(out var error), error);
+
+			var staticFile = new GsRefJsonFile(Path.Combine(outFolder, "site_user-static.gs-ref"));
+			Assert.True(staticFile.Read(out error), error);
+			var staticPoint = Assert.Single(staticFile.FileContents.ReferencePoints);
+			Assert.Equal(4.5, staticPoint.TrajectoryPointData.X, 6);
+			Assert.Null(staticPoint.ReferencePointData);
+
+			// The reference point is placed 1.2 m below the trajectory at 106 s.
+			var referenceFile = new GsRefJsonFile(Path.Combine(outFolder, "site_user-reference.gs-ref"));
+			Assert.True(referenceFile.Read(out error), error);
+			var referencePoint = Assert.Single(referenceFile.FileContents.ReferencePoints);
+			Assert.Equal(106, referencePoint.TrajectoryPointData.Time);
+			Assert.Equal(6, referencePoint.ReferencePointData.X, 6);
+			Assert.Equal(1 - 1.2, referencePoint.ReferencePointData.Z, 6);
 		}
 	}
 }
