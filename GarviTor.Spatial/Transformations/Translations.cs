@@ -67,6 +67,37 @@ namespace GarviTor.Spatial.Transformations
 			return true;
 		}
 
+		/// <summary>
+		/// Moves both clouds in place so that the middle of the extents they share (of both
+		/// extents together when they do not overlap) is at the origin. toOrigin is that move as a
+		/// matrix and fromOrigin its inverse.
+		/// </summary>
+		public static bool TranslateToOrigin(double[] referenceX, double[] referenceY, double[] referenceZ, double[] comparisonX, double[] comparisonY, double[] comparisonZ,
+			out Matrix<double> fromOrigin, out Matrix<double> toOrigin, out string errorMessage, Action<string> progressUpdate = null)
+		{
+			fromOrigin = toOrigin = null;
+			if (referenceX.Length == 0 || comparisonX.Length == 0)
+			{
+				errorMessage = "Both clouds need points to be moved to the origin.";
+				return false;
+			}
+			var reference = ThreeDRange.Create(referenceX, referenceY, referenceZ);
+			var comparison = ThreeDRange.Create(comparisonX, comparisonY, comparisonZ);
+			var overlap = new ThreeDRange(Math.Max(reference.XMin, comparison.XMin), Math.Min(reference.XMax, comparison.XMax),
+				Math.Max(reference.YMin, comparison.YMin), Math.Min(reference.YMax, comparison.YMax),
+				Math.Max(reference.ZMin, comparison.ZMin), Math.Min(reference.ZMax, comparison.ZMax));
+			if (overlap.XMin > overlap.XMax || overlap.YMin > overlap.YMax || overlap.ZMin > overlap.ZMax)
+				overlap = ThreeDRange.CreateCombinedExtents(reference, comparison);
+			var translation = Vector<double>.Build.DenseOfArray(new[] { -(overlap.XMin + overlap.XMax) / 2, -(overlap.YMin + overlap.YMax) / 2, -(overlap.ZMin + overlap.ZMax) / 2 });
+			progressUpdate?.Invoke($"Moving the clouds by ({translation[0]:0.000}, {translation[1]:0.000}, {translation[2]:0.000}) to the origin.");
+			errorMessage = string.Empty;
+			if (!TranslateBy(translation, referenceX, referenceY, referenceZ, ref errorMessage) || !TranslateBy(translation, comparisonX, comparisonY, comparisonZ, ref errorMessage))
+				return false;
+			toOrigin = ToTransformationMatrix(translation);
+			fromOrigin = ToTransformationMatrix(-translation);
+			return true;
+		}
+
 		public static Matrix<double> ToTransformationMatrix(Vector<double> translation)
 		{
 			return Transformations.CreateTransformationMatrix(translation[0], translation[1], translation[2]);
