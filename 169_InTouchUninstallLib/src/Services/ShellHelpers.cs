@@ -13,6 +13,15 @@ namespace InTouch.Uninstall.Lib.Services
 		internal const int MAX_PATH = 260;
 		internal const int STGM_READ = 0;
 
+		/// <summary>
+		/// The shell's shortcut object (CLSID_ShellLink); it implements IShellLink and IPersistFile.
+		/// </summary>
+		[ComImportAttribute()]
+		[GuidAttribute("00021401-0000-0000-C000-000000000046")]
+		internal class ShellLink
+		{
+		}
+
 		[ComImportAttribute()]
 		[GuidAttribute("000214F9-0000-0000-C000-000000000046")]
 		[InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIUnknown)]
