@@ -6,11 +6,12 @@ namespace GarviTor.General.FileHandling
     public static class PathUtilities
     {
         /// <summary>
-        /// The folder of the running program, where the helper programs it starts are installed.
+        /// The folder of the running program (also when started through the dotnet host), where the
+        /// helper programs it starts are installed.
         /// </summary>
         public static string GetFolderOfCallingExecutable()
         {
-            return Path.GetDirectoryName(Environment.ProcessPath ?? AppContext.BaseDirectory) ?? AppContext.BaseDirectory;
+            return Path.GetFullPath(AppContext.BaseDirectory);
         }
     }
 }
