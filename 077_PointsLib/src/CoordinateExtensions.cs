@@ -1,6 +1,4 @@
-using LoggerLib;
 using MathsLib;
-using PointsLib.Csv;
 using PointsLib.Rendering;
 using System;
 

@@ -1,4 +1,5 @@
 using MathsLib;
+using PointsLib.Rendering;
 
 namespace PointsLib
 {

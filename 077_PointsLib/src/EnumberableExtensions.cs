@@ -61,8 +61,9 @@ namespace PointsLib
         /// <summary>
         /// Same as MinElement, but with the comparison reversed; ties keep the earliest maximum.
         /// </summary>
-        public static TSource MaxElement<TSource, TResult>(this IEnumerable<TSource> source, Func<TSource, TResult> selector, IComparer<TResult> comparer)
+        public static TSource MaxElement<TSource, TResult>(this IEnumerable<TSource> source, Func<TSource, TResult> selector, IComparer<TResult> comparer = null)
         {
+            comparer = comparer ?? Comparer<TResult>.Default;
             if (source == null)
             {
                 throw new ArgumentNullException(nameof(source));
@@ -104,6 +105,11 @@ namespace PointsLib
                    group itm by itm.indx/split_size into nen
                    select from itm in nen select itm.item ;
         }
+
+        /// <summary>
+        /// The mean of the vectors.
+        /// </summary>
+        public static Vector3d Average(this IEnumerable<Vector3d> source) => source.Average(vector => vector);
 
         public static Vector3d Average<TSource>( this IEnumerable<TSource> source, Func<TSource,Vector3d> selector)
         {

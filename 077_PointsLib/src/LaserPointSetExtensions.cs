@@ -1,4 +1,3 @@
-using PointsLib.Csv;
 using PointsLib.Maths;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using MathsLib;
-using PointsLib.Csv;
 using PointsLib.Monitoring;
 
 namespace PointsLib

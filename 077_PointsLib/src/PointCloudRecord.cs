@@ -1,9 +1,7 @@
 using MathsLib;
-using PointsLib.Csv;
 using PointsLib.Monitoring;
 using PointsLib.Navigation;
 using PointsLib.Rendering;
-using PointsLib.Targets;
 using System;
 
 namespace PointsLib

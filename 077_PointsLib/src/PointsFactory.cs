@@ -14,6 +14,9 @@ namespace PointsLib
         public static I3DPointSet<T> CreatePointSet<T>(IEnumerable<T> records) where T : I3DCoordinate
             => new PointSet3D<T>(records);
 
+        public static I3DPointSet<T> CreatePointSet<T>(params T[] records) where T : I3DCoordinate
+            => new PointSet3D<T>(records);
+
         public static I3DIndexedPointSet<T> CreateIndexedPointSet<T>(IEnumerable<T> records) where T : I3DCoordinate
             => new IndexedPointSet3D<T>(records);
 

@@ -239,7 +239,7 @@ namespace PointsLib
             // A log entry is written only when at least one point was removed.
             if (difference > 0)
             {
-                Logger.Log(string.Format(s_PointsFilteredMessage, difference), s_LogSource, ApplicationLogType.Status);
+                Logger.Log(string.Format(s_PointsFilteredMessage, difference), s_LogSource, ApplicationLogType.Information);
             }
 
             return newPointSet;

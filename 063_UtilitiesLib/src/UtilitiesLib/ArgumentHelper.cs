@@ -18,7 +18,7 @@ namespace UtilitiesLib
         /// <exception cref="System.ArgumentNullException">
         /// Thrown if <paramref name="argument"/> is null.
         /// </exception>
-        public static T IsNotNull<T>(T argument, string name)
+        public static T IsNotNull<T>(this T argument, string name)
         {
             // For a non-nullable value type T this comparison is always false, so value types
             // never throw.

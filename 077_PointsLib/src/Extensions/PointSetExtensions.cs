@@ -3,9 +3,7 @@ using MathsLib;
 using PointsLib.DataStructures;
 using PointsLib.Maths;
 using PointsLib.Monitoring;
-using PointsLib.Monitoring.Analysis;
 using PointsLib.Monitoring.Colour;
-using PointsLib.Monitoring.Units;
 using PointsLib.Rendering;
 using System;
 using System.Collections.Generic;
@@ -15,7 +13,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Utilities;
 using UtilitiesLib.Maths;
-using static PointsLib.Monitoring.Colour.CloudAnalysis;
 
 namespace PointsLib.Extensions
 {

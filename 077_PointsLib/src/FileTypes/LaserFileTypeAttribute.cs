@@ -30,11 +30,11 @@ namespace PointsLib.FileTypes
         /// The resource type and name are stored rather than resolved, so an invalid name only
         /// fails when FileTypeName is read.
         /// </summary>
-        public LaserFileTypeAttribute(string extension, Type local_resource_type, string local_resource_name)
+        public LaserFileTypeAttribute(string extension, Type localisationType, string resourceIdentifier)
         {
             this.Extension = extension;
-            this._local_resource_name = local_resource_name;
-            this._local_resource_type = local_resource_type;
+            this._local_resource_name = resourceIdentifier;
+            this._local_resource_type = localisationType;
         }
     }
 }

@@ -41,7 +41,7 @@ namespace PointsLib.FileTypes
 
         public static bool TryReadCSV<T>(string filePath, out IReadOnlyList<T> points, out string error, bool enforceColumns = true, Action<double> reportProgress = null)
         {
-            Logger.Log("Attempting to read filepath: " + filePath, s_LogSource, ApplicationLogType.Info);
+            Logger.Log("Attempting to read filepath: " + filePath, s_LogSource, ApplicationLogType.Information);
 
             if (!File.Exists(filePath))
             {
@@ -80,7 +80,7 @@ namespace PointsLib.FileTypes
 
         private static bool TryReadPointFile<T>(string filePath, Func<PointFile, IEnumerable<T>> reader, out I3DPointSet<T> points, out string error) where T : I3DCoordinate
         {
-            Logger.Log("Attempting to read filepath: " + filePath, s_LogSource, ApplicationLogType.Info);
+            Logger.Log("Attempting to read filepath: " + filePath, s_LogSource, ApplicationLogType.Information);
 
             if (!File.Exists(filePath))
             {
@@ -117,7 +117,7 @@ namespace PointsLib.FileTypes
             }
 
             points = readPoints.AsI3DPointSet();
-            Logger.Log(string.Format("Successfully read file. Number of points: {0}", points.Count), s_LogSource, ApplicationLogType.Info);
+            Logger.Log(string.Format("Successfully read file. Number of points: {0}", points.Count), s_LogSource, ApplicationLogType.Information);
             // On success the error is null, whereas TryReadCSV sets it to an empty string.
             error = null;
             return true;

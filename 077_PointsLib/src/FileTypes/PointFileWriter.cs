@@ -24,7 +24,7 @@ namespace PointsLib.FileTypes
         /// Defaults to Increment, so an existing file is kept and a new numbered name is built
         /// instead of overwriting it.
         /// </summary>
-        public FileAlreadyExistsWriteAction FileAlreadyExistsAction { get; set; } = FileAlreadyExistsWriteAction.Increment;
+        public FileAlreadyExistsWriteAction FileAlreadyExistsAction { get; set; } = FileAlreadyExistsWriteAction.IncrementFileName;
 
         /// <summary>
         /// When true, the whole file is written under the system temp path and then moved into
@@ -66,7 +66,7 @@ namespace PointsLib.FileTypes
             {
                 // nothing to write!
                 error = ErrorStrings.FILE_CONTAINS_NO_RECORDS;
-                DebugAndLog("Writing points file failed: " + error, ApplicationLogType.FAIL);
+                DebugAndLog("Writing points file failed: " + error, ApplicationLogType.Error);
                 modifiedFileNameAndExtension = string.Empty;
                 return false;
             }
@@ -81,7 +81,7 @@ namespace PointsLib.FileTypes
 
             modifiedFileNameAndExtension = Path.GetFileName(modifiedFileName);
 
-            DebugAndLog("Writing points to file: " + modifiedFileNameAndExtension, ApplicationLogType.INFO);
+            DebugAndLog("Writing points to file: " + modifiedFileNameAndExtension, ApplicationLogType.Information);
 
             try
             {
@@ -115,7 +115,7 @@ namespace PointsLib.FileTypes
             catch (IOException ex)
             {
                 error = ErrorStrings.UNABLE_TO_WRITE_FILE;
-                DebugAndLogException("Writing points file failed: " + ex.Message, ApplicationLogType.FAIL, ex);
+                DebugAndLogException("Writing points file failed: " + ex.Message, ApplicationLogType.Error, ex);
 
                 return false;
             }
@@ -125,7 +125,7 @@ namespace PointsLib.FileTypes
             if (!File.Exists(modifiedFileName))
             {
                 error = ErrorStrings.UNABLE_TO_WRITE_FILE;
-                DebugAndLog("Writing points file failed: " + error, ApplicationLogType.FAIL);
+                DebugAndLog("Writing points file failed: " + error, ApplicationLogType.Error);
 
 
                 return false;
@@ -240,7 +240,7 @@ namespace PointsLib.FileTypes
 
             modifiedFileNameAndExtension = Path.GetFileName(modifiedFileName);
 
-            FileTypes.CSV.FlexibleCSVPointFile<T> file = new CSV.FlexibleCSVPointFile<T>(modifiedFileName, isCSV: true);
+            FileTypes.CSV.FlexibleCSVPointFile<T> file = new CSV.FlexibleCSVPointFile<T>(modifiedFileName, useDefaultColumns: true);
             file.DecimalPlaces = PointDecimalPlaces;
             file.WriteFile(points);
 

@@ -10,7 +10,7 @@ namespace PointsLib.Filtering
     /// Extract points from a point-cloud if they're further than a given multiple of inter-quartile ranges
     /// from the rest.
     /// </summary>
-    class FilterByInterQuartileRange<T> : IPointFilter<T>
+    partial class FilterByInterQuartileRange<T> : IPointFilter<T>
         where T : I3DCoordinate
     {
         public string FilterName { get { return "Filter by Interquartile Range"; } }

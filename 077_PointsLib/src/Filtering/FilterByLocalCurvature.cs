@@ -16,7 +16,7 @@ namespace PointsLib.Filtering
     /// <summary>
     /// Extract points from a point-cloud based on "surface primitive" description provided by local curvature.
     /// </summary>
-    public class FilterByLocalCurvature<T> : IPointFilter<T>
+    public partial class FilterByLocalCurvature<T> : IPointFilter<T>
         where T : I3DCoordinate
     {
         [DataMember(Name = "MinimumNeighbours")]

@@ -11,7 +11,7 @@ namespace PointsLib.Filtering
     /// Returns the local spatial varience for each point, and returns the points whose local varience lies between or outside a given thresholding factor. 
     /// </summary>
     [DataContract]
-    public class FilterByLocalSpatialStandardDeviation<T> : IPointFilter<T>
+    public partial class FilterByLocalSpatialStandardDeviation<T> : IPointFilter<T>
         where T : I3DCoordinate
     {
         [DataMember(Name = "MinimumNeighbours")]

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using PointsLib.Results;
-using PointsLib.Results.Implementations;
 using PointsLib.DataStructures;
 
 using PointsLib.Maths;
@@ -15,7 +13,7 @@ namespace PointsLib.Filtering
     /// Filter a collection of I3DCoordinate points by searching their local nearest neighbours search.
     /// </summary>
     [DataContract]
-    class FilterByNearestNeighbours<T> : IPointFilter<T>
+    partial class FilterByNearestNeighbours<T> : IPointFilter<T>
         where T : I3DCoordinate
     {
         [DataMember(Name = "MinimumNeighbours")]

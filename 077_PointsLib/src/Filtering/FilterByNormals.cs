@@ -14,7 +14,7 @@ namespace PointsLib.Filtering
 	/// </summary>
 	/// <typeparam name="T">Type of point being filterd.</typeparam>
 	[DataContract]
-	internal class FilterByNormals<T> : IPointFilter<T> where T : I3DCoordinate
+	internal partial class FilterByNormals<T> : IPointFilter<T> where T : I3DCoordinate
 	{
 
 		[DataMember(Name = "MinimumNeighbours")]

@@ -7,13 +7,13 @@ namespace PointsLib
 {
     [System.Serializable]
     [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
-    public class CoordinateExtensionsFSharp
+    public static class CoordinateExtensionsFSharp
     {
         /// <summary>
         /// Squared Euclidean distance; skips the square root, so it suits comparing distances.
         /// Example: (0,0,0) to (1,2,2) gives 1+4+4 = 9.
         /// </summary>
-        public static double SqDistanceToPoint(I3DCoordinate pt1, I3DCoordinate pt2)
+        public static double SqDistanceToPoint(this I3DCoordinate pt1, I3DCoordinate pt2)
         {
             //from fsharp
             if (pt1 == null)
@@ -29,7 +29,7 @@ namespace PointsLib
             return (pt1.X - pt2.X) * (pt1.X - pt2.X) + (pt1.Y - pt2.Y) * (pt1.Y - pt2.Y) + (pt1.Z - pt2.Z) * (pt1.Z - pt2.Z);
         }
 
-        public static double DistanceToPoint(I3DCoordinate pt1, I3DCoordinate pt2)
+        public static double DistanceToPoint(this I3DCoordinate pt1, I3DCoordinate pt2)
         {
             //from fsharp
             if (pt1 == null)
@@ -51,7 +51,7 @@ namespace PointsLib
         /// Direction runs from pt1 to pt2, so swapping the arguments negates the vector. Example:
         /// (1,1,1) to (4,5,1) gives (3,4,0).
         /// </summary>
-        public static Vector3d DisplacementToPoint(I3DCoordinate pt1, I3DCoordinate pt2)
+        public static Vector3d DisplacementToPoint(this I3DCoordinate pt1, I3DCoordinate pt2)
         {
             //from fsharp
             if (pt1 == null)

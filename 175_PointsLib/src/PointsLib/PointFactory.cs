@@ -4,7 +4,7 @@ using MathsLib;
 namespace PointsLib
 {
     [Serializable()]
-    public class PointFactory
+    public partial class PointFactory
     {
         public static I3DCoordinate Create3DSphericalPolar(double r, Angle theta, Angle phi)
         {

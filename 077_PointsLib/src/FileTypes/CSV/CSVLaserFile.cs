@@ -1,5 +1,4 @@
 using PointsLib.Localisation;
-using PointsLib.FileIO;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

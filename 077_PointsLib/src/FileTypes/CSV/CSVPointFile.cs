@@ -1,6 +1,5 @@
 using PointsLib.DTO;
 using PointsLib.FileTypes.FlexibleCSV;
-using PointsLib.Misc;
 using PointsLib.Monitoring;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UtilitiesLib.Extensions;
-using Utilities.Utilities;
 using Utilities.Parsers;
 
 
@@ -465,7 +464,7 @@ namespace PointsLib.FileTypes.CSV
                 {
                     // When columns are not enforced, a value that fails to parse leaves the
                     // property at its default instead of failing the row.
-                    if (!GenericParsers.GenericParser(values[colIdx.Index], colIdx.Column.ColumnType, ref parsedObj, out reason, true, CultureInfo.InvariantCulture))
+                    if (!GenericParsers.GenericParser(values[colIdx.Index], colIdx.Column.ColumnType, out parsedObj, out reason, true, CultureInfo.InvariantCulture))
                     {
                         if (enforceColumns)
                         {

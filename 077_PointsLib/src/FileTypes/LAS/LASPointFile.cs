@@ -620,7 +620,7 @@ namespace PointsLib.FileTypes.LAS
             laszip_vlr vlr = new laszip_vlr();
             // Copies the 9 ASCII bytes of "LASF_Spec" into the user id; the remaining bytes of
             // that field are left as they are.
-            Array.Copy("LASF_Spec".GetBytes(), vlr.user_id, 9);
+            System.Array.Copy("LASF_Spec".GetBytes(), vlr.user_id, 9);
             // Record id 4 marks an extra-bytes descriptor; 192 is the size of one descriptor, so
             // Serialize must return exactly 192 bytes.
             vlr.record_id = 4;

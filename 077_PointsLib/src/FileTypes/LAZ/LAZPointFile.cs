@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 
 
-using UtilitiesLib.CSharp.Convenience;
 using PointsLib;
 using UtilitiesLib.Extensions;
 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using UtilitiesLib.CSharp.Convenience;
 using System.Linq;
 using System.IO;
 using System.Runtime.InteropServices;
-using PointsLib.CSharp;
 using PointsLib;
 using UtilitiesLib.Extensions;
 using PointsLib.FileTypes;

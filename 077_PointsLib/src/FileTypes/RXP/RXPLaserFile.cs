@@ -1,4 +1,3 @@
-using PointsLib.Attributes;
 using PointsLib.Navigation;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using MathsLib;
-using PointsLib.Attributes;
 
 namespace PointsLib.FileTypes.S4B
 {

@@ -1,4 +1,3 @@
-using PointsLib.Attributes;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,3 @@
-using PointsLib.Attributes;
 
 namespace PointsLib.FileTypes.TXT
 {

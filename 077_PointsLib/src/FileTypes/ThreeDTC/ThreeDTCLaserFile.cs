@@ -1,4 +1,3 @@
-using PointsLib.Echo;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using PointsLib.Base;
 using PointsLib.ColourMaps;
 using PointsLib.Localisation;
 using PointsLib.Rendering;

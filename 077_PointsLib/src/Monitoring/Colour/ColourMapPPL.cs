@@ -10,7 +10,7 @@ namespace PointsLib.Monitoring.Colour
     /// Colours values by magnitude: warm colours for negatives, cool colours for positives, white
     /// below Minimum.
     /// </summary>
-    public class ColourMapPPL : ColourMap, IGradientColourMap
+    public partial class ColourMapPPL : ColourMap, IGradientColourMap
     {
         #region Constructors
         public override PointsLib.ColourMaps.ColourMapTypes Type

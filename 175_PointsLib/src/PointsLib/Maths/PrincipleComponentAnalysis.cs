@@ -10,7 +10,7 @@ using Microsoft.FSharp.Quotations;
 namespace PointsLib.Maths
 {
     [global::Microsoft.FSharp.Core.CompilationMapping((global::Microsoft.FSharp.Core.SourceConstructFlags)7)]
-    public static class PrincipleComponentAnalysis
+    public static partial class PrincipleComponentAnalysis
     {
         /// <summary>
         /// The points are centred on the set's mean before decomposing, so the singular vectors
