@@ -34,10 +34,10 @@ namespace Files.Sdk.Flow.Streams.Internal
             }
             
             var sizeLeft = filesThresholdMb - totalSizeAux;
-            // Takes the first entry of each key, which may not be the one matching the direction.
+            // Takes the first entry of each key that matches the direction.
             // The file that crosses the threshold is still added, so a batch can exceed it:
             // threshold 10, files 6 and 7 give 13.
-            foreach (var file in filesKeys.Except(currentFilesBatch.Select(f => f.Hash)).ToList().Select(key => GetData(key).First()))
+            foreach (var file in filesKeys.Except(currentFilesBatch.Select(f => f.Hash)).ToList().Select(key => GetData(key).First(f => f.Direction == direction && !f.CancellationToken.IsCancellationRequested)))
             {
                 totalFileSelected.Add(file);
                 sizeLeft -= file.Size;
