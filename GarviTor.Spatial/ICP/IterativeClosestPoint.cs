@@ -132,7 +132,7 @@ namespace GarviTor.Spatial.ICP
 		/// <summary>
 		/// The best rigid motion of the source points onto their pairs (Kabsch, by SVD).
 		/// </summary>
-		private static Matrix<double> PointToPointStep(List<(int source, int target)> pairs, double[] px, double[] py, double[] pz,
+		internal static Matrix<double> PointToPointStep(List<(int source, int target)> pairs, double[] px, double[] py, double[] pz,
 			double[] qx, double[] qy, double[] qz)
 		{
 			double sx = 0, sy = 0, sz = 0, tx = 0, ty = 0, tz = 0;
