@@ -196,7 +196,7 @@ namespace GarviTor.Tools.GPSConversion.Tool
                     return false;
                 }
 
-                if (GpsDataTypeOptions.GetGpsDataType(GpsDataTypeOption.Value(), ref m_GpsDataType))
+                if (GpsDataTypeOptions.GetGpsDataType(GpsDataTypeOption.Value(), out m_GpsDataType))
                 {
                     errorMessage = "Invalid GPS data type.";
                 }

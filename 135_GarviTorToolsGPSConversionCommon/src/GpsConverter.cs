@@ -33,7 +33,7 @@ namespace GarviTor.Tools.GPSConversion.Common
         {
             // Reading stops at the first failure, so the output file is not written when the input
             // cannot be parsed.
-            IGpsTrajectoryReader gpsTrajectoryReader = GpsTrajectoryReaderFactory.CreateGpsHandler(m_GpsDataType, m_UseEllipsoidalHeight);
+            IGpsTrajectoryFileReader gpsTrajectoryReader = GpsTrajectoryReaderFactory.CreateGpsHandler(m_GpsDataType, m_UseEllipsoidalHeight);
             if (!gpsTrajectoryReader.ReadGpsData(m_GpsTrajectoryFileIn, m_ProgressUpdater, out IList<GpsTrajectoryLLAData> gpsData, out errorMessage))
                 return false;
 
@@ -41,8 +41,7 @@ namespace GarviTor.Tools.GPSConversion.Common
             // the reader as given.
             m_ProgressUpdater?.Invoke("Writing standard format GPS file...");
             GarviTorGPSTrajectoryWriter garviTorWriter = new GarviTorGPSTrajectoryWriter();
-            // Passed by ref so a message set during reading stays unless the writer replaces it.
-            if (!garviTorWriter.WriteStandardFormatFile(m_GpsTrajectoryFileOut, gpsData, ref errorMessage))
+            if (!garviTorWriter.WriteStandardFormatFile(m_GpsTrajectoryFileOut, gpsData, out errorMessage))
                 return false;
 
             return true;

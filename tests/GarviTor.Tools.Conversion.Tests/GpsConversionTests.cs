@@ -1,0 +1,72 @@
+using System.Globalization;
+using GarviTor.GPS;
+using GarviTor.Tools.GPSConversion.Common;
+using Xunit;
+
+namespace GarviTor.Tools.Conversion.Tests;
+
+// GPSConversionTool (041) runs GpsConverter once its licence check has passed.
+public class GpsConversionTests : IDisposable
+{
+    private readonly string m_Folder = Directory.CreateTempSubdirectory("gpsconv").FullName;
+
+    public void Dispose() => Directory.Delete(m_Folder, true);
+
+    private string WriteNmea(params string[] lines)
+    {
+        string path = Path.Combine(m_Folder, "in.nmea");
+        File.WriteAllLines(path, lines);
+        return path;
+    }
+
+    private static double[] Columns(string line) => line.Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+
+    [Fact]
+    public void NmeaWithGstIsWrittenAsTimeLongitudeLatitudeAltitudeAccuracy()
+    {
+        string input = WriteNmea(
+            "$GPGGA,120000.00,5130.0000,N,00007.5000,W,1,10,0.9,45.0,M,47.0,M,,*00",
+            "$GPGST,120000.00,1.0,0.5,0.4,10,0.02,0.03,0.05*00",
+            "$GPGGA,120001.00,5130.0060,N,00007.5000,W,1,10,0.9,46.0,M,47.0,M,,*00");
+        string output = Path.Combine(m_Folder, "out", "gps.txt");
+
+        bool ok = new GpsConverter(input, output, GpsDataType.NMEA_GGA_GST, false, null).Convert(out string error);
+
+        Assert.True(ok, error);
+        string[] lines = File.ReadAllLines(output);
+        // The second fix has no GST of its time, so it is dropped.
+        double[] point = Columns(Assert.Single(lines));
+        Assert.Equal(43200, point[0], 6);
+        Assert.Equal(-0.125, point[1], 9);
+        Assert.Equal(51.5, point[2], 9);
+        Assert.Equal(45.0, point[3], 6);
+        Assert.Equal(0.05, point[4], 9);
+    }
+
+    [Fact]
+    public void EllipsoidalHeightAddsTheGeoidSeparationAndHdopIsTheAccuracyWithoutGst()
+    {
+        string input = WriteNmea("$GNGGA,000010.50,0130.0000,S,10007.5000,E,4,10,1.2,45.0,M,-3.5,M,,*00");
+        string output = Path.Combine(m_Folder, "gps.txt");
+
+        Assert.True(new GpsConverter(input, output, GpsDataType.NMEA_GGA_Only, true, null).Convert(out string error), error);
+
+        double[] point = Columns(File.ReadAllLines(output).Single());
+        Assert.Equal(10.5, point[0], 6);
+        Assert.Equal(100.125, point[1], 9);
+        Assert.Equal(-1.5, point[2], 9);
+        Assert.Equal(41.5, point[3], 6);
+        Assert.Equal(1.2, point[4], 9);
+    }
+
+    [Fact]
+    public void GstWantedButMissingFailsWithoutWritingTheOutput()
+    {
+        string input = WriteNmea("$GPGGA,120000.00,5130.0000,N,00007.5000,W,1,10,0.9,45.0,M,47.0,M,,*00");
+        string output = Path.Combine(m_Folder, "gps.txt");
+
+        Assert.False(new GpsConverter(input, output, GpsDataType.NMEA_GGA_GST, false, null).Convert(out string error));
+        Assert.Equal("GPS data file is not of the correct format.", error);
+        Assert.False(File.Exists(output));
+    }
+}
