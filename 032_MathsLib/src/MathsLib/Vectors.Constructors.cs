@@ -3,6 +3,15 @@ namespace MathsLib
   // The constructors of Vector3d and Vector2d (the rest of both classes is in MathsLib.cs).
   public sealed partial class Vector3d
   {
+    /// <summary>
+    /// The unit and zero vectors are set up by the library's start-up code (Adapters.Closures),
+    /// which runs before the first use of Vector3d.
+    /// </summary>
+    static Vector3d()
+    {
+      _ = Adapters.Closures.Counter;
+    }
+
     public Vector3d(double x, double y, double z)
     {
       this.XComponent = x;
