@@ -1,0 +1,8 @@
+namespace InTouch.OperatingSystem.Services.OSscanner;
+
+public interface IOSInfoScanner
+{
+    WinVersion ScanWindowsVersion();
+
+    ThemeMode ScanTheme();
+}

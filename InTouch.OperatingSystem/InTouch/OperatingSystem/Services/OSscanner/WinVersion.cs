@@ -1,0 +1,12 @@
+namespace InTouch.OperatingSystem.Services.OSscanner;
+
+public enum WinVersion
+{
+    Unknown,
+    Xp,
+    Vista,
+    Seven,
+    Eight,
+    Ten,
+    Eleven
+}
