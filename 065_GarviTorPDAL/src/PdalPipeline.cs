@@ -36,7 +36,7 @@ namespace GarviTor.PDAL
             }
             else
             {
-                return ExternalFilesAndFolders.CheckForResourceInExecutablesFolder(s_ExecutableFile, s_ExecutableFile, out binaryToCall);
+                return ExternalFilesAndFolders.CheckForResourceInExecutablesFolder(s_ExecutableFile, s_ExecutableFile, ref binaryToCall);
             }
         }
 
