@@ -72,7 +72,79 @@ namespace GarroDex.Interfaces
     QuantumMax = 0x0C,
     GageMax = 0x0D,
     QuantumX = 0x0E,
-    Unknown
+    Unknown,
+
+    // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+    Undefined = None,
+    Unsupported = Unknown,
+    AEdge,
+    ANT2,
+    Bronze,
+    BuildIt,
+    CMM6550,
+    CXABA,
+    Cobalt,
+    CobaltArm,
+    Edge42,
+    Edge42V2,
+    Edge48,
+    Edge6Ft,
+    Edge8Ft,
+    Edge9538,
+    EdgeArm,
+    EdgeArm8,
+    EdgeHd,
+    EdgeHd6Ft,
+    EdgeHd9Ft,
+    EdgeV2,
+    EdgeV3,
+    Freedom,
+    Freedom3D,
+    Freedom3DPlusScanner,
+    FreedomPlusScanner,
+    GarroDexEdge,
+    Lancer,
+    LaserTracker,
+    LaserTrackerQ12,
+    PlatinumGigE,
+    PlatinumGigE25,
+    PlatinumGigE35,
+    PlatinumGigE40,
+    PlatinumGigE70,
+    PlatinumV2,
+    Prime48,
+    Prime60,
+    Prime74,
+    ProSeven,
+    Quantum18_Type_10,
+    Quantum18_Type_11,
+    Quantum18_Type_12,
+    Quantum18_Type_13,
+    Quantum18_Type_14,
+    Quantum3D,
+    QuantumMxEdge,
+    QuantumMxEdge8,
+    QuantumS,
+    QuantumSeries6,
+    QuantumSeries9,
+    SO5R00,
+    SO6R00,
+    SO6R01,
+    SO6R22,
+    SO6R50,
+    ScanArm,
+    VantageE,
+    VantageS,
+    WallEHorizontal,
+    WallEHorizontalNoCounterWeight,
+    WallEVertical,
+    WallEVerticalHorizontal,
+    WallEVerticalNoCounterWeight,
+    WalleA99,
+    WalleAAx,
+    WalleAAxCc,
+    WalleCAx,
+    WalleCAxCc
   }
 
   public interface IGarroDex
@@ -518,7 +590,16 @@ namespace GarroDex.Interfaces
     VelnonorUsb = 0x00,
     VelnonorBluetooth = 0x01,
     VelnonorEthernet = 0x02,
-    VelnonorSerial = 0x03
+    VelnonorSerial = 0x03,
+
+    // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+    Usb = VelnonorUsb,
+    BlueTooth = VelnonorBluetooth,
+    Bluetooth = VelnonorBluetooth,
+    Ethernet = VelnonorEthernet,
+    EthernetSDK = VelnonorEthernet,
+    Serial = VelnonorSerial,
+    DIRECT_WIFI = 0x04
   }
 
   public enum VelnonorLaserLineProbeModel
@@ -537,7 +618,36 @@ namespace GarroDex.Interfaces
     V7P = 0x0B,
     V7S = 0x0C,
     V7E = 0x0D,
-    VELNONOR_LLP_NOT_SUPPORTED
+    VELNONOR_LLP_NOT_SUPPORTED,
+
+    // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+    LaserLineV1 = V1,
+    LaserLineProbeV1 = V1,
+    LaserLineV2 = V2,
+    LaserLineProbeV2 = V2,
+    LaserLine3D = V3,
+    LaserLineProbeV3 = V3,
+    LaserLine3Dv2 = V4,
+    LaserLineProbeV4 = V4,
+    LaserLine3Dv2Hd50 = V5,
+    LaserLineProbeV5 = V5,
+    LaserLineProbeV6 = V6,
+    LaserLineProbeV6SD = V6_SD,
+    LaserLineProbeV6DS = V6_DS,
+    LaserLineProbeV6Color = V6_COLOR,
+    LaserLineProbeV7R = V7R,
+    LaserLineProbeV7P = V7P,
+    LaserLineProbeV7S = V7S,
+    LaserLineProbeV7E = V7E,
+    // The product names of the V6 and V7 units; the colour unit is the one whose scan mode can change.
+    CmmBlackWithRedLightProbeUnit = V6,
+    CmmBlackOrWhiteWithRedLightProbeUnit = V6_COLOR,
+    CmmBlackWithVisibleLaserBox = V6_SD,
+    CmmBlackOrWhiteWithVisibleLaserBox = V6_DS,
+    CmmBlackWithRedLightBox = V7R,
+    CmmBlackOrWhiteWithRedLightBox = V7P,
+    CmmBlackWithClassTwoLaserBox = V7S,
+    CmmBlackOrWhiteWithClassTwoLaserBox = V7E
   }
 
   public enum VelnonorProbeModel
@@ -548,7 +658,11 @@ namespace GarroDex.Interfaces
     ConoProbe = 0x03,
     IntelligentProbe = 0x04,
     SensorProbe = 0x05,
-    PROBE_UNKNOWN
+    PROBE_UNKNOWN,
+
+    // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+    IProbe = IntelligentProbe,
+    TriggerProbe = TouchProbe
   }
 
   /// <summary>
@@ -593,6 +707,9 @@ namespace GarroDex.Interfaces
     /// bit, so there is room for more flags.
     /// </summary>
     ExternalBus = 0x1000000,
+
+    // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+    TiltSensor = Tilt
   }
 
   public enum VelnonorLaserColor
@@ -610,7 +727,10 @@ namespace GarroDex.Interfaces
     GigabitEthernet = 0x02,
     Wireless80211 = 0x03,
     Other = 0x04,
-    Unknown
+    Unknown,
+
+    // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+    WiFi = Wireless80211
   }
 
   public enum ErrorId
@@ -693,13 +813,21 @@ namespace GarroDex.Interfaces
     ClientGetPortKeyFailed,
     ClientResolveAddressInfoFailed,
     ClientSocketCreateFailed,
-    ClientSocketConnectFailed
+    ClientSocketConnectFailed,
+
+    // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+    FRC_Ok = Success
   }
 
   public enum VelnonorColorScanAlgorithm
   {
     FixedExposure = 0x00,
     Automatic = 0x01,
+
+    // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+    VelnonorColorScanAlgorithmNone = FixedExposure,
+    Surface = 0x02,
+    Contour = 0x03
   }
 
   /// <summary>
@@ -750,7 +878,10 @@ namespace GarroDex.Interfaces
     /// </summary>
     AutomaticHdr,
     #endregion
-    VELNONOR_NOT_SUPPORTED
+    VELNONOR_NOT_SUPPORTED,
+
+    // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+    Auto
   }
 
   public enum VelnonorLaserLineProbeMode
@@ -759,6 +890,10 @@ namespace GarroDex.Interfaces
     Color = 0x01,
     GrayscaleLuminance = 0x02,
     GrayscaleLuma = 0x03,
-    VELNONOR_LLP_NOT_SUPPORTED
+    VELNONOR_LLP_NOT_SUPPORTED,
+
+    // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+    Grayscale = GrayscaleLuminance,
+    Disabled = Metrology
   }
 }

@@ -8,6 +8,15 @@ namespace GarroDex.Interfaces
     {
         None,
         High,
-        Custom
+        Custom,
+
+        // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+        Standard = None,
+        Disabled = None,
+        QuickScan = None,
+        HighPrecision = High,
+        MegaScan = High,
+        Windowed = Custom,
+        Window = Custom
     }
 }

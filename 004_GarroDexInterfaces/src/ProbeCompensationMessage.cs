@@ -42,6 +42,41 @@ namespace GarroDex.Interfaces
         CALL_MESSAGE_SPHERE7_TOP_2, // Hit + compensation spike on Y axis only.  Nail can not be used.
         CALL_MESSAGE_SPHERE7_TOP_3, // Compensation spike on Y axis only.  Nail needs attention.
         CALL_MESSAGE_SPHERE7_TOP_4, // Compensation spike in Z axis Only.
-        CALL_MESSAGE_SPHERE7_TOP_5
+        CALL_MESSAGE_SPHERE7_TOP_5,
+
+        // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+        None = CAL_MESSAGE_NONE,
+        ErrorNone = CAL_MESSAGE_NONE,
+        MessageOK = CAL_MESSAGE_NONE,
+        ProbeCompensationMessageSphere7_1 = CAL_MESSAGE_SPHERE7_1,
+        ProbeCompensationMessageSphere7_2 = CAL_MESSAGE_SPHERE7_2,
+        ProbeCompensationMessageSphere7_3 = CAL_MESSAGE_SPHERE7_3,
+        ProbeCompensationMessageSameDirection = CAL_MESSAGE_SAME_DIRECTION,
+        ProbeCompensationMessageStart2ndSet = CAL_MESSAGE_START_2ND_SET,
+        ProbeCompensationMessageStart3ndSet = CAL_MESSAGE_START_3RD_SET,
+        ProbeCompensationMessageErrorProbeDiamter = CAL_ERROR_PROBE_DIAMETER_1,
+        ProbeCompensationMessageErrorNotEnoughPoints = CAL_ERROR_NOT_ENOUGH_POINTS,
+        ProbeCompensationMessageErrorInvalidProbeBeingUsed = INVALID_PROBE_BEING_USED,
+        ProbeCompensationMessageErrorCompensationUnchanged = GARRODEX_COMPENSATION_UNCHANGED,
+        ProbeCompensationMessageErrorSuggestSecondSpat = SUGGEST_SECOND_SPAT,
+        ProbeCompensationMessageErrorInvalidUserCompensationDataSet = INVALID_USER_COMPENSATION_DATA_SET,
+        ProbeCompensationMessageErrorInvalidSpatDataSet = INVALID_SPAT_DATA_SET,
+        ProbeCompensationMessageErrorSpatCanceledMustRestart = SPAT_CANCELED_MUST_RESTART_TO_CONTINUE,
+        ProbeCompensationMessageErrorHoleCalError2 = HOLE_CAL_ERROR2,
+        ProbeCompensationMessageLaserLineDensityLow = LLP_PLANE_LINE_DENSITY_LOW,
+        ProbeCompensationMessageLaserLineOnTheEdge = LLP_PLANE_LINE_ON_EDGE_ERROR,
+        ProbeCompensationMessageLaserLineOutOfRange = LLP_PLANE_OUT_OF_RANGE,
+        ProbeCompensationMessagePointTooCloseToPrevious = LLP_PLANE_COMPENSATION_POINT_NOT_FAR_ENOUGH,
+        ProbeCompensationMessageSphere7_Top_1 = CALL_MESSAGE_SPHERE7_TOP_1,
+        ProbeCompensationMessageSphere7_Top_2 = CALL_MESSAGE_SPHERE7_TOP_2,
+        ProbeCompensationMessageSphere7_Top_3 = CALL_MESSAGE_SPHERE7_TOP_3,
+        ProbeCompensationMessageSphere7_Top_4 = CALL_MESSAGE_SPHERE7_TOP_4,
+        ProbeCompensationMessageSphere7_Top_5 = CALL_MESSAGE_SPHERE7_TOP_5,
+        ProbeCompensationPerform = CALL_MESSAGE_SPHERE7_TOP_5 + 1,
+        ArmMoved,
+        HasProbeBadware,
+        AutoCompFailProbeNotMoved,
+        AutoCompFailHandleAngleRangeNotGreaterThan180,
+        AutoCompFailHandleAngleRangeTooSmall
     }
 }

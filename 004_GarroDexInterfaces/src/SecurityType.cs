@@ -13,6 +13,16 @@ namespace GarroDex.Interfaces
         WpaEap,
         Wpa2Psk,
         Wpa2Eap,
-        NotSecured
+        NotSecured,
+
+        // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+        IBSS = Ibss,
+        WPA_PSK = WpaPsk,
+        WPA_EAP = WpaEap,
+        WPA2_PSK = Wpa2Psk,
+        WPA2_EAP = Wpa2Eap,
+        Wpa2PersonalPassword = Wpa2Psk,
+        Open = NotSecured,
+        Wpa3PersonalPassword = NotSecured + 1
     }
 }

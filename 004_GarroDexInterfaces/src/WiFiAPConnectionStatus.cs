@@ -10,6 +10,10 @@ namespace GarroDex.Interfaces
         Disabled,
         Enabled,
         Configuring,
-        Unavailable
+        Unavailable,
+
+        // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+        ModeEnabled = Enabled,
+        Connected = Unavailable + 1
     }
 }

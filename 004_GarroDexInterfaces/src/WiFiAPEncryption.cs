@@ -11,6 +11,16 @@ namespace GarroDex.Interfaces
         WpaPskCcmp,
         Wpa2PskTkip,
         Wpa2PskCcmp,
-        WpaPreSharedKey
+        WpaPreSharedKey,
+
+        // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+        TKIP = WpaPskTkip,
+        WPA_PSK_CCMP = WpaPskCcmp,
+        WPA2_TKIP = Wpa2PskTkip,
+        WPA2_CCMP = Wpa2PskCcmp,
+        WPA2PSK = Wpa2PskCcmp,
+        WPA3_128 = WpaPreSharedKey + 1,
+        WPA3_256,
+        Reserved
     }
 }

@@ -10,6 +10,9 @@ namespace GarroDex.Interfaces
         Disconnected,
         Scanning,
         Connected,
-        Unavailable
+        Unavailable,
+
+        // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+        ModeEnabled = Unavailable + 1
     }
 }

@@ -12,6 +12,13 @@ namespace GarroDex.Presentation.Interfaces
         Evaluating,
         Success,
         Failed,
-        Invalid
+        Invalid,
+
+        // Names used by the files of a newer edition; appended, so existing values stay.
+        Passed = Success,
+        ValidAndPassed = Success,
+        Compensated = Success,
+        NotCompensated = Failed,
+        ValidButOutOfTolerance = Failed
     }
 }

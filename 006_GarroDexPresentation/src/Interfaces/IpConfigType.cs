@@ -14,6 +14,9 @@ namespace GarroDex.Presentation.Interfaces
         /// </summary>
         Static,
         Dhcp,
-        Adhoc
+        Adhoc,
+
+        // Names used by the files of a newer edition; appended, so existing values stay.
+        ICT_STATIC = Static
     }
 }

@@ -15,6 +15,9 @@ namespace GarroDex.Presentation.Interfaces
         AutoPlasticReflective,
         AutoMetalReflective,
         AutoHighContrast,
-        AutoHdr
+        AutoHdr,
+
+        // The SDK automatic setting (VelnonorScanAlgorithm.Auto); a later edition's name, numbered as the SDK value.
+        Auto = 12
     }
 }

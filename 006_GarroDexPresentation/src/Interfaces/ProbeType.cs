@@ -80,5 +80,10 @@ namespace GarroDex.Presentation.Interfaces
 
         //gcmE, gcmE2
         LaserLineV7E = ProbLlpType.LlpV7E,
+
+        // Names used by the files of a newer edition; appended, so existing values stay.
+        None,
+        BallProbe,
+        TipToolProbe
     }
 }

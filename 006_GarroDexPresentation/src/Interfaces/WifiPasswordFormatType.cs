@@ -18,5 +18,8 @@ namespace GarroDex.Presentation.Interfaces
         /// Hexadecimal format.
         /// </summary>
         Hex,
+
+        // Names used by the files of a newer edition; appended, so existing values stay.
+        ASCII = Ascii
     }
 }

@@ -14,5 +14,8 @@ namespace GarroDex.Presentation.ViewModels.Probe
         /// User specify the auto exposure setting.
         /// </summary>
         AutoExposure = 1,
+
+        // Names used by the files of a newer edition; appended, so existing values stay.
+        Surface = 2
     }
 }
