@@ -20,6 +20,24 @@ namespace GarviTor.Revo.DataProcessing
 		public double Roll { get; set; }
 		public double Pitch { get; set; }
 		public double Heading { get; set; }
+		// The file's orientation quaternion, from which roll, pitch and heading are taken.
+		public double QW { get; set; } = 1;
+		public double QX { get; set; }
+		public double QY { get; set; }
+		public double QZ { get; set; }
+
+		/// <summary>
+		/// The fixed tilt about Y of the scanner head on Horizon-based systems (M1, Insta X3),
+		/// in degrees, recorded as the robot rotation of their image pose files.
+		/// </summary>
+		public const double HorizonRotationAroundYDegrees = 90;
+
+		/// <summary>
+		/// The trajectory of a scanner of the given type; all types write the same trajectory
+		/// file, so the type chooses nothing here.
+		/// </summary>
+		public static bool CreateFromFile(GarviTor.Types.ScannerType scannerType, string filePath, out RevoTrajectoryRPHPoint[] trajectoryPoints, out string errorMessage)
+			=> CreateFromFile(filePath, out trajectoryPoints, out errorMessage);
 
 		public static bool CreateFromFile(string filePath, out RevoTrajectoryRPHPoint[] trajectoryPoints, out string errorMessage)
 		{
@@ -34,7 +52,7 @@ namespace GarviTor.Revo.DataProcessing
 			trajectoryPoints = points.Select(p =>
 			{
 				QuaternionConversions.RPHFromQuaternions(new Quaternion((float)p.QX, (float)p.QY, (float)p.QZ, (float)p.QW), out double roll, out double pitch, out double heading);
-				return new RevoTrajectoryRPHPoint { TimeStamp = p.TimeStamp, X = p.X, Y = p.Y, Z = p.Z, Roll = roll, Pitch = pitch, Heading = heading };
+				return new RevoTrajectoryRPHPoint { TimeStamp = p.TimeStamp, X = p.X, Y = p.Y, Z = p.Z, Roll = roll, Pitch = pitch, Heading = heading, QW = p.QW, QX = p.QX, QY = p.QY, QZ = p.QZ };
 			}).ToArray();
 			return true;
 		}

@@ -123,6 +123,29 @@ namespace GarviTor.Revo.DataProcessing
 		}
 
 		/// <summary>
+		/// For each image time, the trajectory sample closest in time moved on by
+		/// trajectoryIndexOffset samples, keyed by the time's index. Times outside the trajectory,
+		/// or whose moved index falls outside it, get no match.
+		/// </summary>
+		public static bool GetMatchedRevoData(double[] times, RevoTrajectoryRPHPoint[] trajectoryPoints, int trajectoryIndexOffset,
+			ref Dictionary<int, RevoTrajectoryRPHPoint> matchedPoints, ref string errorMessage)
+		{
+			if (!GetMatchedRevoData(times, 0, trajectoryPoints, out var closestPoints, out errorMessage))
+				return false;
+			var indexOfPoint = new Dictionary<RevoTrajectoryRPHPoint, int>();
+			for (int i = 0; i < trajectoryPoints.Length; i++)
+				indexOfPoint[trajectoryPoints[i]] = i;
+			matchedPoints = new Dictionary<int, RevoTrajectoryRPHPoint>();
+			foreach (var match in closestPoints)
+			{
+				int index = indexOfPoint[match.Value] + trajectoryIndexOffset;
+				if (index >= 0 && index < trajectoryPoints.Length)
+					matchedPoints[match.Key] = trajectoryPoints[index];
+			}
+			return true;
+		}
+
+		/// <summary>
 		/// The reference points of the static positions: each moved by the mount's lever arm
 		/// turned by its orientation (see GetLeverArmsAndApplier); time and angles stay.
 		/// </summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GarviTor.Connect.Viewer.ConnectImagePoseFile;
+using static GarviTor.Connect.Viewer.ConnectImagePoseFile;
 using GarviTor.DataFiles.DataFileUtilities;
 using GarviTor.Revo.DataProcessing;
 using GarviTor.Spatial;
@@ -97,7 +97,7 @@ namespace GarviTor.ImageProcessing.ImageDistanceFilter
             if (!string.IsNullOrEmpty(m_FilteringSettings.DiagnosticsFileIn))
             {
                 if (!UserEventUtilities.DeriveStaticsFromUserEvents(m_FilteringSettings.TrajectoryFileIn, m_FilteringSettings.DiagnosticsFileIn,
-                    ref m_StaticPeriods, ref diagnosticsPoints, ref errorMessage, m_ProgressUpdater, m_WarningReporter))
+                    out m_StaticPeriods, out diagnosticsPoints, out errorMessage, m_ProgressUpdater, m_WarningReporter))
                 {
                     return false;
                 }

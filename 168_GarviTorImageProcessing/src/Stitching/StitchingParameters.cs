@@ -51,7 +51,11 @@ namespace GarviTor.ImageProcessing.Stitching
         {
             None,
             Forward,
-            Rearward
+            Rearward,
+            // The names nona's colour reference takes: the forward image is the first in the script.
+            NoCorrection = None,
+            FirstImage = Forward,
+            SecondImage = Rearward
         }
 
         public enum BlendType
@@ -74,7 +78,9 @@ namespace GarviTor.ImageProcessing.Stitching
             [Description("nona")]
             Nona,
             [Description("enblend")]
-            Enblend
+            Enblend,
+            // nona's own merge, without enblend.
+            Default = Nona
         }
 
         public enum ProcessingType
