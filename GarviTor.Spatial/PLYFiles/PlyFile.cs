@@ -169,7 +169,30 @@ namespace GarviTor.Spatial.PLYFiles
 		/// </summary>
 		public bool AddElementProperties<T>(string elementName, string propertyName, List<T> values, ref string errorMessage)
 		{
-			return AddProperty(elementName, values?.Count ?? 0, new Property { Name = propertyName, Type = typeof(T), Values = values ?? new List<T>() }, ref errorMessage);
+			return AddElementProperties(elementName, new List<string> { propertyName }, values, ref errorMessage);
+		}
+
+		/// <summary>
+		/// Adds properties to the element, the values giving each entry's properties in turn (so
+		/// x, y, z for properties x, y, z and one entry).
+		/// </summary>
+		public bool AddElementProperties<T>(string elementName, List<string> propertyNames, List<T> values, ref string errorMessage)
+		{
+			values ??= new List<T>();
+			int properties = propertyNames?.Count ?? 0;
+			if (properties == 0 || values.Count % properties != 0)
+			{
+				errorMessage = $"PLY element {elementName} needs a value for each of its {properties} properties in every entry.";
+				return false;
+			}
+			int count = values.Count / properties;
+			for (int i = 0; i < properties; i++)
+			{
+				var own = Enumerable.Range(0, count).Select(entry => values[entry * properties + i]).ToList();
+				if (!AddProperty(elementName, count, new Property { Name = propertyNames[i], Type = typeof(T), Values = own }, ref errorMessage))
+					return false;
+			}
+			return true;
 		}
 
 		/// <summary>
@@ -241,35 +264,40 @@ namespace GarviTor.Spatial.PLYFiles
 		/// </summary>
 		public bool ConfigureReadOfPropertiesFromElement<T>(string elementName, string propertyName, List<T> values, ref string errorMessage)
 		{
-			var element = Find(elementName);
-			if (element == null)
-				return true;
-			var property = element.Properties.FirstOrDefault(p => p.Name == propertyName);
-			if (property == null)
-			{
-				errorMessage = $"PLY element {elementName} has no property {propertyName}.";
-				return false;
-			}
-			if (NameOf(typeof(T)) == null || values == null)
-			{
-				errorMessage = $"PLY property {propertyName} cannot be read into a list of {typeof(T).Name}.";
-				return false;
-			}
-			property.Target = values;
-			return true;
+			return ConfigureRead(elementName, new List<string> { propertyName }, values, out errorMessage);
 		}
 
-		public bool ConfigureReadOfPropertiesFromElement(string elementName, string propertyName, IList values, out string errorMessage)
+		/// <summary>
+		/// As for one property, with each entry's properties added to values in turn.
+		/// </summary>
+		public bool ConfigureReadOfPropertiesFromElement<T>(string elementName, List<string> propertyNames, List<T> values, out string errorMessage)
+		{
+			return ConfigureRead(elementName, propertyNames, values, out errorMessage);
+		}
+
+		private bool ConfigureRead<T>(string elementName, List<string> propertyNames, List<T> values, out string errorMessage)
 		{
 			errorMessage = string.Empty;
 			var element = Find(elementName);
-			var property = element?.Properties.FirstOrDefault(p => p.Name == propertyName);
-			if (element != null && property == null)
+			if (element == null)
+				return true;
+			if (NameOf(typeof(T)) == null || values == null || propertyNames == null)
 			{
-				errorMessage = $"PLY element {elementName} has no property {propertyName}.";
+				errorMessage = $"PLY element {elementName} cannot be read into a list of {typeof(T).Name}.";
 				return false;
 			}
-			if (property != null)
+			var properties = new List<Property>();
+			foreach (var name in propertyNames)
+			{
+				var property = element.Properties.FirstOrDefault(p => p.Name == name);
+				if (property == null)
+				{
+					errorMessage = $"PLY element {elementName} has no property {name}.";
+					return false;
+				}
+				properties.Add(property);
+			}
+			foreach (var property in properties)
 				property.Target = values;
 			return true;
 		}

@@ -4,6 +4,8 @@ namespace GarviTor.Algorithms.Tests;
 
 public class PlyFileTests
 {
+	private static readonly List<string> s_Xyz = new() { "x", "y", "z" };
+
 	/// <summary>
 	/// Writes a file as the voxel maps do: parameter elements with their values, then a placeholder
 	/// element whose values the writer streams after WriteData.
@@ -13,8 +15,9 @@ public class PlyFileTests
 		var path = Path.Combine(Path.GetTempPath(), $"ply-{Guid.NewGuid():N}.ply");
 		var ply = new PlyFile();
 		string error = null;
-		Assert.True(ply.AddElementProperties("VoxelFirstEdges", "xyz", new List<double> { 1.5, -2.25, 3 }, ref error));
-		Assert.True(ply.AddElementProperties("VoxelCounts", "xyz", new List<uint> { 2, 1, 2 }, ref error));
+		Assert.True(ply.AddElementProperties("VoxelFirstEdges", s_Xyz, new List<double> { 1.5, -2.25, 3 }, ref error));
+		Assert.True(ply.AddElementProperties("VoxelCounts", s_Xyz, new List<uint> { 2, 1, 2 }, ref error));
+		Assert.True(ply.AddElementProperties("VoxelSize", "size", new List<double> { 0.5 }, ref error));
 		Assert.True(listContents
 			? ply.AddFalseListPropertyToElement<int>("VoxelContents", "indices", 4, typeof(uint), ref error)
 			: ply.AddFalseElementProperties<byte>("VoxelContents", "populated", 4, ref error));
@@ -46,11 +49,13 @@ public class PlyFileTests
 
 		var edges = new List<double>();
 		var counts = new List<uint>();
+		var size = new List<double>();
 		var contents = new List<byte>();
 		var scanStart = new List<double>();
 		string error = null;
-		Assert.True(ply.ConfigureReadOfPropertiesFromElement("VoxelFirstEdges", "xyz", edges, out error));
-		Assert.True(ply.ConfigureReadOfPropertiesFromElement("VoxelCounts", "xyz", counts, ref error));
+		Assert.True(ply.ConfigureReadOfPropertiesFromElement("VoxelFirstEdges", s_Xyz, edges, out error));
+		Assert.True(ply.ConfigureReadOfPropertiesFromElement("VoxelCounts", s_Xyz, counts, out error));
+		Assert.True(ply.ConfigureReadOfPropertiesFromElement("VoxelSize", "size", size, ref error));
 		Assert.True(ply.ConfigureReadOfPropertiesFromElement("VoxelContents", "populated", contents, ref error));
 		// An element the file lacks is optional.
 		Assert.True(ply.ConfigureReadOfPropertiesFromElement("ScanStart", "time", scanStart, ref error));
@@ -58,6 +63,7 @@ public class PlyFileTests
 
 		Assert.Equal(new[] { 1.5, -2.25, 3 }, edges);
 		Assert.Equal(new uint[] { 2, 1, 2 }, counts);
+		Assert.Equal(new[] { 0.5 }, size);
 		Assert.Equal(new byte[] { 0, 1, 0, 1 }, contents);
 		Assert.Empty(scanStart);
 	}
@@ -70,7 +76,8 @@ public class PlyFileTests
 		var ply = new PlyFile(stream);
 		var counts = new List<uint>();
 		string error = null;
-		Assert.True(ply.ConfigureReadOfPropertiesFromElement("VoxelCounts", "xyz", counts, ref error));
+		Assert.True(ply.ConfigureReadOfPropertiesFromElement("VoxelCounts", s_Xyz, counts, out error));
+		Assert.True(ply.ConfigureReadOfPropertiesFromElement("VoxelSize", "size", new List<double>(), ref error));
 		using var reader = new BinaryReader(stream);
 
 		Assert.True(ply.ReadRequestedData(reader, ref error), error);
