@@ -309,7 +309,7 @@ namespace Velnonor.Licensing.BackgroundApp
             _notifyIcon = new NotifyIcon();
             _notifyIcon.DoubleClick += (s, args) => ShowMainWindow(); // double click tray
             _notifyIcon.BalloonTipClicked += (s, args) => ShowMainWindow(); // baloon message click
-            _notifyIcon.Icon = Properties.Resources.LicensingManager;
+            _notifyIcon.Icon = BackgroundApp.Properties.Resources.LicensingManager;
             _notifyIcon.Visible = true;
             _notifyIcon.Text = I18n.Properties.Resources.General_OpenLicenseManager_ToolTip;
         }

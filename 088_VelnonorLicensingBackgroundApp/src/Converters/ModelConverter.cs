@@ -25,7 +25,7 @@ namespace Velnonor.Licensing.BackgroundApp.Converters
                 case ServerToApp.ProgressMessageType.Error: progressMessageType = ProgressMessageType.Error; break;
             }
 
-            return new ProgressState(apiObject.Percentage, apiObject.Message, progressMessageType);
+            return new ProgressState(apiObject.Percentage, apiObject.Message, progressMessageType, closeWindow: false);
         }
 
         internal static LicenseModel Convert(this LicenseMsg apiObject)
@@ -70,7 +70,7 @@ namespace Velnonor.Licensing.BackgroundApp.Converters
                 Concurrency = apiObject.Concurrency >= 0 ? apiObject.Concurrency : null,
                 ExpirationDate = apiObject.ExpirationDate?.ToDateTime().ToLocalTime(),
                 Accessibility = (LicenseFeatureAccessibility)(int)apiObject.Accessibility,
-                LicenseType = Enum.Parse<LicenseModelType>(apiObject.LicenseType),
+                LicenseType = System.Enum.Parse<LicenseModelType>(apiObject.LicenseType),
                 Detachable = apiObject.Detachable,
                 DetachEnabled = apiObject.DetachEnabled,
                 Usable = apiObject.Usable,

@@ -127,12 +127,12 @@ internal class NotificationService : IDisposable
                         // Expired products and products within 30 days both use the expired
                         // details; only the notification type tells them apart.
                         NotificationDetailsExpiration details = NotificationFactory.GetNotificationExpiredDetails(license, product.Id);
-                        repo.CreateProductExpiration(NotificationType.ProductExpirationExpired, product.Name, expirationDate, product.Id, license.Id, details);
+                        repo.CreateProductExpiration(NotificationType.ProductExpired, product.Name, expirationDate, product.Id, license.Id, details);
                     }
                     else if (expirationDate <= now.AddDays(30))
                     {
                         NotificationDetailsExpiration details = NotificationFactory.GetNotificationExpiredDetails(license, product.Id);
-                        repo.CreateProductExpiration(NotificationType.ProductExpirationWarning, product.Name, expirationDate, product.Id, license.Id, details);
+                        repo.CreateProductExpiration(NotificationType.ProductIsAboutToExpire, product.Name, expirationDate, product.Id, license.Id, details);
                     }
                 }
             }
