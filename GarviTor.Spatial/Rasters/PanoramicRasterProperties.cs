@@ -12,9 +12,9 @@ namespace GarviTor.Spatial.Rasters
 	/// </summary>
 	public class PanoramicRasterProperties
 	{
-		public int Width { get; }
+		public uint Width { get; }
 
-		public int Height { get; }
+		public uint Height { get; }
 
 		public double DegreesPerPixel { get; }
 
@@ -30,9 +30,9 @@ namespace GarviTor.Spatial.Rasters
 				throw new ArgumentOutOfRangeException(nameof(width), "A raster needs at least 2 columns.");
 			double span = hemisphereInPositiveX ? 180 : 360;
 			double start = hemisphereInPositiveX || zeroAzimuthFromNegativeY ? -90 : -180;
-			Width = width;
+			Width = (uint)width;
 			DegreesPerPixel = span / width;
-			Height = (int)Math.Round(180 / DegreesPerPixel);
+			Height = (uint)Math.Round(180 / DegreesPerPixel);
 			AzimuthEdges = new double[Width + 1];
 			for (int i = 0; i <= Width; i++)
 				AzimuthEdges[i] = start + i * DegreesPerPixel;

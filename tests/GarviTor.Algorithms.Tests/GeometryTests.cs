@@ -33,7 +33,7 @@ public class GeometryTests
 	public void RasterCellsBinDirectionsAndReconstructThem()
 	{
 		var raster = new PanoramicRasterProperties(360, false, true);
-		Assert.Equal(180, raster.Height);
+		Assert.Equal(180u, raster.Height);
 		Assert.Equal(-90, raster.AzimuthEdges[0]);
 
 		// Azimuth -135 lies past -90 the long way round: column (360 - 45) at 1 degree a cell.
