@@ -11,10 +11,8 @@ namespace GarviTor.Vision.Calibration
     using General.JsonUtilities;
     using GarviTor.Connect;
     using GarviTor.Connect.Viewer;
-    using GarviTor.Connect.Viewer.ConnectImagePoseFile;
+    using static GarviTor.Connect.Viewer.ConnectImagePoseFile;
     using GarviTor.ImageProcessing.Camera;
-    using GarviTor.ImageProcessing.IO.FileIO;
-    using GarviTor.Spatial.Collections;
     using GarviTor.Spatial.DataStructures;
     using Masking;
     using Newtonsoft.Json;
