@@ -15,6 +15,7 @@ namespace GarviTor.Spatial.PCL.PCL
 	/// </summary>
 	public class OctreeWithSearchFunctionsWrapper
 	{
+		private ThreeDRange m_DefinedBoundingBox;
 		private ThreeDRange m_BoundingBox;
 		private double[] m_X, m_Y, m_Z;
 		private readonly Dictionary<(uint, uint, uint), List<int>> m_Voxels = new Dictionary<(uint, uint, uint), List<int>>();
@@ -31,7 +32,7 @@ namespace GarviTor.Spatial.PCL.PCL
 
 		public void DefineBoundingBox(ThreeDRange extents)
 		{
-			m_BoundingBox = extents;
+			m_DefinedBoundingBox = extents;
 		}
 
 		public bool BuildOctree(double[] xValues, double[] yValues, double[] zValues, int pointCount, double resolution, Action<string> progressUpdate)
@@ -63,10 +64,10 @@ namespace GarviTor.Spatial.PCL.PCL
 			Resolution = resolution;
 			m_Voxels.Clear();
 			NumberOfPoints = 0;
-			var box = m_BoundingBox ?? ThreeDRange.Create(x.Take(pointCount).ToList(), y.Take(pointCount).ToList(), z.Take(pointCount).ToList());
+			var box = m_DefinedBoundingBox ?? ThreeDRange.Create(x.Take(pointCount).ToList(), y.Take(pointCount).ToList(), z.Take(pointCount).ToList());
 			m_BoundingBox = box;
 			double extent = Math.Max(box.XMax - box.XMin, Math.Max(box.YMax - box.YMin, box.ZMax - box.ZMin));
-			double cells = pointCount == 0 && m_BoundingBox == null ? 1 : Math.Floor(Math.Max(extent, 0) / resolution) + 1;
+			double cells = Math.Floor(Math.Max(extent, 0) / resolution) + 1;
 			TreeDepth = (uint)Math.Max(1, Math.Ceiling(Math.Log2(cells)));
 
 			for (int i = 0; i < pointCount; i++)

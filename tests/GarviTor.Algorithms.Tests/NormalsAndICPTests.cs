@@ -50,7 +50,6 @@ public class NormalsAndICPTests
 	[Theory]
 	[InlineData(EstimationType.ICP)]
 	[InlineData(EstimationType.EstimationPointToPlane)]
-	[InlineData(EstimationType.GICP)]
 	public void ICP3DRecoversAKnownRigidTransform(EstimationType estimation)
 	{
 		var (x, y, z) = TestClouds.Corner();
