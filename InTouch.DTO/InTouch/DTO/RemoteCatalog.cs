@@ -7,12 +7,12 @@ public class RemoteCatalog : List<AppWithRelatedApps>
 {
 }
 
-public class AppWithRelatedApps
+/// <summary>
+/// An app version on a channel with what else it brings.
+/// </summary>
+public class AppWithRelatedApps : AppInfo
 {
-    public string Name { get; set; }
     public string Type { get; set; }
-    public string Channel { get; set; }
-    public string FullVersion { get; set; }
     public string CommercialVersion { get; set; }
     public string SalesForceProductVersion { get; set; }
     public IEnumerable<string> RelatedApps { get; set; } = new List<string>();
