@@ -123,7 +123,9 @@ namespace InTouch.DataServicesClient.Client
             };
 
             var response = await _clientSdk.Manifest.GetLatestApplicationsVersionsAsync(model);
-            return _mapper.Map<List<AppWithRelatedApps>>(response.Content);
+            return _mapper.Map<List<AppWithRelatedApps>>(response.Content)
+                .Select(a => new AppInfo(a.Name, a.FullVersion, a.Channel))
+                .ToList();
         }
 
         /// <summary>
