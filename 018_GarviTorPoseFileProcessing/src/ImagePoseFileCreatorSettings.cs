@@ -1,5 +1,4 @@
 using GarviTor.Connect.Viewer;
-using GarviTor.Maths.ExtensionsAndHelpers;
 using GarviTor.OrbitUtilities;
 using GarviTor.TerraUtilities;
 using GarviTor.Types;

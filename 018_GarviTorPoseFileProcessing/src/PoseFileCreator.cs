@@ -1,15 +1,14 @@
 using GarviTor.Connect;
 using GarviTor.Connect.Viewer;
 using GarviTor.General;
-using GarviTor.Maths.CoordinateSystems;
 using GarviTor.Maths.Quaternions;
 using GarviTor.OrbitUtilities;
 using GarviTor.Revo.DataProcessing;
 using GarviTor.Spatial;
 using GarviTor.Spatial.DataStructures;
-using GarviTor.Spatial.Flipping;
 using GarviTor.Spatial.LeverArms;
 using GarviTor.TerraUtilities;
+using GarviTor.Types;
 using GarviTor.Utilities.Collections;
 using GarviTor.Utilities.FileHandling;
 using GarviTor.Vision;
@@ -145,7 +144,7 @@ namespace GarviTor.PoseFileProcessing
 
         private bool GetCameraCalibrationInformation(out string errorMessage)
         {
-            CameraCalibrationFile cameraCalibration = JsonUtilities.JsonFileIO<CameraCalibrationFile>.ReadFromFile
+            CameraCalibrationFile cameraCalibration = General.JsonUtilities.JsonFileIO<CameraCalibrationFile>.ReadFromFile
                 (m_ImagePoseFileCreatorSettings.CameraCalibrationFileIn, "camera calibration", out errorMessage);
             if (cameraCalibration == null)
             {
