@@ -74,7 +74,7 @@ public class E57Processor
                     m_E57ProcessorSettings.SensorVendor, m_E57ProcessorSettings.SensorModel,
                     m_E57ProcessorSettings.SensorSerialNumber);
 
-                if (!e57FileBuilderWrapper.OpenWriter(m_E57ProcessorSettings.E57FileOutPath, ref errorMessage))
+                if (!e57FileBuilderWrapper.OpenWriter(m_E57ProcessorSettings.E57FileOutPath, out errorMessage))
                 {
                     return false;
                 }
@@ -111,7 +111,7 @@ public class E57Processor
                     var e57Scan = E57ProcessorUtilities.CreateNewScan(pointCloudData, pointCount,
                         Path.GetFileNameWithoutExtension(staticScanInfo.StaticScanFilePath), sourcePose);
 
-                    if (!e57FileBuilderWrapper.Write(e57Scan, ref errorMessage))
+                    if (!e57FileBuilderWrapper.Write(e57Scan, out errorMessage))
                     {
                         return false;
                     }
@@ -122,14 +122,14 @@ public class E57Processor
                     {
                         var newImage =
                             E57ProcessorUtilities.CreateNewImage(imagePose, string.Empty, true);
-                        if (!e57FileBuilderWrapper.Write(newImage, ref errorMessage))
+                        if (!e57FileBuilderWrapper.Write(newImage, out errorMessage))
                         {
                             return false;
                         }
                     }
                 }
 
-                if (!e57FileBuilderWrapper.CloseWriter(ref errorMessage))
+                if (!e57FileBuilderWrapper.CloseWriter(out errorMessage))
                 {
                     return false;
                 }
@@ -177,7 +177,7 @@ public class E57Processor
                     m_E57ProcessorSettings.SensorSerialNumber);
 
                 if (!e57FileBuilderWrapper2.OpenWriter(m_E57ProcessorSettings.E57FileOutPath,
-                        ref errorMessage))
+                        out errorMessage))
                 {
                     return false;
                 }
@@ -232,7 +232,7 @@ public class E57Processor
                             Path.GetFileNameWithoutExtension(m_E57ProcessorSettings.PointCloudFileInPath));
                     }
 
-                    if (!e57FileBuilderWrapper2.Write(e57Scan2, ref errorMessage))
+                    if (!e57FileBuilderWrapper2.Write(e57Scan2, out errorMessage))
                     {
                         return false;
                     }
@@ -242,7 +242,7 @@ public class E57Processor
                         foreach (var imagePose2 in imagePoses)
                         {
                             var newImage = E57ProcessorUtilities.CreateNewImage(imagePose2, imageBaseDirectory, true);
-                            if (!e57FileBuilderWrapper2.Write(newImage, ref errorMessage))
+                            if (!e57FileBuilderWrapper2.Write(newImage, out errorMessage))
                             {
                                 return false;
                             }
@@ -323,7 +323,7 @@ public class E57Processor
                                 var e57Scan3 = E57ProcessorUtilities.CreateNewScan(pointCloudData2, array2,
                                     array2.Length, null, pose);
 
-                                if (!e57FileBuilderWrapper2.Write(e57Scan3, ref errorMessage))
+                                if (!e57FileBuilderWrapper2.Write(e57Scan3, out errorMessage))
                                 {
                                     return false;
                                 }
@@ -333,7 +333,7 @@ public class E57Processor
                         // The image links to the last scan only when this image just produced one;
                         // otherwise it is written unlinked.
                         var newImage2 = E57ProcessorUtilities.CreateNewImage(imagePose3, imageBaseDirectory, hasWrittenImage);
-                        if (!e57FileBuilderWrapper2.Write(newImage2, ref errorMessage))
+                        if (!e57FileBuilderWrapper2.Write(newImage2, out errorMessage))
                         {
                             return false;
                         }
@@ -343,7 +343,7 @@ public class E57Processor
                     }
                 }
 
-                if (!e57FileBuilderWrapper2.CloseWriter(ref errorMessage))
+                if (!e57FileBuilderWrapper2.CloseWriter(out errorMessage))
                 {
                     return false;
                 }
@@ -423,7 +423,7 @@ public static class E57ProcessorUtilities
 
             var trajectoryDataFile = new TrajectoryDataFile(trajFile);
 
-            if (!trajectoryDataFile.CreateTrajectorySpline(transformMatrix, ref trajectorySpline, ref errorMessage))
+            if (!trajectoryDataFile.CreateTrajectorySpline(transformMatrix, out trajectorySpline, out errorMessage))
             {
                 return false;
             }
