@@ -15,6 +15,11 @@ public class Installation
     public string Type { get; set; }
     public DateTimeOffset Date { get; set; }
     public Dictionary<string, string> Properties { get; set; } = new();
+
+    /// <summary>
+    /// The operation the version was (or is being) installed by.
+    /// </summary>
+    public OperationContext Context { get; set; }
 }
 
 /// <summary>
@@ -22,7 +27,6 @@ public class Installation
 /// </summary>
 public class OperationAttempt : Installation
 {
-    public OperationContext Context { get; set; }
     public OperationExitCodeEnum Code { get; set; }
     public IReadOnlyCollection<string> Parameters { get; set; } = new List<string>();
     public List<string> RelatedApps { get; set; } = new();
