@@ -144,7 +144,13 @@ namespace GarroDex.Interfaces
     WalleAAx,
     WalleAAxCc,
     WalleCAx,
-    WalleCAxCc
+    WalleCAxCc,
+    GarroDexScanArm,
+    FusionScanArmLongLaser,
+    FusionScanArmMidLaser,
+    PrimeGage,
+    EdgeGage,
+    Gage2
   }
 
   public interface IGarroDex
@@ -707,6 +713,10 @@ namespace GarroDex.Interfaces
     /// bit, so there is room for more flags.
     /// </summary>
     ExternalBus = 0x1000000,
+
+    // Capabilities the presentation (006) tests, from a newer SDK edition.
+    MotionCompositeCommand = 0x2000000,
+    BeostCompensationReceiveSerialNumber = 0x4000000,
 
     // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
     TiltSensor = Tilt

@@ -14,6 +14,11 @@ namespace GarroDex.Interfaces
         GarroDexModel ArmModel { get; set; }
         int ConnectionId { get; set; }
 
+        /// <summary>
+        /// The device family, from its model.
+        /// </summary>
+        ArmType Type { get; }
+
         [return: MarshalAs(UnmanagedType.U1)]
         bool IsEthernetLANSupported();
 
@@ -56,6 +61,24 @@ namespace GarroDex.Interfaces
 
         [return: MarshalAs(UnmanagedType.U1)]
         bool WiFiClientModeReconnect();
+
+        /// <summary>
+        /// Puts the client-mode settings back to the device defaults, waiting up to timeout ms.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        bool WiFiClientModeSetDefaultValues(int timeout);
+
+        /// <summary>
+        /// Gives the client mode a static address, waiting up to timeout ms.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        bool WiFiClientModeSetStaticAddress(string ipAddress, string subnetMask, int timeout);
+
+        /// <summary>
+        /// Lets the client mode take its address from DHCP, waiting up to timeout ms.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        bool WiFiClientModeSetDhcpAddress(int timeout);
 
         /// <summary>
         /// Starts a scan for networks; the networks it finds are read afterwards with

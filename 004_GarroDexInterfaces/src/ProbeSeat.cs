@@ -8,6 +8,11 @@ namespace GarroDex.Interfaces
         None,
         Front,
         Top,
-        UNKNOWN
+        UNKNOWN,
+
+        // Names the presentation (006) uses, from a newer SDK edition; appended, so existing values stay.
+        SEAT_NONE = None,
+        SEAT_FRONT = Front,
+        SEAT_TOP = Top
     }
 }

@@ -116,5 +116,20 @@ namespace GarroDex.Net
         {
             return the_api.Command(nameof(WiFiClientModeReconnect), connection_id);
         }
+
+        public virtual bool WiFiClientModeSetDefaultValues(int timeout)
+        {
+            return the_api.Command(nameof(WiFiClientModeSetDefaultValues), connection_id, timeout);
+        }
+
+        public virtual bool WiFiClientModeSetStaticAddress(string ipAddress, string subnetMask, int timeout)
+        {
+            return the_api.Command(nameof(WiFiClientModeSetStaticAddress), connection_id, ipAddress, subnetMask, timeout);
+        }
+
+        public virtual bool WiFiClientModeSetDhcpAddress(int timeout)
+        {
+            return the_api.Command(nameof(WiFiClientModeSetDhcpAddress), connection_id, timeout);
+        }
     }
 }

@@ -79,6 +79,17 @@ namespace GarroDex.Net
             }
         }
 
+        /// <summary>
+        /// The wall-mounted models (WallE…, Walle…) are the WallE family; every other model is an arm.
+        /// </summary>
+        public virtual ArmType Type
+        {
+            get
+            {
+                return this.arm_model.ToString().StartsWith("Wall", StringComparison.OrdinalIgnoreCase) ? ArmType.WallE : ArmType.Arm;
+            }
+        }
+
         public virtual int ConnectionId
         {
             get

@@ -1,6 +1,7 @@
 using Autofac;
 using Autofac.Core;
 using Autofac.Core.Registration;
+using Autofac.Core.Resolving.Pipeline;
 using Caliburn.Micro;
 using GarroDex.Presentation.Behaviors;
 using GarroDex.Presentation.Services;
@@ -25,7 +26,14 @@ namespace GarroDex.Presentation
         {
             if (typeof(IDeviceManager).IsAssignableFrom(registration.Activator.LimitType))
             {
-                registration.Activated += OnDeviceManagerRegistrationActivated;
+                registration.PipelineBuilding += (_, pipeline) => pipeline.Use(
+                    PipelinePhase.Activation,
+                    MiddlewareInsertionMode.EndOfPhase,
+                    (context, next) =>
+                    {
+                        next(context);
+                        OnDeviceManagerRegistrationActivated(this, new ActivatedEventArgs<object>(context, context.Service, context.Registration, context.Parameters, context.Instance));
+                    });
             }
         }
 

@@ -1,5 +1,6 @@
 using Autofac;
 using Autofac.Core;
+using Autofac.Core.Resolving.Pipeline;
 using Autofac.Core.Registration;
 using Caliburn.Micro;
 using Velnonor.Ux.Controls;
@@ -86,7 +87,14 @@ namespace GarroDex.Presentation
             // activating lifetime scope is disposed.
             if (typeof(IHelpContext).IsAssignableFrom(registration.Activator.LimitType))
             {
-                registration.Activated += OnHelpContextComponentRegistrationActivated;
+                registration.PipelineBuilding += (_, pipeline) => pipeline.Use(
+                    PipelinePhase.Activation,
+                    MiddlewareInsertionMode.EndOfPhase,
+                    (context, next) =>
+                    {
+                        next(context);
+                        OnHelpContextComponentRegistrationActivated(this, new ActivatedEventArgs<object>(context, context.Service, context.Registration, context.Parameters, context.Instance));
+                    });
             }
         }
 
@@ -197,9 +205,9 @@ namespace GarroDex.Presentation
                 // The three scan-arm models use the GageMax help, and every other model uses the
                 // QuantumX help. When the preferred manager is absent, the first registered one is
                 // used instead.
-                if (_deviceManager.DeviceType == Interfaces.GarroDexModel.GarroDexScanArm ||
-                    _deviceManager.DeviceType == Interfaces.GarroDexModel.FusionScanArmLongLaser ||
-                    _deviceManager.DeviceType == Interfaces.GarroDexModel.FusionScanArmMidLaser)
+                if (_deviceManager.DeviceType == global::GarroDex.Interfaces.GarroDexModel.GarroDexScanArm ||
+                    _deviceManager.DeviceType == global::GarroDex.Interfaces.GarroDexModel.FusionScanArmLongLaser ||
+                    _deviceManager.DeviceType == global::GarroDex.Interfaces.GarroDexModel.FusionScanArmMidLaser)
                 {
                     _helpManagers.TryGetValue(GarroDex.TorraRiaMax, out var torraRiaMaxHelpManager);
 

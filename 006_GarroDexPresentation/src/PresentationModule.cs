@@ -57,15 +57,15 @@ namespace GarroDex.Presentation
             // These routine managers are per dependency, so each screen that resolves one starts
             // with its own state instead of sharing a previous run's.
             builder.RegisterType<LlpManager>().As<ILlpManager>().InstancePerDependency();
-            builder.RegisterType<TiltManager>().As<ITiltManager>().InstancePerDependency();
-            builder.RegisterType<LevelManager>().As<ILevelManager>().InstancePerDependency();
-            builder.RegisterType<BaseDeflectionManager>().As<IBaseDeflectionManager>().InstancePerDependency();
-            builder.RegisterType<SphereCompensationManager>().As<ISphereCompensationManager>().InstancePerDependency();
-            builder.RegisterType<HardProbePlaneCompensationManager>().As<IHardProbePlaneCompensationManager>().InstancePerDependency();
+            builder.RegisterType<TiltManager>().As<Services.ITiltManager>().InstancePerDependency();
+            builder.RegisterType<LevelManager>().As<Services.ILevelManager>().InstancePerDependency();
+            builder.RegisterType<BaseDeflectionManager>().As<Services.IBaseDeflectionManager>().InstancePerDependency();
+            builder.RegisterType<SphereCompensationManager>().As<Services.ISphereCompensationManager>().InstancePerDependency();
+            builder.RegisterType<HardProbePlaneCompensationManager>().As<Services.IHardProbePlaneCompensationManager>().InstancePerDependency();
             builder.RegisterType<LlpPlaneCompensationManager>().As<ILlpPlaneCompensationManager>().InstancePerDependency();
-            builder.RegisterType<HoleCompensationManager>().As<IHoleCompensationManager>().InstancePerDependency();
+            builder.RegisterType<HoleCompensationManager>().As<Services.IHoleCompensationManager>().InstancePerDependency();
             builder.RegisterType<ArmCompensationManager>().As<IArmCompensationManager>().InstancePerDependency();
-            builder.RegisterType<SpatManager>().As<ISpatManager>().InstancePerDependency();
+            builder.RegisterType<SpatManager>().As<Services.ISpatManager>().InstancePerDependency();
             builder.RegisterType<DialogManagerViewModel>().As<IDialogManager>().InstancePerLifetimeScope();
             // One registration serves both window manager interfaces, so within a scope they
             // resolve to the same object.

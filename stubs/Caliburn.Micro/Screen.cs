@@ -213,12 +213,12 @@ namespace Caliburn.Micro
 
     public static class ScreenExtensions
     {
-        public static void TryActivate(object potentialActivatable)
+        public static void TryActivate(this object potentialActivatable)
         {
             (potentialActivatable as IActivate)?.Activate();
         }
 
-        public static void TryDeactivate(object potentialDeactivatable, bool close)
+        public static void TryDeactivate(this object potentialDeactivatable, bool close)
         {
             (potentialDeactivatable as IDeactivate)?.Deactivate(close);
         }

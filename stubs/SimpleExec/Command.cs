@@ -16,15 +16,15 @@ namespace SimpleExec
                 await process.WaitForExitAsync().ConfigureAwait(false);
                 if (process.ExitCode != 0)
                 {
-                    throw new ExitCodeException(process.ExitCode);
+                    throw new NonZeroExitCodeException(process.ExitCode);
                 }
             }
         }
     }
 
-    public class ExitCodeException : Exception
+    public class NonZeroExitCodeException : Exception
     {
-        public ExitCodeException(int exitCode) : base($"The command exited with code {exitCode}.")
+        public NonZeroExitCodeException(int exitCode) : base($"The command exited with code {exitCode}.")
         {
             ExitCode = exitCode;
         }

@@ -107,6 +107,11 @@ namespace GarroDex.Presentation.Core.ViewModels
         public bool WasLoadedSuccessfully { get; protected set; }
 
         /// <summary>
+        /// The properties whose edited value differs from the loaded one.
+        /// </summary>
+        public List<string> PropertiesChanged { get; } = new List<string>();
+
+        /// <summary>
         /// The edited copy differs from the loaded model.
         /// </summary>
         public virtual bool IsModelDirty => OriginalModel != null && !OriginalModel.Equals(CurrentModel);
@@ -120,6 +125,7 @@ namespace GarroDex.Presentation.Core.ViewModels
         {
             OriginalModel = model;
             CurrentModel = (T)model?.Clone();
+            PropertiesChanged.Clear();
             WasLoadedSuccessfully = model != null;
             IsModelNew = isModelNew;
             Refresh();
@@ -146,6 +152,7 @@ namespace GarroDex.Presentation.Core.ViewModels
         public void UpdateModelChanges()
         {
             OriginalModel = (T)CurrentModel?.Clone();
+            PropertiesChanged.Clear();
             IsModelNew = false;
             Refresh();
         }
@@ -156,6 +163,7 @@ namespace GarroDex.Presentation.Core.ViewModels
         public void UndoModelChanges(bool notify = true)
         {
             CurrentModel = (T)OriginalModel?.Clone();
+            PropertiesChanged.Clear();
             if (notify)
             {
                 Refresh();
@@ -163,18 +171,24 @@ namespace GarroDex.Presentation.Core.ViewModels
         }
 
         /// <summary>
-        /// Sets a property of the edited copy when the value changed, and tells the views about it
-        /// and about the pending changes.
+        /// Sets a property of the edited copy when the value changed (under the comparer given, else
+        /// the default one), and tells the views about it and about the pending changes.
         /// </summary>
         protected bool UpdateModelProperty<TValue>(TValue originalValue, TValue currentValue, TValue newValue,
-            Action<TValue> update, [CallerMemberName] string propertyName = null)
+            Action<TValue> modelUpdater, [CallerMemberName] string propertyName = null, IEqualityComparer<TValue> comparer = null)
         {
-            if (EqualityComparer<TValue>.Default.Equals(currentValue, newValue))
+            if ((comparer ?? EqualityComparer<TValue>.Default).Equals(currentValue, newValue))
             {
                 return false;
             }
 
-            update(newValue);
+            modelUpdater(newValue);
+            PropertiesChanged.Remove(propertyName);
+            if (!(comparer ?? EqualityComparer<TValue>.Default).Equals(originalValue, newValue))
+            {
+                PropertiesChanged.Add(propertyName);
+            }
+
             NotifyOfPropertyChange(propertyName);
             NotifyOfPropertyChange(nameof(IsModelDirty));
             NotifyOfPropertyChange(nameof(HasPendingChanges));

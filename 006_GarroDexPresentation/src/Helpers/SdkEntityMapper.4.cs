@@ -37,8 +37,8 @@ namespace GarroDex.Presentation.Helpers
                       .ForMember(dest => dest.ShowVisibleLight, opts => opts.MapFrom(src => src.IsVisibleLightEnabled))
                       .ForMember(dest => dest.CustomSetting, opts => opts.Ignore())
                       .ForMember(
-                           propertyExpression: dest => dest.AvailableAlgorithms,
-                           memberOptions: opts => opts.MapFrom(
+                           dest => dest.AvailableAlgorithms,
+                           opts => opts.MapFrom(
                                src => src.AvailableAlgorithms != null
                                    ? src.AvailableAlgorithms.Select(selector: x => (LlpScanAlgorithms)x).ToArray()
                                    : (LlpScanAlgorithms[])Enum.GetValues(typeof(LlpScanAlgorithms))))

@@ -449,7 +449,7 @@ namespace GarroDex.Presentation.HoleCompensation
                 {
                     _logger.Error("No hard probe is active.");
                     PromptManager.ShowPrompt(new Prompt(Properties.Resources.MessageBox_Compensation_ErrorNoHardProbeActive,
-                        PromptCategory.Error, PromptInputType.Ok, preventShowAgain: true));
+                        PromptCategory.Error, PromptInputType.Ok));
                     return;
                 }
 
@@ -460,7 +460,7 @@ namespace GarroDex.Presentation.HoleCompensation
             catch (Exception ex)
             {
                 PromptManager.ShowPrompt(new Prompt(ex.Message,
-                        PromptCategory.Error, PromptInputType.Ok, preventShowAgain: true));
+                        PromptCategory.Error, PromptInputType.Ok));
             }
             finally
             {
@@ -485,7 +485,7 @@ namespace GarroDex.Presentation.HoleCompensation
             BusyIndicatorService.ShowBusyIndicator();
             try
             {
-                await _holeCompensationManager.CancelCompensation(DeviceSerialNumber, abortIfRecording: true);
+                await _holeCompensationManager.CancelCompensation(DeviceSerialNumber);
             }
             catch
             {
@@ -502,7 +502,7 @@ namespace GarroDex.Presentation.HoleCompensation
             {
                 _logger.Error("An error occurred while canceling compensation.");
                 promptResult = await PromptManager.ShowPromptAsync(new Prompt(Properties.Resources.MessageBox_Compensation_ErrorOnCancel,
-                    PromptCategory.Error, PromptInputType.YesNo, preventShowAgain: true));
+                    PromptCategory.Error, PromptInputType.YesNo));
             }
 
             if (promptResult == PromptResult.Yes)
@@ -624,7 +624,7 @@ namespace GarroDex.Presentation.HoleCompensation
 
                 ArmButtonsBehavior.Enable();
 
-                await _holeCompensationManager.CancelCompensation(DeviceSerialNumber, abortIfRecording: true);
+                await _holeCompensationManager.CancelCompensation(DeviceSerialNumber);
 
                 MoveToStep(0);
             }

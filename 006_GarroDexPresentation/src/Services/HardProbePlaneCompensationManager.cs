@@ -293,7 +293,7 @@ namespace GarroDex.Presentation.Services
 
                 // True means try again, so only a failed attempt is repeated.
                 return !result;
-            }, retryTimes: 5, retryDelay: 1000, syncTimeOut: 15000);
+            }, retries: 5, millisecondsDelayBetweenRetries: 1000, millisecondsTimeout: 15000);
 
             if (!isSetPlaneSuccessful)
             {

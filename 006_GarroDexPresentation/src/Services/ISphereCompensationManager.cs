@@ -4,7 +4,6 @@ using GarroDex.Interfaces;
 using GarroDex.Presentation.Core.Interfaces;
 using GarroDex.Presentation.DataModels.Probe.Calibration;
 using GarroDex.Presentation.Interfaces;
-using ProbeSeat = GarroDex.Presentation.Interfaces.ProbeSeat;
 
 namespace GarroDex.Presentation.Services
 {

@@ -474,7 +474,7 @@ namespace GarroDex.Presentation.Services
                         {
                             // Arms that support the composite motion command select a probe by
                             // seat. Older arms take the full probe object.
-                            return ((_deviceManager.HardwareSupportLevel & DeviceHardwareSupport.MotionCompositeCommand) == DeviceHardwareSupport.MotionCompositeCommand) ? _deviceManager.Device.SetActiveProbe(probe.Seat) : _deviceManager.Device.SetProbe(probe);
+                            return ((_deviceManager.HardwareSupportLevel & HardwareSupportLevel.MotionCompositeCommand) == HardwareSupportLevel.MotionCompositeCommand) ? _deviceManager.Device.SetActiveProbe(probe.Seat) : _deviceManager.Device.SetProbe(probe);
                         }
                         catch (ArgumentException e)
                         {
@@ -556,7 +556,7 @@ namespace GarroDex.Presentation.Services
                     bool isLlpEnabled = false;
                     // This is the only call here with a 30000 ms timeout. Arms without the
                     // composite command just enable the LLP, while newer ones select it by seat.
-                    _ = await AsyncTaskHelper.ExecuteTaskWithTimeOut(() => ((_deviceManager.HardwareSupportLevel & DeviceHardwareSupport.MotionCompositeCommand) != DeviceHardwareSupport.MotionCompositeCommand) ? _deviceManager.Device.EnableLaserLineProbe(true) : _deviceManager.Device.SetActiveLaserLineProbe(llpProbe.Seat), taskResult => isLlpEnabled = taskResult, 30000);
+                    _ = await AsyncTaskHelper.ExecuteTaskWithTimeOut(() => ((_deviceManager.HardwareSupportLevel & HardwareSupportLevel.MotionCompositeCommand) != HardwareSupportLevel.MotionCompositeCommand) ? _deviceManager.Device.EnableLaserLineProbe(true) : _deviceManager.Device.SetActiveLaserLineProbe(llpProbe.Seat), taskResult => isLlpEnabled = taskResult, 30000);
                     return isLlpEnabled;
                 }
             }

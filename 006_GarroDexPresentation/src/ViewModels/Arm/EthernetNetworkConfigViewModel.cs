@@ -152,12 +152,11 @@ namespace GarroDex.Presentation.ViewModels.Arm
             EthernetNetworkAvailable = false;
             try
             {
-                var ethernetAddress = _garroDexInterfaceFactory.CreateIEthernetNetworkInfo();
-                var networkSupportsEthernet = _device.IsNetworkTypeSupported((int)InternetDeviceType.IDT_ETHERNET);
+                var networkSupportsEthernet = _device.IsEthernetLANSupported();
                 if (networkSupportsEthernet)
                 {
-                    var result = _device.GetEthernetLANInfo(ref ethernetAddress);
-                    if (result)
+                    var ethernetAddress = _device.GetEthernetLANInfo();
+                    if (ethernetAddress != null)
                     {
                         OriginalModel = SdkEntityMapper.Instance.Mapper.Map<IEthernetNetworkInfo, NetworkConfigurationModel>(ethernetAddress);
                         EthernetNetworkAvailable = true;

@@ -16,6 +16,7 @@ namespace GarroDex.Presentation.ViewModels.Arm
         private ObservableCollection<BreadCrumbItem> _breadCrumbItems;
         private string _deviceSerialNumber;
         private bool _isControlEnable;
+        private bool _isLastPointWithinActualRange;
         private double _lastPointX;
         private double _lastPointY;
         private double _boundXMin;
@@ -64,6 +65,15 @@ namespace GarroDex.Presentation.ViewModels.Arm
         /// How many points the graph keeps.
         /// </summary>
         public int MaxNumberOfSamples { get; set; }
+
+        /// <summary>
+        /// The last point lies inside the range the graph shows.
+        /// </summary>
+        public bool IsLastPointWithinActualRange
+        {
+            get { return _isLastPointWithinActualRange; }
+            set { Set(ref _isLastPointWithinActualRange, value); }
+        }
 
         public double LastPointX
         {
@@ -143,6 +153,7 @@ namespace GarroDex.Presentation.ViewModels.Arm
     /// </summary>
     public abstract class GraphicElapseTimeBaseViewModel : GraphicBaseViewModel
     {
+        private List<Interfaces.ElapsedTimeRangeEnum> _availablElapsedTimeRanges;
         private Interfaces.ElapsedTimeRangeEnum _selectedElapsedTimeRange;
         private double _elapsedTimeAxeMinValue;
         private double _elapsedTimeAxeMaxValue;
@@ -150,6 +161,15 @@ namespace GarroDex.Presentation.ViewModels.Arm
         private double _elapsedTimeAxeMinorStep;
         private string _elapsedTimeAxeTitle;
         private string _elapsedTimeAxeBindPropName;
+
+        /// <summary>
+        /// The time ranges offered for the time axis.
+        /// </summary>
+        public List<Interfaces.ElapsedTimeRangeEnum> AvailablElapsedTimeRanges
+        {
+            get { return _availablElapsedTimeRanges; }
+            set { Set(ref _availablElapsedTimeRanges, value); }
+        }
 
         public Interfaces.ElapsedTimeRangeEnum SelectedElapsedTimeRange
         {

@@ -31,7 +31,7 @@ namespace GarroDex.Presentation.ViewModels.Arm
         public bool IsDeviceSelected
         {
             get { return _isDeviceSelected; }
-            private set { Set(ref _isDeviceSelected, value); }
+            protected set { Set(ref _isDeviceSelected, value); }
         }
 
         public virtual void UpdateIsDeviceSelect(bool isSelected)

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using GarroDex.Interfaces;
 using GarroDex.Presentation.DataModels.Prompts;
 using GarroDex.Presentation.Helpers;
+using GarroDex.Presentation.Interfaces;
 using GarroDex.Presentation.Properties;
 
 namespace GarroDex.Presentation.ViewModels.Arm

@@ -309,8 +309,7 @@ namespace GarroDex.Presentation.ViewModels.Arm
             // The read uses the variant of the helper that throws, so a timeout or device fault
             // propagates to the caller instead of returning false.
             var wiFiApModeStatus =
-                await AsyncTaskHelper.ExecuteTaskWithTimeOutAndExceptionThrow(
-                    () => _device.GetWiFiAPModeStatus(false), GarroDexConfigurations.TaskWaitTimeoutMs);
+                await AsyncTaskHelper.ExecuteTaskWithTimeOutAndException(() => _device.GetWiFiAPModeStatus());
 
             // This is true only when the device returned a status. The status itself is not copied
             // into the model here.

@@ -132,7 +132,7 @@ namespace GarroDex.Presentation.ViewModels.Arm
 
 			try
 			{
-				if (!await AsyncTaskHelper.ExecuteTaskWithTimeOutAndException(() => _device.WiFiIsAvailable()))
+				if (!await AsyncTaskHelper.ExecuteTaskWithTimeOutAndException(() => _device.IsWiFiSupported()))
 				{
 					await _promptManager.ShowPromptAsync(new Prompt(Properties.Resources.MessageBox_NetworkConfigurationNotAvailableForDevice, PromptCategory.Warning));
 					return false;
@@ -145,17 +145,17 @@ namespace GarroDex.Presentation.ViewModels.Arm
 					return false;
 				}
 
-				IWiFiClientModeStatus wiFiClientModeStatus = await AsyncTaskHelper.ExecuteTaskWithTimeOutAndException(() => _device.WiFiClientModeGetStatus());
+				IWiFiClientModeStatus wiFiClientModeStatus = await AsyncTaskHelper.ExecuteTaskWithTimeOutAndException(() => _device.GetWiFiClientModeStatus());
 				if (wiFiClientModeStatus != null)
 				{
-					isWiFiConnected = wiFiClientModeStatus.IsConnected ?? false;
+					isWiFiConnected = wiFiClientModeStatus.ConnectionStatus == WiFiClientConnectionStatus.Connected;
 					// Any IP type other than DHCP is treated as static.
-					WifiIpConfigType = wiFiClientModeStatus.IpType == IpConfigType.Dhcp ? IpConfigType.Dhcp : IpConfigType.Static;
-					if (wiFiClientModeStatus.IpType == IpConfigType.Static)
+					WifiIpConfigType = wiFiClientModeStatus.DHCP ? IpConfigType.Dhcp : IpConfigType.Static;
+					if (!wiFiClientModeStatus.DHCP)
 					{
-						WifiStaticIp = wiFiClientModeStatus.Ip;
+						WifiStaticIp = wiFiClientModeStatus.StaticIpAddress;
 						WifiStaticSubnetMask = wiFiClientModeStatus.SubnetMask;
-						SelectedNetworkSSID = wiFiClientModeStatus.ModeConfiguration.Ssid;
+						SelectedNetworkSSID = wiFiClientModeStatus.SSID;
 						// The values the device reported are already validated at this point; if
 						// they are invalid, the configuration stops before it writes them back to
 						// the device.
@@ -173,7 +173,7 @@ namespace GarroDex.Presentation.ViewModels.Arm
 				}
 
 				// If no status was read, the device is set to DHCP.
-				if (wiFiClientModeStatus != null && wiFiClientModeStatus.IpType == IpConfigType.Static)
+				if (wiFiClientModeStatus != null && !wiFiClientModeStatus.DHCP)
 				{
 					if (!await AsyncTaskHelper.ExecuteTaskWithTimeOutAndException(() => _device.WiFiClientModeSetStaticAddress(WifiStaticIp, WifiStaticSubnetMask, 60000), 60000))
 					{

@@ -325,8 +325,8 @@ namespace GarroDex.Presentation.ViewModels.Probe
             // The flag is true only when every bit of BeostCompensationReceiveSerialNumber is
             // present in the hardware support level.
             bool serialNumberHasChanged = (_deviceManager.HardwareSupportLevel &
-                                           HardwareSupportLevels.BeostCompensationReceiveSerialNumber) ==
-                                          HardwareSupportLevels.BeostCompensationReceiveSerialNumber;
+                                           HardwareSupportLevel.BeostCompensationReceiveSerialNumber) ==
+                                          HardwareSupportLevel.BeostCompensationReceiveSerialNumber;
 
             var isRefreshed =
                 await probeCompensationViewModel.LoadProbeCompensationLog(probeManagementViewModel.ProbeModel,
