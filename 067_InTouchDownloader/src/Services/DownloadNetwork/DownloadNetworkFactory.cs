@@ -221,8 +221,8 @@ namespace InTouch.Downloader.Services.DownloadNetwork
                                     3,
                                     accumulatedDownload,
                                     payload.First().TotalDownloadSize,
-                                    context: appConfiguration.Context,
-                                    operationId: appConfiguration.Id))
+                                    context: (InTouch.IPC.DTOs.OperationEvents.OperationContext)appConfiguration.Context,
+                                    id: appConfiguration.Id))
                                 .Wait();
                             break;
                         // Healing runs publish no progress, but they still return true for each
@@ -484,7 +484,11 @@ namespace InTouch.Downloader.Services.DownloadNetwork
             T downloadResult = bytes == null ? (T)Activator.CreateInstance(typeof(T), download) : (T)Activator.CreateInstance(typeof(T), download, bytes);
             // Every result is recorded here. Because of the earlier casts, a Download that reaches
             // the retry block is itself a DownloadResult.
-            downloadsResume.Add(downloadResult);
+            // The stages run in parallel, so additions to the shared list are serialized.
+            lock (downloadsResume)
+            {
+                downloadsResume.Add(downloadResult);
+            }
 
             return downloadResult;
         }
@@ -589,8 +593,8 @@ namespace InTouch.Downloader.Services.DownloadNetwork
                                     3,
                                     0,
                                     totalDownloadSize,
-                                    context: appConfiguration.Context,
-                                    operationId: appConfiguration.Id))
+                                    context: (InTouch.IPC.DTOs.OperationEvents.OperationContext)appConfiguration.Context,
+                                    id: appConfiguration.Id))
                                 .Wait();
 
                             return downloadSet.Files.Select(file => new Download(file, cancellation, appConfiguration.App, totalDownloadSize, inTouchFolderContext));
