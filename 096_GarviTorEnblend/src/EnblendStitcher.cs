@@ -54,7 +54,7 @@ namespace GarviTor.Enblend
 
             if (postBlendExposureAdjustment != 0)
             {
-                var success = AdjustExposure.IMAdjustExposure(preExpAdjStitchedImageFilePath, postBlendExposureAdjustment, stitchedImageFilePath, m_Reporter, ref errorMessage);
+                var success = AdjustExposure.IMAdjustExposure(preExpAdjStitchedImageFilePath, postBlendExposureAdjustment, stitchedImageFilePath, m_Reporter, out errorMessage);
                 // The intermediate file is deleted whether or not the adjustment succeeded.
                 FileUtilities.CrossPlatformDeleteFileIfExists(preExpAdjStitchedImageFilePath);
                 return success;
