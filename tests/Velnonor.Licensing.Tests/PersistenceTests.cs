@@ -127,4 +127,26 @@ public sealed class PersistenceTests : IDisposable
         var service = Assert.Single(read.GetServiceSettings().Settings);
         Assert.Equal(("ServerHost", "localhost", LicensingSettingType.Service), (service.Name, service.Value, service.Type));
     }
+
+    [Fact]
+    public void Licensing_context_as_the_manager_registers_it_opens_its_database_file()
+    {
+        var services = new ServiceCollection();
+        services.AddLicensingContext();
+        services.AddSingleton<IRepositoryFactory, RepositoryFactory>();
+        using var provider = services.BuildServiceProvider();
+        var repo = provider.GetRequiredService<IRepositoryFactory>().CreateNotificationRepository();
+        var text = Guid.NewGuid().ToString();
+
+        var created = repo.CreateGenericError(DateTime.Now, text, null);
+        try
+        {
+            Assert.True(File.Exists(LicensingContextExtensions.AppContextPath));
+            Assert.Contains(repo.GetAll(), n => n.Id == created.Id && n.TextData.Single() == text);
+        }
+        finally
+        {
+            repo.Remove(created.Id);
+        }
+    }
 }
