@@ -21,14 +21,26 @@ public static class InTouchLogging
     {
         hostName ??= InTouchService.ShortName;
         var user = new UserEnricher(Environment.UserName);
-        if (userStrategy == LoggingUserStrategy.FallBackUserName)
+        // The logged-in user is read through WMI, which only Windows has.
+        if (userStrategy == LoggingUserStrategy.FallBackUserName && OperatingSystem.IsWindows())
             gdpr.LoggedInUser.Subscribe(loggedIn => user.Name = string.IsNullOrEmpty(loggedIn) ? Environment.UserName : loggedIn);
 
+        return Create(hostName, Path.Combine(InTouchEnvironment.LogsFolder.FullName, $"{hostName}.log"), environment.InDevelopment,
+            attachConsoleLogger, user, RollingInterval.Day);
+    }
+
+    /// <summary>
+    /// Logging of a setup run into the one file it names; debug lines only when asked.
+    /// </summary>
+    internal static ILogBuilder CreateLoggerTo(string logFile, bool debug) =>
+        Create(Path.GetFileNameWithoutExtension(logFile), logFile, debug, false, new UserEnricher(Environment.UserName), RollingInterval.Infinite);
+
+    private static ILogBuilder Create(string hostName, string logFile, bool debug, bool attachConsoleLogger, UserEnricher user, RollingInterval rolling)
+    {
         var configuration = new LoggerConfiguration()
-            .MinimumLevel.Is(environment.InDevelopment ? Serilog.Events.LogEventLevel.Debug : Serilog.Events.LogEventLevel.Information)
+            .MinimumLevel.Is(debug ? Serilog.Events.LogEventLevel.Debug : Serilog.Events.LogEventLevel.Information)
             .Enrich.With(user)
-            .WriteTo.File(Path.Combine(InTouchEnvironment.LogsFolder.FullName, $"{hostName}.log"),
-                outputTemplate: Template, rollingInterval: RollingInterval.Day, retainedFileCountLimit: 10, shared: true);
+            .WriteTo.File(logFile, outputTemplate: Template, rollingInterval: rolling, retainedFileCountLimit: 10, shared: true);
 
         if (attachConsoleLogger)
             configuration = configuration.WriteTo.Console(outputTemplate: Template);

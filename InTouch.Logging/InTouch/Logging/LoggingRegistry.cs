@@ -11,15 +11,30 @@ namespace InTouch.Logging;
 /// </summary>
 public class LoggingRegistry : Registry
 {
+    /// <summary>
+    /// The program's log under the InTouch logs folder. ignoreInstalledUwpValidation is taken as
+    /// the app passes it; a build for this machine has no packaged (UWP) install to check.
+    /// </summary>
     public LoggingRegistry(bool attachConsoleLogger = false, bool ignoreInstalledUwpValidation = true)
     {
         var gdpr = new GDPRCoreClientFactory().NewGDPRCoreClient();
-        var logBuilder = InTouchLogging.CreateLoggerFor(HostName, attachConsoleLogger, UserStrategy, gdpr, new ApplicationEnvironment(gdpr));
-        Log.Initialize(logBuilder.DefaultLoggerFactory, true);
+        Register(InTouchLogging.CreateLoggerFor(HostName, attachConsoleLogger, UserStrategy, gdpr, new ApplicationEnvironment(gdpr)));
+        For<IGDPRCoreClient>().Use(gdpr).Singleton();
+    }
 
+    /// <summary>
+    /// For a setup run: everything goes to the given log file.
+    /// </summary>
+    public LoggingRegistry(bool isDebug, string logFile)
+    {
+        Register(InTouchLogging.CreateLoggerTo(logFile, isDebug));
+    }
+
+    private void Register(Configuration.ILogBuilder logBuilder)
+    {
+        Log.Initialize(logBuilder.DefaultLoggerFactory, true);
         For<ILogger>().Use(logBuilder.DefaultLogger).Transient();
         For<ILoggerFactory>().Use(logBuilder.DefaultLoggerFactory).Transient();
-        For<IGDPRCoreClient>().Use(gdpr).Singleton();
     }
 
     /// <summary>
