@@ -87,7 +87,7 @@ internal class OutputFileWriter
         // write the survey error file
         var surveyErrorOutputFile = new SurveyErrorFile(surveyErrorFilePath, matchedGroundTruthControlPoints,
             matchedDetectedControlPoints.Select(x => alignmentTransformation * x).ToList());
-        if (!surveyErrorOutputFile.WriteSurveyErrorFile(ref errorMessage, false))
+        if (!surveyErrorOutputFile.WriteSurveyErrorFile(out errorMessage, false))
         {
             return false;
         }
@@ -95,7 +95,7 @@ internal class OutputFileWriter
         // write the dashboard file
         if (!AdjustToControlDashboard.WriteDashboardFile(dashboardFilePath, datasetName,
                 groundTruthControlPointsFilePath, "rigid",
-                surveyErrorOutputFile.SurveyErrorPoints, ref errorMessage))
+                surveyErrorOutputFile.SurveyErrorPoints, out errorMessage))
         {
             return false;
         }
