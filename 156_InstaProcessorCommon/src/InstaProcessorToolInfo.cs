@@ -1,8 +1,8 @@
 #region Using Directives
 
 using GarviTor.Licensing.Utilities;
-using GarviTor.Licensing.Utilities.WibuLicensing;
-using GarviTor.Licensing.Utilities.VelnonorLicensing;
+using static GarviTor.Licensing.Utilities.WibuLicensing;
+using static GarviTor.Licensing.Utilities.VelnonorLicensing;
 
 #endregion Using Directives
 

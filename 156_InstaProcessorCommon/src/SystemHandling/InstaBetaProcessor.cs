@@ -7,7 +7,7 @@ using GarviTor.ImageProcessing.ImageDistanceFilter;
 using GarviTor.Insta.CSWrapper;
 using GarviTor.Maths.DataProcessing;
 using GarviTor.PoseFileProcessing;
-using GarviTor.Spatial.DataStructures.UserEvent;
+using static GarviTor.Spatial.DataStructures.UserEvent;
 using GarviTor.Utilities.Collections;
 using GarviTor.Utilities.FileHandling;
 using InstaProcessor.Common.FileHandling;
@@ -87,7 +87,7 @@ public class InstaBetaProcessor : InstaSystemProcessor
     // The diagnostics file is read here because ReadPOIImageTimes later relies on
     // m_DiagnosticsFileReader being set.
     m_DiagnosticsFileReader = new DiagnosticsFile( m_ImageFilteringSettings.DiagnosticsFileIn );
-    if ( !m_DiagnosticsFileReader.Read( ref errorMessage ) )
+    if ( !m_DiagnosticsFileReader.Read( out errorMessage ) )
     {
       return false;
     }
@@ -185,7 +185,7 @@ public class InstaBetaProcessor : InstaSystemProcessor
   private bool ReadPOIImageTimes( out string errorMessage )
   {
     errorMessage = string.Empty;
-    if ( !m_DiagnosticsFileReader!.GetUserEventTimestamps( UserEventType.PointOfInterest, ref m_TimesOfPOIs, ref errorMessage ) )
+    if ( !m_DiagnosticsFileReader!.GetUserEventTimestamps( UserEventType.PointOfInterest, out m_TimesOfPOIs, out errorMessage ) )
     {
       return false;
     }
@@ -267,7 +267,7 @@ public class InstaBetaProcessor : InstaSystemProcessor
     }
 
     var frameTime = 0.0;
-    if ( !InstaCSWrapper.GetImageFrameTimeFromMetadata( indexedFilePath.Value, ref frameTime, ref errorMessage ) )
+    if ( !InstaCSWrapper.GetImageFrameTimeFromMetadata( indexedFilePath.Value, out frameTime, out errorMessage ) )
     {
       return false;
     }
@@ -576,7 +576,7 @@ public class InstaBetaProcessor : InstaSystemProcessor
 
     //Now check for the POI images.
     var videoTimesAndIndices = m_ImagePathsAndTimes.Select( ( x, i ) => new { Item = x, Index = i } ).Where( x => x.Item.ImageType == default( ConnectImagePoseFile.ImageType ) ).Select( x => ( x.Index, x.Item.Time ) ).ToList();
-    var videoTimes = videoTimesAndIndices.Select( x => x.Time );
+    var videoTimes = videoTimesAndIndices.Select( x => x.Time ).ToList();
 
     var imageIndex = 0;
     var newImageIndex = 0;

@@ -93,7 +93,7 @@ namespace InstaProcessor.Common.SystemHandling
         protected ScannerIMUDataFile m_ScannerImuDataFileReader;
         protected List<DataloggerRawIMUItem> m_ScannerImuPoints;
 
-        protected Dictionary<int, (double, double)> m_ScannerCameraTimeOffsets = new Dictionary<int, (double, double)>();
+        protected Dictionary<int, (double timeOffset, double confidence)> m_ScannerCameraTimeOffsets = new Dictionary<int, (double timeOffset, double confidence)>();
 
         protected Dictionary<int, double[]> m_CameraGyroHeadingVelocityTimestampsS;
         protected Dictionary<int, double[]> m_CameraGyroHeadingVelocities;
@@ -143,7 +143,7 @@ namespace InstaProcessor.Common.SystemHandling
             if (!CheckCommonOptions(out errorMessage)) return false;
             SetParametersBasedOnCameraType();
             if (!GetCameraCalibrationFile(out errorMessage)) return false;
-            if (!ImagePathAndTime.ReadFromFile(m_ImageTimesFileIn, ref m_ImagePathsAndTimes, ref errorMessage)) return false;
+            if (!ImagePathAndTime.ReadFromFile(m_ImageTimesFileIn, out m_ImagePathsAndTimes, out errorMessage)) return false;
 
             // The diagnostics file is only needed by the distance filter. When filtering is off,
             // no .garvitor export is made.
@@ -168,8 +168,8 @@ namespace InstaProcessor.Common.SystemHandling
             m_FoldersToBeDeleted.Add(exportFolderPath);
 
             string diagnosticsFileOut = default;
-            if (!RalnebexExporter.ExtractIMUAndDiagnosticsTxtData(m_DotGarvitorFileIn, exportFolderPath, ref m_ExtractedScannerIMUFilePath,
-                    ref diagnosticsFileOut, out errorMessage)) return false;
+            if (!RalnebexExporter.ExtractIMUAndDiagnosticsTxtData(m_DotGarvitorFileIn, exportFolderPath, out m_ExtractedScannerIMUFilePath,
+                    out diagnosticsFileOut, out errorMessage)) return false;
 
             m_ImageFilteringSettings.DiagnosticsFileIn = diagnosticsFileOut;
             errorMessage = string.Empty;
@@ -209,7 +209,7 @@ namespace InstaProcessor.Common.SystemHandling
             if (!GetImagePathsAndTimesToProcess(out errorMessage)) return CleanUpAndExit(false);
             // Filtered image times are written out so a later run can pass them in and go through
             // CreatePosesOnly without stitching again.
-            if (!ImagePathAndTime.WriteToFile(m_ImageTimesFileOut, m_ImagePathsAndTimes, ref errorMessage)) return CleanUpAndExit(false);
+            if (!ImagePathAndTime.WriteToFile(m_ImageTimesFileOut, m_ImagePathsAndTimes, out errorMessage)) return CleanUpAndExit(false);
             if (!CreateGSVisionFile(out errorMessage)) return CleanUpAndExit(false);
 
             m_ProgressUpdater?.Invoke("Image processing complete.");
@@ -829,7 +829,7 @@ namespace InstaProcessor.Common.SystemHandling
                 m_WarningReporter, m_ImagePathsAndTimes.Select(x => x.ImageType).ToArray());
 
             // Get image paths that fit the filtering criteria.
-            if (!imageDistanceFilter.ChooseImagesToProcess(ref m_IndexedTrajectoryPointsAtImages, out errorMessage)) return false;
+            if (!imageDistanceFilter.ChooseImagesToProcess(out m_IndexedTrajectoryPointsAtImages, out errorMessage)) return false;
             // The filter returns trajectory points keyed by position in the unfiltered list. The
             // list is rebuilt from those keys, so it must be the same list, in the same order,
             // that was passed to the filter.
