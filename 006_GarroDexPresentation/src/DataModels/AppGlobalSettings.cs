@@ -1,7 +1,6 @@
 using Caliburn.Micro;
-using GarroDex.Presentation.DataModels;
 
-namespace GarroDex.Presentation.Helpers
+namespace GarroDex.Presentation.DataModels
 {
     /// <summary>
     /// Settings shared by all screens while the application runs: the length unit values are

@@ -117,7 +117,7 @@ namespace GarroDex.Presentation.EightAxis
 		{
 			CompensationStatus = CompensationStatus.Evaluating;
 
-			CircleSolverResult result = new CircleSolver.CircleSolver().Solve(_points, _angles, _compensationPoint);
+			CircleSolverResult result = new CircleSolver().Solve(_points, _angles, _compensationPoint);
 
 			_result = result;
 

@@ -2174,5 +2174,68 @@ namespace GarroDex.Presentation.Properties {
                 return ResourceManager.GetString("WirelessSearchNetworkPhase", resourceCulture);
             }
         }
+        public static string EightAxisCompensationInitializationError {
+            get {
+                return ResourceManager.GetString("EightAxisCompensationInitializationError", resourceCulture);
+            }
+        }
+
+        public static string EightAxisCompensationStartCompensationGuidanceMessage {
+            get {
+                return ResourceManager.GetString("EightAxisCompensationStartCompensationGuidanceMessage", resourceCulture);
+            }
+        }
+
+        public static string EightAxisCompensationNotEnoughRotationsErrorMessage {
+            get {
+                return ResourceManager.GetString("EightAxisCompensationNotEnoughRotationsErrorMessage", resourceCulture);
+            }
+        }
+
+        public static string EightAxisCompensationWrongDirectionErrorMessage {
+            get {
+                return ResourceManager.GetString("EightAxisCompensationWrongDirectionErrorMessage", resourceCulture);
+            }
+        }
+
+        public static string EightAxisCompensationEndCompensationGuidanceMessage {
+            get {
+                return ResourceManager.GetString("EightAxisCompensationEndCompensationGuidanceMessage", resourceCulture);
+            }
+        }
+
+        public static string EightAxisCompensationHalfRotationsInOneDirectionMessage {
+            get {
+                return ResourceManager.GetString("EightAxisCompensationHalfRotationsInOneDirectionMessage", resourceCulture);
+            }
+        }
+
+        public static string EightAxisCompensationHalfRotationsInOpositeDirectionMessage {
+            get {
+                return ResourceManager.GetString("EightAxisCompensationHalfRotationsInOpositeDirectionMessage", resourceCulture);
+            }
+        }
+
+        public static string EightAxisCompensationFullRotationsInOneDirectionMessage {
+            get {
+                return ResourceManager.GetString("EightAxisCompensationFullRotationsInOneDirectionMessage", resourceCulture);
+            }
+        }
+
+        public static string EightAxisCompensationFullRotationsInOpositeDirectionMessage {
+            get {
+                return ResourceManager.GetString("EightAxisCompensationFullRotationsInOpositeDirectionMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        /// The sound played when a point is captured (Resources/PointCaptured.wav, embedded beside
+        /// this class).
+        /// </summary>
+        public static System.IO.Stream PointCaptured {
+            get {
+                return typeof(Resources).Assembly.GetManifestResourceStream("GarroDex.Presentation.Resources.PointCaptured.wav");
+            }
+        }
     }
 }
