@@ -95,7 +95,7 @@ public class StaticCloudExtractor(ProcessingParameters processingParameters, Act
                 return false;
             }
             List<double> userEventsList = null;
-            if (!diagnostics.GetUserEventTimestamps(ref userEventsList, ref errorMessage))
+            if (!diagnostics.GetUserEventTimestamps(out userEventsList, out errorMessage))
             {
                 return false;
             }
@@ -106,7 +106,7 @@ public class StaticCloudExtractor(ProcessingParameters processingParameters, Act
                 return false;
             }
 
-            if (!RevoTrajectoryPoint.CreateFromFile(m_ProcessingParameters.TrajectoryFileIn, ref trajectoryPoints, ref errorMessage))
+            if (!RevoTrajectoryPoint.CreateFromFile(m_ProcessingParameters.TrajectoryFileIn, out trajectoryPoints, out errorMessage))
             {
                 return false;
             }

@@ -20,6 +20,17 @@ namespace GarviTor.Revo.DataProcessing
 		public double Pitch { get; set; }
 		public double Heading { get; set; }
 
+		/// <summary>
+		/// The trajectory speed (m/s) at the point.
+		/// </summary>
+		public double Velocity { get; set; }
+
+		/// <summary>
+		/// The trajectory samples of the stationary period the point stands for.
+		/// </summary>
+		public int StartIndex { get; set; }
+		public int EndIndex { get; set; }
+
 		public StaticPoint(double time, GeoXYZDataPoint xyz, double roll, double pitch, double heading)
 		{
 			Time = time;
@@ -27,6 +38,17 @@ namespace GarviTor.Revo.DataProcessing
 			Roll = roll;
 			Pitch = pitch;
 			Heading = heading;
+		}
+
+		/// <summary>
+		/// A point of a stationary period; missing angles count as level and facing +X.
+		/// </summary>
+		public StaticPoint(double x, double y, double z, double? roll, double? pitch, double? heading, double time, double velocity, int startIndex, int endIndex)
+			: this(time, new GeoXYZDataPoint(x, y, z), roll ?? 0, pitch ?? 0, heading ?? 0)
+		{
+			Velocity = velocity;
+			StartIndex = startIndex;
+			EndIndex = endIndex;
 		}
 
 		/// <summary>
@@ -47,10 +69,23 @@ namespace GarviTor.Revo.DataProcessing
 
 		public double EndTime { get; set; }
 
+		/// <summary>
+		/// The first and last trajectory samples of the period.
+		/// </summary>
+		public int StartIndex { get; set; }
+
+		public int EndIndex { get; set; }
+
 		public StaticPeriod(double startTime, double endTime)
 		{
 			StartTime = startTime;
 			EndTime = endTime;
+		}
+
+		public StaticPeriod(double startTime, double endTime, int startIndex, int endIndex) : this(startTime, endTime)
+		{
+			StartIndex = startIndex;
+			EndIndex = endIndex;
 		}
 	}
 }

@@ -16,7 +16,7 @@ namespace GarviTor.Revo.DataProcessing
 	/// </summary>
 	public delegate bool LeverArmsApplier(XYZRPHPoint pose, GeoXYZDataPoint leverArms, out GeoXYZDataPoint position, out string errorMessage);
 
-	public static class TrajectoryMaths
+	public static partial class TrajectoryMaths
 	{
 		/// <summary>
 		/// The trajectory positions at the user event times, as control points named from the
