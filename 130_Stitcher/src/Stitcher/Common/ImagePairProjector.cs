@@ -43,11 +43,11 @@ namespace Stitcher.Common
 			projectedRearwardFilePath = "";
 
 			// If the preprocessed file hasn't been already created, this will prepare it
-			if (!File.Exists(m_PreprocessedForwardFilePath) && !m_Projector.PrepareForwardForProjection(m_RawForwardFilePath, m_ProcessingFilesFolder, ref imageFilesThatCouldntBeDeleted, ref m_PreprocessedForwardFileCanBeDeleted, ref m_PreprocessedForwardFilePath, out errorMessage))
+			if (!File.Exists(m_PreprocessedForwardFilePath) && !m_Projector.PrepareForwardForProjection(m_RawForwardFilePath, m_ProcessingFilesFolder, ref imageFilesThatCouldntBeDeleted, out m_PreprocessedForwardFileCanBeDeleted, out m_PreprocessedForwardFilePath, out errorMessage))
 			{
 				return false;
 			}
-			if (!File.Exists(m_PreprocessedRearwardFilePath) && !m_Projector.PrepareRearwardForProjection(m_RawRearwardFilePath, m_ProcessingFilesFolder, ref imageFilesThatCouldntBeDeleted, ref m_PreprocessedRearwardFileCanBeDeleted, ref m_PreprocessedRearwardFilePath, out errorMessage))
+			if (!File.Exists(m_PreprocessedRearwardFilePath) && !m_Projector.PrepareRearwardForProjection(m_RawRearwardFilePath, m_ProcessingFilesFolder, ref imageFilesThatCouldntBeDeleted, out m_PreprocessedRearwardFileCanBeDeleted, out m_PreprocessedRearwardFilePath, out errorMessage))
 			{
 				return false;
 			}
@@ -59,7 +59,7 @@ namespace Stitcher.Common
 		public bool ProjectForwardImage(string projectedForwardFilePath, ref int scriptsThatCouldntBeDeleted, ref int imageFilesThatCouldntBeDeleted, out string errorMessage)
 		{
 			// If preprocessed file hasn't been already created, this will prepare it
-			if (!File.Exists(m_PreprocessedForwardFilePath) && !m_Projector.PrepareForwardForProjection(m_RawForwardFilePath, m_ProcessingFilesFolder, ref imageFilesThatCouldntBeDeleted, ref m_PreprocessedForwardFileCanBeDeleted, ref m_PreprocessedForwardFilePath, out errorMessage))
+			if (!File.Exists(m_PreprocessedForwardFilePath) && !m_Projector.PrepareForwardForProjection(m_RawForwardFilePath, m_ProcessingFilesFolder, ref imageFilesThatCouldntBeDeleted, out m_PreprocessedForwardFileCanBeDeleted, out m_PreprocessedForwardFilePath, out errorMessage))
 			{
 				return false;
 			}
@@ -70,7 +70,7 @@ namespace Stitcher.Common
 		public bool ProjectRearwardImage(string projectedRearwardFilePath, ref int scriptsThatCouldntBeDeleted, ref int imageFilesThatCouldntBeDeleted, out string errorMessage)
 		{
 			// If preprocessed file hasn't been already created, this will prepare it
-			if (!File.Exists(m_PreprocessedRearwardFilePath) && !m_Projector.PrepareRearwardForProjection(m_RawRearwardFilePath, m_ProcessingFilesFolder, ref imageFilesThatCouldntBeDeleted, ref m_PreprocessedRearwardFileCanBeDeleted, ref m_PreprocessedRearwardFilePath, out errorMessage))
+			if (!File.Exists(m_PreprocessedRearwardFilePath) && !m_Projector.PrepareRearwardForProjection(m_RawRearwardFilePath, m_ProcessingFilesFolder, ref imageFilesThatCouldntBeDeleted, out m_PreprocessedRearwardFileCanBeDeleted, out m_PreprocessedRearwardFilePath, out errorMessage))
 			{
 				return false;
 			}

@@ -8,7 +8,8 @@ using GarviTor.General.FileHandling;
 using GarviTor.General.Logging;
 using GarviTor.ImageProcessing.Projecting;
 using GarviTor.ImageProcessing.Stitching;
-using GarviTor.Tools.VisionStitcher.Common.Factories;
+using Stitcher.Common;
+using Stitcher.Common.Factories;
 using GarviTor.Utilities.Collections;
 using GarviTor.Utilities.FileHandling;
 using GarviTor.Zeb.FileHandling;
@@ -308,7 +309,7 @@ namespace GarviTor.Tools.VisionStitcher.Common
                             x.Key,
                             x.Value.StitchedFilePath,
                             ConnectImagePoseFile.ImageType.StaticImage)).ToList(),
-                        ref errorMessage))
+                        out errorMessage))
                 {
                     return false;
                 }
@@ -329,13 +330,13 @@ namespace GarviTor.Tools.VisionStitcher.Common
                 out var videoEndTime,
                 out var timeOffsetString)
             || DiagnosticsFileHandler.GetVideoTimes(m_ImageStitchingSettings.VideoTimeFileIn,
-                ref videoStartTime,
-                ref videoEndTime,
-                ref timeOffsetString))
+                out videoStartTime,
+                out videoEndTime,
+                out timeOffsetString))
             {
-                // The offset is the start time minus the end time as returned by the handlers. The
+                // The offset is the start time minus the average frame time the handlers give. The
                 // Horizon YAML reader is tried first, and the diagnostics reader runs only when
-                // that one fails, reusing its out values by ref.
+                // that one fails.
                 timeOffset = videoStartTime - videoEndTime;
                 return true;
             }
@@ -361,7 +362,7 @@ namespace GarviTor.Tools.VisionStitcher.Common
             foreach (var file in allImages)
             {
                 //Gets the time and sequence number from the file name
-                RawVisionFileUtilities.GetImageIdValues(Path.GetFileName(file), ref imageTime, ref sequenceNumber, ref imageType);
+                RawVisionFileUtilities.GetImageIdValues(Path.GetFileName(file), out imageTime, out sequenceNumber, out imageType);
                 // Files whose suffix is not a recognised lens suffix are skipped.
                 if (!StitcherUtilities.InputFileSuffices.Contains(imageType)) continue;
                 // Files with an image extension but no matching header are skipped, so truncated
