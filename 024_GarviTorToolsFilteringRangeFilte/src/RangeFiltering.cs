@@ -5,7 +5,6 @@ namespace GarviTor.Tools.Filtering.RangeFilter
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using GarviTor.General.Abstract;
     using GarviTor.Revo.DataProcessing;
     using GarviTor.Spatial;
     using GarviTor.Spatial.LASZ;
@@ -92,7 +91,7 @@ namespace GarviTor.Tools.Filtering.RangeFilter
 
             onProgressUpdate?.Invoke("Reading trajectory file...");
 
-            if (!RevoTrajectoryPoint.CreateFromFile(zebTrajectoryFile, out var trajectoryPoints, ref errorMessage))
+            if (!RevoTrajectoryPoint.CreateFromFile(zebTrajectoryFile, out var trajectoryPoints, out errorMessage))
             {
                 return false;
             }
