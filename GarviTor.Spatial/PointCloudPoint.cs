@@ -3,7 +3,7 @@ namespace GarviTor.Spatial
 	/// <summary>
 	/// One point of a cloud with the LAS attributes the tools carry through.
 	/// </summary>
-	public class PointCloudPoint
+	public class PointCloudPoint : ClusterExtraction.IBasePoint
 	{
 		public double X { get; set; }
 

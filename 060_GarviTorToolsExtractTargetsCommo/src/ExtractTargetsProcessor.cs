@@ -76,7 +76,7 @@ namespace GarviTor.Tools.ExtractTargets.Common
 
             var points = new LasPointReaderArrayAndIntensity();
             laszip_header header = default;
-            if (!LASZFileReadWrite.ReadLASZFile(m_LAZFilePath, points, ref header, ref errorMessage, m_Logger.Info, "input"))
+            if (!LASZFileReadWrite.ReadLASZFile(m_LAZFilePath, points, out header, out errorMessage, m_Logger.Info, "input"))
             {
                 return false;
             }
@@ -109,7 +109,7 @@ namespace GarviTor.Tools.ExtractTargets.Common
                     Epsilon = m_ClusteringEpsilon,
                     MinimumPoints = m_ClusteringMinPoints
                 }
-                .Run(ref clusters, ref errorMessage, m_Logger.Info)) return false;
+                .Run(out clusters, out errorMessage, m_Logger.Info)) return false;
 
             if (clusters.Count == 0)
             {
@@ -229,9 +229,9 @@ namespace GarviTor.Tools.ExtractTargets.Common
             // Errors from building and writing the file only fill errorMessage; the method still
             // returns true.
             properties.CreateFromTargets(m_DatasetName, new GeoXYZDataPoint(), targetNames, targetPlanePoints,
-                ref errorMessage);
+                out errorMessage);
             gsrefFile.FileContents = properties;
-            gsrefFile.Write(ref errorMessage);
+            gsrefFile.Write(out errorMessage);
             return true;
         }
     }

@@ -1,6 +1,5 @@
 using GarviTor.General.Extensions;
 using GarviTor.Spatial;
-using GarviTor.Spatial.AABoundingBoxes;
 using GarviTor.Spatial.DistanceTransformations;
 using GarviTor.Spatial.PCL.PCL;
 using System;
