@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using System.Windows;
 
 namespace GarroDex.DialogsHost
@@ -11,22 +12,24 @@ namespace GarroDex.DialogsHost
         /// Shows the dialog named on the command line and exits with 0 when it made changes, else
         /// 1, which is what GarroDex.Dialogs reads as the dialog result.
         /// </summary>
-        protected override void OnStartup(StartupEventArgs e)
+        protected override async void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
 
+            // The dialog's window closing must not end the application before the result is set.
+            ShutdownMode = ShutdownMode.OnExplicitShutdown;
             DialogHostArguments arguments;
-            var changed = DialogHostArguments.TryParse(e.Args, out arguments) && ShowDialog(arguments);
+            var changed = DialogHostArguments.TryParse(e.Args, out arguments) && await ShowDialog(arguments);
             Shutdown(changed ? 0 : 1);
         }
 
         /// <summary>
-        /// The arm dialogs are the screens of GarroDex.Presentation, which is not part of this
-        /// build; no dialog can be shown, so nothing changes.
+        /// The arm dialogs are the screens of GarroDex.Presentation.
         /// </summary>
-        private static bool ShowDialog(DialogHostArguments arguments)
+        private static async Task<bool> ShowDialog(DialogHostArguments arguments)
         {
-            return false;
+            using var bootstrapper = new ArmDialogsBootstrapper();
+            return await bootstrapper.ShowDialogAsync(arguments);
         }
     }
 }
