@@ -122,14 +122,14 @@ namespace Stitcher.Tool
 
       var verbosity = commandLineApplication.Option<bool>($"{s_VerbosityShortSwitch}|{s_VerbosityLongSwitch} <VerboseMessages>", "[Optional] Use this switch for more verbose message reporting.", CommandOptionType.NoValue);
             var cameraCalibrationFile = commandLineApplication.Option($"{s_CameraCalibrationFileShortSwitch}|{s_CameraCalibrationFileLongSwitch} <CameraCalibrationFileIn>",
-                                                                      $"The path of the camera calibration file.", CommandOptionType.SingleValue).IsRequired("You must provide a camera calibration file path.").Accepts(x => x.RegularExpression(cameraCalFileRegex)).Accepts(x => x.ExistingFile());
+                                                                      $"The path of the camera calibration file.", CommandOptionType.SingleValue).IsRequired(false, "You must provide a camera calibration file path.").Accepts(x => x.RegularExpression(cameraCalFileRegex)).Accepts(x => x.ExistingFile());
             var videoTimeFile = commandLineApplication.Option($"{s_VideoTimeFileShortSwitch}|{s_VideoTimeFileLongSwitch} <VideoTimeFileIn>",
-                                                              $"The path of the video time file (horizon_video.yaml).", CommandOptionType.SingleValue).IsRequired("You must provide a video time file path.").Accepts(x => x.RegularExpression(FileTypeUtilities.RegexFromExtension(HorizonVideoYamlHandler.HorizonVideoFileExtension))).Accepts(x => x.ExistingFile());
+                                                              $"The path of the video time file (horizon_video.yaml).", CommandOptionType.SingleValue).IsRequired(false, "You must provide a video time file path.").Accepts(x => x.RegularExpression(FileTypeUtilities.RegexFromExtension(HorizonVideoYamlHandler.HorizonVideoFileExtension))).Accepts(x => x.ExistingFile());
             var imagesFolder = commandLineApplication.Option($"{s_ImagesInFolderShortSwitch}|{s_ImagesInFolderLongSwitch} <ImagesFolderIn>",
-                                                             "The path of the folder containing the images to stitch.", CommandOptionType.SingleValue).IsRequired("You must provide the path of the folder containing the images to stitch.").Accepts(x => x.ExistingDirectory());
+                                                             "The path of the folder containing the images to stitch.", CommandOptionType.SingleValue).IsRequired(false, "You must provide the path of the folder containing the images to stitch.").Accepts(x => x.ExistingDirectory());
 
             var stitchedImagesFolder = commandLineApplication.Option($"{s_StitchedImagesOutFolderShortSwitch}|{s_StitchedImagesOutFolderLongSwitch} <StitchedImagesFolderOut>",
-                                                                     "The path of the folder to write the stitched images to.", CommandOptionType.SingleValue).IsRequired("You must provide the path of the folder to write the stitched images to.").Accepts(x => x.LegalFilePath());
+                                                                     "The path of the folder to write the stitched images to.", CommandOptionType.SingleValue).IsRequired(false, "You must provide the path of the folder to write the stitched images to.").Accepts(x => x.LegalFilePath());
 
             var imageTimeFile = commandLineApplication.Option($"{s_ImageTimeFileShortSwitch}|{s_ImageTimeFileLongSwitch} <ImageTimeFileOut>",
                                                               $"The path of the image time file.", CommandOptionType.SingleValue).Accepts(x => x.RegularExpression(FileTypeUtilities.RegexFromExtension(ImagePathAndTime.PathAndTimeFileExtension))).Accepts(x => x.LegalFilePath());
