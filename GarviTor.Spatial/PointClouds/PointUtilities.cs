@@ -12,7 +12,7 @@ namespace GarviTor.Spatial.PointClouds
 		/// <summary>
 		/// The point moved by a 4x4 rigid transformation matrix.
 		/// </summary>
-		public static void TransformBy(double x, double y, double z, Matrix<double> m, out double tx, out double ty, out double tz)
+		public static void TransformBy(this double x, double y, double z, Matrix<double> m, out double tx, out double ty, out double tz)
 		{
 			tx = m[0, 0] * x + m[0, 1] * y + m[0, 2] * z + m[0, 3];
 			ty = m[1, 0] * x + m[1, 1] * y + m[1, 2] * z + m[1, 3];
@@ -30,6 +30,22 @@ namespace GarviTor.Spatial.PointClouds
 			point.X = x;
 			point.Y = y;
 			point.Z = z;
+		}
+
+		/// <summary>
+		/// The angle of a point from the +Z axis (0 straight up, pi straight down), from its Z
+		/// value and its distance from the origin.
+		/// </summary>
+		public static MathNet.Spatial.Units.Angle CalculateTheta(this double z, double distance) =>
+			MathNet.Spatial.Units.Angle.FromRadians(distance > 0 ? Math.Acos(Math.Clamp(z / distance, -1, 1)) : 0);
+
+		/// <summary>
+		/// The horizontal angle of a point, counter-clockwise from east (+X), from 0 up to 2pi.
+		/// </summary>
+		public static MathNet.Spatial.Units.Angle CalculatePhiEastCounterClockwise(this double x, double y)
+		{
+			double phi = Math.Atan2(y, x);
+			return MathNet.Spatial.Units.Angle.FromRadians(phi < 0 ? phi + 2 * Math.PI : phi);
 		}
 
 		public static void TranslateBy(double x, double y, double z, Vector<double> translation, out double tx, out double ty, out double tz)

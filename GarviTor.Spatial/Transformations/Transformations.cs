@@ -46,7 +46,7 @@ namespace GarviTor.Spatial.Transformations
 		/// The pose as a transformation from its own frame: its rotation (quaternion, else roll,
 		/// pitch and heading, else none) and its position.
 		/// </summary>
-		public static Matrix<double> CreateTransformationMatrix(PoseData pose)
+		public static Matrix<double> CreateTransformationMatrix(this PoseData pose)
 		{
 			if (pose.QW.HasValue && pose.QX.HasValue && pose.QY.HasValue && pose.QZ.HasValue)
 				return CreateTransformationMatrix(pose.QW.Value, pose.QX.Value, pose.QY.Value, pose.QZ.Value, pose.X, pose.Y, pose.Z);

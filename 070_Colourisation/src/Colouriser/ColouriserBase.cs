@@ -7,7 +7,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Colourisation.ColourAccumulators;
 using Colourisation.Tools;
-using GarviTor.Connect.Viewer.ConnectImagePoseFile;
+using static Colourisation.Tools.ColouriserUtilities;
+using GarviTor.Connect.Viewer;
+using static GarviTor.Connect.Viewer.ConnectImagePoseFile;
 using GarviTor.General.Extensions;
 using GarviTor.Spatial;
 using GarviTor.Spatial.LASZ;
@@ -386,6 +388,6 @@ namespace Colourisation.Colouriser
         /// Example: with MaxRange 30, distance 10 gives 255/86, about 2.97.
         /// </summary>
         private double InverseDistanceBasedWeighting(double distance) =>
-            255.0 / (1.0 + distance.Clamp(0.0, MaxRange) * m_WeightingCalculationConstant);
+            255.0 / (1.0 + Math.Clamp(distance, 0.0, MaxRange) * m_WeightingCalculationConstant);
     }
 }

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using Colourisation.ColourAccumulators;
 using Colourisation.Tools;
-using GarviTor.Connect.Viewer.ConnectImagePoseFile;
+using static GarviTor.Connect.Viewer.ConnectImagePoseFile;
 using GarviTor.Spatial.PointClouds;
 using OpenCvSharp;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Colourisation.ColourAccumulators;
 using Colourisation.Tools;
-using GarviTor.Connect.Viewer.ConnectImagePoseFile;
+using static GarviTor.Connect.Viewer.ConnectImagePoseFile;
 using GarviTor.Spatial.PointClouds;
 
 namespace Colourisation.Colouriser

@@ -12,7 +12,7 @@ namespace Colourisation.Tools
     /// </summary>
     public static class ColouriserUtilities
     {
-        private const double s_TwoPi = Math.PI * 2.0;
+        internal const double s_TwoPi = Math.PI * 2.0;
 
         /// <summary>
         /// Returns false with the validation message and a null image when the file fails the read
