@@ -1,6 +1,7 @@
 using System.Linq;
 using McMaster.Extensions.CommandLineUtils;
 using GarviTor.DotSpatial.Utilities.Projections;
+using GarviTor.GPS;
 using GarviTor.ZEB.GPSIntegration;
 using GarviTor.ZEB.GPSIntegration.Common;
 using GarviTor.ZEB.ZEBLocate.Tool.Common;
@@ -161,5 +162,21 @@ namespace GarviTor.ZEB.ZEBLocate.Tool
             // here.
             return true;
         } //method: GetValuesFromCommandLine
+
+        /// <inheritdoc/>
+        protected override GpsIntegrationBase CreateIntegrator()
+        {
+            // Without -f the GPS data type stays the processing options' default.
+            if (!string.IsNullOrEmpty(GpsDataType) && GpsDataTypeOptions.GetGpsDataType(GpsDataType, out GpsDataType gpsDataType))
+            {
+                ProcessingOptions.GpsDataType = gpsDataType;
+            }
+            ProcessingOptions.GpsAccuracyThreshold = GpsAccuracy;
+            ProcessingOptions.EpsgCode = EpsgCode;
+            ProcessingOptions.UseEllipsoidalHeight = UseEllipsoidalHeight;
+            ProcessingOptions.AdditionalHeight = AdditionalHeight;
+
+            return new ZebGpsIntegrator(ZebTrajectoryFile, GpsTrajectoryFile, PointCloudFile, OutputPointCloudFile, CalibrationInfo, ProcessingOptions);
+        } //method: CreateIntegrator
     } //class: ZEBLocateTool
 }
