@@ -1,12 +1,17 @@
 // Stand-in for Caliburn.Micro 3.x ViewLocator, ViewModelBinder and View: the view of
 // "…ViewModels.XViewModel" is the type "…Views.XView" (with a context C: "…Views.XCView") in the
 // assemblies of AssemblySource; binding sets the DataContext, attaches the view to the model and
-// calls the model's method named like a clicked button.
+// calls the model's method named like a clicked button; a content control shows the view of the
+// model it is given (View.Model), or of the model's property it is named after.
 using System;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://www.caliburnproject.org", "Caliburn.Micro")]
 
 namespace Caliburn.Micro
 {
@@ -79,6 +84,14 @@ namespace Caliburn.Micro
 
         private static void BindActions(DependencyObject element, object model)
         {
+            if (element is ContentControl host && !(element is Button) && !string.IsNullOrEmpty(host.Name)
+                && BindingOperations.GetBinding(host, View.ModelProperty) == null
+                && model.GetType().GetProperty(host.Name) != null)
+            {
+                BindingOperations.SetBinding(host, View.ModelProperty, new Binding(host.Name));
+                return;
+            }
+
             if (element is Button button && !string.IsNullOrEmpty(button.Name))
             {
                 var method = model.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
@@ -103,5 +116,33 @@ namespace Caliburn.Micro
         /// </summary>
         public static readonly DependencyProperty IsGeneratedProperty =
             DependencyProperty.RegisterAttached("IsGenerated", typeof(bool), typeof(View), new PropertyMetadata(false));
+
+        /// <summary>
+        /// The model whose view a content control shows; the view is located and bound to it.
+        /// </summary>
+        public static readonly DependencyProperty ModelProperty =
+            DependencyProperty.RegisterAttached("Model", typeof(object), typeof(View), new PropertyMetadata(null, OnModelChanged));
+
+        public static object GetModel(DependencyObject d) => d.GetValue(ModelProperty);
+
+        public static void SetModel(DependencyObject d, object value) => d.SetValue(ModelProperty, value);
+
+        private static void OnModelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (!(d is ContentControl host))
+            {
+                return;
+            }
+
+            if (e.NewValue == null)
+            {
+                host.Content = null;
+                return;
+            }
+
+            var view = ViewLocator.LocateForModel(e.NewValue, d, null);
+            ViewModelBinder.Bind(e.NewValue, view, null);
+            host.Content = view;
+        }
     }
 }

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace GarroDex.Presentation.Views.Calibration
+{
+    public partial class SphereCalibrationView : UserControl
+    {
+        public SphereCalibrationView()
+        {
+            InitializeComponent();
+        }
+    }
+}

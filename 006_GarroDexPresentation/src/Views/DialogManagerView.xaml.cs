@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace GarroDex.Presentation.Views
+{
+    public partial class DialogManagerView : UserControl
+    {
+        public DialogManagerView()
+        {
+            InitializeComponent();
+        }
+    }
+}
