@@ -2,7 +2,6 @@ using System;
 using InTouch.DTO;
 using InTouch.DTO.IPC;
 using Newtonsoft.Json;
-using OperationContext = InTouch.IPC.DTOs.OperationEvents.OperationContext;
 
 namespace InTouch.IPC.DTOs.Definitions
 {

@@ -221,7 +221,7 @@ namespace InTouch.Downloader.Services.DownloadNetwork
                                     3,
                                     accumulatedDownload,
                                     payload.First().TotalDownloadSize,
-                                    context: (InTouch.IPC.DTOs.OperationEvents.OperationContext)appConfiguration.Context,
+                                    context: appConfiguration.Context,
                                     id: appConfiguration.Id))
                                 .Wait();
                             break;
@@ -593,7 +593,7 @@ namespace InTouch.Downloader.Services.DownloadNetwork
                                     3,
                                     0,
                                     totalDownloadSize,
-                                    context: (InTouch.IPC.DTOs.OperationEvents.OperationContext)appConfiguration.Context,
+                                    context: appConfiguration.Context,
                                     id: appConfiguration.Id))
                                 .Wait();
 
