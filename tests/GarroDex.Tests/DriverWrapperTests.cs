@@ -34,6 +34,22 @@ namespace GarroDex.Tests
             Assert.Throws<ArgumentException>(() => _factory.CreateIBaseDeflectionManager("E0001"));
         }
 
+        /// <summary>
+        /// The WiFi client setup of the presentation (006) refuses WallE units by this family.
+        /// </summary>
+        [Fact]
+        public void WallModelsAreTheWallEFamily()
+        {
+            var device = _factory.CreateINetworkConfigurationUsbDevice();
+
+            device.ArmModel = GarroDexModel.WallEVertical;
+            Assert.Equal(ArmType.WallE, device.Type);
+            device.ArmModel = GarroDexModel.WalleAAxCc;
+            Assert.Equal(ArmType.WallE, device.Type);
+            device.ArmModel = GarroDexModel.QuantumMax;
+            Assert.Equal(ArmType.Arm, device.Type);
+        }
+
         [Fact]
         public void OfflineProbeListIsEmptyAndAddsNothing()
         {
