@@ -77,7 +77,7 @@ namespace GarviTor.Tools.UniformSpaceFilter.Common
                 }
                 else
                 {
-                    if ( !classifierParameters.SetParameterFromFileStrings( pair, ref parameterError ) )
+                    if ( !classifierParameters.SetParameterFromFileStrings( pair, out parameterError ) )
                         return false;
                 }
 

@@ -159,7 +159,7 @@ namespace GarviTor.Tools.RadiusOutlierFilter.Common {
                         // classifier settings, and a key those settings reject also fails the
                         // whole set.
                         if (!classifierParameters.SetParameterFromFileStrings(
-                            parameter, ref parameterError)) {
+                            parameter, out parameterError)) {
                             return false;
                         }
                         break;

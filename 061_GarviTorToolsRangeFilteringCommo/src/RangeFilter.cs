@@ -92,7 +92,7 @@ namespace GarviTor.Tools.RangeFiltering.Common
 
                 if (parameterPair.Key == "trajectoryFilePath")
                 {
-                    if (!FileUtilities.ValidateFileForReading(parameterPair.Value, "trajectory", ref fileErrorMessage))
+                    if (!FileUtilities.ValidateFileForReading(parameterPair.Value, "trajectory", out fileErrorMessage))
                     {
                         return false;
                     }
@@ -119,7 +119,7 @@ namespace GarviTor.Tools.RangeFiltering.Common
                     num2 = result2;
                     maxFilterRange = result2;
                 }
-                else if (!classifierParameters.SetParameterFromFileStrings(parameterPair, ref parameterErrorMessage))
+                else if (!classifierParameters.SetParameterFromFileStrings(parameterPair, out parameterErrorMessage))
                 {
                     return false;
                 }

@@ -146,7 +146,7 @@ namespace GarviTor.Tools.NormalSpaceFilter.Common
                     default:
                         // Unrecognised keys go to the shared classifier parameters, which decide
                         // whether the key is valid.
-                        if (!classifierParameters.SetParameterFromFileStrings(parameter, ref errorMessage))
+                        if (!classifierParameters.SetParameterFromFileStrings(parameter, out errorMessage))
                             return false;
                         break;
                 }

@@ -143,7 +143,7 @@ namespace GarviTor.Tools.TimeFilter.Common
                 {
                     // Any key not handled here goes to the general classifier parameters, and a
                     // key they reject fails validation.
-                    if (!classifierParameters.SetParameterFromFileStrings(parameterPair, ref parameterErrorMessage)) return false;
+                    if (!classifierParameters.SetParameterFromFileStrings(parameterPair, out parameterErrorMessage)) return false;
                 }
             }
             // If minimum and maximum time have not been supplied this cannot run.

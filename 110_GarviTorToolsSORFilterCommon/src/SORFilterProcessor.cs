@@ -91,7 +91,7 @@ namespace GarviTor.Tools.SORFilter.Common
                         // Any other key goes to the shared classifier parameters, and one it
                         // refuses rejects the set.
                         default:
-                            if (!classifierParameters.SetParameterFromFileStrings(keyValue, ref errorMessage))
+                            if (!classifierParameters.SetParameterFromFileStrings(keyValue, out errorMessage))
                                 return false;
                             break;
                     }

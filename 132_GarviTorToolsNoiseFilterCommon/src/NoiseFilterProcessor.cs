@@ -101,7 +101,7 @@ namespace GarviTor.Tools.NoiseFilter.Common
 
                     relativeThreshold = relativeThresholdResult;
                 }
-                else if (!classifierParameters.SetParameterFromFileStrings(parameterPair, ref descriptor))
+                else if (!classifierParameters.SetParameterFromFileStrings(parameterPair, out descriptor))
                     return false;
             }
 

@@ -3,7 +3,6 @@ using GarviTor.Classifiers;
 using GarviTor.General.Logging;
 using GarviTor.Spatial;
 using GarviTor.Spatial.DataStructures;
-using GarviTor.Spatial.GridValueExtraction;
 
 namespace GarviTor.Tools.ElevationFilter.Common
 {
@@ -109,7 +108,7 @@ namespace GarviTor.Tools.ElevationFilter.Common
                 {
                     // Any key that is not an elevation bound must be accepted by the shared
                     // classifier options, otherwise the whole set is rejected.
-                    if (!classifierParameters.SetParameterFromFileStrings(parameter, ref parameterError)) return false;
+                    if (!classifierParameters.SetParameterFromFileStrings(parameter, out parameterError)) return false;
                 }
             }
 

@@ -1,6 +1,6 @@
 using GarviTor.Licensing.Utilities;
-using GarviTor.Licensing.Utilities.VelnonorLicensing;
-using GarviTor.Licensing.Utilities.WibuLicensing;
+using static GarviTor.Licensing.Utilities.VelnonorLicensing;
+using static GarviTor.Licensing.Utilities.WibuLicensing;
 
 namespace GarviTor.Tools.ElevationFilter.Common
 {
