@@ -8,6 +8,12 @@ namespace InTouch.Sqlite.MediatR.Queries
         CanInstall,
         AlreadyInstalled,
         HigherVersionInstalled,
-        DowngradeRejected
+        DowngradeRejected,
+        /// <summary>
+        /// The names the install validation reads for <see cref="DowngradeRejected"/> and
+        /// <see cref="HigherVersionInstalled"/>.
+        /// </summary>
+        LowerVersion = DowngradeRejected,
+        HigherAlreadyInstalled = HigherVersionInstalled
     }
 }

@@ -12,6 +12,13 @@ namespace InTouch.Sqlite.MediatR.Queries
         /// <summary>
         /// Other installed applications still declare this one as related.
         /// </summary>
-        ExistsAppsThatDependOn
+        ExistsAppsThatDependOn,
+        CanUninstallWithForce,
+        WithDependenciesAndForce,
+        MultipleVersionsAppNeedFirewallRules,
+        /// <summary>
+        /// The name the uninstall validation reads for <see cref="AppNotFound"/>.
+        /// </summary>
+        ApplicationNotFound = AppNotFound
     }
 }

@@ -274,7 +274,7 @@ internal class ApplicationRepository : BaseContextRepository, IApplicationReposi
         return appsThatDepends.Any() ? (UninstallStatus.ExistsAppsThatDependOn, appsThatDepends) : (UninstallStatus.CanUninstall, default);
     }
 
-    public ICollection<Manifest> GetManifestWithOutFilesAndChannelForInstalledVersions(string app, string versionFilter)
+    public ICollection<Manifest> GetManifestWithOutFilesAndChannelForInstalledVersions(string app = null, string versionFilter = null)
     {
         using var context = UnitOfWork;
         var installedVersions = context.InstalledVersions.Include(iv => iv.Application)

@@ -35,7 +35,7 @@ public interface IApplicationRepository
     Task UpdateInstalledVersionStatus(Manifest manifest, InstallationStatus newStatus);
     InstallVersionStatus CanInstallVersion(string app, string version);
     (UninstallStatus status, IList<string> appsThatDepends) CanUninstallApp(string app);
-    ICollection<Manifest> GetManifestWithOutFilesAndChannelForInstalledVersions(string app, string versionFilter);
+    ICollection<Manifest> GetManifestWithOutFilesAndChannelForInstalledVersions(string app = null, string versionFilter = null);
     /// <summary>
     /// Legacy and current file links are unlinked separately. The returned identifiers go to the
     /// matching orphan cleanup in IFilesRepository.
