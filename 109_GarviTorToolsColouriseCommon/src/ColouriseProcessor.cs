@@ -6,7 +6,7 @@ using Colourisation.Colouriser;
 using Colourisation.ColourAccumulators;
 using Colourisation.Tools;
 using GarviTor.Connect.Viewer;
-using GarviTor.Connect.Viewer.ConnectImagePoseFile;
+using static GarviTor.Connect.Viewer.ConnectImagePoseFile;
 using GarviTor.General.JsonUtilities;
 using GarviTor.Spatial.LASZ;
 using GarviTor.Spatial.LASZFiles;
@@ -55,7 +55,7 @@ namespace GarviTor.Tools.Colourise.Common {
             // A mask is only looked up when a name is given. A built-in mask for the scanner type
             // is tried first, and the calibration file is tried only if that lookup fails.
             if (!string.IsNullOrWhiteSpace(m_ColouriserSettings.MaskName)) {
-                if (!CameraCalibrationFile.GetMask(m_ColouriserSettings.MaskName, inputVisionFileContents.MetaData.Source.ScannerType.Value, ImageType.RGB, ref mask, out errorMessage)) {
+                if (!CameraCalibrationFile.GetMask(m_ColouriserSettings.MaskName, inputVisionFileContents.MetaData.Source.ScannerType.Value, ImageType.RGB, out mask, out errorMessage)) {
                     if (string.IsNullOrEmpty(m_ColouriserSettings.CameraCalibrationFilePath)) {
                         errorMessage = "Non-default mask requested but no camera calibration file supplied";
                     } else {

@@ -4,7 +4,6 @@ using GarviTor.General.Extensions;
 using GarviTor.Maths.Quaternions;
 using GarviTor.Spatial.DataStructures;
 using GarviTor.Spatial.Transformations;
-using GarviTor.Typemaps;
 using MathNet.Numerics.LinearAlgebra;
 
 namespace GarviTor.Connect.Viewer
@@ -25,11 +24,11 @@ namespace GarviTor.Connect.Viewer
         public static bool GetCameraCalibrationMatrix(this ConnectImagePoseFile.ImagePoseFileMetadata imagePoseFileContents,
             out Matrix<double> cameraCalibrationMatrix, out string errorMessage)
         {
-            ConnectImagePoseFile.Frame dataFrame;
+            ConnectImagePoseFile.Frame dataFrame = default;
 
             // The frame string is checked before the version, so an unknown frame fails even when
             // the version would be valid. It also fixes which pose terms are applied further down.
-            if(!imagePoseFileContents.SystemInfo.Frame.EnumValueFromDescription(out dataFrame))
+            if(!imagePoseFileContents.SystemInfo.Frame.EnumValueFromDescription(ref dataFrame))
             {
                 cameraCalibrationMatrix = null;
                 errorMessage = "Could not recognise the vision file camera frame type: " + imagePoseFileContents.SystemInfo.Frame;
@@ -44,7 +43,7 @@ namespace GarviTor.Connect.Viewer
 
             // GetVersionNumber sets errorMessage itself, so on failure only the matrix is cleared
             // here.
-            if(!imagePoseFileContents.GetVersionNumber(out fileVersion, out errorMessage))
+            if(!ConnectImagePoseFile.GetVersionNumber(imagePoseFileContents, out fileVersion, out errorMessage))
             {
                 cameraCalibrationMatrix = null;
                 return false;

@@ -8,7 +8,9 @@ namespace Colourisation.ColourAccumulators
 	public enum ColourAveragingMethod
 	{
 		WeightedMean,
-		WeightedGaussian
+		WeightedGaussian,
+		// The name the colourise tool gives the Gaussian choice (ColourByCumulativeGaussian).
+		CumulativeGaussianAveraging = WeightedGaussian
 	}
 	
 	/// <summary>
