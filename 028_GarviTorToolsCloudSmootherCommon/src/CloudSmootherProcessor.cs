@@ -9,7 +9,8 @@ using GarviTor.Classifiers;
 using GarviTor.General.Logging;
 using GarviTor.Spatial;
 using GarviTor.Spatial.DataStructures;
-using GarviTor.Spatial.PCL.DllWrapper;
+using GarviTor.Spatial.LASZ;
+using GarviTor.Spatial.PCL;
 using GarviTor.Utilities.FileHandling;
 
 namespace GarviTor.Tools.CloudSmoother.Common
@@ -163,6 +164,51 @@ namespace GarviTor.Tools.CloudSmoother.Common
         }
 
         /// <summary>
+        /// The smoother as the cloud smoother tool runs it, on the files its settings name, with
+        /// the default classifier parameters (rejected points removed).
+        /// </summary>
+        public CloudSmootherProcessor(CloudSmootherSettings cloudSmootherSettings, Logger logger)
+            : base(new CloudSmootherToolInfo(), new ClassifierParameters(), logger)
+        {
+            m_CloudSmootherSettings = cloudSmootherSettings;
+        }
+
+        /// <summary>
+        /// Reads every point of the input file, smooths them and writes the points kept, with
+        /// their smoothed coordinates, to the output file. The caller has checked the licence.
+        /// </summary>
+        public bool Run(out string errorMessage)
+        {
+            m_Logger?.Info("Reading point cloud data...");
+            if (!LASZFileReadWrite.ReadLASZFile(m_CloudSmootherSettings.LaszFileInPath, out var xValues, out var yValues, out var zValues, out _, out errorMessage))
+            {
+                return false;
+            }
+
+            if (xValues.Length < 1)
+            {
+                errorMessage = "No data points in point cloud file.";
+                return false;
+            }
+
+            var cloudPoints = new PointCloudData { XValues = xValues, YValues = yValues, ZValues = zValues };
+            var pointCount = xValues.Length;
+            SetClassifier(new Classifier(new byte[pointCount], Enumerable.Range(0, pointCount).ToArray(), pointCount, new int[0], 0));
+            InterpolatedData = new bool[pointCount];
+
+            if (!DoProcessing(ref cloudPoints, out errorMessage))
+            {
+                return false;
+            }
+
+            var indicesToWrite = m_Classifier.ActiveIndices.Take(m_Classifier.ActiveIndicesCount).OrderBy(i => i).ToArray();
+            var extents = ThreeDRange.Create(cloudPoints.XValues, cloudPoints.YValues, cloudPoints.ZValues);
+            m_Logger?.Info("Writing smoothed point cloud data...");
+            return LASZFileReadWrite.ReadWriteModifiedPointsToLASZFile(m_CloudSmootherSettings.LaszFileInPath, m_CloudSmootherSettings.LaszFileOutPath,
+                cloudPoints, extents, indicesToWrite, ref errorMessage, true, m_Logger == null ? null : new Action<string>(m_Logger.Info));
+        }
+
+        /// <summary>
         /// Returns null instead of throwing when any parameter pair is missing or rejected.
         /// </summary>
         public static CloudSmootherProcessor CreateCloudSmoother(
@@ -233,7 +279,7 @@ namespace GarviTor.Tools.CloudSmoother.Common
             // The millisecond timestamp keeps directory names apart between runs; an existing
             // directory with the same name is deleted first.
             temporaryBlockStorageDirectory =
-                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Temp",
+                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Temp",
             $"Temp-Block-Storage-{DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()}");
             blockFiles = new List<BlockFile>();
             centredX = 0;
