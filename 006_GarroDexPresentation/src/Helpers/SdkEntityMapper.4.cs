@@ -13,15 +13,31 @@ namespace GarroDex.Presentation.Helpers
     [ExcludeFromCodeCoverage]
     public sealed partial class SdkEntityMapper
     {
-        /// <summary>
-        /// All maps are built once per instance. The configuration is checked when CreateMapper
-        /// runs, so any map added here must be complete before that call.
-        /// </summary>
+        // Setting model member <- SDK member, for the probe (its current values) and for a stored
+        // profile, which name them alike. Each pair is mapped where the generation has the member.
+        // Declared before Instance, whose initializer uses it.
+        private static readonly (string Model, string Sdk)[] SettingMembers =
+        {
+            ("AlgorithmsId", "Algorithm"),
+            ("NoiseThreshold", "LowThreshold"),
+            ("PeakThreshold", "HighThreshold"),
+            ("ScanRatesId", "ScanRate"),
+            ("ScanDensityId", "ScanDensity"),
+            ("ReflectionFilter", "ReflectionFilterOn"),
+            ("ReflectionFilterValue", "ReflectionFilter"),
+            ("MovementFilter", "MovementFilterOn"),
+            ("MovementFilterValue", "MovementFilter")
+        };
+
         /// <summary>
         /// The one mapper the services and view models share.
         /// </summary>
         public static SdkEntityMapper Instance { get; } = new SdkEntityMapper();
 
+        /// <summary>
+        /// All maps are built once per instance. The configuration is checked when CreateMapper
+        /// runs, so any map added here must be complete before that call.
+        /// </summary>
         public SdkEntityMapper()
         {
             MapperConfiguration mapperConfig = new(config =>
@@ -140,21 +156,6 @@ namespace GarroDex.Presentation.Helpers
                 map.ForMember("HighAccuracyMode", opts => opts.MapFrom(src => src.IsHighAccuracyEnabled));
             return map;
         }
-
-        // Setting model member <- SDK member, for the probe (its current values) and for a stored
-        // profile, which name them alike. Each pair is mapped where the generation has the member.
-        private static readonly (string Model, string Sdk)[] SettingMembers =
-        {
-            ("AlgorithmsId", "Algorithm"),
-            ("NoiseThreshold", "LowThreshold"),
-            ("PeakThreshold", "HighThreshold"),
-            ("ScanRatesId", "ScanRate"),
-            ("ScanDensityId", "ScanDensity"),
-            ("ReflectionFilter", "ReflectionFilterOn"),
-            ("ReflectionFilterValue", "ReflectionFilter"),
-            ("MovementFilter", "MovementFilterOn"),
-            ("MovementFilterValue", "MovementFilter")
-        };
 
         private static IMappingExpression<TSource, TDest> MapSetting<TSource, TDest>(IMappingExpression<TSource, TDest> map)
             where TDest : LlpBaseSettingModel
