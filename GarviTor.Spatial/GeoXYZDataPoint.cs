@@ -1,4 +1,5 @@
 using System;
+using MathNet.Numerics.LinearAlgebra;
 using Newtonsoft.Json;
 
 namespace GarviTor.Spatial
@@ -53,6 +54,17 @@ namespace GarviTor.Spatial
 		public static GeoXYZDataPoint operator -(GeoXYZDataPoint a, GeoXYZDataPoint b)
 		{
 			return new GeoXYZDataPoint(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
+		}
+
+		/// <summary>
+		/// The point moved by a 4x4 homogeneous transformation matrix.
+		/// </summary>
+		public static GeoXYZDataPoint operator *(Matrix<double> m, GeoXYZDataPoint p)
+		{
+			return new GeoXYZDataPoint(
+				m[0, 0] * p.X + m[0, 1] * p.Y + m[0, 2] * p.Z + m[0, 3],
+				m[1, 0] * p.X + m[1, 1] * p.Y + m[1, 2] * p.Z + m[1, 3],
+				m[2, 0] * p.X + m[2, 1] * p.Y + m[2, 2] * p.Z + m[2, 3]);
 		}
 
 		public override string ToString() => $"{X}, {Y}, {Z}";

@@ -1,5 +1,6 @@
 using System.Reflection;
 using GarviTor.Licensing.Utilities;
+using GarviTor.Tools.AdjustToControl.Common;
 using GarviTor.Tools.AdjustToControl.ToolCommon;
 using GarviTor.General.ConsoleApplications;
 
@@ -25,6 +26,15 @@ namespace GarviTor.Tools.StaticPointFinder.Tool
             // Parsing, licence checking and the static-point search all happen in the base class;
             // this only starts it.
             new StaticPointFinderTool().RunCommandLine(args);
+        }
+
+        /// <summary>
+        /// Writes the stationary points of the trajectory as a static point file in the output
+        /// folder.
+        /// </summary>
+        protected override bool ProcessData(out string errorMessage)
+        {
+            return new StaticPointFinderProcessor(m_ZebTrajectoryFileIn, m_OutputFolder, m_VelocityThreshold, m_MinimumStaticDurationS, m_RemoveDuplicates, m_DatasetName, WriteToStdOut).Process(out errorMessage);
         }
        
         #endregion

@@ -32,6 +32,19 @@ namespace GarviTor.Tools.AdjustToControl.Rigid.Tool
             tool.RunCommandLine(args);
         }
         /// <summary>
+        /// The scanner type and mount options are read once the shared options are, as the
+        /// survey file depends on them.
+        /// </summary>
+        protected override bool ParseCommandLineArguments(string[] args)
+        {
+            if (!base.ParseCommandLineArguments(args))
+            {
+                return false;
+            }
+            CheckScannerTypeAndParseMountDetails();
+            return true;
+        }
+        /// <summary>
         /// Runs before the survey file is processed; returning false with a message stops the run,
         /// so a missing rigid resource is reported before any work is done.
         /// </summary>

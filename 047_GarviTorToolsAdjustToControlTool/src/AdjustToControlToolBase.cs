@@ -143,7 +143,7 @@ namespace GarviTor.Tools.AdjustToControl.ToolCommon {
       // so an explicit type always wins. A failed read leaves scannerType as None.
       if (scannerType == ScannerType.None &&
         !string.IsNullOrEmpty(m_DotGarvitorFileIn) &&
-        DGSReader.GetScannerType(m_DotGarvitorFileIn, ref scannerType, out string _)
+        DGSReader.GetScannerType(m_DotGarvitorFileIn, out scannerType, out string _)
       ) {
         WriteToStdOut($"Scanner type from .garvitor file is {scannerType.Description()}.");
       }

@@ -6,7 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using A2CUtilities;
+using static GarviTor.Tools.AdjustToControl.Common.A2CUtilities;
 using GarviTor.Connect.ApplicationInfo;
 using GarviTor.Connect.Viewer;
 using GarviTor.DataFiles.DataFileUtilities;
@@ -241,7 +241,7 @@ namespace GarviTor.Tools.AdjustToControl.Common
         private bool m_MatchingParametersSet;
 
         private IList<String> m_ControlPointNames;
-        private RevoTrajectoryRPHPoint[] m_TrajectoryPoints;
+        private RevoTrajectoryPoint[] m_TrajectoryPoints;
         private double[] m_Velocities;
         private IList<GeoXYZDataPoint> m_AllReferenceControlPoints;
         private IList<StaticPoint> m_AllComparisonStaticsBeforeLeverArms;
@@ -944,7 +944,7 @@ namespace GarviTor.Tools.AdjustToControl.Common
             var alignedPoints = AlignedAllComparisonPoints;
             if (!ControlPointAligner.AlignControlPoints(AllComparisonStatics, m_MatchedReferenceControlPoints,
                     m_MatchedComparisonControlPoints, m_FirstMatchingCountComparisonControlPoints,
-                    out alignedPoints, out m_AlignedMatchingCountComparisonPoints, out errorMessage, false))
+                    ref alignedPoints, ref m_AlignedMatchingCountComparisonPoints, out errorMessage, false))
             {
                 return false;
             }
@@ -961,7 +961,7 @@ namespace GarviTor.Tools.AdjustToControl.Common
             var alignedPoints = AlignedAllComparisonPoints;
             if (!ControlPointAligner.AlignControlPointsAllowingCoarseOnly(AllComparisonStatics, m_MatchedReferenceControlPoints,
                     m_MatchedComparisonControlPoints, m_FirstMatchingCountComparisonControlPoints,
-                    out alignedPoints, out m_AlignedMatchingCountComparisonPoints, out icpFailed, out errorMessage))
+                    ref alignedPoints, ref m_AlignedMatchingCountComparisonPoints, out icpFailed, out errorMessage))
             {
                 return false;
             }

@@ -61,8 +61,8 @@ namespace GarviTor.Tools.AdjustToControl.Common
             List<ControlPoint> controlPoints = staticPoints.Select((staticPoint, index) => new ControlPoint("C" + (index + 1), staticPoint.XYZ)).ToList();
             staticPointFile.FileContents = new ControlPointFileContents(ControlPointFileContents.DefaultColumnHeadings, controlPoints);
             m_ProgressUpdate?.Invoke("Writing static point file...");
-            // errorMessage is passed by reference so the write can replace the search's message.
-            return staticPointFile.Write(ref errorMessage);
+            // The write replaces the search's message.
+            return staticPointFile.Write(out errorMessage);
         }
     }
 }

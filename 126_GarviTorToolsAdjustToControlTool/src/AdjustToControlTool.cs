@@ -155,9 +155,9 @@ namespace GarviTor.Tools.AdjustToControl.Tool
             errorMessage = "";
             // Each method's resources are checked only when that method is enabled. Rigid is
             // checked first, and its error message is returned before non-rigid is looked at.
-            if (m_DoRigidA2C && !m_Processor.CheckForRigidA2CResources(ref errorMessage))
+            if (m_DoRigidA2C && !m_Processor.CheckForRigidA2CResources(out errorMessage))
                 return false;
-            if (m_DoNonRigidA2C && !m_Processor.CheckForNonRigidA2CResources(ref errorMessage))
+            if (m_DoNonRigidA2C && !m_Processor.CheckForNonRigidA2CResources(out errorMessage))
                 return false;
             return true;
         }
@@ -173,15 +173,15 @@ namespace GarviTor.Tools.AdjustToControl.Tool
             {
                 return true;
             }
-            // Rigid runs before non-rigid, and both write into the same trajectoryFile by ref. If
+            // Rigid runs before non-rigid, and both write into the same trajectoryFile. If
             // rigid fails, non-rigid is not attempted.
-            if (m_DoRigidA2C && !m_Processor.RunRigidAdjustToControl(m_OutputFolder, ref trajectoryFile, ref errorMessage))
+            if (m_DoRigidA2C && !m_Processor.RunRigidAdjustToControl(m_OutputFolder, out trajectoryFile, out errorMessage))
             {
                 return false;
             }
             if (m_DoNonRigidA2C)
             {
-                if (!m_Processor.RunNonRigidAdjustToControl(m_DotGarvitorFileIn, m_HorizonCalibrationFileIn, m_ParameterOverrideFile, m_GlobalStateFileIn, m_OutputFolder, m_TrustedStorageFolder, ref trajectoryFile, ref errorMessage))
+                if (!m_Processor.RunNonRigidAdjustToControl(m_DotGarvitorFileIn, m_HorizonCalibrationFileIn, m_ParameterOverrideFile, m_GlobalStateFileIn, m_OutputFolder, m_TrustedStorageFolder, out trajectoryFile, out errorMessage))
                 {
                     return false;
                 }
@@ -194,7 +194,7 @@ namespace GarviTor.Tools.AdjustToControl.Tool
             }
             // If both methods ran, Rigid is passed, but trajectoryFile holds whatever the
             // non-rigid run last wrote into it.
-            if (!m_Processor.WriteViewerAndDashboardFiles(trajectoryFile, m_OutputFolder, m_DatasetName, m_DoRigidA2C ? A2CMethod.Rigid : A2CMethod.NonRigid, ref errorMessage))
+            if (!m_Processor.WriteViewerAndDashboardFiles(trajectoryFile, m_OutputFolder, m_DatasetName, m_DoRigidA2C ? A2CMethod.Rigid : A2CMethod.NonRigid, out errorMessage))
             {
                 return false;
             }

@@ -33,6 +33,16 @@ namespace GarviTor.Revo.DataProcessing
 		public const double HorizonRotationAroundYDegrees = 90;
 
 		/// <summary>
+		/// Moves the sample by the translation, in place.
+		/// </summary>
+		public void Translate(GeoXYZDataPoint translation)
+		{
+			X += translation.X;
+			Y += translation.Y;
+			Z += translation.Z;
+		}
+
+		/// <summary>
 		/// The trajectory of a scanner of the given type; all types write the same trajectory
 		/// file, so the type chooses nothing here.
 		/// </summary>

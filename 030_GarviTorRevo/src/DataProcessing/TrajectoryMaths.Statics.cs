@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
+using GarviTor.Hardware.Mounts;
 using GarviTor.Maths.Quaternions;
+using GarviTor.Spatial;
 
 namespace GarviTor.Revo.DataProcessing
 {
@@ -110,6 +112,23 @@ namespace GarviTor.Revo.DataProcessing
 			}
 			staticPoints = points;
 			return true;
+		}
+
+		/// <summary>
+		/// The offset of a Horizon or Orbis scanner from its trajectory: the mount's lever arm
+		/// (see GetLeverArmsAndApplier), none when the mount is not defined.
+		/// </summary>
+		public static GeoXYZDataPoint GetHorizonOrbisOffset(MountDetails mountDetails)
+		{
+			return GetLeverArmsAndApplier(mountDetails, out var leverArms, out _, out _) ? leverArms : new GeoXYZDataPoint();
+		}
+
+		/// <summary>
+		/// As ApplyScannerOffsets for static points, for trajectory samples.
+		/// </summary>
+		public static bool ApplyScannerOffsets(MountDetails mountDetails, IList<RevoTrajectoryRPHPoint> trajectoryPoints, out IList<StaticPoint> offsetPoints, out string errorMessage)
+		{
+			return ApplyScannerOffsets(mountDetails, trajectoryPoints.Select(x => (x.TimeStamp, new XYZRPHPoint(x.X, x.Y, x.Z, x.Roll, x.Pitch, x.Heading))), out offsetPoints, out errorMessage);
 		}
 
 		/// <summary>
