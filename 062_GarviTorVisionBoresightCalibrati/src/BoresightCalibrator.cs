@@ -14,6 +14,7 @@ using GarviTor.Vision.BoresightCalibration.DataStructures;
 using GarviTor.Utilities.Collections;
 using GarviTor.General.JsonUtilities;
 using ImagePose = GarviTor.Connect.Viewer.ConnectImagePoseFile.ImagePose;
+using Quaternion = System.Numerics.Quaternion;
 
 
 namespace GarviTor.Vision.BoresightCalibration
@@ -260,7 +261,7 @@ namespace GarviTor.Vision.BoresightCalibration
             m_ImageFileNames = null;
 
             double rollOffset = 0, pitchOffset = 0, headingOffset = 0;
-            if (!ConnectImagePoseFile.GetRPHOffsets(imagePoseFile.MetaData, ref rollOffset, ref pitchOffset, ref headingOffset, ref errorMessage))
+            if (!ConnectImagePoseFile.GetRPHOffsets(imagePoseFile.MetaData, out rollOffset, out pitchOffset, out headingOffset, out errorMessage))
                 return false;
 
             m_RollFromPoseFile = rollOffset;
@@ -361,8 +362,8 @@ namespace GarviTor.Vision.BoresightCalibration
                     {
                         Quaternion imageOrientation = default;
                         Quaternion correctionOrientation = default;
-                        QuaternionConversions.QuaternionFromRPH(imagePose.Roll.Value, imagePose.Pitch.Value, imagePose.Heading.Value, ref imageOrientation);
-                        QuaternionConversions.QuaternionFromRPH(m_CorrectionRPH.Roll.Value, m_CorrectionRPH.Pitch.Value, m_CorrectionRPH.Heading.Value, ref correctionOrientation);
+                        QuaternionConversions.QuaternionFromRPH(imagePose.Roll.Value, imagePose.Pitch.Value, imagePose.Heading.Value, out imageOrientation);
+                        QuaternionConversions.QuaternionFromRPH(m_CorrectionRPH.Roll.Value, m_CorrectionRPH.Pitch.Value, m_CorrectionRPH.Heading.Value, out correctionOrientation);
                         // The correction is multiplied on the right, so it is applied in the
                         // image's own frame after the image's orientation.
                         Quaternion calibratedOrientation = imageOrientation * correctionOrientation;
@@ -496,7 +497,7 @@ namespace GarviTor.Vision.BoresightCalibration
             // final offset.
             QuaternionConversions.RPHFromQuaternions(rotationCorrection, out double rollCorrection, out double pitchCorrection, out double headingCorrection);
             Quaternion preQuaternion = default;
-            QuaternionConversions.QuaternionFromRPH(PreCalRoll, PreCalPitch, PreCalHeading, ref preQuaternion);
+            QuaternionConversions.QuaternionFromRPH(PreCalRoll, PreCalPitch, PreCalHeading, out preQuaternion);
             m_OptimisedRotation = preQuaternion * rotationCorrection;
             QuaternionConversions.RPHFromQuaternions(m_OptimisedRotation, out double optRoll, out double optPitch, out double optHeading);
 
@@ -648,7 +649,7 @@ namespace GarviTor.Vision.BoresightCalibration
                 return false;
             }
 
-            return JsonFileIO<CameraCalibrationFile>.WriteToFile(outputFilePath, cameraCalibration, "camera calibration", ref errorMessage);
+            return JsonFileIO<CameraCalibrationFile>.WriteToFile(outputFilePath, cameraCalibration, "camera calibration", out errorMessage);
         }
 
 
