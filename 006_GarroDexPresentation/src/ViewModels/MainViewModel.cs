@@ -18,7 +18,7 @@ namespace GarroDex.Presentation.ViewModels
             BusyIndicatorService = busyIndicatorService;
             Navigation.Deactivated += (sender, args) =>
             {
-                if (args.WasClosed)
+                if (args.WasClosed && IsActive)
                 {
                     TryClose();
                 }

@@ -82,7 +82,8 @@ namespace GarroDex.Presentation.ViewModels
             }
             else
             {
-                TryClose();
+                // Nothing is left to show: the navigation closes, and with it the shell.
+                ((IDeactivate)this).Deactivate(true);
             }
 
             NotifyOfPropertyChange(nameof(HasPreviousItems));
