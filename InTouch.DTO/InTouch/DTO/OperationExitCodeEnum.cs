@@ -1,8 +1,8 @@
 namespace InTouch.DTO
 {
     /// <summary>
-    /// Same members and values as the message-side enum of InTouch.IPC.DTOs, so a value cast
-    /// from one to the other keeps its meaning.
+    /// Shared by the IPC messages, the workflows, the catalog and the app; the values travel
+    /// between processes, so members are only ever appended.
     /// </summary>
     [System.Serializable]
     public enum OperationExitCodeEnum
