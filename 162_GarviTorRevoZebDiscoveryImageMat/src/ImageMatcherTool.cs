@@ -1,6 +1,4 @@
 using GarviTor.Revo.ZebDiscovery.ImageMatcher.Calibration;
-using GarviTor.Revo.ZebDiscovery.ImageMatcher.Logging;
-using GarviTor.Revo.ZebDiscovery.PipelineCommon.Extensions;
 using GarviTor.Revo.ZebDiscovery.PipelineCommon;
 
 using GarviTor.Revo.ZebDiscovery;
@@ -13,7 +11,6 @@ using McMaster.Extensions.CommandLineUtils;
 
 using GarviTor.Licensing;
 using GarviTor.Licensing.Utilities;
-using GarviTor.Licensing.Utilities.ClientApplicationUtilities;
 
 using GarviTor.General.ConsoleApplications;
 
