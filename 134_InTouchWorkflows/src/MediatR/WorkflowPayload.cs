@@ -50,6 +50,17 @@ namespace InTouch.Workflows.MediatR
         /// </summary>
         public WorkflowPayload(Manifest manifest, OperationContext context, Guid id, string cache, CancellationTokenSource cancellation, bool checkLatestRelated) : this(manifest, context, id, false, cache, cancellation, checkLatestRelated) { }
 
+        /// <summary>
+        /// Overload of the healing and update payloads: no cache and no related apps, and whether an
+        /// interrupted run may be resumed.
+        /// </summary>
+        protected WorkflowPayload(Manifest manifest, OperationContext context, Guid guid, bool isSupportingResume, CancellationTokenSource cancellation) : this(manifest, context, guid, cancellation, checkLatestRelated: false)
+        {
+            IsSupportingResume = isSupportingResume;
+        }
+
+        public bool IsSupportingResume { get; }
+
         public Manifest Manifest { get; }
 
         public OperationContext Context { get; }

@@ -20,12 +20,14 @@ namespace InTouch.Workflows.StateMachine
 
 	public class Transition<TStatus>
 	{
-		public Transition(TransitionDirection direction, Type commandType, TStatus successState, Type successEventType, TStatus failState, Type failEventType, bool isCancelable)
+		public Transition(TransitionDirection direction, Type commandType, TStatus successState, Type successEventType, TStatus failState, Type failEventType, bool isPrimary)
 		{
 			Direction = direction;
 			SuccessState = successState;
 			FailState = failState;
-			IsCancelable = isCancelable;
+			// The generated tables call the flag isPrimary: a primary (progression) step may be cancelled,
+			// a compensating one always runs.
+			IsCancelable = isPrimary;
 
 			// Creators are compiled once per transition from expression trees. The command and
 			// event types must have a public constructor taking a single WorkflowPayload.

@@ -7,5 +7,8 @@ public enum TaskSchedulerResult
 {
     Success = 0,
     NotAdmin = 1,
-    Failure = 2
+    Failure = 2,
+
+    // The task was not run as the built-in admin in time.
+    TaskNotExecuted = NotAdmin
 }

@@ -6,11 +6,6 @@ using Velnonor.Logging;
 
 namespace InTouch.Workflows.MediatR.CommandHandlers;
 
-interface IStateMachineExecutionResultHandler
-{
-    OperationResult Handle<T>(AppWorkflowCommand command, StateMachineExecutionResult<T> result, IOperationExitCodeEnumMapper<T> mapper, CancellationToken cancellationToken);
-}
-
 /// <summary>
 /// Turns a state machine result into an OperationResult, logging only failures that were not caused
 /// by cancellation.

@@ -33,6 +33,9 @@ public class InstallCommand : AppWorkflowCommand
 /// </summary>
 public class AppWorkflowCommand : ICommand<OperationResult>
 {
+    protected AppWorkflowCommand(Manifest manifest, OperationContext context, Guid parentId, CancellationTokenSource parentCancellation)
+        : this(manifest, context, parentId, parentCancellation, checkLatestRelated: false) { }
+
     protected AppWorkflowCommand(Manifest manifest, OperationContext context, Guid parentId, CancellationTokenSource parentCancellation, bool checkLatestRelated)
         : this(manifest, context, parentId, "", parentCancellation, checkLatestRelated) { }
 

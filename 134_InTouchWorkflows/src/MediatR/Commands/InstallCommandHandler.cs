@@ -17,7 +17,6 @@ using InTouch.Sqlite.Repositories.Staging;
 using InTouch.Workflows.MediatR.CommandHandlers;
 using InTouch.Workflows.Services.Configurations;
 using InTouch.Workflows.StateMachine;
-using InTouch.Workflows.StateMachine.Base;
 using MediatR;
 using System;
 using System.Linq;
@@ -89,7 +88,7 @@ public class InstallCommandHandler : ICommandHandler<InstallCommand, OperationRe
 
 	private async Task<StateMachineExecutionResult<InstallationStatus>> ExecuteInstallation(InstallCommand command, CancellationToken cancellationToken)
 	{
-		StateMachineInstance<InstallationStatus> installationStateMachine = _stateMachineFactory.CreateInstallationMachine(command.Payload);
+		IStateMachineFor<InstallationStatus> installationStateMachine = _stateMachineFactory.CreateInstallationMachine(command.Payload);
 		return await installationStateMachine.ProgressUntilCompletion(cancellationToken: cancellationToken);
 	}
 
@@ -132,7 +131,7 @@ public class InstallCommandHandler : ICommandHandler<InstallCommand, OperationRe
 
 	private async Task<StateMachineExecutionResult<StageStatus>> ExecuteStaging(InstallCommand command, CancellationToken cancellationToken)
 	{
-		StateMachineInstance<StageStatus> stagingStateMachine = _stateMachineFactory.CreateStagingMachine(command.Payload);
+		IStateMachineFor<StageStatus> stagingStateMachine = _stateMachineFactory.CreateStagingMachine(command.Payload);
 		return await stagingStateMachine.ProgressUntilCompletion(cancellationToken: cancellationToken);
 	}
 

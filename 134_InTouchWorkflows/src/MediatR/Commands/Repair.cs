@@ -1,7 +1,6 @@
 using InTouch.DataServicesClient.DTOs.Manifests;
 using InTouch.Domain;
 using InTouch.IPC.DTOs.OperationEvents;
-using InTouch.Workflows.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +19,6 @@ using InTouch.Sqlite.Repositories.Staging;
 using InTouch.Workflows.Extensions;
 using InTouch.Workflows.Services.WindowsService;
 using InTouch.Workflows.StateMachine;
-using InTouch.Workflows.StateMachine.Base;
 using MediatR;
 using Installation = (string Version, string Channel, bool IsLoaded);
 
@@ -222,7 +220,7 @@ namespace InTouch.Workflows.MediatR.Commands
 			{
 				// Unlike the staging repair, this payload passes RepairRelatedApps on to the
 				// installation machine.
-				StateMachineInstance<InstallationStatus> installationStateMachine = _stateMachineFactory.CreateInstallationMachine(new WorkflowPayload(manifest, payload.Payload.Context, payload.RepairRelatedApps, payload.Payload.Id, payload.Payload.Cancellation, payload.Payload.CheckLatestRelated));
+				IStateMachineFor<InstallationStatus> installationStateMachine = _stateMachineFactory.CreateInstallationMachine(new WorkflowPayload(manifest, payload.Payload.Context, payload.RepairRelatedApps, payload.Payload.Id, payload.Payload.Cancellation, payload.Payload.CheckLatestRelated));
 				return await installationStateMachine.ProgressUntilCompletion(cancellationToken: cancellationToken);
 			}
 
@@ -266,7 +264,7 @@ namespace InTouch.Workflows.MediatR.Commands
 			{
 				(OperationExitCodeEnum _, Manifest manifest) = stageInstallationRepair;
 
-				StateMachineInstance<StageStatus> stagingStateMachine = _stateMachineFactory.CreateStagingMachine(new WorkflowPayload(manifest, payload.Payload.Context, payload.Payload.Id, payload.Payload.Cancellation, payload.Payload.CheckLatestRelated));
+				IStateMachineFor<StageStatus> stagingStateMachine = _stateMachineFactory.CreateStagingMachine(new WorkflowPayload(manifest, payload.Payload.Context, payload.Payload.Id, payload.Payload.Cancellation, payload.Payload.CheckLatestRelated));
 				return await stagingStateMachine.ProgressUntilCompletion(cancellationToken: cancellationToken);
 			}
 

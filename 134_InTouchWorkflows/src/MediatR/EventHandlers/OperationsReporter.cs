@@ -10,6 +10,7 @@ using IPC.Publisher.Abstractions;
 using InTouch.MediatR.Definitions;
 using DTO;
 using Domain;
+using Resource = InTouch.DTO.Resource;
 using System.Reactive.Concurrency;
 using Sqlite.Extensions;
 using Sqlite.Repositories.Operations;
@@ -81,7 +82,7 @@ public class OperationsReporter : IEventHandler<OperationStartedEvent>, IEventHa
     {
         var app = GenerateAppFromManifest(notification.Payload.Manifest);
         
-        await _reporter.PublishAsync(new OperationCompleted(app, notification.Payload.Context, notification.Payload.Id, OperationState.Succeeded));
+        await _reporter.PublishAsync(new OperationCompleted(app, notification.Payload.Context, notification.Payload.Id, OperationState.Success, OperationExitCodeEnum.Success));
 
         // fire and forget on purpose
         _flow.Send(new UpdateLibraryCommand()).ObserveOn(Scheduler.Default).Subscribe();

@@ -21,7 +21,7 @@ namespace InTouch.Workflows.MediatR.Queries
 
         #endregion
 
-        protected override (bool valid, ValidateInstallResult result) CanExecuteOperation(ValidateAppInstallQuery payload)
+        protected override (bool, ValidateInstallResult) CanExecuteOperation(ValidateAppInstallQuery payload)
         {
             // Refused when the operations manager says an operation for this app cannot start,
             // reported as an existing workflow.

@@ -8,6 +8,12 @@ namespace InTouch.Workflows.MediatR.Queries
         /// </summary>
         CanUninstall,
         ExistsAppsInstalled,
-        OnGoingOperation
+        OnGoingOperation,
+
+        // Names the expunge host and the uninstall check use for the verdicts above.
+        Success = CanUninstall,
+        CanExpunge = CanUninstall,
+        CanProceedWithUninstallation = CanUninstall,
+        OperationInProgress = OnGoingOperation
     }
 }

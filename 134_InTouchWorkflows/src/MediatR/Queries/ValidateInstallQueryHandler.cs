@@ -1,4 +1,3 @@
-using InTouch.DataServicesClient.Constants;
 using InTouch.DataServicesClient.DTOs.Manifests;
 using InTouch.DataServicesClient.MediatR.Queries;
 using InTouch.Domain;

@@ -17,6 +17,34 @@ namespace InTouch.Workflows.MediatR.Queries
         Installing,
         Staging,
         RestartRequired,
-        OnGoingOperation
+        OnGoingOperation,
+
+        // Names the service hosts, the API and the related-app checks use for the verdicts above.
+        Ok = CanProceedWithInstallation,
+        Valid = CanProceedWithInstallation,
+        CanInstall = CanProceedWithInstallation,
+        ApplicationNameWasNotProvider = AppNameInvalid,
+        BadVersionMask = VersionInvalid,
+        FullyQualifiedInValidFormat = VersionInvalid,
+        ApplicationHadBeenNotFound = ManifestNotFound,
+        ApplicationIsUpToDate = AlreadyInstalled,
+        HigherVersionInstalled = HigherVersionAlreadyInstalled,
+        CantInstallLowerVersion = VersionDowngradeRejected,
+        IsNotUpdatableVersion = VersionDowngradeRejected,
+        WorkflowAlreadyExists = OnGoingOperation,
+        ApplicationManagerAlreadyIsRunning = OnGoingOperation,
+
+        // Verdicts of their own.
+        VersionEmpty,
+        OnGoingUpdate,
+        OnGoingInstallWithLowerVersion,
+        OnGoingInstallWithHigherOrEqualVersion,
+        AnotherHigherVersionXmlServiceAlreadyInstalled,
+        ReadyToUpgrade,
+        RequiresUpdateOnly,
+        CheckLatestRequired,
+        RelatedApplicationsAlreadyInstalledWithBadVersions,
+        ApplicationsListEmpty,
+        InstallationIsNotAllowed
     }
 }

@@ -13,6 +13,25 @@ namespace InTouch.Workflows.MediatR.Queries
         VersionIsNotInstalled,
         AppIsRunning,
         OnGoingOperation,
-        HealingIsRunning
+        HealingIsRunning,
+
+        // Names the service hosts, the API and the repair checks use for the verdicts above.
+        Ok = CanProceedWithReapir,
+        CanInstall = CanProceedWithReapir,
+        ApplicationNameWasNotProvider = AppNameInvalid,
+        FullyQualifiedInValidFormat = AppNameInvalid,
+        VersionEmpty = VersionIsMandatoryWhenChannelIsSet,
+        BadVersionMask = VersionIsMandatoryWhenChannelIsSet,
+        AppNotFound = AppIsNotInstalled,
+        NoVersionInstalled = AppIsNotInstalled,
+        ApplicationHadBeenNotFound = AppIsNotInstalled,
+        VersionNotInstalled = VersionIsNotInstalled,
+        NoVersionToRepair = VersionIsNotInstalled,
+        ApplicationManagerAlreadyIsRunning = OnGoingOperation,
+
+        // Verdicts of their own.
+        BadChannel,
+        RelatedApplicationsAlreadyInstalledWithBadVersions,
+        ApplicationsListEmpty
     }
 }

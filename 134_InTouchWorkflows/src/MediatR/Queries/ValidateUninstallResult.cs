@@ -12,6 +12,20 @@ namespace InTouch.Workflows.MediatR.Queries
         NoVersionInstalled,
         AppIsRunning,
         OnGoingOperation,
-        ExistsAppsThatDependOnIt
+        ExistsAppsThatDependOnIt,
+
+        // Names the service hosts and the API use for the verdicts above.
+        Ok = CanProceedWithUninstallation,
+        CanInstall = CanProceedWithUninstallation,
+        ApplicationNameWasNotProvider = AppNameInvalid,
+        FullyQualifiedInValidFormat = AppNameInvalid,
+        ApplicationHadBeenNotFound = AppNotFound,
+        AppNotInstalled = NoVersionInstalled,
+        ApplicationManagerAlreadyIsRunning = OnGoingOperation,
+        RelatedApplicationsAlreadyInstalledWithBadVersions = ExistsAppsThatDependOnIt,
+
+        // Verdicts of their own.
+        BadVersionMask,
+        IsNotUpdatableVersion
     }
 }

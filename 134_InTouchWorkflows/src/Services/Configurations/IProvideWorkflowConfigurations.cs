@@ -1,4 +1,3 @@
-using InTouch.Configurations.Definitions;
 
 namespace InTouch.Workflows.Services.Configurations
 {

@@ -5,6 +5,9 @@ using InTouch.FilesManagement.Services.FileSystem;
 using InTouch.Logging;
 
 using WindowsFirewallHelper;
+using InTouch.Workflows.MediatR.CommandHandlers.Staging;
+using InTouch.Workflows.MediatR.CommandHandlers.Uninstall;
+using Direction = InTouch.DataServicesV2.Api.Contracts.V1.Firewall.FirewallRuleDirectionType;
 
 using Velnonor.Logging;
 

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using InTouch.DataServicesClient.DTOs.Manifests;
 using WindowsFirewallHelper;
+using Direction = InTouch.DataServicesV2.Api.Contracts.V1.Firewall.FirewallRuleDirectionType;
+using Profile = InTouch.DataServicesV2.Api.Contracts.V1.Firewall.FirewallRuleProfileType;
+using Protocol = InTouch.DataServicesV2.Api.Contracts.V1.Firewall.FirewallRuleProtocolType;
 
 namespace InTouch.Workflows.Services.Firewall;
 
@@ -14,8 +17,8 @@ internal class Mappings
     /// </summary>    
     public static IDictionary<Direction, FirewallDirection> Directions => new Dictionary<Direction, FirewallDirection>
     {
-        [Direction.In] = FirewallDirection.Inbound,
-        [Direction.Out] = FirewallDirection.Outbound
+        [Direction.Inbound] = FirewallDirection.Inbound,
+        [Direction.Outbound] = FirewallDirection.Outbound
     };
 
     /// <summary>

@@ -1,6 +1,6 @@
+using InTouch.Configurations;
 using InTouch.Configurations.Host;
 using InTouch.Configurations.Host.Service;
-using InTouch.Workflows.Models;
 using InTouch.Workflows.StateMachine;
 
 namespace InTouch.Workflows.Services.Update;

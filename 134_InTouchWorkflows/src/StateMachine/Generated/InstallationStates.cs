@@ -342,7 +342,7 @@ public class InstallationStates
         /// </summary>
         protected override Transition<InstallationStatus> Progression { get; } = new Transition<InstallationStatus>(
             TransitionDirection.Progression,
-            typeof(Workflows.StateMachine.Generated.NoOp),
+            typeof(NoOp),
             InstallationStatus.ReadyForInstallation,
             typeof(ReadyForInstallationEvent),
             InstallationStatus.NotInstalled,
@@ -356,7 +356,7 @@ public class InstallationStates
         /// </summary>
         protected override Transition<InstallationStatus> Compensation { get; } = new Transition<InstallationStatus>(
             TransitionDirection.Compensation,
-            typeof(Workflows.StateMachine.Generated.NoOp),
+            typeof(NoOp),
             InstallationStatus.NotInstalled,
             typeof(NotInstalledEvent),
             InstallationStatus.NotInstalled,
@@ -971,7 +971,7 @@ public class InstallationStates
         /// </summary>
         protected override Transition<InstallationStatus> Compensation { get; } = new Transition<InstallationStatus>(
             TransitionDirection.Compensation,
-            typeof(Workflows.StateMachine.Generated.NoOp),
+            typeof(NoOp),
             InstallationStatus.InstalledPreRequisites,
             typeof(InstalledPreRequisitesEvent),
             InstallationStatus.FailedToApplyRetentionPolicy,
@@ -1002,7 +1002,7 @@ public class InstallationStates
 
         protected override Transition<InstallationStatus> Compensation { get; } = new Transition<InstallationStatus>(
             TransitionDirection.Compensation,
-            typeof(Workflows.StateMachine.Generated.NoOp),
+            typeof(NoOp),
             InstallationStatus.InstalledPreRequisites,
             typeof(InstalledPreRequisitesEvent),
             InstallationStatus.FailedToRemovePreRequisitesLog,
@@ -1030,7 +1030,7 @@ public class InstallationStates
         /// </summary>
         protected override Transition<InstallationStatus> Progression { get; } = new Transition<InstallationStatus>(
             TransitionDirection.Progression,
-            typeof(Workflows.StateMachine.Generated.NoOp),
+            typeof(NoOp),
             InstallationStatus.Installed,
             typeof(InstalledEvent),
             InstallationStatus.Installed,
@@ -1044,7 +1044,7 @@ public class InstallationStates
         /// </summary>
         protected override Transition<InstallationStatus> Compensation { get; } = new Transition<InstallationStatus>(
             TransitionDirection.Compensation,
-            typeof(Workflows.StateMachine.Generated.NoOp),
+            typeof(NoOp),
             InstallationStatus.PreRequisitesOperational,
             typeof(PreRequisitesOperationalEvent),
             InstallationStatus.PreRequisitesOperational,

@@ -1,7 +1,7 @@
 using MediatR;
 using InTouch.MediatR.Definitions;
 using InTouch.Sqlite.MediatR.Queries;
-using InTouch.Workflows.StateMachine.Generated.UpdatingStates;
+using static InTouch.Workflows.StateMachine.Generated.UpdatingStates;
 using InTouch.Workflows.MediatR.CommandHandlers.AutoUpdates;
 
 namespace InTouch.Workflows.MediatR.CommandHandlers.AutoUpdates

@@ -9,7 +9,7 @@ using InTouch.Sqlite.Repositories.Settings;
 using InTouch.Domain;
 using InTouch.MediatR.Definitions;
 using InTouch.Workflows.Services.Files;
-using InTouch.Workflows.StateMachine.Generated.HealingStates;
+using static InTouch.Workflows.StateMachine.Generated.HealingStates;
 using Velnonor.Logging;
 using InTouch.Logging;
 

@@ -9,7 +9,7 @@ using InTouch.Workflows.Extensions;
 using InTouch.Workflows.MediatR.Events;
 using InTouch.Workflows.Services.Configurations;
 using InTouch.Workflows.StateMachine;
-using InTouch.Workflows.StateMachine.Generated.HealingStates;
+using static InTouch.Workflows.StateMachine.Generated.HealingStates;
 using Velnonor.Logging;
 using InTouch.Logging;
 using MediatR;

@@ -4,8 +4,7 @@ using Conventions;
 using Services.Healing;
 using Sqlite.Repositories.Files;
 using FilesManagement.Services.FileSystem;
-using Models.Healing;
-using MediatR.Definitions;
+using InTouch.MediatR.Definitions;
 using Sqlite.Repositories.Settings;
 using StateMachine.Generated;
 

@@ -2,12 +2,10 @@ namespace InTouch.Workflows.MediatR.CommandHandlers.Healing;
 
 using DataServicesClient.DTOs.Manifests;
 using DataServicesClient.MediatR.Queries;
-using Installation.StateMachine.Abstractions;
 using InTouch.Sqlite.Repositories.Healing;
 using Logging;
 using MediatR.Commands;
-using MediatR.Definitions;
-using Models.Healing;
+using InTouch.MediatR.Definitions;
 using Services.OperationManager;
 using StateMachine.Generated;
 
@@ -62,13 +60,14 @@ public class ResumePendingRestartsCommandHandler : TestableAsyncRequestHandler<H
                 continue;
             }
 
-            var installCommand = new InstallCommand(Manifest: manifest,
-                                                    Context: installation.Context,
-                                                    ExecutionId: executionId,
+            // The install resumes while the system heals after the restart.
+            var installCommand = new InstallCommand(manifest: manifest,
+                                                    context: installation.Context,
+                                                    parentId: executionId,
                                                     cache: installation.Cache,
-                                                    cancellationToken: payload.Payload.Cancellation,
+                                                    parentCancellation: payload.Payload.Cancellation,
                                                     checkLatestRelated: payload.Payload.CheckLatestRelated,
-                                                    isRestart: true);
+                                                    canExecuteWhileSystemIsHealing: true);
 
             // A failure in one installation is logged and does not stop the loop from going on to
             // the others.

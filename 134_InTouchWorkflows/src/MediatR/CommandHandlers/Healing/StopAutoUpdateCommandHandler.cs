@@ -1,7 +1,7 @@
 namespace InTouch.Workflows.MediatR.CommandHandlers.Healing;
 
 using InTouch.Workflows.Services.Update;
-using MediatR.Definitions;
+using InTouch.MediatR.Definitions;
 using StateMachine.Generated;
 
 /// <summary>

@@ -1,5 +1,6 @@
 using System.IO;
 using InTouch.FilesManagement.Services.FileSystem;
+using InTouch.SymlinksManagement.Services;
 using InTouch.MediatR.Definitions;
 using InTouch.Workflows.StateMachine.Generated;
 

@@ -10,7 +10,7 @@ using InTouch.Metrics;
 using InTouch.Sqlite.Repositories.Applications;
 using InTouch.Sqlite.Repositories.Files;
 using InTouch.Workflows.Services.Fonts;
-using InTouch.Workflows.StateMachine.Generated.InstallationStates;
+using static InTouch.Workflows.StateMachine.Generated.InstallationStates;
 
 namespace InTouch.Workflows.MediatR.CommandHandlers.Install;
 

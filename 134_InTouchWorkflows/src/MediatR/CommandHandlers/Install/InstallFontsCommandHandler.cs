@@ -1,6 +1,6 @@
 using InTouch.Conventions.Extensions;
 using InTouch.MediatR.Definitions;
-using InTouch.Workflows.StateMachine.Generated.InstallationStates;
+using static InTouch.Workflows.StateMachine.Generated.InstallationStates;
 using InTouch.FilesManagement.Services.Fonts;
 
 namespace InTouch.Workflows.MediatR.CommandHandlers.Install;

@@ -7,10 +7,10 @@ using InTouch.Sqlite.MediatR.Commands;
 using InTouch.Sqlite.MediatR.Queries;
 using InTouch.Workflows.Exceptions;
 using InTouch.Workflows.MediatR.Commands;
-using InTouch.Workflows.MediatR.Commands.Repair;
+using static InTouch.Workflows.MediatR.Commands.Repair;
 using InTouch.Workflows.MediatR.Queries;
 using InTouch.Workflows.Services.OperationManager;
-using InTouch.Workflows.StateMachine.Generated.InstallationStates;
+using static InTouch.Workflows.StateMachine.Generated.InstallationStates;
 using MediatR;
 
 namespace InTouch.Workflows.MediatR.CommandHandlers.Install;

@@ -1,5 +1,5 @@
 using InTouch.MediatR.Definitions;
-using InTouch.Workflows.StateMachine.Generated.InstallationStates;
+using static InTouch.Workflows.StateMachine.Generated.InstallationStates;
 
 namespace InTouch.Workflows.MediatR.CommandHandlers.Install;
 

@@ -1,11 +1,10 @@
 using Velnonor.Logging;
-using InTouch.Configurations.Models;
 using InTouch.MediatR.Definitions;
 using InTouch.Sqlite.MediatR.Queries;
 using InTouch.Sqlite.Repositories.Applications;
 using InTouch.Workflows.Services.Configurations;
 using InTouch.Workflows.Services.Processes;
-using InTouch.Workflows.StateMachine.Generated.InstallationStates;
+using static InTouch.Workflows.StateMachine.Generated.InstallationStates;
 using MediatR;
 
 namespace InTouch.Workflows.MediatR.CommandHandlers.Install;

@@ -1,7 +1,7 @@
 using InTouch.Conventions;
 using InTouch.FilesManagement.Services.Registry;
 using InTouch.MediatR.Definitions;
-using InTouch.Workflows.StateMachine.Generated.StagingStates;
+using static InTouch.Workflows.StateMachine.Generated.StagingStates;
 
 namespace InTouch.Workflows.MediatR.CommandHandlers.Uninstall;
 

@@ -3,7 +3,7 @@ using InTouch.FilesManagement.Services.FileSystem;
 using InTouch.MediatR.Definitions;
 using InTouch.Sqlite.Repositories.Applications;
 using InTouch.Sqlite.Repositories.Files;
-using InTouch.Workflows.StateMachine.Generated.InstallationStates;
+using static InTouch.Workflows.StateMachine.Generated.InstallationStates;
 
 namespace InTouch.Workflows.MediatR.CommandHandlers.Uninstall;
 

@@ -1,6 +1,6 @@
 using InTouch.MediatR.Definitions;
 using InTouch.Sqlite.Repositories.Applications;
-using InTouch.Workflows.StateMachine.Generated.InstallationStates;
+using static InTouch.Workflows.StateMachine.Generated.InstallationStates;
 
 namespace InTouch.Workflows.MediatR.CommandHandlers.Uninstall;
 

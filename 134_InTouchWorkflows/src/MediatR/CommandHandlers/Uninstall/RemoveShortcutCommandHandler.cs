@@ -1,6 +1,6 @@
 using InTouch.MediatR.Definitions;
 using InTouch.Workflows.Services.Shortcuts;
-using InTouch.Workflows.StateMachine.Generated.StagingStates;
+using static InTouch.Workflows.StateMachine.Generated.StagingStates;
 
 namespace InTouch.Workflows.MediatR.CommandHandlers.Uninstall;
 

@@ -1,6 +1,7 @@
 using InTouch.FilesManagement.Services.FileSystem;
+using InTouch.SymlinksManagement.Services;
 using InTouch.MediatR.Definitions;
-using InTouch.Workflows.StateMachine.Generated.InstallationStates;
+using static InTouch.Workflows.StateMachine.Generated.InstallationStates;
 
 namespace InTouch.Workflows.MediatR.CommandHandlers.Uninstall;
 

@@ -4,7 +4,7 @@ using InTouch.DataServicesClient.DTOs.Manifests;
 using InTouch.MediatR.Definitions;
 using InTouch.Sqlite.Repositories.Staging;
 using InTouch.Workflows.Services.WindowsService;
-using InTouch.Workflows.StateMachine.Generated.StagingStates;
+using static InTouch.Workflows.StateMachine.Generated.StagingStates;
 
 namespace InTouch.Workflows.MediatR.CommandHandlers.Uninstall;
 

@@ -9,6 +9,7 @@ using InTouch.Domain;
 using InTouch.Workflows.Services.PreRequisites.SetupExecutors;
 using InTouch.Logging;
 using InTouch.DataServicesClient.DTOs.Manifests;
+using InTouch.DataServicesV2.Api.Contracts.V1.PreRequisites;
 
 namespace InTouch.Workflows.Services.PreRequisites.Installer;
 

@@ -7,6 +7,7 @@ using InTouch.FilesManagement.Services.Registry;
 using InTouch.Workflows.Services.PreRequisites.Installer;
 using InTouch.Logging;
 using InTouch.DataServicesClient.DTOs.Manifests;
+using InTouch.DataServicesV2.Api.Contracts.V1.PreRequisites;
 
 namespace InTouch.Workflows.Services.PreRequisites.SetupExecutors;
 
@@ -34,11 +35,11 @@ internal abstract class SetupExecutorBase: ISetupExecutor
         return prerequisite.RegistryValidationType switch
         {
             RegistryValidationType.None => true, // can be installed
-            RegistryValidationType.OnUninstallRegistryAppNameMinimumVersion => !
+            RegistryValidationType.UninstallLookUpByDisplayName => !
                 CheckOnUninstallRegistryIfAppIsAlreadyInstalled(prerequisite),
-            RegistryValidationType.OnRegistryPathAndKeyMinimumVersion => !
+            RegistryValidationType.MinVersionValidationOnPath => !
                 CheckOnRegistryIfMinimumVersionIsAlreadyInstalledByPathAndKey(prerequisite),
-            RegistryValidationType.OnRegistryPath => !CheckIfPathExistsOnRegistry(prerequisite),
+            RegistryValidationType.PathExists => !CheckIfPathExistsOnRegistry(prerequisite),
             _ => throw new ArgumentOutOfRangeException(
                 nameof(prerequisite.RegistryValidationType),
                 prerequisite.RegistryValidationType,

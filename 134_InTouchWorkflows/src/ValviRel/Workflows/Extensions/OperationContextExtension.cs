@@ -1,5 +1,6 @@
 using System;
 using InTouch.Domain;
+using InTouch.DTO;
 using InTouch.IPC.DTOs.OperationEvents;
 
 namespace InTouch.Workflows.Extensions

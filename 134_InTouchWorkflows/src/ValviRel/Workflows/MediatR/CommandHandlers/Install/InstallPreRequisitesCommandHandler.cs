@@ -7,7 +7,7 @@ using InTouch.Sqlite.Repositories.Applications;
 using InTouch.Workflows.Exceptions;
 using InTouch.Workflows.Services.PreRequisites.Installer;
 using Velnonor.Logging;
-using InTouch.Workflows.StateMachine.Generated.InstallationStates;
+using static InTouch.Workflows.StateMachine.Generated.InstallationStates;
 using System.Collections.Generic;
 using System.Linq;
 using InTouch.DataServicesClient.DTOs.Manifests;
