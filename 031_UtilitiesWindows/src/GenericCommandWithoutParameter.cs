@@ -1,5 +1,4 @@
 using System;
-using System.Windows;
 using System.Windows.Input;
 
 namespace UtilitiesWindows
@@ -30,11 +29,6 @@ namespace UtilitiesWindows
         {
             add => CommandManager.RequerySuggested += value;
             remove => CommandManager.RequerySuggested -= value;
-        }
-
-        public void RaiseCanExecuteChanged()
-        {
-            Application.Current.Dispatcher.Invoke(() => CommandManager.InvalidateRequerySuggested());
         }
     }
 }

@@ -30,8 +30,9 @@ namespace PointsLib
         /// Evaluates the source more than once, so a lazy or one-shot sequence may be read
         /// repeatedly. Ties keep the first element. A null comparer throws once iteration starts.
         /// </summary>
-        public static TSource MinElement<TSource, TResult>(this IEnumerable<TSource> source, Func<TSource, TResult> selector, IComparer<TResult> comparer)
+        public static TSource MinElement<TSource, TResult>(this IEnumerable<TSource> source, Func<TSource, TResult> selector, IComparer<TResult> comparer = null)
         {
+            comparer = comparer ?? Comparer<TResult>.Default;
             if (source is null)
             {
                 throw new ArgumentNullException(nameof(source));

@@ -238,12 +238,12 @@ namespace PointsLib.Extensions
         /// async void methods return before completion is observable, and exceptions cannot be
         /// caught by the caller.
         /// </summary>
-        public static async void ColourPointsByIntensity(this I3DPointSet<IMonitorable> pointSet)
+        public static async void ColourPointsByIntensity<T>(this I3DPointSet<T> pointSet) where T : IColourable3DPoint
         {
             await PopulateColourMap(new ColourMapGreyScale(0.0, 255.0), pointSet);
         }
 
-        public static async void ColourPointsByIntensity(this I3DPointSet<IMonitorable> pointSet, double minimum, double maximum, Color minimumColour, Color maximumColour)
+        public static async void ColourPointsByIntensity<T>(this I3DPointSet<T> pointSet, double minimum, double maximum, Color minimumColour, Color maximumColour) where T : IColourable3DPoint
         {
             if (pointSet == null)
                 throw new ArgumentNullException(nameof(pointSet));
@@ -251,8 +251,8 @@ namespace PointsLib.Extensions
             await PopulateColourMap(new ColourMapGreyScale(minimum, maximum, minimumColour, maximumColour), pointSet);
         }
 
-        public static async void ColourPointsByLogIntensity(this I3DPointSet<IMonitorable> pointSet, ushort minimum, ushort maximum,
-                                                            Color minimumColour, Color maximumColour)
+        public static async void ColourPointsByLogIntensity<T>(this I3DPointSet<T> pointSet, ushort minimum, ushort maximum,
+                                                            Color minimumColour, Color maximumColour) where T : IColourable3DPoint
         {
             if (pointSet == null)
                 throw new ArgumentNullException(nameof(pointSet));
@@ -262,8 +262,8 @@ namespace PointsLib.Extensions
                                     pointSet, true);
         }
 
-        static Task PopulateColourMap(ColourMap colourMap, I3DPointSet<IMonitorable> pointSet,
-                                      bool useLog = false)
+        static Task PopulateColourMap<T>(ColourMap colourMap, I3DPointSet<T> pointSet,
+                                      bool useLog = false) where T : IColourable3DPoint
         {
             if (useLog)
                 pointSet.AsParallel().ForAll(pt =>
@@ -282,7 +282,7 @@ namespace PointsLib.Extensions
             return Task.CompletedTask;
         }
 
-        static void SetRGB(ColourMap colourMap, IMonitorable point, double value)
+        static void SetRGB(ColourMap colourMap, IColourable3DPoint point, double value)
         {
             var col = colourMap.GetColor(value);
 
@@ -301,10 +301,10 @@ namespace PointsLib.Extensions
                 return Math.Log10(value);
         }
 
-        public static void ColourPointsByElevation(this I3DPointSet<IMonitorable> pointSet,
+        public static void ColourPointsByElevation<T>(this I3DPointSet<T> pointSet,
                                                    double minHeight,
                                                    double maxHeight,
-                                                   Color defaultColor)
+                                                   Color defaultColor) where T : IColourable3DPoint
         {
             if (pointSet == null)
                 throw new ArgumentNullException(nameof(pointSet));
@@ -351,7 +351,7 @@ namespace PointsLib.Extensions
             });
         }
 
-        public static void ColourPointsWhite(this I3DPointSet<IMonitorable> pointSet)
+        public static void ColourPointsWhite<T>(this I3DPointSet<T> pointSet) where T : IColourable3DPoint
         {
             if (pointSet == null)
                 throw new ArgumentNullException(nameof(pointSet));

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using UserInterfaceLibrary.Base;
 using UtilitiesLib.Extensions;
 
 namespace UserInterfaceLibrary.ColourMaps
@@ -114,12 +113,18 @@ namespace UserInterfaceLibrary.ColourMaps
         /// </summary>
         public ColourMapRange(XElement xml) 
         {
-            PresetGuid = xml.TryGetAttributeAs(XMLNames.PresetGuid, a => Guid.Parse(a), out Guid presetGuid) ? presetGuid : default;
-            DisplayName = xml.TryGetAttributeAsString(XMLNames.DisplayName, out string displayName) ? displayName : "";
-            Minimum = xml.TryGetAttributeAs(XMLNames.Minimum, a => double.Parse(a), out double minimum) ? minimum : 0d;
-            Maximum = xml.TryGetAttributeAs(XMLNames.Maximum, a => double.Parse(a), out double maximum) ? maximum : 0d;
-            NeutralZone = xml.TryGetAttributeAs(XMLNames.NeutralZone, a => double.Parse(a), out double neutralZone) ? neutralZone : 0d;
-            Enabled = xml.TryGetAttributeAs(XMLNames.Enabled, a => bool.Parse(a), out bool enbaled) ? enbaled : false;
+            Guid presetGuid = default;
+            string displayName = default;
+            double minimum = default;
+            double maximum = default;
+            double neutralZone = default;
+            bool enbaled = default;
+            PresetGuid = xml.TryGetAttributeAs(XMLNames.PresetGuid, a => Guid.Parse(a), ref presetGuid) ? presetGuid : default;
+            DisplayName = xml.TryGetAttributeAsString(XMLNames.DisplayName, ref displayName) ? displayName : "";
+            Minimum = xml.TryGetAttributeAs(XMLNames.Minimum, a => double.Parse(a), ref minimum) ? minimum : 0d;
+            Maximum = xml.TryGetAttributeAs(XMLNames.Maximum, a => double.Parse(a), ref maximum) ? maximum : 0d;
+            NeutralZone = xml.TryGetAttributeAs(XMLNames.NeutralZone, a => double.Parse(a), ref neutralZone) ? neutralZone : 0d;
+            Enabled = xml.TryGetAttributeAs(XMLNames.Enabled, a => bool.Parse(a), ref enbaled) ? enbaled : false;
         }
 
         /// <summary>

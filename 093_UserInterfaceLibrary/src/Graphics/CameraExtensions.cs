@@ -86,7 +86,7 @@ namespace UserInterfaceLibrary.Graphics
         public static Camera CreateProjectionCamera(this ICamera camera, IViewPort view)
         {
             IPerspective c;
-            if (camera.ProjectionMode == ProjectionType.Perpective)
+            if (camera.ProjectionMode == ProjectionType.Perspective)
             {
                 // The perspective camera uses the viewport aspect; the orthographic one uses focal
                 // sizes scaled from the field-of-view width at the target.
@@ -129,7 +129,7 @@ namespace UserInterfaceLibrary.Graphics
 
             switch (camera.ProjectionMode)
             {
-                case ProjectionType.Perpective:
+                case ProjectionType.Perspective:
                     return Matrix4.CreatePerspectiveFieldOfView((float)(double)camera.FieldOfViewY, (float)a, (float)camera.NearClipDistance, zFar);
                 case ProjectionType.Othographic:
                     camera.FocalDistances(view, out fWidth, out fHeight);

@@ -104,6 +104,10 @@ namespace UserInterfaceLibrary.Graphics
         #endregion
         bool IViewPortControl.IsEnabled
         {
+            get
+            {
+                return IsEnabled;
+            }
             set
             {
                 IsEnabled = value;

@@ -1,6 +1,5 @@
 using System;
 using UserInterfaceLibrary.Graphics.OpenTKGraphics;
-using UserInterfaceLibrary.Graphics.SharpGLGraphics;
 
 namespace UserInterfaceLibrary.Graphics
 {

@@ -1,3 +1,4 @@
+using System.IO;
 namespace UserInterfaceLibrary.MVVMComponents
 {
     using System.Collections;
@@ -26,7 +27,7 @@ namespace UserInterfaceLibrary.MVVMComponents
         /// <param name="prefix">A property that should be concatenated to the beginning of the directory string</param>
         /// <param name="suffix">A property that should be concatenated to the end of the directory string</param>
         /// <param name="checkActive">A boolean property that should be used to determine whether to check for the directory defined by the other parameters true-y-ness</param>
-        public DirectoryExistsAttribute(bool validOnExist, string prefix = null, string suffix = null, string checkActive = null)
+        public DirectoryExistsAttribute(bool validOnExist = true, string prefix = null, string suffix = null, string checkActive = null)
         {
             m_CheckActive = checkActive;
             m_ValidOnExist = validOnExist;

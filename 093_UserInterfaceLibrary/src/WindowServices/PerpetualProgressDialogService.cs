@@ -1,5 +1,4 @@
 using System.Windows;
-using UserInterfaceLibrary.Messaging;
 
 namespace UserInterfaceLibrary.WindowServices
 {

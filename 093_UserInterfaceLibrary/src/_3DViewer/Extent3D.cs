@@ -7,7 +7,6 @@ using MathsLib;
 
 using PointsLib;
 
-using UserInterfaceLibrary.Maths;
 
 namespace UserInterfaceLibrary._3DViewer
 {

@@ -9,7 +9,6 @@ using System.Linq.Expressions;
 using UserInterfaceLibrary.Graphics;
 using UtilitiesLib;
 using UtilitiesLib.Extensions;
-using UserInterfaceLibrary.Annotation;
 
 namespace UserInterfaceLibrary._3DViewer
 {
@@ -576,7 +575,7 @@ namespace UserInterfaceLibrary._3DViewer
             var originalPoint = s_DefaultWorldForwardDirection;
 
             //YAW
-            var yawRotationMatrix = (RotationRealMatrix)RotationRealMatrix.ArbitraryAxisRotationMatrix(
+            var yawRotationMatrix = RotationRealMatrix.ArbitraryAxisRotationMatrix(
                 Yaw,
                 Vector3d.Zhat
             );            
@@ -590,7 +589,7 @@ namespace UserInterfaceLibrary._3DViewer
             //would not be at the rotated camera's pivot point)
             var pitchAxis = yaw.Cross(Vector3d.Zhat).Normalised;
 
-            var pitchRotationMatrix = (RotationRealMatrix)RotationRealMatrix.ArbitraryAxisRotationMatrix(Pitch, pitchAxis);
+            var pitchRotationMatrix = RotationRealMatrix.ArbitraryAxisRotationMatrix(Pitch, pitchAxis);
             var pitch = pitchRotationMatrix * yaw;
 
             var distance = OffsetToCamera(Target).Magnitude;

@@ -2,7 +2,6 @@ using PointsLib;
 using PointsLib.Rendering;
 using System;
 using UserInterfaceLibrary._3DViewer.Layers;
-using UserInterfaceLibrary.Rendering;
 
 namespace UserInterfaceLibrary._3DViewer
 {

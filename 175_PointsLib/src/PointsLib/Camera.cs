@@ -9,7 +9,7 @@ namespace PointsLib
 {
     [Serializable]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public class Orthographic : IPerspective
+    public partial class Orthographic : IPerspective
     {
         /// <summary>
         /// The x scale factor actually used is m_ScaledWidth; this raw width is only exposed.
@@ -77,7 +77,7 @@ namespace PointsLib
 
     [Serializable]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public class Perspective : IPerspective
+    public partial class Perspective : IPerspective
     {
         internal double nearPlaneDistance;
 

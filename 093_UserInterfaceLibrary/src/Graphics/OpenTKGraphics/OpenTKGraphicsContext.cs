@@ -323,7 +323,7 @@ namespace UserInterfaceLibrary.Graphics.OpenTKGraphics
         private Matrix4 Calculate2DMVP(ICamera camera)
         {
             Matrix4 mvp;
-            if (camera.ProjectionMode == ProjectionMode.Orthographic)
+            if (camera.ProjectionMode == ProjectionType.Orthographic)
             {
                 mvp = Matrix4.CreateOrthographicOffCenter(0, Width, 0, Height, -1, 1);
             }

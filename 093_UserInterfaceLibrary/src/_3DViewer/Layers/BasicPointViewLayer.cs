@@ -1,4 +1,3 @@
-using PointsInterface.ChangeEvent;
 using PointsLib;
 using PointsLib.Rendering;
 using System;
@@ -7,9 +6,7 @@ using System.Drawing;
 using System.Linq;
 using MathsLib;
 using UserInterfaceLibrary.Graphics;
-using static PointsLib.Rendering.CoordinateColouring;
 using static UserInterfaceLibrary._3DViewer.UIBehaviours.ZoomScrollWheelBehaviour;
-using static OpenTK.Graphics.OpenGL.GL;
 
 namespace UserInterfaceLibrary._3DViewer.Layers;
 

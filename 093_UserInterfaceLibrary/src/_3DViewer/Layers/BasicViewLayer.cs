@@ -147,6 +147,13 @@ namespace UserInterfaceLibrary._3DViewer.Layers
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Layers that draw a selection override this to colour it; others ignore it.
+        /// </summary>
+        public virtual void SetSelectedPointsColour(byte alpha, byte red, byte green, byte blue)
+        {
+        }
+
         public virtual void ClearSelectedPoints()
         {
             throw new NotImplementedException();

@@ -7,7 +7,7 @@ using UserInterfaceLibrary.Graphics;
 
 namespace UserInterfaceLibrary._3DViewer.Layers
 {
-    public class ExtrudedPolyLine3DLayer<T> : BasicPointViewLayer<T> where T : PointsLib.Rendering.IColourable3DPoint
+    public class ExtrudedPolyLine3DLayer<T> : BasicPointViewLayer<T>, IBoundingBoxViewLayer where T : PointsLib.Rendering.IColourable3DPoint
     {
         private const float s_LineWidth = 1f;
         private readonly System.Drawing.Color s_LineColour = System.Drawing.Color.FromArgb(0, 255, 0);
@@ -76,7 +76,7 @@ namespace UserInterfaceLibrary._3DViewer.Layers
             if (m_RefreshBuffers)
             {
                 DisposeBuffers();
-                context.CleanUpBuffers(markForDisposalOnly: false);
+                context.CleanUpBuffers(force: true);
 
                 var lineColour = m_IsColourised ? m_ColouriseColour : s_LineColour;
                 //draw each line (make a cuboid in Z)

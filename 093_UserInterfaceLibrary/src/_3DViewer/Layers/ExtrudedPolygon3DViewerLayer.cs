@@ -179,7 +179,7 @@ namespace UserInterfaceLibrary._3DViewer.Layers
                 DisposeBuffers();
                 // Old VAOs are marked for disposal first, then the context frees them, before new
                 // ones are pushed.
-                context.CleanUpBuffers(markForDisposalOnly: false);
+                context.CleanUpBuffers(force: true);
 
                 if (IsHighlighted)
                 {
@@ -188,7 +188,7 @@ namespace UserInterfaceLibrary._3DViewer.Layers
 
                     // Two points per vertex, at MaxZ and MinZ; both turn the selected colour when
                     // the vertex's X and Y match the selection, whatever its Z.
-                    var edgePoints = context.PushPoints(edgeStarts.Select(x => x.AsColourablePoint(color: IsSelectedCoordinate(x) ? s_SelectedColour : DrawColour).ToPointDataContainer()).ToArray());
+                    var edgePoints = context.PushPoints(edgeStarts.Select(x => x.AsColourablePoint(colour: IsSelectedCoordinate(x) ? s_SelectedColour : DrawColour).ToPointDataContainer()).ToArray());
                     edgePoints.PointSize = s_EnlargedVertexSize;
                     m_VAOs.Add(edgePoints);
                 }

@@ -10,7 +10,7 @@ using UserInterfaceLibrary.Graphics;
 namespace UserInterfaceLibrary._3DViewer.Layers
 {
     //Class that can create a planar VAO from a given selection
-    public class Plane3DViewerLayer<T> : BasicPointViewLayer<T> where T : IColourable3DPoint
+    public class Plane3DViewerLayer<T> : BasicPointViewLayer<T>, IPlanarViewLayer where T : IColourable3DPoint
     {
         private readonly Plane m_Plane;
         /// <summary>
@@ -83,7 +83,7 @@ namespace UserInterfaceLibrary._3DViewer.Layers
             if (m_RefreshBuffers)
             {
                 DisposeBuffers();
-                context.CleanUpBuffers(markForDisposalOnly: false);
+                context.CleanUpBuffers(force: true);
                 var tl = CoordinateFactory.Create3DCartesian(m_TopLeft.X, m_TopLeft.Y, 0d);
                 // Corners of an axis-aligned rectangle in X and Y; mixing TopLeft and BottomRight
                 // values gives the other two corners.

@@ -19,7 +19,7 @@ namespace UserInterfaceLibrary._3DViewer.Layers
     /// selection, and draws each set into its own buffer so the selection can carry its own colour
     /// and point size.
     /// </summary>
-    public class Point3DViewerLayer<T> : BasicPointViewLayer<T> where T : IColourable3DPoint
+    public class Point3DViewerLayer<T> : BasicPointViewLayer<T>, IPointViewLayer<T> where T : IColourable3DPoint
     {
         /// <summary>
         /// Selections smaller than this are drawn in full, ignoring the skip factor, so a small
@@ -33,7 +33,7 @@ namespace UserInterfaceLibrary._3DViewer.Layers
         private List<T> m_AllPoints;
         private bool m_PointsUpdated = true;
         private int m_SkipFactor = 1;
-        private Color m_SelectionColour = Styles.DefaultSelectedPointsColor;
+        private Color m_SelectionColour = Styles.StyleComponent.DefaultSelectedPointsColor;
         private I3DPointSet<T> m_SelectedPoints;
         private IPointsVAO m_SelectedPointsVAO;
         private IPointsVAO m_UnselectedPointsVAO;

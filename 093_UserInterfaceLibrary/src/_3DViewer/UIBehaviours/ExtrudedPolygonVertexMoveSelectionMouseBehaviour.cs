@@ -1,7 +1,6 @@
 using System;
 using PointsLib;
 using UserInterfaceLibrary.Graphics;
-using UserInterfaceLibrary.Rendering;
 using UserInterfaceLibrary._3DViewer.Layers;
 
 namespace UserInterfaceLibrary._3DViewer.UIBehaviours

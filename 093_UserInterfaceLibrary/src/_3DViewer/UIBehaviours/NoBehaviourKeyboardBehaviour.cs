@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using UserInterfaceLibrary.ApplicationSettings;
 using UserInterfaceLibrary.Graphics;
 
 namespace UserInterfaceLibrary._3DViewer.UIBehaviours

@@ -1,4 +1,3 @@
-using UserInterfaceLibrary.ApplicationSettings;
 using UserInterfaceLibrary.Graphics;
 
 namespace UserInterfaceLibrary._3DViewer.UIBehaviours

@@ -57,7 +57,7 @@ namespace UserInterfaceLibrary._3DViewer.UIBehaviours
 
             if (clickCount == 2)
             {
-                _ = m_view.Model.SetViewCentreFrom2D(position);
+                m_view.Model.SetViewCentreFrom2D(position);
             }
             else if (clickCount == 1)
             {

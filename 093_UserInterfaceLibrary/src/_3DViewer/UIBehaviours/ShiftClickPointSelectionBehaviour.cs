@@ -91,7 +91,7 @@ namespace UserInterfaceLibrary._3DViewer.UIBehaviours
                 // A double click counts as movement, so the release that follows makes no point
                 // selection when stationary-only mode is set.
                 m_MouseMoved = true;
-                _ = m_view.Model.SetViewCentreFrom2D(position);
+                m_view.Model.SetViewCentreFrom2D(position);
             }
             else if (clickCount == 1)
             {

@@ -1,4 +1,3 @@
-using PointsInterface;
 using PointsLib;
 using System;
 using System.Diagnostics;

@@ -13,6 +13,14 @@ namespace PointsLib.Maths
             this.planePoint = planePoint;
             this.normalisedNormal = normal.Normalised;
         }
+
+        /// <summary>
+        /// The plane through three points; its normal is (point2 - point1) × (point3 - point1).
+        /// </summary>
+        public Plane(I3DCoordinate point1, I3DCoordinate point2, I3DCoordinate point3)
+            : this(point1, (point2.AsVector3d() - point1.AsVector3d()).Cross(point3.AsVector3d() - point1.AsVector3d()))
+        {
+        }
     }
 
     public partial class OrientedPlane
