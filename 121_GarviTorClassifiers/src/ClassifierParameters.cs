@@ -14,7 +14,12 @@ namespace GarviTor.Classifiers
         [Description("Remove")]
         Remove,
         [Description("Classify")]
-        Classify
+        Classify,
+        /// <summary>
+        /// Grid thinning by averaging: the averaged points take the slots of the cloud's active
+        /// points instead of being appended.
+        /// </summary>
+        ReClassifyWithinCloud
     }
 
     public class ClassifierParameters

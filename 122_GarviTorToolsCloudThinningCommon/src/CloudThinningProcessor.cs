@@ -145,7 +145,7 @@ namespace GarviTor.Tools.CloudThinning.Common
                     continue;
                 }
 
-                if (!classifierParameters.SetParameterFromFileStrings(parameterPair, ref parameterEntry)) return false;
+                if (!classifierParameters.SetParameterFromFileStrings(parameterPair, out parameterEntry)) return false;
             }
 
             // All three grid settings are required; the other classifier parameters are optional.
@@ -158,7 +158,7 @@ namespace GarviTor.Tools.CloudThinning.Common
             // Side effect: the static RequiredDataTypes is replaced even when only verification
             // was requested.
             RequiredDataTypes = DataThinningUtilities.RequiredDataTypes(pointRetentionType);
-            var gridType = GridType.TwoDGrid;
+            var gridType = GridType.TwoD;
             gridDimensionEntry.EnumValueFromDescription(ref gridType);
             thinningMethod = DataThinningUtilities.GridTypeToThinningMethod(gridType);
             gridSize = gridSizeEntry.Value;

@@ -13,7 +13,7 @@ namespace GarviTor.Tools.CloudThinning.Common
         /// passes it.
         /// </summary>
         public static CloudVoxeliserBase<IXYZToBeVoxelised> CreateGridThinner(PointRetentionType pointRetentionType,
-            ThreeDRange extents, double cubeSize, int numberOfCloudPoints, GridType gridType = GridType.ThreeDGrid)
+            ThreeDRange extents, double cubeSize, int numberOfCloudPoints, GridType gridType = GridType.ThreeD)
         {
             switch (pointRetentionType)
             {

@@ -15,6 +15,17 @@ namespace GarviTor.Tools.CloudThinning.Common
         /// </summary>
         public static byte RejectedPointDefaultClassification => 7; //ASPRS Rejected point.
 
+        /// <summary>
+        /// The point values a retention type reads: averaging builds new points from every value
+        /// the points carry; the other types choose among the points by position alone.
+        /// </summary>
+        public static LasPointDataTypes[] RequiredDataTypes(PointRetentionType pointRetentionType)
+        {
+            return pointRetentionType == PointRetentionType.Average
+                ? new[] { LasPointDataTypes.XYZ, LasPointDataTypes.GpsTime, LasPointDataTypes.Intensity, LasPointDataTypes.RGB }
+                : new[] { LasPointDataTypes.XYZ };
+        }
+
         public static bool IsGridType(ThinningMethod thinningMethod)
         {
             return (thinningMethod == ThinningMethod.TwoDGrid || thinningMethod == ThinningMethod.ThreeDGrid);
@@ -25,15 +36,15 @@ namespace GarviTor.Tools.CloudThinning.Common
         /// </summary>
         public static GridType ThinningMethodToGridType(ThinningMethod thinningMethod)
         {
-            if (thinningMethod == ThinningMethod.ThreeDGrid) return GridType.ThreeDGrid;
-            if (thinningMethod == ThinningMethod.TwoDGrid) return GridType.TwoDGrid;
+            if (thinningMethod == ThinningMethod.ThreeDGrid) return GridType.ThreeD;
+            if (thinningMethod == ThinningMethod.TwoDGrid) return GridType.TwoD;
             throw new InvalidCastException("Thinning method is not grid-based.");
         }
 
         public static ThinningMethod GridTypeToThinningMethod(GridType gridType)
         {
-            if (gridType == GridType.ThreeDGrid) return ThinningMethod.ThreeDGrid;
-            if (gridType == GridType.TwoDGrid) return ThinningMethod.TwoDGrid;
+            if (gridType == GridType.ThreeD) return ThinningMethod.ThreeDGrid;
+            if (gridType == GridType.TwoD) return ThinningMethod.TwoDGrid;
             throw new InvalidCastException("Grid type is invalid.");
         }
     }
@@ -202,7 +213,7 @@ namespace GarviTor.Tools.CloudThinning.Common
                 var deltaY = m_CentrePointY - points.YAtIndex(index);
                 double distance;
                 // A 2D grid ignores Z, so only horizontal distance matters.
-                if (m_GridType == GridType.ThreeDGrid)
+                if (m_GridType == GridType.ThreeD)
                 {
                     var deltaZ = m_CentrePointZ - points.ZAtIndex(index);
                     distance = Math.Sqrt((deltaX * deltaX) + (deltaY * deltaY) + (deltaZ * deltaZ));

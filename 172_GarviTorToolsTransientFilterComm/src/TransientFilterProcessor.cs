@@ -172,7 +172,7 @@ namespace GarviTor.Tools.TransientFilter.Common
                 }
 
                 // Check if the parameter string is a base classifier processor string
-                else if (!classifierParameters.SetParameterFromFileStrings(keyValuePair, ref errorMessage))
+                else if (!classifierParameters.SetParameterFromFileStrings(keyValuePair, out errorMessage))
                     return false;
             }
 
