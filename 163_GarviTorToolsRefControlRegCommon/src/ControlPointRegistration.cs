@@ -1,7 +1,6 @@
 using GarviTor.DataFiles;
 using GarviTor.DataFiles.Files;
 using GarviTor.DataFiles.Files.Abstracts;
-using GarviTor.DataFiles.Types;
 using GarviTor.DotGarviTorUtilities;
 using GarviTor.Hardware.Mounts;
 using GarviTor.Registration.ICP;
@@ -11,7 +10,6 @@ using GarviTor.Spatial.DataStructures;
 using GarviTor.Spatial.Interpolants;
 using GarviTor.Spatial.LASZ;
 using GarviTor.Spatial.PointMatching;
-using GarviTor.Spatial.TrajectoryData;
 using GarviTor.Types;
 using GarviTor.Utilities.FileHandling;
 using MathNet.Numerics.LinearAlgebra;
@@ -57,7 +55,7 @@ namespace GarviTor.Tools.RefControlReg.Common
 		public List<GeoXYZDataPoint> AlignedComparisonCPs { get; private set; }
 		public string MessageIfDiagnosticsSuppliedButNoEventsFound { get { return m_DiagnosticsSuppliedButNoEventsFound ? "No events found in the diagnostics file - trajectory stationary points used." : ""; } }
 		
-		public ControlPointRegistration(string zebTrajectoryFile, string diagnosticsFilePath, string dotGarvitorFile, string pointCloudFile, string outputFilePath, Action<string> progressUpdater, string trajectoryOutFilePath, string processingDataFile, double? matchThreshold, string controlPointOutFile = "")
+		public ControlPointRegistration(string zebTrajectoryFile, string diagnosticsFilePath, string dotGarvitorFile, string pointCloudFile, string outputFilePath, Action<string> progressUpdater, string trajectoryOutFilePath = "", string processingDataFile = "", double? matchThreshold = null, string controlPointOutFile = "")
 		{
 			m_ZebTrajectoryFile = zebTrajectoryFile;
 			m_DiagnosticsFile = diagnosticsFilePath;
@@ -98,12 +96,12 @@ namespace GarviTor.Tools.RefControlReg.Common
 				{
 					return false;
 				}
-				if (!string.IsNullOrEmpty(m_RegisteredPointCloudFile) && !FolderUtilities.CreateFolderForFile(m_RegisteredPointCloudFile, "registered point cloud", ref errorMessage))
+				if (!string.IsNullOrEmpty(m_RegisteredPointCloudFile) && !FolderUtilities.CreateFolderForFile(m_RegisteredPointCloudFile, "registered point cloud", out errorMessage))
 				{
 					return false;
 				}
 			}
-			if (!string.IsNullOrEmpty(m_ControlPointOutFile) && !FolderUtilities.CreateFolderForFile(m_ControlPointOutFile, "control points", ref errorMessage)) return false;
+			if (!string.IsNullOrEmpty(m_ControlPointOutFile) && !FolderUtilities.CreateFolderForFile(m_ControlPointOutFile, "control points", out errorMessage)) return false;
 			
 			if (!GetReferenceControlPoints(out errorMessage)) return false;
 			if (!GetComparisonControlPoints(out errorMessage)) return false;
@@ -116,7 +114,7 @@ namespace GarviTor.Tools.RefControlReg.Common
 			if(!string.IsNullOrEmpty(m_PointCloudFileToRegister) && !string.IsNullOrEmpty(m_RegisteredPointCloudFile))
 			{
 				m_ProgressUpdater?.Invoke("Registering the point cloud....");
-				if(!LASZFileReadWrite.ReadTransformAndWritePointsToLASZFile(m_PointCloudFileToRegister, m_RegisteredPointCloudFile, m_TransformationMatrix, ref errorMessage)) return false;
+				if(!LASZFileReadWrite.ReadTransformAndWritePointsToLASZFile(m_PointCloudFileToRegister, m_RegisteredPointCloudFile, m_TransformationMatrix, out errorMessage)) return false;
 			}
 
 			if(!string.IsNullOrEmpty(m_TransformedTrajectoryOutFile))
@@ -178,7 +176,7 @@ namespace GarviTor.Tools.RefControlReg.Common
 		{
 			m_ProgressUpdater?.Invoke("Registering the trajectory file...");
 			if (!GarviTor.DataFiles.DataFileUtilities.TrajectoryFileHandlerFactory.ConstructHandler(originalTrajectoryFileIn, out var trajDataFile, out errorMessage)) return false;
-			if(!trajDataFile.ReadTransformWrite(transformedTrajectoryFileOut, m_TransformationMatrix, ref errorMessage)) return false;
+			if(!trajDataFile.ReadTransformWrite(transformedTrajectoryFileOut, m_TransformationMatrix, out errorMessage)) return false;
 			errorMessage = "";
 			return true;
 		}
@@ -235,7 +233,7 @@ namespace GarviTor.Tools.RefControlReg.Common
 			{
 				m_ProgressUpdater?.Invoke($"Processing {fileID} diagnostics data....");
 				var diagWaypoints = new List<DiagnosticsUserEvent>();
-				if (!GarviTor.DataFiles.DataFileUtilities.UserEventUtilities.GetUserEventsOnTrajectory(DiagnosticsUserEvent.UserEventType.Waypoint, diagnosticsFilePath, trajectoryFilePath, ref diagWaypoints, ref errorMessage)) return false;
+				if (!GarviTor.DataFiles.DataFileUtilities.UserEventUtilities.GetUserEventsOnTrajectory(DiagnosticsUserEvent.UserEventType.Waypoint, diagnosticsFilePath, trajectoryFilePath, out diagWaypoints, out errorMessage)) return false;
 				if (diagWaypoints == null || diagWaypoints.Count == 0)
 				{
 					m_ProgressUpdater?.Invoke($"No static user events present in the {fileID}, reverting to searching trajectory for stationary periods...");
@@ -257,7 +255,7 @@ namespace GarviTor.Tools.RefControlReg.Common
 					foreach (var diagWp in diagWaypoints)
 					{
 						double trajectoryIndex = default;
-						if (!lsInterpolant.Interpolate(diagWp.Time, ref index, ref trajectoryIndex, ref errorMessage, false)) return false;
+						if (!lsInterpolant.Interpolate(diagWp.Time, ref index, out trajectoryIndex, out errorMessage, false)) return false;
 						staticPositionInfo.Add(new StaticPoint(diagWp.Position.X, diagWp.Position.Y, diagWp.Position.Z,
 							diagWp.Roll, diagWp.Pitch, diagWp.Heading, diagWp.Time, trajectoryIndex, index, index));
 					}
@@ -297,7 +295,7 @@ namespace GarviTor.Tools.RefControlReg.Common
 			var foundDiagnostics = false;
 			// Extraction failure is not an error here; processing goes on with trajectory
 			// stationary points.
-			if (!archiveHandler.ExtractDiagnosticsFile(dotGarvitorFilePath, destFilePath, ref foundDiagnostics, ref errorMessage)) return;
+			if (!archiveHandler.ExtractDiagnosticsFile(dotGarvitorFilePath, destFilePath, out foundDiagnostics, out errorMessage)) return;
 			if (foundDiagnostics)
 			{
 				diagnosticsFilePath = destFilePath;
@@ -360,7 +358,7 @@ namespace GarviTor.Tools.RefControlReg.Common
 			errorMessage = "";
 			IList<GeoXYZDataPoint> alignedComparisonCPs = AlignedComparisonCPs;
 			IList<GeoXYZDataPoint> errors = null;
-			if (!ControlPointAligner.AlignControlPoints(AllComparisonStatics, MatchedReferenceStatics, MatchedComparisonStatics, null, ref alignedComparisonCPs, ref errors, ref m_TransformationMatrix, ref errorMessage)) return false;
+			if (!ControlPointAligner.AlignControlPoints(AllComparisonStatics, MatchedReferenceStatics, MatchedComparisonStatics, null, ref alignedComparisonCPs, ref errors, out m_TransformationMatrix, out errorMessage)) return false;
 			AlignedComparisonCPs = alignedComparisonCPs.ToList();
 			return true;
 		}

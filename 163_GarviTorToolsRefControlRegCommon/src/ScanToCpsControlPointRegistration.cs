@@ -1,13 +1,11 @@
 using GarviTor.DataFiles.Files;
 using GarviTor.DataFiles.Files.Abstracts;
-using GarviTor.DataFiles.Types;
 using GarviTor.Hardware.Mounts;
 using GarviTor.Registration.ICP;
 using GarviTor.Spatial;
 using GarviTor.Spatial.DataStructures;
 using GarviTor.Spatial.LASZ;
 using GarviTor.Spatial.PointMatching;
-using GarviTor.Spatial.TrajectoryData;
 using GarviTor.Utilities.FileHandling;
 using MathNet.Numerics;
 using MathNet.Numerics.LinearAlgebra;

@@ -134,11 +134,11 @@ namespace GarviTor.Tools.RefControlReg.Common
 
             var refFileContents = new GsRefFileContents();
             if (!refFileContents.CreateFromCPRData(referencePointType, Path.GetFileNameWithoutExtension(dotGarviTorFilePath), mountDetails,
-                translation, controlPointNames, translatedCPPoints, scannerPoints.ToList(), ref errorMessage)) return false;
+                translation, controlPointNames, translatedCPPoints, scannerPoints.ToList(), out errorMessage)) return false;
             string filePath = Path.ChangeExtension(Path.Combine(outputFolder, outputFileName), FileTypeUtilities.GsRefFileExtension);
             // Creates the folder if it is missing, and does nothing if it already exists.
             Directory.CreateDirectory(outputFolder);
-            return new GsRefJsonFile(filePath) { FileContents = refFileContents }.Write(ref errorMessage);
+            return new GsRefJsonFile(filePath) { FileContents = refFileContents }.Write(out errorMessage);
         }
 
         private bool NeedToTranslate(GeoXYZDataPoint xYZ, out GeoXYZDataPoint translation)

@@ -1,5 +1,6 @@
 using GarviTor.Spatial;
 using GarviTor.Spatial.DataStructures;
+using MathNet.Numerics.LinearAlgebra;
 
 namespace GarviTor.Revo.DataProcessing
 {
@@ -49,6 +50,24 @@ namespace GarviTor.Revo.DataProcessing
 			Velocity = velocity;
 			StartIndex = startIndex;
 			EndIndex = endIndex;
+		}
+
+		/// <summary>
+		/// The point with its position taken back by the offset (position - offset), as a
+		/// coordinate offset is removed.
+		/// </summary>
+		public StaticPoint TranslatePoint(GeoXYZDataPoint offset)
+		{
+			return new StaticPoint(X - offset.X, Y - offset.Y, Z - offset.Z, Roll, Pitch, Heading, Time, Velocity, StartIndex, EndIndex);
+		}
+
+		/// <summary>
+		/// The point with its position moved by a 4x4 homogeneous transformation matrix.
+		/// </summary>
+		public StaticPoint TransformPoint(Matrix<double> transformationMatrix)
+		{
+			var position = transformationMatrix * XYZ;
+			return new StaticPoint(position.X, position.Y, position.Z, Roll, Pitch, Heading, Time, Velocity, StartIndex, EndIndex);
 		}
 
 		/// <summary>

@@ -43,7 +43,7 @@ namespace GarviTor.Tools.RefControlReg.Common.Registration
 
             // Creates the output file's folder before writing, and stops with the error message if
             // that fails.
-            if (!FolderUtilities.CreateFolderForFile(m_ControlPointOutFile, "control points", ref errorMessage)) 
+            if (!FolderUtilities.CreateFolderForFile(m_ControlPointOutFile, "control points", out errorMessage)) 
                 return false;
             return ControlPointFile.WriteControlPointsToFile(m_ControlPointOutFile, controlPoints, m_AddNameColumn, out errorMessage);
         }

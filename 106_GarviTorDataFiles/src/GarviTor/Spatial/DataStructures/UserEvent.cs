@@ -23,7 +23,7 @@ namespace GarviTor.Spatial.DataStructures
       }
     }
 
-    public enum UserEventType { Static, Reference, PointOfInterest }
+    public enum UserEventType { Static, Reference, PointOfInterest, ControlPoint = Static }
 
     public UserEventType Type { get; }
 
