@@ -10,7 +10,13 @@ namespace InTouch.Workflows.Services.OperationManager
         Launched,
         OngoingOperations,
         AlreadyRunning,
-        Failed
+        Failed,
+
+        // Names the healing API uses for the same outcomes.
+        HealLaunched = Launched,
+        InterruptedByOperation = OngoingOperations,
+        HealAlreadyRunning = AlreadyRunning,
+        NotLaunched = Failed
     }
 
     public interface IHealingManager

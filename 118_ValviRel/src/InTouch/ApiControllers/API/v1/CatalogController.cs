@@ -1,6 +1,5 @@
 using Velnonor.Logging;
 using InTouch.ApiControllers.Responses;
-using InTouch.DataServicesClient.DTOs.Catalog.Snapshot;
 using InTouch.Logging;
 using InTouch.Sqlite.MediatR.Queries;
 using MediatR;

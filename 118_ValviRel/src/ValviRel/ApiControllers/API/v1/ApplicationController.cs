@@ -3,6 +3,7 @@
 using System.Net;
 using InTouch.ApiControllers.Domain;
 using InTouch.ApiControllers.Responses;
+using InTouch.DTO;
 using InTouch.Workflows.MediatR.Commands;
 using InTouch.Workflows.MediatR.Queries;
 using InTouch.Workflows.Services.OperationManager;
