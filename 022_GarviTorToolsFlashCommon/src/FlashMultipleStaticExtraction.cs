@@ -299,7 +299,7 @@ namespace GarviTor.Tools.Flash.Common
 			}
 
 			CubicHermiteSpline<GeoXYZDataPoint> trajectoryCubicHermiteSpline = default;
-			if (!trajectoryFile.CreateTrajectorySpline(ref trajectoryCubicHermiteSpline, ref errorMessage))
+			if (!trajectoryFile.CreateTrajectorySpline(out trajectoryCubicHermiteSpline, out errorMessage))
 			{
 				return false;
 			}
@@ -332,7 +332,7 @@ namespace GarviTor.Tools.Flash.Common
 			{
 				trajectoryFile = new GSTrajFile(trajectoryFilePath);
 			}
-			else if (RevoTrajectoryPoint.IsAValidTrajectoryFile(trajectoryFilePath, ref errorMessage))
+			else if (RevoTrajectoryPoint.IsAValidTrajectoryFile(trajectoryFilePath, out errorMessage))
 			{
 				trajectoryFile = new RevoTrajFile(trajectoryFilePath);
 			}
@@ -445,7 +445,7 @@ namespace GarviTor.Tools.Flash.Common
 			}
 
 			List<double> userEventTimes = null;
-			if (!diagnosticsFile.GetUserEventTimestamps(ref userEventTimes, ref errorMessage))
+			if (!diagnosticsFile.GetUserEventTimestamps(out userEventTimes, out errorMessage))
 			{
 				return false;
 			}
@@ -470,7 +470,7 @@ namespace GarviTor.Tools.Flash.Common
 			List<ControlPoint> userEventTrajectoryControlPoints = null;
 			RevoTrajectoryPoint[] trajectoryPoints = null;
 			double[] trajectoryValues = null;
-			// The user event times are passed in and also handed back by ref. The call may drop
+			// The user event times are passed in and the kept ones handed back. The call may drop
 			// events that have no usable static period, and later pairing relies on the trimmed
 			// list.
 			if (!TrajectoryMaths.FindStaticAndEventPeriods(
@@ -484,11 +484,11 @@ namespace GarviTor.Tools.Flash.Common
 				0,
 				0,
 				m_StaticExtractionSettings.RequireStationaryScanner,
-				ref trajectoryPoints,
-				ref trajectoryValues,
-				ref staticTimePeriods,
-				ref userEventTimes,
-				ref errorMessage))
+				out trajectoryPoints,
+				out trajectoryValues,
+				out staticTimePeriods,
+				out userEventTimes,
+				out errorMessage))
 			{
 				return false;
 			}
@@ -502,7 +502,7 @@ namespace GarviTor.Tools.Flash.Common
 			// This can trim userEventTimes further. The loop below indexes staticTimePeriods and
 			// staticPoints by the final count, so all three lists are assumed to line up
 			// one-to-one.
-			if (!TrajectoryMaths.GetUserEventControlPointsOnTrajectory(trajectoryCubicHermiteSpline, ref userEventTimes, ref userEventTrajectoryControlPoints, ref errorMessage, null))
+			if (!TrajectoryMaths.GetUserEventControlPointsOnTrajectory(trajectoryCubicHermiteSpline, ref userEventTimes, out userEventTrajectoryControlPoints, out errorMessage, null))
 			{
 				return false;
 			}

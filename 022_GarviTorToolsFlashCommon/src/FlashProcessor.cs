@@ -40,7 +40,7 @@ namespace GarviTor.Tools.Flash.Common
 				}
 			}
 
-			if (!FolderUtilities.CreateFolderForFile(m_FlashProcessorSettings.PointCloudFileOutPath, "FLASH point cloud", ref errorMessage))
+			if (!FolderUtilities.CreateFolderForFile(m_FlashProcessorSettings.PointCloudFileOutPath, "FLASH point cloud", out errorMessage))
 			{
 				return false;
 			}

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GarviTor.Connect.Viewer.ConnectImagePoseFile;
+using static GarviTor.Connect.Viewer.ConnectImagePoseFile;
 using GarviTor.General.Logging;
 using GarviTor.Spatial;
 using GarviTor.Spatial.PointClouds;

@@ -1,4 +1,3 @@
-using GarviTor.DataFiles.Files.ScanFiles.LAS;
 using GarviTor.E57.CSWrapper;
 using GarviTor.Spatial.DataStructures;
 using GarviTor.Spatial.LASZFiles;

@@ -3,7 +3,6 @@ using GarviTor.Licensing.Utilities;
 using GarviTor.General.ConsoleApplications;
 using GarviTor.General.Logging;
 using GarviTor.Tools.Flash.Common;
-using GarviTor.Tools.Colourise.Tool;
 using McMaster.Extensions.CommandLineUtils; 
 using MathNet.Numerics.LinearAlgebra; 
 using System;

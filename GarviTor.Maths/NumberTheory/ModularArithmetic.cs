@@ -11,5 +11,13 @@ namespace GarviTor.Maths.NumberTheory
             int remainder = value % modulus;
             return remainder < 0 ? remainder + modulus : remainder;
         }
+
+        /// <summary>
+        /// The same for an unsigned modulus, as raster widths and heights are.
+        /// </summary>
+        public static int ModularReduction(int value, uint modulus)
+        {
+            return ModularReduction(value, (int)modulus);
+        }
     }
 }

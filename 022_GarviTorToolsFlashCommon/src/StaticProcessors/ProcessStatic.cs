@@ -22,7 +22,7 @@ namespace GarviTor.Tools.Flash.Common.StaticProcessors
     using MathNet.Numerics.LinearAlgebra;
     using System.Collections.Generic;
     using Vision.Calibration;
-    using Connect.Viewer.ConnectImagePoseFile;
+    using static Connect.Viewer.ConnectImagePoseFile;
 
 #pragma warning disable 1591
 
@@ -640,10 +640,10 @@ namespace GarviTor.Tools.Flash.Common.StaticProcessors
                 var y = pointCloudData.YValues[pointIndex];
                 var z = pointCloudData.ZValues[pointIndex];
                 PointUtilities.TransformBy(x, y, z, invertedMatrix,
-                    ref x, ref y, ref z);
+                    out x, out y, out z);
                 ColouriserUtilities.DeriveImagePoints(x, y, z,
                     halvedWidth, halfHeight,
-                    ref imageXIndex, ref imageYIndex, ref imageDistance);
+                    out imageXIndex, out imageYIndex, out imageDistance);
 
                 if ((imageMask == null) || !imageMask.EnclosesPoint(new Point2D(imageXIndex, imageYIndex)))
                 {

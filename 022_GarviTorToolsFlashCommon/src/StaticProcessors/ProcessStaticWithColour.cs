@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GarviTor.Connect.Viewer.ConnectImagePoseFile;
+using static GarviTor.Connect.Viewer.ConnectImagePoseFile;
 using GarviTor.DataFiles.Files;
 using GarviTor.E57.CSWrapper;
 using GarviTor.General.Logging;
@@ -15,6 +15,7 @@ using GarviTor.Spatial.Transformations;
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Spatial.Euclidean;
 using Colourisation;
+using Colouriser = Colourisation.Colouriser;
 using Colourisation.Tools;
 using GarviTor.Connect.Viewer;
 using GarviTor.General.Extensions;
@@ -182,7 +183,6 @@ namespace GarviTor.Tools.Flash.Common.StaticProcessors
 
             Colouriser.SpatialColouriser colouriser;
             Matrix<double> cameraCalibration;
-            // Passed by ref into Colourise, so it must hold a value beforehand.
             Colouriser.ColouriserResults results = default;
 
             try
@@ -213,7 +213,7 @@ namespace GarviTor.Tools.Flash.Common.StaticProcessors
             colouriser.SetMaxRange(100.0);
 
             // colourise
-            if (!colouriser.Colourise(ref results, ref errorMessage))
+            if (!colouriser.Colourise(out results, out errorMessage))
             {
                 keptIndices = null;
                 return false;
