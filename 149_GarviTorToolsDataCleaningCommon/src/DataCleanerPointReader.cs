@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using GarviTor.Spatial;
+using GarviTor.Spatial.LASZ;
 using GarviTor.Spatial.LASZFiles;
 using laszip.net;
 namespace GarviTor.Tools.DataCleaning.Common;

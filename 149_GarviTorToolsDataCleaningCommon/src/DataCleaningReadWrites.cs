@@ -28,7 +28,7 @@ public static class DataCleaningReadWrites
 		errorMessage = string.Empty;
 		if (!LASZFileReadWrite.ReadAndWriteSortedPointsToLASZFile(
 			inputFilePath, outputFilePath, indicesToWrite.ToList(),
-			updateOutputWithClassifications, true, ref errorMessage, m_Logger == null ? null : new Action<string>(m_Logger.Info)))
+			updateOutputWithClassifications, true, out errorMessage, m_Logger == null ? null : new Action<string>(m_Logger.Info)))
 			return false;
 
 		return true;
@@ -115,7 +115,7 @@ public static class DataCleaningReadWrites
 		//Open the las file and read the points
 		var header = default(laszip_header);
 		errorMessage = string.Empty;
-		if (!LASZFileReadWrite.ReadLASZFile(inputFilePath, reader, ref header, ref errorMessage, m_Logger == null ? null : new Action<string>(m_Logger.Info), "input"))
+		if (!LASZFileReadWrite.ReadLASZFile(inputFilePath, reader, out header, out errorMessage, m_Logger == null ? null : new Action<string>(m_Logger.Info), "input"))
 		{
 			pointCloudData = null;
 			classifier = null;
