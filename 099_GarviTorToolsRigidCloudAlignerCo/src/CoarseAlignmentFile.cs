@@ -131,7 +131,7 @@ namespace GarviTor.Tools.RigidCloudAligner.Common
 
                 // The input cloud must be a readable LAS/LAZ file. Any error text from the check
                 // is kept and prefixed with the cloud's file name.
-                if (!LASZFileReadWrite.IsValidLasFile(cloudInputInformation.CloudInPath, ref errorMessage))
+                if (!LASZFileReadWrite.IsValidLasFile(cloudInputInformation.CloudInPath, out errorMessage))
                 {
                     errorMessage = PrependFilenameIfNotIncluded(errorMessage, cloudInputInformation.CloudInPath);
                     return null;

@@ -12,7 +12,6 @@ using GarviTor.Spatial.PCL;
 using GarviTor.Spatial.PointClouds;
 using GarviTor.Spatial.Transformations;
 using GarviTor.Tools.ICPRegistration.Common.Registration;
-using GarviTor.Tools.ICPRegistration.Common.Registration.OverlapScene;
 using GarviTor.Utilities.Collections;
 using GarviTor.Utilities.FileHandling;
 using GarviTor.VoxelMaps;
@@ -457,7 +456,7 @@ namespace GarviTor.Tools.RigidCloudAligner.Common
             // Voxel edges must be set before ProcessData fills the map. Passing null leaves the
             // bounds to the map itself.
             if (!cloud.VoxelMap.CalculateVoxelEdgesAsMultipleOfSize(null, out errorMessage)) return false;
-            if (!cloud.VoxelMap.ProcessData(ref errorMessage)) return false;
+            if (!cloud.VoxelMap.ProcessData(out errorMessage)) return false;
             m_ProgressUpdate?.Invoke(start.FormatProcessingTime($"Cloud {cloudCounter} map created in"));
             errorMessage = "";
             return true;
@@ -568,7 +567,7 @@ namespace GarviTor.Tools.RigidCloudAligner.Common
                             return false;
                         // Points are taken from the original input file, not from the transformed
                         // arrays, so the file is in the input coordinates.
-                        if (!LASZFileReadWrite.ReadAndWriteSortedPointsToLASZFile(m_CloudProcessingInfo[i].InputInformation.CloudInPath, cloudOverlapPath, overlapIndices1_2, ref errorMessage))
+                        if (!LASZFileReadWrite.ReadAndWriteSortedPointsToLASZFile(m_CloudProcessingInfo[i].InputInformation.CloudInPath, cloudOverlapPath, overlapIndices1_2, out errorMessage))
                             return false;
                         m_LasFileReadStopwatch.Stop();
                     }
@@ -620,7 +619,7 @@ namespace GarviTor.Tools.RigidCloudAligner.Common
             int cloud2XIndex = 0, cloud2YIndex = 0, cloud2ZIndex = 0;
             foreach (var cloud1IndicesInVoxel in cloud1.MapData)
             {
-                cloud1.XYZFromCombined(cloud1IndicesInVoxel.Key, ref cloud1XIndex, ref cloud1YIndex, ref cloud1ZIndex);
+                cloud1.XYZFromCombined(cloud1IndicesInVoxel.Key, out cloud1XIndex, out cloud1YIndex, out cloud1ZIndex);
                 // Voxels below the populated threshold are ignored both for occupancy and for
                 // overlap.
                 if (cloud1.IsVoxelPopulated(cloud1XIndex, cloud1YIndex, cloud1ZIndex))
@@ -631,8 +630,8 @@ namespace GarviTor.Tools.RigidCloudAligner.Common
                     double zCentre = cloud1.ZFirstEdge + halfVoxelSize + cloud1.CubeSize * cloud1ZIndex;
                     // GetIndices is false when the centre falls outside cloud 2's grid. Such
                     // voxels cannot overlap.
-                    if (cloud2.GetIndices(xCentre, yCentre, zCentre, ref cloud2XIndex, ref cloud2YIndex,
-                            ref cloud2ZIndex) &&
+                    if (cloud2.GetIndices(xCentre, yCentre, zCentre, out cloud2XIndex, out cloud2YIndex,
+                            out cloud2ZIndex) &&
                         cloud2.IsVoxelPopulated(cloud2XIndex, cloud2YIndex, cloud2ZIndex))
                     {
                         overlapVoxelCount++;
@@ -875,7 +874,7 @@ namespace GarviTor.Tools.RigidCloudAligner.Common
                     m_ProgressUpdate?.Invoke($"Transforming and writing base cloud {baseCloudIndex+1}...");
                     if (!FolderUtilities.CreateFolderForFile(m_CloudProcessingInfo[baseCloudIndex].InputInformation.CloudOutPath, "base point cloud", out errorMessage))
                         return false;
-                    if (!LASZFileReadWrite.ReadTransformAndWritePointsToLASZFile(m_CloudProcessingInfo[baseCloudIndex].InputInformation.CloudInPath, m_CloudProcessingInfo[baseCloudIndex].InputInformation.CloudOutPath, firstTransformationMatrix, ref errorMessage))
+                    if (!LASZFileReadWrite.ReadTransformAndWritePointsToLASZFile(m_CloudProcessingInfo[baseCloudIndex].InputInformation.CloudInPath, m_CloudProcessingInfo[baseCloudIndex].InputInformation.CloudOutPath, firstTransformationMatrix, out errorMessage))
                         return false;
                     // Files linked to the base cloud, such as trajectories, receive the same
                     // coarse transform as the cloud.
@@ -1038,8 +1037,8 @@ namespace GarviTor.Tools.RigidCloudAligner.Common
             //Finish moving to origin.
             if (!Translations.TranslateToOrigin(comparisonXs, comparisonYs, comparisonZs,
                     sourceXs, sourceYs, sourceZs,
-                    ref m_TranslationFromOrigin, ref m_TranslationToOrigin, 
-                    ref errorMessage, m_ProgressUpdate))
+                    out m_TranslationFromOrigin, out m_TranslationToOrigin, 
+                    out errorMessage, m_ProgressUpdate))
                 return false;
 
             //Run the ICP functions.
@@ -1050,7 +1049,7 @@ namespace GarviTor.Tools.RigidCloudAligner.Common
                 // A false return with no exception is reported as a generic failure.
                 if (!Spatial.PCL.DllWrapper.ICP3D(comparisonXs, comparisonYs,
                         comparisonZs, sourceXs, sourceYs, sourceZs,
-                        m_ICPOptions, ref iCPResults))
+                        m_ICPOptions, out iCPResults))
                 {
                     errorMessage = "ICP failure.";
                     return false;
@@ -1297,7 +1296,7 @@ namespace GarviTor.Tools.RigidCloudAligner.Common
             }
 
             if (!iCP.Register(ref cloudToAlignXValues, ref cloudToAlignYValues, ref cloudToAlignZValues,
-                    ref cloudPoinsToXValues, ref cloudPoinsToYValues, ref cloudPoinsToZValues, ref errorMessage))
+                    ref cloudPoinsToXValues, ref cloudPoinsToYValues, ref cloudPoinsToZValues, out errorMessage))
                 return false;
             return true;
         }
@@ -1337,7 +1336,7 @@ namespace GarviTor.Tools.RigidCloudAligner.Common
             m_ProgressUpdate?.Invoke($"Applying the transform and writing aligned cloud {cloudIndex + 1}...");
             // The output is always produced from the original input, with the full composed
             // transform. Earlier point arrays are not written.
-            if (!LASZFileReadWrite.ReadTransformAndWritePointsToLASZFile(m_CloudProcessingInfo[cloudIndex].InputInformation.CloudInPath, m_CloudProcessingInfo[cloudIndex].InputInformation.CloudOutPath, transformToApply, ref errorMessage, m_ProgressUpdate))
+            if (!LASZFileReadWrite.ReadTransformAndWritePointsToLASZFile(m_CloudProcessingInfo[cloudIndex].InputInformation.CloudInPath, m_CloudProcessingInfo[cloudIndex].InputInformation.CloudOutPath, transformToApply, out errorMessage, m_ProgressUpdate))
                 return false;
             m_ProgressUpdate?.Invoke(start.FormatProcessingTime("Points read, transformed and written in"));
 
@@ -1487,7 +1486,7 @@ namespace GarviTor.Tools.RigidCloudAligner.Common
                     errorMessage = "Unrecognised trajectory file format.";
                     return false;
                 }
-                if (!trajFileHander.ReadTransformAndWriteTrajectory(inputFilePath, outputFilePath, transformToApply, ref errorMessage))
+                if (!trajFileHander.ReadTransformAndWriteTrajectory(inputFilePath, outputFilePath, transformToApply, out errorMessage))
                     return false;
             }
 

@@ -1,7 +1,7 @@
 namespace GarviTor.Tools.RigidCloudAligner.Common;
 
 using GarviTor.Licensing.Utilities;
-using GarviTor.Licensing.Utilities.WibuLicensing;
+using static GarviTor.Licensing.Utilities.WibuLicensing;
 
 
 
