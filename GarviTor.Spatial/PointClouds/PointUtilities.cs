@@ -40,13 +40,10 @@ namespace GarviTor.Spatial.PointClouds
 			MathNet.Spatial.Units.Angle.FromRadians(distance > 0 ? Math.Acos(Math.Clamp(z / distance, -1, 1)) : 0);
 
 		/// <summary>
-		/// The horizontal angle of a point, counter-clockwise from east (+X), from 0 up to 2pi.
+		/// The horizontal angle of a point, counter-clockwise from east (+X), from -pi to pi.
 		/// </summary>
-		public static MathNet.Spatial.Units.Angle CalculatePhiEastCounterClockwise(this double x, double y)
-		{
-			double phi = Math.Atan2(y, x);
-			return MathNet.Spatial.Units.Angle.FromRadians(phi < 0 ? phi + 2 * Math.PI : phi);
-		}
+		public static MathNet.Spatial.Units.Angle CalculatePhiEastCounterClockwise(this double x, double y) =>
+			MathNet.Spatial.Units.Angle.FromRadians(Math.Atan2(y, x));
 
 		public static void TranslateBy(double x, double y, double z, Vector<double> translation, out double tx, out double ty, out double tz)
 		{
