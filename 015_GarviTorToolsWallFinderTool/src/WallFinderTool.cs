@@ -3,7 +3,6 @@
 using GarviTor.Licensing.Utilities;
 using GarviTor.Tools.VoxelMap.ToolCommon;
 using GarviTor.Tools.WallVoxelFinder.Common;
-using GarviTor.Utilities.ConsoleApps;
 using McMaster.Extensions.CommandLineUtils;
 
 namespace GarviTor.Tools.WallFinder.Tool

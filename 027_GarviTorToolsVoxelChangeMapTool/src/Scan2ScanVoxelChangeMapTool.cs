@@ -207,6 +207,22 @@ namespace GarviTor.Tools.VoxelChangeMap.Tool
         //*********************************************************************
 
         //***************************************************************************************
+        protected override void ParseOtherProperties()
+        {
+            ReferencePointCloudFile = m_RefPointCloudFileOption.Value();
+            ComparisonPointCloudFile = m_CompPointCloudFileOption.Value();
+            ReferenceVoxelIndexMapFileIn = m_RefVoxelIndexMapFileInOption.Value();
+            ComparisonVoxelIndexMapFileIn = m_CompVoxelIndexMapFileInOption.Value();
+            ReferenceVoxelBinaryMapFileOut = m_RefVoxelMapBinaryFileOutOption.Value();
+            ReferenceVoxelIndexMapFileOut = m_RefVoxelMapIndexFileOutOption.Value();
+            ComparisonVoxelBinaryMapFileOut = m_CompVoxelBinaryMapFileOutOption.Value();
+            ComparisonVoxelIndexMapFileOut = m_CompVoxelIndexMapFileOutOption.Value();
+
+            m_ChangeMapCalculator = new VoxelScan2ScanChangeMapCalcs(ProgressUpdater, m_ExcludeRemovedVoxelsOption.HasValue());
+        }
+        //*********************************************************************
+
+        //***************************************************************************************
         protected override bool ProcessData(out string errorMessage)
         {
             // The four modes are tried in turn, and their conditions never overlap. Single-scan
@@ -264,7 +280,7 @@ namespace GarviTor.Tools.VoxelChangeMap.Tool
             {
                 processingSuccess = m_ChangeMapCalculator.ProcessSingleCloud(ReferencePointCloudFile,
                     ReferenceVoxelBinaryMapFileOut, ReferenceVoxelIndexMapFileOut,
-                        Extents, CubeSize, PopulatedThreshold, ref errorMessage);
+                        Extents, CubeSize, PopulatedThreshold, out errorMessage);
                 // Returns true even if ProcessSingleCloud failed. The caller reads
                 // processingSuccess for that result.
                 return true;
@@ -293,7 +309,7 @@ namespace GarviTor.Tools.VoxelChangeMap.Tool
                 // passed. The saved reference map must supply the voxel grid.
                 processingSuccess = m_ChangeMapCalculator.ProcessRefMapCompCloud(ReferencePointCloudFile, ReferenceVoxelIndexMapFileIn,
                     ComparisonPointCloudFile, ClassifiedPointCloudFile, ComparisonVoxelBinaryMapFileOut,
-                        ComparisonVoxelIndexMapFileOut, ref errorMessage);
+                        ComparisonVoxelIndexMapFileOut, out errorMessage);
                 return true;
             }
             else
@@ -321,7 +337,7 @@ namespace GarviTor.Tools.VoxelChangeMap.Tool
                 processingSuccess = m_ChangeMapCalculator.ProcessBothMaps("comparison", "reference",
                     ComparisonPointCloudFile, ReferencePointCloudFile,
                         ComparisonVoxelIndexMapFileIn, ReferenceVoxelIndexMapFileIn, ClassifiedPointCloudFile,
-                            ComparisonVoxelBinaryMapFileOut, ComparisonVoxelIndexMapFileOut, ref errorMessage);
+                            ComparisonVoxelBinaryMapFileOut, ComparisonVoxelIndexMapFileOut, out errorMessage);
                 return true;
             }
             else
@@ -347,7 +363,7 @@ namespace GarviTor.Tools.VoxelChangeMap.Tool
                 processingSuccess = m_ChangeMapCalculator.ProcessBothClouds("comparison", "reference",
                     ComparisonPointCloudFile, ReferencePointCloudFile, "", ClassifiedPointCloudFile, ComparisonVoxelBinaryMapFileOut,
                         ComparisonVoxelIndexMapFileOut, ReferenceVoxelBinaryMapFileOut, ReferenceVoxelIndexMapFileOut, Extents, 
-                            CubeSize, PopulatedThreshold, ref errorMessage);
+                            CubeSize, PopulatedThreshold, out errorMessage);
                 return true;
             }
             else

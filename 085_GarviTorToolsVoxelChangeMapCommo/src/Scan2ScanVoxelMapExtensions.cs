@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using GarviTor.Spatial;
-using GarviTor.Tools.VoxelMaps;
+using GarviTor.VoxelMaps;
 
 namespace GarviTor.Tools.VoxelChangeMap.Common
 {

@@ -5,7 +5,7 @@ using GarviTor.General.Extensions;
 using GarviTor.Licensing;
 using GarviTor.Spatial;
 using GarviTor.Spatial.LASZ;
-using GarviTor.Tools.VoxelMaps;
+using GarviTor.VoxelMaps;
 using laszip.net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

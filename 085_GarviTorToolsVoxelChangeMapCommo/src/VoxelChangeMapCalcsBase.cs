@@ -5,7 +5,7 @@ using GarviTor.General.Extensions;
 using GarviTor.Revo.DataProcessing;
 using GarviTor.Spatial;
 using GarviTor.Spatial.LASZ;
-using GarviTor.Tools.VoxelMaps;
+using GarviTor.VoxelMaps;
 using GarviTor.Utilities.FileHandling;
 using laszip.net;
 
@@ -1117,7 +1117,7 @@ namespace GarviTor.Tools.VoxelChangeMap.Common
 
       if (!string.IsNullOrEmpty(filePath))
       {
-        if (!FolderUtilities.CreateFolderForFile(filePath, fileId, ref errorMessage))
+        if (!FolderUtilities.CreateFolderForFile(filePath, fileId, out errorMessage))
         {
           return false;
         }

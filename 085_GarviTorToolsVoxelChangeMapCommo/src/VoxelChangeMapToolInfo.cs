@@ -1,5 +1,5 @@
 using GarviTor.Licensing.Utilities;
-using GarviTor.Licensing.Utilities.WibuLicensing;
+using static GarviTor.Licensing.Utilities.WibuLicensing;
 namespace GarviTor.Tools.VoxelChangeMap.Common;
 
 /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using GarviTor.Spatial;
 using GarviTor.Spatial.LASZ;
-using GarviTor.Tools.VoxelMaps;
+using GarviTor.VoxelMaps;
 using laszip.net;
 
 namespace GarviTor.Tools.VoxelChangeMap.Common

@@ -4,10 +4,9 @@ using System.Linq;
 using GarviTor.General.Extensions;
 using GarviTor.Revo.DataProcessing;
 using GarviTor.Spatial;
-using GarviTor.Spatial.GeometricOperations;
 using GarviTor.Spatial.LASZ;
 using GarviTor.Spatial.PCL;
-using GarviTor.Tools.VoxelMaps;
+using GarviTor.VoxelMaps;
 using GarviTor.Utilities.FileHandling;
 using laszip.net;
 
@@ -93,7 +92,7 @@ namespace GarviTor.Tools.WallVoxelFinder.Common {
 			//create the output folder if it's not there
 			if (!string.IsNullOrEmpty(classifiedPointCloudFileOut)) {
 				// The folder is only created when an output path is given.
-				if (!FolderUtilities.CreateFolderForFile(classifiedPointCloudFileOut, "classified cloud", ref errorMessage)) {
+				if (!FolderUtilities.CreateFolderForFile(classifiedPointCloudFileOut, "classified cloud", out errorMessage)) {
 					return false;
 				}
 			}

@@ -1,4 +1,4 @@
-using GarviTor.Tools.VoxelMaps;
+using GarviTor.VoxelMaps;
 using System;
 using System.Collections.Generic;
 using System.Linq;
