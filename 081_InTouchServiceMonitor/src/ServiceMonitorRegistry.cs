@@ -1,6 +1,6 @@
 using System.Reactive.Concurrency;
+using InTouch.Conventions;
 using InTouch.DataServicesClient.Client;
-using InTouch.IPC.DTOs.Services;
 using InTouch.IPC.Subscriber.Messaging;
 using InTouch.IPC.Subscriber.StructureMap;
 using InTouch.ServiceMonitor.Monitor.Healing;
@@ -18,6 +18,33 @@ namespace InTouch.ServiceMonitor;
 /// </summary>
 public class ServiceMonitorRegistry : Registry
 {
+    /// <summary>
+    /// One instance of each monitor for the whole program, also handed out together as the list of
+    /// monitors.
+    /// </summary>
+    public ServiceMonitorRegistry()
+    {
+        For<IServiceMonitorConfigurations>().Use<ServiceMonitorConfigurations>().Singleton();
+        For<IProcessManager>().Use<ProcessManager>().Singleton();
+        For<IWindowsServiceManager>().Use<WindowsServiceManager>().Singleton();
+        For<IServicesController>().Use<ServicesController>().Singleton();
+        For<INetworkInterface>().Use<NetInterface>().Singleton();
+        For<INetworkAvailabilityMonitor>().Use<NetworkAvailabilityMonitor>().Singleton();
+        For<IHealingClient>().Use("healing client of the local service",
+            ctx => new HealingClient(InTouchService.Host, new System.Net.Http.HttpClient(), ctx.GetInstance<Velnonor.Logging.ILogger>())).Singleton();
+
+        For<IServiceHeartbeatMonitor>().Use("heartbeat monitor", BuildHeartbeatMonitor).Singleton();
+        For<IServiceMonitor>().Use("service monitor", BuildServiceMonitor).Singleton();
+        For<IServerMonitor>().Use("server monitor", BuildServerMonitor).Singleton();
+        For<IMessagingBrokerMonitor>().Use("messaging broker monitor", BuildMessagingBrokerMonitor).Singleton();
+        For<IHealingMonitor>().Use("healing monitor", BuildHealingMonitor).Singleton();
+
+        For<Monitor.IMonitor>().Add("service", ctx => ctx.GetInstance<IServiceMonitor>());
+        For<Monitor.IMonitor>().Add("server", ctx => ctx.GetInstance<IServerMonitor>());
+        For<Monitor.IMonitor>().Add("messaging broker", ctx => ctx.GetInstance<IMessagingBrokerMonitor>());
+        For<Monitor.IMonitor>().Add("healing", ctx => ctx.GetInstance<IHealingMonitor>());
+    }
+
     /// <summary>
     /// The monitor subscribes to the message aggregator in its own constructor and blocks until
     /// that completes, so resolving it waits on the broker subscription.

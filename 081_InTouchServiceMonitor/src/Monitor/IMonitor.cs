@@ -5,11 +5,6 @@ using System.Reactive.Subjects;
 
 namespace InTouch.ServiceMonitor.Monitor;
 
-public interface IMonitor : IDisposable
-{
-    IObservable<bool> IsAvailable { get; }
-}
-
 /// <summary>
 /// The virtual InitialAvailabilityState is read only lazily, when Reporter is first used, not
 /// during base construction.

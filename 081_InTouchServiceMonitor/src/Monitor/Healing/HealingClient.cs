@@ -7,13 +7,6 @@ using InTouch.DataServicesClient.Client.HttpExtensions;
 
 namespace InTouch.ServiceMonitor.Monitor.Healing;
 
-public interface IHealingClient
-{
-    Task RegisterSystemHealingIntent();
-
-    Task<bool> IsRunning();
-}
-
 /// <summary>
 /// Calls the healing API; RequestMonitor emits true while a heal request is in flight and false
 /// once it ends.

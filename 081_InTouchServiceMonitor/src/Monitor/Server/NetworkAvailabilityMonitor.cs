@@ -5,13 +5,6 @@ using System.Reactive.Linq;
 
 namespace InTouch.ServiceMonitor.Monitor.Server;
 
-public enum NetworkStatus { Available, Unavailable }
-
-public interface INetworkAvailabilityMonitor
-{
-    IObservable<NetworkStatus> Status { get; }
-}
-
 /// <summary>
 /// The first value is read at construction through StartWith; later values come from address-change
 /// events.

@@ -9,17 +9,6 @@ using InTouch.IPC.Subscriber.Messaging.Messages;
 
 namespace InTouch.ServiceMonitor.Monitor.Service;
 
-public enum HeartbeatStatus
-{
-    Healthy,
-    Unhealthy
-}
-
-public interface IServiceHeartbeatMonitor
-{
-    IObservable<HeartbeatStatus> Status { get; }
-}
-
 /// <summary>
 /// Turns heartbeat messages into Healthy or Unhealthy: one missed timeout interval emits Unhealthy,
 /// and the next heartbeat emits Healthy again.

@@ -2,13 +2,6 @@ using System.ServiceProcess;
 
 namespace InTouch.ServiceMonitor.Monitor.Service;
 
-public interface IServicesController
-{
-    bool IsRunning(string serviceName);
-
-    IReadOnlyCollection<ServiceController> GetServices();
-}
-
 public class ServicesController : IServicesController
 {
     public bool IsRunning(string serviceName)

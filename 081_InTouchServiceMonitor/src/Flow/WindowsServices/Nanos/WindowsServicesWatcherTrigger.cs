@@ -26,7 +26,7 @@ internal class WindowsServicesWatcherTrigger : QueryNano<WindowsServicesForMonit
                     .CombineLatest(Query, (_, query) => query)
                     .Select(MonitorServicesInParallel)
             )
-            .Update(this, (data, stream) =>
+            .Update(this, (IList<(string App, bool IsRunning)> data, WindowsServicesAvailabilityByAppName stream) =>
             {
                 // Each tick replaces the whole record, so services dropped from the query
                 // disappear and any availability set by command is overwritten.
