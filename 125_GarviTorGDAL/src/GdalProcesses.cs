@@ -36,7 +36,7 @@ namespace GarviTor.GDAL
             {
                 // On other platforms the binary path comes from the executables folder lookup;
                 // binaryToCall stays empty if that lookup sets nothing.
-                return ExternalFilesAndFolders.CheckForResourceInExecutablesFolder(s_WarpExecutableFile, s_WarpExecutableFile, out binaryToCall);
+                return ExternalFilesAndFolders.CheckForResourceInExecutablesFolder(s_WarpExecutableFile, s_WarpExecutableFile, ref binaryToCall);
             }
         }
 
@@ -56,7 +56,7 @@ namespace GarviTor.GDAL
             }
             else
             {
-                return ExternalFilesAndFolders.CheckForResourceInExecutablesFolder(s_DemExecutableFile, s_DemExecutableFile, out binaryToCall);
+                return ExternalFilesAndFolders.CheckForResourceInExecutablesFolder(s_DemExecutableFile, s_DemExecutableFile, ref binaryToCall);
             }
         }
 

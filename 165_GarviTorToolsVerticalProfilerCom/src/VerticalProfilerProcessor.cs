@@ -129,9 +129,9 @@ public class VerticalProfilerProcessor
     {
         errorMessage = "";
 
-        if (!m_PointCloudFileIn.ValidateFileForReading("point cloud", ref errorMessage)) return false;
+        if (!m_PointCloudFileIn.ValidateFileForReading("point cloud", out errorMessage)) return false;
 
-        if (!m_ZebTrajectoryFileIn.ValidateFileForReading("ZEB trajectory", ref errorMessage)) return false;
+        if (!m_ZebTrajectoryFileIn.ValidateFileForReading("ZEB trajectory", out errorMessage)) return false;
 
         m_ProgressUpdate?.Invoke("Starting vertical profiling...");
         var stopWatch = DateTime.Now;
@@ -146,7 +146,7 @@ public class VerticalProfilerProcessor
 
         // Fills m_YawAngleRadians from the principal axis of the trajectory. On failure the method
         // returns early and no output folder is created.
-        if (!cloudOrientation.Process(ref m_YawAngleRadians, ref errorMessage)) return false;
+        if (!cloudOrientation.Process(out m_YawAngleRadians, out errorMessage)) return false;
 
         m_ProgressUpdate?.Invoke("Finding bounds of rotated cloud...");
 
@@ -188,8 +188,8 @@ public class VerticalProfilerProcessor
         // slice passed.
         var errorMessages = new Dictionary<VerticalSliceXY, SliceInfo>
         {
-            { VerticalSliceXY.XSlice, new SliceInfo("x-slice", xSliceLeft, xSliceRight, m_SliceBoundsMinimumY, m_SliceBoundsMaximumY) },
-            { VerticalSliceXY.YSlice, new SliceInfo("y-slice", m_SliceBoundsMinimumX, m_SliceBoundsMaximumX, ySliceLeft, ySliceRight) }
+            { VerticalSliceXY.Xslice, new SliceInfo("x-slice", xSliceLeft, xSliceRight, m_SliceBoundsMinimumY, m_SliceBoundsMaximumY) },
+            { VerticalSliceXY.Yslice, new SliceInfo("y-slice", m_SliceBoundsMinimumX, m_SliceBoundsMaximumX, ySliceLeft, ySliceRight) }
         }.AsParallel()
          .Select(x =>
          {
@@ -365,8 +365,8 @@ public class VerticalProfilerProcessor
                                 m_OutputFolder,
                                 s_RemoveIntermediaryFiles,
                                 m_ProgressUpdate,
-                                ref outputTiffFile,
-                                ref errorMessage))
+                                out outputTiffFile,
+                                out errorMessage))
         {
             // Failed
             return false;
@@ -397,9 +397,9 @@ public class VerticalProfilerProcessor
                                         true,
                                         s_RemoveIntermediaryFiles,
                                         m_ProgressUpdate,
-                                        ref pngFile,
-                                        ref auxiliaryFile,
-                                        ref errorMessage))
+                                        out pngFile,
+                                        out auxiliaryFile,
+                                        out errorMessage))
         {
             // Failed
             return false;
@@ -421,12 +421,12 @@ public class VerticalProfilerProcessor
 
         m_ProgressUpdate?.Invoke($"Creating aligned {fileID} LAZ...");
 
-        // Writes the full cloud rotated into the aligned frame, using the Aligned mode with this
+        // Writes the slice of the cloud turned back to its original orientation, with this
         // slice's bounds.
         if (!VerticalSliceLaz.Process(fileID,
                                       m_PointCloudFileIn,
                                       m_YawAngleRadians,
-                                      VerticalSliceXY.Aligned,
+                                      VerticalSliceXY.OriginalOrientation,
                                       minX, maxX,
                                       minY, maxY,
                                       m_OutputFolder,

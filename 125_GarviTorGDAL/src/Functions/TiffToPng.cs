@@ -122,6 +122,7 @@ namespace GarviTor.GDAL
     public enum PngColour
     {
         [Description("white")] White = 0,
-        [Description("black")] Black = 1
+        [Description("black")] Black = 1,
+        [Description("grayscale")] Grayscale = 2
     }
 }
