@@ -11,16 +11,15 @@ public static class A2CSharedMethods
 {
     public static void SetPlotAxisScaling(GraphsViewModel graph, IEnumerable<GeoXYZDataPoint> xyzData,
         double xAxisLength, double yAxisLength, int graphTicks,
-        ref double xAxisMin, ref double xAxisMax, ref double yAxisMin, ref double yAxisMax)
+        out double xAxisMin, out double xAxisMax, out double yAxisMin, out double yAxisMax)
     {
-        double xAxisTickSpacing = 0, yAxisTickSpacing = 0;
-        // Throws if xyzData is empty, since Min and Max need at least one point.
+                // Throws if xyzData is empty, since Min and Max need at least one point.
         AxisUtilities.GetEqualPointsPerAxisLength(
             xyzData.Min(x => x.X), xyzData.Max(x => x.X),
             xAxisLength, graphTicks,
             xyzData.Min(x => x.Y), xyzData.Max(x => x.Y),
             yAxisLength, graphTicks,
-            ref xAxisMin, ref xAxisMax, ref yAxisMin, ref yAxisMax, ref xAxisTickSpacing, ref yAxisTickSpacing);
+            out xAxisMin, out xAxisMax, out yAxisMin, out yAxisMax, out var xAxisTickSpacing, out var yAxisTickSpacing);
 
         // Only the X axis is thinned, allowing two ticks beyond graphTicks; Y spacing is kept as
         // computed.
