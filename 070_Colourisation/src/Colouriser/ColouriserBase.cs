@@ -281,7 +281,8 @@ namespace Colourisation.Colouriser
 
             double imageWidthAngularRatio = image.Cols / s_TwoPi;
             double imageHeightAngularRatio = image.Rows / Math.PI;
-            var noMask = m_Mask == null;
+            // "is null": MathNet.Spatial's Polygon2D equality operator does not compare with null.
+            var noMask = m_Mask is null;
             
             indicesToColour
                 .Take(countOfIndicesToColour)
