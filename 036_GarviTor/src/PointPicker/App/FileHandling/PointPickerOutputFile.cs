@@ -58,7 +58,7 @@ public class PointPickerOutputFile
     public bool WriteToFile(string filePath, out string errorMessage)
     {
         // Returns false with errorMessage set when the write fails; nothing is thrown.
-        return JsonUtilities.JsonFileIO<PointPickerOutputFile>.WriteToFile(filePath, this, 
+        return General.JsonUtilities.JsonFileIO<PointPickerOutputFile>.WriteToFile(filePath, this, 
             "Point picker results file", out errorMessage);
     }
 }

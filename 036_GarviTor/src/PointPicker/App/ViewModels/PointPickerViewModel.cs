@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using GarviTor.A2CViewer.CommonWPF.DataObjects;
-using GarviTor.A2CViewer.CommonWPF.Dialogues.A2CViewerDialogueServices;
+using static GarviTor.A2CViewer.CommonWPF.Dialogues.A2CViewerDialogueServices;
 using GarviTor.Connect.Viewer;
 using GarviTor.DataFiles.Files;
 using GarviTor.DataFiles.Files.Abstracts;
@@ -14,7 +14,7 @@ using GarviTor.Spatial.DataStructures;
 using GarviTor.Tools.AdjustToControl.Common;
 using GarviTor.Tools.PointPicker;
 using GarviTor.Utilities.Collections;
-using GarviTor.WPF.Dialogues.DialogueServices;
+using static GarviTor.WPF.Dialogues.DialogueServices;
 using GarviTor.WPF.LiveCharts.ViewModels;
 using GarviTor.WPF.MVVMComponents;
 using LiveCharts;
@@ -103,7 +103,7 @@ internal class PointPickerViewModel : ViewModel
         string candidateLicence = null;
         // The licence is checked before any file is read, so an unlicensed run never touches the
         // input.
-        if (!new WibuFeatureLicenceHandler(new AdjustToControlToolInfo(), string.Empty).IsLicenceValid(ref message, ref candidateLicence))
+        if (!new WibuFeatureLicenceHandler(new AdjustToControlToolInfo(), string.Empty).IsLicenceValid(out message, out candidateLicence))
         {
             A2CViewerDialogues.ShowInformationDialogue(
                 "No valid licence found - application will close." +
