@@ -132,11 +132,11 @@ namespace GarviTor.Nona
             // 1 k1 use second input image as a reference
             switch (stitchingParameters.CorrectionReferenceImage)
             {
-                case StitchingParameters.CorrectionType.NoCorrection:
+                case StitchingParameters.CorrectionType.None:
                     return "";
-                case StitchingParameters.CorrectionType.FirstImage:
+                case StitchingParameters.CorrectionType.Forward:
                     return " k0";
-                case StitchingParameters.CorrectionType.SecondImage:
+                case StitchingParameters.CorrectionType.Rearward:
                     return " k1";
                 default:
                     return "";
@@ -151,7 +151,7 @@ namespace GarviTor.Nona
         {
             switch (stitchingParameters.SelectedBlending)
             {
-                case StitchingParameters.BlendingType.Default:
+                case StitchingParameters.BlendingType.Nona:
                     return "";
                 case StitchingParameters.BlendingType.Enblend:
                     return "--save-intermediate-images ";

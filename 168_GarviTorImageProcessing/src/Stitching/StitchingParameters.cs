@@ -51,11 +51,7 @@ namespace GarviTor.ImageProcessing.Stitching
         {
             None,
             Forward,
-            Rearward,
-            // The names nona's colour reference takes: the forward image is the first in the script.
-            NoCorrection = None,
-            FirstImage = Forward,
-            SecondImage = Rearward
+            Rearward
         }
 
         public enum BlendType
@@ -78,9 +74,7 @@ namespace GarviTor.ImageProcessing.Stitching
             [Description("nona")]
             Nona,
             [Description("enblend")]
-            Enblend,
-            // nona's own merge, without enblend.
-            Default = Nona
+            Enblend
         }
 
         public enum ProcessingType
