@@ -352,7 +352,7 @@ namespace GarviTor.Tools.ExportFloor.Tool
                 // Values.
                 if (outputFormatOption.Values.Count > 0)
                 {
-                    m_Options.SetOutputFormats(outputFormatOption.Values);
+                    m_Options.SetOutputFormats(new System.Collections.Generic.List<string>(outputFormatOption.Values));
                 }
 
                 if (outputPrefixOption.HasValue())

@@ -176,7 +176,7 @@ namespace GarviTor.Tools.FloorFinder.Common
                 return false;
             }
             #region Create output folder.
-            if (!String.IsNullOrEmpty(m_FloorFileOut) && !FolderUtilities.CreateFolderForFile(m_FloorFileOut, s_FloorNamePrefix, ref errorMessage))
+            if (!String.IsNullOrEmpty(m_FloorFileOut) && !FolderUtilities.CreateFolderForFile(m_FloorFileOut, s_FloorNamePrefix, out errorMessage))
             {
                 return false;
             }

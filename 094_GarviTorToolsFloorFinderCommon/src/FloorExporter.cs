@@ -676,7 +676,7 @@ namespace GarviTor.Tools.FloorFinder.Common
 			}
 
 			var exitCode = 0;
-			if (!PdalPipeline.RunPipeline(pipelineFile, ref exitCode, ref errorMessage))
+			if (!PdalPipeline.RunPipeline(pipelineFile, out exitCode, out errorMessage))
 			{
 				if (string.IsNullOrEmpty(errorMessage) && exitCode != 0)
 				{
@@ -705,7 +705,7 @@ namespace GarviTor.Tools.FloorFinder.Common
 			LazToGtiffJson.CreateJson(pipelineFile, sliceLazFile, m_Options.RasterResolutionMetres, outputTiffFile, out errorMessage);
 
 			var exitCode = 0;
-			if (!PdalPipeline.RunPipeline(pipelineFile, ref exitCode, ref errorMessage))
+			if (!PdalPipeline.RunPipeline(pipelineFile, out exitCode, out errorMessage))
 			{
 				if (string.IsNullOrEmpty(errorMessage) && exitCode != 0)
 				{
@@ -746,7 +746,7 @@ namespace GarviTor.Tools.FloorFinder.Common
 					tiffFile,
 					scaleBarFile
 				},
-				newTiffFile), ref exitCode, ref errorMessage))
+				newTiffFile), out exitCode, out errorMessage))
 			{
 				if (string.IsNullOrEmpty(errorMessage) && exitCode != 0)
 				{
@@ -793,7 +793,7 @@ namespace GarviTor.Tools.FloorFinder.Common
 				}
 				
 				var exitCode = 0;
-				if (!GdalProcesses.RunGdalDem(GDALCommandLineArguments.TiffToPng(tiffFile, colourListFile, pngFile), ref exitCode, ref errorMessage))
+				if (!GdalProcesses.RunGdalDem(GDALCommandLineArguments.TiffToPng(tiffFile, colourListFile, pngFile), out exitCode, out errorMessage))
 				{
 					if (string.IsNullOrEmpty(errorMessage) && exitCode != 0)
 					{

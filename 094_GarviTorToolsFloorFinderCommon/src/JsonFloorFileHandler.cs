@@ -47,7 +47,7 @@ public class JsonFloorFileHandler
         // leaves no partial file behind.
         if (!FileUtilities.ValidateFilePath(filePath, "floor", ref errorMessage))
             return false;
-        if (!FolderUtilities.CreateFolderForFile(filePath, "floor", ref errorMessage))
+        if (!FolderUtilities.CreateFolderForFile(filePath, "floor", out errorMessage))
             return false;
 
         // Only Top, Bottom, Centre and SliceCentre are read from the input; Height and slice
