@@ -132,17 +132,18 @@ namespace Vision.CameraCalibrator.Common
       /// </summary>
       public static bool Validate(ProjectOutputFiles outputFiles, out string errorMessage)
       {
-         if (!FileUtilities.ValidateFilePath(outputFiles.SystemCameraCalFilePath, "Updated Camera Calibration", out errorMessage))
+         errorMessage = string.Empty;
+         if (!FileUtilities.ValidateFilePath(outputFiles.SystemCameraCalFilePath, "Updated Camera Calibration", ref errorMessage))
          {
             return false;
          }
 
-         if (!FileUtilities.ValidateFilePath(outputFiles.CameraCalBackupBaseFilePath, "Camera Calibration Backup", out errorMessage))
+         if (!FileUtilities.ValidateFilePath(outputFiles.CameraCalBackupBaseFilePath, "Camera Calibration Backup", ref errorMessage))
          {
             return false;
          }
 
-         if (!FileUtilities.ValidateFilePath(outputFiles.CalibrationReportBaseFilePath, "Calibration Report", out errorMessage))
+         if (!FileUtilities.ValidateFilePath(outputFiles.CalibrationReportBaseFilePath, "Calibration Report", ref errorMessage))
          {
             return false;
          }

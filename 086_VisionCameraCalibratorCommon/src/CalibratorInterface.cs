@@ -52,7 +52,7 @@ namespace Vision.CameraCalibrator.Common
                int imageIndex = 0;
                // Image points whose file name gives no image index are dropped rather than failing
                // the whole calibration.
-               if (!BoresightCalibrator.GetImageIndex(imagePoint.FileName, ref imageIndex))
+               if (!BoresightCalibrator.GetImageIndex(imagePoint.FileName, out imageIndex))
                {
                   continue;
                }
