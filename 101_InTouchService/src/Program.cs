@@ -14,7 +14,7 @@ using InTouch.Service.Host.Expunge;
 using InTouch.Service.Host.Repair;
 using InTouch.Service.Host.Setup;
 using InTouch.Service.Host.SetupAsAdmin;
-using InTouch.Service.Flow.Registry;
+using LoggingRegistry = InTouch.Service.Registry.LoggingRegistry;
 using InTouch.Service.Host.WindowsService;
 using InTouch.StructureMap;
 using InTouch.TaskScheduling;
@@ -104,7 +104,8 @@ namespace InTouch.Service {
          .UseServiceProviderFactory(ctx => {
            var factory = new StructureMapContainerFactory();
            var container = factory.Container;
-           container.Scan(
+           InTouchBootstrapper.Scan(
+             container,
              true,
              (attachConsoleLogger) => new LoggingRegistry(attachConsoleLogger)
            );

@@ -53,6 +53,10 @@ public enum RepairHostExitCode
     FailedToInstallFonts,
     FailedUpdatingFirewallRules,
     FailedPostInstallHooks,
+
+    // Names the repair tool uses for the same codes.
+    FailedPrerequisiteNotMet = FailedServiceIsRunning,
+    FailedManifestNotFound = FailedToGetManifest,
 }
 
 /// <summary>
@@ -158,4 +162,7 @@ public enum SetupHostExitCode
     FailedToInstallFonts,
     FailedUpdatingFirewallRules,
     FailedPostInstallHooks,
+
+    // Name the setup tool uses for the same code.
+    ParentServiceIsRunning = FailedServiceIsRunning,
 }

@@ -3,11 +3,6 @@ using InTouch.Conventions;
 
 namespace InTouch.Service.Host.Common;
 
-internal interface IInTouchMonitor
-{
-	Task<bool> IsServiceRunningAsync();
-}
-
 /// <summary>
 /// Reports running only when the health endpoint answers with a success status; faults and
 /// cancellations give false.

@@ -4,7 +4,7 @@ using InTouch.IPC.Common;
 using InTouch.IPC.DTOs.UninstallEvents;
 using InTouch.IPC.Publisher.Abstractions;
 using InTouch.Logging;
-using InTouch.Workflows.MediatR.Commands.UninstallInTouch;
+using InTouch.Workflows.MediatR.Commands;
 using InTouch.Workflows.MediatR.Queries;
 using Velnonor.Logging;
 using MediatR;

@@ -1,6 +1,4 @@
-using InTouch.ApiControllers.Extensions;
 using InTouch.Configurations;
-using InTouch.MediatR.Behaviors;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;

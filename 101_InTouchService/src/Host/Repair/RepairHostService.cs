@@ -8,13 +8,13 @@ using InTouch.Service.Host.Common;
 using InTouch.Workflows.StateMachine;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
-using InTouch.Workflows.MediatR.Commands.Repair;
+using static InTouch.Workflows.MediatR.Commands.Repair;
 using MediatR;
 using InTouch.Sqlite.Repositories.Healing;
 using InTouch.Workflows.Services.OperationManager;
 using InTouch.Workflows.MediatR.Commands;
 using InTouch.IPC.DTOs.OperationEvents;
-using InTouch.Workflows.StateMachine.Generated.HealingStates;
+using static InTouch.Workflows.StateMachine.Generated.HealingStates;
 
 namespace InTouch.Service.Host.Repair
 {

@@ -8,7 +8,7 @@ using InTouch.Workflows.MediatR;
 using InTouch.Workflows.MediatR.Commands;
 using InTouch.Workflows.MediatR.Queries;
 using InTouch.Workflows.StateMachine;
-using InTouch.Workflows.StateMachine.Generated.HealingStates;
+using static InTouch.Workflows.StateMachine.Generated.HealingStates;
 using Velnonor.Logging;
 using MediatR;
 using Microsoft.Extensions.Hosting;
@@ -65,7 +65,7 @@ internal class SetupHostService: BackgroundService
                 _options.Channel,
                 OperationContext.Standard,
                 _options.Cache,
-                isAdmin: false
+                checkLatestRelated: false
             ), stoppingToken);
 
         int exitCode;

@@ -17,7 +17,7 @@ using InTouch.Workflows.MediatR.Commands;
 using InTouch.Workflows.MediatR.Queries;
 using InTouch.Workflows.Services.OperationManager;
 using InTouch.Workflows.StateMachine;
-using InTouch.Workflows.StateMachine.Generated.HealingStates;
+using static InTouch.Workflows.StateMachine.Generated.HealingStates;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
@@ -147,13 +147,11 @@ namespace InTouch.Service.Host.SetupAsAdmin
         private async Task<IReadOnlyCollection<RunningOp>> GetRootOperationsForOperationsThatRequireAdminPermissions()
         {
             var appOperationContexts = _options.AppInfos.Select(
-                    (appInfo) => new RunningOp()
-                    {
-                        App = appInfo.AppInfo.Name,
-                        Version = appInfo.AppInfo.FullVersion,
-                        Channel = appInfo.AppInfo.Channel,
-                        Context = appInfo.OperationContext
-                    })
+                    (appInfo) => new RunningOp(
+                        appInfo.AppInfo.Name,
+                        appInfo.AppInfo.FullVersion,
+                        appInfo.AppInfo.Channel,
+                        appInfo.OperationContext))
                 .ToList();
 
             var result = await _mediator.Send(new GetRootOperationsQuery(appOperationContexts));

@@ -11,7 +11,7 @@ using DTO;
 /// </summary>
 public class InstallCommand : AppWorkflowCommand
 {
-    public InstallCommand(Manifest manifest, OperationContext context, Guid parentId, bool skipPrerequisitesExecution, string cache, CancellationTokenSource parentCancellation, bool checkLatestRelated, bool canExecuteWhileSystemIsHealing = false)
+    public InstallCommand(Manifest manifest, OperationContext context, Guid parentId, bool skipPrerequisitesExecution, string cache, CancellationTokenSource parentCancellation, bool checkLatestRelated = false, bool canExecuteWhileSystemIsHealing = false)
         : base(manifest, context, parentId, skipPrerequisitesExecution, cache, parentCancellation, checkLatestRelated, canExecuteWhileSystemIsHealing) { }
     
     /// <summary>

@@ -10,7 +10,6 @@ using Flow.Rx.Extensions;
 using InTouch.DataServicesClient.Client;
 using InTouch.DTO;
 using InTouch.Logging;
-using InTouch.Workflows.Flow.Licenses.Nanos;
 using InTouch.Workflows.Flow.Licenses.Streams;
 using InTouch.Service.Flow.Store.Streams;
 
@@ -52,7 +51,7 @@ internal class CatalogRequester : QueryNano<GEMALTOLicenses>
                         // Clearing the catalog step's error before the request means a stale error
                         // from an earlier run does not count against this refresh while it is in
                         // progress.
-                        streamData.ErrorByEachStep.AddOrUpdate(RefreshInTouchStatus.Catalog, null, (_, _) => null);
+                        streamData.ErrorByEachStep.AddOrUpdate(RefreshInTouchStatus.Catalog, (Exception)null, (_, _) => null);
                         streamData.Status = RefreshInTouchStatus.Catalog;
                     })
                 .Do(_ => _logger.Debug("Refreshing Catalog"))

@@ -6,6 +6,7 @@ using System.Reactive;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using Velnonor.Licensing.InTouchClient;
+using LicenseInfo = Velnonor.Licensing.InTouchClient.LicenseInfo;
 using Velnonor.Logging;
 using Flow.Reactive.Services;
 using Flow.Rx.Extensions;
@@ -41,7 +42,7 @@ internal class GEMALTOLicenseChecker : EventListenerNano<AvailableProductLines>
                     // the in-progress state first.
                     var checkingLicenseInitialState =
                         Observable.Return(Unit.Default)
-                            .Update(this, (_, licenses) =>
+                            .Update(this, (Unit _, GEMALTOLicenses licenses) =>
                              {
                                  licenses.Status = CheckLicenseStatus.IsChecking;
                              }).Do(_ => _logger.Debug("Checking licenses"));
@@ -119,7 +120,7 @@ internal class GEMALTOLicenseChecker : EventListenerNano<AvailableProductLines>
                     return checkingLicenseInitialState.ConcatSelect(_ => check);
                 }).Select(a => a)
             .UpdateAnd(this,
-                (licenses, streamData) =>
+                (List<(LicenseInfo info, Exception ex)> licenses, RefreshInTouchData streamData) =>
                 {
                     // Only the first error found is recorded; later errors are logged but not
                     // stored.
@@ -141,7 +142,7 @@ internal class GEMALTOLicenseChecker : EventListenerNano<AvailableProductLines>
                         : RefreshInTouchStatus.HadError;
                 })
             .Update(this,
-                (licenses, gemalto) =>
+                (List<(LicenseInfo info, Exception ex)> licenses, GEMALTOLicenses gemalto) =>
                 {
                     // Results with an error are dropped, including NotFound results that carry
                     // licenses.

@@ -7,6 +7,7 @@ using Flow.Rx.Extensions;
 using InTouch.DataServicesClient.Client;
 using InTouch.DTO;
 using InTouch.Logging;
+using Velnonor.Logging;
 using InTouch.Service.Flow.Store.Streams;
 using InTouch.Workflows.Flow.Library.Commands;
 
@@ -30,11 +31,11 @@ internal class ProductLinesRequester : HandlerNano<RefreshInTouchCommand>
     public override IObservable<Unit> Connect() =>
         Handle
             .Do(_ => { _logger.Debug("Refreshing Product Lines"); })
-            .UpdateAnd(this, (_, streamData) =>
+            .UpdateAnd(this, (RefreshInTouchCommand _, RefreshInTouchData streamData) =>
             {
                 // Clears the previous error for this step before the request, so a stale failure
                 // is not reported during the new attempt.
-                streamData.ErrorByEachStep.AddOrUpdate(RefreshInTouchStatus.RefreshingProductLines, null,
+                streamData.ErrorByEachStep.AddOrUpdate(RefreshInTouchStatus.RefreshingProductLines, (Exception)null,
                     (_, _) => null);
                 streamData.Status = RefreshInTouchStatus.RefreshingProductLines;
             })
@@ -50,7 +51,7 @@ internal class ProductLinesRequester : HandlerNano<RefreshInTouchCommand>
                     // still runs.
                     return Observable.Return<(ProductLines, Exception)>((null, e));
                 }))
-            .UpdateAnd(this, (tuple, streamData) =>
+            .UpdateAnd(this, ((ProductLines, Exception) tuple, RefreshInTouchData streamData) =>
             {
                 streamData.ErrorByEachStep.AddOrUpdate(RefreshInTouchStatus.RefreshingProductLines, tuple.Item2,
                     (_, _) => tuple.Item2);
