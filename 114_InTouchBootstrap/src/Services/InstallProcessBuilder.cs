@@ -6,7 +6,6 @@ using InTouch.Bootstrap.Services.InstallSession;
 using InTouch.Bootstrap.Services.PrerequisiteChecks;
 using InTouch.Bootstrap.Services.Tasks;
 using InTouch.Bootstrap.Services.Tasks.InstallOrRepair;
-using InTouch.Bootstrap.Services.Tasks.PrerequisiteOrRepair;
 using InTouch.Bootstrap.Services.Translations;
 using InTouch.Bootstrap.Services.Win32Registry.InstallShieldScanner;
 using InTouch.IPC.Subscriber.Messaging;

@@ -22,6 +22,12 @@ public class PropertyChangedBase : INotifyPropertyChanged
             OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
     }
 
+    /// <summary>
+    /// Raises the change of the property the expression names, e.g. <c>() => Name</c>.
+    /// </summary>
+    public void NotifyOfPropertyChange<TProperty>(System.Linq.Expressions.Expression<Func<TProperty>> property) =>
+        NotifyOfPropertyChange(((System.Linq.Expressions.MemberExpression)property.Body).Member.Name);
+
     [EditorBrowsable(EditorBrowsableState.Never)]
     protected void OnPropertyChanged(PropertyChangedEventArgs e)
     {

@@ -5,35 +5,11 @@ using System.Windows;
 using System.Windows.Input;
 using InTouch.IPC.Publisher.Messaging;
 using InTouch.Bootstrap.Services.InstallSession;
-using InTouch.Bootstrap.Services.IPC;
 using InTouch.Bootstrap.Services.Win32Registry;
 using InTouch.Bootstrap.WPF;
 
 namespace InTouch.Bootstrap.Components.Wizard
 {
-    internal interface IWizard
-    {
-        List<IWizardPage> Pages { get; }
-
-        RelayCommand<object> GoNext { get; }
-
-        RelayCommand<object> GoPrevious { get; }
-
-        RelayCommand<object> Cancel { get; }
-
-        RelayCommand<object> Exit { get; }
-
-        RelayCommand<object> Restart { get; }
-
-        IWizardPage CurrentPage { get; }
-
-        int CurrentPageIndex { get; }
-
-        void CancelSession();
-
-        event EventHandler GoToPrevious;
-    }
-
     /// <summary>
     /// Steps through a fixed list of pages; auto-navigation pages move on by raising an event once
     /// their work ends.
@@ -200,7 +176,7 @@ namespace InTouch.Bootstrap.Components.Wizard
                         // recording which reboot page applies.
                         switch (installSession.FinishStatusAndExtraParameters.Item1)
                         {
-                            case SetupFinishStatus.Success:
+                            case SetupFinishStatus.Succeeded:
                                 NavigateToNext();
                                 break;
                             default:

@@ -4,39 +4,6 @@ using InTouch.Bootstrap.WPF;
 
 namespace InTouch.Bootstrap.Components.Wizard
 {
-    internal interface IWizardPage
-    {
-        bool ShowNextButton { get; }
-
-        Action GoNext { get; }
-
-        bool CanGoNext { get; }
-
-        Action GoPrevious { get; }
-
-        bool CanGoPrevious { get; }
-
-        Action Restart { get; }
-
-        bool CanCancel { get; }
-
-        bool CanExit { get; }
-
-        bool CanRestart { get; }
-
-        Translation PreviousText { get; }
-
-        Translation NextText { get; }
-
-        Translation CancelText { get; }
-
-        Translation ExitText { get; }
-
-        Translation RestartText { get; }
-
-        void Start();
-    }
-
     /// <summary>
     /// Base for wizard pages: loads shared button captions and tracks completion for the Next
     /// button.

@@ -36,7 +36,7 @@ namespace InTouch.Bootstrap.Services.InstallSession
 
         ICancellationSource CancellationSource { get; }
 
-        (SetupFinishStatus setupFinishStatus, string[] extraParameters) FinishStatusAndExtraParameters { get; }
+        (SetupFinishStatus Status, string[] ExtraParameters) FinishStatusAndExtraParameters { get; }
 
         /// <summary>
         /// Settable so a page that needs a reboot can record itself as the reboot point.
@@ -61,7 +61,7 @@ namespace InTouch.Bootstrap.Services.InstallSession
         /// <summary>
         /// Result for apps selected
         /// </summary>
-        IDictionary<string, (TaskResult result, string[] extraParameters)> BundleSelectedAppsResult { get; }
+        IDictionary<string, (TaskResult Result, string[] ExtraParameters)> BundleSelectedAppsResult { get; }
 
         /// <summary>
         /// Reboot flags come from IRebootManager state, not from anything set during this run.

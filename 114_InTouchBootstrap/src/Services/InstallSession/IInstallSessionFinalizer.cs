@@ -5,6 +5,6 @@ namespace InTouch.Bootstrap.Services.InstallSession
         /// <summary>
         /// Results by task name, each with extra parameters; assigned as a whole dictionary.
         /// </summary>
-        Dictionary<string, (TaskResult result, string[] extraParameters)> TasksResult { get; set; }
+        Dictionary<string, (TaskResult Result, string[] ExtraParameters)> TasksResult { get; set; }
     }
 }

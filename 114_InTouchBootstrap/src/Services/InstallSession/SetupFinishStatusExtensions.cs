@@ -10,7 +10,7 @@ public static class SetupFinishStatusExtensions
     public static bool CanRetry(this SetupFinishStatus status)
     {
         return status is not (
-                SetupFinishStatus.Success or
+                SetupFinishStatus.Succeeded or
                 SetupFinishStatus.SucceededToInstallPayloadButRequiresRestart or
                 SetupFinishStatus.Canceled or
                 SetupFinishStatus.DowngradeDetected or

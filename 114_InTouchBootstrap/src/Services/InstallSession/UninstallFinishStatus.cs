@@ -10,6 +10,7 @@ namespace InTouch.Bootstrap.Services.InstallSession
         FailedToUninstallServices,
         FailedToRemoveRegistryKeys,
         FailedToDeleteFiles,
-        UnexpectedFailure
+        UnexpectedFailure,
+        UnknownResult
     }
 }

@@ -19,7 +19,7 @@ namespace InTouch.Bootstrap.Services.Tasks
         {
         }
 
-        public override (TaskResult result, string[] log) DoWork()
+        public override (TaskResult, string[]) DoWork()
         {
             if (CancellationSource.IsCanceled)
                 return (TaskResult.Canceled, new string[0]);

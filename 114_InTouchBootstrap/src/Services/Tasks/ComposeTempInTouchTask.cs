@@ -29,7 +29,7 @@ namespace InTouch.Bootstrap.Services.Tasks
         {
         }
 
-        public override (TaskResult result, string[] log) DoWork()
+        public override (TaskResult, string[]) DoWork()
         {
             var result = ComposeInTouchFromAcquiredFiles();
 

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Velnonor.Logging;
-using InTouch.Bootstrap.Models;
 using InTouch.Bootstrap.Services.Adapters;
 using InTouch.Bootstrap.Services.InstallSession;
 using InTouch.Bootstrap.Services.Tasks.Progress;
@@ -91,7 +90,7 @@ namespace InTouch.Bootstrap.Services.Tasks
 
                 // The description is passed only for failure or restart, for the UI message.
                 return (_prerequisiteToInstall.RestartExitCodes.Contains(exitCode)
-                    ? TaskResult.RestartRequired
+                    ? TaskResult.PrerequisiteRequiresRestart
                     : TaskResult.FailedToInstallPrerequisite, new[] { _prerequisiteToInstall.Description });
 
             }

@@ -23,7 +23,7 @@ internal class VerifyDeprecatedSetupsInstalled : SetupTask, IAcquisitionTask
 
     protected override void AbortWork() { }
 
-    public override (TaskResult result, string[] skippableMessages) DoWork()
+    public override (TaskResult, string[]) DoWork()
     {
         // Blocks on the scan and keeps only the last matching entry's setups, so an earlier match
         // is ignored when a later one follows. Only entries whose app name is among the selected
@@ -35,6 +35,6 @@ internal class VerifyDeprecatedSetupsInstalled : SetupTask, IAcquisitionTask
             .ToTask()
             .Result;
         // Cancellation wins over any scan result; a missing or empty last match counts as success.
-        return (CancellationSource.IsCanceled ? TaskResult.Canceled : deprecatedSetups == null || !deprecatedSetups.Any() ? TaskResult.Success : TaskResult.DeprecatedSetupsDetected, Array.Empty<string>());
+        return (CancellationSource.IsCanceled ? TaskResult.Canceled : deprecatedSetups == null || !deprecatedSetups.Any() ? TaskResult.Success : TaskResult.DeprecatedSetupInstalled, Array.Empty<string>());
     }
 }

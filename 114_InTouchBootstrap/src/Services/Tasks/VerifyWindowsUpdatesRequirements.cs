@@ -20,11 +20,11 @@ internal class VerifyWindowsUpdatesRequirements : SetupTask, IAcquisitionTask
 
     protected override void AbortWork() { }
 
-    public override (TaskResult result, string[] skippableMessages) DoWork()
+    public override (TaskResult, string[]) DoWork()
     {
         var isRebootPending = _windowsUpdatesAdapter.RebootPending();
         // Cancellation is checked after the reboot query, so a canceled run reports Canceled even
         // when a reboot is pending.
-        return (CancellationSource.IsCanceled ? TaskResult.Canceled : isRebootPending ? TaskResult.PendingRebootFromWindowsUpdate : TaskResult.Success, Array.Empty<string>());
+        return (CancellationSource.IsCanceled ? TaskResult.Canceled : isRebootPending ? TaskResult.WindowsUpdatesRequiresRestart : TaskResult.Success, Array.Empty<string>());
     }
 }

@@ -11,15 +11,15 @@ namespace InTouch.Bootstrap.Components.Wizard.Pages
     /// </summary>
     internal class Choice
     {
-        public Choice(Translation title, Translation description, string iconName, Action command, bool enabled, Translation? disableTooltip)
+        public Choice(Translation name, Translation description, string icon, Action select, bool enabled, Translation? tooltip)
         {
-            Title = title;
+            Title = name;
             Description = description;
-            Image = Convert(iconName);
+            Image = Convert(icon);
             // The enabled flag is captured once, so the command's availability never changes for
             // this instance.
-            Command = new RelayCommand<object?>(_ => command.Invoke(), _ => enabled);
-            DisableTooltip = disableTooltip;
+            Command = new RelayCommand<object?>(_ => select.Invoke(), _ => enabled);
+            DisableTooltip = tooltip;
         }
 
         private static string AssemblyName => Assembly.GetExecutingAssembly().GetName().Name!;

@@ -21,7 +21,7 @@ namespace InTouch.Bootstrap.Components.Wizard.Pages
 	internal class PageFactory : IPageFactory
 	{
 		private readonly TranslationService _translator;
-		private readonly IInstallSession _session;
+		private readonly UserTempInstallSession _session;
 		private readonly ILogger _logger;
 		private readonly IGDPRClient _gdprClient;
 		private readonly IFileSystemAdapter _fileSystemAdapter;
@@ -201,7 +201,8 @@ namespace InTouch.Bootstrap.Components.Wizard.Pages
 		)
 		{
 			_translator = translator;
-			_session = session;
+			// The one session object serves every facet the pages take (install, uninstall, bundle, culture, EULA, GDPR).
+			_session = (UserTempInstallSession)session;
 			_logger = logger;
 			_gdprClient = gdprClient;
 			_fileSystemAdapter = fileSystemAdapter;

@@ -4,6 +4,7 @@ using InTouch.Bootstrap.Services;
 using InTouch.Bootstrap.Services.InstallSession;
 using InTouch.Bootstrap.Services.Translations;
 using Semver;
+using static InTouch.Bootstrap.Properties.Resources;
 
 namespace InTouch.Bootstrap.Components.Wizard.Pages;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using InTouch.Bootstrap.Services.Clients;
 using InTouch.Bootstrap.Configurations;
 using InTouch.Bootstrap.Services.Translations;
+using static InTouch.Bootstrap.Properties.Resources;
 
 namespace InTouch.Bootstrap.Components.Wizard.Pages;
 
@@ -91,7 +92,7 @@ public class UninstallConfirmationViewModel : WizardPage
     /// </summary>
     private static IReadOnlyCollection<string> SecondStrategyToGetInstalledApplications()
     {
-        var staged = new DirectoryInfo(Conventions.AppsInstallationFolder);
+        var staged = new DirectoryInfo(Configurations.Conventions.AppsInstallationFolder);
 
         if (staged.Exists)
             return staged.GetDirectories("*")

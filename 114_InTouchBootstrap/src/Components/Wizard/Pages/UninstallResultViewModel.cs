@@ -3,6 +3,7 @@ using System.Windows;
 using InTouch.Bootstrap.Services;
 using InTouch.Bootstrap.Services.InstallSession;
 using InTouch.Bootstrap.Services.Translations;
+using static InTouch.Bootstrap.Properties.Resources;
 
 namespace InTouch.Bootstrap.Components.Wizard.Pages;
 

@@ -12,6 +12,7 @@ using InTouch.Bootstrap.Configurations;
 using System.Text.RegularExpressions;
 using Velnonor.Logging;
 using InTouch.IPC.Common;
+using static InTouch.Bootstrap.Properties.Resources;
 
 namespace InTouch.Bootstrap.Components.Wizard.Pages;
 
@@ -82,7 +83,7 @@ public class UninstallViewModel : WizardPage, IWizardAutoNavigationPage, IReadMe
         ResetProgress();
         // Uses the full uninstaller executable when it is present and the built-in executor
         // otherwise; either way the exit code goes to ProcessUninstallResult.
-        Task.Run(MainStrategyAvailable() ? UninstallMainStrategy : UninstallSecondaryStrategy)
+        Task.Run(MainStrategyAvailable() ? (Func<int>)UninstallMainStrategy : UninstallSecondaryStrategy)
             .ContinueWith(ProcessUninstallResult);
     }
     #endregion
@@ -121,7 +122,7 @@ public class UninstallViewModel : WizardPage, IWizardAutoNavigationPage, IReadMe
 
     private static bool MainStrategyAvailable()
     {
-        return File.Exists(Path.Combine(Conventions.InTouchUninstallFolder, "InTouch.FullUninstallerApp.exe"));
+        return File.Exists(Path.Combine(Configurations.Conventions.InTouchUninstallFolder, "InTouch.FullUninstallerApp.exe"));
     }
 
     /// <summary>
@@ -132,7 +133,7 @@ public class UninstallViewModel : WizardPage, IWizardAutoNavigationPage, IReadMe
         // Subscribe before starting the process, so the first progress messages are not missed.
         _messageAggregator.SubscribeAsync(this, Broadcast.HostName, nameof(UninstallProgressMessage)).Wait();
 
-        var staged  = new DirectoryInfo(Conventions.InTouchUninstallFolder);
+        var staged  = new DirectoryInfo(Configurations.Conventions.InTouchUninstallFolder);
         // The uninstaller is copied to a unique temp folder and run from there rather than from
         // the folder it removes.
         var temp    = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());

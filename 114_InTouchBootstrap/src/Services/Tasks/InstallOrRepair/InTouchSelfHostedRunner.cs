@@ -116,7 +116,7 @@ internal class InTouchSelfHostedRunner
         if ( _cancellationSource.IsCanceled ) return default;
         
         var manifestPaths = _fileSystemAdapter
-            .GetFilesOrWaitIfNoneExist(extractedRepositoryManifestsPath, maxRetries: 60)
+            .GetFilesOrWaitIfNoneExist(extractedRepositoryManifestsPath, iterationsToPoll: 60)
             .ToList();
         _logAction($"Found {manifestPaths.Count} manifest files at {extractedRepositoryManifestsPath}");
 
@@ -131,7 +131,7 @@ internal class InTouchSelfHostedRunner
     {
         var repairOrInstall = isRepair ? "repair" : "setup";
         // Prerequisites are skipped only when installing InTouch itself.
-        var skipPrerequisites = !isRepair && Conventions.IsInTouch(app) ? " --skipprerequisites" : string.Empty;
+        var skipPrerequisites = !isRepair && Configurations.Conventions.IsInTouch(app) ? " --skipprerequisites" : string.Empty;
         var repairRelatedApps = isRepair ? " --repairRelatedApps" : string.Empty;
         var manifest = GetManifestFromExtractedDir(app, extractedRepositoryManifestsPath);
 

@@ -37,16 +37,16 @@ namespace InTouch.Bootstrap.Services.Tasks.InstallOrRepair
             _selfHostedRunner.AbortWork();
         }
 
-        public override (TaskResult result, string[] skippableMessages) DoWork()
+        public override (TaskResult, string[]) DoWork()
         {
             // Running UI instances are closed first so they do not hold files that the install
             // replaces.
             CloseInTouchUiIfOpen();
             _progress.StartProgress();
-            // Unknown mode is handled as a fresh install.
+            // An undefined mode is handled as a fresh install.
             var result = _session.Mode switch
             {
-                SetupMode.Unknown or SetupMode.Install => Install(),
+                SetupMode.Undefined or SetupMode.Install => Install(),
                 SetupMode.Repair => RepairOrUpgrade(),
                 _ => throw new NotSupportedException($"{_session.Mode} is not supported during installation"),
             };

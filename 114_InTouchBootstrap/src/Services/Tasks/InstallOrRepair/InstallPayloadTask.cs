@@ -17,7 +17,7 @@ namespace InTouch.Bootstrap.Services.Tasks.InstallOrRepair
     /// Installs, updates or repairs every selected bundle app in bundle order by running the
     /// service's setup host once per app.
     /// </summary>
-    internal class InstallPayloadTask : SetupTask
+    internal class InstallPayloadTask : SetupTask, IExecutionTask
     {
         private readonly IBundleAppsManager _session;
         private readonly IFileSystemAdapter _fileSystemAdapter;
@@ -50,7 +50,7 @@ namespace InTouch.Bootstrap.Services.Tasks.InstallOrRepair
             _selfHostedRunner.AbortWork();
         }
 
-        public override (TaskResult Result, string[]? RelatedApps) DoWork()
+        public override (TaskResult, string[]) DoWork()
         {
             // Nothing selected counts as success, so no manifests are read and no service is
             // stopped.
@@ -167,7 +167,7 @@ namespace InTouch.Bootstrap.Services.Tasks.InstallOrRepair
             // The lookup waits for the manifests directory to be populated, with up to 60 retries,
             // because extraction may still be running.
             var manifestsPaths = _fileSystemAdapter
-                .GetFilesOrWaitIfNoneExist(_session.ExtractedPayloadRepositoryManifestsDir, maxRetries: 60)
+                .GetFilesOrWaitIfNoneExist(_session.ExtractedPayloadRepositoryManifestsDir, iterationsToPoll: 60)
                 .ToList();
             LogDebug(
                 $"Found {manifestsPaths.Count} manifest files at {_session.ExtractedPayloadRepositoryManifestsDir}");

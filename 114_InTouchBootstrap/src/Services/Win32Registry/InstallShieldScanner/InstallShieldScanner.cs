@@ -57,7 +57,7 @@ namespace InTouch.Bootstrap.Services.Win32Registry.InstallShieldScanner
         /// Emits one pair per app that has at least one matching old setup; apps with none are
         /// dropped.
         /// </summary>
-        public IObservable<(string installShield, IReadOnlyCollection<string> output)> Scan =>
+        public IObservable<(string upgradeCode, IReadOnlyCollection<string> values)> Scan =>
             InstallShieldScanKeys
                 .Select(app => (app, _registryAdapter.LookForAppsOnUninstallRegistryByDisplayName(AppsDeprecatedSetups[app])))
                 .Where(r => r.Item2.Any())
