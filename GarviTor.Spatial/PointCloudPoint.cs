@@ -23,6 +23,15 @@ namespace GarviTor.Spatial
 
 		public byte UserData { get; set; }
 
+		/// <summary>
+		/// The point's surface normal, where one was read with the point (0, 0, 0 otherwise).
+		/// </summary>
+		public double NormalX { get; set; }
+
+		public double NormalY { get; set; }
+
+		public double NormalZ { get; set; }
+
 		public PointCloudPoint() { }
 
 		public PointCloudPoint(double x, double y, double z, ushort intensity, byte classification, ushort sourceID, double gpsTime)

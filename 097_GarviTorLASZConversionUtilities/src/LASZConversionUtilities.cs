@@ -216,7 +216,7 @@ namespace GarviTor.LASZConversionUtilities
 
                             writer.Write(Encoding.ASCII.GetBytes(
                                 "ply\nformat binary_little_endian 1.0\n" +
-                                $"element vertex {(Int64)numberOfPoints / m_Subsample}\n" +
+                                $"element vertex {((Int64)numberOfPoints + m_Subsample - 1) / m_Subsample}\n" +
                                 "property double x\nproperty double y\nproperty double z\nproperty ushort intensity\n" +
                                 "property ushort source_id\nproperty uchar user_data\nproperty double gps_time\n" +
                                 "property ushort red\nproperty ushort green\nproperty ushort blue\nproperty ushort alpha\n" +
@@ -225,8 +225,8 @@ namespace GarviTor.LASZConversionUtilities
 
                             // Normals are read for every point, including those dropped by
                             // subsampling, so that each stream stays aligned with the point order.
-                            // With 9 points and a subsample of 3, points 0, 3 and 6 are written
-                            // and the header says 9/3 = 3.
+                            // With 10 points and a subsample of 3, points 0, 3, 6 and 9 are
+                            // written and the header says 4.
                             for (Int32 pointIndex = 0; pointIndex < numberOfPoints; pointIndex++)
                             {
                                 laszReader.laszip_read_point();
@@ -246,7 +246,7 @@ namespace GarviTor.LASZConversionUtilities
                                     writer.Write(point.RGB[0]);
                                     writer.Write(point.RGB[1]);
                                     writer.Write(point.RGB[2]);
-                                    writer.Write(point.RGB[3]);
+                                    writer.Write(point.RGB.Length > 3 ? point.RGB[3] : (UInt16)0); // the fourth LAS colour channel; read points carry three
                                     writer.Write(normalX);
                                     writer.Write(normalY);
                                     writer.Write(normalZ);
@@ -285,7 +285,7 @@ namespace GarviTor.LASZConversionUtilities
                             // each written record must match this header field for field.
                             writer.Write(Encoding.ASCII.GetBytes(
                             "ply\nformat binary_little_endian 1.0\n" +
-                            $"element vertex {numberOfPoints}\n" +
+                            $"element vertex {((Int64)numberOfPoints + m_Subsample - 1) / m_Subsample}\n" +
                             "property double x\nproperty double y\nproperty double z\nproperty ushort intensity\n" +
                             "property ushort source_id\nproperty uchar user_data\nproperty double gps_time\n" +
                             "property ushort red\nproperty ushort green\nproperty ushort blue\nproperty ushort alpha\n" +
@@ -310,7 +310,7 @@ namespace GarviTor.LASZConversionUtilities
                                     writer.Write(point.RGB[0]);
                                     writer.Write(point.RGB[1]);
                                     writer.Write(point.RGB[2]);
-                                    writer.Write(point.RGB[3]);
+                                    writer.Write(point.RGB.Length > 3 ? point.RGB[3] : (UInt16)0); // the fourth LAS colour channel; read points carry three
                                     writer.Write(point.Classification);
                                 }
                             }

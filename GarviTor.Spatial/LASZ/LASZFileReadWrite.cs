@@ -103,6 +103,54 @@ namespace GarviTor.Spatial.LASZ
 		}
 
 		/// <summary>
+		/// Reads every subsample-th point (0 or 1: every point) with its normal from the normals
+		/// files of normalsFilesDirectory (as DllWrapper.ComputeLAZNormalsAndWriteToFiles writes
+		/// them: each file holds its first point index, then for each of its points the normal's x, y
+		/// and z followed by the index of its next point, none after the last).
+		/// </summary>
+		public static bool ReadLASZFileAndNormalsFiles(string filePath, uint subsample, string normalsFilesDirectory, ref List<PointCloudPoint> points, ref laszip_header header, ref string errorMessage)
+		{
+			List<PointCloudPoint> readPoints = null;
+			laszip_header readHeader = null;
+			if (!ReadLASZFile(filePath, subsample, ref readPoints, ref readHeader, out errorMessage))
+				return false;
+			long count = GetNumberOfPoints(readHeader);
+			var normals = new double[count, 3];
+			try
+			{
+				foreach (var file in Directory.GetFiles(normalsFilesDirectory))
+				{
+					using var normalsReader = new BinaryReader(File.OpenRead(file));
+					int index = normalsReader.ReadInt32();
+					while (true)
+					{
+						for (int axis = 0; axis < 3; axis++)
+							normals[index, axis] = normalsReader.ReadDouble();
+						if (normalsReader.BaseStream.Position == normalsReader.BaseStream.Length)
+							break;
+						index = normalsReader.ReadInt32();
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				errorMessage = "Error while reading the normals files: " + ex.Message;
+				return false;
+			}
+			uint step = subsample > 1 ? subsample : 1;
+			for (int i = 0; i < readPoints.Count; i++)
+			{
+				long pointIndex = i * (long)step;
+				readPoints[i].NormalX = normals[pointIndex, 0];
+				readPoints[i].NormalY = normals[pointIndex, 1];
+				readPoints[i].NormalZ = normals[pointIndex, 2];
+			}
+			points = readPoints;
+			header = readHeader;
+			return true;
+		}
+
+		/// <summary>
 		/// Reads every point into the reader and sorts the read positions by GPS time into the
 		/// ordered, non-overlapping time sections (start and end inclusive); the positions in no
 		/// section go to otherIndices.
