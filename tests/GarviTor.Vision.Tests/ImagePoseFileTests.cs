@@ -91,6 +91,7 @@ namespace GarviTor.Vision.Tests
             // 3.5 s after the start plus one 0.1 s frame: the trajectory sample closest to 3.6 s.
             var poses = ImagePoses(visionFile);
             Assert.Single(poses);
+            Assert.Equal(3.6, poses[0].Time, 6);
             Assert.Equal(4.0, poses[0].X, 6);
         }
 

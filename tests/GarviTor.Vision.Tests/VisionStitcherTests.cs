@@ -27,6 +27,8 @@ namespace GarviTor.Vision.Tests
 
         // Two fisheye lenses looking forward and back, each filling a 200 x 200 pixel image.
         private string CameraCalibration() => Write("camera_cal.json", @"{
+  ""metadata"": { ""hardware"": { ""cameraType"": ""ZEB Vision"" } },
+  ""systemCalibration"": { ""x"": 0, ""y"": 0, ""z"": 0.1, ""roll"": 0, ""pitch"": 0, ""heading"": 0 },
   ""lensParameters"": {
     ""forwardLensCalibration"": { ""lensType"": 2, ""fov"": 190, ""yaw"": 0, ""pitch"": 0, ""roll"": 0 },
     ""rearwardLensCalibration"": { ""lensType"": 2, ""fov"": 190, ""yaw"": 180, ""pitch"": 0, ""roll"": 0 },
@@ -42,8 +44,7 @@ namespace GarviTor.Vision.Tests
             Assert.True(Cv2.ImWrite(Path.Combine(folder, name), image));
         }
 
-        [Fact]
-        public void LensPairsAreStitchedIntoPanoramasTimedOnTheVideoClock()
+        private ImageStitchingSettings Settings()
         {
             var images = Directory.CreateDirectory(Path.Combine(m_Folder, "raw")).FullName;
             // 12:00:03.500 on the camera clock.
@@ -63,7 +64,13 @@ namespace GarviTor.Vision.Tests
             };
             settings.StitchingParameters.OutputWidth = 400;
             settings.StitchingParameters.OutputHeight = 200;
+            return settings;
+        }
 
+        [Fact]
+        public void LensPairsAreStitchedIntoPanoramasTimedOnTheVideoClock()
+        {
+            var settings = Settings();
             var processor = new VisionStitcherProcessor(new Logger("test"), settings, new ImagePoseFileCreatorSettings(), new ImageDistanceFilteringSettings());
             Assert.True(processor.StitchImagesWithoutCreatingImagePoseFile(out _, out _, out var error), error);
 
@@ -79,6 +86,35 @@ namespace GarviTor.Vision.Tests
             var edge = image.At<Vec3b>(100, 5);
             Assert.True(centre[2] > 200 && centre[0] < 60, $"centre {centre}");
             Assert.True(edge[0] > 200 && edge[2] < 60, $"edge {edge}");
+        }
+
+        [Fact]
+        public void StitchedPanoramasGetAnImagePoseFileFromTheTrajectory()
+        {
+            var settings = Settings();
+            // Along +X at 1 m/s, one sample a second, level.
+            var trajectory = Write("traj.txt", string.Join("\n", Enumerable.Range(0, 11).Select(t => $"{t} {t} 0 0 1 0 0 0")));
+            var poseSettings = new ImagePoseFileCreatorSettings
+            {
+                TrajectoryFileIn = trajectory,
+                CameraCalibrationFileIn = settings.CameraCalibrationFileIn,
+                GSVisionFileOut = Path.Combine(m_Folder, "out", "poses.gs-vision"),
+                ScannerType = GarviTor.Types.ScannerType.HorizonX3,
+                DatasetName = "test",
+            };
+            var filtering = new ImageDistanceFilteringSettings { TrajectoryFileIn = trajectory, ScannerType = GarviTor.Types.ScannerType.HorizonX3 };
+
+            var processor = new VisionStitcherProcessor(new Logger("test"), settings, poseSettings, filtering);
+            Assert.True(processor.StitchImagesAndCreateImagePoseFile(out _, out _, out var error), error);
+
+            var contents = GarviTor.General.JsonUtilities.JsonFileIO<GarviTor.Connect.Viewer.ConnectImagePoseFile.ImagePoseFileContents>
+                .ReadFromFile(poseSettings.GSVisionFileOut, "vision", out error);
+            Assert.True(contents != null, error);
+            var pose = Assert.Single(contents.ImagePoseData);
+            Assert.Equal(3.6, pose.Time, 6);
+            Assert.Equal(4.0, pose.X, 6);
+            Assert.Equal(0.1, pose.Z, 6);
+            Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(poseSettings.GSVisionFileOut), contents.MetaData.FileInfo.ImageBasePath, pose.FileName)));
         }
     }
 }

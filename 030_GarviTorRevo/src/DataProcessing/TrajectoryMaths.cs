@@ -123,9 +123,10 @@ namespace GarviTor.Revo.DataProcessing
 		}
 
 		/// <summary>
-		/// For each image time, the trajectory sample closest in time moved on by
-		/// trajectoryIndexOffset samples, keyed by the time's index. Times outside the trajectory,
-		/// or whose moved index falls outside it, get no match.
+		/// For each image time, the pose of the trajectory sample closest in time moved on by
+		/// trajectoryIndexOffset samples, stamped with that image time (the pose file and the
+		/// stitcher find their images by it), keyed by the time's index. Times outside the
+		/// trajectory, or whose moved index falls outside it, get no match.
 		/// </summary>
 		public static bool GetMatchedRevoData(double[] times, RevoTrajectoryRPHPoint[] trajectoryPoints, int trajectoryIndexOffset,
 			ref Dictionary<int, RevoTrajectoryRPHPoint> matchedPoints, ref string errorMessage)
@@ -139,8 +140,15 @@ namespace GarviTor.Revo.DataProcessing
 			foreach (var match in closestPoints)
 			{
 				int index = indexOfPoint[match.Value] + trajectoryIndexOffset;
-				if (index >= 0 && index < trajectoryPoints.Length)
-					matchedPoints[match.Key] = trajectoryPoints[index];
+				if (index < 0 || index >= trajectoryPoints.Length)
+					continue;
+				var point = trajectoryPoints[index];
+				matchedPoints[match.Key] = new RevoTrajectoryRPHPoint
+				{
+					TimeStamp = times[match.Key], X = point.X, Y = point.Y, Z = point.Z,
+					Roll = point.Roll, Pitch = point.Pitch, Heading = point.Heading,
+					QW = point.QW, QX = point.QX, QY = point.QY, QZ = point.QZ
+				};
 			}
 			return true;
 		}
