@@ -153,8 +153,8 @@ namespace GarviTor.Tools.EdgeFilter.Common
         protected override bool FindRetainedIndices(ref PointCloudData cloudPoints, out string errorMessage)
         {
             m_Logger?.Info("Starting edge filtering...");
-            // One flag per active point. Once set, a flag is never cleared.
-            bool[] discardIndexArray = new bool[m_Classifier.ActiveIndicesCount];
+            // One flag per cloud point, indexed by cloud index. Once set, a flag is never cleared.
+            bool[] discardIndexArray = new bool[cloudPoints.XValues.Length];
             if (!GetScannerPositions(out List<Vector<double>> scannerPositions, out errorMessage))
             {
                 return false;
@@ -179,7 +179,7 @@ namespace GarviTor.Tools.EdgeFilter.Common
                     return false;
                 }
                 int totalVisibleIndices = visiblePointIndices.Length;
-                visiblePointIndices = visiblePointIndices.Where((x, j) => !discardIndexArray[j]).ToArray();
+                visiblePointIndices = visiblePointIndices.Where(x => !discardIndexArray[x]).ToArray();
                 int unfilteredVisibleIndices = visiblePointIndices.Length;
                 // This is the share of visible points still unfiltered. Note the division by
                 // totalVisibleIndices.
@@ -239,15 +239,15 @@ namespace GarviTor.Tools.EdgeFilter.Common
             if (m_ShouldWriteAllDiscardedPointsDebugCloud)
             {
                 if (!WriteSortedPointsToDebugLaszFile("all-discarded-points",
-                    m_Classifier.ActiveIndices.Where((x, i) => discardIndexArray[i]).ToList(),
+                    m_Classifier.ActiveIndices.Take(m_Classifier.ActiveIndicesCount).Where(x => discardIndexArray[x]).ToList(),
                     out errorMessage))
                 {
                     return false;
                 }
             }
 
-            // Update the retained indices.
-            m_IndicesToRetain = m_Classifier.ActiveIndices.Where((x, i) => !discardIndexArray[i]).ToArray();
+            // Update the retained indices: positions within the active indices.
+            m_IndicesToRetain = Enumerable.Range(0, m_Classifier.ActiveIndicesCount).Where(i => !discardIndexArray[m_Classifier.ActiveIndices[i]]).ToArray();
             m_NumberOfRetainedIndices = m_IndicesToRetain.Count();
 
             m_Logger?.Info("Finished edge filtering.");
@@ -484,21 +484,24 @@ namespace GarviTor.Tools.EdgeFilter.Common
                 }
 
                 int[] hullPointIndices = new int[indexPairCount];
+                int hullPointCount = 0;
                 for (int i = 0; i < indexPairCount; ++i)
                 {
                     // Hull entries that refer to the added origin point are not mapped to any
-                    // cloud index.
+                    // cloud index, and are left out.
                     if (indexPairs[i] != numVisiblePoints)
                     {
-                        hullPointIndices[i] = visiblePointIndices[indexPairs[i]];
+                        hullPointIndices[hullPointCount++] = visiblePointIndices[indexPairs[i]];
                     }
                 }
 
                 visiblePointIndices = hullPointIndices;
-                numVisiblePoints = indexPairCount;
+                numVisiblePoints = hullPointCount;
             }
 
-            // Callers depend on the result being in ascending order.
+            // Callers depend on the result being in ascending order, and on it holding only the
+            // visible points.
+            Array.Resize(ref visiblePointIndices, numVisiblePoints);
             Array.Sort(visiblePointIndices);
             m_Logger?.Info($"Found {numVisiblePoints:n0} points visible from current position. {start.FormatProcessingTime("Elapsed time")}");
             errorMessage = string.Empty;
@@ -533,15 +536,16 @@ namespace GarviTor.Tools.EdgeFilter.Common
         private string CreateDebugLaszFilepath(string identifier, int? position = null)
         {
             // Position-specific clouds go in debug-clouds/position-N beside the input. The
-            // combined discarded cloud goes directly beside the input. Separators are hard-coded
-            // as backslashes.
-            string debugParentDirectory = Path.GetDirectoryName(m_LaszFilePath) + (position.HasValue ? $"\\{s_DebugLaszDirName}\\position-{position}" : "");
+            // combined discarded cloud goes directly beside the input.
+            string debugParentDirectory = position.HasValue
+                ? Path.Combine(Path.GetDirectoryName(m_LaszFilePath), s_DebugLaszDirName, $"position-{position}")
+                : Path.GetDirectoryName(m_LaszFilePath);
             // Creating a directory that already exists is a no-op, so this can run for every debug
             // write.
             Directory.CreateDirectory(debugParentDirectory);
             string laszFilenameBase = Path.GetFileNameWithoutExtension(m_LaszFilePath);
             string laszFilenameExtension = Path.GetExtension(m_LaszFilePath);
-            return debugParentDirectory + "\\" + laszFilenameBase + "_" + (position.HasValue ? $"position-{position}_" : "") + identifier + laszFilenameExtension;
+            return Path.Combine(debugParentDirectory, laszFilenameBase + "_" + (position.HasValue ? $"position-{position}_" : "") + identifier + laszFilenameExtension);
         }
 
         /// <summary>
