@@ -96,6 +96,25 @@ namespace GarviTor.Vision.Tests
         }
 
         [Fact]
+        public void ImageTimesCanComeFromTheDiagnosticsFile()
+        {
+            var imageFolder = Directory.CreateDirectory(Path.Combine(m_Folder, "images")).FullName;
+            File.WriteAllText(Path.Combine(imageFolder, "230514 12_00_03_500.jpg"), "");
+            var diagnostics = Write("diagnostics.txt",
+                "{diag: [\"1.0\", \"1\", \"map\"], status: [{sh: [\"0\", \"a\", \"b\", \"c\"], kv: [\"user_event\", \"5\"]}]}\n" +
+                "{diag: [\"2.0\", \"2\", \"map\"], status: [{kv: [\"video_start_time\", \"43200\", \"video_end_time\", \"43210\", \"video_frame_count\", \"100\"]}]}\n");
+            var visionFile = Path.Combine(m_Folder, "poses.gs-vision");
+            var settings = Settings(visionFile);
+
+            var processor = new ImagePoseFileProcessor("test", ScannerType.HorizonX3, null, null, diagnostics, imageFolder,
+                settings.TrajectoryFileIn, 0, null, settings.CameraCalibrationFileIn, visionFile, "", "", 1,
+                ConnectImagePoseFile.FileVersion.V3Point2, null);
+            Assert.True(processor.CreateFiles(out var error), error);
+
+            Assert.Equal(3.6, Assert.Single(ImagePoses(visionFile)).Time, 6);
+        }
+
+        [Fact]
         public void AVideoTimeFileWithoutFramesIsRefused()
         {
             var imageFolder = Directory.CreateDirectory(Path.Combine(m_Folder, "images")).FullName;
