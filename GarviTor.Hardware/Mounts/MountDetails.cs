@@ -17,6 +17,19 @@ namespace GarviTor.Hardware.Mounts
 	{
 		public static MountType DefaultMountType => MountType.Default;
 
+		public MountDetails() { }
+
+		/// <summary>
+		/// A copy of the scanner type, mount type, monopod height and offset of another.
+		/// </summary>
+		public MountDetails(MountDetails other)
+		{
+			ScannerType = other.ScannerType;
+			MountType = other.MountType;
+			MonopodHeight = other.MonopodHeight;
+			ScannerOffset = other.ScannerOffset == null ? null : new GeoXYZDataPoint(other.ScannerOffset.X, other.ScannerOffset.Y, other.ScannerOffset.Z);
+		}
+
 		/// <summary>
 		/// No monopod height unless one is given.
 		/// </summary>
