@@ -1,5 +1,5 @@
 using GarviTor.Tools.AdjustToControl.Common;
-using GarviTor.Tools.AdjustToControl.Common.A2CUtilities;
+using static GarviTor.Tools.AdjustToControl.Common.A2CUtilities;
 using GarviTor.Tools.AdjustToControl.Common.FileHandling;
 using GarviTor.Utilities.FileHandling;
 using GarviTor.Utilities.WPF.ViewModels;
@@ -71,7 +71,14 @@ namespace GarviTor.Tools.A2CViewer.ViewModels
         /// <summary>
         /// Can the survey file be written (ie. valid output location selected)
         /// </summary>
-        public bool CanWriteSurveyFile => FileUtilities.ValidateFilePath(m_SurveyFile, "A2C survey", out _);
+        public bool CanWriteSurveyFile
+        {
+            get
+            {
+                var errorMessage = "";
+                return FileUtilities.ValidateFilePath(m_SurveyFile, "A2C survey", ref errorMessage);
+            }
+        }
         #endregion
 
         #region Commands
@@ -147,7 +154,8 @@ namespace GarviTor.Tools.A2CViewer.ViewModels
             }
             
             //default survey file
-            if (FileUtilities.ValidateFilePath(SurveyFile, "survey file", out _))
+            var errorMessage = "";
+            if (FileUtilities.ValidateFilePath(SurveyFile, "survey file", ref errorMessage))
             {
                 m_OnValidSurveyFile?.Invoke();
             }

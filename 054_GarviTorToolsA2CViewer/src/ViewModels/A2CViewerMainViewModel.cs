@@ -339,7 +339,7 @@ namespace GarviTor.Tools.A2CViewer.ViewModels
             // Cleared before each write so a message left from an earlier failed attempt cannot
             // block a later successful one. Callers check this field to decide whether to go on.
             m_SurveyFileWriteErrorMessage = "";
-            if (StaticsVM.SelectedMatchingType == AttachmentControlPointMatchingType.Automatch)
+            if (StaticsVM.SelectedMatchingType == MatchingType.Auto)
             {
                 WriteSurveyFileForAuto();
             } else

@@ -647,7 +647,7 @@ namespace GarviTor.Tools.A2CViewer.ViewModels
       // The alignment runs off the UI thread; the continuation reads alignmentOk, iCPFailed and
       // errorMessage only after the task has finished, so the captured locals hold the values
       // written by AlignControlPointsAllowingCoarseOnly.
-      Task.Factory.StartNew(() => alignmentOk = m_Processor.AlignControlPointsAllowingCoarseOnly(ref iCPFailed, ref errorMessage))
+      Task.Factory.StartNew(() => alignmentOk = m_Processor.AlignControlPointsAllowingCoarseOnly(out iCPFailed, out errorMessage))
         .ContinueWith(t =>
         {
           if (!alignmentOk)

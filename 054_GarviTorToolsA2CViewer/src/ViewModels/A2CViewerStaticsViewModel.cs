@@ -11,6 +11,7 @@ using GarviTor.Revo.DataProcessing;
 using GarviTor.Tools.AdjustToControl.Common;
 using GarviTor.Tools.A2CViewer;
 using GarviTor.A2CViewer.CommonWPF;
+using CommonWPF = GarviTor.A2CViewer.CommonWPF.CommonWPF;
 
 namespace GarviTor.Tools.A2CViewer.ViewModels
 {
@@ -354,7 +355,7 @@ namespace GarviTor.Tools.A2CViewer.ViewModels
             }
 
             int index = 1;
-            foreach (XYZRPHPoint point in m_Processor.AllComparisonStatics)
+            foreach (StaticPoint point in m_Processor.AllComparisonStatics)
             {
                 // OnControlPointChange is passed so every row edit re-evaluates whether enough
                 // pairs exist.

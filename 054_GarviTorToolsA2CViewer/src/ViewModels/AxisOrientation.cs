@@ -8,9 +8,9 @@ namespace GarviTor.Tools.A2CViewer.ViewModels
     public enum AxisOrientation
     {
         [Description("X Horizontal/Y Vertical")]
-        XY,
+        Horizontal,
 
         [Description("X Vertical/Y Horizontal")]
-        YX
+        Vertical
     }
 }

@@ -8,7 +8,7 @@ namespace GarviTor.Tools.A2CViewer.ViewModels
     public enum AxisScaling
     {
         [Description("X/Y Scales Equal")]
-        XYScalesEqual,
+        XYEqual,
 
         [Description("Stretch to Fit")]
         FitToPoints

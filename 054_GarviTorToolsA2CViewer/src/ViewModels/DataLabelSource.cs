@@ -11,6 +11,6 @@ namespace GarviTor.Tools.A2CViewer.ViewModels
         StaticNumber,
 
         [Description("Control Point Name")]
-        ControlPointName
+        ControlPoint
     }
 }
