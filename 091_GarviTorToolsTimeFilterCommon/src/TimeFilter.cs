@@ -160,11 +160,15 @@ namespace GarviTor.Tools.TimeFilter.Common
             // Update the maximum and minimum times if relative time is selected.
             if (m_TimeType == TimeType.Relative)
             {
-                // Relative bounds are offsets from the earliest GPS time, e.g. minTime 10 with a
-                // first point at 5000 gives a lower bound of 5010. The fields are shifted in
-                // place, so calling this again on the same instance would add the offset a second
-                // time.
-                double firstGpsTime = cloudPoints.GpsTime.Min();
+                // Relative bounds are offsets from the earliest GPS time of the cloud's points
+                // (active and excluded; slots of points outside the extents hold no time), e.g.
+                // minTime 10 with a first point at 5000 gives a lower bound of 5010. The fields
+                // are shifted in place, so calling this again on the same instance would add the
+                // offset a second time.
+                double[] gpsTimes = cloudPoints.GpsTime;
+                double firstGpsTime = m_Classifier.ActiveIndices.Take(m_Classifier.ActiveIndicesCount)
+                    .Concat(m_Classifier.ExcludedIndices.Take(m_Classifier.ExcludedIndicesCount))
+                    .Min(i => gpsTimes[i]);
                 m_MinimumTime += firstGpsTime;
                 m_MaximumTime += firstGpsTime;
             }

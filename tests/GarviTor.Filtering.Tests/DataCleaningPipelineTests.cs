@@ -102,6 +102,21 @@ public class DataCleaningPipelineTests : IDisposable
 	}
 
 	[Fact]
+	public void RelativeTimesCountFromTheEarliestPointOfTheCroppedCloud()
+	{
+		var input = m_Data.WriteLas("timed.las", Enumerable.Range(0, 6).Select(i => Point(i, 0, 0, 100 + i)));
+		var output = m_Data.Path("timed-out.las");
+		var pipeline = WritePipeline(input, output,
+			"{\"type\": \"garvitor.cleaning.extents\", \"extents\": \"([0.5, 10], [-1, 1], [-1, 1])\"}",
+			"{\"type\": \"garvitor.filters.time\", \"minTime\": \"2\", \"timeType\": \"Relative\"}");
+
+		Assert.True(RunPipeline(pipeline, out var error), error);
+
+		// The point at x 0 (time 100) is outside the extents, so the cloud starts at 101.
+		Assert.Equal(new[] { 103.0, 104.0, 105.0 }, ReadLas(output).Select(p => p.GpsTime));
+	}
+
+	[Fact]
 	public void Process_StopsAtTheFirstStagesLicenceCheck()
 	{
 		var output = m_Data.Path("never.las");
