@@ -1,0 +1,60 @@
+using GarviTor.Spatial.PLYFiles;
+using GarviTor.Tools.PLYFileCreator.Common;
+using Xunit;
+
+namespace GarviTor.Tools.Conversion.Tests;
+
+// The PLY file creator tool (147) runs PLYFileCreatorProcessor.
+public class PlyFileCreatorTests : IDisposable
+{
+    private readonly string m_Folder = Directory.CreateTempSubdirectory("ply").FullName;
+
+    public void Dispose() => Directory.Delete(m_Folder, true);
+
+    private static List<double> ReadVertices(string plyFile, string property)
+    {
+        using var stream = File.OpenRead(plyFile);
+        var ply = new PlyFile(stream);
+        var values = new List<double>();
+        string error = string.Empty;
+        Assert.True(ply.ConfigureReadOfPropertiesFromElement("vertex", property, values, ref error), error);
+        Assert.True(ply.ReadRequestedData(ref error), error);
+        return values;
+    }
+
+    [Fact]
+    public void ALasCloudIsWrittenAsPlyAndReadsBack()
+    {
+        string las = LasFiles.WriteCloud(m_Folder, 20);
+        string ply = Path.Combine(m_Folder, "cloud.ply");
+
+        Assert.True(new PLYFileCreatorProcessor(las, ply, false, null, 0.05, 150, 1000000, 1, null).Process(out string error), error);
+
+        Assert.Equal(Enumerable.Range(0, 20).Select(i => i * 0.1), ReadVertices(ply, "x"), new ToleranceComparer(1e-6));
+        Assert.Equal(Enumerable.Range(0, 20).Select(i => 1000.0 + i), ReadVertices(ply, "gps_time"), new ToleranceComparer(1e-6));
+    }
+
+    [Fact]
+    public void ASubsampleKeepsEveryNthPoint()
+    {
+        string las = LasFiles.WriteCloud(m_Folder, 20);
+        string ply = Path.Combine(m_Folder, "cloud.ply");
+
+        Assert.True(new PLYFileCreatorProcessor(las, ply, false, null, 0.05, 150, 1000000, 5, null).Process(out string error), error);
+
+        Assert.Equal(new[] { 1000.0, 1005, 1010, 1015 }, ReadVertices(ply, "gps_time"), new ToleranceComparer(1e-6));
+    }
+
+    [Fact]
+    public void AMissingCloudFails()
+    {
+        Assert.False(new PLYFileCreatorProcessor(Path.Combine(m_Folder, "missing.las"), Path.Combine(m_Folder, "cloud.ply"), false, null, 0.05, 150, 1000000, 1, null).Process(out string error));
+        Assert.False(string.IsNullOrEmpty(error));
+    }
+
+    private class ToleranceComparer(double tolerance) : IEqualityComparer<double>
+    {
+        public bool Equals(double a, double b) => Math.Abs(a - b) <= tolerance;
+        public int GetHashCode(double value) => 0;
+    }
+}
