@@ -39,9 +39,9 @@ namespace GarviTor.Tools.AdjustToControl.Common
 
         private const string s_RigidA2CExe = "controlpoint_rigid.exe";
         private const string s_NrrSlamExe = "nrrslam.exe";
-        private const string s_RelativeExecutablePath = @"..\";
-        private const string s_SlamConfigDirectory = @"slam-config\";
-        private const string s_SlamReprocessingConfigDirectory = @"slam-config\reprocessing\";
+        private static readonly string s_RelativeExecutablePath = ".." + Path.DirectorySeparatorChar;
+        private static readonly string s_SlamConfigDirectory = "slam-config" + Path.DirectorySeparatorChar;
+        private static readonly string s_SlamReprocessingConfigDirectory = Path.Combine("slam-config", "reprocessing") + Path.DirectorySeparatorChar;
         private const string s_HorizonConfigFile = @"revo2.config";
         private const string s_HorizonConfinedOverrideConfigFile = @"Horizon-Confined-config.override";
         private const string s_HorizonForestOverrideConfigFile = @"Horizon-Forest-config.override";
