@@ -6,6 +6,9 @@ using GarviTor.Tools.ConstellationMatcher.Common;
 using GarviTor.Tools.RefControlReg.Common;
 using GarviTor.Tools.RefControlReg.Common.Registration;
 using GarviTor.Hardware.Mounts;
+using GarviTor.Spatial.LASZ;
+using GarviTor.Spatial.LASZFiles;
+using laszip.net;
 using Xunit;
 using RefControlPointFile = GarviTor.Tools.RefControlReg.Common.ControlPointFile;
 
@@ -83,6 +86,32 @@ namespace GarviTor.Registration.Tests
 				int index = Array.FindIndex(original, p => p.Position.DistanceFrom(stop) < 1e-9);
 				return moved[index].Position;
 			});
+		}
+
+		[Fact]
+		public void ComparisonScanIsRegisteredToTheReferenceScanThroughTheirStops()
+		{
+			var known = Scans.KnownTransform();
+			var reference = Scans.WriteTrajectory(Path.Combine(m_Folder, "reference.txt"), Scans.Walk(s_Stops.Select(p => known * p).ToList(), 20));
+			var comparison = Scans.WriteTrajectory(Path.Combine(m_Folder, "comparison.txt"), Scans.Walk(s_Stops.Reverse().ToList(), 20));
+			var cloudPoints = s_Stops.Select(p => new PointCloudPoint(p.X, p.Y, p.Z + 1, 0, 0, 0, 0)).ToList();
+			var cloud = Path.Combine(m_Folder, "comparison.las");
+			Assert.True(LASZFileReadWrite.WriteLASZFile(cloud, cloudPoints,
+				new laszip_header { point_data_format = 1, x_scale_factor = 0.001, y_scale_factor = 0.001, z_scale_factor = 0.001 }, out var error), error);
+			var registered = Path.Combine(m_Folder, "out", "registered.las");
+
+			var registration = new ScanToScanControlPointRegistration(cloud, reference, comparison, registered, null, null, null, null,
+				new MountDetails(), new MountDetails(), null, null, null);
+			Assert.True(registration.Register(out error), error);
+
+			var reader = new AllDataPointReader();
+			Assert.True(LASZFileReadWrite.ReadLASZFile(registered, reader, out _, out error), error);
+			for (int i = 0; i < cloudPoints.Count; i++)
+			{
+				var expected = known * new GeoXYZDataPoint(cloudPoints[i].X, cloudPoints[i].Y, cloudPoints[i].Z);
+				Assert.True(expected.DistanceFrom(new GeoXYZDataPoint(reader.Points.XValues[i], reader.Points.YValues[i], reader.Points.ZValues[i])) < 0.01);
+			}
+			Assert.True(File.Exists(Path.Combine(m_Folder, "out", "Transformed_Trajectory.txt")));
 		}
 
 		[Fact]
