@@ -339,6 +339,7 @@ namespace InTouch.App
                 cfg.For<IBlockingMessageViewModel>().Use<ShutdownViewModel>();
                 cfg.For<IBlockingMessageViewModel>().Use<HealingEnableViewModel>();
 
+                cfg.For<ISaga>().Use<FlowUnhandledExceptionSaga>().Singleton();
                 cfg.For<ISaga>().Use<TileViewModelFactorySaga>().Singleton();
                 cfg.For<ISaga>().Use<ChannelSelectionSaga>().Singleton();
                 cfg.For<ISaga>().Use<UpdateBuildVersionSaga>().Singleton();

@@ -110,6 +110,10 @@ namespace InTouch.Service {
              (attachConsoleLogger) => new LoggingRegistry(attachConsoleLogger)
            );
 
+           // StructureMap builds with the widest constructor, and Kestrel's memory pool factory has one
+           // taking the clock that ASP.NET Core leaves unregistered.
+           container.Configure(cfg => cfg.For<TimeProvider>().Use(TimeProvider.System));
+
            // Registers the parsed options both as InTouchOptions and, through AddServiceOptions,
            // as the concrete mode types.
            if (options != null) {

@@ -2,7 +2,7 @@
 // token authority that issues its client-credentials tokens and the CDN the downloader fetches files
 // from. Everything it answers comes from a folder:
 //   manifests/<app>/<channel>/<version>.json   one ApplicationManifestResponse per published version
-//   files/<hash>                                file contents, served by hash at /files/<hash>
+//   files/<url-encoded hash>                    file contents, served by hash at /files/<hash>
 //   licenses.json                               product lines (LicenseResponse[]), optional
 // The latest version of an app in a channel is the highest version number found there.
 using System.Collections.Concurrent;
@@ -72,7 +72,7 @@ public sealed class DataServicesServer : IAsyncDisposable
         // The CDN: files by hash, no token asked (RequiresToken is false in the download configuration).
         app.MapGet("/files/{hash}", (string hash) =>
         {
-            var path = Path.Combine(_folder, "files", Uri.UnescapeDataString(hash));
+            var path = FilePath(Uri.UnescapeDataString(hash));
             return File.Exists(path) ? Results.File(path, "application/octet-stream") : Results.NotFound();
         });
 
@@ -167,6 +167,11 @@ public sealed class DataServicesServer : IAsyncDisposable
             return Results.Json(lines, Json);
         });
     }
+
+    /// <summary>
+    /// Where the file with that hash (base64, so it may hold '/' and '+') is kept.
+    /// </summary>
+    public string FilePath(string hash) => Path.Combine(_folder, "files", System.Net.WebUtility.UrlEncode(hash));
 
     private IReadOnlyCollection<string> Channels() =>
         Directory.EnumerateDirectories(Path.Combine(_folder, "manifests"))

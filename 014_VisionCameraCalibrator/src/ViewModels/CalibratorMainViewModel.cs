@@ -7,7 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 
-using GarviTor.Connect.Viewer.ConnectImagePoseFile;
+using static GarviTor.Connect.Viewer.ConnectImagePoseFile;
 using GarviTor.General.Extensions;
 using GarviTor.Licensing.Utilities;
 using GarviTor.Utilities.Collections;
@@ -22,7 +22,6 @@ using UserInterfaceLibrary.WindowServices;
 using Vision.CameraCalibrator.Common;
 using Vision.CameraCalibrator.Common.Project;
 using Vision.CameraCalibrator.Common.Settings;
-using Vision.CameraCalibrator.Common.Utilities;
 
 
 namespace Vision.CameraCalibrator.ViewModels
@@ -447,7 +446,7 @@ namespace Vision.CameraCalibrator.ViewModels
                 $"   Heading {m_BaseCalibrationOffsets.Heading.Value.ToString("f3")}");
 
             if (!CalibratorInterface.CalibrateDataSet(m_Project.XYZDataSets, m_Project.ProjectFiles.InputFiles.PoseFilePath,
-                m_BaseCalibrationOffsets, ref calibrator, ref error))
+                m_BaseCalibrationOffsets, out calibrator, out error))
             {
                 string message = $"Calibration failed: {error}";
                 m_Dialogues.ShowInformationDialogue(message, s_AppInfo.DialogueTitle, DialogueServices.MessageType.Warning);
@@ -570,7 +569,7 @@ namespace Vision.CameraCalibrator.ViewModels
                 m_Project.ProjectFiles.OutputFiles.CameraCalBackupBaseFilePath.AppendToFileName(fileDateTimeTag);
 
             if (!calibrator.WriteNewCameraCalFile(m_CurrentCameraCalFilePath,
-                newCameraCalFilePath, message1, ref error))
+                newCameraCalFilePath, message1, out error))
             {
                 string message = "Could not update camera calibration file: " + error;
                 m_Dialogues.ShowInformationDialogue(message, s_AppInfo.DialogueTitle, DialogueServices.MessageType.Warning);
@@ -633,7 +632,7 @@ namespace Vision.CameraCalibrator.ViewModels
 
             if (!calibrator.WriteCalibrationReport(
                 m_Project.ProjectFiles.OutputFiles.CalibrationReportBaseFilePath.AppendToFileName(fileDateTimeTag),
-                cameraSerialNumber, m_FirstCalibrationMismatch, ref error))
+                cameraSerialNumber, m_FirstCalibrationMismatch, out error))
             {
                 m_Dialogues.ShowInformationDialogue("Could not write calibration report file: " + error,
                     s_AppInfo.DialogueTitle, DialogueServices.MessageType.Warning);

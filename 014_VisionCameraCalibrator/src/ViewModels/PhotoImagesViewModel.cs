@@ -968,7 +968,7 @@ namespace Vision.CameraCalibrator.ViewModels
 		{
 			Application.Current.Dispatcher.Invoke(() =>
 			{
-				var zoomLevel = m_CalibratorSettings.DefaultZoomLevel;
+				double zoomLevel = m_CalibratorSettings.DefaultZoomLevel;
 				if ((ZoomedCurrentImage != null) && (ZoomedCurrentImage.Child != null))
 				{
 					if (ZoomedCurrentImage.CurrentZoomLevel != null)

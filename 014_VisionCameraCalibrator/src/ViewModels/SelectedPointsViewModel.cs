@@ -1,4 +1,3 @@
-using Vision.CameraCalibrator.Model.XYZ;
 using WPFViewModel = GarviTor.WPF.MVVMComponents.ViewModel;
 
 namespace Vision.CameraCalibrator.ViewModels

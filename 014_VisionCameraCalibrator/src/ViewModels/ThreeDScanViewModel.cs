@@ -19,7 +19,6 @@ using MathsLib;
 using PointsLib;
 using PointsLib.CAD;
 using PointsLib.Monitoring;
-using PointsLibFSharp;
 using UserInterfaceLibrary._3DViewer;
 using UserInterfaceLibrary._3DViewer.Layers;
 using UserInterfaceLibrary.Graphics;
@@ -28,7 +27,6 @@ using Utilities.ProgressUpdater;
 using Utilities.ProgressUpdater.Interfaces;
 using Vision.CameraCalibrator.Common;
 using Vision.CameraCalibrator.Common.Settings;
-using PointExtensions = PointsLib.PointExtensions;
 
 namespace Vision.CameraCalibrator.ViewModels;
 
@@ -317,7 +315,7 @@ public class ThreeDScanViewModel : ViewModel, IDisposable
                 {
                     View.Model.ClearSelectedPoints();
                     ClearAllButtons();
-                    View.Model.ProfileSelectionModeOn(defaultWidth: m_CalibratorSettings.DefaultProfileWidth);
+                    View.Model.ProfileSelectionModeOn(selectionWidth: m_CalibratorSettings.DefaultProfileWidth);
                     View.Model.PointSelectionUpdated += HandleProfileSelection;
                     m_TemporaryInformationText = m_SetInformationText.InformationText;
                     m_SetInformationText.InformationText = s_HelpDuringProfileSlicer;
@@ -507,7 +505,7 @@ public class ThreeDScanViewModel : ViewModel, IDisposable
 
     private void InitialiseViewer()
     {
-        const GraphicsEngines engine = GraphicsEngines.Direct3d;
+        const GraphicsEngines engine = GraphicsEngines.OpenTK;
 
         m_Camera = GenericCamera.Factory.CreateCamera();
         // Every camera move redraws the main viewer.
@@ -529,7 +527,7 @@ public class ThreeDScanViewModel : ViewModel, IDisposable
 
     private void InitialiseProfileViewer()
     {
-        const GraphicsEngines engine = GraphicsEngines.Direct3d;
+        const GraphicsEngines engine = GraphicsEngines.OpenTK;
 
         m_ProfileCamera = GenericCamera.Factory.CreateCamera();
         m_ProfileCamera.OnCameraChange = () =>
@@ -537,7 +535,7 @@ public class ThreeDScanViewModel : ViewModel, IDisposable
             ProfileViewer.RefreshView();
         };
         // The profile camera cannot rotate, which keeps the 2D slice viewed face on.
-        m_ProfileCamera.Lock(CameraLocks.RotationLock);
+        m_ProfileCamera.Lock(CameraLocks.Rotation);
 
         var viewerFactory = new Viewer3DViewer.Factory().WithCamera(m_ProfileCamera);
         var viewPortFactory = new ViewPortFactory(engine);
@@ -1060,7 +1058,7 @@ public class ThreeDScanViewModel : ViewModel, IDisposable
             NotifyPropertyChanged(nameof(XYZDisplay));
 
             var pointProvider = GenericPointProviderFactory.CreateGenericPointProvider(
-                PointSet3DFactory.CreatePointSet(new [] { point }));
+                PointSetFactory.CreatePointSet(new [] { point }));
 
             var layer = (Point3DViewerLayer<IMonitorable>)View.Model.Layers.First(x => x.LayerName == s_ProfileLayerName);
 
@@ -1071,7 +1069,7 @@ public class ThreeDScanViewModel : ViewModel, IDisposable
             layer.IsSelectionEnabled = true;
             View.Model.ClearSelectedPoints();
             layer.UpdatePointProvider(pointProvider);
-            pointProvider.SelectedPoints = PointSet3DFactory.CreatePointSet([point]);
+            pointProvider.SelectedPoints = PointSetFactory.CreatePointSet([point]);
             View.SuppressPaint = false;
             View.Paint();
         }

@@ -20,7 +20,7 @@ namespace InTouch.App.ViewModels;
 /// Settings page; all toggles and labels share the Properties disposer, while the language
 /// subscription lives in Subscriptions.
 /// </summary>
-public sealed class SettingsViewModel : IDisposable
+public sealed class SettingsViewModel : IDisposable, global::InTouch.App.Flow.Presentation.MainPage.IFlyoutContent
 {
 	private bool _disposed;
 

@@ -20,7 +20,7 @@ namespace InTouch.App.ViewModels
     /// Status screen: one entry per monitor, translated labels, help and contact links, and the
     /// running version.
     /// </summary>
-    public class SystemStatusViewModel : IDisposable
+    public class SystemStatusViewModel : IDisposable, global::InTouch.App.Flow.Presentation.MainPage.IFlyoutContent
     {
         private bool _disposed = false;
 

@@ -72,7 +72,11 @@ public class StateMachineFor<TStatus> : IStateMachineFor<TStatus>
 		ReportStepProgress = reportStepProgress;
 		_logger = logger;
 		_transitions = transitionMap;
-		CurrentState = transitionMap[startingStatus];
+		// The factories pass Undefined when no starting status is asked for: the run then starts on
+		// the initial state.
+		CurrentState = transitionMap.TryGetValue(startingStatus, out var startingState)
+			? startingState
+			: transitionMap.Values.First(state => state is IsInitialState);
 	}
 
 

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using InTouch.DataServicesV2.Api.Sdk.Infrastructure;
 
 namespace InTouch.App.Services.Dialogs;
 

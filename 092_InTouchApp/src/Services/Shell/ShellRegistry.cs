@@ -3,6 +3,8 @@ using InTouch.App.Services.Shell.AutoUpdate;
 using InTouch.App.Services.Shell.JumpLists;
 using InTouch.App.Services.Shell.Notifications;
 using InTouch.App.Services.Shell.Settings;
+using InTouch.App.Services.Shell.SystemTray;
+using VELNONOR.Shell.SystemTray;
 using InTouch.App.Services.Validations;
 using StructureMap;
 using System.Reactive.Concurrency;
@@ -11,6 +13,13 @@ namespace InTouch.App.Services.Shell
 {
     public class ShellRegistry : Registry
     {
+        public ShellRegistry()
+        {
+            RegisterShellServices();
+            RegisterPresentationServices();
+            RegisterPresentationDependencies();
+        }
+
         private void RegisterShellServices()
         {
             For<IPromptsManager>().Use<PromptsManager>().Transient();
@@ -18,6 +27,8 @@ namespace InTouch.App.Services.Shell
             RegisterAndForwardShellService<IUserSettings, UserSettings>();
             RegisterAndForwardShellService<IJumpListController, JumpListController>();
             RegisterAndForwardShellService<IRestartController, RestartController>();
+            RegisterAndForwardShellService<IWindowController, WindowController>(singleton: true);
+            RegisterAndForwardShellService<ISystemTrayService, SystemTrayService>(singleton: true);
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ public class Uninstall
                 Name = app,
                 FullVersionName = version
             },
-            OperationContext.Ui, parentId, cancellationTokenSource
+            OperationContext.Uninstall, parentId, cancellationTokenSource
         )
         {
         }

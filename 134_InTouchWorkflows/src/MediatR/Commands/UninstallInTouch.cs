@@ -21,7 +21,7 @@ public class UninstallInTouch
                     Name = InTouchService.ShortName,
                     FullVersionName = ""
                 },
-                OperationContext.Ui, Guid.NewGuid(),
+                OperationContext.Uninstall, Guid.NewGuid(),
                 new()
             )
         {

@@ -124,6 +124,10 @@ public abstract class ValidateInstallQueryHandler<T> : IQueryHandler<T, (Validat
                     : (ValidateInstallResult.RestartRequired, default);
             // For a pending version, the answer depends on how it compares with what is installed.
             // Only the three listed outcomes block the request. Any other answer proceeds.
+            // A version the library has no record of reads as Removed, and one whose install was
+            // rolled back as NotInstalled: both are compared with the installed versions as well.
+            case InstallationStatus.Removed:
+            case InstallationStatus.NotInstalled:
             case InstallationStatus.Pending:
                 var installVersionStatus = await MediatR.Send(new CanInstallAppVersionQuery(manifest.Name, manifest.FullVersionName), cancellationToken);
                 return installVersionStatus switch

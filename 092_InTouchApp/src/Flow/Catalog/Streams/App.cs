@@ -1,6 +1,7 @@
 using InTouch.Conventions;
 using InTouch.Domain;
 using InTouch.DTO;
+using InstallationStatus = InTouch.DTO.InstallationStatus;
 namespace InTouch.App.Flow.Catalog.Streams {
     /// <summary>
     /// Catalogue entry for one application, combining its install state with licences and trials

@@ -10,7 +10,7 @@ namespace InTouch.App.Flow.ElevatedUpdates.Nanos;
 /// Runs every pending elevated update in one admin setup call and records the result against each
 /// update.
 /// </summary>
-internal class RunUpdates : QueryNano<ElevatedUpdates>
+internal class RunUpdates : QueryNano<Streams.Internal.ElevatedUpdates>
 {
     private readonly ISetupService _setup;
 
@@ -24,7 +24,7 @@ internal class RunUpdates : QueryNano<ElevatedUpdates>
         return Query
             .Where(updates => updates.Items.Any())
             .Select(updates => (SetupAsAdmin: _setup.HostAsAdmin(updates.Items.ToList()), updates))
-            .Update<(bool SetupAsAdmin, ElevatedUpdates Setups), UpdateResults>(
+            .Update<(bool SetupAsAdmin, Streams.Internal.ElevatedUpdates Setups), UpdateResults>(
                 this, static (setupAsAdmin, updateResults) =>
                 {
                     // The single call result is copied to every update, so one failure marks them

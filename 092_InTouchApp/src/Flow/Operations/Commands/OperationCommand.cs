@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Flow.Reactive.Streams.Ephemeral.Commands;
+using InTouch.DTO;
 using InTouch.IPC.DTOs.OperationEvents;
 
 namespace InTouch.App.Flow.Operations.Commands;

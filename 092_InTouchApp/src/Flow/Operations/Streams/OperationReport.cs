@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using InTouch.DTO;
 using InTouch.IPC.DTOs.OperationEvents;
 
 namespace InTouch.App.Flow.Operations.Streams;

@@ -8,6 +8,7 @@ namespace InTouch.App.Flow.Tray.Nanos
     using VELNONOR.Shell.SystemTray;
     using global::Flow.Reactive.Services;
     using Services.Shell.SystemTray;
+    using InTouch.App.Commands;
     using Streams;
     using Primitives = System.Windows.Controls.Primitives;
 

@@ -5,6 +5,7 @@ using InTouch.App.Flow.Presentation.MainPage.Commands;
 using InTouch.App.Flow.Status.Streams;
 using InTouch.App.Flow.Translation.Streams;
 using InTouch.App.Flow.Tray.Streams;
+using InTouch.App.Commands;
 using InTouch.App.Services.Shell.SystemTray;
 using InTouch.ServiceMonitor.Monitor.Healing;
 using System;

@@ -1,7 +1,6 @@
 using System;
 using System.Reactive.Linq;
 using InTouch.App.Flow.Translation.Streams;
-using InTouch.App.Resources;
 using InTouch.DTO;
 
 namespace InTouch.App.Services.Factories.Tile

@@ -1,4 +1,4 @@
-using VELNONOR.Shell.Prompt;
+using InTouch.App.Prompts;
 
 namespace InTouch.App.Services.Shell.Notifications
 {

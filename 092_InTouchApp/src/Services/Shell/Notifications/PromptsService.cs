@@ -3,7 +3,7 @@ namespace InTouch.App.Services.Shell.Notifications
     using System;
     using System.Linq;
     using System.Text.RegularExpressions;
-    using VELNONOR.Shell.Prompt;
+    using InTouch.App.Prompts;
     using InTouch.App.ViewModels;
     using Microsoft.Win32;
     using IOPath = System.IO.Path;

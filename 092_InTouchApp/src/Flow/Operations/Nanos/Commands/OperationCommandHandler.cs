@@ -13,10 +13,10 @@ using InTouch.App.Services.Shell.Notifications;
 using InTouch.Client.Clients;
 using InTouch.Client.Clients.Installation;
 using Reactive.Bindings.Extensions;
-using Prompt = VELNONOR.Shell.Prompt.Prompt;
-using PromptOption = VELNONOR.Shell.Prompt.PromptOption;
-using PromptOptionSet = VELNONOR.Shell.Prompt.PromptOptionSet;
-using PromptType = VELNONOR.Shell.Prompt.PromptType;
+using Prompt = InTouch.App.Prompts.Prompt;
+using PromptOption = InTouch.App.Prompts.PromptOption;
+using PromptOptionSet = InTouch.App.Prompts.PromptOptionSet;
+using PromptType = InTouch.App.Prompts.PromptType;
 
 namespace InTouch.App.Flow.Operations.Nanos.Commands;
 

@@ -25,7 +25,7 @@ internal class RestartServiceCommandHandler : AppSideOperationCommandHandler<Res
         _windowsServiceManager = windowsServiceManager;
     }
 
-    protected override async Task<(bool success, RestartServiceCommand command)> ExecuteOperation(RestartServiceCommand command) {
+    protected override async Task<(bool, RestartServiceCommand)> ExecuteOperation(RestartServiceCommand command) {
         // The service name is resolved from the app and its properties, so the same app can map to
         // different services.
         var serviceName = _windowsServiceManager.GetNameByAppProperties(command.App, command.Properties);

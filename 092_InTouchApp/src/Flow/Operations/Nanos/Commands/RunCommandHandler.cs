@@ -19,7 +19,7 @@ internal class RunCommandHandler : AppSideOperationCommandHandler<RunCommand>
     /// Success means the launched process is still running when checked; a process that exits
     /// immediately counts as a failure.
     /// </summary>
-    protected override async Task<(bool success, RunCommand command)> ExecuteOperation(RunCommand command) {
+    protected override async Task<(bool, RunCommand)> ExecuteOperation(RunCommand command) {
         try {
             var process = await Task.Run(() => LaunchApp(command));
             return (!process.HasExited, command);

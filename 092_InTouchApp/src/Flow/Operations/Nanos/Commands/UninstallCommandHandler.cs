@@ -43,7 +43,7 @@ internal class UninstallCommandHandler : ServiceSideOperationCommandHandler<Requ
 		}
 	}
 
-	protected override Task<(RequestUninstallStatusCodes Status, string ErrorMessage, IReadOnlyCollection<string>? ErrorParameters)> ExecuteOperation(UninstallCommand command)
+	protected override Task<(RequestUninstallStatusCodes status, string nanoId, IReadOnlyCollection<string>? errorParameters)> ExecuteOperation(UninstallCommand command)
 	{
 		// Only the app name is sent; channel and version are empty on an uninstall command.
 		return this.Client.RegisterUninstallIntentFor(command.App);
@@ -53,7 +53,7 @@ internal class UninstallCommandHandler : ServiceSideOperationCommandHandler<Requ
 	/// Every prompt shares the title built from the app name; only the message and severity vary by
 	/// status.
 	/// </summary>
-	protected override (string Title, string Message, PromptType Type) ParseErrorMessageFrom(RequestUninstallStatusCodes requestStatus, UninstallCommand command, Translations translations, IReadOnlyCollection<string> errorParameters)
+	protected override (string title, string message, PromptType promptType) ParseErrorMessageFrom(RequestUninstallStatusCodes requestStatus, UninstallCommand command, Translations translations, IReadOnlyCollection<string> errorParameters)
 	{
 		string text = string.Format(translations.Resources["Prompt_Uninstall_Title"], command.App);
 		switch (requestStatus)

@@ -47,7 +47,7 @@ internal class UpdateCommandHandler : ServiceSideOperationCommandHandler<Request
 		}
 	}
 
-	protected override Task<(RequestUpdateStatusCodes Status, string ErrorMessage, IReadOnlyCollection<string>? ErrorParameters)> ExecuteOperation(UpdateCommand command)
+	protected override Task<(RequestUpdateStatusCodes status, string nanoId, IReadOnlyCollection<string>? errorParameters)> ExecuteOperation(UpdateCommand command)
 	{
 		// The last argument is always passed as an empty string here.
 		return this.Client.RegisterUpdateIntentFor(command.App, command.Channel, command.Version, string.Empty);
@@ -57,7 +57,7 @@ internal class UpdateCommandHandler : ServiceSideOperationCommandHandler<Request
 	/// Builds the prompt for a failed update. Several unrelated codes share the data-consistency
 	/// message and differ only in severity.
 	/// </summary>
-	protected override (string Title, string Message, PromptType Type) ParseErrorMessageFrom(RequestUpdateStatusCodes requestStatus, UpdateCommand command, Translations translations, IReadOnlyCollection<string> errorParameters)
+	protected override (string title, string message, PromptType promptType) ParseErrorMessageFrom(RequestUpdateStatusCodes requestStatus, UpdateCommand command, Translations translations, IReadOnlyCollection<string> errorParameters)
 	{
 		string text = string.Format(translations.Resources["Prompt_Update_Title"], command.App);
 		switch (requestStatus)

@@ -1,7 +1,6 @@
 using Flow.Reactive;
 using Flow.Reactive.Sagas;
 using Flow.Rx.Extensions;
-using InTouch.App.Flow.Catalog.Commands;
 using InTouch.App.Flow.Catalog.Streams;
 using InTouch.App.Flow.Operations.Commands;
 using InTouch.App.Flow.Presentation.MainPage.Streams;

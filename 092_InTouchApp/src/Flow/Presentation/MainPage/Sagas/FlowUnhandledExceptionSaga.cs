@@ -1,6 +1,6 @@
 using Flow.Reactive;
 using Flow.Rx.Extensions;
-using Flow.Rx.Extensions.Reactive;
+using Flow.Reactive.Sagas;
 using Velnonor.Logging;
 using System;
 using System.Diagnostics;

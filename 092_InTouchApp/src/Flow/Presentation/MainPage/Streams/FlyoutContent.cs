@@ -11,6 +11,18 @@ class FlyoutContent : PersistedStreamData {
   /// <summary>
   /// True when either panel is set; Reset clears both, closing the flyout.
   /// </summary>
+  /// <summary>
+  /// The open panel, whichever it is; setting it replaces the open one, null closes the flyout.
+  /// </summary>
+  public IFlyoutContent Content {
+    get => (IFlyoutContent)Settings ?? Status;
+    set {
+      Reset();
+      Settings = value as SettingsViewModel;
+      Status = value as SystemStatusViewModel;
+    }
+  }
+
   public bool HasContent =>
     Settings != null || Status != null;
 

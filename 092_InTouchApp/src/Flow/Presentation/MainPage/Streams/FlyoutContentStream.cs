@@ -1,4 +1,3 @@
-using static InTouch.App.ViewModels.MainWindowViewModel;
 
 using Flow.Reactive.Streams.Persisted;
 

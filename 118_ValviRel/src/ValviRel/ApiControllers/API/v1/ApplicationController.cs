@@ -49,14 +49,14 @@ public class ApplicationController : ControllerBase
         [FromQuery] string cache = "", 
         [FromQuery] bool checkLatestRelated = true)
     {
-        // Install and update both validate with OperationContext.InstallApplication, so the two
+        // Install and update both validate with OperationContext.Install, so the two
         // endpoints give the same verdict for the same arguments. They differ only in the context
         // passed to the command and in the status-code enum used in the reply. The "related" list
         // returned here, not the raw request, becomes the payload of the command.
         var (result, related) = await _mediator.Send(
             new ValidateAppInstallQuery(
                 app, appVersion, channel, 
-                OperationContext.InstallApplication, cache, checkLatestRelated));
+                OperationContext.Install, cache, checkLatestRelated));
             
         // Every ValidateInstallResult value must map to a reply here. A value added later without
         // a case falls into default and throws, which turns a business refusal into a server
@@ -113,7 +113,7 @@ public class ApplicationController : ControllerBase
                 // it.
                 var src = new CancellationTokenSource();
                 var installCommand = new InstallCommand(
-                    related, OperationContext.InstallApplication, operationId,
+                    related, OperationContext.Install, operationId,
                     cache, src, checkLatestRelated);
 
                 // RunOperation is awaited only to register and start the operation. The reply goes
@@ -197,7 +197,7 @@ public class ApplicationController : ControllerBase
         var (result, related) = await _mediator.Send(
             new ValidateAppInstallQuery(
                 app, appVersion, channel,
-                OperationContext.InstallApplication, cache, checkLatestRelated));
+                OperationContext.Install, cache, checkLatestRelated));
             
         // These cases mirror RequestInstallation case for case. A change to one mapping should be
         // made in both.
@@ -242,7 +242,7 @@ public class ApplicationController : ControllerBase
 
                 var src = new CancellationTokenSource();
                 var installCommand = new InstallCommand(
-                    related, OperationContext.UpdateApplication, operationId,
+                    related, OperationContext.Update, operationId,
                     cache, src, checkLatestRelated);
 
                 // The operation is started before the response is built. If building the links
