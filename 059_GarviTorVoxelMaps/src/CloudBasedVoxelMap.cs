@@ -349,16 +349,21 @@ namespace GarviTor.VoxelMaps
             out int yBinIndex,
             out int zBinIndex)
         {
-            // Floor makes points below the first edge give negative indices, which are rejected. A
-            // point exactly on the far edge lands at index equal to the bin count and is also
-            // rejected, so the last bin is half-open.
-            xBinIndex = (int)Math.Floor((x - XFirstEdge) / CubeSize);
-            yBinIndex = (int)Math.Floor((y - YFirstEdge) / CubeSize);
-            zBinIndex = (int)Math.Floor((z - ZFirstEdge) / CubeSize);
+            // Floor makes points below the first edge give negative indices, which are rejected.
+            // The edges are fitted to enclose the cloud, so a point exactly on the far edge (a
+            // cloud maximum on a multiple of the cube size) belongs to the last bin.
+            xBinIndex = FarEdgeToLastBin((int)Math.Floor((x - XFirstEdge) / CubeSize), x, XFirstEdge, XBinCount);
+            yBinIndex = FarEdgeToLastBin((int)Math.Floor((y - YFirstEdge) / CubeSize), y, YFirstEdge, YBinCount);
+            zBinIndex = FarEdgeToLastBin((int)Math.Floor((z - ZFirstEdge) / CubeSize), z, ZFirstEdge, ZBinCount);
 
             return (xBinIndex >= 0 && xBinIndex < XBinCount &&
                     yBinIndex >= 0 && yBinIndex < YBinCount &&
                     zBinIndex >= 0 && zBinIndex < ZBinCount);
+        }
+
+        private int FarEdgeToLastBin(int binIndex, double value, double firstEdge, uint binCount)
+        {
+            return binIndex == binCount && value <= firstEdge + binCount * CubeSize * (1 + 1e-12) ? binIndex - 1 : binIndex;
         }
 
         /// <summary>

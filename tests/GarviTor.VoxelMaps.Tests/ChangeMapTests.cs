@@ -13,8 +13,7 @@ public class ChangeMapTests
 {
 	private static List<PointCloudPoint> Floor() => TestClouds.Block(0.05, 4, 0.05, 4, 0, 0, 0.1);
 
-	// Kept off the cube edges: a point exactly on the far edge of the grid is left out of the map.
-	private static List<PointCloudPoint> Box(double x0) => TestClouds.Block(x0, x0 + 0.4, 1.03, 1.43, 1.03, 1.43, 0.05);
+	private static List<PointCloudPoint> Box(double x0) => TestClouds.Block(x0, x0 + 0.4, 1.05, 1.45, 1.05, 1.45, 0.05);
 
 	[Theory]
 	[InlineData(false)]
@@ -22,8 +21,8 @@ public class ChangeMapTests
 	public void Scan2Scan_MovedBoxIsNewAtItsNewPlaceAndRemovedAtItsOldOne(bool excludeRemovedVoxels)
 	{
 		using var folder = new TestFolder();
-		var reference = TestClouds.Write(folder.File("reference.las"), Floor().Concat(Box(1.03)).ToList());
-		var comparison = TestClouds.Write(folder.File("comparison.las"), Floor().Concat(Box(3.03)).ToList());
+		var reference = TestClouds.Write(folder.File("reference.las"), Floor().Concat(Box(1.05)).ToList());
+		var comparison = TestClouds.Write(folder.File("comparison.las"), Floor().Concat(Box(3.05)).ToList());
 		var classified = folder.File("out/classified.las");
 		var referenceIndexMap = folder.File("maps/reference-index.ply");
 		var comparisonBinaryMap = folder.File("maps/comparison-binary.ply");
@@ -33,7 +32,7 @@ public class ChangeMapTests
 			comparisonBinaryMap, "", "", referenceIndexMap, null, 0.2, 1, out string error), error);
 
 		var points = TestClouds.Read(classified);
-		int floorCount = Floor().Count, boxCount = Box(3.03).Count, removedCount = Box(1.03).Count;
+		int floorCount = Floor().Count, boxCount = Box(3.05).Count, removedCount = Box(1.05).Count;
 		Assert.Equal(floorCount + boxCount + (excludeRemovedVoxels ? 0 : removedCount), points.Count);
 		Assert.All(points.Take(floorCount), p => Assert.Equal(VoxelMapBase.Grey, p.RGB));
 		Assert.All(points.Skip(floorCount).Take(boxCount), p => Assert.Equal(VoxelMapBase.Green, p.RGB));
@@ -50,8 +49,8 @@ public class ChangeMapTests
 	public void Scan2Scan_SavedReferenceMapGivesTheSameClassificationAsItsCloud()
 	{
 		using var folder = new TestFolder();
-		var reference = TestClouds.Write(folder.File("reference.las"), Floor().Concat(Box(1.03)).ToList());
-		var comparison = TestClouds.Write(folder.File("comparison.las"), Floor().Concat(Box(3.03)).ToList());
+		var reference = TestClouds.Write(folder.File("reference.las"), Floor().Concat(Box(1.05)).ToList());
+		var comparison = TestClouds.Write(folder.File("comparison.las"), Floor().Concat(Box(3.05)).ToList());
 		var referenceIndexMap = folder.File("reference-index.ply");
 		var referenceBinaryMap = folder.File("reference-binary.ply");
 		var classified = folder.File("classified.las");
@@ -61,7 +60,7 @@ public class ChangeMapTests
 		Assert.True(calculator.ProcessRefMapCompCloud(reference, referenceIndexMap, comparison, classified, "", "", out error), error);
 
 		var points = TestClouds.Read(classified);
-		int floorCount = Floor().Count, boxCount = Box(3.03).Count, removedCount = Box(1.03).Count;
+		int floorCount = Floor().Count, boxCount = Box(3.05).Count, removedCount = Box(1.05).Count;
 		Assert.Equal(floorCount + boxCount + removedCount, points.Count);
 		Assert.All(points.Take(floorCount), p => Assert.Equal(VoxelMapBase.Grey, p.RGB));
 		Assert.All(points.Skip(floorCount).Take(boxCount), p => Assert.Equal(VoxelMapBase.Green, p.RGB));
