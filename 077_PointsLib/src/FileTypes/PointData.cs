@@ -29,7 +29,11 @@ namespace PointsLib
             try
             {
                 using (var pointFile = PointFile.GetPointFile(new FileInfo(filePath)))
+                {
+                    pointFile.OpenForReading();
                     points = pointFile.ReadWithIntensity16(null);
+                    pointFile.Close();
+                }
             }
             catch (Exception e)
             {
