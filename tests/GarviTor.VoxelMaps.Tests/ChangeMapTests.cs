@@ -68,6 +68,35 @@ public class ChangeMapTests
 	}
 
 	[Fact]
+	public void Scan2Scan_BothSavedMapsCompareOnlyOnTheSameGrid()
+	{
+		using var folder = new TestFolder();
+		var reference = TestClouds.Write(folder.File("reference.las"), Floor().Concat(Box(1.05)).ToList());
+		var comparison = TestClouds.Write(folder.File("comparison.las"), Floor().Concat(Box(3.05)).ToList());
+		var calculator = new VoxelScan2ScanChangeMapCalcs(null, true);
+
+		// Maps written by one run share the grid of the cloud to classify.
+		Assert.True(calculator.ProcessBothClouds("comparison", "reference", comparison, reference, "", folder.File("first.las"),
+			"", folder.File("comparison-index.ply"), "", folder.File("reference-index.ply"), null, 0.2, 1, out string error), error);
+		var classified = folder.File("classified.las");
+		Assert.True(calculator.ProcessBothMaps("comparison", "reference", comparison, reference,
+			folder.File("comparison-index.ply"), folder.File("reference-index.ply"), classified, "", "", out error), error);
+
+		var points = TestClouds.Read(classified);
+		int floorCount = Floor().Count;
+		Assert.Equal(floorCount + Box(3.05).Count, points.Count);
+		Assert.All(points.Take(floorCount), p => Assert.Equal(VoxelMapBase.Grey, p.RGB));
+		Assert.All(points.Skip(floorCount), p => Assert.Equal(VoxelMapBase.Green, p.RGB));
+
+		// A reference map fitted to another cloud has other edges, so it is refused.
+		var boxOnly = TestClouds.Write(folder.File("box.las"), Box(1.05));
+		Assert.True(calculator.ProcessSingleCloud(boxOnly, folder.File("box-binary.ply"), folder.File("box-index.ply"), null, 0.2, 1, out error), error);
+		Assert.False(calculator.ProcessBothMaps("comparison", "reference", comparison, boxOnly,
+			folder.File("comparison-index.ply"), folder.File("box-index.ply"), classified, "", "", out error));
+		Assert.Equal("Voxel map parameter mismatch between files.", error);
+	}
+
+	[Fact]
 	public void Cad2Scan_HalfOfTheModelBuiltGivesFiftyPercentAndColoursTheModel()
 	{
 		using var folder = new TestFolder();
