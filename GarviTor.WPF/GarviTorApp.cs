@@ -18,11 +18,6 @@ namespace GarviTor.WPF
         /// </summary>
         public GarviTorWindowsAppInfo AppInfo { get; }
 
-        /// <summary>
-        /// Parameterless form for XAML; the app's own constructor hands its info on.
-        /// </summary>
-        public GarviTorApp() { }
-
         public GarviTorApp(GarviTorWindowsAppInfo appInfo)
         {
             AppInfo = appInfo;
