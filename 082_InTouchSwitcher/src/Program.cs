@@ -19,6 +19,10 @@ await Host.CreateDefaultBuilder(args)
         // added.
         InTouchBootstrapper.Scan(container, true, null);
 
+        // StructureMap builds with the widest constructor, and Kestrel's memory pool factory has one
+        // taking the clock that ASP.NET Core leaves unregistered.
+        container.Configure(cfg => cfg.For<TimeProvider>().Use(TimeProvider.System));
+
         ((Container)container).AttachFlow(
             ("TaskScheduling", typeof(ScheduleTaskAsBuiltInAdminCommand).Assembly),
             ("OperatingSystem", typeof(OperatingSystemRegistry).Assembly));

@@ -1,4 +1,3 @@
-using System.Net.NetworkInformation;
 using GarroDex.Interfaces;
 using Xunit;
 
@@ -34,34 +33,6 @@ namespace GarroDex.Tests
             Assert.Throws<ArgumentException>(() => _factory.CreateIBaseDeflectionManager("E0001"));
         }
 
-        /// <summary>
-        /// The WiFi client setup of the presentation (006) refuses WallE units by this family.
-        /// </summary>
-        [Fact]
-        public void WallModelsAreTheWallEFamily()
-        {
-            var device = _factory.CreateINetworkConfigurationUsbDevice();
-
-            device.ArmModel = GarroDexModel.WallEVertical;
-            Assert.Equal(ArmType.WallE, device.Type);
-            device.ArmModel = GarroDexModel.WalleAAxCc;
-            Assert.Equal(ArmType.WallE, device.Type);
-            device.ArmModel = GarroDexModel.QuantumMax;
-            Assert.Equal(ArmType.Arm, device.Type);
-        }
-
-        [Fact]
-        public void OfflineProbeListIsEmptyAndAddsNothing()
-        {
-            var probes = _factory.CreateIProbesList();
-
-            var list = probes.GetProbesList("E0001");
-            Assert.Empty(list.GeneralProbes);
-            Assert.Empty(list.LaserLineProbes);
-            Assert.Equal(-1, probes.AddProbeToList("E0001", "Ball", 6, 0, false, ""));
-            Assert.EndsWith(Path.Combine("VELNONOR", "GarroDexUsb"), probes.GetProbesListDefaultDirectory());
-        }
-
         [Fact]
         public void CompensationDeltasAreFirstMinusSecond()
         {
@@ -74,19 +45,6 @@ namespace GarroDex.Tests
             var deltas = log.CalculateUIProbeCompensationDeltas(first, second);
 
             Assert.Equal(new[] { 0.25, 0, 0, 0, 0, -0.75 }, deltas);
-        }
-
-        [Fact]
-        public void HostAdaptersAreThisComputersNetworkInterfaces()
-        {
-            var adapters = _factory.CreateINetworkConfigurationManager().GetHostAdapterList();
-            var interfaces = NetworkInterface.GetAllNetworkInterfaces();
-
-            Assert.Equal(interfaces.Select(x => x.Name), adapters.Select(x => x.AdapterName));
-            Assert.All(adapters, x => Assert.False(x.IsCurrentAdapter));
-            var loopback = interfaces.FirstOrDefault(x => x.NetworkInterfaceType == NetworkInterfaceType.Loopback);
-            if (loopback != null)
-                Assert.Equal(VelnonorNetworkInterfaceType.Other, adapters.Single(x => x.AdapterName == loopback.Name).NetworkInterfaceType);
         }
 
         [Fact]

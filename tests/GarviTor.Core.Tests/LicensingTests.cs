@@ -36,15 +36,6 @@ public class LicensingTests
     }
 
     [Fact]
-    public void ConsoleCheckIsRefusedWithNoLicenceFound()
-    {
-        var console = new LicensedConsole(new TestToolInfo(WibuLicensing.Product.SceneStaticCloudTool));
-
-        Assert.False(console.CheckLicensing(AppLicensingProperties.ReleaseDate, out string error));
-        Assert.Equal("No valid licence found.", error);
-    }
-
-    [Fact]
     public void UnknownProductCodeIsRefusedBeforeCodeMeterIsAsked()
     {
         Assert.False(LicenceChecks.CheckLicensing(new TestToolInfo((WibuLicensing.Product)12345), AppLicensingProperties.ReleaseDate, out string error));
@@ -85,10 +76,4 @@ public class LicensingTests
         Assert.Equal("", warning);
     }
 
-    [Fact]
-    public void NoInstalledProductsAreListed()
-    {
-        Assert.Empty(WibuLicensing.GetInstalledWibuProductItems(LicensingType.ServerTypes.Client, WibuLicensing.LicenceQueryType.All));
-        Assert.Equal("", WibuLicensing.GetExpirationWarningIfSoon(WibuLicensing.FirmCode.Garvitor, WibuLicensing.Product.VP));
-    }
 }

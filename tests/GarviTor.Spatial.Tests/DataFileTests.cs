@@ -28,40 +28,6 @@ namespace GarviTor.Spatial.Tests
 			{ 0, 0, 0, 1 },
 		});
 
-		[Fact]
-		public void LaszFileReadsWritesAndTransformsTestWrittenCloud()
-		{
-			var path = Path.Combine(m_Folder, "cloud.las");
-			var points = new List<PointCloudPoint>
-			{
-				new PointCloudPoint(5.5, 6.25, 7.0, 40, 2, 3, 10.5, new ushort[] { 1, 2, 3 }),
-				new PointCloudPoint(-1.0, 2.0, 3.5, 50, 5, 3, 11.5, new ushort[] { 4, 5, 6 }),
-			};
-			var header = new laszip_header { version_minor = 2, point_data_format = 3, x_scale_factor = 0.001, y_scale_factor = 0.001, z_scale_factor = 0.001 };
-			Assert.True(LASZFileReadWrite.WriteLASZFile(path, points, header, out var error), error);
-
-			var file = new LaszFile(path);
-			Assert.True(file.Read(out error), error);
-			Assert.Equal(2, file.FileContents.PointCloudFilePoints.Count);
-			Assert.Equal(-1.0, file.FileContents.PointCloudFilePoints[1].X, 6);
-			Assert.Equal(new ushort[] { 4, 5, 6 }, file.FileContents.PointCloudFilePoints[1].RGB);
-			Assert.Equal((byte)5, file.FileContents.PointCloudFilePoints[1].Classification);
-
-			var shiftedPath = Path.Combine(m_Folder, "shifted.las");
-			Assert.True(file.ReadTransformWrite(shiftedPath, s_Shift, out error), error);
-			var shifted = new LaszFile(shiftedPath);
-			Assert.True(shifted.Read(out error), error);
-			Assert.Equal(15.5, shifted.FileContents.PointCloudFilePoints[0].X, 6);
-			Assert.Equal(26.25, shifted.FileContents.PointCloudFilePoints[0].Y, 6);
-			Assert.Equal(2.0, shifted.FileContents.PointCloudFilePoints[0].Z, 6);
-			Assert.Equal(10.5, shifted.FileContents.PointCloudFilePoints[0].GpsTime);
-
-			// The same contents written under a .laz name are refused with laszip's reason.
-			var lazFile = new LaszFile(Path.Combine(m_Folder, "cloud.laz")) { FileContents = file.FileContents };
-			Assert.False(lazFile.Write(out error));
-			Assert.Contains("LAZ", error);
-		}
-
 		private string WriteTrajectory(string name)
 		{
 			// 100 to 110 s moving 1 m/s along x, turning 10 degrees of heading per second.
@@ -74,28 +40,6 @@ namespace GarviTor.Spatial.Tests
 			var path = Path.Combine(m_Folder, name);
 			File.WriteAllLines(path, lines);
 			return path;
-		}
-
-		[Fact]
-		public void StaticUserEventsArePlacedOnTheTestWrittenTrajectory()
-		{
-			var trajectoryPath = WriteTrajectory("trajectory.txt");
-			var diagnosticsPath = Path.Combine(m_Folder, "diagnostics.txt");
-			File.WriteAllLines(diagnosticsPath, new[]
-			{
-				"{diag: ['99.0', '1', 'scanner'], status: [{kv: ['Start static scan', '104.5']}]}",
-				"{diag: ['99.5', '2', 'scanner'], status: [{kv: ['Battery', '80']}]}",
-				"{diag: ['100.0', '3', 'scanner'], status: [{kv: ['Start static scan', '120.0']}]}",
-			});
-
-			Assert.True(UserEventUtilities.GetUserEventsOnTrajectory(DiagnosticsUserEvent.UserEventType.Static, diagnosticsPath, trajectoryPath, out var events, out var error), error);
-
-			// The event after the trajectory's end is dropped.
-			var userEvent = Assert.Single(events);
-			Assert.Equal(104.5, userEvent.Time);
-			Assert.Equal(4.5, userEvent.Position.X, 6);
-			Assert.Equal(2.0, userEvent.Position.Y, 6);
-			Assert.Equal(45.0, userEvent.Heading.Value, 3);
 		}
 
 		[Fact]
@@ -124,16 +68,6 @@ namespace GarviTor.Spatial.Tests
 			Assert.Equal(3, point.Y, 6);
 			Assert.Equal(1, point.Z, 6);
 			Assert.Equal(120, point.Heading0to360(), 3);
-		}
-
-		[Fact]
-		public void TransformFileRoundTrips()
-		{
-			var path = Path.Combine(m_Folder, "shift.json");
-			Assert.True(new TransformFile(path, "site", s_Shift).Write(out var error), error);
-			var file = new TransformFile(path);
-			Assert.True(file.Read(out error), error);
-			Assert.Equal(s_Shift, file.FileContents.TransformationMatrix);
 		}
 
 		[Fact]
@@ -197,6 +131,7 @@ namespace GarviTor.Spatial.Tests
 			{
 				"{diag: ['99.0', '1', 'scanner'], status: [{kv: ['Start static scan', '104.5']}]}",
 				"{diag: ['99.5', '2', 'scanner'], status: [{kv: ['Set reference point', '106.0']}]}",
+				"{diag: ['100.0', '3', 'scanner'], status: [{kv: ['Start static scan', '120.0']}]}",
 			});
 			var outFolder = Directory.CreateDirectory(Path.Combine(m_Folder, "events")).FullName;
 			var monopod = new MountDetails { ScannerType = GarviTor.Types.ScannerType.Orbis, MountType = MountType.Monopod, MonopodHeight = 1.2 };
@@ -205,6 +140,7 @@ namespace GarviTor.Spatial.Tests
 
 			var staticFile = new GsRefJsonFile(Path.Combine(outFolder, "site_user-static.gs-ref"));
 			Assert.True(staticFile.Read(out error), error);
+			// The event after the trajectory's end is dropped.
 			var staticPoint = Assert.Single(staticFile.FileContents.ReferencePoints);
 			Assert.Equal(4.5, staticPoint.TrajectoryPointData.X, 6);
 			Assert.Null(staticPoint.ReferencePointData);

@@ -14,6 +14,7 @@ using InTouch.Workflows.MediatR;
 using InTouch.Workflows.StateMachine;
 using IStateMachineFactory = InTouch.Workflows.StateMachine.IStateMachineFactory;
 using ILogger = Velnonor.Logging.ILogger;
+using InstallationStatus = InTouch.Domain.InstallationStatus;
 
 namespace InTouch.Switcher.Services;
 
@@ -24,11 +25,11 @@ namespace InTouch.Switcher.Services;
 public class StageManager : IStageManager
 {
     private readonly IStateMachineFactory _stateMachineFactory;
-    private readonly MediatR.IMediator _mediatR;
+    private readonly global::MediatR.IMediator _mediatR;
     private readonly ILogger _logger;
     private readonly IMessagePublisher _reporter;
 
-    public StageManager(IStateMachineFactory stateMachineFactory, MediatR.IMediator mediatR, ILogger logger, IMessagePublisherFactory messagePublisherFactory)
+    public StageManager(IStateMachineFactory stateMachineFactory, global::MediatR.IMediator mediatR, ILogger logger, IMessagePublisherFactory messagePublisherFactory)
     {
         _stateMachineFactory = stateMachineFactory;
         _mediatR = mediatR;

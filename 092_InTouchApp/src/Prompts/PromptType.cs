@@ -12,5 +12,9 @@ public enum PromptType
     Error,
     Warning,
     Success,
-    Question
+    Question,
+    /// <summary>
+    /// No prompt is to be shown.
+    /// </summary>
+    None
 }

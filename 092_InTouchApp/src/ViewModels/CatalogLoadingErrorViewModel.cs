@@ -47,7 +47,7 @@ namespace InTouch.App.ViewModels
         {
             // Disposes the flow passed in, so the flow must not be shared with anything that
             // outlives this view model.
-            _flow?.Dispose();
+            (_flow as IDisposable)?.Dispose();
             // Ends the translation subscriptions held by Title and ActionText.
             _properties?.Dispose();
         }

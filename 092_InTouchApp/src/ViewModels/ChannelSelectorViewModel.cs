@@ -95,9 +95,9 @@ internal class ChannelSelectorViewModel : DialogViewModel
 
         // The selection holds the translated display name, not the channel key, so every consumer
         // maps it back through the translations.
-        SelectedChannel = flow.Bind(translations => channelObs
-                    .Select(channel => translations.Resources[ChannelConventions.TranslationKey[channel]]),
-                End);
+        SelectedChannel = translations
+            .CombineLatest(channelObs, (translations, channel) => translations.Resources[ChannelConventions.TranslationKey[channel]])
+            .ToReactiveProperty(End);
 
         TargetChannel = updateChannel
             .CombineLatest(SelectedChannel, translations, (_, selected, translations) =>

@@ -28,7 +28,7 @@ public class RequestToggleButton
 					.ObserveOn(Scheduler.Default), TimeSpan.FromMilliseconds(500)),
 				_ => (bool?) initialize())
 			.Retry()
-			.ToReactiveProperty<bool?>(null, disposer);
+			.ToReactiveProperty<bool?>(disposer);
 
 		// While the value is unknown the switch stays disabled; afterwards it follows service
 		// availability.

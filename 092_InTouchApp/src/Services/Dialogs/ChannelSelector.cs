@@ -25,7 +25,7 @@ namespace InTouch.App.Services.Dialogs
         readonly ILogger _logger;
         readonly IApplicationEnvironment _environment;
 
-        public async Task<(string, string, string)> SelectChannelFor(string app)
+        public async Task<(string Name, string Version, string CommercialVersion)> SelectChannelFor(string app)
         {
             ChannelSelectorView window = new()
             {

@@ -5,7 +5,7 @@ namespace InTouch.App.Services.Dialogs;
 internal interface IChannelSelector
 {
     /// <summary>
-    /// Unnamed three-string tuple, so callers rely on position, not names.
+    /// The chosen channel (Name), its build version and its commercial version.
     /// </summary>
-    Task<(string, string, string)> SelectChannelFor(string app);
+    Task<(string Name, string Version, string CommercialVersion)> SelectChannelFor(string app);
 }

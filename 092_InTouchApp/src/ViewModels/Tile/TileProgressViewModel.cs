@@ -10,6 +10,7 @@ using Flow.Rx.Extensions;
 using InTouch.App.Flow.Operations.Streams;
 using InTouch.App.Flow.Status.Streams;
 using InTouch.App.Flow.Translation.Streams;
+using InTouch.DTO;
 using InTouch.IPC.DTOs.OperationEvents;
 using Reactive.Bindings;
 

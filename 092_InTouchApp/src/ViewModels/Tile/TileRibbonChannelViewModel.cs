@@ -5,6 +5,7 @@ using Flow.Reactive;
 using Flow.Reactive.ReactiveProperty;
 using InTouch.App.Flow.Operations.Streams;
 using InTouch.App.Flow.Translation.Streams;
+using InTouch.DTO;
 using InTouch.IPC.DTOs.OperationEvents;
 using Reactive.Bindings;
 

@@ -19,7 +19,7 @@ internal class FailureScanner
 		Listen.Where(notification => notification is not MissingLibraryInfo)
 			  .Select(notification => notification.Info)
 			  .Select(info => ( app: info.Name, failure: info.Failure ))
-			  .Update<( string, OperationAttempt? ), Streams.Catalog>
+			  .Update<( string app, OperationAttempt? failure ), Streams.Catalog>
 			   (
 				   this,
 				   (app, catalog) =>

@@ -21,7 +21,7 @@ internal class RegisterWindowsServices
 																 => catalog.GetAllData()
 																		   .Where(app => app.IsService && app.IsInstalled)
 																		   .Select(app => ( app.Name, app.Staged.Properties ))
-																		   .ToDictionary(x => x.Name, x => x.Properties))
+																		   .ToDictionary(x => x.Name, x => (IDictionary<string, string>)x.Properties))
 													.DistinctUntilChanged(new DictionaryEqualKeysComparer())
 													.Select<IDictionary<string, IDictionary<string, string>>,
 														 UpdatesWindowsServicesCommand>

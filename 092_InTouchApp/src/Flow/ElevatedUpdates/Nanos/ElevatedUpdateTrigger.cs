@@ -65,7 +65,7 @@ internal class ElevatedUpdateTrigger : TriggerNano<IReadOnlyCollection<(AppInfo 
                 })
                 .Select(_ => appsAndTranslation.appRequests)
                 .Select(apps => apps.Select(app => new ElevatedUpdate(app.App, app.Id, app.OperationContext)))
-                .Update<IEnumerable<ElevatedUpdate>, ElevatedUpdates>(
+                .Update<IEnumerable<ElevatedUpdate>, Streams.Internal.ElevatedUpdates>(
                     this,
                     (updates, elevatedUpdates) =>
                     {

@@ -9,5 +9,7 @@ public enum ServiceSideOperationStatus
 
     Started,
     OnGoing,
-    Finished
+    Finished,
+    Failed,
+    Queued
 }

@@ -91,7 +91,7 @@ namespace InTouch.App.Services.Shell.Notifications
             var app = (App)Application.Current;
 
             // XP has no toast support, so a tray balloon shown for 3000 ms is used instead.
-            if (app.WinVersion == OSscanner.WinVersion.Xp)
+            if (app.WinVersion == InTouch.OperatingSystem.Services.OSscanner.WinVersion.Xp)
             {
                 app.NotifyIcon.ShowBalloonTip(3000, title, message, System.Windows.Forms.ToolTipIcon.Info);
                 return;
@@ -123,9 +123,8 @@ namespace InTouch.App.Services.Shell.Notifications
 
         private void JustPrompt(PromptType type, string message, string? title)
         {
-            // withoutDelay asks for the prompt to appear at once, and Cancel is the answer used
-            // when the window is not open.
-            var prompt = new Prompt(title ?? TitleFrom(type), message, type, PromptOptionSet.Ok, PromptOption.Cancel, withoutDelay: true);
+            // Cancel is the answer used when the window is not open.
+            var prompt = new Prompt(title ?? TitleFrom(type), message, type, PromptOptionSet.Ok, PromptOption.Cancel);
             _prompts.PromptWhenWindowOpened(prompt);
         }
 

@@ -35,7 +35,7 @@ namespace InTouch.App.Services.Shell.SystemTray
             // loaded. Retry resubscribes after an error.
             Loaded = Observable
                 .Interval(TimeSpan.FromMilliseconds(200))
-                .ObserveOn(Dispatcher.CurrentDispatcher)
+                .ObserveOn(new DispatcherSynchronizationContext(Dispatcher.CurrentDispatcher))
                 .Select(_ => App?.MainWindow is not null && App.MainWindow.IsLoaded)
                 .DistinctUntilChanged()
                 .Retry();

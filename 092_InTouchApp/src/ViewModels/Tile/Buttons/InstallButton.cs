@@ -26,8 +26,8 @@ namespace InTouch.App.ViewModels.Tile.Buttons
             // has emitted at least once.
             Available = App.CombineLatest(IsInstalled, (resume, installed) => !installed);
             Enabled = ServiceRunning.CombineLatest(Online, (running, online) => running && online);
-            // The install operation is sent as a channel change named after the current app.
-            CommandFactory = () => new ChangeChannelCommand(AppReactiveProperty.Value.Name);
+            // The install operation is sent as a channel change named after the current app, asking for usage-data consent.
+            CommandFactory = () => new ChangeChannelCommand(AppReactiveProperty.Value.Name, selectGDPR: true);
         }
 
         protected override string Content { get; }

@@ -29,7 +29,7 @@ namespace InTouch.App.ViewModels.Tile.Buttons
             // Rollback reinstalls the staged channel and version with no related apps. Any missing
             // staged value is passed as null.
             CommandFactory = () => new InstallCommand(
-                    name: AppReactiveProperty.Value.Name,
+                    app: AppReactiveProperty.Value.Name,
                     channel: AppReactiveProperty.Value.Staged?.Channel,
                     version: AppReactiveProperty.Value.Staged?.Version,
                     commercialVersion: AppReactiveProperty.Value.Staged?.CommercialVersion,

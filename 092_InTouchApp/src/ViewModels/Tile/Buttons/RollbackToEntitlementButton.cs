@@ -56,7 +56,7 @@ namespace InTouch.App.ViewModels.Tile.Buttons
             // Installs the entitled build. The button is only available when latestEntitlement is
             // non-null.
             CommandFactory = () => new InstallCommand(
-                name: latestEntitlement.Value.Name,
+                app: latestEntitlement.Value.Name,
                 channel: latestEntitlement.Value.Channel,
                 version: latestEntitlement.Value.BuildVersion,
                 commercialVersion: latestEntitlement.Value.CommercialVersion,

@@ -10,6 +10,8 @@ using System.Reactive.Linq;
 
 namespace InTouch.App.ViewModels.Tile.Buttons
 {
+    using App = InTouch.App.Flow.Catalog.Streams.App;
+
     internal class SwitchButton : BaseTileButton
     {
         public SwitchButton(IObservable<App> app, IObservable<bool> isInstalled, IFlow flow) : base(app, isInstalled, flow)
@@ -38,7 +40,7 @@ namespace InTouch.App.ViewModels.Tile.Buttons
             Enabled = ServiceRunning.CombineLatest(Online, (running, online) => running && online);
 
             // Reads the current app when the command is built, not when the button was created.
-            CommandFactory = () => new ChangeChannelCommand(AppReactiveProperty.Value.Name, ReturnWhenDone: false);
+            CommandFactory = () => new ChangeChannelCommand(AppReactiveProperty.Value.Name, selectGDPR: false);
         }
 
         protected override string Content { get; }

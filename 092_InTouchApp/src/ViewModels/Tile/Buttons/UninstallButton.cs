@@ -10,6 +10,8 @@ using VELNONOR.Presentation.Controls.Symbols;
 
 namespace InTouch.App.ViewModels.Tile.Buttons
 {
+    using App = InTouch.App.Flow.Catalog.Streams.App;
+
     internal class UninstallButton : BaseTileButton
     {
         public UninstallButton(IObservable<App> appObs, IObservable<bool> isInstalled, IFlow flow) : base(appObs, isInstalled, flow)

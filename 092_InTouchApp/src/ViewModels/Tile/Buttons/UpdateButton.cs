@@ -9,6 +9,8 @@ using InTouch.DTO;
 
 namespace InTouch.App.ViewModels.Tile.Buttons
 {
+    using App = InTouch.App.Flow.Catalog.Streams.App;
+
     internal class UpdateButton : BaseTileButton
     {
         public UpdateButton(IObservable<App> app, IObservable<bool> isInstalled, IFlow flow) : base(app, isInstalled, flow)

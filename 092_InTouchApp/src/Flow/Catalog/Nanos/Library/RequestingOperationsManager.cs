@@ -20,6 +20,7 @@ internal class RequestingOperationsManager : EventListenerNano<LibraryCatalogNot
 	/// </summary>
 	public override IObservable<Unit> Connect() =>
 		ListenAndCombineQuery<InTouchState>()
+			.Select(payload => (Library: payload.Item1, State: payload.Item2))
 			.Scan((Command: (Command)null, Library: (LibraryCatalogNotification)null, State: (InTouchState)null), (prev, current) =>
 			{
 				if (current.State.Status == InTouchStatus.ServerDown)

@@ -50,7 +50,7 @@ internal abstract class OperationCommandHandler<TStatus, TCommand> : HandlerNano
                               };
 
         return Observable.Return(operationReport)
-                         .Update(this, (_, history) =>
+                         .Update(this, (OperationReport _, OperationsHistory history) =>
                                        {
                                            var reports = history.Ensure(command.App);
 
@@ -100,7 +100,7 @@ internal abstract class OperationCommandHandler<TStatus, TCommand> : HandlerNano
 
         // This branch runs for both successful and failed responses; the placeholder is removed
         // either way.
-        IObservable<Unit> registerFailed = responses.Update(this, (response, history) =>
+        IObservable<Unit> registerFailed = responses.Update(this, ((TStatus response, string id, bool failed) response, OperationsHistory history) =>
                                                                           {
                                                                               var operations = history.Ensure(command.App);
                                                                               var requesting = operations.SingleOrDefault(r => r.Id == OperationReport.RequestingId);

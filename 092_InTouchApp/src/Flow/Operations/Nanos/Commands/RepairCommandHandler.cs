@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Flow.Reactive.Services;
 using InTouch.ApiControllers.Domain;
 using InTouch.Client.Clients;
-using InTouch.Client.Clients.DevUx;
 using InTouch.App.Flow.Operations.Commands;
 using InTouch.App.Flow.Translation.Streams;
 using InTouch.App.Prompts;

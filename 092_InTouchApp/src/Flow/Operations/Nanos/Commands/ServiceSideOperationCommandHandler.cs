@@ -8,7 +8,6 @@ using Reactive.Bindings.Extensions;
 using Flow.Reactive.Services;
 using Flow.Rx.Extensions;
 using InTouch.Client.Clients;
-using InTouch.Client.Clients.DevUx;
 using InTouch.App.Flow.Operations.Commands;
 using InTouch.App.Flow.Operations.Streams;
 using InTouch.App.Flow.Translation.Streams;
@@ -48,7 +47,7 @@ internal abstract class ServiceSideOperationCommandHandler<TStatus, TCommand> : 
         };
 
         return Observable.Return(operationReport)
-            .Update(this, (_, history) => {
+            .Update(this, (ServiceSideOperationReport _, ServiceSideOperationsHistory history) => {
                 // The placeholder is matched by its own id and replaced, so registering it again
                 // does not add a duplicate.
                 var appReports = history.Ensure(command.App);
@@ -96,7 +95,7 @@ internal abstract class ServiceSideOperationCommandHandler<TStatus, TCommand> : 
             .Select(_ => Unit.Default);
 
         var storeOperationStatus = observableResponse
-            .Update(this, (response, history) => {
+            .Update(this, ((TStatus status, string nanoId, bool, IReadOnlyCollection<string> errorParameters) response, ServiceSideOperationsHistory history) => {
                 var appReports = history.Ensure(command.App);
                 // Remove 'Requesting' operation report
                 var requestingReport = appReports.SingleOrDefault(r =>

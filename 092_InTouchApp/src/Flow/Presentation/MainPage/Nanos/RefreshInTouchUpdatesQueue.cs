@@ -41,31 +41,31 @@ internal class RefreshInTouchUpdatesQueue : TriggerNano<(RefreshIconStatus Statu
         RefreshIconStatus newStatus;
         switch (message.Status)
         {
-            case Unchecked:
-                newStatus = RefreshIconStatus.Unchecked;
-                break;
-            // All three loading steps collapse into one Checking state for the icon.
-            case LoadingCatalog:
-            case LoadingLicenses:
-            case LoadingAvailableProductLines:
+            // All three loading steps, and the pauses between them, collapse into one Checking
+            // state for the icon: the refresh ends only with Success or Error.
+            case DataReady:
+            case HadError:
+            case Catalog:
+            case RefreshingLicenses:
+            case RefreshingProductLines:
                 newStatus = RefreshIconStatus.Checking;
                 break;
-            case Completed:
+            case Success:
                 newStatus = RefreshIconStatus.Completed;
                 break;
-            case Failed:
+            case Error:
                 // The first step with a non-null error decides which failure is shown; if every
                 // error is null, First throws.
                 var faultedStep = message.ErrorByEachStep.First(x => x.Value != null).Key;
                 switch (faultedStep)
                 {
-                    case LoadingCatalog:
+                    case Catalog:
                         newStatus = RefreshIconStatus.FailToLoadCatalog;
                         break;
-                    case LoadingLicenses:
+                    case RefreshingLicenses:
                         newStatus = RefreshIconStatus.FailToLoadLicenses;
                         break;
-                    case LoadingAvailableProductLines:
+                    case RefreshingProductLines:
                         newStatus = RefreshIconStatus.FailToLoadAvailableProductLines;
                         break;
                     default:
