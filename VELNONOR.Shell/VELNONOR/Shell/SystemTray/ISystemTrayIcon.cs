@@ -1,0 +1,7 @@
+namespace VELNONOR.Shell.SystemTray
+{
+    public interface ISystemTrayIcon
+    {
+        TaskBarIcon TaskBarIcon { get; }
+    }
+}
