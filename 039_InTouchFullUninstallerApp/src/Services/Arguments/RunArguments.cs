@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CommandLine;
 
 namespace InTouch.FullUninstallerApp.Services.Arguments;
 
