@@ -274,7 +274,8 @@ namespace GarviTor.Spatial.LASZ
 
 		/// <summary>
 		/// Splits one file by GPS time: each point whose time lies within a (file, start, end) span
-		/// (inclusive) goes to that span's file, every other point to remainderFilePath.
+		/// (inclusive) goes to that span's file, every other point to remainderFilePath (dropped
+		/// when it is null or empty).
 		/// </summary>
 		public static bool ReadSplitAndWrite(string inputFilePath, List<Tuple<string, double, double>> timeSpanFiles, string remainderFilePath, ref string errorMessage, Action<string> progressUpdate = null)
 		{
@@ -296,7 +297,7 @@ namespace GarviTor.Spatial.LASZ
 					}
 					outputs.Add((writer, span.Item2, span.Item3));
 				}
-				if (!OpenWriter(remainderFilePath, reader.header.Clone(), out remainder, out error))
+				if (!string.IsNullOrEmpty(remainderFilePath) && !OpenWriter(remainderFilePath, reader.header.Clone(), out remainder, out error))
 				{
 					errorMessage = error;
 					return false;
@@ -319,6 +320,8 @@ namespace GarviTor.Spatial.LASZ
 							break;
 						}
 					}
+					if (target == null)
+						continue;
 					target.point = reader.point;
 					if (target.laszip_write_point() != 0)
 					{
@@ -334,7 +337,7 @@ namespace GarviTor.Spatial.LASZ
 						return false;
 					}
 				}
-				if (!CloseWriter(remainder, out error))
+				if (remainder != null && !CloseWriter(remainder, out error))
 				{
 					errorMessage = error;
 					return false;

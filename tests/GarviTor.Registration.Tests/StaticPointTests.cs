@@ -110,5 +110,45 @@ namespace GarviTor.Registration.Tests
 			Assert.True(LASZFileReadWrite.ReadLASZFile(Path.Combine(m_Folder, "mobile.las"), mobile, out _, out error), error);
 			Assert.Equal(cloudPoints.Count, total + mobile.Count);
 		}
+
+		[Fact]
+		public void UserEventWindowsKeepOnlyEventsWhereTheScannerStoodWhenRequired()
+		{
+			var samples = Scans.Walk(s_TwoStops, 20);
+			var trajectory = Scans.WriteTrajectory(Path.Combine(m_Folder, "traj.txt"), samples);
+			var cloudPoints = samples.Where((_, i) => i % 10 == 0)
+				.Select(s => new PointCloudPoint(s.Position.X, s.Position.Y, s.Position.Z + 2, 0, 0, 0, s.Time)).ToList();
+			var cloud = Path.Combine(m_Folder, "cloud.las");
+			Assert.True(LASZFileReadWrite.WriteLASZFile(cloud, cloudPoints,
+				new laszip_header { point_data_format = 1, x_scale_factor = 0.001, y_scale_factor = 0.001, z_scale_factor = 0.001 }, out var error), error);
+			// One static user event while standing at the first stop (t + 10 s), one while walking (t + 30 s).
+			var diagnostics = Path.Combine(m_Folder, "diagnostics.txt");
+			File.WriteAllLines(diagnostics, new[]
+			{
+				$"{{diag: ['1000.0', '1', 'scanner'], status: [{{kv: ['Start static scan', '{Scans.StartTime + 10}']}}]}}",
+				$"{{diag: ['1000.5', '2', 'scanner'], status: [{{kv: ['Start static scan', '{Scans.StartTime + 30}']}}]}}",
+			});
+
+			foreach (var requireStationary in new[] { true, false })
+			{
+				var outBase = Path.Combine(m_Folder, requireStationary ? "stationary" : "all", "static.las");
+				Directory.CreateDirectory(Path.GetDirectoryName(outBase));
+				var parameters = new ProcessingParameters
+				{
+					TrajectoryFileIn = trajectory,
+					PointCloudFileIn = cloud,
+					StaticPointCloudFileOutBase = outBase,
+					DiagnosticsFileIn = diagnostics,
+					RequireStationaryScanner = requireStationary,
+				};
+				Assert.True(new StaticCloudExtractor(parameters, null).ExtractClouds(out error), error);
+
+				// 1 s before to 13 s after each event.
+				var first = new AllDataPointReader();
+				Assert.True(LASZFileReadWrite.ReadLASZFile(outBase.Replace("static.las", "static_1.las"), first, out _, out error), error);
+				Assert.All(first.Points.GpsTime, t => Assert.InRange(t, Scans.StartTime + 9, Scans.StartTime + 23));
+				Assert.Equal(requireStationary, !File.Exists(outBase.Replace("static.las", "static_2.las")));
+			}
+		}
 	}
 }
