@@ -1,9 +1,11 @@
+using GDPR.Ux;
 using StructureMap;
+using ILogger = Velnonor.Logging.ILogger;
 
 namespace InTouch.App.Services.Dialogs
 {
     /// <summary>
-    /// Both dialogs are transient, so every resolution gets a fresh instance with its own state.
+    /// Both dialogs (and the consent client the usage-data dialog shows) are transient, so every resolution gets a fresh instance with its own state.
     /// </summary>
     public class DialogsRegistry : Registry
     {
@@ -11,6 +13,7 @@ namespace InTouch.App.Services.Dialogs
         {
             For<IUltimateCustomerExperienceDialog>().Use<UltimateCustomerExperienceDialog>().Transient();
             For<IChannelSelector>().Use<ChannelSelector>().Transient();
+            For<IGDPRClient>().Use(ctx => new GDPRClientFactory(ctx.GetInstance<ILogger>()).Create()).Transient();
         }
     }
 }

@@ -4,6 +4,7 @@ using InTouch.App.Services.Shell.JumpLists;
 using InTouch.App.Services.Shell.Notifications;
 using InTouch.App.Services.Shell.Settings;
 using InTouch.App.Services.Shell.SystemTray;
+using InTouch.App.Flow.Tray.Nanos;
 using VELNONOR.Shell.SystemTray;
 using InTouch.App.Services.Validations;
 using StructureMap;
@@ -56,6 +57,7 @@ namespace InTouch.App.Services.Shell
         {
             For<IInstallShieldScanner>().Use<InstallShieldScanner>().Singleton();
             For<IPromptService>().Use<PromptService>().Singleton();
+            For<ITranslatedTrayContextOptionsFactory>().Use<TranslatedTrayContextOptionsFactory>().Singleton();
         }
 
         private void RegisterPresentationDependencies() 
