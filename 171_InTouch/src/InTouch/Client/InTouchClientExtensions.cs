@@ -16,7 +16,7 @@ namespace InTouch.Client
     {
         public static IServiceCollection AddInTouchClient(this IServiceCollection services)
         {
-            services.AddTransient<IDataServicesClient, DataServicesClient>();
+            services.AddTransient<IDataServicesClient, InTouch.DataServicesClient.Client.DataServicesClient>();
             services.AddTransient<IProviderClientConfigurations, ClientConfigurations>();
             services.AddTransient<IApplicationEnvironment, ApplicationEnvironment>();
             // The GDPR client is built once through its factory and shared for the container's

@@ -26,7 +26,7 @@ namespace InTouch.Client
 
         public void RegisterTypes()
         {
-            RegisterTransient<IDataServicesClient, DataServicesClient>();
+            RegisterTransient<IDataServicesClient, InTouch.DataServicesClient.Client.DataServicesClient>();
             RegisterTransient<IProviderClientConfigurations, ClientConfigurations>();
             RegisterTransient<IApplicationEnvironment, ApplicationEnvironment>();
             // The instance is created here, at registration time, so every resolution gets this

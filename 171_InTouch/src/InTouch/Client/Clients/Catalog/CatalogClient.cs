@@ -32,7 +32,7 @@ internal class CatalogClient(
     public async Task<CatalogSnapshot> GetCatalogSnapshot()
     {
         var catalog = await this.Request<CatalogSnapshot>("snapshot");
-        var message = catalog == null ? "Could not retrieve catalog on service request" : $"Catalog retrieved with '{catalog.Count}' applications";
+        var message = catalog == null ? "Could not retrieve catalog on service request" : $"Catalog retrieved with '{catalog.Apps.Count}' applications";
         _logger.LogService(message, nameof(CatalogClient));
         return catalog;
     }

@@ -42,7 +42,7 @@ namespace InTouch.Client.Clients.Installation
 
         #region Client Api Calls
 
-        public async Task<(RequestRepairStatusCodes statusCode, string operationId, IReadOnlyCollection<string> errorParameters)> RegisterRepairIntentFor(
+        public async Task<(RequestRepairStatusCodes status, string operationId, IReadOnlyCollection<string> queuedApps)> RegisterRepairIntentFor(
             string appName,
             string channel,
             string version,
@@ -80,7 +80,7 @@ namespace InTouch.Client.Clients.Installation
             return (RequestRepairStatusCodes.Error, string.Empty, new List<string>());
         }
 
-        public async Task<(RequestInstallStatusCodes statusCode, string operationId, IReadOnlyCollection<string> errorParameters)> RegisterInstallIntentFor(
+        public async Task<(RequestInstallStatusCodes status, string operationId, IReadOnlyCollection<string> queuedApps)> RegisterInstallIntentFor(
             string appName, string channel, string version, string cache = "", bool checkLatest = true)
         {
             var uri = BuildInstallUri(appName, channel, version, cache, checkLatest);
@@ -109,7 +109,7 @@ namespace InTouch.Client.Clients.Installation
             return (RequestInstallStatusCodes.Error, string.Empty, new List<string>());
         }
 
-        public async Task<(RequestUpdateStatusCodes statusCode, string operationId, IReadOnlyCollection<string> errorParameters)> RegisterUpdateIntentFor(
+        public async Task<(RequestUpdateStatusCodes status, string operationId, IReadOnlyCollection<string> queuedApps)> RegisterUpdateIntentFor(
             string appName, string channel, string version, string cache)
         {
             var uri = BuildUpdateUri(appName, channel, version, cache);
@@ -140,7 +140,7 @@ namespace InTouch.Client.Clients.Installation
         /// Only uninstall reads ErrorParameters from a rejection; the other requests always return
         /// an empty list.
         /// </summary>
-        public async Task<(RequestUninstallStatusCodes statusCode, string operationId, IReadOnlyCollection<string> errorParameters)> RegisterUninstallIntentFor(string appName)
+        public async Task<(RequestUninstallStatusCodes status, string operationId, IReadOnlyCollection<string> queuedApps)> RegisterUninstallIntentFor(string appName)
         {
             var uri = BuildUninstallUri(appName);
 
