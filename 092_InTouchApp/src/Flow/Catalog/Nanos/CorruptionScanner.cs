@@ -17,7 +17,8 @@ namespace InTouch.App.Flow.Catalog.Nanos {
             return Listen
                 .Where(notification => notification is not MissingLibraryInfo)
                 .Select(notification => notification.Info)
-                .Select(libInfo => (Name: libInfo.Name, Failure: libInfo.Corruption))
+                // The service reports an app's last operation as LastAttempt; a corrupted one is the corruption.
+                .Select(libInfo => (Name: libInfo.Name, Failure: libInfo.LastAttempt?.Status == InstallationStatus.Corrupted ? libInfo.LastAttempt : null))
                 .Update<(string Name, OperationAttempt Failure), Streams.Catalog>(
                     this,
                     (app, catalog) => {

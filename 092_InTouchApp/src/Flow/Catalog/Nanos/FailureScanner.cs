@@ -18,7 +18,9 @@ internal class FailureScanner
 	public override IObservable<Unit> Connect() =>
 		Listen.Where(notification => notification is not MissingLibraryInfo)
 			  .Select(notification => notification.Info)
-			  .Select(info => ( app: info.Name, failure: info.Failure ))
+			  // The service reports an app's last operation as LastAttempt: one that is neither running nor a
+			  // corruption is the failure.
+			  .Select(info => ( app: info.Name, failure: info.LastAttempt is { Status: not (InstallationStatus.InProgress or InstallationStatus.Corrupted) } ? info.LastAttempt : null ))
 			  .Update<( string app, OperationAttempt? failure ), Streams.Catalog>
 			   (
 				   this,
