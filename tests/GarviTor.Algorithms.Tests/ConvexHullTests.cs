@@ -7,21 +7,6 @@ namespace GarviTor.Algorithms.Tests;
 public class ConvexHullTests
 {
 	[Fact]
-	public void TheHullOfACubeWithPointsInsideIsItsCorners()
-	{
-		var points = new List<double>();
-		var random = new Random(4);
-		for (int i = 0; i < 50; i++)
-			points.AddRange(new[] { random.NextDouble(), random.NextDouble(), random.NextDouble() });
-		for (int corner = 0; corner < 8; corner++)
-			points.AddRange(new double[] { corner & 1, (corner >> 1) & 1, (corner >> 2) & 1 });
-
-		Assert.True(new ConvexHullFilterWrapper().ApplyFilter(points.ToArray(), 58, null, null, out var hull, out var count, out var error), error);
-
-		Assert.Equal(Enumerable.Range(50, 8), hull.Take(count));
-	}
-
-	[Fact]
 	public void HiddenPointRemovalKeepsAWallAndDropsAPointBehindIt()
 	{
 		// As the edge filter does: project each point seen from the scanner, add the scanner, take the

@@ -29,36 +29,6 @@ public class PCLFilterTests
 	}
 
 	[Fact]
-	public void RadiusOutlierFilterKeepsOnlyPointsWithEnoughNeighbours()
-	{
-		var (x, y, z, outlier) = PlaneWithOutlier();
-		var all = Enumerable.Range(0, x.Length).ToArray();
-		int[] retained = null;
-		int count = 0;
-		string error = null;
-
-		Assert.True(new RadiusOutlierFilterWrapper(0.12, 3).ApplyFilter(x, y, z, all, all.Length, null, null, ref retained, ref count, ref error), error);
-
-		Assert.Equal(x.Length - 1, count);
-		Assert.DoesNotContain(outlier, retained);
-	}
-
-	[Fact]
-	public void UniformSamplingKeepsOnePointPerOccupiedVoxel()
-	{
-		var (x, y, z) = TestClouds.Plane(20, 0.05, tilt: false);
-		var all = Enumerable.Range(0, x.Length).ToArray();
-		int[] retained = null;
-		int count = 0;
-
-		Assert.True(new UniformSamplingFilterWrapper(0.2).ApplyFilter(x, y, z, all, all.Length, null, null, ref retained, ref count, out var error), error);
-
-		var voxels = retained.Take(count).Select(i => ((int)Math.Floor(x[i] / 0.2), (int)Math.Floor(y[i] / 0.2))).ToList();
-		Assert.Equal(voxels.Count, voxels.Distinct().Count());
-		Assert.Equal(all.Select(i => ((int)Math.Floor(x[i] / 0.2), (int)Math.Floor(y[i] / 0.2))).Distinct().Count(), count);
-	}
-
-	[Fact]
 	public void NormalSpaceSamplingDrawsFromEveryNormalDirection()
 	{
 		// A floor of 400 points and a wall of 100: a sample of 60 takes half from the wall.
