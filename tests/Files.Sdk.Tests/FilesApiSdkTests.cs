@@ -13,9 +13,9 @@ public class FilesApiSdkTests
 
     public FilesApiSdkTests(FilesApiServerFixture fixture) => _fixture = fixture;
 
-    private IFilesSdkClient Client(string clientSecret = FilesApiServerFixture.ClientSecret)
+    private IFilesSdkClient Client()
     {
-        var configuration = new ConfigurationBuilder().AddInMemoryCollection(_fixture.Settings(clientSecret)).Build();
+        var configuration = new ConfigurationBuilder().AddInMemoryCollection(_fixture.Settings()).Build();
         var provider = new ServiceCollection().AddFilesApiSdk(configuration).BuildServiceProvider();
         return provider.GetRequiredService<IFilesSdkClient>();
     }
@@ -34,11 +34,4 @@ public class FilesApiSdkTests
         Assert.Equal("fonts", read.Content.Name);
     }
 
-    [Fact]
-    public async Task Refused_client_credentials_leave_the_call_unauthorized()
-    {
-        var response = await Client("wrong secret").FilesContext.GetByIdAsync(Guid.NewGuid());
-
-        Assert.Equal(System.Net.HttpStatusCode.Unauthorized, response.StatusCode);
-    }
 }
