@@ -22,27 +22,19 @@ public class PlyFileCreatorTests : IDisposable
         return values;
     }
 
-    [Fact]
-    public void ALasCloudIsWrittenAsPlyAndReadsBack()
+    [Theory]
+    [InlineData(1u)]
+    [InlineData(5u)]
+    public void ALasCloudIsWrittenAsPlyKeepingEveryNthPointAndReadsBack(uint subsample)
     {
         string las = LasFiles.WriteCloud(m_Folder, 20);
         string ply = Path.Combine(m_Folder, "cloud.ply");
 
-        Assert.True(new PLYFileCreatorProcessor(las, ply, false, null, 0.05, 150, 1000000, 1, null).Process(out string error), error);
+        Assert.True(new PLYFileCreatorProcessor(las, ply, false, null, 0.05, 150, 1000000, subsample, null).Process(out string error), error);
 
-        Assert.Equal(Enumerable.Range(0, 20).Select(i => i * 0.1), ReadVertices(ply, "x"), new ToleranceComparer(1e-6));
-        Assert.Equal(Enumerable.Range(0, 20).Select(i => 1000.0 + i), ReadVertices(ply, "gps_time"), new ToleranceComparer(1e-6));
-    }
-
-    [Fact]
-    public void ASubsampleKeepsEveryNthPoint()
-    {
-        string las = LasFiles.WriteCloud(m_Folder, 20);
-        string ply = Path.Combine(m_Folder, "cloud.ply");
-
-        Assert.True(new PLYFileCreatorProcessor(las, ply, false, null, 0.05, 150, 1000000, 5, null).Process(out string error), error);
-
-        Assert.Equal(new[] { 1000.0, 1005, 1010, 1015 }, ReadVertices(ply, "gps_time"), new ToleranceComparer(1e-6));
+        var kept = Enumerable.Range(0, 20).Where(i => i % subsample == 0).ToList();
+        Assert.Equal(kept.Select(i => i * 0.1), ReadVertices(ply, "x"), new ToleranceComparer(1e-6));
+        Assert.Equal(kept.Select(i => 1000.0 + i), ReadVertices(ply, "gps_time"), new ToleranceComparer(1e-6));
     }
 
     [Fact]
