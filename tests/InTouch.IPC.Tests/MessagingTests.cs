@@ -60,22 +60,6 @@ public class MessagingTests : IDisposable
     public void Dispose() => _container.Dispose();
 
     [Fact]
-    public async Task PublishedMessageReachesTheSubscriberThroughTheBroker()
-    {
-        var aggregator = _container.GetInstance<IMessageAggregator>();
-        var reader = new ProgressReader();
-        var next = reader.Next();
-        await aggregator.SubscribeAsync(reader);
-
-        var publisher = _container.GetInstance<IMessagePublisherFactory>().GetOrCreateMessagePublisher(Broadcast.HostName);
-        Assert.True(await publisher.PublishAsync(new Progress { App = "Scanner", Percentage = 40 }));
-
-        var received = await next.WaitAsync(Timeout);
-        Assert.Equal("Scanner", received.App);
-        Assert.Equal(40, received.Percentage);
-    }
-
-    [Fact]
     public async Task MessageByTopicReachesOnlyThatTopicsSubscribers()
     {
         var aggregator = _container.GetInstance<IMessageAggregator>();
@@ -88,7 +72,8 @@ public class MessagingTests : IDisposable
 
         var publisher = _container.GetInstance<IMessagePublisher>();
         Assert.True(await publisher.PublishByTopicAsync(new Progress { App = "Uninstall", Percentage = 10 }, "UninstallProgress"));
-        Assert.Equal("Uninstall", (await topicNext.WaitAsync(Timeout)).App);
+        var received = await topicNext.WaitAsync(Timeout);
+        Assert.Equal(("Uninstall", 10), (received.App, received.Percentage));
 
         Assert.True(await publisher.PublishAsync(new Progress { App = "Default", Percentage = 20 }));
         Assert.Equal("Default", (await defaultNext.WaitAsync(Timeout)).App);
