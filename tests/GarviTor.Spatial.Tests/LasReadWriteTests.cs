@@ -136,5 +136,23 @@ namespace GarviTor.Spatial.Tests
 			Assert.Contains("5", error);
 		}
 
+		/// <summary>LAZ is refused and the reader and writer report laszip's error (the LAZ path).</summary>
+		[Fact]
+		public void LazIsRefusedWithLaszipsError()
+		{
+			var lasPath = WriteSmallLas("small.las", 2, 3);
+
+			Assert.False(LASZFileReadWrite.WriteLASZFile(Path.Combine(m_Folder, "small.laz"), SmallCloud(), Header(2, 3), out var writeError));
+			Assert.Contains("LAZ", writeError);
+
+			// A compressed file marks its point format with bit 7.
+			var lazPath = Path.Combine(m_Folder, "compressed.laz");
+			var bytes = File.ReadAllBytes(lasPath);
+			bytes[104] |= 0x80;
+			File.WriteAllBytes(lazPath, bytes);
+			Assert.False(LASZFileReadWrite.ReadLASZFile(lazPath, new AllDataPointReader(), out _, out var readError));
+			Assert.Contains("LAZ", readError);
+			Assert.False(LASZFileReadWrite.IsValidLasFile(lazPath, out _));
+		}
 	}
 }
