@@ -1,0 +1,84 @@
+using System.Net;
+using InTouch.Conventions;
+using InTouch.DTO;
+
+namespace InTouch.Service.Tests;
+
+/// <summary>
+/// The service's local web API, as the app and the setup call it.
+/// </summary>
+[Collection("service")]
+public class ServiceApiTests
+{
+    private readonly ServiceFixture _service;
+
+    public ServiceApiTests(ServiceFixture service)
+    {
+        _service = service;
+    }
+
+    [Fact]
+    public async Task Settings_are_stored_and_read_back()
+    {
+        Assert.Equal(HttpStatusCode.OK, (await _service.Client.PutAsync("api/v1/settings/caching/enable", null)).StatusCode);
+        Assert.Equal("true", await _service.Text("api/v1/settings/caching"));
+        await _service.Client.PutAsync("api/v1/settings/caching/disable", null);
+        Assert.Equal("false", await _service.Text("api/v1/settings/caching"));
+
+        await _service.Client.PutAsync("api/v1/settings/updates/timeout/7200", null);
+        Assert.Equal("7200", await _service.Text("api/v1/settings/updates/timeout"));
+    }
+
+    [Fact]
+    public async Task The_licence_check_finds_no_licence_and_the_store_stays_empty()
+    {
+        Assert.Equal(HttpStatusCode.OK, (await _service.Client.PutAsync("api/v1/license/refresh", null)).StatusCode);
+
+        await ServiceFixture.Eventually(async () =>
+                await _service.Text("api/v1/license/status") == ((int)CheckLicenseStatus.Finished).ToString(),
+            "licence check finished");
+        Assert.Equal("[]", await _service.Text("api/v2/catalog/store"));
+    }
+
+    [Fact]
+    public async Task Install_of_a_catalog_app_puts_its_version_in_the_library()
+    {
+        var app = _service.PublishApp("1.0.0");
+
+        var response = await _service.Client.PostAsync($"api/v1/application/install/{app}?channel={ServiceFixture.Channel}&appVersion=1.0.0", null);
+
+        Assert.Equal(HttpStatusCode.Accepted, response.StatusCode);
+        await ServiceFixture.Eventually(() => Task.FromResult(Installed(app, "1.0.0")), "files of the installed version");
+    }
+
+    [Fact]
+    public async Task Install_of_an_app_the_catalog_lacks_is_refused()
+    {
+        var response = await _service.Client.PostAsync($"api/v1/application/install/NoSuchApp?channel={ServiceFixture.Channel}&appVersion=1.0.0", null);
+
+        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+    }
+
+    [Fact]
+    public async Task Update_installs_the_newer_version()
+    {
+        var app = _service.PublishApp("1.0.0", "1.1.0");
+        var install = await _service.Client.PostAsync($"api/v1/application/install/{app}?channel={ServiceFixture.Channel}&appVersion=1.0.0", null);
+        Assert.Equal(HttpStatusCode.Accepted, install.StatusCode);
+        await ServiceFixture.Eventually(() => Task.FromResult(Installed(app, "1.0.0")), "first version");
+
+        var response = await _service.Client.PostAsync($"api/v1/application/update/{app}?channel={ServiceFixture.Channel}&appVersion=1.1.0", null);
+
+        Assert.Equal(HttpStatusCode.Accepted, response.StatusCode);
+        await ServiceFixture.Eventually(() => Task.FromResult(Installed(app, "1.1.0")), "files of the updated version");
+    }
+
+    /// <summary>
+    /// The version's folder holds the file its manifest lists, with the content the stand-in serves.
+    /// </summary>
+    private static bool Installed(string app, string version)
+    {
+        var file = Path.Combine(InTouchEnvironment.AppVersionRepositoryFolder(app, version), "content.txt");
+        return File.Exists(file) && File.ReadAllText(file) == app + " " + version;
+    }
+}

@@ -1,0 +1,136 @@
+using System.Diagnostics;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text.Json;
+
+namespace InTouch.Service.Tests;
+
+/// <summary>
+/// The InTouch service (101) in service mode, as its own process on localhost:18800, with the Data
+/// Services stand-in on loopback serving one app ("Demo" plus a run suffix) in channel Stable.
+/// The broker is the Mosquitto the CI starts (INTOUCH_IPC_PORT).
+/// </summary>
+public sealed class ServiceFixture : IAsyncLifetime
+{
+    public const string ServiceUrl = "http://localhost:18800";
+    public const string Channel = "Stable";
+
+    private readonly string _folder = Path.Combine(Path.GetTempPath(), "intouch-service-tests-" + Guid.NewGuid().ToString("N"));
+    private DataServicesServer.DataServicesServer _dataServices;
+    private Process _service;
+
+    /// <summary>
+    /// A new app name for this run, published in the stand-in's catalog with the given versions.
+    /// </summary>
+    public string PublishApp(params string[] versions)
+    {
+        var app = "Demo" + Guid.NewGuid().ToString("N")[..8];
+        foreach (var version in versions) Publish(app, version, app + " " + version);
+        return app;
+    }
+    public HttpClient Client { get; } = new() { BaseAddress = new Uri(ServiceUrl), Timeout = TimeSpan.FromSeconds(30) };
+
+    public async Task InitializeAsync()
+    {
+        _dataServices = new DataServicesServer.DataServicesServer(_folder, "data-services-sdk", "data-services-sdk-secret");
+        Directory.CreateDirectory(Path.Combine(_folder, "files"));
+        await File.WriteAllTextAsync(Path.Combine(_folder, "licenses.json"),
+            JsonSerializer.Serialize(new[] { new { name = "DemoLine", salesForceProductVersions = new[] { "DEMO-1" } } }));
+        await _dataServices.StartAsync();
+
+        var serviceFolder = ServiceOutputFolder();
+        var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(serviceFolder, "InTouch.Service.dll")}\" service")
+        {
+            WorkingDirectory = serviceFolder,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true
+        };
+        start.Environment["DataServicesSdkCredentials__ApiUrl"] = _dataServices.BaseAddress;
+        start.Environment["DataServicesSdkCredentials__Authority"] = _dataServices.BaseAddress;
+        _service = Process.Start(start)!;
+        // The service's console goes to service.log in the test folder.
+        var log = TextWriter.Synchronized(new StreamWriter(Path.Combine(_folder, "service.log")) { AutoFlush = true });
+        _service.OutputDataReceived += (_, line) => log.WriteLine(line.Data);
+        _service.ErrorDataReceived += (_, line) => log.WriteLine(line.Data);
+        _service.BeginOutputReadLine();
+        _service.BeginErrorReadLine();
+
+        for (var i = 0; i < 120; i++)
+        {
+            try
+            {
+                // The service heals itself when it starts, and refuses operations while it does.
+                if ((await Client.GetAsync("api/health")).StatusCode == HttpStatusCode.OK &&
+                    await Text("api/v1/healing/system/running") == "false") return;
+            }
+            catch (HttpRequestException)
+            {
+            }
+
+            if (_service.HasExited) throw new InvalidOperationException($"The service exited with {_service.ExitCode}");
+            await Task.Delay(500);
+        }
+
+        throw new TimeoutException("The service did not answer api/health");
+    }
+
+    public async Task<string> Text(string path) => await (await Client.GetAsync(path)).Content.ReadAsStringAsync();
+
+    /// <summary>
+    /// Polls until the condition holds, or fails after a minute.
+    /// </summary>
+    public static async Task Eventually(Func<Task<bool>> condition, string what)
+    {
+        for (var i = 0; i < 120; i++)
+        {
+            if (await condition()) return;
+            await Task.Delay(500);
+        }
+
+        throw new TimeoutException(what);
+    }
+
+    public async Task DisposeAsync()
+    {
+        if (_service is { HasExited: false })
+        {
+            _service.Kill(entireProcessTree: true);
+            await _service.WaitForExitAsync();
+        }
+
+        await _dataServices.DisposeAsync();
+        Client.Dispose();
+    }
+
+    private void Publish(string app, string version, string content)
+    {
+        var bytes = System.Text.Encoding.UTF8.GetBytes(content);
+        var hash = Convert.ToBase64String(SHA1.HashData(bytes));
+        File.WriteAllBytes(_dataServices.FilePath(hash), bytes);
+
+        var folder = Directory.CreateDirectory(Path.Combine(_folder, "manifests", app, Channel)).FullName;
+        File.WriteAllText(Path.Combine(folder, version + ".json"), JsonSerializer.Serialize(new
+        {
+            name = app, channel = Channel, version, commercialVersion = version, salesForceProductVersion = "DEMO-1",
+            type = "Application", executablePath = "content.txt", executableArgs = "",
+            dependencies = new[] { new { fileName = "content.txt", destinationPath = "", fileHash = hash, functionalHash = hash, fileSize = bytes.Length } }
+        }));
+    }
+
+    /// <summary>
+    /// The service's build output of the same configuration as this test's.
+    /// </summary>
+    private static string ServiceOutputFolder()
+    {
+        var testOutput = new DirectoryInfo(AppContext.BaseDirectory);
+        var configuration = testOutput.Parent!.Name;
+        var root = testOutput;
+        while (!File.Exists(Path.Combine(root.FullName, "Suite.slnx"))) root = root.Parent!;
+        return Path.Combine(root.FullName, "101_InTouchService", "bin", configuration, testOutput.Name);
+    }
+}
+
+[CollectionDefinition("service")]
+public class ServiceCollection : ICollectionFixture<ServiceFixture>
+{
+}
