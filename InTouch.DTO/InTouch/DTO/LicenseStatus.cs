@@ -26,10 +26,11 @@ public enum LicenseStatus
 public enum CheckLicenseStatus
 {
     Checking,
-    IsChecking,
     License,
-    Success,
-    Finished
+    // Names the service's checker and the app use for the two states above.
+    IsChecking = Checking,
+    Success = License,
+    Finished = License
 }
 
 /// <summary>
