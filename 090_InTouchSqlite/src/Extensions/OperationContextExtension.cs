@@ -12,13 +12,14 @@ public static class OperationContextExtension
 {
     public static OperationType ConvertToOperationType(this OperationContext context)
     {
-        // Any value outside the four known members throws instead of being mapped silently.
+        // Any value outside the five known members throws instead of being mapped silently.
         return context switch
         {
             OperationContext.Update => OperationType.Update,
             OperationContext.Delete => OperationType.Delete,
             OperationContext.Install => OperationType.Install,
             OperationContext.Uninstall => OperationType.Uninstall,
+            OperationContext.Repair => OperationType.Repair,
             _ => throw new ArgumentOutOfRangeException(nameof(context), context, null)
         };
     }
@@ -34,6 +35,7 @@ public static class OperationContextExtension
             OperationType.Install => OperationContext.Install,
             OperationType.Uninstall => OperationContext.Uninstall,
             OperationType.Delete => OperationContext.Delete,
+            OperationType.Repair => OperationContext.Repair,
             _ => throw new ArgumentOutOfRangeException(nameof(type), type, null)
         };
     }

@@ -28,7 +28,7 @@ namespace InTouch.Workflows.MediatR.Commands
 	{
 		/// <summary>
 		/// The base manifest carries only the name, version and channel. Repairs always run in the
-		/// Manual context, without checking for the latest related versions.
+		/// Repair context, without checking for the latest related versions.
 		/// </summary>
 		public class Command : AppWorkflowCommand
 		{
@@ -41,7 +41,7 @@ namespace InTouch.Workflows.MediatR.Commands
 			public bool RepairRelatedApps { get; }
 
 			public Command(string app, string version, string channel, Guid parentId, string cache, bool repairRelatedApps, CancellationTokenSource parentCancellation)
-				: base(new Manifest { Name = app, FullVersionName = version, Channel = channel }, OperationContext.Manual, parentId, cache, parentCancellation, checkLatestRelated: false)
+				: base(new Manifest { Name = app, FullVersionName = version, Channel = channel }, OperationContext.Repair, parentId, cache, parentCancellation, checkLatestRelated: false)
 			{
 				App = app;
 				Version = version;
