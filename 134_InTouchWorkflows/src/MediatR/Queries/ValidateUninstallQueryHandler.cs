@@ -37,10 +37,12 @@ public class ValidateUninstallQueryHandler : IQueryHandler<ValidateUninstallQuer
             case UninstallStatus.ApplicationNotFound:
                 return Task.FromResult((ValidateUninstallResult.AppNotFound, (IList<string>)null));
             case UninstallStatus.NoVersionInstalled:
+            case UninstallStatus.NoVersionStaged:
                 return Task.FromResult((ValidateUninstallResult.NoVersionInstalled, (IList<string>?)null));
             // Installed apps that depend on this one block the uninstall. Their names are returned
             // to the caller.
             case UninstallStatus.WithDependenciesAndForce:
+            case UninstallStatus.ExistsAppsThatDependOn:
                 return Task.FromResult((ValidateUninstallResult.ExistsAppsThatDependOnIt, dependencies));
             // Both allowed statuses go on to the running-operation checks. The force variant is
             // not treated differently here.
