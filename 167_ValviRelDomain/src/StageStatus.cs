@@ -38,7 +38,6 @@ namespace InTouch.Domain
         BinariesInstalling,
         Cancelled,
         CompletedSuccessfully,
-        Downgraded,
         Download,
         DownloadCompleted,
         DownloadFailed,
@@ -75,6 +74,8 @@ namespace InTouch.Domain
         ValidateCompleted,
         Validated,
         ValidationFailed,
-        Warning
+        Warning,
+        // The name the stage repository writes and reads for a version another one replaced.
+        Downgraded = Unstaged
     }
 }

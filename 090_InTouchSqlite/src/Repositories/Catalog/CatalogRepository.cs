@@ -308,6 +308,26 @@ internal class CatalogRepository(IContextFactory contextFactory, ILogger logger,
             case InstallationStatus.Failed:
             case InstallationStatus.Warning:
             case InstallationStatus.FailureRollback:
+            case InstallationStatus.ReadyForInstallation:
+            case InstallationStatus.InstalledRelatedApps:
+            case InstallationStatus.DownloadedFiles:
+            case InstallationStatus.CreatedVersionFolder:
+            case InstallationStatus.FontsInstalled:
+            case InstallationStatus.InstalledPreRequisites:
+            case InstallationStatus.PreRequisitesRequireRestart:
+            case InstallationStatus.PreRequisitesOperational:
+            case InstallationStatus.FailedToRemoveApp:
+            case InstallationStatus.FailedToInstallRelatedApps:
+            case InstallationStatus.FailedToRemoveRelatedAppsLink:
+            case InstallationStatus.FailedToDownloadFiles:
+            case InstallationStatus.FailedToRemoveOrphanFiles:
+            case InstallationStatus.FailedToCreateVersionFolder:
+            case InstallationStatus.FailedToRemoveVersionFolder:
+            case InstallationStatus.FailedToInstallFonts:
+            case InstallationStatus.FailedToRemoveFonts:
+            case InstallationStatus.FailedToInstallPreRequisites:
+            case InstallationStatus.FailedToRemovePreRequisitesLog:
+            case InstallationStatus.FailedToApplyRetentionPolicy:
                 state = VersionSnapshotState.Incomplete;
                 appInfo.Channel = GetChannelFromOperationLogs(context, version);
                 break;

@@ -284,7 +284,9 @@ internal class StageRepository(IContextFactory contextFactory) : BaseContextRepo
             StageStatus.NotStaged or StageStatus.Started or StageStatus.Downloaded or StageStatus.DownloadCompleted
                 or StageStatus.Applied or StageStatus.ApplyCompleted or StageStatus.Validated or
                 StageStatus.ValidateCompleted
-                or StageStatus.Staged or StageStatus.Download or StageStatus.Apply or StageStatus.Validate or StageStatus.Downgraded =>
+                or StageStatus.Staged or StageStatus.Download or StageStatus.Apply or StageStatus.Validate or StageStatus.Downgraded
+                or StageStatus.ReadyForStage or StageStatus.SoftLinkedVersion or StageStatus.PostInstallHooksFinished
+                or StageStatus.ShortcutsCreated or StageStatus.AppAddedToRegistry or StageStatus.FirewallRulesUpdated =>
                 () =>
                 {
                     latestStagingRecord.Status = newStatus;
@@ -295,7 +297,12 @@ internal class StageRepository(IContextFactory contextFactory) : BaseContextRepo
             StageStatus.DownloadFailed or StageStatus.ApplyFailed or StageStatus.ApplyCancel
                 or StageStatus.ValidationFailed or StageStatus.Reverted
                 or StageStatus.RevertFailed or StageStatus.Failed or StageStatus.RevertCompleted
-                or StageStatus.RevertFailedRevertFailed or StageStatus.RevertFailedRevertCompleted =>
+                or StageStatus.RevertFailedRevertFailed or StageStatus.RevertFailedRevertCompleted
+                or StageStatus.FailedToRemoveStagedApp or StageStatus.FailedLinkingToVersion or StageStatus.FailedUnlinkingVersion
+                or StageStatus.FailedPostInstallHooks or StageStatus.FailedRemovingPostInstallHooks or StageStatus.FailedCreatingShortcuts
+                or StageStatus.FailedRemovingShortcuts or StageStatus.FailedAddingAppToRegistry or StageStatus.FailedRemovingAppFromRegistry
+                or StageStatus.FailedUpdatingFirewallRules or StageStatus.FailedRemovingFirewallRules
+                or StageStatus.FailedStartingWindowsService or StageStatus.FailedRemovingWindowsService =>
                 () => StartStaging(app, version, channel, context),
             _ => () => throw new ArgumentOutOfRangeException(nameof(latestStagingRecord.Status), latestStagingRecord.Status, null)
         };
