@@ -74,6 +74,22 @@ public class ServiceApiTests
     }
 
     /// <summary>
+    /// The install stages the version (here the staging stops at the Windows registry step); the
+    /// repair then runs in its own operation context.
+    /// </summary>
+    [Fact]
+    public async Task Repair_of_an_installed_app_is_accepted()
+    {
+        var app = _service.PublishApp("1.0.0");
+        await _service.Client.PostAsync($"api/v1/application/install/{app}?channel={ServiceFixture.Channel}&appVersion=1.0.0", null);
+        await ServiceFixture.Eventually(() => Task.FromResult(Installed(app, "1.0.0")), "installed version");
+
+        var response = await _service.Client.PostAsync($"api/v1/application/repair/{app}?channel={ServiceFixture.Channel}&appVersion=1.0.0", null);
+
+        Assert.Equal(HttpStatusCode.Accepted, response.StatusCode);
+    }
+
+    /// <summary>
     /// The version's folder holds the file its manifest lists, with the content the stand-in serves.
     /// </summary>
     private static bool Installed(string app, string version)
