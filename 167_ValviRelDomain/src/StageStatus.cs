@@ -37,7 +37,6 @@ namespace InTouch.Domain
         BinariesInstalledSuccessfully,
         BinariesInstalling,
         Cancelled,
-        CompletedSuccessfully,
         Download,
         DownloadCompleted,
         DownloadFailed,
@@ -67,7 +66,6 @@ namespace InTouch.Domain
         StagingFailed,
         StagingSuccessfully,
         Started,
-        Succeeded,
         Undefined,
         Unknown,
         Validate,
@@ -76,6 +74,9 @@ namespace InTouch.Domain
         ValidationFailed,
         Warning,
         // The name the stage repository writes and reads for a version another one replaced.
-        Downgraded = Unstaged
+        Downgraded = Unstaged,
+        // The names the catalog and the staged-version queries read for the Staged state.
+        Succeeded = Staged,
+        CompletedSuccessfully = Staged
     }
 }
