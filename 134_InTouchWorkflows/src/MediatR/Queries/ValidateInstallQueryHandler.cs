@@ -99,6 +99,13 @@ public abstract class ValidateInstallQueryHandler<T> : IQueryHandler<T, (Validat
             case InstallationStatus.InstallingSilent:
             case InstallationStatus.InstallingPrerequisites:
             case InstallationStatus.InstallingWithProxy:
+            case InstallationStatus.ReadyForInstallation:
+            case InstallationStatus.InstalledRelatedApps:
+            case InstallationStatus.DownloadedFiles:
+            case InstallationStatus.CreatedVersionFolder:
+            case InstallationStatus.FontsInstalled:
+            case InstallationStatus.InstalledPreRequisites:
+            case InstallationStatus.PreRequisitesOperational:
                 return (ValidateInstallResult.Installing, default);
             // Finished or failed states, including Installed, allow the request and return the
             // manifest.
@@ -114,11 +121,24 @@ public abstract class ValidateInstallQueryHandler<T> : IQueryHandler<T, (Validat
             case InstallationStatus.InstallingPrerequisitesFailed:
             case InstallationStatus.InstallingPrerequisitesSuccessfully:
             case InstallationStatus.InstallingInProxyFailed:
+            case InstallationStatus.FailedToRemoveApp:
+            case InstallationStatus.FailedToInstallRelatedApps:
+            case InstallationStatus.FailedToRemoveRelatedAppsLink:
+            case InstallationStatus.FailedToDownloadFiles:
+            case InstallationStatus.FailedToRemoveOrphanFiles:
+            case InstallationStatus.FailedToCreateVersionFolder:
+            case InstallationStatus.FailedToRemoveVersionFolder:
+            case InstallationStatus.FailedToInstallFonts:
+            case InstallationStatus.FailedToRemoveFonts:
+            case InstallationStatus.FailedToInstallPreRequisites:
+            case InstallationStatus.FailedToRemovePreRequisitesLog:
+            case InstallationStatus.FailedToApplyRetentionPolicy:
                 return (ValidateInstallResult.CanProceedWithInstallation, manifest);
             // A failing version can continue only if the healing repository says it can resume
             // from prerequisite installation for this operation type. Otherwise a restart is
             // reported.
             case InstallationStatus.Failing:
+            case InstallationStatus.PreRequisitesRequireRestart:
                 return _healingRepository.CanResumeFromPreRequisiteInstallation(manifest.Name, manifest.FullVersionName, payload.OperationContext.ConvertToOperationType())
                     ? (ValidateInstallResult.CanProceedWithInstallation, manifest)
                     : (ValidateInstallResult.RestartRequired, default);
