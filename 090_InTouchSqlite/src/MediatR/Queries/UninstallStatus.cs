@@ -14,11 +14,14 @@ namespace InTouch.Sqlite.MediatR.Queries
         /// </summary>
         ExistsAppsThatDependOn,
         CanUninstallWithForce,
-        WithDependenciesAndForce,
         MultipleVersionsAppNeedFirewallRules,
         /// <summary>
         /// The name the uninstall validation reads for <see cref="AppNotFound"/>.
         /// </summary>
-        ApplicationNotFound = AppNotFound
+        ApplicationNotFound = AppNotFound,
+        /// <summary>
+        /// The name the uninstall validation reads for <see cref="ExistsAppsThatDependOn"/>.
+        /// </summary>
+        WithDependenciesAndForce = ExistsAppsThatDependOn
     }
 }

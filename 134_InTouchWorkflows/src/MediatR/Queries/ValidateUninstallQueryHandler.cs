@@ -42,7 +42,6 @@ public class ValidateUninstallQueryHandler : IQueryHandler<ValidateUninstallQuer
             // Installed apps that depend on this one block the uninstall. Their names are returned
             // to the caller.
             case UninstallStatus.WithDependenciesAndForce:
-            case UninstallStatus.ExistsAppsThatDependOn:
                 return Task.FromResult((ValidateUninstallResult.ExistsAppsThatDependOnIt, dependencies));
             // Both allowed statuses go on to the running-operation checks. The force variant is
             // not treated differently here.
