@@ -18,4 +18,5 @@ public interface IInTouchClientFactory
     IInstallationClient GenerateInstallationClient();
     IInstallationClient GenerateInstallationClientFor(string hostUrl);
     IRefreshInTouchClient GenerateRefreshInTouchClient();
+    License.ILicenseClient GenerateLicenseClient();
 }

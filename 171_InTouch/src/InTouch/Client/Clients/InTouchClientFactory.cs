@@ -67,5 +67,10 @@ namespace InTouch.Client.Clients
             // This client takes no logger, unlike the others.
             return new RefreshInTouchClient(InTouchService.Host, _httpClient);
         }
+
+        public License.ILicenseClient GenerateLicenseClient()
+        {
+            return new License.LicenseClient(InTouchService.Host, _httpClient, _container.GetInstance<ILogger>());
+        }
     }
 }
