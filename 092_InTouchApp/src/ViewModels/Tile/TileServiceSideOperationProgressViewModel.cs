@@ -96,6 +96,7 @@ namespace InTouch.App.ViewModels.Tile
                         switch (report.Status)
                         {
                             case ServiceSideOperationStatus.Requesting:
+                            case ServiceSideOperationStatus.Queued:
                                 return report.Context switch
                                 {
                                     OperationContext.Install => translations.Resources["Application_Install_Request"],
@@ -134,9 +135,9 @@ namespace InTouch.App.ViewModels.Tile
                                     OperationContext.Update => translations.Resources["Application_UpdateMessages_Finish"],
                                     _ => throw new ArgumentOutOfRangeException()
                                 };
+                            case ServiceSideOperationStatus.Failed:
+                                return translations.Resources["Application_Failed"];
                             default:
-                                // A status outside these four throws inside the projection, which
-                                // ends the Message stream.
                                 throw new IndexOutOfRangeException();
                         }
                     })
