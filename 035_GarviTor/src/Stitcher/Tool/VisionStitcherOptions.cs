@@ -317,6 +317,14 @@ namespace Stitcher.Tool
         {
           imageStitchingSettings.StitchingParameters.Exposure = outputImageExposure.ParsedValue;
         }
+        if (outputImageWidth.HasValue())
+        {
+          imageStitchingSettings.StitchingParameters.OutputWidth = outputImageWidth.ParsedValue;
+        }
+        if (outputImageHeight.HasValue())
+        {
+          imageStitchingSettings.StitchingParameters.OutputHeight = outputImageHeight.ParsedValue;
+        }
         if (maxParallelProcesses.HasValue())
         {
           // The parser has limited this to 0..100. Zero means use as many threads as the host
