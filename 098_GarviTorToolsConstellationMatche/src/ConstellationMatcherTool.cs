@@ -133,13 +133,13 @@ namespace GarviTor.Tools.ConstellationMatcher.Tool
                 String.Format("{0}|{1} <MinimumControlPointsCount>", s_MinimumControlPointsCountShortSwitch, s_MinimumControlPointsCountLongSwitch),
                 "[OPTIONAL] The minimum number of control points (for both ground truth and detected control points) required for final constellation matching to be considered accurate (default value 4).",
                 CommandOptionType.SingleValue)
-                .Accepts(x => x.Range(3, Int32.MaxValue, ""));
+                .Accepts(x => x.Range(3, Int32.MaxValue));
 
             var distanceDisparityMatchThreshold = app.Option<double>(
                 String.Format("{0}|{1} <DistanceDisparityMatchThreshold>", s_DistanceDisparityMatchThresholdShortSwitch, s_DistanceDisparityMatchThresholdLongSwitch),
                 "[OPTIONAL] The maximum error in two distance values allowed while still permitting a match between them (default 0.1, i.e., 10cm).",
                 CommandOptionType.SingleValue)
-                .Accepts(x => x.Range(0.01, 10, ""));
+                .Accepts(x => x.Range(0.01, 10));
 
             // Set default value of -1 that indicates no maximum expected control points.
             var expectedControlPointsCount = app.Option<uint>(
