@@ -26,12 +26,12 @@ public sealed class FilesApiServerFixture : IAsyncLifetime
         Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", Server.BaseAddress);
     }
 
-    public Dictionary<string, string> Settings(string clientSecret = ClientSecret) => new()
+    public Dictionary<string, string> Settings() => new()
     {
         ["FilesSdkCredentials:ApiUrl"] = Server.BaseAddress,
         ["FilesSdkCredentials:Authority"] = Server.BaseAddress,
         ["FilesSdkCredentials:ClientId"] = ClientId,
-        ["FilesSdkCredentials:ClientSecret"] = clientSecret,
+        ["FilesSdkCredentials:ClientSecret"] = ClientSecret,
         ["FilesSdkCredentials:Scopes"] = "files",
     };
 

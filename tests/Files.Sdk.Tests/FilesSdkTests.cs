@@ -78,6 +78,19 @@ public class FilesSdkTests
     }
 
     [Fact]
+    public async Task Uploading_a_missing_file_fails()
+    {
+        var provider = InstallSdk();
+        var missing = Path.Combine(_fixture.Folder, Guid.NewGuid().ToString("N") + ".bin");
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(30));
+
+        var error = await Assert.ThrowsAnyAsync<Exception>(() => provider.GetRequiredService<IFilesSdkUploader>().UploadAsync(
+            new UploadCommand(new[] { new UploadFile(missing, "fonts", ".bin", "1") }, Guid.NewGuid()), timeout.Token));
+
+        Assert.Equal("UploadFailedException", error.GetType().Name);
+    }
+
+    [Fact]
     public async Task Downloading_a_hash_the_api_does_not_know_fails()
     {
         var provider = InstallSdk();

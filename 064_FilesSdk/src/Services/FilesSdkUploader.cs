@@ -47,10 +47,10 @@ namespace Files.Sdk.Services
                 .Subscribe(p => _logger.LogError($"Upload Operation '{p.OperationId}' failed due to '{p.Failure}' on '{p.Context}: {p.Message}'"))
                 .AddToDisposables(disposables);
 
-            // Only these two failure types end the wait early with false. Other failures are
+            // These failure types end the wait early with false. Other failures are
             // logged but still wait for OperationTerminated.
             var failure = _flow.Listen<OperationFailure>()
-                .Where(p => p.OperationId == uploadCommand.OperationId && (p.Failure == FailureType.OperationAlreadyExists || p.Failure == FailureType.UnableToLoadFileDetails))
+                .Where(p => p.OperationId == uploadCommand.OperationId && (p.Failure == FailureType.OperationAlreadyExists || p.Failure == FailureType.UnableToLoadFileDetails || p.Failure == FailureType.FileNotFound))
                 .Select(_ => false)
                 .AddToDisposables(disposables);
 
@@ -68,10 +68,11 @@ namespace Files.Sdk.Services
             try
             {
                 // ForkJoin waits until the send completes and the result arrives. The send's own
-                // value is ignored.
-                var uploadSent = await (_flow.Send(uploadCommand).ForkJoin(
-                    operationList, 
-                    (_, result) => result)).ToTask(cancellationToken);
+                // value is ignored. The result is listened to first, so a failure reported while
+                // the command is sent is not missed.
+                var uploadSent = await (operationList.ForkJoin(
+                    _flow.Send(uploadCommand), 
+                    (result, _) => result)).ToTask(cancellationToken);
 
                 if (!uploadSent)
                     throw new UploadFailedException($"Failed to upload files, operation id: {uploadCommand.OperationId} result: {operationResult}");
