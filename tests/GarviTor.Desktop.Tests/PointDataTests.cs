@@ -10,7 +10,7 @@ namespace GarviTor.Desktop.Tests;
 public class PointDataTests
 {
     [Fact]
-    public void ScanFileLoadsEverySkipFactorthPointAndCountsTheFile()
+    public void ScanFileIsCountedBeforeItLoadsAndKeepsEverySkipFactorthPoint()
     {
         Utilities.ProductTerminologies.CompanyShortName = "DesktopTests";
         Utilities.ProductTerminologies.SoftwareName = "Desktop Tests";
@@ -21,11 +21,13 @@ public class PointDataTests
                 .Select(i => CoordinateFactory.Create3DCartesian(i, 2 * i, 0.5)));
             Assert.True(new PointFileWriter(directory).TryWrite(points, "scan.las", out string error), error);
 
+            var path = Path.Combine(directory, "scan.las");
+            // The calibrator chooses its skip factor from the count before it loads the scan.
+            Assert.Equal(5, PointData.ReadNumberOfPointsInFile(path));
             var received = new List<ushort>();
-            var loaded = PointData.LoadFromFile(Path.Combine(directory, "scan.las"), 2, out error, received.Add);
+            var loaded = PointData.LoadFromFile(path, 2, out error, received.Add);
 
             Assert.True(error == string.Empty, error);
-            Assert.Equal(5, PointData.TotalNumberOfPointsInFile);
             Assert.Equal(new[] { 0.0, 2.0, 4.0 }, loaded.Select(p => p.X));
             Assert.Equal(new[] { 0.0, 4.0, 8.0 }, loaded.Select(p => p.Y));
             Assert.Equal(new ushort[] { 1, 2, 3 }, received);

@@ -654,6 +654,7 @@ public class ThreeDScanViewModel : ViewModel, IDisposable
                 progressUpdater.UpdateProgressPercentage((int)(number * 100.0 / PointData.TotalNumberOfPointsInFile));
             }
 
+            PointData.ReadNumberOfPointsInFile(filePath);
             const int minPointsToRead = 2000000;
             // Reads roughly two million points at most: a file of 5,000,000 points gives a skip
             // factor of 2 and about 2.5 million loaded, while any file under two million points
