@@ -1,4 +1,6 @@
 using System.Windows.Controls;
+using GarroDex.Presentation.Interfaces;
+using GarroDex.Presentation.ViewModels.Arm;
 
 namespace GarroDex.Presentation.Views.Arm
 {
@@ -7,6 +9,18 @@ namespace GarroDex.Presentation.Views.Arm
         public DiagnosticTemperatureGraphView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A time range the user picks reloads the graph for it; the first selection, which the
+        /// binding makes, does not.
+        /// </summary>
+        private void OnElapsedTimeRangeSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (e.RemovedItems.Count > 0 && e.AddedItems.Count > 0)
+            {
+                (DataContext as DiagnosticTemperatureGraphViewModel)?.ElapsedTimeRangeChanged((ElapsedTimeRangeEnum)e.AddedItems[0]);
+            }
         }
     }
 }
