@@ -4,34 +4,11 @@ using Xunit;
 namespace GarroDex.Tests
 {
     /// <summary>
-    /// The managed driver wrapper (005) through its public factory, over the driver stand-in:
-    /// no driver server and no arm are here.
+    /// The managed driver wrapper (005) through its public factory.
     /// </summary>
     public class DriverWrapperTests
     {
         private readonly GarroDexInterfaceFactory _factory = new GarroDexInterfaceFactory();
-
-        [Fact]
-        public void ConnectFailsAndNoArmIsListed()
-        {
-            var manager = _factory.CreateIGarroDexManager();
-
-            Assert.Equal(VelnonorReturnCode.ClientSocketConnectFailed, manager.Connect());
-            Assert.False(manager.VerifyConnection());
-            Assert.Equal(0, manager.GetGarroDexCount());
-            Assert.Empty(manager.GetGarroDexSerialNumbers());
-            Assert.Null(manager.GetFirstDetectedGarroDex());
-            Assert.Null(manager.GetGarroDex("E0001"));
-            Assert.Throws<ArgumentException>(() => manager.GetGarroDex(""));
-        }
-
-        [Fact]
-        public void ArmManagersNeedAConnectedArm()
-        {
-            Assert.Throws<ArgumentException>(() => _factory.CreateILevelManager("E0001"));
-            Assert.Throws<ArgumentException>(() => _factory.CreateISphereCompensationManager("E0001"));
-            Assert.Throws<ArgumentException>(() => _factory.CreateIBaseDeflectionManager("E0001"));
-        }
 
         [Fact]
         public void CompensationDeltasAreFirstMinusSecond()

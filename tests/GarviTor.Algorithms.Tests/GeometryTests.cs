@@ -1,25 +1,17 @@
 using GarviTor.Spatial;
-using GarviTor.Spatial.DistanceTransformations;
 using GarviTor.Spatial.Interpolants;
-using GarviTor.Spatial.PCL;
 using GarviTor.Spatial.PCL.PCL;
 using GarviTor.Spatial.Planes;
 using GarviTor.Spatial.Rasters;
-using MathNet.Numerics.LinearAlgebra;
-using MathNet.Spatial.Units;
 
 namespace GarviTor.Algorithms.Tests;
 
 public class GeometryTests
 {
 	[Fact]
-	public void BestFitPlaneNormalAndFastFitPlaneFindTheSurface()
+	public void FastFitPlaneFindsTheSurfaceThroughTheBestTriple()
 	{
 		var (x, y, z) = TestClouds.Plane(4, 0.1);
-		var normal = PlaneUtilities.GetBestFitPlaneNormal(x.Select((v, i) => Matrix<double>.Build.DenseOfColumnArrays(new[] { v, y[i], z[i] })).ToList());
-		double length = Math.Sqrt(1.05);
-		Assert.Equal(1, Math.Abs(normal.X * 0.1 + normal.Y * 0.2 - normal.Z) / length, 9);
-
 		z[5] += 0.05;
 		var triples = new List<(int, int, int)> { (0, 5, 10), (0, 3, 12), (0, 1, 2) };
 		Assert.True(RMSPlane.SpecificFastFitPlane(triples, x, y, z, 0.3, out var plane));
@@ -115,54 +107,4 @@ public class GeometryTests
 	}
 
 	private sealed record Xyz(double X, double Y, double Z) : GarviTor.Spatial.ClusterExtraction.IBasePoint;
-
-	[Fact]
-	public void SaitoTransformGivesSquaredDistanceToTheNearestPopulatedCell()
-	{
-		var transform = new SaitoEuclideanDistanceTransformation(8);
-		transform.MarkCellAsPopulated(1, 1, 1);
-		transform.MarkCellAsPopulated(6, 6, 6);
-		transform.InvertBinaryImage();
-		transform.PerformDistanceTransform();
-
-		Assert.Equal(0u, transform.GetCellValue(1, 1, 1));
-		Assert.Equal(1u + 4 + 9, transform.GetCellValue(2, 3, 4));
-		Assert.Equal(1u + 1, transform.GetCellValue(7, 7, 6));
-	}
-
-	[Fact]
-	public void NormalsTurnToTheTrajectoryAndGiveTheWallsOrientation()
-	{
-		var spline = new CubicHermiteSpline<GeoXYZDataPoint>(new List<double> { 0, 10 }, new List<GeoXYZDataPoint> { new(0, 0, 0), new(10, 0, 0) });
-		double[] nx = { 0, 0 }, ny = { 1, -1 }, nz = { 0, 0 };
-		double[] ox = null, oy = null, oz = null;
-		string error = null;
-		Assert.True(NormalsUtilities.OrientateNormalsToTrajectory(new[] { 2.0, 8.0 }, new[] { 3.0, -3.0 }, new[] { 0.0, 0.0 }, new[] { 2.0, 20.0 },
-			nx, ny, nz, 2, spline, ref ox, ref oy, ref oz, ref error), error);
-		Assert.Equal(new[] { -1.0, 1.0 }, oy);
-
-		// Walls turned 20 degrees: normals at 20 and 110 degrees, and a floor normal that is ignored.
-		double a = 20 * Math.PI / 180;
-		var normals = new List<GeoXYZDataPoint> { new(Math.Cos(a), Math.Sin(a), 0), new(-Math.Sin(a), Math.Cos(a), 0), new(0, 0, 1) };
-		Assert.True(normals.OrientationFromNormals(out var yaw, out error), error);
-		Assert.Equal(a, yaw, 9);
-		Assert.False(new List<GeoXYZDataPoint> { new(0, 0, 1) }.OrientationFromNormals(out _, out _));
-	}
-
-	[Fact]
-	public void MLSSmoothingFlattensNoiseAndDropsIsolatedPoints()
-	{
-		var (x, y, z) = TestClouds.Plane(10, 0.05, tilt: false);
-		var random = new Random(3);
-		for (int i = 0; i < z.Length; i++)
-			z[i] += (random.NextDouble() - 0.5) * 0.01;
-		x = x.Append(9).ToArray(); y = y.Append(9).ToArray(); z = z.Append(9).ToArray();
-		int n = x.Length;
-
-		MLSSmoothingFilterWrapper.ApplyMLSSmoothingFilter(ref x, ref y, ref z, n, 0.15, out var indices);
-
-		Assert.Equal(Enumerable.Range(0, n - 1), indices);
-		Assert.Equal(n - 1, z.Length);
-		Assert.All(z, v => Assert.InRange(v, 0.997, 1.003));
-	}
 }

@@ -153,6 +153,9 @@ public class FilterStageTests : IDisposable
 		var knn = NoiseFilterProcessor.CreateNoiseFilter(Parameters(("neighbours", "20"), ("absoluteThreshold", "0.1"), ("relativeThreshold", "0")), null);
 
 		Assert.Equal(Enumerable.Range(0, points.Count).Where(i => i != 60), Run(knn, points));
+		// With a radius, a point with too few neighbours searches twice as far.
+		var radius = NoiseFilterProcessor.CreateNoiseFilter(Parameters(("radius", "0.25"), ("absoluteThreshold", "0.1"), ("relativeThreshold", "0")), null);
+		Assert.Equal(Enumerable.Range(0, points.Count).Where(i => i != 60), Run(radius, points));
 		// Neighbours and radius exclude each other, and the two thresholds go together.
 		Assert.False(NoiseFilterProcessor.NoiseFilterParameterVerification(Parameters(("neighbours", "20"), ("radius", "0.2"))));
 		Assert.False(NoiseFilterProcessor.NoiseFilterParameterVerification(Parameters(("neighbours", "20"), ("absoluteThreshold", "0.1"))));

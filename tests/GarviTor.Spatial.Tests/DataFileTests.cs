@@ -1,5 +1,4 @@
 using System.Globalization;
-using GarviTor.DataFiles.DataFileUtilities;
 using GarviTor.DataFiles.Files;
 using GarviTor.Spatial;
 using GarviTor.Spatial.DataStructures;
@@ -20,10 +19,11 @@ namespace GarviTor.Spatial.Tests
 
 		public void Dispose() => Directory.Delete(m_Folder, true);
 
-		private static readonly Matrix<double> s_Shift = Matrix<double>.Build.DenseOfArray(new double[,]
+		// A quarter turn about Z and a shift.
+		private static readonly Matrix<double> s_Turn = Matrix<double>.Build.DenseOfArray(new double[,]
 		{
-			{ 1, 0, 0, 10 },
-			{ 0, 1, 0, 20 },
+			{ 0, -1, 0, 10 },
+			{ 1, 0, 0, 20 },
 			{ 0, 0, 1, -5 },
 			{ 0, 0, 0, 1 },
 		});
@@ -43,38 +43,10 @@ namespace GarviTor.Spatial.Tests
 		}
 
 		[Fact]
-		public void TrajectoryFileIsTransformedKeepingTimesAndTurningOrientation()
-		{
-			var trajectoryPath = WriteTrajectory("trajectory.txt");
-			Assert.True(TrajectoryFileHandlerFactory.ConstructHandler(trajectoryPath, out var trajectoryFile, out var error), error);
-			Assert.IsType<RevoTrajFile>(trajectoryFile);
-
-			// A quarter turn about Z and a shift.
-			var turn = Matrix<double>.Build.DenseOfArray(new double[,]
-			{
-				{ 0, -1, 0, 10 },
-				{ 1, 0, 0, 0 },
-				{ 0, 0, 1, 0 },
-				{ 0, 0, 0, 1 },
-			});
-			var outPath = Path.Combine(m_Folder, "turned.txt");
-			Assert.True(trajectoryFile.ReadTransformWrite(outPath, turn, out error), error);
-
-			var turned = new RevoTrajFile(outPath);
-			Assert.True(turned.Read(out error), error);
-			var point = turned.FileContents.TrajectoryPoints[3];
-			Assert.Equal(103, point.TimeStamp);
-			Assert.Equal(10 - 2, point.X, 6);
-			Assert.Equal(3, point.Y, 6);
-			Assert.Equal(1, point.Z, 6);
-			Assert.Equal(120, point.Heading0to360(), 3);
-		}
-
-		[Fact]
 		public void TransformToolMovesEachDataFileIntoTheOutputFolder()
 		{
 			var transformPath = Path.Combine(m_Folder, "shift.json");
-			Assert.True(new TransformFile(transformPath, "site", s_Shift).Write(out var error), error);
+			Assert.True(new TransformFile(transformPath, "site", s_Turn).Write(out var error), error);
 			var trajectoryPath = WriteTrajectory("trajectory.txt");
 			var cloudPath = Path.Combine(m_Folder, "cloud.las");
 			Assert.True(LASZFileReadWrite.WriteLASZFile(cloudPath, new List<PointCloudPoint> { new PointCloudPoint(1, 2, 3, 0, 0, 0, 100) },
@@ -86,12 +58,18 @@ namespace GarviTor.Spatial.Tests
 
 			var cloud = new LaszFile(Directory.GetFiles(outFolder, "*.las").Single());
 			Assert.True(cloud.Read(out error), error);
-			Assert.Equal(11, cloud.FileContents.PointCloudFilePoints[0].X, 6);
+			Assert.Equal(10 - 2, cloud.FileContents.PointCloudFilePoints[0].X, 6);
+			Assert.Equal(20 + 1, cloud.FileContents.PointCloudFilePoints[0].Y, 6);
 			Assert.Equal(-2, cloud.FileContents.PointCloudFilePoints[0].Z, 6);
+			// The trajectory keeps its times and its heading turns with it.
 			var trajectory = new RevoTrajFile(Directory.GetFiles(outFolder, "*.txt").Single());
 			Assert.True(trajectory.Read(out error), error);
-			Assert.Equal(10 + 4, trajectory.FileContents.TrajectoryPoints[4].X, 6);
-			Assert.Equal(22, trajectory.FileContents.TrajectoryPoints[4].Y, 6);
+			var point = trajectory.FileContents.TrajectoryPoints[4];
+			Assert.Equal(104, point.TimeStamp);
+			Assert.Equal(10 - 2, point.X, 6);
+			Assert.Equal(20 + 4, point.Y, 6);
+			Assert.Equal(1 - 5, point.Z, 6);
+			Assert.Equal(40 + 90, point.Heading0to360(), 3);
 		}
 
 		[Fact]

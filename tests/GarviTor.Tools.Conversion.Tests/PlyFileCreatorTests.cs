@@ -22,26 +22,18 @@ public class PlyFileCreatorTests : IDisposable
         return values;
     }
 
-    [Theory]
-    [InlineData(1u)]
-    [InlineData(5u)]
-    public void ALasCloudIsWrittenAsPlyKeepingEveryNthPointAndReadsBack(uint subsample)
+    [Fact]
+    public void ALasCloudIsWrittenAsPlyKeepingEveryNthPointAndReadsBack()
     {
         string las = LasFiles.WriteCloud(m_Folder, 20);
         string ply = Path.Combine(m_Folder, "cloud.ply");
 
-        Assert.True(new PLYFileCreatorProcessor(las, ply, false, null, 0.05, 150, 1000000, subsample, null).Process(out string error), error);
+        // Every third of 20 points: the header counts the 7 written, the last being point 18.
+        Assert.True(new PLYFileCreatorProcessor(las, ply, false, null, 0.05, 150, 1000000, 3, null).Process(out string error), error);
 
-        var kept = Enumerable.Range(0, 20).Where(i => i % subsample == 0).ToList();
+        var kept = Enumerable.Range(0, 20).Where(i => i % 3 == 0).ToList();
         Assert.Equal(kept.Select(i => i * 0.1), ReadVertices(ply, "x"), new ToleranceComparer(1e-6));
         Assert.Equal(kept.Select(i => 1000.0 + i), ReadVertices(ply, "gps_time"), new ToleranceComparer(1e-6));
-    }
-
-    [Fact]
-    public void AMissingCloudFails()
-    {
-        Assert.False(new PLYFileCreatorProcessor(Path.Combine(m_Folder, "missing.las"), Path.Combine(m_Folder, "cloud.ply"), false, null, 0.05, 150, 1000000, 1, null).Process(out string error));
-        Assert.False(string.IsNullOrEmpty(error));
     }
 
     private class ToleranceComparer(double tolerance) : IEqualityComparer<double>

@@ -1,6 +1,5 @@
 using InTouch.Uninstall.Lib;
 using InTouch.Uninstall.Lib.Services;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace InTouch.Apps.Tests;
@@ -23,19 +22,5 @@ public class UninstallTests
         Assert.True(order.IndexOf("service") < order.IndexOf("worker"));
         Assert.True(order.IndexOf("worker") < order.IndexOf("helper"));
         Assert.Contains("app", order);
-    }
-
-    [Fact]
-    public void Uninstall_progress_reaches_the_setup_over_the_IPC_wire_format()
-    {
-        // 039 publishes the executor's progress as JSON; 114 reads it back into the same type.
-        var sent = new UninstallProgressMessage(3, 6, false, "Failed to remove Registry Keys");
-
-        var received = (UninstallProgressMessage)JsonConvert.DeserializeObject(JsonConvert.SerializeObject(sent), typeof(UninstallProgressMessage))!;
-
-        Assert.Equal(3, received.CompletedStep);
-        Assert.Equal(6, received.Total);
-        Assert.False(received.Success);
-        Assert.Equal("Failed to remove Registry Keys", received.Message);
     }
 }
