@@ -13,10 +13,10 @@ namespace GarviTor.Utilities.FileHandling
         {
             errorMessage = string.Empty;
 
-            if (string.IsNullOrWhiteSpace(folderPath))
+            // An empty folder path (the folder of a bare file name) is the working folder.
+            if (string.IsNullOrEmpty(folderPath))
             {
-                errorMessage = "No folder path was given.";
-                return false;
+                return true;
             }
 
             try
