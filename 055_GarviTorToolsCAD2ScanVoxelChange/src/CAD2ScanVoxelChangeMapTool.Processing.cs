@@ -26,7 +26,7 @@ namespace GarviTor.Tools.CAD2ScanVoxelChangeMap.Tool
                 {
                     // No scan is compared in this mode, so there is no build progress to write.
                     errorMessage = "Build complete data needs a scan to compare the model with.";
-                    return false;
+                    return true;
                 }
 
                 m_ChangeMapCalculator = new VoxelCad2ScanChangeMapCalcs(ProgressUpdater);
