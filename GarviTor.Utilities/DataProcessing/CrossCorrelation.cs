@@ -59,13 +59,14 @@ namespace GarviTor.Utilities.DataProcessing
         }
 
         /// <summary>
-        /// Correlates the two series at every lag up to the maximum difference between their start
-        /// samples, leaving out samples of the first series at or below the flag value (gaps).
+        /// Correlates the two series at every lag that keeps at least numberOfPointsToCorrelate
+        /// samples of the shorter series overlapping (start differences up to its length less that
+        /// number), leaving out samples of the first series at or below the flag value (gaps).
         /// The offset is the time in the second series' time base minus the time in the first's
         /// (for a phone gyro against a scanner trajectory: scanner time minus phone time).
         /// </summary>
         public static bool FindTimeOffsetForFlagged(double[] data1, double[] data2, double[] times1, double[] times2,
-            out double timeOffset, out string errorMessage, int maximumDifferenceBetweenStartSamples, double flagValue)
+            out double timeOffset, out string errorMessage, int numberOfPointsToCorrelate, double flagValue)
         {
             timeOffset = 0;
 
@@ -76,7 +77,8 @@ namespace GarviTor.Utilities.DataProcessing
 
             // A coarse search on every tenth lag, then a fine search round its best lag.
             const int coarseStep = 10;
-            int bestLag = FindBestLag(data1, data2, -maximumDifferenceBetweenStartSamples, maximumDifferenceBetweenStartSamples, coarseStep, flagValue, out double best);
+            int maximumLag = Math.Min(data1.Length, data2.Length) - numberOfPointsToCorrelate;
+            int bestLag = FindBestLag(data1, data2, -maximumLag, maximumLag, coarseStep, flagValue, out double best);
             if (bestLag != int.MinValue)
             {
                 bestLag = FindBestLag(data1, data2, bestLag - coarseStep, bestLag + coarseStep, 1, flagValue, out best);

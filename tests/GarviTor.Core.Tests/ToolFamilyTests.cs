@@ -27,13 +27,14 @@ public class ToolFamilyTests : IDisposable
     }
 
     /// <summary>
-    /// PhoneSyncTool: the phone gyro is 1003 s behind the scanner clock; the cross-correlation
-    /// finds that, so each note and image is placed where the scanner was at that moment.
+    /// PhoneSyncTool: the phone gyro is 1012 s behind the scanner clock, so it starts 12 s into an
+    /// 80 s scan; the cross-correlation finds that, so each note and image is placed where the
+    /// scanner was at that moment.
     /// </summary>
     [Fact]
     public void PhoneSyncPlacesNotesAndImagesAtTheCorrelatedScannerPositions()
     {
-        const double offset = 1003.0;
+        const double offset = 1012.0;
         string trajectory = Path.Combine(m_Folder, "scan.txt");
         File.WriteAllLines(trajectory, Enumerable.Range(0, 8000).Select(k => 1000 + k * 0.01).Select(t => TrajectoryLine(t, t, Heading(t))));
 
@@ -60,7 +61,7 @@ public class ToolFamilyTests : IDisposable
 
         var lines = File.ReadAllLines(labels).Select(l => l.Split(',')).ToList();
         Assert.Equal(4, lines.Count);
-        Assert.Equal(new[] { "1013", "1023", "1008", "1033" }, lines.Select(l => l[0]));
+        Assert.Equal(new[] { "1022", "1032", "1017", "1042" }, lines.Select(l => l[0]));
         Assert.All(lines, l => Assert.Equal(new[] { "2", "3" }, l.Skip(1).Take(2)));
         Assert.Equal(new[] { "door", "window", "", "" }, lines.Select(l => l[5]));
         Assert.Equal(new[] { "", "", "Photo1_1970-01-01_00-00-05.jpg", "Photo2_1970-01-01_00-00-30.jpg" }, lines.Select(l => l[4]));
