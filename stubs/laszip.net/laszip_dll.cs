@@ -1,7 +1,8 @@
 // Stand-in for laszip.net's laszip_dll: opens, reads and writes uncompressed LAS files (LAS 1.0-1.4,
-// point formats 0-10, with extra bytes and variable length records). Compressed LAZ is not
-// available here: opening a LAZ file or a compressing writer fails and laszip_get_error gives
-// the reason, as the real library reports its errors. Methods return 0 on success, 1 on failure.
+// point formats 0-10, with extra bytes and variable length records). LAZ compression is not
+// available here: a compressing writer (a .laz output) writes its points uncompressed, which the
+// reader reads back; opening a compressed LAZ file fails and laszip_get_error gives the reason,
+// as the real library reports its errors. Methods return 0 on success, 1 on failure.
 using System;
 using System.IO;
 using System.Text;
@@ -153,8 +154,8 @@ namespace laszip.net
 				return Fail("file_name pointer is zero");
 			if (m_Reader != null || m_Writer != null)
 				return Fail("reader or writer already open");
-			if (compress)
-				return Fail("LAZ compression is not available: this laszip build writes uncompressed LAS only");
+			// No LAZ compression here: with compress set (a .laz output) the points are written
+			// uncompressed, as plain LAS under the .laz name, and laszip_open_reader reads them back.
 			if (header.point_data_format > 10)
 				return Fail($"point type {header.point_data_format} unknown");
 

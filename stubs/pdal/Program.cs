@@ -2,7 +2,8 @@
 // `pdal pipeline <file.json>` for the pipelines 065 writes: a LAS input file, then the stages
 // filters.transformation, filters.crop, filters.voxelcenternearestneighbor, filters.outlier (statistical),
 // filters.range, filters.sort, writers.las and writers.gdal (a point-count raster as a plain TIFF with its
-// .tfw world file). LAS is read and written uncompressed; LAZ is refused by the LAS stand-in with its error.
+// .tfw world file). LAS is read and written uncompressed; a .laz output is written uncompressed too, and read
+// back; a compressed LAZ input is refused by the LAS stand-in with its error.
 // Any other command or stage fails with a message and exit code 1.
 using System.Globalization;
 using GarviTor.Spatial;
@@ -73,6 +74,7 @@ public static class Program
                     sorted.Reverse();
                 return sorted;
             case "writers.las":
+                // The "compression" option is not honoured: the LAS stand-in writes a .laz file uncompressed.
                 if (!LASZFileReadWrite.WriteLASZFile(Text(stage, "filename"), points, header, out string error))
                     throw new InvalidOperationException(error);
                 return points;

@@ -16,7 +16,7 @@ public class FloorExportTests
 	/// <summary>
 	/// A 6 m by 4 m room of two storeys (floors at 0 and 3 m, walls 2.8 m high).
 	/// </summary>
-	private static List<PointCloudPoint> TwoStoreys()
+	internal static List<PointCloudPoint> TwoStoreys()
 	{
 		const double s = 0.15;
 		var points = new List<PointCloudPoint>();
@@ -34,7 +34,7 @@ public class FloorExportTests
 	/// <summary>
 	/// 2000 samples walking the ground storey at scanner height, then 2000 upstairs.
 	/// </summary>
-	private static IEnumerable<(double, double, double)> Walk() =>
+	internal static IEnumerable<(double, double, double)> Walk() =>
 		Enumerable.Range(0, 4000).Select(i => (1.0 + (i % 2000) * 0.002, 2.0, i < 2000 ? 1.5 : 4.5));
 
 	[Fact]
@@ -48,9 +48,8 @@ public class FloorExportTests
 		var options = new FloorExporter.FloorExporterOptions();
 		options.SetOutputFormats(new List<string> { "laz" });
 
-		// The floor slices are LAZ files, which the LAS stand-in cannot write; the floor file is
-		// written from the floors found whatever the slices give.
-		new FloorExporter(trajectory, cloud, output, options, null, null, null, null).ExtractFloors(out _);
+		Assert.Equal(0, new FloorExporter(trajectory, cloud, output, options, null, null, null, null).ExtractFloors(out string error));
+		Assert.Equal("", error);
 
 		var floorFile = JObject.Parse(File.ReadAllText(Path.Combine(output, "floors.json")));
 		Assert.InRange((double)floorFile["yaw"], -0.01, 0.01);
@@ -60,6 +59,10 @@ public class FloorExportTests
 		Assert.Equal(4.5, (double)floors[1]["centre"], 2);
 		Assert.Equal(0.75, (double)floors[0]["sliceBottom"], 2);
 		Assert.Equal(2.25, (double)floors[0]["sliceTop"], 2);
+		// Each floor's slice (a .laz file) holds the points between its slice bottom and top.
+		var slice = TestClouds.Read(Path.Combine(output, "floor1.laz"));
+		Assert.InRange(slice.Min(p => p.Z), 3.75, 5.25);
+		Assert.InRange(slice.Max(p => p.Z), 3.75, 5.25);
 	}
 
 	[Fact]
