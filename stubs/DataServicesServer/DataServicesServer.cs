@@ -190,11 +190,15 @@ public sealed class DataServicesServer : IAsyncDisposable
 
     /// <summary>
     /// The manifest of that version, or the highest version of the channel when none is asked for.
+    /// Channel names match regardless of case.
     /// </summary>
     private ApplicationManifestResponse Find(string app, string channel, string version)
     {
-        var folder = Path.Combine(_folder, "manifests", app ?? "", channel ?? "");
-        if (string.IsNullOrEmpty(app) || string.IsNullOrEmpty(channel) || !Directory.Exists(folder)) return null;
+        var appFolder = Path.Combine(_folder, "manifests", app ?? "");
+        if (string.IsNullOrEmpty(app) || string.IsNullOrEmpty(channel) || !Directory.Exists(appFolder)) return null;
+        var folder = Directory.EnumerateDirectories(appFolder)
+            .FirstOrDefault(d => string.Equals(Path.GetFileName(d), channel, StringComparison.OrdinalIgnoreCase));
+        if (folder == null) return null;
 
         var file = string.IsNullOrEmpty(version)
             ? Directory.EnumerateFiles(folder, "*.json").OrderByDescending(f => VersionKey(Path.GetFileNameWithoutExtension(f))).FirstOrDefault()

@@ -27,6 +27,13 @@ public class ServiceApiTests
 
         await _service.Client.PutAsync("api/v1/settings/updates/timeout/7200", null);
         Assert.Equal("7200", await _service.Text("api/v1/settings/updates/timeout"));
+
+        // The language goes to the machine's global settings; the last one set is the usual one.
+        foreach (var lcid in new[] { 1036, 1033 })
+        {
+            Assert.Equal(HttpStatusCode.OK, (await _service.Client.PutAsync($"api/v1/settings/language/{lcid}", null)).StatusCode);
+            Assert.Contains($"\"Culture\": {lcid}", File.ReadAllText(InTouchEnvironment.GlobalSettingsPath));
+        }
     }
 
     [Fact]
@@ -67,26 +74,42 @@ public class ServiceApiTests
         Assert.Equal(HttpStatusCode.Accepted, install.StatusCode);
         await ServiceFixture.Eventually(() => Task.FromResult(Installed(app, "1.0.0")), "first version");
 
-        var response = await _service.Client.PostAsync($"api/v1/application/update/{app}?channel={ServiceFixture.Channel}&appVersion=1.1.0", null);
+        // No channel: the update's default one.
+        var response = await _service.Client.PostAsync($"api/v1/application/update/{app}?appVersion=1.1.0", null);
 
         Assert.Equal(HttpStatusCode.Accepted, response.StatusCode);
         await ServiceFixture.Eventually(() => Task.FromResult(Installed(app, "1.1.0")), "files of the updated version");
     }
 
     /// <summary>
-    /// The install stages the version (here the staging stops at the Windows registry step); the
-    /// repair then runs in its own operation context.
+    /// The install stages the version (here the staging stops at the Windows registry step, so no
+    /// version counts as installed); the repair then runs in its own operation context, and the
+    /// uninstall gets the controller's refusal.
     /// </summary>
     [Fact]
-    public async Task Repair_of_an_installed_app_is_accepted()
+    public async Task Repair_of_an_installed_app_is_accepted_and_its_uninstall_refused()
     {
         var app = _service.PublishApp("1.0.0");
         await _service.Client.PostAsync($"api/v1/application/install/{app}?channel={ServiceFixture.Channel}&appVersion=1.0.0", null);
         await ServiceFixture.Eventually(() => Task.FromResult(Installed(app, "1.0.0")), "installed version");
 
         var response = await _service.Client.PostAsync($"api/v1/application/repair/{app}?channel={ServiceFixture.Channel}&appVersion=1.0.0", null);
+        var uninstall = await _service.Client.PostAsync($"api/v1/application/uninstall/{app}", null);
 
         Assert.Equal(HttpStatusCode.Accepted, response.StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, uninstall.StatusCode);
+        Assert.Contains("UninstallingAppNotRegisteredInSystemOrApiCalled", await uninstall.Content.ReadAsStringAsync());
+    }
+
+    /// <summary>
+    /// The setup wizard's install: the setup verb installs the version, and its exit code is the
+    /// step where the platform stops it (SetupHostExitCode.FailedAddingAppToRegistry, 16).
+    /// </summary>
+    [Fact]
+    public void The_setup_verb_installs_and_exits_with_the_step_it_stopped_at()
+    {
+        Assert.True(Installed(_service.SetupApp, "1.0.0"));
+        Assert.Equal(16, _service.SetupExitCode);
     }
 
     /// <summary>

@@ -6,7 +6,8 @@ using System.Text.Json;
 namespace InTouch.Service.Tests;
 
 /// <summary>
-/// The InTouch service (101) in service mode, as its own process on localhost:18800, with the Data
+/// The InTouch service (101): its setup verb once, then service mode, as its own process on
+/// localhost:18800, with the Data
 /// Services stand-in on loopback serving one app ("Demo" plus a run suffix) in channel Stable.
 /// The broker is the Mosquitto the CI starts (INTOUCH_IPC_PORT).
 /// </summary>
@@ -18,6 +19,11 @@ public sealed class ServiceFixture : IAsyncLifetime
     private readonly string _folder = Path.Combine(Path.GetTempPath(), "intouch-service-tests-" + Guid.NewGuid().ToString("N"));
     private DataServicesServer.DataServicesServer _dataServices;
     private Process _service;
+    private TextWriter _log;
+
+    /// <summary>The app the setup verb installed before the service started, and its exit code.</summary>
+    public string SetupApp { get; private set; }
+    public int SetupExitCode { get; private set; }
 
     /// <summary>
     /// A new app name for this run, published in the stand-in's catalog with the given versions.
@@ -37,23 +43,15 @@ public sealed class ServiceFixture : IAsyncLifetime
         await File.WriteAllTextAsync(Path.Combine(_folder, "licenses.json"),
             JsonSerializer.Serialize(new[] { new { name = "DemoLine", salesForceProductVersions = new[] { "DEMO-1" } } }));
         await _dataServices.StartAsync();
+        _log = TextWriter.Synchronized(new StreamWriter(Path.Combine(_folder, "service.log")) { AutoFlush = true });
 
-        var serviceFolder = ServiceOutputFolder();
-        var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(serviceFolder, "InTouch.Service.dll")}\" service")
-        {
-            WorkingDirectory = serviceFolder,
-            RedirectStandardOutput = true,
-            RedirectStandardError = true
-        };
-        start.Environment["DataServicesSdkCredentials__ApiUrl"] = _dataServices.BaseAddress;
-        start.Environment["DataServicesSdkCredentials__Authority"] = _dataServices.BaseAddress;
-        _service = Process.Start(start)!;
-        // The service's console goes to service.log in the test folder.
-        var log = TextWriter.Synchronized(new StreamWriter(Path.Combine(_folder, "service.log")) { AutoFlush = true });
-        _service.OutputDataReceived += (_, line) => log.WriteLine(line.Data);
-        _service.ErrorDataReceived += (_, line) => log.WriteLine(line.Data);
-        _service.BeginOutputReadLine();
-        _service.BeginErrorReadLine();
+        // The setup verb refuses to run beside a running service, so it runs first.
+        SetupApp = PublishApp("1.0.0");
+        var setup = Start($"setup --app {SetupApp} --channel {Channel} --version 1.0.0");
+        await setup.WaitForExitAsync(new CancellationTokenSource(TimeSpan.FromMinutes(2)).Token);
+        SetupExitCode = setup.ExitCode;
+
+        _service = Start("service");
 
         for (var i = 0; i < 120; i++)
         {
@@ -72,6 +70,29 @@ public sealed class ServiceFixture : IAsyncLifetime
         }
 
         throw new TimeoutException("The service did not answer api/health");
+    }
+
+    /// <summary>
+    /// The service's build output run with the given verb; its console goes to service.log in the
+    /// test folder.
+    /// </summary>
+    private Process Start(string verb)
+    {
+        var serviceFolder = ServiceOutputFolder();
+        var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(serviceFolder, "InTouch.Service.dll")}\" {verb}")
+        {
+            WorkingDirectory = serviceFolder,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true
+        };
+        start.Environment["DataServicesSdkCredentials__ApiUrl"] = _dataServices.BaseAddress;
+        start.Environment["DataServicesSdkCredentials__Authority"] = _dataServices.BaseAddress;
+        var process = Process.Start(start)!;
+        process.OutputDataReceived += (_, line) => _log.WriteLine(line.Data);
+        process.ErrorDataReceived += (_, line) => _log.WriteLine(line.Data);
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
+        return process;
     }
 
     public async Task<string> Text(string path) => await (await Client.GetAsync(path)).Content.ReadAsStringAsync();

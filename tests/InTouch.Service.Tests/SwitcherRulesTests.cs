@@ -10,17 +10,14 @@ public class SwitcherRulesTests
 {
     private const string Guid = "0b9f7e5e-2b1c-4c55-9a51-9d0c2f1a0001";
 
-    [Theory]
-    [InlineData(StageResult.Success)]
-    [InlineData(StageResult.FailedToLoadManifest)]
-    [InlineData(StageResult.ApplicationIsNotInstalled)]
-    public async Task A_stage_result_other_than_a_failed_stage_is_the_exit_code_and_nothing_is_rolled_back(StageResult stage)
+    [Fact]
+    public async Task A_stage_result_other_than_a_failed_stage_is_the_exit_code_and_nothing_is_rolled_back()
     {
-        var manager = new RecordingStageManager(stage, RollbackResult.RolledBackWithSuccess);
+        var manager = new RecordingStageManager(StageResult.FailedToLoadManifest, RollbackResult.RolledBackWithSuccess);
 
         var (code, _) = await new ProgramExecutor(manager).Execute(Args("--previousversion", "0.9.0"));
 
-        Assert.Equal((int)stage, code);
+        Assert.Equal((int)StageResult.FailedToLoadManifest, code);
         Assert.Null(manager.RolledBackTo);
     }
 

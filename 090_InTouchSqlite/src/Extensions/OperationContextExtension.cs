@@ -5,19 +5,20 @@ using InTouch.DTO;
 namespace InTouch.Sqlite.Extensions;
 
 /// <summary>
-/// Maps between the two operation enums one to one; a value added to either enum must be added to
-/// both switches.
+/// Maps between the two operation enums one to one, but for Standard, the setup's install; a value
+/// added to either enum must be added to both switches.
 /// </summary>
 public static class OperationContextExtension
 {
     public static OperationType ConvertToOperationType(this OperationContext context)
     {
-        // Any value outside the five known members throws instead of being mapped silently.
+        // Any value outside the known members throws instead of being mapped silently.
         return context switch
         {
             OperationContext.Update => OperationType.Update,
             OperationContext.Delete => OperationType.Delete,
             OperationContext.Install => OperationType.Install,
+            OperationContext.Standard => OperationType.Install,
             OperationContext.Uninstall => OperationType.Uninstall,
             OperationContext.Repair => OperationType.Repair,
             _ => throw new ArgumentOutOfRangeException(nameof(context), context, null)

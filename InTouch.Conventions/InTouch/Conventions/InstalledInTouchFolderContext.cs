@@ -11,11 +11,13 @@ public class InstalledInTouchFolderContext : IProvideInTouchFolderContext
     public DirectoryInfo LogsFolder => InTouchEnvironment.LogsFolder;
     public DirectoryInfo RepositoryFolder => InTouchEnvironment.RepositoryFolder;
     public DirectoryInfo ManifestsRepositoryFolder => InTouchEnvironment.ManifestsRepositoryFolder;
-    public DirectoryInfo FilesRepositoryFolder => InTouchEnvironment.FilesRepositoryFolder;
+    // The downloader's files go where the version's files are registered and the prerequisite
+    // installers are run from: the repository's Files folder (FilesV2 holds the Files SDK's).
+    public DirectoryInfo FilesRepositoryFolder => InTouchEnvironment.LegacyFilesRepositoryFolder;
     public DirectoryInfo TrashFolder => InTouchEnvironment.TrashFolder;
     public DirectoryInfo PrerequisiteLogsFolder => InTouchEnvironment.PrerequisiteLogsFolder;
 
-    public string FilePathAtRepository(string hash) => InTouchEnvironment.FilePathAtRepository(hash);
+    public string FilePathAtRepository(string hash) => InTouchEnvironment.LegacyFilePathAtRepository(hash);
 
     public string PathToFileFromHash(DirectoryInfo searchDirectory, string hash)
     {

@@ -103,7 +103,14 @@ namespace InTouch.Configurations.Client.Services.Configurations
             // Create file with default access-list
             file.Create().Close();
             // Grant Full Access to All Users (to make sure InTouch services can access it)
-            GrantFullAccessToAllUsers(file);
+            try
+            {
+                GrantFullAccessToAllUsers(file);
+            }
+            catch (PlatformNotSupportedException)
+            {
+                // File ACLs are Windows-only; elsewhere the file keeps its folder's permissions.
+            }
             // Add an empty json object to the file to avoid parsing issues when file is empty
             File.WriteAllText(_globalSettingsFilePath, "{}");
         }

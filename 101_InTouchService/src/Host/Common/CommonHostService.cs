@@ -34,14 +34,19 @@ public class CommonHostService(
 
 	/// <summary>
 	/// Order matters: the broker watcher starts and the database is migrated before the flow is
-	/// sent any command.
+	/// sent any command, and before the hosted services registered after this one start.
 	/// </summary>
-	protected override async Task ExecuteAsync(CancellationToken stoppingToken)
+	public override async Task StartAsync(CancellationToken cancellationToken)
 	{
 		_messagingBrokerWatcher.Start();
 
 		await _contextMigrator.Migrate();
 
+		await base.StartAsync(cancellationToken);
+	}
+
+	protected override async Task ExecuteAsync(CancellationToken stoppingToken)
+	{
 		// On an unhandled flow exception, the flow is restarted and a reboot event is broadcast;
 		// the wait blocks the subscriber until publishing ends or stopping is requested.
 		_flow.UnhandledException.Subscribe(ex =>

@@ -15,6 +15,11 @@ namespace InTouch.Workflows.MediatR.Queries
         OnGoingOperation,
         HealingIsRunning,
 
+        // Verdicts of their own, numbered after the ones above.
+        BadChannel,
+        RelatedApplicationsAlreadyInstalledWithBadVersions,
+        ApplicationsListEmpty,
+
         // Names the service hosts, the API and the repair checks use for the verdicts above.
         Ok = CanProceedWithReapir,
         CanInstall = CanProceedWithReapir,
@@ -27,11 +32,6 @@ namespace InTouch.Workflows.MediatR.Queries
         ApplicationHadBeenNotFound = AppIsNotInstalled,
         VersionNotInstalled = VersionIsNotInstalled,
         NoVersionToRepair = VersionIsNotInstalled,
-        ApplicationManagerAlreadyIsRunning = OnGoingOperation,
-
-        // Verdicts of their own.
-        BadChannel,
-        RelatedApplicationsAlreadyInstalledWithBadVersions,
-        ApplicationsListEmpty
+        ApplicationManagerAlreadyIsRunning = OnGoingOperation
     }
 }

@@ -64,6 +64,10 @@ namespace GDPR.Core.Services.Settings
                 if (!File.Exists(_conventions.Settings.FullName))
                     throw;
             }
+            catch (PlatformNotSupportedException)
+            {
+                // File ACLs are Windows-only; elsewhere the file keeps its folder's permissions.
+            }
         }
 
         private static void GrantFullAccessToAllUsers(FileInfo fileInfo)

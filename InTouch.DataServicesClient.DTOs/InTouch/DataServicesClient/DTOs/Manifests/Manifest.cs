@@ -28,10 +28,11 @@ public class Manifest
     public IEnumerable<ManifestFile> PostInstall { get; set; } = new List<ManifestFile>();
 
     /// <summary>
-    /// The app's files and plugins, each hash once.
+    /// The app's files, plugins, prerequisites and post-install files, each hash once.
     /// </summary>
     public IEnumerable<ManifestFile> DistinctFiles =>
-        (Dependencies ?? []).Concat(Plugins ?? []).GroupBy(file => file.FileHash).Select(group => group.First());
+        (Dependencies ?? []).Concat(Plugins ?? []).Concat(PreRequisites ?? []).Concat(PostInstall ?? [])
+            .GroupBy(file => file.FileHash).Select(group => group.First());
 
     public virtual string LogDescription => $"{Name} | {FullVersionName} | {Channel}";
 }

@@ -10,6 +10,7 @@ using InTouch.Sqlite.MediatR.Commands.Settings.PurgeOrphanFiles;
 using InTouch.Sqlite.MediatR.Commands.Settings.UpdateTimeout;
 using InTouch.Sqlite.MediatR.Queries;
 using MediatR;
+using System.Reactive.Linq;
 using Microsoft.AspNetCore.Mvc;
 
 namespace InTouch.ApiControllers.API.v1
@@ -211,13 +212,13 @@ namespace InTouch.ApiControllers.API.v1
         [HttpPut("language/{lcid}")]
         [ProducesResponseType(typeof(string), 200)]
         [ProducesResponseType(typeof(string), 500)]
-        public IActionResult UpdateGlobalLanguage(int lcid)
+        public async Task<IActionResult> UpdateGlobalLanguage(int lcid)
         {
             try
             {
                 // The lcid is forwarded as given; no range or culture check is made here. A new
-                // language client is generated on each call.
-                _configurationsClientFactory.GenerateLanguageClient().SetLanguage(lcid);
+                // language client is generated on each call; awaiting the result is what writes it.
+                await _configurationsClientFactory.GenerateLanguageClient().SetLanguage(lcid);
                 return Ok();
             }
             catch (Exception e)

@@ -192,8 +192,8 @@ public class ApplicationController : ControllerBase
         [FromQuery] string cache = "",
         [FromQuery] bool checkLatestRelated = true)
     {
-        // The update path also validates with InstallApplication. Only the command below is marked
-        // UpdateApplication.
+        // The update path also validates with Install. Only the command below is marked
+        // Update.
         var (result, related) = await _mediator.Send(
             new ValidateAppInstallQuery(
                 app, appVersion, channel,
@@ -236,7 +236,7 @@ public class ApplicationController : ControllerBase
                     new RequestGenericResponse<RequestUpdateStatusCodes>(RequestUpdateStatusCodes.UpdateIsNotAllowed));
             case ValidateInstallResult.CanInstall:
             // As with install, both accepting verdicts start the same command. Here the context is
-            // UpdateApplication.
+            // Update.
             case ValidateInstallResult.RequiresUpdateOnly:
                 var operationId = Guid.NewGuid();
 
@@ -375,8 +375,7 @@ public class ApplicationController : ControllerBase
         // Uninstall takes only the name. No version or channel is validated or passed on.
         var (result, related) = await _mediator.Send(new ValidateUninstallQuery(app));
         
-        // A verdict not listed here throws in default. This includes values that the install and
-        // repair mappings handle.
+        // A verdict not listed here throws in default.
         switch (result)
         {
             case ValidateUninstallResult.ApplicationNameWasNotProvider:
@@ -386,12 +385,14 @@ public class ApplicationController : ControllerBase
                 return BadRequest(
                     new RequestGenericResponse<RequestUninstallStatusCodes>(RequestUninstallStatusCodes.VersionMaskWasProvidedIncorrect));
             case ValidateUninstallResult.ApplicationHadBeenNotFound:
+            case ValidateUninstallResult.NoVersionInstalled:
                 return BadRequest(
                     new RequestGenericResponse<RequestUninstallStatusCodes>(RequestUninstallStatusCodes.UninstallingAppNotRegisteredInSystemOrApiCalled));
                 
             // A manager that is already running is answered with the related-version code, not a
             // running-manager code. The client tells the cases apart by the code value.
             case ValidateUninstallResult.ApplicationManagerAlreadyIsRunning:
+            case ValidateUninstallResult.AppIsRunning:
                 return BuildResponse(HttpStatusCode.Forbidden,
                     new RequestGenericResponse<RequestUninstallStatusCodes>(RequestUninstallStatusCodes.RelatedApplicationIsInstalledWithAnotherVersion));
             case ValidateUninstallResult.IsNotUpdatableVersion:
@@ -480,11 +481,14 @@ public class ApplicationController : ControllerBase
                 return BadRequest(
                     new RequestGenericResponse<RequestRepairStatusCodes>(RequestRepairStatusCodes.ChannelWasProvidedIncorrect));
             case ValidateRepairResult.ApplicationHadBeenNotFound:
+            case ValidateRepairResult.VersionIsNotInstalled:
                 return BadRequest(
                     new RequestGenericResponse<RequestRepairStatusCodes>(RequestRepairStatusCodes.RepairingAppNotRegisteredInSystemOrApiCalled));
             // A manager that is already running is 403 here, while install and update answer it
             // with 400.
             case ValidateRepairResult.ApplicationManagerAlreadyIsRunning:
+            case ValidateRepairResult.AppIsRunning:
+            case ValidateRepairResult.HealingIsRunning:
                 return BuildResponse(HttpStatusCode.Forbidden,
                     new RequestGenericResponse<RequestRepairStatusCodes>(RequestRepairStatusCodes.ApplicationsManagerIsAlreadyRunningInSystem));
             case ValidateRepairResult.RelatedApplicationsAlreadyInstalledWithBadVersions:
