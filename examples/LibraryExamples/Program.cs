@@ -12,6 +12,7 @@ using PointsLib.FileTypes;
 using PointsLib.Maths;
 using StructureMap;
 using VELNONOR.AppDiagnostics.SupportData.Api.Services;
+using VELNONOR.AppDiagnostics.SupportData.Files.Model;
 using VELNONOR.AppDiagnostics.SupportData.Infrastructure.Model;
 
 switch (args.FirstOrDefault())
@@ -60,20 +61,12 @@ switch (args.FirstOrDefault())
     case "supportdata" when args.Length == 3:
     {
         // supportdata <logFolder> <outFolder>: registers the log folder and collects it into <outFolder>/support.zip.
-        // The log-folder registry sits in CommonApplicationData with a Windows ACL, so off Windows the library stops there.
-        try
-        {
-            var api = LogsFolderInfoApi.Instance();
-            Console.WriteLine($"registered: {api.RegisterLogFolderPath("LibraryExamples", Path.GetFullPath(args[1]))}");
-            var result = api.GenerateSupportDataFile(new FileGenerationInfo(Path.GetFullPath(args[2]), "support", Guid.NewGuid().ToString("N"), DateTime.Today, new[] { "LibraryExamples" }), CancellationToken.None);
-            Console.WriteLine($"{result.OperationStatus}: {result.GeneratedReportFilePath}");
-            return 0;
-        }
-        catch (PlatformNotSupportedException e)
-        {
-            Console.WriteLine($"support data: {e.Message}");
-            return 1;
-        }
+        // The collection also runs msinfo32 and reads the Windows event logs, so off Windows it ends Faulted.
+        var api = LogsFolderInfoApi.Instance();
+        Console.WriteLine($"registered: {api.RegisterLogFolderPath("LibraryExamples", Path.GetFullPath(args[1]))}");
+        var result = api.GenerateSupportDataFile(new FileGenerationInfo(Path.GetFullPath(args[2]), "support", Guid.NewGuid().ToString("N"), DateTime.Today, new[] { "LibraryExamples" }), CancellationToken.None);
+        Console.WriteLine($"{result.OperationStatus}: {result.GeneratedReportFilePath}");
+        return result.OperationStatus == SessionOperationResult.OperationStatusResult.Completed ? 0 : 1;
     }
     default:
         Console.WriteLine("files <file> <downloadFolder> | points <file.las> | arm <serial> | supportdata <logFolder> <outFolder>");

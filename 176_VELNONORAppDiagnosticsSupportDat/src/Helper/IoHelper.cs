@@ -62,6 +62,8 @@ namespace VELNONOR.AppDiagnostics.SupportData.Infrastructure.Helper
         public static void CreateFolderWithPermissions(string folderPath)
         {
             CreateFolder(folderPath);
+            // Folder ACLs are Windows-only; elsewhere the folder keeps its parent's permissions.
+            if (!OperatingSystem.IsWindows()) return;
             //Other sections created the folder but we tried to save logs on it and we have exceptions
             //so we are adding Everyone Writing Permission after the folder created.
             var directoryInfo = new DirectoryInfo(folderPath);
