@@ -35,10 +35,9 @@ namespace GarroDex.DialogsHost
         }
 
         /// <summary>
-        /// Shows the dialog and returns whether it changed the arm: a compensation that succeeded,
-        /// or the probe, scanner and hardware settings screens, which write their changes to the
-        /// arm as they are made. The diagnostics only read. An unknown name or a screen that
-        /// cannot load shows nothing.
+        /// Shows the dialog and returns whether it changed the arm (see <see cref="ArmChanges"/>):
+        /// a compensation that succeeded, or a save the probe, scanner or hardware screen ran. The
+        /// diagnostics only read. An unknown name or a screen that cannot load shows nothing.
         /// </summary>
         public async Task<bool> ShowDialogAsync(DialogHostArguments arguments)
         {
@@ -50,20 +49,10 @@ namespace GarroDex.DialogsHost
             }
 
             var shell = (MainViewModel)scope.Resolve<IShell>();
+            var changes = new ArmChanges(scope.Resolve<IEventAggregator>(), (NavigationViewModel)shell.Navigation);
             shell.Navigation.NavigateTo(dialog);
             ShowShell(shell, arguments.ParentHandle);
-
-            switch (dialog)
-            {
-                case ICalibrationViewModel calibration:
-                    return calibration.CompensationStatus == CompensationStatus.Success;
-                case ProbeManagementViewModel _:
-                case IProbeViewModel _:
-                case HardwareConfigurationViewModel _:
-                    return true;
-                default:
-                    return false;
-            }
+            return changes.Changed;
         }
 
         private static async Task<IDialog> OpenAsync(ILifetimeScope scope, string dialogName, string deviceSerialNumber)

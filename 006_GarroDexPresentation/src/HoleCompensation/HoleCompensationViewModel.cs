@@ -485,7 +485,7 @@ namespace GarroDex.Presentation.HoleCompensation
             BusyIndicatorService.ShowBusyIndicator();
             try
             {
-                await _holeCompensationManager.CancelCompensation(DeviceSerialNumber);
+                await _holeCompensationManager.CancelCompensation(DeviceSerialNumber, abortIfRecording: true);
             }
             catch
             {
@@ -624,7 +624,7 @@ namespace GarroDex.Presentation.HoleCompensation
 
                 ArmButtonsBehavior.Enable();
 
-                await _holeCompensationManager.CancelCompensation(DeviceSerialNumber);
+                await _holeCompensationManager.CancelCompensation(DeviceSerialNumber, abortIfRecording: true);
 
                 MoveToStep(0);
             }

@@ -196,7 +196,8 @@ namespace GarroDex.Presentation.Services
         /// </summary>
         /// <param name="deviceSerialNumber">The device serial number.</param>
         /// <param name="disableGarroDexUpdates"> should it disable GarroDex updates</param>
-        public async Task CancelCompensation(string deviceSerialNumber, bool disableGarroDexUpdates = true)
+        /// <param name="abortIfRecording"> should it abort the compensation with the points it recorded</param>
+        public async Task CancelCompensation(string deviceSerialNumber, bool disableGarroDexUpdates = true, bool abortIfRecording = true)
         {
             _deviceManager.ValidateIfDeviceIsLoadedAndConnected(deviceSerialNumber);
 
@@ -211,7 +212,9 @@ namespace GarroDex.Presentation.Services
                                                              15000);
             }
 
-            if (operationResult)
+            // Without abortIfRecording the compensation is only stopped: the device cancel, which
+            // drops the points recorded so far, is not called.
+            if (operationResult && abortIfRecording)
             {
                 // Cleared so that a timed-out cancel is not taken as success.
                 operationResult = false;

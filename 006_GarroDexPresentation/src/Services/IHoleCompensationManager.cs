@@ -71,7 +71,8 @@ namespace GarroDex.Presentation.Services
         /// </summary>
         /// <param name="deviceSerialNumber">Device to execute this command.</param>
         /// <param name="disableGarroDexUpdates">Indicates if GarroDexUpdates should be disabled from inside this command.</param>
-        Task CancelCompensation(string deviceSerialNumber, bool disableGarroDexUpdates = true);
+        /// <param name="abortIfRecording">Aborts the compensation on the arm with the points it recorded; without it the compensation is only stopped and keeps them.</param>
+        Task CancelCompensation(string deviceSerialNumber, bool disableGarroDexUpdates = true, bool abortIfRecording = true);
 
         /// <summary>
         /// Return probe vector projection angle of rotation as per the current  garrodex pose in compensation data

@@ -70,7 +70,8 @@ namespace GarroDex.Presentation.Services
         /// </summary>
         /// <param name="deviceSerialNumber">Device to execute this command.</param>
         /// <param name="disableGarroDexUpdates">Indicates if GarroDexUpdates should be disabled from inside this command.</param>
-        Task CancelCompensation(string deviceSerialNumber, bool disableGarroDexUpdates = true);
+        /// <param name="pausing">Only stops the compensation: it stays on the arm with the points captured so far.</param>
+        Task CancelCompensation(string deviceSerialNumber, bool disableGarroDexUpdates = true, bool pausing = false);
 
         /// <summary>
         /// Discards the last data point in the compensation scan.

@@ -189,11 +189,11 @@ namespace GarroDex.Presentation.Services
         }
 
         /// <inheritdoc/>
-        public async Task CancelCompensation(string deviceSerialNumber, bool disableGarroDexUpdates = true)
+        public async Task CancelCompensation(string deviceSerialNumber, bool disableGarroDexUpdates = true, bool pausing = false)
         {
             _deviceManager.ValidateIfDeviceIsLoadedAndConnected(deviceSerialNumber);
 
-            _logger.Information("Cancel Sphere Compensation");
+            _logger.Information(pausing ? "Pause Sphere Compensation" : "Cancel Sphere Compensation");
             // Starts as true so that when updates are not disabled, the SDK cancel still runs.
             bool operationResult = true;
 
@@ -209,7 +209,9 @@ namespace GarroDex.Presentation.Services
                     }, TIMEOUT_MS);
             }
 
-            if (operationResult)
+            // Pausing stops at the updates: the SDK cancel, which discards the points captured so
+            // far, is not called and the compensation stays on the arm.
+            if (operationResult && !pausing)
             {
                 operationResult = false;
                 await AsyncTaskHelper.ExecuteTaskWithTimeOut(() => _sphereCompensationImplementer.CancelCompensation(deviceSerialNumber),

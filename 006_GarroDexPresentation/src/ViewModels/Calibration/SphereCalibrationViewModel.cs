@@ -465,9 +465,9 @@ namespace GarroDex.Presentation.ViewModels.Calibration
                 BusyIndicatorService.ShowBusyIndicator();
                 try
                 {
-                    // Closing from a later step cancels the compensation on the arm, the same as
-                    // ReturnToOverviewAsync does.
-                    await _sphereCompensationManager.CancelCompensation(DeviceSerialNumber);
+                    // pausing is true here, the same as in ReturnToOverviewAsync, so closing from
+                    // a later step pauses the compensation instead of discarding it.
+                    await _sphereCompensationManager.CancelCompensation(DeviceSerialNumber, pausing: true);
                 }
                 catch
                 {
@@ -664,8 +664,8 @@ namespace GarroDex.Presentation.ViewModels.Calibration
                 await RestoreArmAsMouseAsync();
                 // Enable device buttons
                 ArmButtonsBehavior.Enable();
-                // Cancels the compensation on the arm.
-                await _sphereCompensationManager.CancelCompensation(DeviceSerialNumber);
+                // Cancelling with pausing true keeps the captured points, as the summary says.
+                await _sphereCompensationManager.CancelCompensation(DeviceSerialNumber, pausing: true);
                 // Change the state to overview
                 MoveToStep(0);
             }

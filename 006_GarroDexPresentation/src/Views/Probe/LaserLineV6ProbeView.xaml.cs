@@ -1,4 +1,7 @@
+using System;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace GarroDex.Presentation.Views.Probe
 {
@@ -7,6 +10,31 @@ namespace GarroDex.Presentation.Views.Probe
         public LaserLineV6ProbeView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The room the preview has goes to the model's command in the area's Tag, which sizes the
+        /// probe's preview image to it.
+        /// </summary>
+        private void OnPreviewAreaSizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            if (e.NewSize.Width > 0 && e.NewSize.Height > 0)
+            {
+                (((FrameworkElement)sender).Tag as ICommand)?.Execute(e.NewSize);
+            }
+        }
+
+        /// <summary>
+        /// The value the user picks from the list goes to the probe through the command in the
+        /// list's Tag; the selections the bindings make do not.
+        /// </summary>
+        private void OnPicked(object sender, EventArgs e)
+        {
+            var list = (ComboBox)sender;
+            if (list.SelectedItem != null)
+            {
+                (list.Tag as ICommand)?.Execute(list.SelectedItem);
+            }
         }
     }
 }
