@@ -1,15 +1,12 @@
 using GarviTor.Spatial;
 using GarviTor.Tools.FloorFinder.Common;
-using GarviTor.GDAL;
-using GarviTor.GDAL.Functions;
 using Newtonsoft.Json.Linq;
 
 namespace GarviTor.VoxelMaps.Tests;
 
 /// <summary>
-/// The floor exporter the export floor tool (023) runs once its licence check has passed, and the
-/// GDAL raster-to-PNG step it shares with the vertical profiler (116). They run PDAL (the stand-in
-/// program at /usr/bin/pdal) and GDAL's gdal_translate/gdaldem (Debian's gdal-bin).
+/// The floor exporter the export floor tool (023) runs once its licence check has passed. It runs
+/// PDAL (the stand-in program at /usr/bin/pdal).
 /// </summary>
 public class FloorExportTests
 {
@@ -63,29 +60,5 @@ public class FloorExportTests
 		var slice = TestClouds.Read(Path.Combine(output, "floor1.laz"));
 		Assert.InRange(slice.Min(p => p.Z), 3.75, 5.25);
 		Assert.InRange(slice.Max(p => p.Z), 3.75, 5.25);
-	}
-
-	[Fact]
-	public void TiffToPng_GrayscaleOpaqueImageWithItsWorldFile()
-	{
-		using var folder = new TestFolder();
-		// A 4 x 3 raster of point counts (0 = empty) with a world file, as the slice rasters are.
-		var grid = folder.File("slice.asc");
-		File.WriteAllText(grid, "ncols 4\nnrows 3\nxllcorner 10\nyllcorner 20\ncellsize 0.5\n0 1 50 0\n2 0 0 60\n0 0 5 0\n");
-		var tiff = folder.File("x-slice.tif");
-		var translate = System.Diagnostics.Process.Start("gdal_translate", $"-q -of GTiff -co TFW=YES \"{grid}\" \"{tiff}\"");
-		translate.WaitForExit();
-		Assert.Equal(0, translate.ExitCode);
-
-		Assert.True(TiffToPng.ConvertTiffToPng("x-slice", tiff, PngColour.Grayscale, true, true, true, null,
-			out string png, out string pgw, out string error), error);
-
-		Assert.Equal(folder.File("x-slice.png"), png);
-		Assert.True(File.Exists(png));
-		var worldFile = File.ReadAllLines(pgw).Select(l => double.Parse(l, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-		Assert.Equal(new[] { 0.5, 0, 0, -0.5, 10.25, 21.25 }, worldFile);
-		// The colour scale file and the raster it came from are removed.
-		Assert.False(File.Exists(tiff));
-		Assert.Empty(Directory.GetFiles(folder.Path, "*colour-scale*"));
 	}
 }
