@@ -63,6 +63,9 @@ namespace GarroDex.Presentation.Core.ViewModels
         private T _currentModel;
         private bool _isModelNew;
 
+        // The model overrides Equals to compare values.
+        private static readonly bool ModelComparesValues = typeof(T).GetMethod(nameof(Equals), new[] { typeof(object) })?.DeclaringType != typeof(object);
+
         public T OriginalModel
         {
             get { return _originalModel; }
@@ -112,9 +115,10 @@ namespace GarroDex.Presentation.Core.ViewModels
         public List<string> PropertiesChanged { get; } = new List<string>();
 
         /// <summary>
-        /// The edited copy differs from the loaded model.
+        /// The edited copy differs from the loaded model: by the model's own Equals where it
+        /// compares values, else by the properties UpdateModelProperty recorded as changed.
         /// </summary>
-        public virtual bool IsModelDirty => OriginalModel != null && !OriginalModel.Equals(CurrentModel);
+        public virtual bool IsModelDirty => OriginalModel != null && (ModelComparesValues ? !OriginalModel.Equals(CurrentModel) : PropertiesChanged.Count > 0);
 
         public virtual bool HasPendingChanges => IsModelNew || IsModelDirty;
 

@@ -58,6 +58,7 @@ namespace GarroDex.Presentation.ViewModels.Arm
             // A baseline is set at construction so change tracking works before StartConfiguration
             // reads the device.
             SetOriginalModel(new NetworkConfigurationModel());
+            PropertyChanged += EthernetNetworkConfigViewModel_PropertyChanged;
         }
 
         /// <summary>
@@ -147,7 +148,7 @@ namespace GarroDex.Presentation.ViewModels.Arm
             // The model is reset before the device is queried, so a device that lacks Ethernet
             // support or reports failure leaves default, empty settings with
             // EthernetNetworkAvailable false.
-            OriginalModel = new NetworkConfigurationModel();
+            SetOriginalModel(new NetworkConfigurationModel());
 
             EthernetNetworkAvailable = false;
             try
@@ -158,7 +159,7 @@ namespace GarroDex.Presentation.ViewModels.Arm
                     var ethernetAddress = _device.GetEthernetLANInfo();
                     if (ethernetAddress != null)
                     {
-                        OriginalModel = SdkEntityMapper.Instance.Mapper.Map<IEthernetNetworkInfo, NetworkConfigurationModel>(ethernetAddress);
+                        SetOriginalModel(SdkEntityMapper.Instance.Mapper.Map<IEthernetNetworkInfo, NetworkConfigurationModel>(ethernetAddress));
                         EthernetNetworkAvailable = true;
                     }
                 }

@@ -35,6 +35,30 @@ namespace GarroDex.Presentation.ViewModels.Arm
         private readonly List<IHardwareConfigurationSetting> _settings;
         private string _driverVersion;
 
+        public HardwareConfigurationViewModel(IAtlServiceManager atlServiceManager, IPromptManager promptManager, IBusyIndicatorService busyIndicatorService,
+                                              IDeviceManager deviceManager, IEnumerable<IHardwareConfigurationSetting> settings)
+        {
+            _atlServiceManager = atlServiceManager;
+            _promptManager = promptManager;
+            _busyIndicatorService = busyIndicatorService;
+            _deviceManager = deviceManager;
+            _settings = settings.ToList();
+            _logger = Log.ForContext(GetType());
+
+            RefreshBatteryDelay = 5000;
+            _refreshBatteryInfoTimer = new Timer();
+            _refreshBatteryInfoTimer.Elapsed += RefreshBatteryInfo;
+
+            GoBackCommand = new RelayCommand(Close);
+            IsStressStopsEnableChangedCommand = new RelayCommand<bool>(OnIsStressStopsEnableChangedCommandExecuted);
+            EnableWorkingVolumeLimitCommand = new RelayCommand<bool>(OnEnableWorkingVolumeLimitCommandExecuted);
+            IsAxisFlipHorizontalChangedCommand = new RelayCommand<bool>(OnIsAxisFlipHorizontalChangedCommandExecuted);
+            IsAxisFlipVerticalChangedCommand = new RelayCommand<bool>(OnIsAxisFlipVerticalChangedCommandExecuted);
+            IsAxisSwapHorzVertChangedCommand = new RelayCommand<bool>(OnIsAxisSwapHorzVertChangedCommandExecuted);
+            BackButtonChangedCommand = new RelayCommand<BackButtonConfig>(OnBackButtonChangedCommandExecuted);
+            TrackingSpeedChangedCommand = new RelayCommand<double>(OnTrackingSpeedChangedCommandExecuted);
+        }
+
         public string HelpTopic => "Configuration";
 
         /// <summary>
