@@ -41,6 +41,7 @@ namespace GarroDex.Presentation.ViewModels.Arm
 			_busyIndicatorService = busyIndicatorService;
 			_eventAggregator = eventAggregator;
 			_logger = Log.ForContext(GetType());
+			SetOriginalModel(new NetworkConfigurationModel());
 			// A setting holds text that a static IP must not contain; an empty value turns that
 			// check off.
 			NetworkSubnetExclusion = Properties.Settings.Default.WallENetworkSubnetExclusion;
