@@ -7,15 +7,17 @@ using GarroDex.Presentation.Interfaces;
 using GarroDex.Presentation.Messages;
 using GarroDex.Presentation.ViewModels;
 using GarroDex.Presentation.ViewModels.Arm;
+using GarroDex.Presentation.ViewModels.Calibration;
+using GarroDex.Presentation.ViewModels.Probe;
 
 namespace GarroDex.DialogsHost
 {
     /// <summary>
     /// Whether the screens shown in the shell changed the arm, read from what each of them records:
-    /// a compensation that succeeded, the save of a probe or scanner screen (its ProbeAdded or
+    /// a compensation saved to the arm, the save of a probe or scanner screen (its ProbeAdded or
     /// ProbeEdited), the save of the hardware screen (its loaded model replaced by the saved one),
-    /// and the probe list's own changes, the ProbeChangedMessage and ProbeRemovedMessage the probes
-    /// screen handles. Every screen the navigation shows is watched, so the probe editors and
+    /// and the probe list's own changes: a probe detected or the list cleared, and the
+    /// ProbeChangedMessage and ProbeRemovedMessage the probes screen handles. Every screen the navigation shows is watched, so the probe editors and
     /// compensations opened from the probes screen count for it.
     /// </summary>
     internal sealed class ArmChanges : IHandle<ProbeChangedMessage>, IHandle<ProbeRemovedMessage>
@@ -47,8 +49,11 @@ namespace GarroDex.DialogsHost
         {
             switch (dialog)
             {
-                case ICalibrationViewModel calibration:
-                    _records.Add(() => calibration.CompensationStatus == CompensationStatus.Success);
+                case CalibrationBaseViewModel calibration:
+                    _records.Add(() => calibration.CompensationSaved);
+                    break;
+                case ProbeManagementViewModel probes:
+                    _records.Add(() => probes.ProbesListChanged);
                     break;
                 case IProbeViewModel probe:
                     var saved = false;

@@ -142,8 +142,9 @@ public class PhoneScannerSync
         m_ProgressUpdate?.Invoke("Finding time offset...");
         var correlationStartTime = DateTime.Now;
 
-        // The search window is the shorter series minus 200 seconds of samples, clamped up to 10
-        // seconds, e.g. 30000 and 35000 samples give 10000, while 25000 and 40000 give 5000.
+        // The number of points to correlate is the shorter series minus 200 seconds of samples, at
+        // least 10 seconds: start differences up to 200 s are searched, or on a short recording all
+        // but its last 10 s, e.g. 30000 and 35000 samples correlate 10000 points, 25000 and 40000 give 5000.
         var maximumDifferenceBetweenStartSamples = Math.Min(gyroData.Length, trajData.Length) - s_MaximumDifferenceBetweenStartSamplesInCorrelation;
         if (maximumDifferenceBetweenStartSamples < s_MinimumPointsToCorrelate)
         {

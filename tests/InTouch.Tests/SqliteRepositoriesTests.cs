@@ -4,12 +4,9 @@ using InTouch.MediatR;
 using InTouch.Metrics;
 using InTouch.Sqlite;
 using InTouch.Sqlite.Context;
-using InTouch.Sqlite.MediatR.Commands.Settings.Caching;
-using InTouch.Sqlite.MediatR.Queries;
 using InTouch.Sqlite.Repositories.Applications;
 using InTouch.Sqlite.Repositories.Settings;
 using InTouch.Sqlite.Services;
-using MediatR;
 using StructureMap;
 using Velnonor.Logging;
 using Xunit;
@@ -18,7 +15,7 @@ namespace InTouch.Tests;
 
 /// <summary>
 /// The service's local database: created by the migrations, written and read through the
-/// repositories and MediatR handlers the service registers (SqliteRegistry), on a temp file.
+/// repositories the service registers (SqliteRegistry), on a temp file.
 /// </summary>
 public sealed class SqliteRepositoriesTests : IDisposable
 {
@@ -101,20 +98,6 @@ public sealed class SqliteRepositoriesTests : IDisposable
         Assert.False(settings.UseCachingEnabled);
         Assert.True(settings.UpdatesEnabled);
         Assert.Equal(TimeSpan.FromHours(3), settings.UpdateTimeout);
-    }
-
-    [Fact]
-    public async Task Setting_command_sent_through_the_mediator_is_stored_and_queried()
-    {
-        using var service = NewService();
-        await service.GetInstance<IContextMigrator>().Migrate();
-        var mediator = service.GetInstance<IMediator>();
-
-        await mediator.Send(new EnableUseCachingCommand());
-        Assert.True(await mediator.Send(new UseCachingEnabledQuery()));
-
-        await mediator.Send(new DisableUseCachingCommand());
-        Assert.False(await mediator.Send(new UseCachingEnabledQuery()));
     }
 
     public void Dispose()

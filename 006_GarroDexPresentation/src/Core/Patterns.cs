@@ -75,14 +75,14 @@ namespace GarroDex.Presentation.Core.Patterns
 
         public bool CanExecute(object parameter)
         {
-            return _canExecute == null || _canExecute(Convert(parameter));
+            return TryConvert(parameter, out var value) && (_canExecute == null || _canExecute(value));
         }
 
         public void Execute(object parameter)
         {
-            if (CanExecute(parameter))
+            if (TryConvert(parameter, out var value) && (_canExecute == null || _canExecute(value)))
             {
-                _execute(Convert(parameter));
+                _execute(value);
             }
         }
 
@@ -93,24 +93,35 @@ namespace GarroDex.Presentation.Core.Patterns
 
         /// <summary>
         /// A parameter of another type (a slider's double for an int command, text for an enum) is
-        /// converted; none gives the default.
+        /// converted; none gives the default. One that does not convert (a text box holding no
+        /// number) cannot execute.
         /// </summary>
-        private static T Convert(object parameter)
+        private static bool TryConvert(object parameter, out T value)
         {
+            value = default(T);
             if (parameter == null)
             {
-                return default(T);
+                return true;
             }
 
-            if (parameter is T value)
+            if (parameter is T typed)
             {
-                return value;
+                value = typed;
+                return true;
             }
 
             var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-            return type.IsEnum
-                ? (T)Enum.Parse(type, parameter.ToString())
-                : (T)System.Convert.ChangeType(parameter, type, System.Globalization.CultureInfo.InvariantCulture);
+            try
+            {
+                value = type.IsEnum
+                    ? (T)Enum.Parse(type, parameter.ToString())
+                    : (T)System.Convert.ChangeType(parameter, type, System.Globalization.CultureInfo.InvariantCulture);
+                return true;
+            }
+            catch (Exception exception) when (exception is FormatException || exception is InvalidCastException || exception is OverflowException || exception is ArgumentException)
+            {
+                return false;
+            }
         }
     }
 }

@@ -595,6 +595,7 @@ namespace GarroDex.Presentation.HoleCompensation
             try
             {
                 await _holeCompensationManager.SaveCompensation(DeviceSerialNumber);
+                CompensationSaved = true;
 
                 MoveToStep(0);
             }

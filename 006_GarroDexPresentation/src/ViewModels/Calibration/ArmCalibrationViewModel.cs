@@ -246,6 +246,7 @@ namespace GarroDex.Presentation.ViewModels.Calibration
                 try
                 {
                     await _armCompensationManager.SaveCompensationAsync(DeviceSerialNumber);
+                    CompensationSaved = true;
                 }
                 catch (Exception exception)
                 {

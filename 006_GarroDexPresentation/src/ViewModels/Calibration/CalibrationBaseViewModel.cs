@@ -312,6 +312,11 @@ namespace GarroDex.Presentation.ViewModels.Calibration
             }
         }
 
+        /// <summary>
+        /// Whether this screen's compensation was saved to the arm.
+        /// </summary>
+        public bool CompensationSaved { get; protected set; }
+
         private CompensationStatus _compensationStatus;
         public CompensationStatus CompensationStatus {
             get => _compensationStatus;

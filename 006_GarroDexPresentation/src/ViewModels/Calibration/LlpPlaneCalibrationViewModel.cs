@@ -416,6 +416,7 @@ namespace GarroDex.Presentation.ViewModels.Calibration
             try
             {
                 await _llpPlaneCompensationManager.Save(DeviceSerialNumber);
+                CompensationSaved = true;
                 MoveToStep(0);
             }
             catch (Exception exception)

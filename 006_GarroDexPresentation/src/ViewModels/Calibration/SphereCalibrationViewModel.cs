@@ -633,6 +633,7 @@ namespace GarroDex.Presentation.ViewModels.Calibration
             try
             {
                 await _sphereCompensationManager.SaveCompensation(DeviceSerialNumber, UseKnownMasterSphereDiameter, SphereDiameter);
+                CompensationSaved = true;
                 // The step returns to 0 before closing, so CanClose sees the start step and closes
                 // without cancelling the compensation that was just saved.
                 MoveToStep(0);

@@ -387,6 +387,11 @@ namespace GarroDex.Presentation.ViewModels.Probe
             await CreateNewProbeModel();
         }
 
+        /// <summary>
+        /// Whether a probe was detected or the list cleared on the arm from this screen.
+        /// </summary>
+        public bool ProbesListChanged { get; private set; }
+
         public async Task RefreshProbesList()
         {
             // Refreshes are ignored while the device connection is lost or before
@@ -737,6 +742,7 @@ namespace GarroDex.Presentation.ViewModels.Probe
                 var detectedProbeSerialNumber = await _probesManager.TryToDetectProbe(knownProbeNumberList);
                 if (!string.IsNullOrEmpty(detectedProbeSerialNumber))
                 {
+                    ProbesListChanged = true;
                     _promptManager.ShowPrompt(new Prompt(
                         string.Format(Resources.AddNewProbe_SuccessMsg, detectedProbeSerialNumber),
                         PromptCategory.Success));
@@ -774,6 +780,7 @@ namespace GarroDex.Presentation.ViewModels.Probe
                 _logger.Information("Clearing probes list");
 
                 await _probesManager.ClearProbesList();
+                ProbesListChanged = true;
             }
             catch (Exception exception)
             {
