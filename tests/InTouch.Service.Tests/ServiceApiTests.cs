@@ -75,7 +75,7 @@ public class ServiceApiTests
         await ServiceFixture.Eventually(() => Task.FromResult(Installed(app, "1.0.0")), "first version");
 
         // No channel: the update's default one.
-        var response = await _service.Client.PostAsync($"api/v1/application/update/{app}?appVersion=1.1.0", null);
+        var response = await _service.PostOnceNoOperationRuns($"api/v1/application/update/{app}?appVersion=1.1.0");
 
         Assert.Equal(HttpStatusCode.Accepted, response.StatusCode);
         await ServiceFixture.Eventually(() => Task.FromResult(Installed(app, "1.1.0")), "files of the updated version");
@@ -93,7 +93,7 @@ public class ServiceApiTests
         await _service.Client.PostAsync($"api/v1/application/install/{app}?channel={ServiceFixture.Channel}&appVersion=1.0.0", null);
         await ServiceFixture.Eventually(() => Task.FromResult(Installed(app, "1.0.0")), "installed version");
 
-        var response = await _service.Client.PostAsync($"api/v1/application/repair/{app}?channel={ServiceFixture.Channel}&appVersion=1.0.0", null);
+        var response = await _service.PostOnceNoOperationRuns($"api/v1/application/repair/{app}?channel={ServiceFixture.Channel}&appVersion=1.0.0");
         var uninstall = await _service.Client.PostAsync($"api/v1/application/uninstall/{app}", null);
 
         Assert.Equal(HttpStatusCode.Accepted, response.StatusCode);

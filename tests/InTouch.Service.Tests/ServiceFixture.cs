@@ -95,6 +95,21 @@ public sealed class ServiceFixture : IAsyncLifetime
         return process;
     }
 
+    /// <summary>
+    /// Posts the request, and asks again while the service refuses it because the app's previous
+    /// operation still runs (it goes on a little after the version's files exist), within a minute.
+    /// </summary>
+    public async Task<HttpResponseMessage> PostOnceNoOperationRuns(string path)
+    {
+        HttpResponseMessage response = null;
+        await Eventually(async () =>
+        {
+            response = await Client.PostAsync(path, null);
+            return !(await response.Content.ReadAsStringAsync()).Contains("ApplicationsManagerIsAlreadyRunningInSystem");
+        }, "the app's previous operation ended");
+        return response;
+    }
+
     public async Task<string> Text(string path) => await (await Client.GetAsync(path)).Content.ReadAsStringAsync();
 
     /// <summary>

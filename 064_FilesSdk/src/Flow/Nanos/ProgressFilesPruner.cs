@@ -40,12 +40,19 @@ namespace Files.Sdk.Flow.Nanos
         private IObservable<Unit> PruneFile((QueueFile, bool) payload)
         {
             return Observable
-                .Return(payload.Item1.Hash)
-                .Update<string, FilesQueue>(this, (terminatedFileHash, filesQueue) =>
+                .Return(payload.Item1)
+                .Update<QueueFile, FilesQueue>(this, (terminatedFile, filesQueue) =>
                 {
                     // The key may already be gone when several progress events name the same hash.
-                    if(filesQueue.ContainsKey(terminatedFileHash))
-                        filesQueue.Remove(terminatedFileHash);
+                    if(!filesQueue.TryGetData(terminatedFile.Hash, out var files))
+                        return;
+
+                    // Entries of the other directions (an upload and a download of one hash) stay queued.
+                    var otherDirections = files.Where(f => f.Direction != terminatedFile.Direction).ToList();
+                    if(otherDirections.Any())
+                        filesQueue.UpdateOrInsert(terminatedFile.Hash, otherDirections);
+                    else
+                        filesQueue.Remove(terminatedFile.Hash);
                 });
         }
     
@@ -65,10 +72,15 @@ namespace Files.Sdk.Flow.Nanos
                     if(!payload.Item2.TryGetData(hash, out var filesWithSameHashList))
                         return (null, null);
     
-                    // Any copy stands in for the file, as copies share one hash; the reporting
-                    // operation is left out of the list.
-                    return (filesWithSameHashList.First(),
+                    // The reporting operation's own entry stands for the file; only the other
+                    // operations of its direction are checked against it.
+                    var file = filesWithSameHashList.FirstOrDefault(f => f.OperationId == payload.Item1.OperationId);
+                    if(file == null)
+                        return (null, null);
+
+                    return (file,
                         (IReadOnlyCollection<string>) filesWithSameHashList
+                            .Where(f => f.Direction == file.Direction)
                             .Select(op => op.OperationId)
                             .Where(id => id != payload.Item1.OperationId)
                             .ToList());
