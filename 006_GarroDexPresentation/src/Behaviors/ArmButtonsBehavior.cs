@@ -68,7 +68,7 @@ namespace GarroDex.Presentation.Behaviors
 
             // When the flag is cleared, one matching entry is dropped so the button no longer
             // receives presses.
-            if ((bool) args.OldValue)
+            if ((bool) args.OldValue && !GetIsBackButton(button))
             {
                 var armButton = ArmButtons.FirstOrDefault(x => x.TryGetTarget(out var target) && Equals(target, button));
                 if (armButton != null)
@@ -93,7 +93,10 @@ namespace GarroDex.Presentation.Behaviors
                 SetDefaultStyle(button);
             }
 
-            ArmButtons.Add(new WeakReference<Button>(button));
+            if (!GetIsBackButton(button))
+            {
+                ArmButtons.Add(new WeakReference<Button>(button));
+            }
         }
 
         private static bool CanEnable()
@@ -111,7 +114,7 @@ namespace GarroDex.Presentation.Behaviors
                 throw new InvalidOperationException();
             }
 
-            if ((bool) args.OldValue)
+            if ((bool) args.OldValue && !GetIsFrontButton(button))
             {
                 var armButton = ArmButtons.FirstOrDefault(x => x.TryGetTarget(out var target) && Equals(target, button));
                 if (armButton != null)
@@ -134,7 +137,10 @@ namespace GarroDex.Presentation.Behaviors
                 SetDefaultStyle(button);
             }
 
-            ArmButtons.Add(new WeakReference<Button>(button));
+            if (!GetIsFrontButton(button))
+            {
+                ArmButtons.Add(new WeakReference<Button>(button));
+            }
         }
 
         private static void SetDefaultStyle(Button button)
