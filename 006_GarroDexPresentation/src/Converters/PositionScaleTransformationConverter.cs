@@ -73,9 +73,8 @@ namespace GarroDex.Presentation.Converters
                 }
             }          
 
-            // Shifts the range so that it starts at zero. This only holds when min1 is not
-            // positive; for example, min1 = 2 gives 4..max+2 instead.
-            var offset = Math.Abs(min1);
+            // Shifts the range so that it starts at zero.
+            var offset = -min1;
 
             min1 += offset;
             max1 += offset;
