@@ -50,6 +50,7 @@ namespace GarroDex.Presentation.DataModels.Probe
             base.CloneData(subProbe);
 
             subProbe.ProbeDiameter = ProbeDiameter;
+            subProbe.IsOnHardProbeMode = IsOnHardProbeMode;
             if (subProbe.Type == Interfaces.ProbeType.TriggerProbe || subProbe.Type == Interfaces.ProbeType.SensorProbe)
             {
                 subProbe.AuxiliarySwitchModeEnable = AuxiliarySwitchModeEnable;
