@@ -120,14 +120,13 @@ namespace GarroDex.Presentation.EightAxis
         }
 
         /// <summary>
-        /// The normal components go through the same length conversion as lengths. In
-        /// non-millimetre units they are scaled as well.
+        /// The normal components are unitless and are shown without length conversion.
         /// </summary>
-        public string I => ConvertToLength(_normal.X);
+        public string I => _normal.X.ToString(LengthUnitHelper.GetUnitStringFormat(LengthUnitEnum.Millimeter));
 
-        public string J => ConvertToLength(_normal.Y);
+        public string J => _normal.Y.ToString(LengthUnitHelper.GetUnitStringFormat(LengthUnitEnum.Millimeter));
 
-        public string K => ConvertToLength(_normal.Z);
+        public string K => _normal.Z.ToString(LengthUnitHelper.GetUnitStringFormat(LengthUnitEnum.Millimeter));
 
         public string VerticalError => ConvertToLength(_verticalError);
 
@@ -187,6 +186,12 @@ namespace GarroDex.Presentation.EightAxis
             return converted.ToString(format);
         }
 
+        private string ConvertToLengthInvariant(double value)
+        {
+            var converted = LengthUnitHelper.Convert(LengthUnitEnum.Millimeter, _units, value);
+            return converted.ToString(LengthUnitHelper.GetUnitStringFormat(_units), CultureInfo.InvariantCulture);
+        }
+
         public CompensationDto ToDto()
         {
             return new CompensationDto(Id, _isValid, _timeStamp, _center, _normal, _verticalError, _radialError, _tangentialError);
@@ -199,17 +204,17 @@ namespace GarroDex.Presentation.EightAxis
         }
 
         /// <summary>
-        /// The error fields use the formatted properties, so they are in display units and
-        /// culture-formatted. Centre and normal are raw millimetre values. The timestamp can
+        /// The error fields are in display units and formatted with the invariant culture.
+        /// Centre and normal are raw millimetre values. The timestamp can
         /// contain commas in some cultures.
         /// </summary>
         public string ToCommaSeparated()
         {
             IFormatProvider f = CultureInfo.InvariantCulture;
             return $"{TimeStamp}," +
-                   $"{VerticalError.ToString(f)}," +
-                   $"{RadialError.ToString(f)}," +
-                   $"{TangentialError.ToString(f)}," +
+                   $"{ConvertToLengthInvariant(_verticalError)}," +
+                   $"{ConvertToLengthInvariant(_radialError)}," +
+                   $"{ConvertToLengthInvariant(_tangentialError)}," +
                    $"{_center.X.ToString(f)}," +
                    $"{_center.Y.ToString(f)}," +
                    $"{_center.Z.ToString(f)}," +
@@ -408,6 +413,7 @@ namespace GarroDex.Presentation.EightAxis
 
                     var activeCompensation = await _eightAxisApplicationService.GetActiveCompensationAsync();
                     var compensations = await _eightAxisApplicationService.GetCompensationsAsync();
+                    _items.Clear();
                     foreach (var compensationDto in compensations)
                     {
                         // Equals is called on the active compensation. If the service returns null
