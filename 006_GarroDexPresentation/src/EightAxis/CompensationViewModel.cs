@@ -323,12 +323,13 @@ namespace GarroDex.Presentation.EightAxis
 							}
 							else
 							{
-								if (Math.Abs(_startAngle.Value - currentAngle) < 2)
+								double counterclockwiseDelta = GetAngle(_startAngle.Value, currentAngle, true);
+								if (Math.Min(counterclockwiseDelta, 360.0 - counterclockwiseDelta) < 2)
 								{
 									break;
 								}
 
-								_startedCounterclockwise = currentAngle > _startAngle.Value;
+								_startedCounterclockwise = counterclockwiseDelta < 180.0;
 							}
 						}
 
