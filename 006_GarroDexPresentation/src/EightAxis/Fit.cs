@@ -113,7 +113,7 @@ namespace GarroDex.Presentation.EightAxis
             vec.Normalize();
             // Aligns the result with the normal of the three chosen points, so the sign of the
             // errors does not depend on the solve.
-            if (Vector3D.DotProduct(pNormalVector, vec) < 0)
+            if (Vector3D.DotProduct(plane1.Transform(pNormalVector, true), vec) < 0)
             {
                 plane.Normal = vec * -1.0;
             }
@@ -535,24 +535,28 @@ namespace GarroDex.Presentation.EightAxis
                 JJ[2] = new double[4];
                 JJ[3] = new double[4];
 
-                // Only points from index 3 on enter the Jacobian, so the first three points, which
-                // define the start, are left out. With exactly three points the system is empty
-                // and the loop does nothing useful.
-                for (int i = 0; i < num_points - 3; i++)
+                // Every point enters the Jacobian, including the three that define the start.
+                for (int i = 0; i < num_points; i++)
                 {
-                    G[i][0] = LS_Plane_dRda(pointBuffer[i + 3].X, pointBuffer[i + 3].Y, pointBuffer[i + 3].Z, rvec[0], rvec[1], rvec[2], rvec[3]);
-                    G[i][1] = LS_Plane_dRdb(pointBuffer[i + 3].X, pointBuffer[i + 3].Y, pointBuffer[i + 3].Z, rvec[0], rvec[1], rvec[2], rvec[3]);
-                    G[i][2] = LS_Plane_dRdc(pointBuffer[i + 3].X, pointBuffer[i + 3].Y, pointBuffer[i + 3].Z, rvec[0], rvec[1], rvec[2], rvec[3]);
-                    G[i][3] = LS_Plane_dRdd(pointBuffer[i + 3].X, pointBuffer[i + 3].Y, pointBuffer[i + 3].Z, rvec[0], rvec[1], rvec[2], rvec[3]);
-                    h[i] = -(LS_Plane_Residual(pointBuffer[i + 3].X, pointBuffer[i + 3].Y, pointBuffer[i + 3].Z, rvec[0], rvec[1], rvec[2], rvec[3], parameter));
+                    G[i][0] = LS_Plane_dRda(pointBuffer[i].X, pointBuffer[i].Y, pointBuffer[i].Z, rvec[0], rvec[1], rvec[2], rvec[3]);
+                    G[i][1] = LS_Plane_dRdb(pointBuffer[i].X, pointBuffer[i].Y, pointBuffer[i].Z, rvec[0], rvec[1], rvec[2], rvec[3]);
+                    G[i][2] = LS_Plane_dRdc(pointBuffer[i].X, pointBuffer[i].Y, pointBuffer[i].Z, rvec[0], rvec[1], rvec[2], rvec[3]);
+                    G[i][3] = LS_Plane_dRdd(pointBuffer[i].X, pointBuffer[i].Y, pointBuffer[i].Z, rvec[0], rvec[1], rvec[2], rvec[3]);
+                    h[i] = -(LS_Plane_Residual(pointBuffer[i].X, pointBuffer[i].Y, pointBuffer[i].Z, rvec[0], rvec[1], rvec[2], rvec[3], parameter));
                     for (int j = 0; j < 4; j++)
                     {
                         Jtrans[j][i] = G[i][j];
                     }
                 }
 
-                MatrixVectorMultiplication(Jtrans, 4, num_points - 3, h, num_points - 3, b);
-                MatrixMultiplication(Jtrans, 4, num_points - 3, G, num_points - 3, 4, JJ);
+                MatrixVectorMultiplication(Jtrans, 4, num_points, h, num_points, b);
+                MatrixMultiplication(Jtrans, 4, num_points, G, num_points, 4, JJ);
+                // The residual does not change when all four parameters are scaled, so JJ alone is
+                // singular; adding the outer product of rvec fixes the scale and leaves the step
+                // itself unchanged.
+                for (int r = 0; r < 4; r++)
+                    for (int c = 0; c < 4; c++)
+                        JJ[r][c] += rvec[r] * rvec[c];
                 Solve(JJ, b, deltavec, 4);
                 double diff_dno = -1.0;
                 double diff_dpo = 0;
@@ -561,9 +565,9 @@ namespace GarroDex.Presentation.EightAxis
                     rvec[k2] = rvec[k2] + deltavec[k2];
                     if (k2 < 3)
                     {
-                        // Takes the signed maximum, not the absolute one, so large negative normal
-                        // steps do not hold back convergence.
-                        diff_dno = Math.Max(deltavec[k2], diff_dno);
+                        // Takes the largest absolute normal step, so large negative normal steps
+                        // also hold back convergence.
+                        diff_dno = Math.Max(Math.Abs(deltavec[k2]), diff_dno);
                     }
                     else
                     {
