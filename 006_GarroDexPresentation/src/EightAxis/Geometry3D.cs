@@ -214,9 +214,9 @@ namespace GarroDex.Presentation.EightAxis
             //now we need a point that's on both planes - let's find a point on x=0
             double x = 0;
             double y, z;
-            // A unit direction never has Z above 1, so only the else branch runs. It solves with x
-            // = 0 and divides by norm1.Z, which must be nonzero.
-            if (direction.Z > 1)
+            // When the first normal has no Z component the point is taken on z = 0, dividing by
+            // norm1.X; otherwise it solves with x = 0 and divides by norm1.Z.
+            if (norm1.Z == 0)
             {
                 y = (((d1 * norm2.X) / norm1.X) - d2) / (norm2.Y - (norm2.X * norm1.Y) / norm1.X);
                 double y2 = (y * norm1.Y) + d1;
@@ -280,7 +280,7 @@ namespace GarroDex.Presentation.EightAxis
             v1m.Normalize();
             v2m.Normalize();
             //Angle between the lines
-            double angle = Math.Sin(Vector3D.AngleBetween(v1m, v2m));
+            double angle = Math.Sin(Vector3D.AngleBetween(v1m, v2m) * Math.PI / 180.0);
             if (Math.Abs(angle) < 0.001)
                 return false;
             Vector3D PR = P1.ProjectToLine(P2, v2m);//The projection of P1 onto line2
