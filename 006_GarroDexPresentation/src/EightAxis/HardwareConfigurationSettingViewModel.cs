@@ -185,8 +185,9 @@ namespace GarroDex.Presentation.EightAxis
             {
                 await _eightAxisApplicationService.EnableAsync(newVale);
                 IsEnabled = newVale;
-                // If this refresh throws, IsEnabled goes back to its previous value even though
-                // the hardware call itself succeeded.
+                previousValue = newVale;
+                // If this refresh throws, IsEnabled keeps the new value because the hardware
+                // call itself succeeded.
                 await UpdateEightAxisInformation();
             }
             catch (Exception ex)
@@ -256,7 +257,7 @@ namespace GarroDex.Presentation.EightAxis
             if (e.PropertyName == nameof(AppGlobalSettings.SelectedLengthUnit))
             {
                 LengthUnitEnum unit = AppGlobalSettings.Instance.SelectedLengthUnit;
-                ActiveCompensation.DisplayInUnits(unit);
+                ActiveCompensation?.DisplayInUnits(unit);
             }
         }
 
