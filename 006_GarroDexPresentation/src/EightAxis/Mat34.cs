@@ -278,8 +278,8 @@ namespace GarroDex.Presentation.EightAxis
             if (Math.Abs(M33) >= 1)
             {
                 dValues[0] = 0;
-                dValues[1] = 0;
-                dValues[2] = Math.Atan2(M21, M11) * RAD2DEG;
+                dValues[1] = M33 < 0 ? 180 : 0;
+                dValues[2] = Math.Atan2(M33 < 0 ? -M21 : M21, M11) * RAD2DEG;
             }
             else
             {
