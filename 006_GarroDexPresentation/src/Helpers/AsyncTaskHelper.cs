@@ -111,7 +111,7 @@ namespace GarroDex.Presentation.Helpers
             }
             catch (Exception e)
             {
-                Log.ForContext(functionToExecute.Target.GetType())
+                Log.ForContext(functionToExecute.Target?.GetType() ?? typeof(AsyncTaskHelper))
                     .Error(e, "Error executing task");
                 return false;
             }
@@ -153,7 +153,7 @@ namespace GarroDex.Presentation.Helpers
             }
             catch (Exception e)
             {
-                Log.ForContext(functionToExecute.Target.GetType())
+                Log.ForContext(functionToExecute.Target?.GetType() ?? typeof(AsyncTaskHelper))
                     .Error(e, "Error executing task");
                 return false;
             }
