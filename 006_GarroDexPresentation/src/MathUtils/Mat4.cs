@@ -299,7 +299,13 @@ namespace GarroDex.Presentation.MathUtils
 
             if (bRotateOrigin)
             {
-                SetOrigin(GetOrigin().RotateVec(aboutVec, angle));
+                Vec3 origin = GetOrigin();
+                double len = Math.Sqrt(origin[0] * origin[0] + origin[1] * origin[1] + origin[2] * origin[2]);
+                Vec3 rotated = origin.RotateVec(aboutVec, angle);
+                rotated.Unitize();
+                for (int j = 0; j < 3; j++)
+                    rotated[j] *= len;
+                SetOrigin(rotated);
             }
         }
 
@@ -356,7 +362,7 @@ namespace GarroDex.Presentation.MathUtils
             if (Math.Abs(p[2, 2]) >= 1.0)
             {
                 pt[0] = 0.0;
-                pt[1] = 0.0;
+                pt[1] = p[2, 2] < 0.0 ? Math.PI : 0.0;
                 pt[2] = Math.Atan2(-p[0, 1], p[0, 0]);
             }
             else
