@@ -45,9 +45,9 @@ namespace GarroDex.Presentation.Services
                     return;
                 }
 
-                // Starts as success, so if the helper never calls the result callback (for example
-                // on timeout), the check below lets the connect pass.
-                var connectToDeviceManagerResult = VelnonorReturnCode.FRC_Ok;
+                // Starts with no result, so if the helper never calls the result callback (for example
+                // on timeout), the check below fails the connect.
+                VelnonorReturnCode? connectToDeviceManagerResult = null;
                 await AsyncTaskHelper.ExecuteTaskWithTimeOut(
                     () => this.DeviceManager.Connect(),
                     taskResult => { connectToDeviceManagerResult = taskResult; },
@@ -55,11 +55,11 @@ namespace GarroDex.Presentation.Services
                 if (connectToDeviceManagerResult != VelnonorReturnCode.FRC_Ok)
                 {
                     this._logger.Error(
-                        $"Failed to connect to ATL Server. Error Code: {(int)connectToDeviceManagerResult}.");
+                        $"Failed to connect to ATL Server. Error Code: {(int?)connectToDeviceManagerResult}.");
                     throw new Exception(
                         string.Format(
                             Resources.ConnectToDevice_AtlServerUnavailable,
-                            (int)connectToDeviceManagerResult));
+                            (int?)connectToDeviceManagerResult));
                 }
 
                 // Polls up to 20 times, one second apart, for at least one arm to appear: at most
