@@ -13,6 +13,9 @@ namespace GarroDex.Presentation.StateMachines.States
         private readonly IDeviceButtonContext _context;
         private readonly ButtonAction _action;
         private readonly Timer _pressAndHoldTimer;
+        private readonly object _transitionLock = new object();
+        private bool _released;
+        private ButtonPressAndHold _pressAndHold;
 
         public ButtonPress(
             IDeviceButtonContext context,
@@ -51,8 +54,20 @@ namespace GarroDex.Presentation.StateMachines.States
 
             // The timer is stopped before the state change so that a late tick cannot switch to
             // press-and-hold after the release.
-            StopPressAndHoldValidation();
-            context.UpdateButtonState(new ButtonIdle());
+            lock (_transitionLock)
+            {
+                // The timer got the lock first and already moved to press-and-hold, so the
+                // release belongs to that state.
+                if (_pressAndHold != null)
+                {
+                    _pressAndHold.HandleAction(action, context);
+                    return;
+                }
+
+                _released = true;
+                StopPressAndHoldValidation();
+                context.UpdateButtonState(new ButtonIdle());
+            }
             // The press carries the time of the original press, not of the release.
             context.RaisePressEvent(_action.ActionDateTime);
         }
@@ -73,8 +88,17 @@ namespace GarroDex.Presentation.StateMachines.States
         /// </summary>
         private void ExecutePressAndHoldValidation(object sender, ElapsedEventArgs elapsedEventArgs)
         {
-            _pressAndHoldTimer.Stop();
-            _context.UpdateButtonState(new ButtonPressAndHold(_context));
+            lock (_transitionLock)
+            {
+                if (_released)
+                {
+                    return;
+                }
+
+                _pressAndHoldTimer.Stop();
+                _pressAndHold = new ButtonPressAndHold(_context);
+                _context.UpdateButtonState(_pressAndHold);
+            }
         }
     }
 }
