@@ -64,7 +64,7 @@ namespace GarroDex.Presentation.ViewModels.Arm
 
         public string Instructions
         {
-            private get => _instructions;
+            get => _instructions;
             set => Set(ref _instructions, value);
         }
 
