@@ -203,11 +203,22 @@ namespace GarroDex.Presentation.ViewModels.Arm
             
             if(!"0.0.0.0".Equals(CurrentModel.Gateway))
             {
-                var ethernetAddress = IPAddress.Parse(CurrentModel.Ip);
-                var subnetMask = IPAddress.Parse(CurrentModel.SubnetMask);
-                var gateway = IPAddress.Parse(CurrentModel.Gateway);
+                IPAddress ethernetAddress;
+                IPAddress subnetMask;
+                IPAddress gateway;
                 
-                if(!ethernetAddress.IsInSameSubnet(gateway, subnetMask))
+                if (!IPAddress.TryParse(CurrentModel.Ip, out ethernetAddress) ||
+                    !IPAddress.TryParse(CurrentModel.SubnetMask, out subnetMask) ||
+                    !IPAddress.TryParse(CurrentModel.Gateway, out gateway))
+                {
+                    // Unreadable address fields block saving only in static mode.
+                    if ((IpConfigType)EthernetIpConfigType == IpConfigType.ICT_STATIC)
+                    {
+                        _promptManager.ShowPrompt(new Prompt(Properties.Resources.MessageBox_NetworkConfigurationHasErrors, PromptCategory.Error));
+                        return;
+                    }
+                }
+                else if(!ethernetAddress.IsInSameSubnet(gateway, subnetMask))
                 {
                     _promptManager.ShowPrompt(new Prompt(Properties.Resources.MessageBox_ErrorIpAndGatewayNotInSameSubnet, PromptCategory.Error));
                     return;                    
