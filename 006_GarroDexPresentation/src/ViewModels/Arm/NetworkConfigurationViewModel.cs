@@ -274,8 +274,9 @@ namespace GarroDex.Presentation.ViewModels.Arm
             }
             catch (Exception ex)
             {
-                // The exception path does not re-raise WifiClientModeEnable, unlike the
+                // The exception path re-raises WifiClientModeEnable, like the
                 // false-result path above.
+                NotifyOfPropertyChange(() => WifiClientModeEnable);
                 _logger.Error(ex, isEnable
                                       ? "Failed to enable previous WiFi to Network configuration"
                                       : "An error occurred while disabling WiFi to Network.");
@@ -334,6 +335,7 @@ namespace GarroDex.Presentation.ViewModels.Arm
             }
             catch (Exception ex)
             {
+                NotifyOfPropertyChange(() => WifiApModeEnable);
                 _logger.Error(ex, $"An error occurred while {(isEnable ? "enabling" : "disabling")} WiFi to PC.");
                 _promptManager.ShowPrompt(isEnable
                                               ? new Prompt(Resources.NetworkConfiguration_ErrorOnEnableWifiApMode, PromptCategory.Error)
