@@ -489,16 +489,26 @@ namespace GarroDex.Presentation.ViewModels.Arm
             // DHCP is enabled. This matches the rules applied when those settings are toggled.
             if (EncryptionType != WiFiAPEncryption.None)
             {
-                // Unlike UpdateEncryptionTypeRules, IsPasswordRequested is never set to false
-                // here.
+                // As in UpdateEncryptionTypeRules, IsPasswordRequested follows the encryption
+                // type.
                 IsPasswordRequested = true;
                 ValidateNewSettingName(Password, nameof(Password));
+            }
+            else
+            {
+                IsPasswordRequested = false;
+                ClearErrorsFromSetting(nameof(Password));
             }
 
             if (IsDhcpEnable)
             {
                 ValidateNewSettingName(DhcpRangeStartAddress, nameof(DhcpRangeStartAddress));
                 ValidateNewSettingName(DhcpRangeEndAddress, nameof(DhcpRangeEndAddress));
+            }
+            else
+            {
+                ClearErrorsFromSetting(nameof(DhcpRangeStartAddress));
+                ClearErrorsFromSetting(nameof(DhcpRangeEndAddress));
             }
 
             ValidateNewSettingName(IpAddress, nameof(IpAddress));
