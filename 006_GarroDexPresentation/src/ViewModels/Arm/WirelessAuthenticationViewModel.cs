@@ -170,6 +170,7 @@ namespace GarroDex.Presentation.ViewModels.Arm
 			SelectedNetwork = selectedNetwork;
 			NetworkConfiguration = networkConfiguration;
 			ValidateNewSettingName(WirelessPassword, nameof(WirelessPassword));
+			NotifyOfPropertyChange(() => CanConfirmAuthenticationBtn);
 		}
 
 		/// <summary>
@@ -238,6 +239,7 @@ namespace GarroDex.Presentation.ViewModels.Arm
 			// The same text can be valid as ASCII but not as hex, so changing the format validates
 			// it again.
 			ValidateNewSettingName(WirelessPassword, nameof(WirelessPassword));
+			NotifyOfPropertyChange(() => CanConfirmAuthenticationBtn);
 		}
 
 		/// <summary>
