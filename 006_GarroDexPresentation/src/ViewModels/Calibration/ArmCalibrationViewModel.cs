@@ -503,7 +503,15 @@ namespace GarroDex.Presentation.ViewModels.Calibration
             {
                 CompensationCompletedDateTime = DateTime.Now;
                 CompensationStatus = CompensationStatus.Evaluating;
-                await RestoreArmAsMouseAsync();
+                try
+                {
+                    await RestoreArmAsMouseAsync();
+                }
+                catch (Exception exception)
+                {
+                    _logger.Error(exception, "An error occurred while restoring arm as mouse.");
+                    PromptManager.ShowPrompt(new Prompt(exception.Message, PromptCategory.Error));
+                }
                 ArmButtonsBehavior.Enable();
             }
         }
