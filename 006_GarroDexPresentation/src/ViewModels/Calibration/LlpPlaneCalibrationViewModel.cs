@@ -591,11 +591,12 @@ namespace GarroDex.Presentation.ViewModels.Calibration
                         // The first time out of tolerance in a set, the lower bound is lowered in
                         // steps of 1 until the mapped radius is within 0.5 of 3*tol. This keeps a
                         // continuous path from the green band. The loop ends because lowering the
-                        // bound lowers adjustedY when the value is above MinOrientationAngle.
+                        // bound lowers adjustedY when the value is below MaxOrientationAngle; at
+                        // or beyond it the bound is kept.
                         _outOfTolOrientationAdjustedMin = upperHalfRange;
 
                         // Ensure adjusted minimum does not collide with tolerance max
-                        while (adjustedY - upperHalfRange > 0.5)
+                        while (adjustedY - upperHalfRange > 0.5 && e.AngleFromZOrientation < e.MaxOrientationAngle)
                         {
                             _outOfTolOrientationAdjustedMin -= 1;
                             adjustedY = ConvertToNewRange(e.AngleFromZOrientation, e.MinOrientationAngle, e.MaxOrientationAngle, _outOfTolOrientationAdjustedMin.Value, 90.0);
