@@ -69,8 +69,16 @@ namespace GarroDex.Presentation.ViewModels
 
             await _dialogsStackLockAsync.WaitAsync();
             // Restores the dialog this one displaced; with an empty stack the manager stays with
-            // no active dialog.
-            if (_dialogStack.Count > 0)
+            // no active dialog. A dialog closed while still waiting on the stack is only removed.
+            if (_dialogStack.Contains(newDialog))
+            {
+                var waiting = _dialogStack.ToArray();
+                _dialogStack.Clear();
+                for (int i = waiting.Length - 1; i >= 0; i--)
+                    if (!ReferenceEquals(waiting[i], newDialog))
+                        _dialogStack.Push(waiting[i]);
+            }
+            else if (_dialogStack.Count > 0)
                 ActivateItem(_dialogStack.Pop());
 
             NotifyOfPropertyChange(() => IsDialogOpen);
