@@ -362,6 +362,7 @@ public abstract class LaserLineBaseProbeViewModel<T> : ProbeBaseViewModel<T>, IH
             {
                 Log.ForContext(GetType()).Error(ex, "Error undoing changes");
                 // Just in case it could be a problem on the restore the initial setting.
+                result = false;
             }
 
             if (result == false)
@@ -450,6 +451,8 @@ public abstract class LaserLineBaseProbeViewModel<T> : ProbeBaseViewModel<T>, IH
             // The handler is attached only after preview is enabled, so a failed enable leaves no
             // handler attached and returns false for the caller to roll back.
             await LlpManager.EnablePreviewImageAsync(showVisibleLight);
+            // A restart in the other light mode, while the preview runs, would attach it twice.
+            LlpManager.OnPreviewImageUpdate -= _probesManager_OnPreviewImageUpdate;
             LlpManager.OnPreviewImageUpdate += _probesManager_OnPreviewImageUpdate;
 
             OnLoadingPreviewImagesStarted();
