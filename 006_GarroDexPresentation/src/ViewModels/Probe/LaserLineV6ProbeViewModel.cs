@@ -582,6 +582,7 @@ namespace GarroDex.Presentation.ViewModels.Probe
             finally
             {
                 this.NotifyOfPropertyChange(() => this.IsGrayscaleEnabled);
+                this.NotifyOfPropertyChange(() => this.IsColorEnabled);
                 this.BusyIndicatorService.HideBusyIndicator();
             }
         }
