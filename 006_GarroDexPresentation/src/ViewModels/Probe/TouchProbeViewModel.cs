@@ -128,6 +128,7 @@ namespace GarroDex.Presentation.ViewModels.Probe
                 CurrentModel.IsConnected = value;
                 NotifyOfPropertyChange(() => IsConnected);
                 NotifyOfPropertyChange(() => IsEditable);
+                NotifyOfPropertyChange(() => AreAuxiliarySwitchOptionsEnable);
             }
         }
 
