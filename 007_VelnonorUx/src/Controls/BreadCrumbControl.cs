@@ -20,7 +20,7 @@ namespace Velnonor.Ux.Controls
         /// must supply that behaviour; this class adds no logic.
         /// </summary>
         public static readonly DependencyProperty IsBackBtnAvailableProperty = DependencyProperty.Register(nameof(IsBackBtnAvailable),
-                                                          typeof(bool), typeof(BreadCrumbControl), new UIPropertyMetadata(null));
+                                                          typeof(bool), typeof(BreadCrumbControl), new UIPropertyMetadata(false));
 
         /// <summary>
         /// The command that the template's back button runs.
