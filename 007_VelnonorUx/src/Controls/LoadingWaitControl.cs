@@ -36,6 +36,9 @@ namespace Velnonor.Ux.Controls
         {
             // Applies the initial visibility, which is not reported as a change. Because the
             // default is Visible, a loaded control shows the wait cursor at once.
+            var descriptor = DependencyPropertyDescriptor.FromProperty(VisibilityProperty, typeof(LoadingWaitControl));
+            descriptor.RemoveValueChanged(this, OnVisibilityChanged);
+            descriptor.AddValueChanged(this, OnVisibilityChanged);
             OnVisibilityChanged(this, EventArgs.Empty);
         }
 
@@ -46,8 +49,10 @@ namespace Velnonor.Ux.Controls
                 VisibilityProperty,
                 typeof(LoadingWaitControl)).RemoveValueChanged(this, OnVisibilityChanged);
 
-            Unloaded -= LoadingWaitControl_Unloaded;
-            Loaded -= LoadingWaitControl_Loaded;
+            if (!DisableOverrideCursor && Visibility == Visibility.Visible)
+            {
+                Mouse.OverrideCursor = null;
+            }
         }
 
         private void OnVisibilityChanged(object sender, EventArgs eventArgs)
