@@ -111,6 +111,13 @@ namespace Velnonor.Ux.Controls
 
         internal void UpdateDragBehaviour(bool newValue)
         {
+            PreviewTouchDown -= OnPreviewTouchDown;
+            PreviewKeyDown -= OnPreviewKeyDown;
+            PreviewKeyUp -= OnPreviewKeyUp;
+            PreviewMouseDown -= OnPreviewMouseDown;
+            PreviewMouseUp -= OnPreviewMouseUp;
+            ValueChanged -= OnValueChanged;
+
             if (newValue)
             {
                 DisableBehaviourUpdatesDuringDrag();
@@ -126,12 +133,14 @@ namespace Velnonor.Ux.Controls
         private void OnPreviewMouseUp(object sender, MouseButtonEventArgs mouseButtonEventArgs)
         {
             UpdateValuePropertySource();
+            ValueChanged -= OnValueChanged;
             ValueChanged += OnValueChanged;
         }
 
         private void OnPreviewKeyUp(object sender, KeyEventArgs keyEventArgs)
         {
             UpdateValuePropertySource();
+            ValueChanged -= OnValueChanged;
             ValueChanged += OnValueChanged;
         }
 
