@@ -60,9 +60,11 @@ namespace GarroDex.Presentation.Server.Controls
             // Apply ChildMargin to any current children
             foreach (UIElement child in grid.Children)
             {
-                // Clearing to UnsetValue when ChildMargin becomes null restores each child's own
-                // margin.
-                child.SetValue(FrameworkElement.MarginProperty, grid.ChildMargin ?? DependencyProperty.UnsetValue);
+                // When ChildMargin is null each child keeps its own margin.
+                if (grid.ChildMargin.HasValue)
+                {
+                    child.SetValue(FrameworkElement.MarginProperty, grid.ChildMargin.Value);
+                }
             }
         }
 
@@ -151,7 +153,13 @@ namespace GarroDex.Presentation.Server.Controls
             _columnCount = (ColumnDefinitions.Count == 0) ? 1 : ColumnDefinitions.Count;
 
             // Recalculate rows
-            var count = (int)Math.Ceiling((double)Children.Count / _columnCount);
+            var spanTotal = 0;
+            foreach (UIElement spanned in Children)
+            {
+                spanTotal += GetColumnSpan(spanned);
+            }
+
+            var count = (int)Math.Ceiling((double)spanTotal / _columnCount);
 
             // Add any rows to match children
             while (RowDefinitions.Count < count)
