@@ -354,7 +354,8 @@ namespace GarroDex.Presentation.Server.ViewModels.Arm
             var validZoneCenterX = ConvertToRange((ValidLeftBound + (ValidZoneWidth/2)), Y);
             var validZoneCenterY = ValidTopBound + (ValidZoneHeight / 2);
 
-            var widthPosition = Math.Abs(validZoneCenterX - X) * 2.0 / ValidZoneWidth;
+            var widthPosition = Math.Abs(validZoneCenterX - X) * 2.0 /
+                (ConvertToRange(ValidRightBound, Y) - ConvertToRange(ValidLeftBound, Y));
             var heightPosition = Math.Abs(validZoneCenterY - Y) * 2.0 / ValidZoneHeight * 1;
             // Uses the larger of the two normalised offsets, each 0 at the centre and 1 at the
             // edge. For example, 0.5 across and 0.2 down gives 0.9 - 0.5*0.7 = 0.55.
