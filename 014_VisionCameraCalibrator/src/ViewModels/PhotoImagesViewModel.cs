@@ -630,7 +630,7 @@ namespace Vision.CameraCalibrator.ViewModels
 		/// </summary>
 		private bool ResetPhotoSet()
 		{
-			if (ImageList.IsNullOrEmpty())
+			if (m_ImageFiles.IsNullOrEmpty())
 			{
 				return true;
 			}
