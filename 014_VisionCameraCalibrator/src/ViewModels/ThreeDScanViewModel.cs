@@ -417,7 +417,16 @@ public class ThreeDScanViewModel : ViewModel, IDisposable
     public async void ViewDataFromFile(string filePath)
     {
         var pointProvider = GenericPointProviderFactory.CreateGenericPointProvider<IMonitorable>();
-        pointProvider.PointSource = await LoadDataAsync(filePath);
+        try
+        {
+            pointProvider.PointSource = await LoadDataAsync(filePath);
+        }
+        catch (Exception exception)
+        {
+            ApplicationDialogueService.AppDialogues.ShowInformationDialogue($"Cannot load point cloud file: {exception.Message}",
+                s_DialogueTitle, DialogueServices.MessageType.Alert);
+            return;
+        }
 
         m_PointLayer = ViewLayerFactory.CreateViewLayerForPoints(filePath, pointProvider);
         List<IPointViewLayer> layers = [m_PointLayer];
@@ -464,7 +473,8 @@ public class ThreeDScanViewModel : ViewModel, IDisposable
     public void ClearCalibrationMessage(string? calbrationButtonHelp)
     {
         // Removes the text by exact match, including its leading newline.
-        m_SetInformationText.InformationText = m_SetInformationText.InformationText.Replace(Environment.NewLine + calbrationButtonHelp, "");
+        if (!string.IsNullOrEmpty(calbrationButtonHelp))
+            m_SetInformationText.InformationText = m_SetInformationText.InformationText.Replace(Environment.NewLine + calbrationButtonHelp, "");
         m_CalbrationButtonHelp = "";
     }
 
