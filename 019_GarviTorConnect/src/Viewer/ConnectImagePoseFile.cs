@@ -624,8 +624,8 @@ namespace GarviTor.Connect.Viewer
                 return false;
             }
 
-            // This throws if the images key is absent, because ImagePoseData is then null.
-            if (fileContents.ImagePoseData.Count == 0)
+            // An absent images key leaves ImagePoseData null and is treated as having no poses.
+            if (fileContents.ImagePoseData == null || fileContents.ImagePoseData.Count == 0)
             {
                 errorMessage = "There are no image poses in the image pose file.";
                 return false;
