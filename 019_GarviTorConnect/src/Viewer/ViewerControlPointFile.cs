@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using GarviTor.Spatial;
@@ -48,7 +49,7 @@ namespace GarviTor.Connect.Viewer
                     // shifts the columns. Columns after the fourth are ignored.
                     var data = line.Split(new[] { ' ' }).ToList();
                         var controlPointName = data[0];
-                        var controlPoint = new GeoXYZDataPoint(Convert.ToDouble(data[1]),Convert.ToDouble(data[2]), Convert.ToDouble(data[3]));
+                        var controlPoint = new GeoXYZDataPoint(Convert.ToDouble(data[1], CultureInfo.InvariantCulture),Convert.ToDouble(data[2], CultureInfo.InvariantCulture), Convert.ToDouble(data[3], CultureInfo.InvariantCulture));
                         controlPointNames.Add(controlPointName);
                         controlPoints.Add(controlPoint);
                     
@@ -107,9 +108,9 @@ namespace GarviTor.Connect.Viewer
                                    new[]
                                    {
                             controlPointNames[i],
-                            controlPoints[i].X.ToString(s_NumberFormatString),
-                            controlPoints[i].Y.ToString(s_NumberFormatString),
-                            controlPoints[i].Z.ToString(s_NumberFormatString)
+                            controlPoints[i].X.ToString(s_NumberFormatString, CultureInfo.InvariantCulture),
+                            controlPoints[i].Y.ToString(s_NumberFormatString, CultureInfo.InvariantCulture),
+                            controlPoints[i].Z.ToString(s_NumberFormatString, CultureInfo.InvariantCulture)
                                    }));
                 }
             }
