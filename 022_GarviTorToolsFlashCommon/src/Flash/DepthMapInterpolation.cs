@@ -88,8 +88,6 @@ public class DepthMapInterpolation
         if (populateDebug)
             tempInterpolatedCells = new ConcurrentBag<(int heightIndex, int widthIndex)>();
 
-            var invertedWidth = 1d / m_RasterProperties.Width;
-
             // Planar fitting needs at least four neighbours to make a triangle around the centre
             // plus a fourth point; averaging needs one.
             var minPopulationCount = UsePlanarInterpolation ? 4 : 1;
@@ -99,18 +97,18 @@ public class DepthMapInterpolation
             .AsParallel()
             .Where(x =>
             {
-                var heightIndex = (int)(x * invertedWidth);
+                var heightIndex = x / (int)m_RasterProperties.Width;
                 var widthIndex = x - heightIndex * (int)m_RasterProperties.Width;
                 return !m_FlashedData.IsPopulated(heightIndex, widthIndex);
             })
             .Where(x =>
             {
-                var heightIndex = (int)(x * invertedWidth);
+                var heightIndex = x / (int)m_RasterProperties.Width;
                 var widthIndex = x - heightIndex * (int)m_RasterProperties.Width;
                 return IsWindowPopulated(m_RasterProperties, m_FlashedData, heightIndex, widthIndex, minPopulationCount);
             }).Select(x =>
             {
-                var heightIndex = (int)(x * invertedWidth);
+                var heightIndex = x / (int)m_RasterProperties.Width;
                 var widthIndex = x - heightIndex * (int)m_RasterProperties.Width;
                 return (heightIndex, widthIndex);
             }).ForAll(cell =>
@@ -355,9 +353,9 @@ public class DepthMapInterpolation
     private class WindowDataPlane : IWindowData
     {
         /// <summary>
-        /// The intensity sum is a ushort, so a sum above 65535 wraps before it is averaged.
+        /// The intensity sum is held as a long and is narrowed to a ushort only after averaging.
         /// </summary>
-        private ushort m_CumulativeIntensity;
+        private long m_CumulativeIntensity;
         private double m_CumulativeGPSTime;
         private double m_Distance;
         private MathNet.Spatial.Units.Angle m_Azimuth;
@@ -407,7 +405,7 @@ public class DepthMapInterpolation
     /// </summary>
     private class WindowDataAverage : IWindowData
     {
-        public ushort m_CumulativeIntensity { get; private set; }
+        public long m_CumulativeIntensity { get; private set; }
         public double m_CumulativeGPSTime { get; private set; }
         public double m_CumulativeDistance { get; private set; }
         private MathNet.Spatial.Units.Angle m_Azimuth;
