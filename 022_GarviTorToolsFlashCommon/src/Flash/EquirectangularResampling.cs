@@ -175,6 +175,10 @@ public class EquirectangularResampling
 					double minTemplateDistance = medianDistance - 0.05;
 					double maxTemplateDistance = medianDistance + 0.05;
 					pointIndices = pointIndices.Where((int x) => depthMapData.SphericalRange[x] <= maxTemplateDistance && depthMapData.SphericalRange[x] >= minTemplateDistance).ToList();
+					if (pointIndices.Count == 0)
+					{
+						continue;
+					}
 				}
 				UpdateResultsWithMedianPoint(l, m, depthMapData, reader, pointIndices.ToArray(), readerIndicesToUse);
 				if (num)
