@@ -88,17 +88,25 @@ namespace GarviTor.Tools.Flash.Common.Flash
 			//This function is called for each of the cell indices.
 			Action<int, int> skipEmptyCells = (verticalIndex, horizontalIndex) =>
 				{
-					ReconstructPoint(m_FlashedData, m_RasterProperties, verticalIndex, horizontalIndex,
+					if (ReconstructPoint(m_FlashedData, m_RasterProperties, verticalIndex, horizontalIndex,
 						out results.XValues[currentIndex], out results.YValues[currentIndex],
 						out results.ZValues[currentIndex],
 						out results.Intensity[currentIndex], 
-						out results.GpsTime[currentIndex]);
-					results.RowIndices[currentIndex] = verticalIndex;
-					results.ColumnIndices[currentIndex] = horizontalIndex;
-					currentIndex++;
+						out results.GpsTime[currentIndex]))
+					{
+						results.RowIndices[currentIndex] = verticalIndex;
+						results.ColumnIndices[currentIndex] = horizontalIndex;
+						currentIndex++;
+					}
 				};
 
 			CellIndicesLoop(skipEmptyCells, m_CellIndices);
+
+			//Skipped cells leave unused entries, so trim the ends of the arrays.
+			if (currentIndex != count)
+			{
+				results.ResizeArrays(currentIndex);
+			}
 
 			flashResults = results;
 			errorMessage = string.Empty;
