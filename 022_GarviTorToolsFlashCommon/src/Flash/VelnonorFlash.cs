@@ -122,9 +122,8 @@ namespace GarviTor.Tools.Flash.Common.Flash
 		public VelnonorFlash(T staticScan, FlashProcessorSettings flashProcessorSettings, Logger logger)
 		{
 			m_StaticScan = staticScan;
-			// Every point starts as a candidate. CalculateDepthMap later compacts this array in
-			// place and shrinks the count, so after a run only the first m_CountOfStaticIndices
-			// entries are meaningful.
+			// Every point starts as a candidate. Each run compacts a copy of this array, so the
+			// full list is kept for the next point of view.
 			m_StaticIndices = EnumerableEx.Range(0, m_StaticScan.Count).ToArray();
 			m_CountOfStaticIndices = m_StaticScan.Count;
 			m_Logger = logger;
@@ -255,9 +254,11 @@ namespace GarviTor.Tools.Flash.Common.Flash
 				EdgeDetectionRangeThreshold = ResamplingEdgeThreshold,
 				MaxWindowSize = ResamplingWindowSize
 			};
-			// This passes the field by ref, so the static index list is filtered to in-range
-			// points permanently. A second Run starts from the already reduced list.
-			var staticStandardRaster = CalculateDepthMap(staticScan, rasterProperties, ref m_StaticIndices, ref m_CountOfStaticIndices, out var staticSphericalData);
+			// A copy of the static index list is filtered to in-range points, so each Run starts
+			// from the full list for the current point of view.
+			int[] staticIndices = (int[])m_StaticIndices.Clone();
+			int countOfStaticIndices = m_CountOfStaticIndices;
+			var staticStandardRaster = CalculateDepthMap(staticScan, rasterProperties, ref staticIndices, ref countOfStaticIndices, out var staticSphericalData);
 
 			// The list stays null unless a debug callback is set. A null list makes FlashResults
 			// fall back to every persisted populated cell.
@@ -272,7 +273,9 @@ namespace GarviTor.Tools.Flash.Common.Flash
 			if (m_FullPointCloudIndicesToUse != null)
 			{
 				//Full datasets are always done in full scans so build raster for that known as the template.
-				var fullStandardRaster = CalculateDepthMap(m_FullMobilePointCloud, rasterProperties, ref m_FullPointCloudIndicesToUse, ref m_CountOfFullIndices, out var fullSphericalData);
+				int[] fullIndices = (int[])m_FullPointCloudIndicesToUse.Clone();
+				int countOfFullIndices = m_CountOfFullIndices;
+				var fullStandardRaster = CalculateDepthMap(m_FullMobilePointCloud, rasterProperties, ref fullIndices, ref countOfFullIndices, out var fullSphericalData);
 				
 				GarviTor.Spatial.PointCloudData fullPointCloud = new GarviTor.Spatial.PointCloudData
 				{
@@ -285,7 +288,7 @@ namespace GarviTor.Tools.Flash.Common.Flash
 
 				// In template mode the full cloud's raster and spherical data are passed alongside
 				// the static ones, so both must have been built with the same rasterProperties.
-				equirectangularResampling.ResampleUsingTemplateData(fullPointCloud, m_FullPointCloudIndicesToUse, fullStandardRaster, fullSphericalData, staticStandardRaster, staticSphericalData, ref populatedCells);
+				equirectangularResampling.ResampleUsingTemplateData(fullPointCloud, fullIndices, fullStandardRaster, fullSphericalData, staticStandardRaster, staticSphericalData, ref populatedCells);
 				TryWriteDebugs(rasterProperties, "ResampleUsingTemplate", populatedCells, flashedData);
 			}
 			else
@@ -298,7 +301,7 @@ namespace GarviTor.Tools.Flash.Common.Flash
 					Intensity = staticScan.Intensity,
 					GpsTime = staticScan.GpsTime,
 				};
-				equirectangularResampling.Resample(staticPointCloud, m_StaticIndices, staticStandardRaster, staticSphericalData, ref populatedCells);
+				equirectangularResampling.Resample(staticPointCloud, staticIndices, staticStandardRaster, staticSphericalData, ref populatedCells);
 				TryWriteDebugs(rasterProperties, "Resample", populatedCells, flashedData);
 			}
 			m_Logger.Trace($"Finished resampling - {flashedData.PopulatedCount:n0} cells were populated");
