@@ -65,12 +65,14 @@ namespace GarviTor.Tools.Flash.Common.IO
                 var pointCloudOutPath = flashProcessorSettings.DebugPointCloudFileOutPath.ReplaceFileName($"{scanName}_{stageName}_Raster");
                 if (!flashResults.ReconstructRasterArray(out var debugPointCloud, out var error))
                     logger.Warning(error);
-
-                // The raster debug cloud is written whole, in its stored order and with colour.
-                // The null-forgiving dereference runs even when reconstruction has failed.
-                var pointIndicesToWrite = Enumerable.Range(0, debugPointCloud!.XValues.Length).ToArray();
-                if (!WritePointCloudLaz(logger, pointCloudOutPath, debugPointCloud, header, true, ref pointIndicesToWrite, out error))
-                    logger.Warning(error);
+                else
+                {
+                    // The raster debug cloud is written whole, in its stored order and with colour.
+                    // The null-forgiving dereference runs only when reconstruction has succeeded.
+                    var pointIndicesToWrite = Enumerable.Range(0, debugPointCloud!.XValues.Length).ToArray();
+                    if (!WritePointCloudLaz(logger, pointCloudOutPath, debugPointCloud, header, true, ref pointIndicesToWrite, out error))
+                        logger.Warning(error);
+                }
             }
 
             if (flashProcessorSettings.OutputDebugPointClouds)
@@ -78,7 +80,10 @@ namespace GarviTor.Tools.Flash.Common.IO
                 var pointCloudOutPath = flashProcessorSettings.DebugPointCloudFileOutPath.ReplaceFileName($"{scanName}_{stageName}");
 
                 if (!flashResults.ReconstructArray(out var debugPointCloud, out var error))
+                {
                     logger.Warning(error);
+                    return;
+                }
 
                 var pointIndicesToWrite = FlashProcessorUtilities.GeneratePointIndices(debugPointCloud!);
                 if (!WritePointCloudLaz(logger, pointCloudOutPath, debugPointCloud!, header, false, ref pointIndicesToWrite, out error))
