@@ -378,20 +378,30 @@ namespace GarviTor.Tools.Flash.Common.StaticProcessors
             int[] indicesToTranslate)
         {
             // Moves the points into a frame with the scan position as origin before writing.
-            // indicesToTranslate must not be null whenever ScanPose is set. The base writer is
-            // then called with null indices, which writes every point in pointData.
-            if (staticScanInfo.ScanPose != null)
+            // indicesToTranslate must not be null whenever ScanPose is set. A grid whose dropped
+            // points are flagged invalid is written whole; otherwise only these indices are written.
+            var indicesToWrite = pointData.CartesianInvalidStates != null ? null : indicesToTranslate;
+            if (staticScanInfo.ScanPose != null && indicesToWrite == null)
             {
                 PointCloudUtilities.InPlaceSetAsOrigin(
                     staticScanInfo.ScanPose,
                     pointData.XValues,
                     pointData.YValues,
                     pointData.ZValues,
-                    indicesToTranslate,
-                    indicesToTranslate.Length);
+                    pointData.XValues.Length);
+            }
+            else if (staticScanInfo.ScanPose != null)
+            {
+                PointCloudUtilities.InPlaceSetAsOrigin(
+                    staticScanInfo.ScanPose,
+                    pointData.XValues,
+                    pointData.YValues,
+                    pointData.ZValues,
+                    indicesToWrite,
+                    indicesToWrite.Length);
             }
 
-            return base.WriteE57(staticScanInfo, pointData, out e57ManifestScanInfo, out errorMessage, null);
+            return base.WriteE57(staticScanInfo, pointData, out e57ManifestScanInfo, out errorMessage, indicesToWrite);
         }
 
         protected override bool ProcessStaticScan(
@@ -514,6 +524,7 @@ namespace GarviTor.Tools.Flash.Common.StaticProcessors
                 if (indicesToWrite.Length == 0)
                 {
                     m_Logger.Warning("No points available to write. All points have been filtered by range. Moving to next scan.");
+                    e57PointCloudData = null;
                     errorMessage = string.Empty;
                     return true;
                 }
