@@ -105,7 +105,7 @@ namespace GarviTor.Insta.CSWrapper
 
 
         // Calls the Insta SDK API to dispose the metadata class.
-        [DllImport("./InstaSDKWrapper/GarviTor.Insta.CPPWrapper.dll", EntryPoint = "DisposeStitcherClass", ExactSpelling = true, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
+        [DllImport("./InstaSDKWrapper/GarviTor.Insta.CPPWrapper.dll", ExactSpelling = true, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
         static extern void DisposeMetaDataClass(IntPtr instance);
 
 
@@ -518,7 +518,7 @@ namespace GarviTor.Insta.CSWrapper
             // Clean up the metadata class instance
             if (instance != IntPtr.Zero)
             {
-                // Disposes through the DisposeStitcherClass entry point, as the DllImport on
+                // Disposes through the DisposeMetaDataClass entry point, as the DllImport on
                 // DisposeMetaDataClass declares.
                 DisposeMetaDataClass(instance);
             }

@@ -31,6 +31,7 @@ static int8_t fail(int *errorMessageLength)
 void *CreateStitcherClass(void) { return calloc(1, 1); }
 void *CreateMetaDataClass(void) { return calloc(1, 1); }
 void DisposeStitcherClass(void *instance) { free(instance); }
+void DisposeMetaDataClass(void *instance) { free(instance); }
 
 int8_t GetStitcherErrorMessage(void *instance, uint16_t *errorString, int maxLength) { return get_error(errorString, maxLength); }
 int8_t GetMetaDataErrorMessage(void *instance, uint16_t *errorString, int maxLength) { return get_error(errorString, maxLength); }
