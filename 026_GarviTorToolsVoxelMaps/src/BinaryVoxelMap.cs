@@ -157,7 +157,13 @@ namespace GarviTor.Tools.VoxelMaps
             }
 
             // add ALL the population list as individual lists, then edit data below rather than store copy of result separately
-            int totalSize = (int)voxelMap.XBinCount * (int)voxelMap.YBinCount * (int)voxelMap.ZBinCount;
+            long totalVoxelCount = checked((long)voxelMap.XBinCount * voxelMap.YBinCount * voxelMap.ZBinCount);
+            if (totalVoxelCount > int.MaxValue)
+            {
+                errorMessage = "Too many voxel entries to write to Voxel Map File.";
+                return false;
+            }
+            int totalSize = (int)totalVoxelCount;
             // A placeholder element of totalSize entries, there only so the header declares the
             // right element count. No value list has to be built.
             if (!plyFile.AddFalseElementProperties<byte>(s_VoxelContentsPlyElement, s_VoxelContentPopulatedPlyProperty, totalSize, ref errorMessage))
@@ -168,9 +174,9 @@ namespace GarviTor.Tools.VoxelMaps
             // NOW create the file and write out everything
             try
             {
-                // OpenOrCreate does not truncate, so a longer existing file keeps its leftover
-                // bytes after the new data.
-                using (BinaryWriter writeStream = new BinaryWriter(new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write)))
+                // Create truncates any existing file, so no leftover bytes remain after the new
+                // data.
+                using (BinaryWriter writeStream = new BinaryWriter(new FileStream(filePath, FileMode.Create, FileAccess.Write)))
                 {
                     plyFile.WriteHeader(writeStream);
                     // The placeholder is removed after the header is written so that WriteData
