@@ -126,13 +126,20 @@ namespace GarviTor.Tools.VoxelMaps
         protected bool AddPointToVoxel(int pointIndex, out int xBinIndex, out int yBinIndex, out int zBinIndex)
         {
             PointCloudPoint point = PointCloudPoints[pointIndex];
-            xBinIndex = (int)Math.Floor((point.X - XFirstEdge) / CubeSize);
-            yBinIndex = (int)Math.Floor((point.Y - YFirstEdge) / CubeSize);
-            zBinIndex = (int)Math.Floor((point.Z - ZFirstEdge) / CubeSize);
+            // A point exactly on the far edge (a cloud maximum on a multiple of the cube size)
+            // belongs to the last bin.
+            xBinIndex = FarEdgeToLastBin((int)Math.Floor((point.X - XFirstEdge) / CubeSize), point.X, XFirstEdge, XBinCount);
+            yBinIndex = FarEdgeToLastBin((int)Math.Floor((point.Y - YFirstEdge) / CubeSize), point.Y, YFirstEdge, YBinCount);
+            zBinIndex = FarEdgeToLastBin((int)Math.Floor((point.Z - ZFirstEdge) / CubeSize), point.Z, ZFirstEdge, ZBinCount);
 
             return (xBinIndex >= 0 && xBinIndex < XBinCount &&
                     yBinIndex >= 0 && yBinIndex < YBinCount &&
                     zBinIndex >= 0 && zBinIndex < ZBinCount);
+        }
+
+        private int FarEdgeToLastBin(int binIndex, double value, double firstEdge, uint binCount)
+        {
+            return binIndex == binCount && value <= firstEdge + binCount * CubeSize * (1 + 1e-12) ? binIndex - 1 : binIndex;
         }
 
         /// <summary>
