@@ -208,9 +208,15 @@ namespace GarviTor.Tools.VoxelMaps
             {
                 return false;
             }
-            // The cube count is multiplied in uint and can wrap before the int cast on very large
-            // grids.
-            if (!plyFile.AddFalseListPropertyToElement<int>(s_VoxelContentsPlyElement, s_VoxelContentIndicesPlyProperty, (int)(XBinCount * YBinCount * ZBinCount), typeof(uint), ref errorMessage))
+            // The cube count is multiplied in long, and grids whose count does not fit in an int
+            // are rejected.
+            long totalVoxelCount = checked((long)XBinCount * YBinCount * ZBinCount);
+            if (totalVoxelCount > int.MaxValue)
+            {
+                errorMessage = "Too many voxel entries to write to Voxel Map File.";
+                return false;
+            }
+            if (!plyFile.AddFalseListPropertyToElement<int>(s_VoxelContentsPlyElement, s_VoxelContentIndicesPlyProperty, (int)totalVoxelCount, typeof(uint), ref errorMessage))
             {
                 return false;
             }
@@ -218,8 +224,8 @@ namespace GarviTor.Tools.VoxelMaps
             // NOW create the file and write out everything
             try
             {
-                // OpenOrCreate keeps any longer tail of an existing file.
-                using (BinaryWriter writeStream = new BinaryWriter(new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write)))
+                // Create replaces the whole content of an existing file.
+                using (BinaryWriter writeStream = new BinaryWriter(new FileStream(filePath, FileMode.Create, FileAccess.Write)))
                 {
                     plyFile.WriteHeader(writeStream);
                     if (!plyFile.RemoveElement(s_VoxelContentsPlyElement, ref errorMessage))
