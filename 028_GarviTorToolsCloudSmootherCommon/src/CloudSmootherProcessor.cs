@@ -588,9 +588,12 @@ namespace GarviTor.Tools.CloudSmoother.Common
             }
 
             var numberOfBlocks = (int)Math.Ceiling((double)pointsToProcessCount / (double)maxPointsPerBlock);
-            var xValues = cloudPoints.XValues;
-            var yValues = cloudPoints.YValues;
-            var zValues = cloudPoints.ZValues;
+            var rawXValues = cloudPoints.XValues;
+            var rawYValues = cloudPoints.YValues;
+            var rawZValues = cloudPoints.ZValues;
+            var xValues = (double[])rawXValues.Clone();
+            var yValues = (double[])rawYValues.Clone();
+            var zValues = (double[])rawZValues.Clone();
             var retainedIndicesLock = new object();
 
             m_IndicesToRetain = new int[m_Classifier.ActiveIndicesCount];
@@ -623,9 +626,9 @@ namespace GarviTor.Tools.CloudSmoother.Common
                 for (var i = 0; i < pointsToProcess; i++)
                 {
                     var index = m_Classifier.ActiveIndices[bufferedStartIndex + i];
-                    xValuesPerBlock[i] = xValues[index] - centredX;
-                    yValuesPerBlock[i] = yValues[index] - centredY;
-                    zValuesPerBlock[i] = zValues[index] - centredZ;
+                    xValuesPerBlock[i] = rawXValues[index] - centredX;
+                    yValuesPerBlock[i] = rawYValues[index] - centredY;
+                    zValuesPerBlock[i] = rawZValues[index] - centredZ;
                 }
 
                 var maxRangeForBlock = 0d;
