@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using YamlDotNet.RepresentationModel;
 
 namespace GarviTor.Revo.DataProcessing
@@ -81,8 +82,8 @@ namespace GarviTor.Revo.DataProcessing
           if (v.Children.Count != 2) { throw new Exception(); } //check 2 values (floor and ceiling)
 
           //get floor height
-          var floor = v.UniqueNamedChildValue(s_FloorHeightTag, double.Parse);
-          var ceiling = v.UniqueNamedChildValue(s_CeilingHeightTag, double.Parse);
+          var floor = v.UniqueNamedChildValue(s_FloorHeightTag, s => double.Parse(s, CultureInfo.InvariantCulture));
+          var ceiling = v.UniqueNamedChildValue(s_CeilingHeightTag, s => double.Parse(s, CultureInfo.InvariantCulture));
           // A key "scene1" becomes "floor 1". Add throws on a repeated ID, which the catch reports
           // as a format error.
           floors.Add(s_OutputFloorIDBase + name.Substring(s_SceneTagBase.Length), new FloorDefinition(floor, ceiling));
