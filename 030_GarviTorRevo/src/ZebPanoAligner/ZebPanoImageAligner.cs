@@ -334,12 +334,15 @@ namespace GarviTor.Revo.ZebPanoAligner
                 {
                     var xmlItem = new ImageXMLData
                     {
-                        Translation = $"{point.X.ToString(transformFormat)}" + " "
-                            + $"{point.Y.ToString(transformFormat)}" + " "
-                            + $"{point.Z.ToString(transformFormat)}" + " ",
-                        Rotation = $"{smoothedHeadings[point.Index].ToString(transformFormat)}",
-                        Timestamp = point.TimeStamp.ToString("0.000000"),
-                        Path = imageTimes[index].FilePath,
+                        Translation = $"{point.X.ToString(transformFormat, CultureInfo.InvariantCulture)}" + " "
+                            + $"{point.Y.ToString(transformFormat, CultureInfo.InvariantCulture)}" + " "
+                            + $"{point.Z.ToString(transformFormat, CultureInfo.InvariantCulture)}" + " ",
+                        Rotation = $"{smoothedHeadings[point.Index].ToString(transformFormat, CultureInfo.InvariantCulture)}",
+                        Timestamp = point.TimeStamp.ToString("0.000000", CultureInfo.InvariantCulture),
+                        // Synchronised images may be skipped during matching, so they are paired by time.
+                        Path = m_CameraType == ZebPanoInfo.CameraType.TimeSynched
+                            ? imageTimes.OrderBy(x => Math.Abs(x.TimeStamp.ToUnixSeconds() - point.TimeStamp)).First().FilePath
+                            : imageTimes[index].FilePath,
                     };
 
                     if (imageFloorNames != null)
@@ -975,11 +978,12 @@ namespace GarviTor.Revo.ZebPanoAligner
 
         private static void SmoothHeadings (IList<RevoTrajectoryPoint> trajectory, out IList<double> smoothedHeadings)
         {
-            // Headings are averaged as plain numbers in 0–360. Near the 0/360 boundary, the mean
-            // of 359 and 1 comes out as 180.
-            var headings = trajectory.Select(x => x.Heading0to360()).ToList();
+            // Headings are averaged as unit vectors, so the mean of 359 and 1 comes out near 0.
+            var headings = trajectory.Select(x => x.Heading0to360() * Math.PI / 180.0).ToList();
 
-            smoothedHeadings = Filtering.MovingMeanWindow(headings, s_WindowWidth).ToList();
+            var sinMeans = Filtering.MovingMeanWindow(headings.Select(Math.Sin), s_WindowWidth).ToList();
+            var cosMeans = Filtering.MovingMeanWindow(headings.Select(Math.Cos), s_WindowWidth).ToList();
+            smoothedHeadings = sinMeans.Zip(cosMeans, (s, c) => (Math.Atan2(s, c) * 180.0 / Math.PI + 360.0) % 360.0).ToList();
         }
 
         public static bool FindImageTimesInTrajectory(IList<RevoTrajectoryPoint> revoTrajectory, IEnumerable<double> imageTimes,
