@@ -11,7 +11,7 @@ namespace UtilitiesWindows.Extensions
         {
             // Copying first avoids encoding the caller's bitmap directly, so it can keep being
             // used or locked elsewhere.
-            Drawing.Bitmap bitmapPayload = new(bitmap);
+            using Drawing.Bitmap bitmapPayload = new(bitmap);
             using (var memory = new System.IO.MemoryStream())
             {
                 bitmapPayload.Save(memory, Imaging.ImageFormat.Bmp);
