@@ -46,7 +46,7 @@ namespace UtilitiesWindows.Files
             startInfo.ArgumentList.Add(outputPath);
             startInfo.ArgumentList.Add(shapeFilePath);
             var process = Process.Start(startInfo);
-            return process.WaitForExit(s_ProcessTimeout);
+            return process.WaitForExit(s_ProcessTimeout) && process.ExitCode == 0;
         }
         /// <summary>
         /// Reads the first two coordinates of each feature, assuming Point geometries; other
