@@ -28,8 +28,8 @@ namespace MathsLib
 
         public static IEnumerable<T> rowMajorSequence<T>(T[,] array)
         {
-            for (int i = array.GetLowerBound(0); i < array.GetLength(0); i++)
-                for (int j = array.GetLowerBound(1); j < array.GetLength(1); j++)
+            for (int i = array.GetLowerBound(0); i <= array.GetUpperBound(0); i++)
+                for (int j = array.GetLowerBound(1); j <= array.GetUpperBound(1); j++)
                     yield return array[i, j];
         }
 
@@ -39,8 +39,8 @@ namespace MathsLib
         /// </summary>
         public static IEnumerable<T> columnMajorSequence<T>(T[,] array)
         {
-            for (int i = array.GetLowerBound(1); i < array.GetLength(1); i++)
-                for (int j = array.GetLowerBound(0); j < array.GetLength(0); j++)
+            for (int i = array.GetLowerBound(1); i <= array.GetUpperBound(1); i++)
+                for (int j = array.GetLowerBound(0); j <= array.GetUpperBound(0); j++)
                     yield return array[j, i];
         }
 
