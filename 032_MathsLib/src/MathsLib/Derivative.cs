@@ -15,8 +15,8 @@ namespace MathsLib
         {
             // ListModule.Tail throws on an empty list, so the polynomial must hold at least one
             // coefficient. The constant term is dropped and each remaining coefficient at new
-            // index n is divided by n + 1.
-            return ListModule.MapIndexed(FuncConvert.FromFunc((int n, double x) => x / (n + 1)), ListModule.Tail(polynomial));
+            // index n is multiplied by n + 1.
+            return ListModule.MapIndexed(FuncConvert.FromFunc((int n, double x) => x * (n + 1)), ListModule.Tail(polynomial));
         }
 
         // a + b = [a0 + b0, a1 + b1, ..., an + bn]
