@@ -68,18 +68,22 @@ namespace MathsLib {
             System.Numerics.Complex[,] second = Array2DModule.Copy(array);
 
             // First, FFT every column
-            foreach(var col in Enumerable.Range(0, array.GetLength(0)))
-                Fourier.Forward(Enumerable.Range(array.GetLowerBound(0), array.GetLength(0)).Select((i) => array[i, col]).ToArray());
+            foreach(var col in Enumerable.Range(0, array.GetLength(1))) {
+                System.Numerics.Complex[] column = Enumerable.Range(0, array.GetLength(0)).Select((i) => copy[i, col]).ToArray();
+                Fourier.Forward(column);
+                for(int i = 0; i < column.Length; ++i)
+                    copy[i, col] = column[i];
+            }
 
             // Then FFT every row
-            foreach(var row in Enumerable.Range(0, array.GetLength(1)))
-                Fourier.Forward(Enumerable.Range(array.GetLowerBound(1), array.GetLength(1)).Select((i) => array[row, i]).ToArray());
+            foreach(var row in Enumerable.Range(0, array.GetLength(0))) {
+                System.Numerics.Complex[] line = Enumerable.Range(0, array.GetLength(1)).Select((i) => copy[row, i]).ToArray();
+                Fourier.Forward(line);
+                for(int i = 0; i < line.Length; ++i)
+                    copy[row, i] = line[i];
+            }
 
-            return Array2D.map2<System.Numerics.Complex, System.Numerics.Complex, System.Numerics.Complex>(
-                ComplexMultiplier.Instance,
-                copy,
-                second
-             );
+            return copy;
         }
 
         /// <summary>
@@ -105,18 +109,22 @@ namespace MathsLib {
             System.Numerics.Complex[,] second = Array2DModule.Copy(array);
 
             // Input complex 2d space to invert
-            foreach(var col in Enumerable.Range(0, array.GetLength(0)))
-                Fourier.Inverse(Enumerable.Range(array.GetLowerBound(0), array.GetLength(0)).Select((i) => array[i, col]).ToArray());
+            foreach(var col in Enumerable.Range(0, array.GetLength(1))) {
+                System.Numerics.Complex[] column = Enumerable.Range(0, array.GetLength(0)).Select((i) => copy[i, col]).ToArray();
+                Fourier.Inverse(column);
+                for(int i = 0; i < column.Length; ++i)
+                    copy[i, col] = column[i];
+            }
 
             // Then invert every row
-            foreach(var row in Enumerable.Range(0, array.GetLength(1)))
-                Fourier.Inverse(Enumerable.Range(array.GetLowerBound(1), array.GetLength(1)).Select((i) => array[row, i]).ToArray());
+            foreach(var row in Enumerable.Range(0, array.GetLength(0))) {
+                System.Numerics.Complex[] line = Enumerable.Range(0, array.GetLength(1)).Select((i) => copy[row, i]).ToArray();
+                Fourier.Inverse(line);
+                for(int i = 0; i < line.Length; ++i)
+                    copy[row, i] = line[i];
+            }
 
-            return Array2D.map2<System.Numerics.Complex, System.Numerics.Complex, System.Numerics.Complex>(
-                ComplexProductOperator.Instance,
-                copy,
-                second
-            );
+            return copy;
         }
 
         /// <summary>
