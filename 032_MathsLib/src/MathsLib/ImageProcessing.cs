@@ -41,7 +41,7 @@ namespace MathsLib {
             System.Numerics.Complex[,] imageKSpace = FastFourierTransform.realToComplexFFT2(paddedImage);
             System.Numerics.Complex[,] kernalKSpace = FastFourierTransform.realToComplexFFT2(paddedKernal);
 
-            // Here we include the normalisation for the correlation, hence (-1)^(h+k) to the answer
+            // Here we multiply the image spectrum by the conjugate of the kernal spectrum for the correlation
             System.Numerics.Complex[,] complexResult = Array2DModule.InitializeBased<System.Numerics.Complex>(0, 0, paddedHeight, paddedWidth, new KSpaceMultiplier(imageKSpace, kernalKSpace));
 
             // Next, we go back into real space and invert the FFT in both directions, getting the real result after performing the conjugate operation
@@ -115,9 +115,9 @@ namespace MathsLib {
 
             public override System.Numerics.Complex Invoke(int r, int c) {
                 // Using the kernel's conjugate gives correlation rather than convolution. The
-                // extra (-1)^(r+c) factor accounts for the sign modulation applied before the
-                // forward transforms.
-                return imageKSpace[r, c] * System.Numerics.Complex.Conjugate(kernalKSpace[r, c]) * new System.Numerics.Complex(Math.Pow(-1.0, (double)r + (double)c), 0.0);
+                // sign modulation applied before the forward transforms only flips the sign of
+                // the result, which the modulus removes.
+                return imageKSpace[r, c] * System.Numerics.Complex.Conjugate(kernalKSpace[r, c]);
             }
         }
 
