@@ -759,13 +759,13 @@ namespace MathsLib
     }
 
     /// <summary>
-    /// Scales the unit vector of b by this . b, not by this . b-hat. Example: this = (1,0,0), b =
-    /// (2,0,0) gives (2,0,0).
+    /// Scales the unit vector of b by this . b-hat. Example: this = (1,0,0), b =
+    /// (2,0,0) gives (1,0,0).
     /// </summary>
     public Vector3d Projection(Vector3d b)
     {
       Vector3d vector3d = this;
-      double scalar = vector3d.Dot(b);
+      double scalar = vector3d.Dot(b.Normalised);
       Vector3d arg10 = b.Normalised;
       return scalar * arg10;
     }
