@@ -224,9 +224,10 @@ namespace MathsLib{
    var beforeResidual = rotatedBefore1-rotatedBefore1.Projection(after0);
    var afterResidual = after1-after1.Projection(after0);
    var angle = beforeResidual.AngleBetween(afterResidual);
+   var turnAxis = beforeResidual.Cross(afterResidual).Dot(after0) < 0.0 ? Vector3d.Zero-after0 : after0;
    // If either perpendicular part is zero, the second rotation is undefined and the call throws.
    if(!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Vector3d>(afterResidual, Vector3d.Zero) && !LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Vector3d>(beforeResidual, Vector3d.Zero)){
-    var result = Quaternion.FromAngleAndAxis(angle, after0).Multiply(quaternion);
+    var result = Quaternion.FromAngleAndAxis(angle, turnAxis).Multiply(quaternion);
     return result;
    }
    var ex = new System.ArgumentException("Vectors not enough to define rotation, some must have been parallel");
