@@ -47,10 +47,12 @@ namespace MathsLib{
 
   /// <summary>
   /// Recovers angle = 2·acos(w) and axis = (x,y,z)/sin(angle/2); assumes a unit quaternion, and the
-  /// identity quaternion gives sin 0 and so a 0/0 axis.
+  /// identity quaternion gives sin 0 and so yields the identity matrix.
   /// </summary>
   public static RealMatrix ArbitraryAxisRotationMatrix(Quaternion q){
-  var angle = 2.0*Acos(q.w);
+  var angle = 2.0*Acos(Min(1.0, Max(-1.0, q.w)));
+  if (Sin(angle/2.0) == 0.0 || (q.x == 0.0 && q.y == 0.0 && q.z == 0.0))
+   return ArbitraryAxisRotationMatrix(new Angle(0.0), new Vector3d(1.0, 0.0, 0.0));
   var axis = new Vector3d(q.x/Sin(angle/2.0),q.y/Sin(angle/2.0),q.z/Sin(angle/2.0));
   return ArbitraryAxisRotationMatrix(new Angle(angle),axis);
   }
