@@ -53,7 +53,11 @@ namespace MathsLib
             var from2parallel = secondfrom1.Projection(firstto);
             var from2perpendicular = secondfrom1 - from2parallel;
             var to2parallel = secondto.Projection(firstto);
-            rotationtwo = perpendicularRotation(from2perpendicular, secondto - to2parallel);
+            var to2perpendicular = secondto - to2parallel;
+            if (from2perpendicular.Cross(to2perpendicular).SqMagnitude == 0 && from2perpendicular.Dot(to2perpendicular) < 0)
+                rotationtwo = RotationRealMatrix.ArbitraryAxisRotationMatrix(new Angle(Math.PI), firstto);
+            else
+                rotationtwo = perpendicularRotation(from2perpendicular, to2perpendicular);
             // rotationone is applied first, so it is the right-hand factor.
             return new RealMatrix(RealMatrixOps.multiplyMatrix(rotationtwo.matrix, rotationone.matrix));
         }
