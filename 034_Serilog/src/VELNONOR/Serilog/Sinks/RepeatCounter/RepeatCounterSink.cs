@@ -8,7 +8,7 @@ namespace VELNONOR.Serilog.Sinks.RepeatCounter
 {
     /// <summary>
     /// Forwards events to an inner logger, passing the first of a run of equivalent events at once
-    /// and later repeats only as a count entry. Holds no lock, so concurrent Emit calls can race on
+    /// and later repeats only as a count entry. Emit holds a lock so concurrent calls do not race on
     /// the run state.
     /// </summary>
     internal sealed class RepeatCounterSink : ILogEventSink, IDisposable
@@ -24,6 +24,7 @@ namespace VELNONOR.Serilog.Sinks.RepeatCounter
         /// follow-up entry.
         /// </summary>
         private int _repeatCount = 1;
+        private readonly object _syncRoot = new object();
 
         public RepeatCounterSink(Logger pipeline, int? maxRepeatCount = null)
         {
@@ -35,6 +36,8 @@ namespace VELNONOR.Serilog.Sinks.RepeatCounter
         
         public void Emit(LogEvent logEvent)
         {
+            lock (_syncRoot)
+            {
             var equivalenteEvent = IsEquivalenteEvent(logEvent);
             if (equivalenteEvent)
             {
@@ -53,16 +56,16 @@ namespace VELNONOR.Serilog.Sinks.RepeatCounter
                 if (HasRepeatMessageToWrite())
                 {
                     WriteMessage(_lastLogEvent, overrideTimestamp: DateTimeOffset.UtcNow, repeatCount: _repeatCount, elapsedTime: _timer.ElapsedMilliseconds);
-                    // Reset only here; when the check above is false the count is already 1 or
-                    // already reported, so the next run still starts at 1.
-                    _repeatCount = 1;
                 }
+                // Every new run starts at 1, whether or not the previous total was written here.
+                _repeatCount = 1;
 
                 _lastLogEvent = logEvent;
                 WriteMessage(logEvent);
 
                 // Elapsed time in follow-up entries is measured from the first event of the run.
                 _timer.Restart();
+            }
             }
         }
 
