@@ -172,7 +172,16 @@ internal class PointPickerViewModel : ViewModel
 
             //  Read the data
             if (controlPointFile.Read(out var _))
+            {
                 m_PointsList = controlPointFile.FileContents.ControlPoints;
+                if (CollectionUtilities.IsNullOrEmpty(m_PointsList))
+                {
+                    A2CViewerDialogues.ShowInformationDialogue(
+                        "No control points found in the input file.",
+                        m_MessageTitleText, MessageType.Warning);
+                    return false;
+                }
+            }
             else
             {
                 //  Otherwise read the gs-ref JSON file
@@ -369,11 +378,17 @@ internal class PointPickerViewModel : ViewModel
         var filePath = m_ControlPointsInFilePath
             .AppendToFileNameAndReplaceExtension("-exported-points", "txt");
 
-        // Only the ticked points are written; with nothing ticked the text file gets no points.
-        ViewerControlPointFile.WriteControlPointsToViewerFile(filePath, 
+        // Only the ticked points are written; with nothing ticked the write fails and the user is told.
+        if (!ViewerControlPointFile.WriteControlPointsToViewerFile(filePath, 
             selectedPoints.Select(point => new GeoXYZDataPoint(point.Position.X, point.Position.Y, point.Position.Z)).ToList(),
             selectedPoints.Select(point => point.Name).ToList(),
-            out _);
+            out var writeError))
+        {
+            A2CViewerDialogues.ShowInformationDialogue(
+                "Could not write the exported points file: " + writeError,
+                m_MessageTitleText, MessageType.Warning);
+            return;
+        }
 
         //  Write JSON
         WriteResultsJSON(filePath);
