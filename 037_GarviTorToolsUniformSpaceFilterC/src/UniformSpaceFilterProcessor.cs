@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using GarviTor.Classifiers;
 using GarviTor.General.Logging;
 using GarviTor.Spatial.DataStructures;
@@ -65,9 +66,9 @@ namespace GarviTor.Tools.UniformSpaceFilter.Common
 
                 if( pair.Key == "voxelSize" )
                 {
-                    // TryParse uses the current culture, so "0.5" may fail where the decimal
-                    // separator is a comma.
-                    if ( !double.TryParse( pair.Value, out var voxelSizeVal ) )
+                    // TryParse uses the invariant culture, so "0.5" parses regardless of the
+                    // machine's decimal separator.
+                    if ( !double.TryParse( pair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var voxelSizeVal ) )
                         return false;
 
                     if( voxelSizeVal <= 0.0 )

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 using GarviTor.General.Logging;
 using GarviTor.Classifiers;
@@ -129,7 +130,7 @@ namespace GarviTor.Tools.RadiusOutlierFilter.Common {
                 switch (parameter.Key) {
                     case "radius":
                         // Read the radius            
-                        if (!double.TryParse(parameter.Value, out double tempSearchRadiu)) {
+                        if (!double.TryParse(parameter.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double tempSearchRadiu)) {
                             return false;
                         }
                         // Zero and negative radii are rejected, so a parsed radius is always

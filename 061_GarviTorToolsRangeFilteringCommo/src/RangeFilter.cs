@@ -8,6 +8,7 @@ using GarviTor.Spatial.DataStructures;
 using GarviTor.Utilities.FileHandling;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace GarviTor.Tools.RangeFiltering.Common
@@ -101,7 +102,7 @@ namespace GarviTor.Tools.RangeFiltering.Common
                 }
                 else if (parameterPair.Key == "minRange")
                 {
-                    if (!double.TryParse(parameterPair.Value, out var result))
+                    if (!double.TryParse(parameterPair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result))
                     {
                         return false;
                     }
@@ -111,7 +112,7 @@ namespace GarviTor.Tools.RangeFiltering.Common
                 }
                 else if (parameterPair.Key == "maxRange")
                 {
-                    if (!double.TryParse(parameterPair.Value, out var result2))
+                    if (!double.TryParse(parameterPair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result2))
                     {
                         return false;
                     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using GarviTor.Classifiers;
 using GarviTor.General.Logging;
 using GarviTor.Spatial;
@@ -99,9 +100,7 @@ namespace GarviTor.Tools.NormalSpaceFilter.Common
                 switch (parameter.Key)
                 {
                     case "searchRadius":
-                        // Parsing uses the current culture, so decimal separators follow the
-                        // machine locale.
-                        if (!double.TryParse(parameter.Value, out var searchRadiusValue))
+                        if (!double.TryParse(parameter.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var searchRadiusValue))
                             return false;
                         // Zero or negative radius is rejected; counts and bins must be at least 1.
                         if (searchRadiusValue <= 0)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using GarviTor.Classifiers;
@@ -82,7 +83,7 @@ namespace GarviTor.Tools.SORFilter.Common
                             break;
 
                         case "threshold":
-                            if (!double.TryParse(keyValue.Value, out double sdv))
+                            if (!double.TryParse(keyValue.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double sdv))
                                 return false;
 
                             sdm = sdv;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.ComponentModel;
 using System.Linq;
 using GarviTor.Classifiers;
@@ -138,9 +139,8 @@ namespace GarviTor.Tools.CloudThinning.Common
 
                 if (parameterPair.Key == s_GridSizeId)
                 {
-                    // Parsing uses the current culture, so the decimal separator follows the
-                    // machine settings. Zero and negative sizes are not rejected here.
-                    if (!double.TryParse(parameterPair.Value, out var val)) return false;
+                    // Zero and negative sizes are not rejected here.
+                    if (!double.TryParse(parameterPair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var val)) return false;
                     gridSizeEntry = val;
                     continue;
                 }

@@ -4,6 +4,7 @@ using GarviTor.Spatial;
 using GarviTor.Spatial.DataStructures;
 using GarviTor.Spatial.PCL;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace GarviTor.Tools.NoiseFilter.Common
 {
@@ -82,21 +83,21 @@ namespace GarviTor.Tools.NoiseFilter.Common
                 }
                 else if (parameterPair.Key == "radius")
                 {
-                    if (!double.TryParse(parameterPair.Value, out double radiusResult))
+                    if (!double.TryParse(parameterPair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double radiusResult))
                         return false;
 
                     radius = radiusResult;
                 }
                 else if (parameterPair.Key == "absoluteThreshold")
                 {
-                    if (!double.TryParse(parameterPair.Value, out double absoluteThresholdResult))
+                    if (!double.TryParse(parameterPair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double absoluteThresholdResult))
                         return false;
 
                     absoluteThreshold = absoluteThresholdResult;
                 }
                 else if (parameterPair.Key == "relativeThreshold")
                 {
-                    if (!double.TryParse(parameterPair.Value, out double relativeThresholdResult))
+                    if (!double.TryParse(parameterPair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double relativeThresholdResult))
                         return false;
 
                     relativeThreshold = relativeThresholdResult;

@@ -2,6 +2,7 @@ namespace GarviTor.Tools.EdgeFilter.Common
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using GarviTor.Classifiers;
@@ -315,14 +316,14 @@ namespace GarviTor.Tools.EdgeFilter.Common
                 }
                 else if (parameterPair.Key == "timeStep")
                 {
-                    if (!double.TryParse(parameterPair.Value, out timeStep))
+                    if (!double.TryParse(parameterPair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out timeStep))
                     {
                         return false;
                     }
                 }
                 else if (parameterPair.Key == "positionSimilarityThreshold")
                 {
-                    if (!double.TryParse(parameterPair.Value, out positionSimilarityThreshold))
+                    if (!double.TryParse(parameterPair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out positionSimilarityThreshold))
                     {
                         return false;
                     }
@@ -336,7 +337,7 @@ namespace GarviTor.Tools.EdgeFilter.Common
                 }
                 else if (parameterPair.Key == "characteristicPointDistanceThreshold")
                 {
-                    if (!double.TryParse(parameterPair.Value, out characteristicPointDistanceThreshold))
+                    if (!double.TryParse(parameterPair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out characteristicPointDistanceThreshold))
                     {
                         return false;
                     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using GarviTor.Classifiers;
 using GarviTor.General.Logging;
 using GarviTor.Spatial;
@@ -88,9 +89,7 @@ namespace GarviTor.Tools.ElevationFilter.Common
 
                 if (parameter.Key == "minElevation")
                 {
-                    // TryParse uses the current culture, so a value like "1,5" may parse
-                    // differently from machine to machine.
-                    if (!double.TryParse(parameter.Value, out double outputMinFilterElevation))
+                    if (!double.TryParse(parameter.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double outputMinFilterElevation))
                         return false;
 
                     minFilterElevation = outputMinFilterElevation;
@@ -98,7 +97,7 @@ namespace GarviTor.Tools.ElevationFilter.Common
                 }
                 else if (parameter.Key == "maxElevation")
                 {
-                    if (!double.TryParse(parameter.Value, out double outputMaxFilterElevation))
+                    if (!double.TryParse(parameter.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double outputMaxFilterElevation))
                         return false;
                     
                     maxFilterElevation = outputMaxFilterElevation;
