@@ -98,9 +98,8 @@ namespace InTouch.FullUninstallerApp.ViewModels
                 return;
             }
 
-            // Sets the property directly, so the old page keeps its event subscriptions and the
-            // first page is not activated.
-            CurrentPage = Pages[0];
+            // Goes through SelectPage so the old page is detached and the first page is activated.
+            SelectPage(0);
         }
 
         private bool CanGoPrevious(object obj)
