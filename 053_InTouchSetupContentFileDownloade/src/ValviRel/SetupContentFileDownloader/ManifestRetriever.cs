@@ -114,6 +114,15 @@ internal class ManifestRetriever
     {
         foreach (var relatedApp in rootManifestData.manifest.RelatedApps)
         {
+            if (manifestsData.Any(md =>
+                    md.manifest.Name == relatedApp.Name &&
+                    md.manifest.FullVersionName == relatedApp.FullVersionName() &&
+                    md.manifest.Channel.Equals(relatedApp.Channel, StringComparison.InvariantCultureIgnoreCase) &&
+                    md.targetChannel.Equals(rootManifestData.targetChannel, StringComparison.InvariantCultureIgnoreCase)))
+            {
+                continue;
+            }
+
             var relatedAppManifest = _getManifestQueryHandler.Handle(
                     new GetManifestQuery(
                         relatedApp.Name, relatedApp.FullVersionName(), relatedApp.Channel, cachePath),
