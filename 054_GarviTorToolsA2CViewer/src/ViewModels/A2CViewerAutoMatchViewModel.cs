@@ -329,7 +329,12 @@ namespace GarviTor.Tools.A2CViewer.ViewModels
                 // The callback runs before editing is re-enabled.
                 m_OnSuccessfulMatching?.Invoke();
                 PostProcessingTidyUp();
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext())
+            .ContinueWith(t =>
+            {
+                if (t.Exception != null)
+                    PostProcessingTidyUp();
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         void PostProcessingTidyUp()
