@@ -322,13 +322,13 @@ namespace GarviTor.Tools.A2CViewer.ViewModels
             Task.Factory.StartNew(() => { processingOk = m_Processor.ReadCPsAndGetStatics(out errorMessage); })
                 .ContinueWith( t =>
                 {
-                    // The continuation has no scheduler argument, so it runs on a pool thread.
-                    // CreateVelocityPlot marshals to the UI dispatcher itself, but the other
-                    // property and button updates in this block are raised from the pool thread.
+                    // The continuation runs on the UI thread, so the error dialogue can be shown
+                    // and the progress display is hidden after it.
                     if (!processingOk)
                     {
                         m_DialogueService.ShowInformationDialogue($"Error importing: {errorMessage}",
                             m_MessageTitleText);
+                        GraphUpdated();
                         CanEdit = true;
                         return;
                     }
@@ -347,7 +347,7 @@ namespace GarviTor.Tools.A2CViewer.ViewModels
                     m_SetInformationText.InformationText = s_InformationTextAfterFirstImport;
 
                     CanEdit = true;
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         #endregion
