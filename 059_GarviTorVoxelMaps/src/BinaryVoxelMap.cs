@@ -205,19 +205,25 @@ namespace GarviTor.VoxelMaps
             }
 
             // A placeholder element with the full voxel count is added only so the header declares
-            // the right element size. The product is computed in uint and cast to int, so very
-            // large grids overflow here.
+            // the right element size. The product is computed in long, and grids whose count does
+            // not fit in an int are rejected.
+            long totalVoxelCount = checked((long)voxelMap.XBinCount * voxelMap.YBinCount * voxelMap.ZBinCount);
+            if (totalVoxelCount > int.MaxValue)
+            {
+                errorMessage = "Too many voxel entries to write to Voxel Map File.";
+                return false;
+            }
             if (!plyFile.AddFalseElementProperties<byte>(s_VoxelContentsPlyElement, s_VoxelContentPopulatedPlyProperty,
-                                                         (int)(voxelMap.XBinCount * voxelMap.YBinCount * voxelMap.ZBinCount), ref errorMessage))
+                                                         (int)totalVoxelCount, ref errorMessage))
             {
                 return false;
             }
 
             try
             {
-                // FileMode.OpenOrCreate does not truncate an existing file, so a longer old file
-                // keeps its trailing bytes after the new data.
-                using (BinaryWriter plyFileWriter = new BinaryWriter(new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write)))
+                // FileMode.Create truncates an existing file, so no old bytes remain after the new
+                // data.
+                using (BinaryWriter plyFileWriter = new BinaryWriter(new FileStream(filePath, FileMode.Create, FileAccess.Write)))
                 {
                     // write the plyfile header to the file
                     plyFile.WriteHeader(plyFileWriter);
