@@ -325,7 +325,7 @@ namespace GarviTor.VoxelMaps
             }
 
             // Remove the last empty voxel off the list as we do not need it
-            if (firstBinEdge + (numberOfBins - 1) * CubeSize >= dataMaximum)
+            if (numberOfBins > 1 && firstBinEdge + (numberOfBins - 1) * CubeSize >= dataMaximum)
             {
                 numberOfBins--;
             }
