@@ -184,8 +184,10 @@ namespace GarviTor.VoxelMaps
             // Decoding peels off z, then y, then x by multiplying with the inverse scalars and
             // truncating; 223 gives z 1, remainder 23, y 2, x 3.
             z = (uint)(combinedIndex * m_ZIndexScalarInv);
+            if ((z + 1) * m_ZIndexScalar <= combinedIndex) { z++; }
             var remainder = combinedIndex - (z * m_ZIndexScalar);
             y = (uint)(remainder * m_YIndexScalarInv);
+            if ((y + 1) * m_YIndexScalar <= remainder) { y++; }
             remainder -= (y * m_YIndexScalar);
             x = (uint)(remainder);
         }
@@ -224,8 +226,10 @@ namespace GarviTor.VoxelMaps
         public override void XYZFromCombined(ulong combinedIndex, out uint x, out uint y, out uint z)
         {
             x = (uint)(combinedIndex * m_XIndexScalarInv);
+            if ((x + 1) * m_XIndexScalar <= combinedIndex) { x++; }
             var remainder = combinedIndex - (x * m_XIndexScalar);
             y = (uint)(remainder * m_YIndexScalarInv);
+            if ((y + 1) * m_YIndexScalar <= remainder) { y++; }
             remainder -= (y * m_YIndexScalar);
             z = (uint)(remainder);
         }
