@@ -242,7 +242,7 @@ namespace GarviTor.VoxelMaps
                     // bin 3 gives 10 + 6 + 1 = 17.
                     double voxelCentreX = (VoxeliseUtilities.BinIndex(pointCloudData.XValues[index], m_XFirstEdge, m_InverseCubeSize) * m_CubeSize + offsetForHalfABin) + m_XFirstEdge;
                     double voxelCentreY = (VoxeliseUtilities.BinIndex(pointCloudData.YValues[index], m_YFirstEdge, m_InverseCubeSize) * m_CubeSize + offsetForHalfABin) + m_YFirstEdge;
-                    // In 2D the centre Z is zero, so Z differences still enter the distance below.
+                    // In 2D the centre Z is zero and Z is left out of the distance below.
                     double voxelCentreZ = m_Is3D ? (VoxeliseUtilities.BinIndex(pointCloudData.ZValues[index], m_ZFirstEdge, m_InverseCubeSize) * m_CubeSize + offsetForHalfABin) + m_ZFirstEdge : 0.0;
                     // Starting from MaxValue ensures the first point is always taken; ties keep
                     // the earlier point in sorted order.
@@ -254,7 +254,7 @@ namespace GarviTor.VoxelMaps
                         double distanceSquaredFromCentre = PointUtilities.SqNorm(
                             pointCloudData.XValues[index] - voxelCentreX,
                             pointCloudData.YValues[index] - voxelCentreY,
-                            pointCloudData.ZValues[index] - voxelCentreZ);
+                            m_Is3D ? pointCloudData.ZValues[index] - voxelCentreZ : 0.0);
                         if (distanceSquaredFromCentre < sqDistanceToCentre)
                         {
                             pointIndices[i] = index;
