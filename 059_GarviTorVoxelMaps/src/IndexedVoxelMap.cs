@@ -314,17 +314,23 @@ namespace GarviTor.VoxelMaps
 
             // The placeholder list element declares a uint count prefix per voxel followed by int
             // indices, matching what LoadFromPly reads.
+            long totalVoxelCount = checked((long)XBinCount * YBinCount * ZBinCount);
+            if (totalVoxelCount > int.MaxValue)
+            {
+                errorMessage = "Too many voxel entries to write to Voxel Map File.";
+                return false;
+            }
             if (!plyFile.AddFalseListPropertyToElement<int>(s_VoxelContentsPlyElement, s_VoxelContentIndicesPlyProperty,
-                                                            (int)(XBinCount * YBinCount * ZBinCount), typeof(uint), ref errorMessage))
+                                                            (int)totalVoxelCount, typeof(uint), ref errorMessage))
             {
                 return false;
             }
 
             try
             {
-                // FileMode.OpenOrCreate does not truncate the file, so stale bytes from a longer
+                // FileMode.Create truncates any existing file, so no bytes from a longer
                 // earlier file remain after the new data.
-                using (BinaryWriter plyFileWriter = new BinaryWriter(new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write)))
+                using (BinaryWriter plyFileWriter = new BinaryWriter(new FileStream(filePath, FileMode.Create, FileAccess.Write)))
                 {
                     // write the plyfile header to the file
                     plyFile.WriteHeader(plyFileWriter);
