@@ -259,6 +259,9 @@ namespace GarviTor.Vision.BoresightCalibration
             m_ImagePoseData = imagePoseFile.ImagePoseData;
             // Cleared so the file name list is rebuilt from the newly read poses on next access.
             m_ImageFileNames = null;
+            // Cleared so transforms and the correction are rebuilt from the newly read poses.
+            m_ImageTransforms.Clear();
+            m_CorrectionRPH = null;
 
             double rollOffset = 0, pitchOffset = 0, headingOffset = 0;
             if (!ConnectImagePoseFile.GetRPHOffsets(imagePoseFile.MetaData, out rollOffset, out pitchOffset, out headingOffset, out errorMessage))
@@ -418,8 +421,13 @@ namespace GarviTor.Vision.BoresightCalibration
                 }
             }
 
-            // With no points carrying a transformed value the count is zero and the means become
-            // NaN.
+            // With no points carrying a transformed value no rotation can be computed.
+            if (tiePointCount == 0)
+            {
+                errorMessage = "No points could be matched to an image pose.";
+                return false;
+            }
+
             imageMean /= tiePointCount;
             scanMean /= tiePointCount;
 
