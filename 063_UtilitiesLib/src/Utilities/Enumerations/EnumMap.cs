@@ -39,16 +39,27 @@ namespace Utilities.Enumerations
 
         public static void InitialiseDerivedTypes(Type type)
         {
-            // Scans every type in every loaded assembly. GetTypes can throw if one assembly fails
-            // to load types.
+            // Scans every type in every loaded assembly. Types that fail to load are skipped.
             var derived = AppDomain.CurrentDomain
                                    .GetAssemblies()
-                                   .SelectMany(s => s.GetTypes())
+                                   .SelectMany(s => GetLoadableTypes(s))
                                    .Where(p => type.IsAssignableFrom(p));
 
             foreach (var d in derived)
             {
                 RuntimeHelpers.RunClassConstructor(d.TypeHandle);
+            }
+        }
+
+        private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
             }
         }
     }
