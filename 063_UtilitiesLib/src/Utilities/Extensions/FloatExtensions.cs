@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Utilities.Helpers;
 
 namespace Utilities.Extensions
@@ -14,7 +15,7 @@ namespace Utilities.Extensions
       {
         throw new ArgumentException("Number is maximum value for a float and cannot be incremented.");
       }
-      var floatString = theFloat.ToString().ToUpper();
+      var floatString = theFloat.ToString(CultureInfo.InvariantCulture).ToUpper();
 
       // A value printed without a '.' is increased by 1. For example, 3 becomes 4.
       if (!floatString.Contains('.')) return theFloat + 1;
@@ -30,11 +31,12 @@ namespace Utilities.Extensions
         significantDigitsString = floatString;
       }
       string sd_digits = StringHelper.DigitsAfterDecimalPoint(significantDigitsString);
-      // For example, "1.25" gives digits "25", which plus 1 is "26".
-      string newSD_Digits = (int.Parse(sd_digits) + 1).ToString();
-      var startOfDecimalPart = floatString.IndexOf('.') + 1;
+      // For example, "1.25" gives digits "25", which plus 1 is "26"; "1.99" becomes "2.00".
+      var significand = decimal.Parse(significantDigitsString, CultureInfo.InvariantCulture);
+      var step = new decimal(1, 0, 0, false, (byte)sd_digits.Length);
+      var newSignificand = significand < 0 ? significand - step : significand + step;
       // The rebuilt string keeps any exponent. For example, "4.2E-05" becomes "4.3E-05".
-      return Single.Parse(floatString.Substring(0, startOfDecimalPart) + newSD_Digits + floatString.Substring(startOfDecimalPart + sd_digits.Length));
+      return Single.Parse(newSignificand.ToString(CultureInfo.InvariantCulture) + floatString.Substring(significantDigitsString.Length), CultureInfo.InvariantCulture);
     }
 
     public static float Ceiling(this float f, int decimalplaces)
