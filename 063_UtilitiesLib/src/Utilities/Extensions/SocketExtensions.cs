@@ -24,7 +24,7 @@ namespace Utilities.Extensions
       }
 
       Byte[] receiveData = new byte[1024];
-      socket.Receive(receiveData, 0, socket.Available, SocketFlags.None);
+      socket.Receive(receiveData, 0, Math.Min(socket.Available, receiveData.Length), SocketFlags.None);
       // For example, "250 OK" with expectedCode 250 returns true. Non-numeric leading characters
       // throw a FormatException from Convert.
       if (Convert.ToInt32(Encoding.ASCII.GetString(receiveData).Substring(0, 3)) == (int)expectedCode)
