@@ -39,7 +39,7 @@ namespace Utilities.Parsers
           successful = false;
           errorMessage = "Value cannot be null";
         }
-        else if (Nullable.GetUnderlyingType(valueType) != null)
+        else if (!valueType.IsValueType || Nullable.GetUnderlyingType(valueType) != null)
         {
           successful = true;
         }
