@@ -28,7 +28,10 @@ namespace UtilitiesLib.Authentication
     {
       // Returns a copy so callers can enumerate it without the lock. The SessionToken objects
       // themselves are still shared.
-      return new Dictionary<string, SessionToken>(m_ActiveUserSessions);
+      lock (m_ActiveUserSessions)
+      {
+        return new Dictionary<string, SessionToken>(m_ActiveUserSessions);
+      }
     }
 
     public static UserSessionManager Instance
@@ -61,9 +64,12 @@ namespace UtilitiesLib.Authentication
       {
         if (m_ActiveUserSessions.Count > 0)
         {
-          // Rebuilds the dictionary with only the valid tokens instead of removing entries in
-          // place.
-          m_ActiveUserSessions = m_ActiveUserSessions.Where(x => x.Value.IsSessionValid).ToDictionary(kv => kv.Key, kv => kv.Value);
+          // Removes the invalid tokens in place so the dictionary used as the lock stays the same
+          // object.
+          foreach (string key in m_ActiveUserSessions.Where(x => !x.Value.IsSessionValid).Select(kv => kv.Key).ToList())
+          {
+            m_ActiveUserSessions.Remove(key);
+          }
         }
       }
     }
