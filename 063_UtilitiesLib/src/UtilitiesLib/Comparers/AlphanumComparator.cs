@@ -87,11 +87,9 @@ namespace UtilitiesLib.Comparers
                 int result;
                 if (char.IsDigit(space1[0]) && char.IsDigit(space2[0]))
                 {
-                    // Numeric runs are compared by value, so "file9" sorts before "file10". A run
-                    // too long for int makes int.Parse throw OverflowException.
-                    var thisNumericChunk = int.Parse(str1);
-                    var thatNumericChunk = int.Parse(str2);
-                    result = thisNumericChunk.CompareTo(thatNumericChunk);
+                    // Numeric runs are compared by value, so "file9" sorts before "file10". Runs of
+                    // any length are compared digit by digit without parsing.
+                    result = CompareNumericChunks(new string(space1, 0, loc1), new string(space2, 0, loc2));
                 }
                 else
                 {
@@ -107,6 +105,18 @@ namespace UtilitiesLib.Comparers
             // When one string runs out first and every chunk so far was equal, the shorter string
             // sorts first.
             return len1 - len2;
+        }
+
+        private static int CompareNumericChunks(string a, string b)
+        {
+            a = a.TrimStart('0');
+            b = b.TrimStart('0');
+            if (a.Length != b.Length)
+            {
+                return a.Length.CompareTo(b.Length);
+            }
+
+            return string.CompareOrdinal(a, b);
         }
     }
 }
