@@ -59,10 +59,14 @@ namespace UtilitiesLib.ConsoleOperations
                     EnableRaisingEvents = true
                 };
 
-                // The output streams are only read after the process has exited. Because both are
-                // redirected, a command that fills a pipe buffer before exiting can stall.
+                // Both redirected streams are read while the process runs, and the results are
+                // collected once it has exited.
+                var gate = new object();
+                Task<string> outTask = null;
+                Task<string> errTask = null;
                 m_Process.Exited += (sender, e) =>
                 {
+                    lock (gate) { }
                     Logger.Log("...Ending process", s_SourceName, ApplicationLogType.Information);
                     Logger.Log($"-- Exit time    : {m_Process.ExitTime}", s_SourceName,
                         ApplicationLogType.Information);
@@ -71,13 +75,18 @@ namespace UtilitiesLib.ConsoleOperations
                     Logger.Log($"-- Exit code    : {m_Process.ExitCode}", s_SourceName,
                         ApplicationLogType.Information);
 
-                    var resultOut = m_Process.StandardOutput.ReadToEnd();
-                    var resultErr = m_Process.StandardError.ReadToEnd();
+                    var resultOut = outTask.Result;
+                    var resultErr = errTask.Result;
 
                     result.SetResult(new ConsoleResults(resultOut, resultErr, m_Process.ExitCode));
                 };
 
-                m_Process.Start();
+                lock (gate)
+                {
+                    m_Process.Start();
+                    outTask = m_Process.StandardOutput.ReadToEndAsync();
+                    errTask = m_Process.StandardError.ReadToEndAsync();
+                }
                 Logger.Log("Starting Process...", s_SourceName, ApplicationLogType.Information);
                 Logger.Log("-- Executable     : " + startInfo.FileName, s_SourceName, ApplicationLogType.Information);
                 Logger.Log("-- Argument       : " + startInfo.Arguments, s_SourceName, ApplicationLogType.Information);
@@ -109,7 +118,14 @@ namespace UtilitiesLib.ConsoleOperations
 
         public bool IsProcessRunning()
         {
-            return m_Process != null && !m_Process.HasExited;
+            try
+            {
+                return m_Process != null && !m_Process.HasExited;
+            }
+            catch (InvalidOperationException)
+            {
+                return false;
+            }
         }
 
         public void Close()
