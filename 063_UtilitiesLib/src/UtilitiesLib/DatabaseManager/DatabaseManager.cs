@@ -195,7 +195,12 @@ namespace UtilitiesLib.DatabaseManager
             {
                 // SchemaUpdate only adds missing tables and columns; the first argument skips
                 // printing the script, the second applies it to the database.
-                new SchemaUpdate(config).Execute(false, true);
+                SchemaUpdate schemaUpdate = new SchemaUpdate(config);
+                schemaUpdate.Execute(false, true);
+                if (schemaUpdate.Exceptions != null && schemaUpdate.Exceptions.Count > 0)
+                {
+                    throw new NHibernate.HibernateException("Schema update failed: " + string.Join("; ", schemaUpdate.Exceptions.Select(x => x.Message)), schemaUpdate.Exceptions[0]);
+                }
             }
             catch (NHibernate.HibernateException hibernateException)
             {
