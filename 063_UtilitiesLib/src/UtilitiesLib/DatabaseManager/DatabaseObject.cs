@@ -197,19 +197,27 @@ namespace UtilitiesLib.DatabaseManager
         }
         #endregion Load
 
+        private int? cachedHashCode;
+
         public override bool Equals(object obj)
         {
             if (obj == null) return false;
+            if (ReferenceEquals(this, obj)) return true;
             // Only objects of exactly type T are equal; a subclass or proxy type compares unequal
             // even with the same Id.
             if (obj.GetType() != typeof(T)) return false;
+            if (Id == 0 || ((T)obj).Id == 0) return false;
             return ((T)obj).Id == Id;
         }
 
         public override int GetHashCode()
         {
-            // Unsaved objects all share Id 0, so they hash and compare as equal until saved.
-            return Id.GetHashCode();
+            // Unsaved objects hash by reference; the hash is kept once computed so it stays stable after saving.
+            if (cachedHashCode == null)
+            {
+                cachedHashCode = Id == 0 ? base.GetHashCode() : Id.GetHashCode();
+            }
+            return cachedHashCode.Value;
         }
     }
 }
