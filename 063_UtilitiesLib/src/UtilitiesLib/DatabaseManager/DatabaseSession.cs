@@ -71,6 +71,12 @@ namespace UtilitiesLib.DatabaseManager
                 CloseTransaction();
             }
 
+            if (m_Session != null)
+            {
+                // Pending changes are discarded so the flush in CloseSession writes nothing.
+                m_Session.Clear();
+            }
+
             CloseSession();
         }
 
