@@ -31,7 +31,7 @@ namespace UtilitiesLib.Extensions
 
             Array.Copy(value, destinationArray, value.Length);
 
-            int halfLength = destinationArray.Length / 2;
+            int halfLength = (destinationArray.Length + 1) / 2;
             int copyLength;
             // Each pass doubles the filled prefix, so the copies take O(log n) calls rather than
             // n.
@@ -68,7 +68,7 @@ namespace UtilitiesLib.Extensions
 
             Array.Copy(value, destinationArray, value.Length);
 
-            int halfLength = destinationArray.Length / 2;
+            int halfLength = (destinationArray.Length + 1) / 2;
             int copyLength;
             for (copyLength = value.Length; copyLength < halfLength; copyLength <<= 1)
             {
