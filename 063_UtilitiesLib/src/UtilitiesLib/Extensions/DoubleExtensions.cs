@@ -175,7 +175,7 @@ namespace UtilitiesLib.Extensions
             var log = Math.Log10(Math.Abs(floor));
             // Only the leading digit is kept. For example 347.8 floors to 347; 347 / 100 truncates
             // to 3, and 3 times 100 gives 300.
-            return (int)(floor / (Math.Pow(10, (int)Math.Floor(log)))) * Math.Pow(10, Math.Abs(floor).ToString().Length - 1);
+            return Math.Floor(floor / (Math.Pow(10, (int)Math.Floor(log)))) * Math.Pow(10, Math.Abs(floor).ToString().Length - 1);
         }
 
         /// <summary>
