@@ -39,7 +39,8 @@ namespace UtilitiesLib.Extensions
         /// </summary>
         public static bool DoesFileExist(this string text)
         {
-            if (!Directory.Exists(Path.GetDirectoryName(text)))
+            var directory = Path.GetDirectoryName(text);
+            if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
                 return false;
           
             if (!File.Exists(text))
