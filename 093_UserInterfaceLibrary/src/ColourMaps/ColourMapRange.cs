@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using UtilitiesLib.Extensions;
 
@@ -107,9 +108,7 @@ namespace UserInterfaceLibrary.ColourMaps
 
         /// <summary>
         /// Missing attributes fall back to defaults: an empty Guid, an empty name, zeros, and
-        /// Enabled false. Values are parsed with the current culture, while SetAttributeValue
-        /// writes XML-invariant text, so this can fail under cultures that use a comma decimal
-        /// separator.
+        /// Enabled false. Values are parsed with the invariant culture, as SetAttributeValue writes them.
         /// </summary>
         public ColourMapRange(XElement xml) 
         {
@@ -121,9 +120,9 @@ namespace UserInterfaceLibrary.ColourMaps
             bool enbaled = default;
             PresetGuid = xml.TryGetAttributeAs(XMLNames.PresetGuid, a => Guid.Parse(a), ref presetGuid) ? presetGuid : default;
             DisplayName = xml.TryGetAttributeAsString(XMLNames.DisplayName, ref displayName) ? displayName : "";
-            Minimum = xml.TryGetAttributeAs(XMLNames.Minimum, a => double.Parse(a), ref minimum) ? minimum : 0d;
-            Maximum = xml.TryGetAttributeAs(XMLNames.Maximum, a => double.Parse(a), ref maximum) ? maximum : 0d;
-            NeutralZone = xml.TryGetAttributeAs(XMLNames.NeutralZone, a => double.Parse(a), ref neutralZone) ? neutralZone : 0d;
+            Minimum = xml.TryGetAttributeAs(XMLNames.Minimum, a => double.Parse(a, CultureInfo.InvariantCulture), ref minimum) ? minimum : 0d;
+            Maximum = xml.TryGetAttributeAs(XMLNames.Maximum, a => double.Parse(a, CultureInfo.InvariantCulture), ref maximum) ? maximum : 0d;
+            NeutralZone = xml.TryGetAttributeAs(XMLNames.NeutralZone, a => double.Parse(a, CultureInfo.InvariantCulture), ref neutralZone) ? neutralZone : 0d;
             Enabled = xml.TryGetAttributeAs(XMLNames.Enabled, a => bool.Parse(a), ref enbaled) ? enbaled : false;
         }
 

@@ -9,12 +9,13 @@ namespace UtilitiesLib.Extensions
     public static class XElementExtensions
     {
         /// <summary>
-        /// The convert delegate is never called. The value goes through Convert.ChangeType with the
-        /// invariant culture, and Single throws unless the attribute occurs exactly once.
+        /// The value goes through the convert delegate, or through Convert.ChangeType with the
+        /// invariant culture when no delegate is given, and Single throws unless the attribute occurs exactly once.
         /// </summary>
         public static T GetAttributeAs<T>(this XElement element, string attributeName, Func<string, T> convert)
         {
-            return (T)Convert.ChangeType(element.Attributes(attributeName).Single().Value, typeof(T), CultureInfo.InvariantCulture);
+            var text = element.Attributes(attributeName).Single().Value;
+            return convert != null ? convert(text) : (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
         }
 
         public static T GetAttributeAsEnum<T>(this XElement element, string attributeName) where T : struct,  IComparable, IConvertible, IFormattable
