@@ -115,7 +115,8 @@ namespace UtilitiesLib.Files
             }
 
             // Creates any missing parent folders and leaves existing ones as they are.
-            Directory.CreateDirectory(Path.GetDirectoryName(m_Path));
+            string directory = Path.GetDirectoryName(m_Path);
+            if (!string.IsNullOrEmpty(directory)) Directory.CreateDirectory(directory);
 
             try
             {
