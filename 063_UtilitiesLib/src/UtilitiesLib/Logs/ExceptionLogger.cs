@@ -62,7 +62,7 @@ namespace UtilitiesLib.Logs
                 {
                     foreach (Exception missingAssemblyException in missingAssemblies)
                     {
-                        exceptions = exceptions + ExtractSubException(missingAssemblyException);
+                        if (missingAssemblyException != null) exceptions = exceptions + ExtractSubException(missingAssemblyException);
                     }
                 }
 
