@@ -21,8 +21,8 @@ namespace UtilitiesLib.Logs
 
         public override string Prepare()
         {
-            // Logger copies entries through Log(Log other) before queuing, so this subclass text
-            // is not what reaches the file.
+            // Logger queues the entry as given, so this text, with the logged object, reaches the
+            // file.
             return base.Prepare() + ", " + LoggedObject?.ToString();
         }
     }

@@ -196,8 +196,8 @@ namespace UtilitiesLib.Logs
             {
                 // Checked for every log so the file rolls over when the date in its name changes.
                 InitializeFile();
-                // Stores a base Log copy, so only the base fields are written.
-                m_Logs.Enqueue(new Log(log));
+                // Stores the log as given, so typed entries keep their own fields.
+                m_Logs.Enqueue(log);
                 m_ThreadStop.Set();
             }
         }
