@@ -184,7 +184,7 @@ namespace UtilitiesLib.Maths
                 // Values below minValue give a negative index and clamp to 0; values above
                 // maxValue clamp to the last slot, which is either the overflow bin or the top
                 // bin.
-                int index = (int)((val - minValue) / decimalPlaceOfPercentages) + indexOffset; //Int Cast does the Floor
+                int index = (int)Math.Floor((val - minValue) / decimalPlaceOfPercentages) + indexOffset; //Math.Floor does the Floor
 
                 //Needed for if the value is right on the very far Bound.
                 if (index >= totalBins)
