@@ -98,9 +98,9 @@ namespace UtilitiesLib.Parsers
                     splitter = (x, i) => x.Substring(0, i);
                 }
 
-                // Tries lengths from 1 upwards and returns the shortest slice that parses; for
+                // Tries lengths from the full length downwards and returns the longest slice that parses; for
                 // "2021-03-04 notes" with "yyyy-MM-dd*" the first 10 characters match.
-                for (int i = 1; i < dateString.Length + 1; i++)
+                for (int i = dateString.Length; i > 0; i--)
                 {
                     if (ParseDate(splitter(dateString, i), formatWithoutWildcard, out DateTime date))
                     {
