@@ -191,6 +191,12 @@ namespace UtilitiesLib
         public void UpdateStartTime(DateTime startTime)
         {
             m_SchedulerStartTime = startTime;
+            if (m_StartingTimer == null)
+            {
+                m_StartingTimer = new Timer();
+                m_StartingTimer.AutoReset = false;
+                m_StartingTimer.Elapsed += OnStartTimeReached;
+            }
         }
 
         private bool m_SchedulerOn;
