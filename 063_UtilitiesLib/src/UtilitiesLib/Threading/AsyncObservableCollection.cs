@@ -39,8 +39,8 @@ namespace UtilitiesLib.Threading
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
             // Compares context references, so two different threads with no context both count as
-            // the creating thread and raise directly.
-            if (SynchronizationContext.Current == _synchronizationContext)
+            // the creating thread and raise directly. With no captured context, events are raised directly.
+            if (_synchronizationContext == null || SynchronizationContext.Current == _synchronizationContext)
             {
                 // Execute the CollectionChanged event on the current thread
                 RaiseCollectionChanged(e);
@@ -71,7 +71,7 @@ namespace UtilitiesLib.Threading
         {
             // Same marshalling as for collection changes, so Count and indexer notifications reach
             // bindings on the creating thread.
-            if (SynchronizationContext.Current == _synchronizationContext)
+            if (_synchronizationContext == null || SynchronizationContext.Current == _synchronizationContext)
             {
                 // Execute the PropertyChanged event on the current thread
                 RaisePropertyChanged(e);
