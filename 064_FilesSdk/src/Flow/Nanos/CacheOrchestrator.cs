@@ -24,7 +24,7 @@ namespace Files.Sdk.Flow.Nanos
         /// </summary>
         public override IObservable<Unit> Connect() =>
             Query
-                .Select(cache => (cache.Files.ToList(), new List<CacheQueueFile>()))
+                .Select(cache => (cache.Files.ToList(), cache.Files.ToList()))
                 .Scan((previous, current) =>
                     (current.Item1,
                         current.Item1.Where(c => !previous.Item1.Any(p => p.Hash == c.Hash)).ToList()))

@@ -31,7 +31,7 @@ namespace Files.Sdk.Flow.Nanos
             return Query
                 .Select(downloads => (
                     current: downloads.Files.ToList(),
-                    newFiles: new List<DownloadQueueFile>()
+                    newFiles: downloads.Files.ToList()
                 ))
                 .Scan((previous, current) =>
                 (
