@@ -88,14 +88,15 @@ namespace Files.Sdk.Flow.Nanos
         {
             var upsertOperationsQueue = Observable
                 .Return(filesDetailsTuple.Item3)
+                .Where(operationFiles => operationFiles.Any())
                 .Select(operationFiles =>
                 {
-                    // First() throws on an empty list, so a command whose hashes all end up with
-                    // no file entries cannot be upserted here.
+                    // An empty list has no file entry to take the id and token from, so a command
+                    // whose hashes all end up with no file entries is not upserted here.
                     var operationId = operationFiles.First().OperationId;
                     var cancellationToken = operationFiles.First().CancellationToken;
-                    // ToDictionary throws if the same hash appears twice in one operation.
-                    var operationFilesByHash = operationFiles.ToDictionary(f => f.Hash, f => f.Size);
+                    // A hash that appears twice in one operation is counted once.
+                    var operationFilesByHash = operationFiles.GroupBy(f => f.Hash).ToDictionary(g => g.Key, g => g.First().Size);
 
                     return (operationId, cancellationToken, operationFilesByHash);
                 })
