@@ -35,7 +35,7 @@ namespace Files.Sdk.Flow.Nanos
                 })
                 .SelectMany(operations => operations)
                 .GroupBy(operation => operation.operationId)
-                .Select(grp => grp.Scan((previous, current) => current.Item2 == previous.Item2 ? (null, default) : 
+                .Select(grp => grp.DistinctUntilChanged(operation => operation.Item2).Scan((previous, current) => current.Item2 == previous.Item2 ? (null, default) : 
                                                                                       (operationId: current.operationId, operationStatus: current.Item2)))
                 .Merge()
                 .Where(updatedOperation => (updatedOperation != (null, default)) && updatedOperation.Item2 != default)
