@@ -114,15 +114,15 @@ namespace Files.Sdk.Flow.Nanos
 
             var updateOperation = Observable
                 .Return(files)
+                .Where(operationFiles => operationFiles.Count > 0)
                 .Select(operationFiles =>
                 {
                     // All files come from one command, so the first carries the operation id and
-                    // token shared by all. First throws if the list is empty.
+                    // token shared by all. An empty list is filtered out above.
                     var file = operationFiles.First();
 
-                    // ToDictionary throws on a duplicate hash, so two identical files in one
-                    // command fail here.
-                    return (file.OperationId, file.CancellationToken, operationFiles.ToDictionary(f => f.Hash, f => f.Size));
+                    // Identical files share a hash and a size, so they are grouped into one entry.
+                    return (file.OperationId, file.CancellationToken, operationFiles.GroupBy(f => f.Hash).ToDictionary(g => g.Key, g => g.First().Size));
                 })
                 .Update<(string operationId, CancellationTokenSource cancellationToken, Dictionary<string, long> filesSize), OperationsTable>(
                     this,
