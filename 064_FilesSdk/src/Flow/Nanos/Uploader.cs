@@ -38,7 +38,7 @@ namespace Files.Sdk.Flow.Nanos
             // upload.
             return
                 Query
-                    .Select(uploads => (filesToUpload: uploads.Files.ToList(), results: new List<UploadQueueFile>()))
+                    .Select(uploads => (filesToUpload: uploads.Files.ToList(), results: uploads.Files.ToList()))
                     .Scan((previous, current) =>
                         (
                             current.filesToUpload,
