@@ -21,7 +21,7 @@ namespace Files.Sdk.HttpHandlers
         private readonly IClientCdnCredentials _clientCdnCredentials;
         private readonly SemaphoreSlim _tokenRefreshSemaphore = new SemaphoreSlim(initialCount: 1, maxCount: 1);
         internal static string RequestHeaderNameForClientContext = "ClientContext";
-        private Guid _clientContext;
+        private readonly AsyncLocal<Guid> _requestClientContext = new AsyncLocal<Guid>();
         /// <summary>
         /// Tokens already replaced after a rejection; when a concurrent request reports the same
         /// token, it gets the current one and no second renewal happens.
@@ -69,11 +69,12 @@ namespace Files.Sdk.HttpHandlers
                 throw new ArgumentException("Only one Client Context is expected on Request Headers"); 
             }
 
-            if (!Guid.TryParse(clientContextHeader.Single(), out _clientContext))
+            if (!Guid.TryParse(clientContextHeader.Single(), out var clientContext))
             {
                 throw new ArgumentException("Invalid value for Client Context, expecting valid GUID");
             }
             
+            _requestClientContext.Value = clientContext;
             request.Headers.Remove(RequestHeaderNameForClientContext);
         }
 
@@ -88,7 +89,7 @@ namespace Files.Sdk.HttpHandlers
             {
                 if (expiredToken == null)
                 {
-                    _currentToken = (await _clientCdnCredentials.CreateAsync(_clientContext, cancellationToken)).UrlSessionToken;
+                    _currentToken = (await _clientCdnCredentials.CreateAsync(_requestClientContext.Value, cancellationToken)).UrlSessionToken;
                     return _currentToken;
                 }
 
@@ -101,7 +102,7 @@ namespace Files.Sdk.HttpHandlers
 
                 _logger.LogDebug($"{request.RequestUri.Segments.Last()} - Currently unauthorized refreshing token");
                 
-                _currentToken = (await _clientCdnCredentials.CreateAsync(_clientContext, cancellationToken)).UrlSessionToken;
+                _currentToken = (await _clientCdnCredentials.CreateAsync(_requestClientContext.Value, cancellationToken)).UrlSessionToken;
                 return _currentToken;
             }
             finally
