@@ -130,7 +130,9 @@ namespace Files.Sdk.HttpHandlers
 
             var message = $"[HANDLERS | Retry] {request.RequestUri.Segments.Last()}  Request invalid status code {response.StatusCode}";
             _logger.LogDebug(message);
-            throw new HttpServerErrorException(response.StatusCode, message);
+            var statusCode = response.StatusCode;
+            response.Dispose();
+            throw new HttpServerErrorException(statusCode, message);
         }
         
         private bool ShouldRetryFor(HttpStatusCode statusCode) => _admissibleRetryCodes.Any(code => code == statusCode);
