@@ -14,18 +14,17 @@ namespace Files.Sdk.Services {
         private bool _disposed;
 
         public T Create(Guid context, Func<Guid, T> createNewInstance) {
-            // The first lookup runs without the lock so hits stay cheap; the second lookup under
-            // the lock stops two callers from creating and adding the same context twice.
-            if (!_clients.TryGetValue(context, out var result)) {
-                _manageClients.Wait();
-                try {
-                    if (!_clients.TryGetValue(context, out result)) {
-                        result = createNewInstance(context);
-                        _clients.Add(context, result);
-                    }
-                } finally {
-                    _manageClients.Release();
+            // The lookup runs under the lock, which stops two callers from creating and adding
+            // the same context twice.
+            T result;
+            _manageClients.Wait();
+            try {
+                if (!_clients.TryGetValue(context, out result)) {
+                    result = createNewInstance(context);
+                    _clients.Add(context, result);
                 }
+            } finally {
+                _manageClients.Release();
             }
             return result;
         }
