@@ -64,7 +64,7 @@ namespace Files.Sdk.Services {
         private async Task<byte[]> DownloadOperation(DownloadQueueFile file, CancellationToken cancellationToken) {
             // On a 401 or 403 the policy refreshes the credentials and client, then runs the
             // request again, at most twice. Exceptions pass straight through without a retry.
-            var response = await Policy
+            using var response = await Policy
                 .HandleResult<GetObjectResponse>(response => // Status: Forbidden | Unauthorized
                     response.HttpStatusCode == HttpStatusCode.Unauthorized ||
                     response.HttpStatusCode == HttpStatusCode.Forbidden
