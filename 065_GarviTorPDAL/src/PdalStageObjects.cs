@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using Newtonsoft.Json.Linq;
 
@@ -39,9 +40,9 @@ namespace GarviTor.PDAL
         /// </summary>
         public static JObject VerticalCrop2D(double xmin, double xmax, double ymin, double ymax)
         {
-            // Numbers are formatted with the current culture, so a comma decimal separator would
+            // Numbers are formatted with the invariant culture, so a comma decimal separator cannot
             // corrupt the bounds text.
-            var bounds = $"([{xmin},{xmax}],[{ymin},{ymax}])";
+            var bounds = FormattableString.Invariant($"([{xmin},{xmax}],[{ymin},{ymax}])");
             return new JObject(
                 new JProperty("type", "filters.crop"),
                 new JProperty("bounds", bounds));
@@ -106,7 +107,7 @@ namespace GarviTor.PDAL
 
             return new JObject(
                 new JProperty("type", "filters.transformation"),
-                new JProperty("matrix", string.Join(" ", rotationMatrix)));
+                new JProperty("matrix", string.Join(" ", Array.ConvertAll(rotationMatrix, v => v.ToString(CultureInfo.InvariantCulture)))));
         }
 
         /// <summary>
@@ -126,7 +127,7 @@ namespace GarviTor.PDAL
 
             return new JObject(
                 new JProperty("type", "filters.transformation"),
-                new JProperty("matrix", string.Join(" ", rotationMatrix)));
+                new JProperty("matrix", string.Join(" ", Array.ConvertAll(rotationMatrix, v => v.ToString(CultureInfo.InvariantCulture)))));
         }
 
         /// <summary>
@@ -146,7 +147,7 @@ namespace GarviTor.PDAL
 
             return new JObject(
                 new JProperty("type", "filters.transformation"),
-                new JProperty("matrix", string.Join(" ", rotationMatrix)));
+                new JProperty("matrix", string.Join(" ", Array.ConvertAll(rotationMatrix, v => v.ToString(CultureInfo.InvariantCulture)))));
         }
 
         /// <summary>
@@ -157,7 +158,7 @@ namespace GarviTor.PDAL
         {
             return new JObject(
                 new JProperty("type", "filters.transformation"),
-                new JProperty("matrix", $"1 0 0 {xTranslation} 0 1 0 {yTranslation}  0 0 1 {zTranslation} 0 0 0 1"));
+                new JProperty("matrix", FormattableString.Invariant($"1 0 0 {xTranslation} 0 1 0 {yTranslation}  0 0 1 {zTranslation} 0 0 0 1")));
         }
 
         /// <summary>
@@ -190,7 +191,7 @@ namespace GarviTor.PDAL
         {
             return new JObject(
                 new JProperty("type", "writers.gdal"),
-                new JProperty("resolution", resolutionInMetres.ToString()),
+                new JProperty("resolution", resolutionInMetres.ToString(CultureInfo.InvariantCulture)),
                 new JProperty("output_type", "count"),
                 new JProperty("gdaldriver", "GTiff"),
                 new JProperty("gdalopts", "TILED=NO,COMPRESS=ZIP,TFW=YES,NUM_THREADS=ALL_CPUS,PROFILE=BASELINE"),
@@ -200,13 +201,13 @@ namespace GarviTor.PDAL
 
         /// <summary>
         /// Keeps one point per cube of the given edge length; the size is passed as
-        /// culture-formatted text.
+        /// invariant-culture text.
         /// </summary>
         public static JObject DecimateWithVoxels(double decimationVoxelSize)
         {
             return new JObject(
                 new JProperty("type", "filters.voxelcenternearestneighbor"),
-                new JProperty("cell", decimationVoxelSize.ToString()));
+                new JProperty("cell", decimationVoxelSize.ToString(CultureInfo.InvariantCulture)));
         }
 
         /// <summary>
