@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Xml.Linq;
+using System.Xml;
 using System.IO;
 using UtilitiesLib.Extensions;
 using UtilitiesLib;
@@ -104,8 +105,8 @@ namespace DataModel.Monitoring
         {
             this.Cleared = true;
             this.ClearedDate = DateTime.Now;
-            // Saves to m_Directory, which is only set by the first constructor; an alarm loaded
-            // from file saves with a null folder.
+            // Saves to m_Directory; for an alarm loaded from file this is the folder, relative to
+            // the project directory, that the file was read from.
             this.Save(m_Directory);
             //when the alarm is cleared this event is raise to remove it from UI list
             // IsActive will return false when this is raise because the alarm should be cleared
@@ -230,10 +231,11 @@ namespace DataModel.Monitoring
                 throw new FileLoadException();
 
             var root = alarmXML.Root;
+            this.m_Directory = RelativeFolder(project?.ProjectDirectory, filePath);
             // Throws NullReferenceException if the FileName attribute is absent.
             FileName = root.Attribute(XMLNames.FileName).Value;
-            AverageChange = root.GetAttributeAs(XMLNames.AverageThickness, double.Parse);
-            AlarmThreshold = root.GetAttributeAs(XMLNames.AlarmThreshold, double.Parse);
+            AverageChange = root.GetAttributeAs(XMLNames.AverageThickness, XmlConvert.ToDouble);
+            AlarmThreshold = root.GetAttributeAs(XMLNames.AlarmThreshold, XmlConvert.ToDouble);
             // ToXML writes the enum as an integer, so this parse must accept numeric text.
             AlarmSetting = root.GetAttributeAsEnum<AlarmMode>(XMLNames.AlarmMode);
             AlarmType = root.GetAttributeAsEnum<AlarmType>(XMLNames.AlarmType);
@@ -244,6 +246,17 @@ namespace DataModel.Monitoring
             // Example: Warning with change 3.456 and threshold 2 gives "Warning - Change: 3.46mm -
             // Threshold: 2mm".
             Description = this.AlarmType.ToString() + " - Change: " + Math.Round(this.AverageChange, 2).ToString() + "mm - Threshold: " + Math.Round(this.AlarmThreshold, 2).ToString() + "mm";
+        }
+
+        /// <summary>
+        /// Folder of the given file, relative to the project directory when it lies inside it
+        /// </summary>
+        private static string RelativeFolder(string projectDirectory, string filePath)
+        {
+            string folder = Path.GetDirectoryName(filePath) ?? string.Empty;
+            if (!string.IsNullOrEmpty(projectDirectory) && folder.StartsWith(projectDirectory, StringComparison.OrdinalIgnoreCase))
+                folder = folder.Substring(projectDirectory.Length);
+            return folder.TrimStart('\\', '/');
         }
 
         /// <summary>
