@@ -153,9 +153,9 @@ namespace InTouch.Downloader.Services.DownloadNetwork
                 downloadResult => downloadResult is FailedDownloadDueToCdnConnectivity);
             downloaderBlock.LinkTo(defaultDownloaderErrorBlock, linkBlocksOptions);
             // This continuation signals the retry block once first-pass downloading is over,
-            // whether that block ran to completion, faulted or was cancelled. It is tied to the
-            // caller's token rather than the linked one.
-            downloaderBlock.Completion.ContinueWith(_ => downloaderBlockCompleted.Set(), cancellationToken);
+            // whether that block ran to completion, faulted or was cancelled. It is not tied to
+            // any token, so it always runs.
+            downloaderBlock.Completion.ContinueWith(_ => downloaderBlockCompleted.Set());
             // An error block turns each failed item into false and feeds it into the status buffer
             // without completion propagation. This way a single failure shows up as false but does
             // not complete the status buffer.
@@ -274,6 +274,7 @@ namespace InTouch.Downloader.Services.DownloadNetwork
                                 _logger.Warn(
                                     $"Failed to persist file {successfulPayload.File.FileName} {successfulPayload.File.FileHash} to {successfulPayload.TargetLocation}: " +
                                     $"{exception.GetType()} {exception.Message}");
+                                return new NotPersisted(payload);
                             }
                             catch (Exception exception)
                             {
