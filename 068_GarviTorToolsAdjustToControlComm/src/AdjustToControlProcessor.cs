@@ -1103,7 +1103,7 @@ namespace GarviTor.Tools.AdjustToControl.Common
                     return false;
                 }
 
-                if (m_MaxFinalSeparation != null)
+                if (m_MaxFinalSeparation != null && FinalMatches != null)
                 {
                     // Drops final matches farther apart than the limit after alignment. The survey
                     // file may then hold fewer points than were matched.
