@@ -4,6 +4,7 @@ using GarviTor.Hardware.Mounts;
 using GarviTor.Revo.DataProcessing;
 using GarviTor.Types;
 using Newtonsoft.Json;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using GarviTor.General.Regex;
 
@@ -152,9 +153,9 @@ namespace GarviTor.Tools.AdjustToControl.Common.FileHandling
                 Match monopodMatch = s_MonopodRegex.Match(options.RefOffset);
                 if (monopodMatch.Success)
                 {
-                    // Parsing uses the current culture, so a decimal separator that the regex
-                    // accepts may still fail here.
-                    if (double.TryParse(monopodMatch.Groups[1].Value, out double monopodHeight))
+                    // Parsing uses the invariant culture, so the dot decimal that the regex
+                    // accepts is read the same on every machine.
+                    if (double.TryParse(monopodMatch.Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double monopodHeight))
                     {
                         options.MountType = MountType.Monopod;
                         options.MonopodHeight = monopodHeight;
@@ -171,7 +172,7 @@ namespace GarviTor.Tools.AdjustToControl.Common.FileHandling
                 Match customOffsetMatch = s_CustomRegex.Match(options.RefOffset);
                 if (customOffsetMatch.Success)
                 {
-                    if (double.TryParse(customOffsetMatch.Groups[1].Value, out double xOffset) && double.TryParse(customOffsetMatch.Groups[3].Value, out double yOffset) && double.TryParse(customOffsetMatch.Groups[5].Value, out double zOffset))
+                    if (double.TryParse(customOffsetMatch.Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double xOffset) && double.TryParse(customOffsetMatch.Groups[3].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double yOffset) && double.TryParse(customOffsetMatch.Groups[5].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double zOffset))
                     {
                         options.MountType = MountType.Custom;
                         options.ScannerCustomXOffset = xOffset;
