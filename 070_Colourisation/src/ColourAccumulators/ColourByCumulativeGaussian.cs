@@ -94,8 +94,8 @@ namespace Colourisation.ColourAccumulators
 			double likelihoodRatioTimesLastAverage = likelihoodRatio * m_RobustAccumulatedRgb[pointIndex, colourIndex];
 			double likelihoodRatioTimesLastWeight = likelihoodRatio * m_RobustAccumulatedWeight[pointIndex, colourIndex];
 
-			m_RobustAccumulatedRgb[pointIndex, colourIndex] += likelihoodRatioTimesLastAverage + likelihoodOfColour * colour;
-			m_RobustAccumulatedWeight[pointIndex, colourIndex] += likelihoodRatioTimesLastWeight + likelihoodOfColour;
+			m_RobustAccumulatedRgb[pointIndex, colourIndex] = likelihoodRatioTimesLastAverage + likelihoodOfColour * colour;
+			m_RobustAccumulatedWeight[pointIndex, colourIndex] = likelihoodRatioTimesLastWeight + likelihoodOfColour;
 		}
 
 		private Normal LikeliHood(int pointIndex, int colourIndex)
