@@ -192,8 +192,9 @@ namespace Colourisation.Colouriser
                         var frameStart = DateTime.Now;
 
                         if (!ColouriserUtilities.ReadJpeg(Path.Combine(m_ImageBasePath, x.x.FileName), verboseUpdate,
-                            out var image, out loopErrorMessage))
+                            out var image, out var readErrorMessage))
                         {
+                            loopErrorMessage = readErrorMessage;
                             loopState.Break();
                             return;
                         }
@@ -215,8 +216,10 @@ namespace Colourisation.Colouriser
                         };
 
                         if (!FilterPoints(frameProperties, out var indicesToColour, out var countOfIndicesToColour,
-                            out loopErrorMessage))
+                            out var filterErrorMessage))
                         {
+                            loopErrorMessage = filterErrorMessage;
+                            image.Dispose();
                             loopState.Break();
                             return;
                         }
@@ -229,6 +232,8 @@ namespace Colourisation.Colouriser
                             ProjectColour(indicesToColour, countOfIndicesToColour, image, frameProperties,
                                 accumulator, verboseUpdate);
                         }
+
+                        image.Dispose();
 
                         s_ProgressUpdate?.Invoke(
                             $"Completed processing frame ID {frameProperties.FrameIndex}. {frameStart.FormatProcessingTime("Elapsed time")}. {startTime.FormatProcessingTime("Total Elapsed time")}. Frames {Interlocked.Increment(ref processedFrameCount)} of {totalNumberOfImages} processed");
