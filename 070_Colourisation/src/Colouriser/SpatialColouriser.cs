@@ -318,11 +318,12 @@ namespace Colourisation.Colouriser
 											toSetIndex = localIndex;
 										}
 
-										for (int k = 0; k < i; k++)
+										for (int k = 0; k <= i; k++)
 										{
 											if (clusterIndices[k] == minChangeIndex)
 												clusterIndices[k] = toSetIndex;
 										}
+										changeClusterIndex = toSetIndex;
 									}
 								}
 							}
