@@ -5,6 +5,7 @@ using GarviTor.Spatial;
 using GarviTor.Tools.VoxelChangeMap.Common;
 using McMaster.Extensions.CommandLineUtils;
 using System;
+using System.Globalization;
 using System.Reflection;
 
 
@@ -185,9 +186,9 @@ namespace GarviTor.Tools.VoxelMap.ToolCommon
         // Exactly six values are required, ordered xmin,xmax,ymin,ymax,zmin,zmax; e.g.
         // "0,10,0,20,-5,5" gives a 10 by 20 by 10 range.
         if (splitExtentsStrings.Length != 6) throw new Exception();
-        // double.Parse uses the current culture, so the decimal separator must match the machine
-        // locale; any parse failure falls into the catch and returns false.
-        Extents = new ThreeDRange(double.Parse(splitExtentsStrings[0]), double.Parse(splitExtentsStrings[1]), double.Parse(splitExtentsStrings[2]), double.Parse(splitExtentsStrings[3]), double.Parse(splitExtentsStrings[4]), double.Parse(splitExtentsStrings[5]));
+        // double.Parse uses the invariant culture, so the decimal separator is always a point
+        // whatever the machine locale; any parse failure falls into the catch and returns false.
+        Extents = new ThreeDRange(double.Parse(splitExtentsStrings[0], CultureInfo.InvariantCulture), double.Parse(splitExtentsStrings[1], CultureInfo.InvariantCulture), double.Parse(splitExtentsStrings[2], CultureInfo.InvariantCulture), double.Parse(splitExtentsStrings[3], CultureInfo.InvariantCulture), double.Parse(splitExtentsStrings[4], CultureInfo.InvariantCulture), double.Parse(splitExtentsStrings[5], CultureInfo.InvariantCulture));
       }
       catch
       {
