@@ -125,7 +125,10 @@ namespace GarviTor.ZEB.ZEBLocate.Tool
         protected override bool GetValuesFromCommandLine(out string errorMessage)
         {
             // Get the individual values
-            base.GetValuesFromCommandLine(out errorMessage);
+            if (!base.GetValuesFromCommandLine(out errorMessage))
+            {
+                return false;
+            }
             // Left null when the switch is absent, so callers can tell "no threshold" apart from a
             // threshold of zero.
             if (m_GpsAccuracyCommandOption.HasValue())
@@ -158,8 +161,7 @@ namespace GarviTor.ZEB.ZEBLocate.Tool
                 AdditionalHeight = m_AdditionalHeightCommandOption.ParsedValue;
             }
 
-            // errorMessage keeps whatever the base call set, since the base result is not checked
-            // here.
+            // errorMessage keeps whatever the successful base call set.
             return true;
         } //method: GetValuesFromCommandLine
 
