@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using GarviTor.General.Extensions;
 
 namespace GarviTor.ImageMagick
@@ -9,7 +10,7 @@ namespace GarviTor.ImageMagick
         {
             // Exposure is in stops, so the factor is 2^exposure: 1 doubles, -1 halves, 0 leaves
             // values unchanged. Multiplying happens in linear RGB, then converts back to sRGB.
-            string arguments = $@"{inputFile.SurroundWithQuotes()} -colorspace RGB -evaluate multiply {Math.Pow(2, exposure)} -colorspace sRGB {outputFile.SurroundWithQuotes()}";
+            string arguments = $@"{inputFile.SurroundWithQuotes()} -colorspace RGB -evaluate multiply {Math.Pow(2, exposure).ToString(CultureInfo.InvariantCulture)} -colorspace sRGB {outputFile.SurroundWithQuotes()}";
             return RunImageMagick.Run(arguments, reporter, out errorMessage);
         }
     }
