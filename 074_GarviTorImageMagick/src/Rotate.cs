@@ -8,7 +8,7 @@ namespace GarviTor.ImageMagick
         {
             // The angle is passed as given; a non-multiple of 90 enlarges the canvas to fit the
             // turned image.
-            var arguments = $@"{inputFile.SurroundWithQuotes()} -rotate {angle} {outputFile.SurroundWithQuotes()}";
+            var arguments = $@"{inputFile.SurroundWithQuotes()} -rotate {angle.ToString(System.Globalization.CultureInfo.InvariantCulture)} {outputFile.SurroundWithQuotes()}";
             return RunImageMagick.Run(arguments, reporter, out errorMessage);
         }
     }
