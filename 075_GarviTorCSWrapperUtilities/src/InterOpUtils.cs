@@ -39,8 +39,8 @@ namespace GarviTor.CSWrapperUtilities
             // The result is sized to the whole input only when positions are kept. Otherwise it
             // holds just the first countOfIndicesToCopy selections.
             int numberOfPointsToReturn = maintainOriginalArraySize ? inputArrayOfArrays.Length : countOfIndicesToCopy;
-            // The block size is taken from the first selected array, and every block uses that
-            // same size.
+            // The minimum block size is taken from the first selected array. A longer array gets
+            // a block of its own length.
             int arrayLength = inputArrayOfArrays[indicesToMarshal[0]].Length;
 
             IntPtr[] ret = new IntPtr[numberOfPointsToReturn];
@@ -51,7 +51,7 @@ namespace GarviTor.CSWrapperUtilities
                 int sizeOfUShort = sizeof(ushort);
                 // The byte size is element size times length. For example, 100 ushorts need 2 *
                 // 100 = 200 bytes.
-                IntPtr ptr = Marshal.AllocCoTaskMem(sizeOfUShort * arrayLength);
+                IntPtr ptr = Marshal.AllocCoTaskMem(sizeOfUShort * Math.Max(arrayLength, inputArrayOfArrays[indexToMarshal].Length));
                 CopyToNative(inputArrayOfArrays[indexToMarshal], 0, ptr, inputArrayOfArrays[indexToMarshal].Length);
                 // With maintainOriginalArraySize, each block goes back to its source index, so
                 // unselected slots stay IntPtr.Zero. With it false, blocks are packed in the order
@@ -69,15 +69,15 @@ namespace GarviTor.CSWrapperUtilities
         /// <param name="countOfPoints">The count of the array to copy (that starts at 0 and ends at [number-of-indices-suppled - 1]).</param>
         public static IntPtr[] Marshal2Dto1DPtr(ushort[][] inputArrayOfArrays, int countOfPoints)
         {
-            // The block size is taken from inputArrayOfArrays[0], and every block uses that same
-            // size.
+            // The minimum block size is taken from inputArrayOfArrays[0]. A longer array gets a
+            // block of its own length.
             int arrayLength = inputArrayOfArrays[0].Length;
             IntPtr[] ret = new IntPtr[countOfPoints];
 
             for (int i = 0; i < countOfPoints; ++i)
             {
                 int sizeOfUShort = sizeof(ushort);
-                IntPtr ptr = Marshal.AllocCoTaskMem(sizeOfUShort * arrayLength);
+                IntPtr ptr = Marshal.AllocCoTaskMem(sizeOfUShort * Math.Max(arrayLength, inputArrayOfArrays[i].Length));
                 CopyToNative(inputArrayOfArrays[i], 0, ptr, inputArrayOfArrays[i].Length);
                 ret[i] = ptr;
             }
