@@ -240,8 +240,8 @@ public class PhoneScannerSync
         errorMessage = "";
 
         var eventData = m_GyroData.Where(x => !string.IsNullOrEmpty(x.Note)).ToArray();
-        // Notes are only placed when at least two exist; a single note is ignored.
-        if (eventData != null && eventData.Length > 1)
+        // Notes are placed whenever at least one exists.
+        if (eventData != null && eventData.Length > 0)
         {
             var times = eventData.Select(x => x.Time).ToArray();
             if (!TrajectoryMaths.GetMatchedRevoData(times, m_TimeOffset, m_ZebTrajectoryPoints, out var trajDataClosestEvents,
