@@ -43,7 +43,8 @@ namespace PointsLib
                 // Only the diagonal is multiplied, so the result matches the requested value only
                 // while the off-diagonal terms are zero. If the determinant is zero, factor
                 // becomes infinite or NaN.
-                var factor = value / _transform.Determinant();
+                var ratio = value / _transform.Determinant();
+                var factor = ratio < 0 ? -Math.Pow(-ratio, 1.0 / 3.0) : Math.Pow(ratio, 1.0 / 3.0);
                 _transform[0, 0] = _transform[0, 0] * factor;
                 _transform[1, 1] = _transform[1, 1] * factor;
                 _transform[2, 2] = _transform[2, 2] * factor;
