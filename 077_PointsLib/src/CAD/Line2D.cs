@@ -58,15 +58,15 @@ namespace PointsLib.CAD
         /// </summary>
         public override int GetHashCode()
         {
-            // Order-dependent, so A to B and B to A can hash differently even though Equals treats
-            // them as equal.
-            int hashCode = 13;
-            hashCode = (hashCode * 3) + Vertex1.X.GetHashCode();
-            hashCode = (hashCode * 3) + Vertex1.Y.GetHashCode();
-            hashCode = (hashCode * 3) + Vertex2.X.GetHashCode();
-            hashCode = (hashCode * 3) + Vertex2.Y.GetHashCode();
+            // Order-independent, so A to B and B to A hash the same, matching Equals.
+            int hashCode1 = 13;
+            hashCode1 = (hashCode1 * 3) + Vertex1.X.GetHashCode();
+            hashCode1 = (hashCode1 * 3) + Vertex1.Y.GetHashCode();
+            int hashCode2 = 13;
+            hashCode2 = (hashCode2 * 3) + Vertex2.X.GetHashCode();
+            hashCode2 = (hashCode2 * 3) + Vertex2.Y.GetHashCode();
 
-            return hashCode;
+            return hashCode1 ^ hashCode2;
         }
 
         /// <summary>
