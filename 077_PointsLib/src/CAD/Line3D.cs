@@ -64,17 +64,18 @@ namespace PointsLib.CAD
         /// </summary>
         public override int GetHashCode()
         {
-            // Order-dependent, so a reversed line can hash differently while Equals reports it
-            // equal; keep this in mind with hashed collections.
+            // Order-independent, so a reversed line hashes the same as the original,
+            // consistent with Equals.
             int hashCode = 13;
             hashCode = (hashCode * 3) + Vertex1.X.GetHashCode();
             hashCode = (hashCode * 3) + Vertex1.Y.GetHashCode();
             hashCode = (hashCode * 3) + Vertex1.Z.GetHashCode();
-            hashCode = (hashCode * 3) + Vertex2.X.GetHashCode();
-            hashCode = (hashCode * 3) + Vertex2.Y.GetHashCode();
-            hashCode = (hashCode * 3) + Vertex2.Z.GetHashCode();
+            int hashCode2 = 13;
+            hashCode2 = (hashCode2 * 3) + Vertex2.X.GetHashCode();
+            hashCode2 = (hashCode2 * 3) + Vertex2.Y.GetHashCode();
+            hashCode2 = (hashCode2 * 3) + Vertex2.Z.GetHashCode();
 
-            return hashCode;
+            return hashCode + hashCode2;
         }
 
         /// <summary>
