@@ -526,7 +526,7 @@ namespace PointsLib.ControlPoints
     public double ScanRange => Position.R;
 
     /// <summary>
-    /// Works out an angular window centred on the target's Phi, spanning the shape's default width
+    /// Works out an angular window centred on the target's Phi and Theta, spanning the shape's default width
     /// and height as seen from the current range.
     /// </summary>
     private ScanFieldOfView GetDefaultScanFileOfView()
@@ -556,9 +556,9 @@ namespace PointsLib.ControlPoints
       Angle horizontal_end = (Angle)
         ((double)this.Position.Phi + 0.5 * this.ShapeData.DefaultScanWidth / ScanRange);
       Angle vertical_start = (Angle)
-        ((double)this.Position.Phi - 0.5 * this.ShapeData.DefaultScanHeight / ScanRange);
+        ((double)this.Position.Theta - 0.5 * this.ShapeData.DefaultScanHeight / ScanRange);
       Angle vertical_end = (Angle)
-        ((double)this.Position.Phi + 0.5 * this.ShapeData.DefaultScanHeight / ScanRange);
+        ((double)this.Position.Theta + 0.5 * this.ShapeData.DefaultScanHeight / ScanRange);
 
       return new ScanFieldOfView(
         vertical_start,
