@@ -136,22 +136,24 @@ namespace PointsLib.ControlPoints
 
       var mean_reflectance = 0.0;
       var std_reflectance = 0.0;
+      var found_count = 0;
 
       foreach (var cp in lost_control_points)
       {
         if (cp.TimeAssocations.Any())
         {
           found_previous_measurement = true;
+          found_count++;
           mean_reflectance += (cp.TimeAssocations.LastOrDefault().Value).MeanReflectance;
           var reflectance = (cp.TimeAssocations.LastOrDefault().Value).StandardDeviationReflectance;
           // Standard deviations are combined by summing their variances and taking the square
-          // root. Means are summed, not averaged, so with several control points the window is
-          // centred on their total.
+          // root. Means are summed here and averaged after the loop.
           std_reflectance += reflectance * reflectance;
         }
       }
 
       std_reflectance = Sqrt(std_reflectance);
+      mean_reflectance /= found_count;
 
       I3DPointSet<ILaserPoint> cloud_with_correct_reflectance = null;
 
@@ -267,9 +269,9 @@ namespace PointsLib.ControlPoints
 
           var residual = nearestPointOnlyResidual(candidate_cloud, transformed_cnd_points);
 
-          // Residuals are dictionary keys here too, so two pairings with exactly the same residual
-          // make Add throw.
-          residual2match.Add(residual, new Tuple<CandidateControlPoint, ControlPoint>(cnd, cp));
+          // Residuals are dictionary keys here too, so a pairing with exactly the same residual as
+          // an earlier one replaces it.
+          residual2match[residual] = new Tuple<CandidateControlPoint, ControlPoint>(cnd, cp);
 
         });
       });
@@ -310,7 +312,7 @@ namespace PointsLib.ControlPoints
 
           var residual = nearestPointOnlyResidual(candidate_cloud, transformed_cnd_points);
 
-          residual2match.Add(residual, new Tuple<CandidateControlPoint, ControlPoint, RealMatrix>(cnd, cp, delta_rotation_matrix));
+          residual2match[residual] = new Tuple<CandidateControlPoint, ControlPoint, RealMatrix>(cnd, cp, delta_rotation_matrix);
 
         });
       });
@@ -377,8 +379,11 @@ namespace PointsLib.ControlPoints
         }
       });
 
-      // If no match had a partner pairing, tilts_and_residuals is empty and MinElement has nothing
-      // to choose from.
+      // If no match had a partner pairing, tilts_and_residuals is empty and there is no fit to
+      // choose from.
+      if (tilts_and_residuals.Count == 0)
+        throw new ControlPointException("Too few candidates identified");
+
       var best_tilt = tilts_and_residuals.MinElement(tar => tar.Item2).Item1;
 
       return control_points_to_find.ToDictionary( cp => cp , cp => cp.Position.RotateBy(best_tilt));
