@@ -126,16 +126,16 @@ namespace PointsLib.ControlPoints.ShapeData
 
         public ICalculatedShapeData DeepClone()
         {
-            // Reading an angle that has not been set throws, so this clone throws unless all three
-            // angles have been calculated.
+            // The stored angles are copied first and the calculated flags afterwards, so the clone
+            // keeps the same flags as this object.
             return new CalculatedAxisFacingShapeData()
             {
-                HorizontalFacingAngle = HorizontalFacingAngle,
+                HorizontalFacingAngle = base.HorizontalFacingAngle,
+                VetricalFacingAngle = base.VetricalFacingAngle,
+                RotationAboutFacing = base.RotationAboutFacing,
                 IsHorizontalFacingAngleCalculated = IsHorizontalFacingAngleCalculated,
                 IsRotationAboutFacingCalculated = IsRotationAboutFacingCalculated,
-                IsVetricalFacingAngleCalculated = IsVetricalFacingAngleCalculated,
-                VetricalFacingAngle = VetricalFacingAngle,
-                RotationAboutFacing = RotationAboutFacing
+                IsVetricalFacingAngleCalculated = IsVetricalFacingAngleCalculated
             };
         }
     }
