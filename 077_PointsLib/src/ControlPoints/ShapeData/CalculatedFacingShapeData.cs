@@ -89,12 +89,11 @@ namespace PointsLib.ControlPoints.ShapeData
 
         public ICalculatedShapeData DeepClone()
         {
-            // Reading the angles throws if either has not been calculated, so a fresh instance
-            // cannot be cloned.
+            // The stored angles are read directly, so a fresh instance can be cloned with its flags.
             return new CalculatedFacingShapeData()
             {
-                HorizontalFacingAngle = HorizontalFacingAngle,
-                VetricalFacingAngle = VetricalFacingAngle,
+                HorizontalFacingAngle = base.HorizontalFacingAngle,
+                VetricalFacingAngle = base.VetricalFacingAngle,
                 IsHorizontalFacingAngleCalculated = IsHorizontalFacingAngleCalculated,
                 IsVetricalFacingAngleCalculated = IsVetricalFacingAngleCalculated
             };
