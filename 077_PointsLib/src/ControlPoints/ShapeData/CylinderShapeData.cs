@@ -25,7 +25,7 @@ namespace PointsLib.ControlPoints.ShapeData
         [DataMember(Name = "ProcessingCommands")]
         private List<IProcessTargetCommand> _processing_commands = new List<IProcessTargetCommand>();
 
-        private List<Angle> test_angles = new List<Angle>()
+        private static readonly List<Angle> test_angles = new List<Angle>()
         {
             Angle.CreateFromDegrees(45),
             Angle.CreateFromDegrees(135),
@@ -136,9 +136,9 @@ namespace PointsLib.ControlPoints.ShapeData
                 throw new InvalidOperationException(locals.HEIGHT_MUST_BE_GREATER_THAN_ZERO);
             }
 
-            // Geometric mean of half radius and half height; radius 0.2 and height 0.8 give
-            // sqrt(0.1 × 0.4) = 0.2, and a width of 4 × 0.2 × 0.707 ≈ 0.57 with no rotation.
-            return Math.Sqrt((Radius /2) * (Height /2));
+            // Half-diagonal of the side profile (radius by half height); radius 0.2 and height 0.8 give
+            // sqrt(0.04 + 0.16) ≈ 0.447, and a width of 4 × 0.447 × 0.707 ≈ 1.26 with no rotation.
+            return Math.Sqrt((Radius * Radius) + ((Height / 2) * (Height / 2)));
         }
 
         public ITargetShapeData DeepClone()
