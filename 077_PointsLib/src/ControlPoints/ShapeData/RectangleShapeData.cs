@@ -93,7 +93,7 @@ namespace PointsLib.ControlPoints.ShapeData
     /// The four corner directions of the target. The scan extent uses the largest projection of
     /// these after applying RotationAboutFacing.
     /// </summary>
-    List<Angle> test_angles = new List<Angle>() 
+    static readonly List<Angle> test_angles = new List<Angle>() 
       { 
       Angle.CreateFromDegrees(45), 
       Angle.CreateFromDegrees(135), 
@@ -102,8 +102,8 @@ namespace PointsLib.ControlPoints.ShapeData
       };
 
     /// <summary>
-    /// Example: Length 4 and Width 1 give halfDiagonal 1. With no rotation the largest sine is sin
-    /// 45° ≈ 0.707, so the width is 4 × 1 × 0.707 ≈ 2.83.
+    /// Example: Length 4 and Width 1 give halfDiagonal √4.25 ≈ 2.06. With no rotation the largest sine is sin
+    /// 45° ≈ 0.707, so the width is 4 × 2.06 × 0.707 ≈ 5.83.
     /// </summary>
     public double DefaultScanWidth
     { 
@@ -129,7 +129,7 @@ namespace PointsLib.ControlPoints.ShapeData
     {
       if (Width <= 0) throw new InvalidOperationException(locals.WIDTH_MUST_BE_GREATER_THAN_ZERO);
       if (Length <= 0) throw new InvalidOperationException(locals.LENGTH_MUST_BE_GREATER_THAN_ZERO);
-      return Math.Sqrt((double)Length / 2 * (double)Width / 2);
+      return Math.Sqrt((double)Length / 2 * (double)Length / 2 + (double)Width / 2 * (double)Width / 2);
     }
 
     # endregion this code determines the ScanAreaLength and Width
