@@ -69,7 +69,7 @@ namespace PointsLib.ControlPoints.ShapeData
 
     #region this code determines the ScanAreaLength and Width
 
-    List<Angle> test_angles = new List<Angle>() 
+    static readonly List<Angle> test_angles = new List<Angle>() 
       { 
       Angle.CreateFromDegrees(45), 
       Angle.CreateFromDegrees(135), 
@@ -99,8 +99,8 @@ namespace PointsLib.ControlPoints.ShapeData
     private double halfDiagonal()
     {
       if (Length <= 0) throw new InvalidOperationException(locals.LENGTH_MUST_BE_GREATER_THAN_ZERO);
-      // Evaluated left to right as (Length / 2) × 2.
-      return Math.Sqrt((double)Length / 2 * 2);
+      // Half the diagonal: √(Length × Length / 2).
+      return Math.Sqrt((double)Length * Length / 2);
     }
 
     #endregion this code determines the ScanAreaLength and Width
