@@ -41,16 +41,16 @@ namespace PointsLib.ControlPoints.ShapeData
       // assumes target is upright...
       Angle vertical_angle_of_scanner = projectIntoXYPlane(direction_of_scanner).Normalised.AngleBetween(direction_of_scanner);
       Angle vertical_angle_of_target_relative_to_facing_direction = projectIntoXYPlane(facing).Normalised.AngleBetween(facing);
-      // Sum of the scanner's elevation and the facing vector's elevation, each measured from its
-      // own XY projection.
-      Angle vertical_angle_of_target_relative_to_up_direction = vertical_angle_of_target_relative_to_facing_direction + vertical_angle_of_scanner;
+      // The facing vector's elevation, measured from its own XY projection; the scanner's elevation
+      // is not used, matching GetFacingVector.
+      Angle vertical_angle_of_target_relative_to_up_direction = vertical_angle_of_target_relative_to_facing_direction;
       return vertical_angle_of_target_relative_to_up_direction;
     }
 
     public static Angle GetHorizontalFacingAngle(Vector3d facing, Vector3d direction_of_scanner)
     {
       // assumes target is upright...
-      if (Math.Abs(facing.Dot(Vector3d.Zhat)) < 0.001) throw new TargetException("target facing perpendicular to xy plane.  Method cannot return horizontal facing");
+      if (facing.Cross(Vector3d.Zhat).SqMagnitude <= 0.0001) throw new TargetException("target facing perpendicular to xy plane.  Method cannot return horizontal facing");
       return projectIntoXYPlane(direction_of_scanner).Normalised.AngleBetween(projectIntoXYPlane(facing).Normalised);
     }
 
