@@ -137,6 +137,10 @@ namespace PointsLib.ControlPoints.TimeAssociation
                 // depends on the point set holding at least one point.
                 return RawPoints.FirstOrDefault().Time;
             }
+            private set
+            {
+                // The time is always taken from the raw points, so a stored value is not kept.
+            }
         }
 
         /// <summary>
