@@ -297,6 +297,8 @@ namespace PointsLib.FileTypes.CSV
             // The header line is always written, even when there are no points.
             fileContents.AppendLine(this.Header);
 
+            File.Delete(filePath);
+
             var linesSoFar = 0;
             foreach (var point in points)
             {
@@ -305,8 +307,8 @@ namespace PointsLib.FileTypes.CSV
 
                 fileContents.AppendLine(String.Join(s_Delimiter, Columns.Select(col => GetValueForColumn(point, col))));
 
-                // Rows are flushed in blocks of 10000 to limit memory use. Each flush appends to
-                // the file, so an existing file at filePath is added to, not replaced.
+                // Rows are flushed in blocks of 10000 to limit memory use. Any existing file at
+                // filePath is removed first, and each flush appends to the new file.
                 if (linesSoFar >= writeBreak)
                 {
                     linesSoFar = 0;
@@ -328,8 +330,19 @@ namespace PointsLib.FileTypes.CSV
         public bool CanReadFile()
         {
             // This reads the whole file and returns true if at least one sampled record parses; a
-            // parse failure throws instead of returning false.
-            return this.Read(s_DefaultPointTestIndex, true).Count > 0;
+            // load or format failure returns false.
+            try
+            {
+                return this.Read(s_DefaultPointTestIndex, true).Count > 0;
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
         }
 
         /// <summary>
