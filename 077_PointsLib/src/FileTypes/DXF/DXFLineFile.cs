@@ -83,8 +83,8 @@ namespace PointsLib.FileTypes.DXF
                 return null;
             }
 
-            // Single throws if more than one polyline shares this layer name.
-            DxfEntity polyLineEntity = m_PolyLineEntities.Single(x => x.Layer == name);
+            // When more than one polyline shares this layer name, the first one is returned.
+            DxfEntity polyLineEntity = m_PolyLineEntities.First(x => x.Layer == name);
 
             return ConvertPolyLineEntityToI3DPointSet(polyLineEntity);
         }
@@ -113,8 +113,8 @@ namespace PointsLib.FileTypes.DXF
         /// <param name="closeLoop">If the first and last points should be connected</param>
         public void AddLine(IEnumerable<I3DCoordinate> line, bool closeLoop)
         {
-            // Lines added without a name go on the layer with the empty name, so several unnamed
-            // lines make name lookup fail with a duplicate error.
+            // Lines added without a name go on the layer with the empty name, so name lookup of
+            // several unnamed lines returns only the first of them.
             AddLine(line, string.Empty, closeLoop);
         }
         /// <summary>
@@ -199,9 +199,9 @@ namespace PointsLib.FileTypes.DXF
 
         private I3DPointSet<I3DCoordinate> ConvertDxfPolylineToI3DPointSet(DxfLwPolyline polyline)
         {
-            // Lightweight polylines are 2D, so Z is always 0 and any elevation on the entity is
-            // ignored.
-            return polyline.Vertices.Select(point => new PointXYZ(point.X, point.Y, 0)).AsI3DPointSet();
+            // Lightweight polylines are 2D, so every point takes its Z from the entity's
+            // elevation.
+            return polyline.Vertices.Select(point => new PointXYZ(point.X, point.Y, polyline.Elevation)).AsI3DPointSet();
         }
 
         private I3DPointSet<I3DCoordinate> ConvertDxfPolylineToI3DPointSet(DxfPolyline polyline)
