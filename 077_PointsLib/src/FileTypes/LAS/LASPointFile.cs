@@ -105,7 +105,7 @@ namespace PointsLib.FileTypes.LAS
             // The stream is opened here and handed to laszip on every read; GetAllPoints closes
             // the laszip reader after each pass, but the stream itself is released only in Close.
             m_LasReader = new laszip_dll();
-            m_FileStream = new FileStream(m_FileName, FileMode.Open);
+            m_FileStream = new FileStream(m_FileName, FileMode.Open, FileAccess.Read, FileShare.Read);
 
             // FileStream with FileMode.Open has already thrown for a missing file, so this check
             // only matters if the file vanishes right after it is opened.
@@ -461,9 +461,10 @@ namespace PointsLib.FileTypes.LAS
             //Utilisation of reference functions and different methods to get the right point at runtime to simplify this function
             List<T> thr_points = new List<T>();
             m_eof = false;
-            // Re-opening on the same stream reads the header again; a second call only works if
-            // laszip rewinds the stream, because the stream itself is never reset here.
-            m_LasReader.laszip_open_reader(m_FileStream, ref m_IsCompressed, false);
+            // Re-opening on the same stream reads the header again; the stream is rewound here and
+            // left open by laszip so later passes can reuse it.
+            m_FileStream.Seek(0, SeekOrigin.Begin);
+            m_LasReader.laszip_open_reader(m_FileStream, ref m_IsCompressed, true);
             // Stores the header so the scale and offset properties used by the point builders
             // reflect this file.
             m_TheHeader = m_LasReader.header;
