@@ -13,10 +13,12 @@ namespace PointsLib.FileTypes
 
         public static T ReadBinaryStruct<T>(BinaryReader reader)
         {
-            // ReadBytes returns fewer bytes at end of stream, so a short read leaves the struct
-            // copied from a buffer smaller than sz.
+            // ReadBytes returns fewer bytes at end of stream, so a short read is reported as
+            // end of stream.
             var sz = Marshal.SizeOf(typeof(T));
             var buf = reader.ReadBytes(sz);
+            if (buf.Length < sz)
+                throw new EndOfStreamException();
             // The buffer is pinned so its address stays fixed while PtrToStructure reads from it.
             var gch = GCHandle.Alloc(buf, GCHandleType.Pinned);
             var stuff = Marshal.PtrToStructure(gch.AddrOfPinnedObject(), typeof(T));
@@ -41,14 +43,14 @@ namespace PointsLib.FileTypes
         public static T[] ByteArrayToStruct<T>(byte[] source) where T : struct
         {
             // Integer division drops a trailing partial struct. For example, 10 bytes with an
-            // 8-byte T gives one element, yet Copy still writes all 10 bytes.
+            // 8-byte T gives one element, and Copy writes only its 8 bytes.
             var result = new T[source.Length/Marshal.SizeOf(typeof(T))];
 
             var handle = GCHandle.Alloc(result, GCHandleType.Pinned);
             try
             {
                 var pointer = handle.AddrOfPinnedObject();
-                Marshal.Copy(source, 0, pointer, source.Length);
+                Marshal.Copy(source, 0, pointer, result.Length * Marshal.SizeOf(typeof(T)));
                 return result;
             }
             finally
