@@ -36,7 +36,7 @@ namespace PointsLib.FileTypes.TXT
         }
 
         /// <summary>
-        /// Reads the whole file in one group and then sets EOF. A line with fewer than three fields
+        /// Reads the whole file in one group and then sets EOF. A non-blank line with fewer than three fields
         /// throws IndexOutOfRangeException, which is not wrapped. Numbers are parsed with the
         /// invariant culture, so the decimal separator is always '.'.
         /// </summary>
@@ -44,7 +44,7 @@ namespace PointsLib.FileTypes.TXT
         {
             List<PointCloudRecord> records;
 
-            try { records = File.ReadLines(FilePath).Select(line => line.Split(' ')).Select(split_line => new PointCloudRecord(Double.Parse(split_line[0], CultureInfo.InvariantCulture), Double.Parse(split_line[1], CultureInfo.InvariantCulture), Double.Parse(split_line[2], CultureInfo.InvariantCulture))).ToList(); }
+            try { records = File.ReadLines(FilePath).Select(line => line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)).Where(split_line => split_line.Length > 0).Select(split_line => new PointCloudRecord(Double.Parse(split_line[0], CultureInfo.InvariantCulture), Double.Parse(split_line[1], CultureInfo.InvariantCulture), Double.Parse(split_line[2], CultureInfo.InvariantCulture))).ToList(); }
             catch (FormatException ex) { throw new FileFormatException(PointsLib.Localisation.locals.FAILED_TO_READ_TEXTUAL_POINT_DATA, ex); }
             catch (OverflowException ex) { throw new FileFormatException(PointsLib.Localisation.locals.FAILED_TO_READ_TEXTUAL_POINT_DATA, ex); }
 
