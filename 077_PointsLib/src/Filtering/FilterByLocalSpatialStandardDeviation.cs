@@ -44,9 +44,9 @@ namespace PointsLib.Filtering
             var local_varience_2_points = points.ToDictionary((pt) => pt, (pt) => tree.FindKNearestNeighboursToPointWithinD(pt, _minimum_neighbours, _search_radius).Variance((l) => l.R));
 
             double mean_of_locals = local_varience_2_points.Values.Average();
-            // The spread is taken over the square roots of the local variances, while the
-            // comparison uses the variances themselves.
-            double std_of_locals = local_varience_2_points.Values.StandardDeviation((l) => Math.Sqrt(l));
+            // The spread is taken over the local variances themselves, matching the
+            // comparison below.
+            double std_of_locals = local_varience_2_points.Values.StandardDeviation((l) => l);
 
             return points.Where((pt) => Math.Abs(local_varience_2_points[pt] - mean_of_locals) < std_of_locals * _local_muliplier_tolerance);
         }
