@@ -101,13 +101,15 @@ namespace PointsLib.Filtering
             (
                 pt =>
                 {
-                    // At most 8 neighbours inside the search radius are used for the plane fit;
-                    // the stored minimum neighbour count is not consulted here.
-                    var neighbours = tree.FindKNearestNeighboursToPointWithinD(pt, 8, _search_radius);
+                    // At most 8 neighbours (or the minimum count, if larger) inside the search radius
+                    // are used for the plane fit; points with fewer than the minimum are not selected.
+                    var neighbours = tree.FindKNearestNeighboursToPointWithinD(pt, Math.Max(8, _minimum_neighbours), _search_radius);
+                    if (neighbours.Count() < _minimum_neighbours)
+                        return false;
                     double angle = (double)PointsLib.Maths.PlaneFitting.FitNormalToPoints(neighbours.AsI3DPointSet()).AngleBetween(_facing);
-                    // Angles of 90 degrees or more are made negative, so with IsAbove they never
-                    // pass and otherwise they always fall at or below the threshold.
-                    angle = angle < Math.PI / 2 ? angle : -angle;    // NOTE - since normals are in both directions we ignore >= 90 deg.
+                    // Angles of 90 degrees or more are folded to pi minus the angle, so the normal's
+                    // sign does not affect the comparison.
+                    angle = angle < Math.PI / 2 ? angle : Math.PI - angle;    // NOTE - since normals are in both directions we ignore >= 90 deg.
                     // The returned sequence is lazy: the neighbour search and plane fit run for
                     // each point only as the result is enumerated.
                     return _selection_rule.IsAbove ? angle > _threshold_angle : angle <= _threshold_angle;
