@@ -149,7 +149,7 @@ namespace PointsLib.Images.ImageProcessing
                     // When the counts differ, the larger list loses its weakest point each pass
                     // until the counts are equal. If the counts were equal and the result has been
                     // accepted, neither branch runs.
-                    if (m_ComparisonControlPoints .Count > m_ReferenceControlPoints .Count)
+                    else if (m_ComparisonControlPoints .Count > m_ReferenceControlPoints .Count)
                     {
                         if (!RemoveComparisonPoint(out errorMessage))
                         {
