@@ -38,9 +38,9 @@ namespace PointsLib.Images.ImageProcessing
         public int Count { get; private set; }
         /// <summary>
         /// LabelCount includes the background, so Count is the number of real targets. Note that a
-        /// single target does not count as detected here.
+        /// single target counts as detected here.
         /// </summary>
-        public bool AreTargetsDetected => Count > 1;
+        public bool AreTargetsDetected => Count > 0;
 
         public DetectedTargets(ref Mat image, ConnectedComponents detectedTargets)
         {
@@ -89,7 +89,7 @@ namespace PointsLib.Images.ImageProcessing
                 detectedPoints[i] = new List<PointXY>();
             }
 
-            // With one target or none, the lists stay empty and the labels are not scanned.
+            // With no targets, the lists stay empty and the labels are not scanned.
             if( AreTargetsDetected)
             {
                 int height = m_DetectedTargets.Labels.GetLength(0);
