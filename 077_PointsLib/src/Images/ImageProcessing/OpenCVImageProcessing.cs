@@ -19,6 +19,11 @@ namespace PointsLib.Images.ImageProcessing
         private Mat m_SrcImage;
 
         /// <summary>
+        /// If the source image was loaded from a file, so has no row and column swap.
+        /// </summary>
+        private bool m_IsLoadedFromFile;
+
+        /// <summary>
         /// Contains the results from the target detection, if <see cref="DetectTargets"/> is not called then this object will be null.
         /// </summary>
         public DetectedTargets Targets { get; private set; }
@@ -65,6 +70,7 @@ namespace PointsLib.Images.ImageProcessing
             // Loaded as three-channel colour, then flattened to grey in three channels so coloured
             // markers can be drawn over it.
             m_SrcImage = new Mat(filepath, ImreadModes.Color);
+            m_IsLoadedFromFile = true;
             OpenCVSharedMethods.ConvertToGreyscaleWithRGBChannels(m_SrcImage, out m_ModifiedImage);
         }
 
@@ -116,10 +122,9 @@ namespace PointsLib.Images.ImageProcessing
             // channels for drawing.
             OpenCVSharedMethods.ConvertImageColourType(m_ModifiedImage, out Mat greyscale, OpenCVSharedMethods.ImageColourType.Grey);
 
-            // Binary thresholding keeps values strictly above its threshold, so subtracting one
-            // keeps the lower bound inclusive; e.g. 200 keeps pixels of 200 and up. A lower bound
-            // of 0 makes the threshold -1, keeping every pixel.
-            var connectedComponents = Cv2.ConnectedComponentsEx(greyscale.Threshold(LowerIntensityThreshold - 1, UpperIntensityThreshold, ThresholdTypes.Binary));
+            // The range check keeps pixels between the lower and upper bounds, both inclusive;
+            // e.g. 200 to 255 keeps pixels of 200 and up.
+            var connectedComponents = Cv2.ConnectedComponentsEx(greyscale.InRange(new Scalar(LowerIntensityThreshold), new Scalar(UpperIntensityThreshold)));
             if (connectedComponents != null)
             {
                 // The working image is passed by reference so detection can draw onto it.
@@ -178,7 +183,10 @@ namespace PointsLib.Images.ImageProcessing
             var bitmap = BitmapConverter.ToBitmap(rectView);
             // Rotating 90 degrees with an X flip transposes the image, undoing the row and column
             // swap made when the array was loaded.
-            bitmap.RotateFlip(RotateFlipType.Rotate90FlipX);
+            if (!m_IsLoadedFromFile)
+            {
+                bitmap.RotateFlip(RotateFlipType.Rotate90FlipX);
+            }
             return bitmap;
         }
 
