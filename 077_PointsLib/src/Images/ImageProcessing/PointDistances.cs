@@ -88,9 +88,9 @@ namespace PointsLib.Images.ImageProcessing
             var minimiser = new Minimiser(result, MaxAcceptableMatchingDistance);
             int numberOfNoMatchesFound = minimiser.Results.Where(x => x == null).Count();
 
-            // The minimum is compared less one, so with the default of 3, two matched distances
-            // are enough.
-            if (minimiser.Results.Length - numberOfNoMatchesFound < MinimumNumberOfMatchingDistances - 1)
+            // The minimum is compared as is, so with the default of 3, three matched distances
+            // are required.
+            if (minimiser.Results.Length - numberOfNoMatchesFound < MinimumNumberOfMatchingDistances)
             {
                 return new PointDistancesFitness(double.MaxValue, numberOfNoMatchesFound);
             }
