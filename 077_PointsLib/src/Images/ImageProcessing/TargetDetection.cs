@@ -179,8 +179,8 @@ namespace PointsLib.Images.ImageProcessing
 
         private void AddLabelsToImage(List<INamed2DPoint> namedPoints, Bitmap targetBitmap)
         {
-            // Raster coordinates are mapped through this half-turn so each label sits next to its
-            // point after the flip in GetBitmap.
+            // Raster Y coordinates are mapped through this half-turn and X is kept as is, so each
+            // label sits next to its point after the vertical flip in GetBitmap.
             var rotationTransform = Rotate180AroundBitmapCentre(targetBitmap);
 
             using (Graphics graphics = Graphics.FromImage(targetBitmap))
@@ -194,7 +194,7 @@ namespace PointsLib.Images.ImageProcessing
 
                     // Labels are offset by two margins from the point so they do not cover its
                     // marker.
-                    var labelPoint = new PointF((float)labelLocation.X + 2 * s_TargetLabelMargin, (float)labelLocation.Y + 2 * s_TargetLabelMargin);
+                    var labelPoint = new PointF((float)namedPoint.X + 2 * s_TargetLabelMargin, (float)labelLocation.Y + 2 * s_TargetLabelMargin);
                     var labelBackground = new RectangleF(labelPoint.X, labelPoint.Y, labelSize.Width + s_TargetLabelMargin, labelSize.Height + s_TargetLabelMargin);
 
                     // A label that would run past the right or bottom edge is shifted back by the
