@@ -158,9 +158,9 @@ namespace PointsLib.Maths.Fitting
                 foreach (var new_rot in Mutate(CurrentValue, step_size))
                 {
                     var new_residual = _compute_residual(new_rot);
-                    // Candidates are compared with lastResidual, which is updated as moves are
-                    // accepted inside this pass.
-                    if (new_residual + epsilon < lastResidual)
+                    // Candidates are compared with the current residual, which is updated as moves
+                    // are accepted inside this pass.
+                    if (new_residual + epsilon < CurrentValueResdiual)
                     {
                         lastResidual = CurrentValueResdiual;
                         CurrentValueResdiual = new_residual;
