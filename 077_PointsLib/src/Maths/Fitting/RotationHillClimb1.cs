@@ -45,6 +45,7 @@ namespace PointsLib.Maths.Fitting
             // This is the residual of the unrotated position. DoHillClimb measures progress
             // relative to it.
             _initial_residual = _get_residual(_position);
+            RotResidual = _initial_residual;
         }
 
         /// <summary>
@@ -82,8 +83,8 @@ namespace PointsLib.Maths.Fitting
             foreach (var new_rot in all_rots)
             {
                 var residual = computeResidual(new_rot);
-                // RotResidual starts at its default of 0, so a rotation is kept only if its
-                // residual is below the best found so far, starting from 0.
+                // RotResidual starts at the initial residual, so a rotation is kept only if its
+                // residual is below the best found so far, starting from the initial residual.
                 if (residual < RotResidual)
                 {
                     _rot = new_rot;
