@@ -123,6 +123,31 @@ public class FilesSdkTests
     }
 
     [Fact]
+    public async Task A_command_naming_one_content_twice_completes()
+    {
+        var provider = InstallSdk();
+        var context = await NewContext(provider);
+        var bytes = RandomNumberGenerator.GetBytes(400);
+        var hash = Sha(bytes);
+        var first = Path.Combine(_fixture.Folder, Guid.NewGuid().ToString("N") + ".bin");
+        var second = Path.Combine(_fixture.Folder, Guid.NewGuid().ToString("N") + ".bin");
+        File.WriteAllBytes(first, bytes);
+        File.WriteAllBytes(second, bytes);
+        var cache = Path.Combine(_fixture.Folder, "cache_" + Guid.NewGuid().ToString("N"));
+        var store = Path.Combine(_fixture.Folder, "store_" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(cache);
+        File.WriteAllBytes(Path.Combine(cache, HttpUtility.UrlEncode(hash)), bytes);
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(30));
+
+        await provider.GetRequiredService<IFilesSdkUploader>().UploadAsync(
+            new UploadCommand(new[] { new UploadFile(first, "fonts", ".bin", "1"), new UploadFile(second, "fonts", ".bin", "1") }, context), timeout.Token);
+        await provider.GetRequiredService<IFilesSdkDownloader>().DownloadAsync(
+            new DownloadByHashCommand(new[] { hash, hash }, context, store, cache), timeout.Token);
+
+        Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(store, HttpUtility.UrlEncode(hash))));
+    }
+
+    [Fact]
     public async Task Content_that_does_not_match_its_hash_is_not_stored()
     {
         var provider = InstallSdk();

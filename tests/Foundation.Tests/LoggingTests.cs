@@ -118,6 +118,24 @@ namespace Foundation.Tests
         }
 
         [Fact]
+        public void RepeatCounter_starts_a_new_run_at_one_after_a_run_ending_on_the_maximum()
+        {
+            var sink = new CollectingSink();
+            using (var logger = new LoggerConfiguration().WriteTo.RepeatCounter(c => c.Sink(sink), 2).CreateLogger())
+            {
+                logger.Warning("Tick");
+                logger.Warning("Tick");
+                logger.Warning("Tock");
+                logger.Warning("Tock");
+            }
+
+            // Tick, its count 2 at the maximum, Tock, and Tock's own count 2 at the maximum
+            Assert.Equal(new[] { "\"1\"", "\"2\"", "\"1\"", "\"2\"" },
+                sink.Events.Select(e => e.Properties["RepeatMsgCount"].ToString()));
+            Assert.Equal("Tock", sink.Events[3].RenderMessage());
+        }
+
+        [Fact]
         public void TraceSink_writes_root_and_formatted_event_to_trace()
         {
             var listener = new CollectingTraceListener();

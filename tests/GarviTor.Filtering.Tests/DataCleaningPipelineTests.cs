@@ -140,4 +140,25 @@ public class DataCleaningPipelineTests : IDisposable
 		Assert.False(RunPipeline(reversed, out error));
 		Assert.Equal("Invalid Intensity Filter parameters.", error);
 	}
+
+	[Fact]
+	public void UniformSpaceVoxelSize_IsReadWithADecimalPointInAnyCulture()
+	{
+		var output = m_Data.Path("out/thinned.las");
+		var pipeline = WritePipeline(WriteSixPoints(), output, "{\"type\": \"garvitor.filters.uniformspace\", \"voxelSize\": \"0.5\"}");
+
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			Assert.True(RunPipeline(pipeline, out var error), error);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+
+		// The points lie 1 apart, so 0.5 voxels keep every one of them.
+		Assert.Equal(6, ReadLas(output).Count());
+	}
 }

@@ -71,5 +71,45 @@ namespace GarviTor.Registration.Tests
 			for (int i = 0; i < original.Length; i += 501)
 				Assert.True((known * original[i].Position).DistanceFrom(aligned[i].Position) < 0.01);
 		}
+
+		[Fact]
+		public void SurveyFileIsWrittenWhenTheExpectedControlPointsAreAllMatchedAndAMaximumSeparationIsGiven()
+		{
+			var known = Scans.KnownTransform();
+			var trajectory = Scans.WriteTrajectory(Path.Combine(m_Folder, "traj.txt"), Scans.Walk(s_Stops, 20));
+			var controlPointsPath = Path.Combine(m_Folder, "survey.gs-control");
+			var controlPoints = s_Stops.Select((p, i) => new ControlPoint($"GCP{i + 1}", known * p)).ToList();
+			Assert.True(new ControlPointFile(controlPointsPath)
+				{ FileContents = new ControlPointFileContents(ControlPointFileContents.DefaultColumnHeadings, controlPoints) }.Write(out var error), error);
+			var surveyFile = Path.Combine(m_Folder, "out", "survey.txt");
+			var mount = new MountDetails { ScannerType = ScannerType.Horizon };
+
+			// All five expected control points are matched, with a final separation limit of half a metre.
+			var processor = new AdjustToControlProcessor(trajectory, controlPointsPath, null, null, mount, null, null, null, 5, true, 0.5, null,
+				surveyFile, null, default, null);
+			Assert.True(processor.ProduceSurveyFile(out error), error);
+			Assert.True(File.Exists(surveyFile));
+		}
+
+		[Fact]
+		public void LauncherReferenceOffsetsWithDotDecimalsAreReadAsWrittenOnADotGroupingMachine()
+		{
+			var culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				var options = new GarviTor.Tools.AdjustToControl.Common.FileHandling.A2CLauncherOptions { RefOffset = "monopod:1.5" };
+				Assert.True(GarviTor.Tools.AdjustToControl.Common.FileHandling.A2CLauncherOptions.Validate(options, out var error), error);
+				Assert.Equal(MountType.Monopod, options.MountType);
+				Assert.Equal(1.5, options.MonopodHeight);
+				options = new GarviTor.Tools.AdjustToControl.Common.FileHandling.A2CLauncherOptions { RefOffset = "custom:0.1:-0.2:3e-1" };
+				Assert.True(GarviTor.Tools.AdjustToControl.Common.FileHandling.A2CLauncherOptions.Validate(options, out error), error);
+				Assert.Equal((MountType.Custom, 0.1, -0.2, 0.3), (options.MountType, options.ScannerCustomXOffset, options.ScannerCustomYOffset, options.ScannerCustomZOffset));
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentCulture = culture;
+			}
+		}
 	}
 }

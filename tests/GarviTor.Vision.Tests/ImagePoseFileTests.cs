@@ -130,5 +130,15 @@ namespace GarviTor.Vision.Tests
             Assert.Contains("do not span any frames", error);
             Assert.False(File.Exists(settings.GSVisionFileOut));
         }
+
+        [Fact]
+        public void AVisionFileWithoutImagesIsRefusedAndSaysWhy()
+        {
+            var visionFile = Write("no-images.gs-vision", "{\"metadata\":{\"version\":\"3.2\",\"name\":\"test\"}}");
+
+            Assert.False(ConnectImagePoseFile.IsValidGSVisionFile(visionFile));
+            Assert.False(ConnectImagePoseFile.ReadFile(visionFile, out _, out var error));
+            Assert.Contains("no image poses", error);
+        }
     }
 }

@@ -68,4 +68,81 @@ public class MathsLibTests
         Assert.Equal(LocalisationLib.Mathematics.MEDIAN_OF_EMPTY_SEQUENCE, ex.Message);
         Assert.False(string.IsNullOrEmpty(ex.Message));
     }
+
+    [Fact]
+    public void DerivativeOfAPolynomialMultipliesEachCoefficientByItsPower()
+    {
+        // 1 + 2x + 3x² gives 2 + 6x.
+        var derivative = Derivative.ofPolynomial(Microsoft.FSharp.Collections.ListModule.OfArray(new[] { 1.0, 2.0, 3.0 }));
+
+        Assert.Equal(new[] { 2.0, 6.0 }, derivative);
+    }
+
+    [Fact]
+    public void TwoDimensionalFourierTransformOfANonSquareGridTransformsAndInvertsIt()
+    {
+        var grid = new double[,] { { 1, 2, 3 }, { 4, 5, 6 } };
+
+        var spectrum = FastFourierTransform.realToComplexFFT2(grid);
+        // The zero-frequency cell holds the sum, with MathNet's symmetric 1/√N scaling.
+        Assert.Equal(21 / System.Math.Sqrt(6), spectrum[0, 0].Real, 9);
+
+        var back = FastFourierTransform.complexToRealIFFT2(FastFourierTransform.complexToComplexIFFT2(spectrum));
+        for (int i = 0; i < 2; i++)
+            for (int j = 0; j < 3; j++)
+                Assert.Equal(grid[i, j], back[i, j], 9);
+    }
+
+    [Fact]
+    public void NormalisedCorrelationPeaksWhereTheKernelSitsInTheImage()
+    {
+        var image = new double[4, 4];
+        image[1, 2] = 1; image[1, 3] = 2; image[2, 2] = 3; image[2, 3] = 4;
+        var kernel = new double[,] { { 1, 2 }, { 3, 4 } };
+
+        var result = ImageProcessing.NormalisedCorrelation2D(image, kernel);
+
+        // 1 + 4 + 9 + 16 at the kernel's place, scaled by 1/√(5·5) for the padded 5x5 grid.
+        Assert.Equal(6.0, result[1, 2], 9);
+        Assert.Equal(result[1, 2], result.Cast<double>().Max(), 9);
+    }
+
+    [Fact]
+    public void ProjectionOntoALongVectorKeepsTheLengthAlongIt()
+    {
+        var projected = new Vector3d(1, 1, 0).Projection(new Vector3d(2, 0, 0));
+        Assert.Equal(1.0, projected.X, 9);
+        Assert.Equal(0.0, projected.Y, 9);
+
+        var perpendicular = new Vector3d(1, 1, 0).PerpendicularProjection(new Vector3d(0, 2, 0));
+        Assert.Equal(1.0, perpendicular.X, 9);
+        Assert.Equal(0.0, perpendicular.Y, 9);
+    }
+
+    [Fact]
+    public void RotationsFromTwoVectorPairsCarryTheSecondVectorTheRightWay()
+    {
+        // The second vectors' perpendicular parts lie clockwise of each other about the first.
+        var quaternion = Quaternion.FromVectors(Vector3d.Xhat, Vector3d.Yhat, Vector3d.Xhat, new Vector3d(0, 0, -1));
+        var turned = quaternion.Rotate(Vector3d.Yhat);
+        Assert.Equal(0.0, turned.Y, 9);
+        Assert.Equal(-1.0, turned.Z, 9);
+
+        // The second vectors are opposite, so only a half turn about the first one fits.
+        var matrix = Rotations.rotation(Vector3d.Xhat, Vector3d.Yhat, Vector3d.Xhat, new Vector3d(0, -1, 0));
+        var first = matrix * Vector3d.Xhat;
+        var second = matrix * Vector3d.Yhat;
+        Assert.Equal(1.0, first.X, 9);
+        Assert.Equal(-1.0, second.Y, 9);
+    }
+
+    [Fact]
+    public void IdentityQuaternionGivesTheIdentityRotationMatrix()
+    {
+        var matrix = RotationRealMatrix.ArbitraryAxisRotationMatrix(new Quaternion(1, 0, 0, 0));
+
+        for (int i = 0; i < 3; i++)
+            for (int j = 0; j < 3; j++)
+                Assert.Equal(i == j ? 1.0 : 0.0, matrix[i, j], 9);
+    }
 }
