@@ -111,12 +111,7 @@ namespace Velnonor.Ux.Controls
 
         internal void UpdateDragBehaviour(bool newValue)
         {
-            PreviewTouchDown -= OnPreviewTouchDown;
-            PreviewKeyDown -= OnPreviewKeyDown;
-            PreviewKeyUp -= OnPreviewKeyUp;
-            PreviewMouseDown -= OnPreviewMouseDown;
-            PreviewMouseUp -= OnPreviewMouseUp;
-            ValueChanged -= OnValueChanged;
+            DetachHandlers();
 
             if (newValue)
             {
@@ -126,6 +121,16 @@ namespace Velnonor.Ux.Controls
             {
                 EnableBehaviourUpdatesDuringDrag();
             }
+        }
+
+        private void DetachHandlers()
+        {
+            PreviewTouchDown -= OnPreviewTouchDown;
+            PreviewKeyDown -= OnPreviewKeyDown;
+            PreviewKeyUp -= OnPreviewKeyUp;
+            PreviewMouseDown -= OnPreviewMouseDown;
+            PreviewMouseUp -= OnPreviewMouseUp;
+            ValueChanged -= OnValueChanged;
         }
 
         private void OnValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) => UpdateValuePropertySource();
@@ -190,15 +195,7 @@ namespace Velnonor.Ux.Controls
                     Command = null;
                     CommandParameter = null;
 
-                    PreviewTouchDown -= OnPreviewTouchDown;
-
-                    PreviewKeyDown -= OnPreviewKeyDown;
-                    PreviewKeyUp -= OnPreviewKeyUp;
-
-                    PreviewMouseDown -= OnPreviewMouseDown;
-                    PreviewMouseUp -= OnPreviewMouseUp;
-
-                    ValueChanged -= OnValueChanged;
+                    DetachHandlers();
                 }
                 _disposedValue = true;
             }

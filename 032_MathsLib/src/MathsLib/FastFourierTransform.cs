@@ -64,21 +64,27 @@ namespace MathsLib {
         /// <param name="array">2d complex array input</param>
         /// <returns>2d FFT of the input array</returns>
         public static System.Numerics.Complex[,] complexToComplexFFT2(System.Numerics.Complex[,] array) {
-            System.Numerics.Complex[,] copy = Array2DModule.Copy(array);
-            System.Numerics.Complex[,] second = Array2DModule.Copy(array);
+            return transformColumnsThenRows(array, line => Fourier.Forward(line));
+        }
 
-            // First, FFT every column
+        /// <summary>
+        /// Applies a 1d transform to every column of a copy of the array, then to every row of it.
+        /// </summary>
+        private static System.Numerics.Complex[,] transformColumnsThenRows(System.Numerics.Complex[,] array, Action<System.Numerics.Complex[]> transform) {
+            System.Numerics.Complex[,] copy = Array2DModule.Copy(array);
+
+            // First, every column
             foreach(var col in Enumerable.Range(0, array.GetLength(1))) {
                 System.Numerics.Complex[] column = Enumerable.Range(0, array.GetLength(0)).Select((i) => copy[i, col]).ToArray();
-                Fourier.Forward(column);
+                transform(column);
                 for(int i = 0; i < column.Length; ++i)
                     copy[i, col] = column[i];
             }
 
-            // Then FFT every row
+            // Then every row
             foreach(var row in Enumerable.Range(0, array.GetLength(0))) {
                 System.Numerics.Complex[] line = Enumerable.Range(0, array.GetLength(1)).Select((i) => copy[row, i]).ToArray();
-                Fourier.Forward(line);
+                transform(line);
                 for(int i = 0; i < line.Length; ++i)
                     copy[row, i] = line[i];
             }
@@ -105,26 +111,7 @@ namespace MathsLib {
         /// <param name="array">2d complex array input</param>
         /// <returns>2d inverse FFT of the input array</returns>
         public static System.Numerics.Complex[,] complexToComplexIFFT2(System.Numerics.Complex[,] array) {
-            System.Numerics.Complex[,] copy = Array2DModule.Copy(array);
-            System.Numerics.Complex[,] second = Array2DModule.Copy(array);
-
-            // Input complex 2d space to invert
-            foreach(var col in Enumerable.Range(0, array.GetLength(1))) {
-                System.Numerics.Complex[] column = Enumerable.Range(0, array.GetLength(0)).Select((i) => copy[i, col]).ToArray();
-                Fourier.Inverse(column);
-                for(int i = 0; i < column.Length; ++i)
-                    copy[i, col] = column[i];
-            }
-
-            // Then invert every row
-            foreach(var row in Enumerable.Range(0, array.GetLength(0))) {
-                System.Numerics.Complex[] line = Enumerable.Range(0, array.GetLength(1)).Select((i) => copy[row, i]).ToArray();
-                Fourier.Inverse(line);
-                for(int i = 0; i < line.Length; ++i)
-                    copy[row, i] = line[i];
-            }
-
-            return copy;
+            return transformColumnsThenRows(array, line => Fourier.Inverse(line));
         }
 
         /// <summary>
@@ -141,24 +128,6 @@ namespace MathsLib {
         }
 
         /// <summary>
-        /// Pairwise complex product used with map2, which requires both grids to have identical
-        /// dimensions.
-        /// </summary>
-        internal sealed class ComplexMultiplier : OptimizedClosures.FSharpFunc<System.Numerics.Complex, System.Numerics.Complex, System.Numerics.Complex> {
-            internal ComplexMultiplier() {
-            }
-
-            public override System.Numerics.Complex Invoke(System.Numerics.Complex x, System.Numerics.Complex y) {
-                return x * y;
-            }
-
-            /// <summary>
-            /// Stateless, so one shared instance serves every call.
-            /// </summary>
-            internal static readonly ComplexMultiplier Instance = new ComplexMultiplier();
-        }
-
-        /// <summary>
         /// Maps a real to the complex value v + 0i.
         /// </summary>
         internal sealed class RealToComplexConverter : FSharpFunc<double, System.Numerics.Complex> {
@@ -170,20 +139,6 @@ namespace MathsLib {
             }
 
             internal static readonly RealToComplexConverter Instance = new RealToComplexConverter();
-        }
-
-        /// <summary>
-        /// Pairwise complex product, also applied with map2 over grids of equal size.
-        /// </summary>
-        internal sealed class ComplexProductOperator : OptimizedClosures.FSharpFunc<System.Numerics.Complex, System.Numerics.Complex, System.Numerics.Complex> {
-            internal ComplexProductOperator() {
-            }
-
-            public override System.Numerics.Complex Invoke(System.Numerics.Complex x, System.Numerics.Complex y) {
-                return x * y;
-            }
-
-            internal static readonly ComplexProductOperator Instance = new ComplexProductOperator();
         }
 
         /// <summary>

@@ -108,7 +108,6 @@ namespace PointsLib.FileTypes.PLY
         {
             _file_stream.Seek(0, SeekOrigin.Begin);
             String line = "";
-            int cur_pos = 0;
             // ReadLine returns null at end of stream, so the loop relies on an end_header line
             // being present.
             while (!(line = _stream_reader.ReadLine()).StartsWith("end_header"))
@@ -119,20 +118,19 @@ namespace PointsLib.FileTypes.PLY
                     var lineparts = line.Split(' ');
                     _record_count = Convert.ToInt32(lineparts[lineparts.Length - 1]);
                 }
-                // cur_pos counts characters plus the platform newline length; the data offset
-                // itself is taken from the raw bytes after the loop.
-                cur_pos += line.Length + Environment.NewLine.Length;
             }
-            cur_pos += line.Length + Environment.NewLine.Length; //end of header
-            _end_header_pos = findEndHeaderPos();
+            _end_header_pos = FindEndHeaderPos(_file_stream);
         }
 
-        private long findEndHeaderPos()
+        /// <summary>
+        /// The byte offset just past the end_header line, whatever newline the file uses.
+        /// </summary>
+        internal static long FindEndHeaderPos(Stream stream)
         {
-            _file_stream.Seek(0, SeekOrigin.Begin);
+            stream.Seek(0, SeekOrigin.Begin);
             var header_line = new List<byte>();
             int b;
-            while ((b = _file_stream.ReadByte()) != -1)
+            while ((b = stream.ReadByte()) != -1)
             {
                 if (b != '\n')
                 {
@@ -143,7 +141,7 @@ namespace PointsLib.FileTypes.PLY
                     break;
                 header_line.Clear();
             }
-            return _file_stream.Position;
+            return stream.Position;
         }
 
         PlyPointRecord readRecord()

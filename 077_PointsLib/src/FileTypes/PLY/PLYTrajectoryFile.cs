@@ -92,7 +92,6 @@ namespace PointsLib.FileTypes.PLY
         {
             _file_stream.Seek(0, SeekOrigin.Begin);
             String line = "";
-            int cur_pos = 0;
             while (!(line = _stream_reader.ReadLine()).StartsWith("end_header"))
             {
                 if (line.StartsWith("element vertex"))
@@ -100,29 +99,8 @@ namespace PointsLib.FileTypes.PLY
                     var lineparts = line.Split(' ');
                     _record_count = Convert.ToInt32(lineparts[lineparts.Length - 1]);
                 }
-                cur_pos += line.Length + Environment.NewLine.Length;
             }
-            cur_pos += line.Length + Environment.NewLine.Length; //end of header
-            _end_header_pos = findEndHeaderPos();
-        }
-
-        private long findEndHeaderPos()
-        {
-            _file_stream.Seek(0, SeekOrigin.Begin);
-            var header_line = new List<byte>();
-            int b;
-            while ((b = _file_stream.ReadByte()) != -1)
-            {
-                if (b != '\n')
-                {
-                    header_line.Add((byte)b);
-                    continue;
-                }
-                if (System.Text.Encoding.ASCII.GetString(header_line.ToArray()).StartsWith("end_header"))
-                    break;
-                header_line.Clear();
-            }
-            return _file_stream.Position;
+            _end_header_pos = PLYLaserFile.FindEndHeaderPos(_file_stream);
         }
 
         PlyPointRecord readRecord()
