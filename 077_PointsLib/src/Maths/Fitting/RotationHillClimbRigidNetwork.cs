@@ -66,9 +66,9 @@ namespace PointsLib.Maths.Fitting
 
         private bool converganceTest(double old_residual, double new_residual, double threshold)
         {
-            // For old_residual 10 and new_residual 9 this is |0.1| - 1 = -0.9. An old_residual of
+            // For old_residual 10 and new_residual 9 this is |0.1| = 0.1. An old_residual of
             // 0 gives infinity or NaN.
-            return Math.Abs((old_residual - new_residual) / old_residual) - 1.0 <= threshold;
+            return Math.Abs((old_residual - new_residual) / old_residual) <= threshold;
         }
 
         private Quaternion combineRotationCheckNorm(Quaternion q, Quaternion dq, double eps)
