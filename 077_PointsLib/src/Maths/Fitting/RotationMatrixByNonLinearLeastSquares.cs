@@ -79,7 +79,6 @@ namespace PointsLib.Maths.Fitting
         {
             var coeffs = RealMatrix.CreateZeros(3, 3);
             var kVec = VectorNd.CreateZeros(3);
-            var square_residuals = 0.0;
             foreach (var group in _data_2_fixed_points.Keys)
             {
                 var pds = new PartialDerivatives(group, _theta, _phi, _psi);
@@ -91,8 +90,6 @@ namespace PointsLib.Maths.Fitting
                 Enumerable.Range(0, 3).Select(i =>
                 {
                     var residual_vec = (CoordinateFactory.Create3DCartesian(_data_2_fixed_points[group].AsVector3d() - (group.RotateBy(Tilt).AsVector3d())));
-
-                    square_residuals += residual_vec.AsVector3d().SqMagnitude;
 
 
                     var to_return = kVec[i] + (residual_vec.X * JofJw[i, 0]) + (residual_vec.Y * JofJw[i, 1]) + (residual_vec.Z * JofJw[i, 2]);
@@ -114,8 +111,6 @@ namespace PointsLib.Maths.Fitting
                 Enumerable.Range(0, 3).Select(i =>
                 {
                     var residual_vec = (CoordinateFactory.Create3DCartesian(_data_2_fixed_points[group].AsVector3d() - (group.RotateBy(Tilt).AsVector3d())));
-
-                    square_residuals += residual_vec.AsVector3d().SqMagnitude;
 
 
                     var to_return = kVec[i] + (residual_vec.X * JofJw[i, 0]) + (residual_vec.Y * JofJw[i, 1]) + (residual_vec.Z * JofJw[i, 2]);
@@ -146,8 +141,8 @@ namespace PointsLib.Maths.Fitting
             _phi = _phi + (Math.Abs(_dphi) > epsilon ? _dphi : 0);
             _psi = _psi + (Math.Abs(_dpsi) > epsilon ? _dpsi : 0);
 
-            // The value returned is the residual from before the angle update.
-            return Math.Sqrt(square_residuals);
+            // The value returned is the residual at the updated angles.
+            return Math.Sqrt(_data_2_fixed_points.Sum(data => (data.Key.RotateBy(Tilt).AsVector3d() - data.Value.AsVector3d()).SqMagnitude));
         }
 
         private class PartialDerivatives
@@ -192,7 +187,7 @@ namespace PointsLib.Maths.Fitting
                 dfyBydPhi = (pt.Y * ((-phi_sin * psi_cos) - (phi_cos * theta_sin * psi_sin))) +
                             (pt.Z * (phi_cos * psi_cos - phi_sin * theta_sin * psi_sin));
 
-                dfyBydPsi = (pt.X * -phi_cos * psi_cos) +
+                dfyBydPsi = (pt.X * -theta_cos * psi_cos) +
                             (pt.Y * (phi_cos * -psi_sin - phi_sin * theta_sin * psi_cos)) +
                             (pt.Z * (-phi_sin * psi_sin + phi_cos * theta_sin * psi_cos));
 
