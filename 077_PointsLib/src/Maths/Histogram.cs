@@ -147,7 +147,7 @@ namespace PointsLib.Maths
                     double w2 = this.NormalisedFrequencies.Where(fq => fq.Key >= k).Sum(fq => fq.Value);
                     double mean2 = this.PDF.Where(fq => fq.Key >= k).Sum(fq => fq.Value) / w2;
 
-                    intraclassVariance.Add(w1 * Math.Pow(mean1 - mean, 2.0) + w2 * Math.Pow(mean2 - mean, 2.0), k);
+                    intraclassVariance[w1 * Math.Pow(mean1 - mean, 2.0) + w2 * Math.Pow(mean2 - mean, 2.0)] = k;
                 }
             }
 
