@@ -51,8 +51,8 @@ namespace PointsLib.Maths
             // edge of 2 and a maximum of 7.6 gives a final edge of 8; with an empty cloud Min and
             // Max throw instead of returning a bound.
             if (!verticalStartingBinEdge.HasValue) { verticalStartingBinEdge = Math.Floor(cloudToBin.Min((T pt) => verticalValueMapping(pt))); }
-            if (!horizontalFinalBinEdge.HasValue) { horizontalFinalBinEdge = Math.Ceiling(cloudToBin.Max((T pt) => horizontalValueMapping(pt))); }
-            if (!verticalFinalBinEdge.HasValue) { verticalFinalBinEdge = Math.Ceiling(cloudToBin.Max((T pt) => verticalValueMapping(pt))); }
+            if (!horizontalFinalBinEdge.HasValue) { horizontalFinalBinEdge = Math.Ceiling(cloudToBin.Max((T pt) => horizontalValueMapping(pt))); if (horizontalFinalBinEdge == horizontalStartingBinEdge) { horizontalFinalBinEdge += 1; } }
+            if (!verticalFinalBinEdge.HasValue) { verticalFinalBinEdge = Math.Ceiling(cloudToBin.Max((T pt) => verticalValueMapping(pt))); if (verticalFinalBinEdge == verticalStartingBinEdge) { verticalFinalBinEdge += 1; } }
 
             // calculate bin dimensions
             var horizontalBinSize = CalculateBinSize(horizontalStartingBinEdge.Value, horizontalFinalBinEdge.Value, horizontalNumberOfBins);
