@@ -153,8 +153,8 @@ namespace PointsLib.Monitoring.Alarming
 
             //using sqr values to avoid sqrt computation
             return _alarm_points.Where(ap => pointset.ContainsReference(ap)).Select(ap => pointset.Map(ap)).
-                   Average(dp => dp.Displacement.SqMagnitude) > _displacement_threshold * _displacement_threshold 
-                   ? AlarmStatusFactory.CreateTriggered(this, 1, pointset.Where(dp => dp.Displacement.SqMagnitude > _displacement_threshold * _displacement_threshold)) 
+                   Select(dp => dp.Displacement.SqMagnitude).DefaultIfEmpty(0.0).Average() > _displacement_threshold * _displacement_threshold 
+                   ? AlarmStatusFactory.CreateTriggered(this, 1, _alarm_points.Where(ap => pointset.ContainsReference(ap)).Select(ap => pointset.Map(ap)).Where(dp => dp.Displacement.SqMagnitude > _displacement_threshold * _displacement_threshold)) 
                    : AlarmStatusFactory.CreateUntriggered(this);
         }
 
