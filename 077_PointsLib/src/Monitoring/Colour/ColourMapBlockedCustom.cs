@@ -84,7 +84,7 @@ namespace PointsLib.Monitoring.Colour
         public override Color GetColor(double value)
         {
             var scaledValue = (value - Minimum) / (Maximum - Minimum);
-            if (scaledValue <= 0.0) return m_Colours.First();
+            if (!(scaledValue > 0.0)) return m_Colours.First();
             if (scaledValue >= 1.0) return m_Colours.Last();
 
             // Returns the first colour whose index times one over the divider count reaches the
