@@ -64,7 +64,7 @@ namespace PointsLib.Monitoring.Colour
         /// m_AllColours is only filled by GetImage, so GetColor relies on Recalculate having run at
         /// least once.
         /// </summary>
-        private List<Color> m_PositiveColours, m_NegativeColours, m_AllColours;
+        private List<Color> m_PositiveColours = s_DefaultPositiveColours, m_NegativeColours = s_DefaultNegativeColours, m_AllColours;
         private List<Tuple<int, Color>> m_ReferenceColours;
         public override ColourMaps.CustomColourMapTypes AllowedCustomRangeType
         {
@@ -190,7 +190,7 @@ namespace PointsLib.Monitoring.Colour
 
         public Bitmap GetImage(int width, int height)
         {
-            var brush = new LinearGradientBrush(s_ReferenceImageSize, Color.Black, Color.Black, 90f);
+            var brush = new LinearGradientBrush(new Rectangle(0, 0, width, height), Color.Black, Color.Black, 90f);
             var colourBlend = new ColorBlend();
 
             var colourArray = new List<Color>();
