@@ -134,6 +134,10 @@ namespace PointsLib.Monitoring.Colour
             }
             else 
             {
+                if (percentLimit <= 0 || double.IsNaN(percentLimit))
+                {
+                    return m_Colours.First();
+                }
                 if (percentLimit >= 1)
                 {
                     return m_Colours.Last();
@@ -155,7 +159,7 @@ namespace PointsLib.Monitoring.Colour
 
         public Bitmap GetImage(int width, int height)
         {
-            var brush = new LinearGradientBrush(s_ReferenceImageSize, Color.Black, Color.Black, 90f);
+            var brush = new LinearGradientBrush(new Rectangle(0, 0, width, height), Color.Black, Color.Black, 90f);
             var colourBlend = new ColorBlend();
 
             float[] relativeIntensities = new float[m_Colours.Count];
