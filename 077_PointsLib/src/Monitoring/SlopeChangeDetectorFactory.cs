@@ -24,6 +24,7 @@ namespace PointsLib.Monitoring
             // Type.GetType returns null rather than throwing when the name cannot be resolved, so
             // the interface check below needs a resolvable assembly qualified name.
             var change_detector_type = Type.GetType(change_detector_type_str);
+            if (change_detector_type == null) { throw new InvalidOperationException("The specified type could not be found"); }
 
             // Check it is a valid implementation
             if (!change_detector_type.GetInterfaces().Contains(typeof(ISlopeChangeDetector)))
