@@ -88,7 +88,7 @@ namespace PointsLib.Monitoring.Technical
         /// <returns></returns>
         public new IMonitorable DeepClone()
         {
-            // Alpha is not copied, so a clone always has an alpha of zero regardless of the source
+            // All colour components, including alpha, and the intensities are copied from the source
             // point.
             return new MonitoringPoint(this.X, this.Y, this.Z)
             {
@@ -96,7 +96,8 @@ namespace PointsLib.Monitoring.Technical
                 Intensity = this.Intensity,
                 Red = this.Red,
                 Green = this.Green,
-                Blue = this.Blue
+                Blue = this.Blue,
+                Alpha = this.Alpha
             };
         }
 
@@ -115,7 +116,8 @@ namespace PointsLib.Monitoring.Technical
                 Intensity = this.Intensity,
                 Red = this.Red,
                 Green = this.Green,
-                Blue = this.Blue
+                Blue = this.Blue,
+                Alpha = this.Alpha
             };
         }
 

@@ -38,13 +38,14 @@ namespace PointsLib.Monitoring.Technical
         /// <returns>A monitoring point with a unique id</returns>
         public new IMonitorableWithID DeepClone()
         {
-            // Only colour and ID are copied; intensity and alpha fall back to their defaults in
-            // the clone.
+            // Only colour, alpha and ID are copied; intensity falls back to its default in the
+            // clone.
             return new MonitoringPointWithID(this.X, this.Y, this.Z)
             {
                 Red = this.Red,
                 Green = this.Green,
                 Blue = this.Blue,
+                Alpha = this.Alpha,
                 ID = this.ID
             };
         }
@@ -61,6 +62,7 @@ namespace PointsLib.Monitoring.Technical
                 Red = this.Red,
                 Green = this.Green,
                 Blue = this.Blue,
+                Alpha = this.Alpha,
                 ID = this.ID
             };
         }
