@@ -361,9 +361,8 @@ namespace PointsLib.Monitoring.Technical
             // The displacement is copied into a new vector so the clone does not share it with
             // this point.
             var disp = new Vector3d(this.Displacement.X, this.Displacement.Y, this.Displacement.Z);
-            // The scanner location is not passed on, so the clone always has the scanner at the
-            // origin.
-            return new MonitoringPsuedoPoint(this.ReferencePoint.DeepClone(), disp);
+            // The scanner location is passed on, so the clone keeps the same scanner position.
+            return new MonitoringPsuedoPoint(this.ReferencePoint.DeepClone(), disp, this.ScannerLocation);
         }
 
         /// <summary>
