@@ -86,9 +86,8 @@ namespace PointsLib.PointCloudManipulation
                 // the reported translation.
                 this._displacment -= mean_of_sample;
                 Console.WriteLine(mean_of_sample.ToString());
-                // Keyed by the matched reference point, so two moving points with the same nearest
-                // match make ToDictionary throw on the duplicate key.
-                var correspondence_dictionary = moving_sample.Select(rc => new { Original = rc, Match = this._tree_of_translated_reference.FindClosestPoint(rc) }).ToDictionary(kvp => kvp.Match, kvp => kvp.Original);
+                // Keyed by the moving point, each paired with its nearest reference point.
+                var correspondence_dictionary = moving_sample.Select(rc => new { Original = rc, Match = this._tree_of_translated_reference.FindClosestPoint(rc) }).ToDictionary(kvp => kvp.Original, kvp => kvp.Match);
                 var rot = this.calculateRotation(correspondence_dictionary);
 
                 moving_sample = moving_sample.RotateBy(rot).AsI3DPointSet();
