@@ -66,7 +66,8 @@ namespace PointsLib
             Blue = Blue,
             Alpha = Alpha,
             Intensity = Intensity,
-            Intensity16 = Intensity16
+            Intensity16 = Intensity16,
+            Deviation = Deviation
         };
 
         public PointCloudRecord DeepCloneAt(I3DCoordinate coordinate)
@@ -86,7 +87,8 @@ namespace PointsLib
                 Blue = Blue,
                 Alpha = Alpha,
                 Intensity = Intensity,
-                Intensity16 = Intensity16
+                Intensity16 = Intensity16,
+                Deviation = Deviation
             };
         }
 

@@ -24,9 +24,6 @@ namespace PointsLib
 
         public ProfilePointRecord(double x, double y) : base(x, y) { }
 
-        /// <summary>
-        /// Deviation is not copied, so clones carry 0 for it.
-        /// </summary>
         public I2DLaserPoint DeepClone() => new ProfilePointRecord(X,Y)
         {
             Time = this.Time,
@@ -35,11 +32,12 @@ namespace PointsLib
             Echo = this.Echo,
             Red = this.Red,
             Green = this.Green,
-            Blue = this.Blue
+            Blue = this.Blue,
+            Deviation = this.Deviation
         };
 
         /// <summary>
-        /// Copies every attribute except Deviation onto new coordinates taken from the given point.
+        /// Copies every attribute onto new coordinates taken from the given point.
         /// </summary>
         public I2DLaserPoint DeepCloneAt(I2DCoordinate coordinate)
         {
@@ -53,7 +51,8 @@ namespace PointsLib
                 Echo = this.Echo,
                 Red = this.Red,
                 Green = this.Green,
-                Blue = this.Blue
+                Blue = this.Blue,
+                Deviation = this.Deviation
             };
         }
     }
