@@ -89,9 +89,9 @@ namespace PointsLib.Rendering
 
         public bool IsInNeutralZone(double value)
         {
-            // Strict comparison on the signed value, so a value equal to the zone width is outside
+            // Strict comparison on the magnitude, so a value equal to the zone width is outside
             // it.
-            return value < m_NeutralZoneRange;
+            return Math.Abs(value) < m_NeutralZoneRange;
         }
 
         public abstract Color GetColor(double value);

@@ -112,9 +112,8 @@ namespace PointsLib.Monitoring.Colour
 
         public override Color GetColor(double value)
         {
-            // With no neutral zone, values at or below zero take the first colour before the
-            // neutral check.
-            if (value <= Minimum && m_NeutralZoneRange == 0)
+            // Values at or below zero that lie outside the neutral zone take the first colour.
+            if (value <= Minimum && !IsInNeutralZone(value))
             {
                 return m_Colours.First();
             }
@@ -128,8 +127,8 @@ namespace PointsLib.Monitoring.Colour
             }
             else
             {
-                // Picks the highest step the value has reached; values below Minimum with a
-                // neutral zone find no step and throw.
+                // Picks the highest step the value has reached; values below Minimum were taken
+                // above.
                 var lastPassedStep = Steps.IndexOf(Steps.Last(x => value >= x));
                 // Four steps but three colours; the check against Maximum above keeps the index
                 // below 3.
