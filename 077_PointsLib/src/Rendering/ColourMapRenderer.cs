@@ -261,7 +261,7 @@ namespace PointsLib.Rendering
             foreach (var block_end in Enumerable.Range(1, cmap.NumberOfBlocks).Select(x => (double)x * image_height / cmap.NumberOfBlocks))
             {
                 var block_end_int = (int)block_end;
-                this.Graphics.FillRectangle(new SolidBrush(colours.Dequeue()), this.Width / 2, start_point, this.Width, block_end_int);
+                this.Graphics.FillRectangle(new SolidBrush(colours.Dequeue()), this.Width / 2, start_point, this.Width, block_end_int - start_point);
                 // Labels stop once all NumberOfDividers values have been used, even if blocks
                 // remain.
                 if (values.Count > 0)
@@ -298,7 +298,7 @@ namespace PointsLib.Rendering
             var sizeF = this.Graphics.MeasureString(scaleName, standard_font);
 
             //Decrement the font size until the string fits into the width
-            while (sizeF.Width > this.Width)
+            while (sizeF.Width > this.Width && fontSizeValue > 1)
             {
                 standard_font = this.SetupStandardFont(--fontSizeValue);
                 sizeF = Graphics.MeasureString(scaleName, standard_font);
