@@ -23,7 +23,7 @@ namespace PointsLib.Rendering
                 if (!_bitmap_valid)
                 {
                     this.Bitmap = new Bitmap(this.Width, this.Height);
-                    this.Graphics = Graphics.FromImage(this.Bitmap);
+                    this.Graphics = Graphics.FromImage(base.Bitmap);
                     drawBitmap();
                 }
 
@@ -88,7 +88,7 @@ namespace PointsLib.Rendering
 
         public void Save(string filename)
         {
-            this.Bitmap.Save(filename);
+            this.Bitmap.Save(filename, this.Format);
         }
 
         void drawBitmap()
