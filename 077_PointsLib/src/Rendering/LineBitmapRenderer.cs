@@ -55,7 +55,7 @@ namespace PointsLib.Rendering
             int y2 = (int)((ln.Vertex2.Y - _min_y) * _spacing_y);
             _g.DrawLine(_pen, x1, y1, x2, y2);
          }
-         _bitmap.Save(filename);
+         _bitmap.Save(filename, _format);
       }
    }
 }

@@ -73,7 +73,7 @@ namespace PointsLib.Rendering
 				this.Graphics = Graphics.FromImage(base.Bitmap);
 				drawBitmap();
 			}
-			this.Bitmap.Save(filename);
+			this.Bitmap.Save(filename, this.Format);
 		}
 
 		void drawBitmap()
