@@ -89,7 +89,8 @@ namespace PointsLib.Shapes
                 // x is where the edge crosses the horizontal line through the point. A horizontal
                 // edge divides by zero here, but such edges never pass the crossing test below.
                 x = j.X + ((coordinate.Y - j.Y) / (i.Y - j.Y) * (i.X - j.X));
-                if ((j.X != coordinate.X && j.Y != coordinate.Y) && x == coordinate.X)
+                if ((j.X != coordinate.X && j.Y != coordinate.Y) && x == coordinate.X
+                    && Math.Min(i.Y, j.Y) <= coordinate.Y && coordinate.Y <= Math.Max(i.Y, j.Y))
                 {
                     return true; 
                 }
