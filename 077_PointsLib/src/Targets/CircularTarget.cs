@@ -134,10 +134,10 @@ namespace PointsLib.Targets
             }
             Vector3d normal = PlaneFitting.FitNormalToPoints(Points);
             // The grid count is rounded up to even. Example: search_radius 1, spacing 0.3 gives
-            // floor 3 → 4, a 5x5 grid from -0.5 in steps of 0.3, reaching 0.7.
-            int number_of_points = Convert.ToInt32(Floor(search_radius / spacing));
+            // floor 6 → 6, a 7x7 grid from -0.9 in steps of 0.3, reaching 0.9.
+            int number_of_points = Convert.ToInt32(Floor(2.0 * search_radius / spacing));
             number_of_points = number_of_points % 2 == 0 ? number_of_points : number_of_points + 1;
-            var start = new Vector3d(-search_radius / 2.0, -search_radius / 2.0, 0);
+            var start = new Vector3d(-(number_of_points / 2) * spacing, -(number_of_points / 2) * spacing, 0);
 
             I3DPointSet<PointXYZWithMetric> candidate_centres = 
                 PointSet3DFactory.CreatePointSet(
