@@ -74,10 +74,12 @@ namespace PointsLib.Targets
 
             // The start guess rotates the first measured point onto the first true point. If the
             // two vectors are parallel the cross product is zero and the normalised axis is
-            // undefined.
+            // undefined, so the search then starts from no rotation.
             var init_angle = (Angle)Math.Acos(_true_positions.ElementAt(0).AsVector3d().Dot(_measured_positions.ElementAt(0).AsVector3d()) / (_true_positions.ElementAt(0).R * _measured_positions.ElementAt(0).R));
-            var init_manifold = _true_positions.ElementAt(0).AsVector3d().Cross(_measured_positions.ElementAt(0).AsVector3d()).Normalised;
-            _q = Quaternion.RotationQuaternion(init_manifold, init_angle);
+            var init_cross = _true_positions.ElementAt(0).AsVector3d().Cross(_measured_positions.ElementAt(0).AsVector3d());
+            _q = init_cross.SqMagnitude > 0
+                ? Quaternion.RotationQuaternion(init_cross.Normalised, init_angle)
+                : Quaternion.RotationQuaternion(1, 0, 0, (Angle)0.0);
 
             _q_residual = totalResiduals(_q);
 
@@ -89,9 +91,9 @@ namespace PointsLib.Targets
 
                 var residuals_for_qs = new Dictionary<double, Quaternion>();
 
-                // Residuals are dictionary keys, so two candidates with exactly equal residuals
-                // make Add throw.
-                pts.ForEach(qt => residuals_for_qs.Add(totalResiduals(qt), qt));
+                // Residuals are dictionary keys, so of two candidates with exactly equal residuals
+                // only one is kept.
+                pts.ForEach(qt => residuals_for_qs[totalResiduals(qt)] = qt);
 
                 var min_residual = residuals_for_qs.Keys.Min();
 
