@@ -70,10 +70,10 @@ namespace PointsLib.Targets
 				dfxBydPhi = (pt.Y * lambda * (-sp * ss + cp * st * cs)) + (pt.Z * lambda * (cp * ss + sp * st * cs));
 				dfxBydPsi = (pt.X * lambda * (-ct * ss)) + (pt.Y * lambda * (cp * cs - sp * st * ss)) + (pt.Z * lambda * (sp * cs + cp * st * ss));
 
-				dfyBydLambda = (pt.X * (-ct * sp)) + (pt.Y * (cp * cs - sp * st * ss)) + (pt.Z * (sp * cs + cp * st * ss));
+				dfyBydLambda = (pt.X * (-ct * ss)) + (pt.Y * (cp * cs - sp * st * ss)) + (pt.Z * (sp * cs + cp * st * ss));
 				dfyBydTheta = (pt.X * lambda * (st * ss)) + (pt.Y * lambda * (-sp * ct * ss)) + (pt.Z * lambda * (cp * ct * ss));
 				dfyBydPhi = (pt.Y * lambda * (-sp * cs - cp * st * ss)) + (pt.Z * lambda * (cp * cs - sp * st * ss));
-				dfyBydPsi = (pt.X * lambda * (-cp * cs)) + (pt.Y * lambda * (-cp * ss - sp * st * cs)) + (pt.Z * lambda * (-sp * ss + cp * st * cs));
+				dfyBydPsi = (pt.X * lambda * (-ct * cs)) + (pt.Y * lambda * (-cp * ss - sp * st * cs)) + (pt.Z * lambda * (-sp * ss + cp * st * cs));
 
 				dfzBydLambda = (pt.X * st) + (pt.Y * -sp * ct) + (pt.Z * cp * ct);
 				dfzBydTheta = (pt.X * lambda * ct) + (pt.Y * lambda * sp * st) + (pt.Z * lambda * -cp * st);
@@ -141,6 +141,7 @@ namespace PointsLib.Targets
 			while(current_residual > _tollerance && c<max_iterations)
             {
 				c++;
+				current_residual = 0;
 
 				var H = RealMatrix.CreateZeros(4, 4);
 				var dJ = VectorNd.CreateZeros(4);
@@ -158,10 +159,10 @@ namespace PointsLib.Targets
 							Enumerable.Range(0, 4).Select(j =>
 							{
 								var r = _control_points[pt].AddVector(-_lambda * _tilt * pt.AsVector3d());
-								// current_residual ends up holding the squared residual of the
-								// last point visited, not a total, and that value drives the
+								// current_residual accumulates the squared residual of every
+								// point, once per point, and that total drives the
 								// stopping test.
-								current_residual = r.AsVector3d().SqMagnitude;
+								if (j == 0) current_residual += r.AsVector3d().SqMagnitude;
 								var rJ = dJ[j] + r.X * Jofjw[j, 0] + r.Y * Jofjw[j, 1] + r.Z * Jofjw[j, 2]; 
 
 								foreach (var i in Enumerable.Range(0, 4))
