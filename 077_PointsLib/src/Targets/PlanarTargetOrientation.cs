@@ -122,7 +122,7 @@ namespace PointsLib.Targets
 
             _facing = _facing.RotateAboutAxisByAngle(central_je_ne_sais_quois, _pole_angle);
 
-            _axis = _axis.RotateAboutAxisByAngle(central_je_ne_sais_quois, _pole_angle);
+            _axis = Vector3d.Zhat.RotateAboutAxisByAngle(central_je_ne_sais_quois, _pole_angle);
 
             // Keeps the facing pointing to the same side as the origin direction.
             if(Facing.Dot(OriginDirection)<0)
