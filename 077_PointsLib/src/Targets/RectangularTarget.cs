@@ -40,7 +40,7 @@ namespace PointsLib.Targets
                 _calculated_axis = value;
                 if (calculatedFacing != null)
                 {
-                    ((CalculatedAxisFacingShapeData)TimeAssocation.CalculatedShapeData).updateAngles(trueFacing, value, scannerDirection);
+                    ((CalculatedAxisFacingShapeData)TimeAssocation.CalculatedShapeData).updateAngles(calculatedFacing, value, scannerDirection);
                 }
                 else
                 {
@@ -103,7 +103,7 @@ namespace PointsLib.Targets
 
             // Length bounds the axis component and width bounds the across component. A component
             // adds its full value only once it exceeds its half-size.
-            double dist = Math.Sqrt(Math.Pow(dist_axis - this.length / 2.0 > 0.0 ? dist_axis : 0.0, 2) + Math.Pow(dist_across - this.width / 2.0 > 0.0 ? dist_across : 0.0, 2));
+            double dist = Math.Sqrt(Math.Pow(Math.Abs(dist_axis) - this.length / 2.0 > 0.0 ? Math.Abs(dist_axis) : 0.0, 2) + Math.Pow(Math.Abs(dist_across) - this.width / 2.0 > 0.0 ? Math.Abs(dist_across) : 0.0, 2));
 
             // The cutoff uses the larger side. For example, length 0.3 and width 0.2 give zero
             // weight beyond 0.15.
@@ -174,14 +174,14 @@ namespace PointsLib.Targets
                             foreach (var search_centre in search_grid)
                             {
                                 // The window is length along the rotated axis and width across it.
-                                // Only the upper bounds are tested.
-                                int num_in_bounds = Points.AsParallel().Where(pt => (pt.AsVector3d() - search_centre.AsVector3d()).Dot(U_hat) <= length && (pt.AsVector3d() - search_centre.AsVector3d()).Dot(V_hat) <= width).Count();
+                                // Both sides of the centre are bounded.
+                                int num_in_bounds = Points.AsParallel().Where(pt => Math.Abs((pt.AsVector3d() - search_centre.AsVector3d()).Dot(U_hat)) <= length / 2.0 && Math.Abs((pt.AsVector3d() - search_centre.AsVector3d()).Dot(V_hat)) <= width / 2.0).Count();
 
                                 //check if better, then store the new best axis and the new best number of points within the bounds
                                 if (search_centre.Metric < num_in_bounds)
                                 {
                                     search_centre.Metric = num_in_bounds;
-                                    search_centre.BestAxis = u_hat;
+                                    search_centre.BestAxis = U_hat;
                                 }
                             }
 
@@ -192,13 +192,13 @@ namespace PointsLib.Targets
                             //foreach gridpooint, count the number of points, store the best based on the number of containing points
                             foreach (var search_centre in search_grid)
                             {
-                                double num_in_bounds = Points.AsParallel().Where(pt => (pt.AsVector3d() - search_centre.AsVector3d()).Dot(U_hat) <= length && (pt.AsVector3d() - search_centre.AsVector3d()).Dot(V_hat) <= width).Sum(p => p.Reflectance);
+                                double num_in_bounds = Points.AsParallel().Where(pt => Math.Abs((pt.AsVector3d() - search_centre.AsVector3d()).Dot(U_hat)) <= length / 2.0 && Math.Abs((pt.AsVector3d() - search_centre.AsVector3d()).Dot(V_hat)) <= width / 2.0).Sum(p => p.Reflectance);
 
                                 //check if better, then store the new best axis and the new best reflectance within the bounds
                                 if (search_centre.Metric < num_in_bounds)
                                 {
                                     search_centre.Metric = num_in_bounds;
-                                    search_centre.BestAxis = u_hat;
+                                    search_centre.BestAxis = U_hat;
                                 }
                             }
 
