@@ -52,7 +52,7 @@ namespace PointsLib.Targets
                 _calculated_axis = value;
                 if (calculatedFacing != null)
                 {
-                    ((CalculatedAxisFacingShapeData)TimeAssocation.CalculatedShapeData).updateAngles(trueFacing, value, scannerDirection);
+                    ((CalculatedAxisFacingShapeData)TimeAssocation.CalculatedShapeData).updateAngles(calculatedFacing, value, scannerDirection);
                 }
                 else
                 {
@@ -273,15 +273,14 @@ namespace PointsLib.Targets
                             //foreach gridpooint, count the number of points, store the best based on the number of containing points
                             foreach (var search_centre in search_grid)
                             {
-                                // Only the upper bounds are tested against length. There is no
-                                // lower bound on either projection.
-                                int num_in_bounds = Points.AsParallel().Where(pt => (pt.AsVector3d() - search_centre.AsVector3d()).Dot(U_hat) <= length && (pt.AsVector3d() - search_centre.AsVector3d()).Dot(V_hat) <= length).Count();
+                                // Both projections are bounded on both sides of the centre.
+                                int num_in_bounds = Points.AsParallel().Where(pt => Math.Abs((pt.AsVector3d() - search_centre.AsVector3d()).Dot(U_hat)) <= length / 2.0 && Math.Abs((pt.AsVector3d() - search_centre.AsVector3d()).Dot(V_hat)) <= length / 2.0).Count();
 
                                 //check if better, then store the new best
                                 if (search_centre.Metric < num_in_bounds)
                                 {
                                     search_centre.Metric = num_in_bounds;
-                                    search_centre.BestAxis = u_hat;
+                                    search_centre.BestAxis = U_hat;
                                 }
                             }
 
@@ -292,13 +291,13 @@ namespace PointsLib.Targets
                             //foreach gridpooint, count the number of points, store the best based on the number of containing points
                             foreach (var search_centre in search_grid)
                             {
-                                double num_in_bounds = Points.AsParallel().Where(pt => (pt.AsVector3d() - search_centre.AsVector3d()).Dot(U_hat) <= length && (pt.AsVector3d() - search_centre.AsVector3d()).Dot(V_hat) <= length).Sum(p => p.Reflectance);
+                                double num_in_bounds = Points.AsParallel().Where(pt => Math.Abs((pt.AsVector3d() - search_centre.AsVector3d()).Dot(U_hat)) <= length / 2.0 && Math.Abs((pt.AsVector3d() - search_centre.AsVector3d()).Dot(V_hat)) <= length / 2.0).Sum(p => p.Reflectance);
 
                                 //check if better, then store the new best
                                 if (search_centre.Metric < num_in_bounds)
                                 {
                                     search_centre.Metric = num_in_bounds;
-                                    search_centre.BestAxis = u_hat;
+                                    search_centre.BestAxis = U_hat;
                                 }
                             }
 
