@@ -101,16 +101,16 @@ namespace PointsLib.Targets
         /// <summary>
         /// Normalised reflectance r = (value - min) / (max - min) in [0, 1] drives a ramp: red
         /// 255r, green 127.5r, blue 127.5(1 - r). Example: min 10, max 50, value 30 gives r = 0.5
-        /// and roughly (128, 64, 64). When every point has the same reflectance the division is
-        /// 0/0.
+        /// and roughly (128, 64, 64). When every point has the same reflectance r is taken as 0.
         /// </summary>
         public void ColourAllPointsByReflectance()
         {
             foreach (var pt in _points)
             {
-                pt.Red = Convert.ToByte((255.0) * (pt.Reflectance - minReflectance) / (maxReflectance - minReflectance));
-                pt.Green = Convert.ToByte((255.0 / 2) * (pt.Reflectance - minReflectance) / (maxReflectance - minReflectance));
-                pt.Blue = Convert.ToByte((255.0) * (0.5 - 0.5 * (pt.Reflectance - minReflectance) / (maxReflectance - minReflectance)));
+                double r = (maxReflectance > minReflectance) ? (pt.Reflectance - minReflectance) / (maxReflectance - minReflectance) : 0.0;
+                pt.Red = Convert.ToByte((255.0) * r);
+                pt.Green = Convert.ToByte((255.0 / 2) * r);
+                pt.Blue = Convert.ToByte((255.0) * (0.5 - 0.5 * r));
             }
         }
 
@@ -120,9 +120,10 @@ namespace PointsLib.Targets
         /// </summary>
         public void ColourPointGreyByReflectance(ITargetPoint target_point)
         {
-            target_point.Red    = Convert.ToByte(200 * (target_point.Reflectance - minReflectance) / (maxReflectance - minReflectance));
-            target_point.Green  = Convert.ToByte(200 * (target_point.Reflectance - minReflectance) / (maxReflectance - minReflectance));
-            target_point.Blue   = Convert.ToByte(200 * (target_point.Reflectance - minReflectance) / (maxReflectance - minReflectance));
+            double r = (maxReflectance > minReflectance) ? (target_point.Reflectance - minReflectance) / (maxReflectance - minReflectance) : 0.0;
+            target_point.Red    = Convert.ToByte(200 * r);
+            target_point.Green  = Convert.ToByte(200 * r);
+            target_point.Blue   = Convert.ToByte(200 * r);
         }
 
         /// <summary>
@@ -309,12 +310,12 @@ namespace PointsLib.Targets
         protected I3DPointSet<PointXYZWithMetric> MakePlanarSearchGrid(Vector3d plane_normal, double search_radius, double spacing, I3DCoordinate centre)
         {
             // The grid has number_of_points+1 nodes per side and is forced to an even count, so it
-            // spans search_radius/2 on either side of the centre. Example: radius 1, spacing 0.3
-            // gives 3, then 4, so 5×5 nodes.
-            int number_of_points = Convert.ToInt32(Math.Floor(search_radius / spacing));
+            // spans number_of_points*spacing/2 on either side of the centre. Example: radius 1, spacing 0.3
+            // gives 6, so 7×7 nodes from -0.9 to 0.9.
+            int number_of_points = Convert.ToInt32(Math.Floor(2.0 * search_radius / spacing));
             number_of_points = (number_of_points % 2 == 0) ? number_of_points : ++number_of_points;
 
-            Vector3d start = new Vector3d(-search_radius / 2, -search_radius / 2, 0);
+            Vector3d start = new Vector3d(-number_of_points * spacing / 2, -number_of_points * spacing / 2, 0);
             
             var unrotated = PointSet3DFactory.CreatePointSet(Enumerable.Range(0, number_of_points+1)
                 .SelectMany(i => Enumerable.Range(0, number_of_points+1)
