@@ -118,13 +118,13 @@ namespace PointsLib.Targets
             ThinByRange(range_window);
             ThinByPolarAngles(search_arc);
 
-            // The mean absolute phi gap is used as the rotation, so it is never negative and the
-            // detected phi only ever increases. Average throws if no possibles remain.
-            Angle dPhi = Possibles.Average(pt => EstimatedTargets.Min(et => Math.Abs(et.Phi - ((I3DCoordinate)pt).Phi)));
+            // The mean signed phi gap to the nearest estimate is used as the rotation.
+            // Average throws if no possibles remain.
+            Angle dPhi = Possibles.Average(pt => SignedPhiGap((I3DCoordinate)pt));
             Console.WriteLine("dPhi: " + dPhi.ToString());
             
             // no length checking
-            if (dPhi <= search_arc)
+            if (Math.Abs(dPhi) <= search_arc)
             {
                 // set is_valid
                 _is_vaild = true;
@@ -191,7 +191,9 @@ namespace PointsLib.Targets
 
             ResetPossiblePoints();
             ThinByReflectance(reflectance_theshold);
-            ThinByRadius(search_radius);
+            _possibles = PointSet3DFactory.CreatePointSet(_possibles
+                .Where(pt => estimated_target_points
+                    .Min(et => et.AddVector(-1.0 * ((I3DCoordinate)pt).AsVector3d()).R) <= search_radius));
 
             // The tree's K is the full candidate count, so every candidate within search_radius of
             // each shifted estimate counts. Example: two points at +0.1 and +0.3 in x give a
@@ -208,7 +210,7 @@ namespace PointsLib.Targets
                 translations.Average(cl => cl.Z));
             
             // Detected positions are set even when validity fails; the translation is applied to
-            // the unshifted estimates.
+            // the shifted estimates.
             if (translation.Magnitude <= search_radius)
             {
                 _is_vaild = true;
@@ -216,7 +218,13 @@ namespace PointsLib.Targets
 
             Console.WriteLine("Translation: \n" + translation.ToString());
             
-            _detected = EstimatedTargets.Select(rc => rc.AddVector(translation));
+            _detected = estimated_target_points.Select(rc => rc.AddVector(translation));
+        }
+
+        private double SignedPhiGap(I3DCoordinate pt)
+        {
+            var nearest = EnumerableExtensionsMathsFSharp.MinElement(EstimatedTargets, et => Math.Abs(et.Phi - pt.Phi));
+            return pt.Phi - nearest.Phi;
         }
 
         /// <summary>
