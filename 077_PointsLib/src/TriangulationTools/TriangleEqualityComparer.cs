@@ -47,21 +47,20 @@ namespace PointsLib.TriangulationTools
             {
                 if (first.Vertex2 == second.Vertex2)
                     return first.Vertex3 == second.Vertex1;
-                else if (first.Vertex2 == second.Vertex3)
+                else if (first.Vertex2 == second.Vertex1)
                     return first.Vertex3 == second.Vertex2;
             }
             return false;
         }
 
         /// <summary>
-        /// Combines vertex hashes in stored order. The integer arithmetic wraps on overflow.
+        /// Combines vertex hashes independent of their order. The integer arithmetic wraps on overflow.
         /// </summary>
         public int GetHashCode(T triangle)
         {
             int hash = FIRSTPRIME;
-            hash = hash * SECONDPRIME + triangle.Vertex1.GetHashCode();
-            hash = hash * SECONDPRIME + triangle.Vertex2.GetHashCode();
-            hash = hash * SECONDPRIME + triangle.Vertex3.GetHashCode();
+            hash = hash * SECONDPRIME + triangle.Vertex1.GetHashCode()
+                + triangle.Vertex2.GetHashCode() + triangle.Vertex3.GetHashCode();
             return hash;
         }
 
