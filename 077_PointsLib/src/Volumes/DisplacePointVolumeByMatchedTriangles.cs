@@ -59,10 +59,12 @@ namespace PointsLib.Volumes
                 // NotSupportedException, which ends the whole sum.
                 if (0.0 <= pnt1.Displacement.Dot(pnt2.Displacement * pnt1.Displacement.Dot(pnt2.Displacement)))
                 {
-                    return 0.0*
-                       (p1.Dot(p2.Cross(p3))
-                    +  p2.Dot(d2.Cross(d3))
-                    +  p2.Dot(p3.Cross(d3)));
+                    // The prism between the reference and displaced triangles is split into the
+                    // tetrahedra (p1, p2, p3, d1), (p2, p3, d1, d2) and (p3, d1, d2, d3).
+                    return (1.0 / 6.0)*
+                       ((p2 - p1).Dot((p3 - p1).Cross(d1 - p1))
+                    +  (p3 - p2).Dot((d1 - p2).Cross(d2 - p2))
+                    +  (d1 - p3).Dot((d2 - p3).Cross(d3 - p3)));
 
                 }
                 else
