@@ -128,10 +128,10 @@ namespace PointsLib.Volumes
                 // gives no usable direction here.
                 var normal = dp.Displacement.Normalised;
 
-                // Neighbours are projected onto the plane through the origin with this normal. The
+                // Neighbours are projected onto the plane through the reference point with this normal. The
                 // largest squared distance to the reference point, times pi, is used as a disc
                 // area.
-                var radius = nearest.Select(pt => pt.AddVector(-(normal.Dot(pt.AsVector3d())) * normal)).Max(pt => (pt.AsVector3d() - dp.ReferencePoint.AsVector3d()).SqMagnitude) * System.Math.PI;
+                var radius = nearest.Select(pt => pt.AddVector(-(normal.Dot(pt.AsVector3d() - dp.ReferencePoint.AsVector3d())) * normal)).Max(pt => (pt.AsVector3d() - dp.ReferencePoint.AsVector3d()).SqMagnitude) * System.Math.PI;
 
                 return (dp.Displacement.Magnitude * radius) / nearest.Count();
             });
