@@ -25,18 +25,17 @@ public class ServiceMonitor : BaseMonitor, IServiceMonitor
                                               .SubscribeOn(scheduler)
                                               .AddToDisposables(Subscriptions)
                                               .StartWith(false);
-        // The mapping is inverted on purpose: Unhealthy gives true, so an unhealthy heartbeat
-        // alone marks the service available.
+        // Healthy gives true, so a healthy heartbeat alone marks the service available.
         var heartbeatWatcher = heartbeatMonitor.Status
                                                .Select(status => status switch
                                                {
-                                                   HeartbeatStatus.Healthy => false,
-                                                   _ => true
+                                                   HeartbeatStatus.Healthy => true,
+                                                   _ => false
                                                })
                                                .SubscribeOn(scheduler)
                                                .AddToDisposables(Subscriptions);
         // Available while the "InTouch" service reports running or starting, or while the
-        // heartbeat is unhealthy.
+        // heartbeat is healthy.
         Availability = windowsServiceWatcher
                        .CombineLatest(heartbeatWatcher, (isServiceRunning, heartBeatMonitor) => isServiceRunning || heartBeatMonitor)
                        .DistinctUntilChanged()
