@@ -197,7 +197,7 @@ namespace Velnonor.Licensing.BackgroundApp
             });
 
             mediator.RegisterHandler<Core.Mediator.Requests.AddNotificationRequest>(OnAddNotificationRequest);
-            mediator.RegisterHandler<PanelRequest>(OnPanelRequest);
+            mediator.RegisterHandler<PanelRequest>(x => Dispatcher.Invoke(() => OnPanelRequest(x)));
 
             // make sure we attach to app closing request, to gracefully dispose DI container
             AppDomain.CurrentDomain.ProcessExit += (sender, args) => ExitApplication();
