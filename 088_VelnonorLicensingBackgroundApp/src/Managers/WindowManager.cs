@@ -1,8 +1,10 @@
 using Velnonor.Licensing.Communications;
+using Velnonor.Licensing.Logging;
 using Velnonor.Licensing.UI.Helpers;
 using Velnonor.Licensing.UI.ViewModels;
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
@@ -44,23 +46,39 @@ namespace Velnonor.Licensing.BackgroundApp.Managers
                 {
                     var window = new TWindowType();
                     //Need to set here again, as window construction might take too long, and processing will continue with null value
-                    _windows.AddOrUpdate(windowId, window, (_, _) => window);
-
-                    // The initializer runs before the data context is cast, so it may set
-                    // DataContext. The context must be a TDataContext, otherwise the cast throws.
-                    initializer?.Invoke(window);
-                    var model = (TDataContext)window.DataContext;
-                    model.WindowId = windowId;
-                    model.ClientId = clientId;
-                    model.AppToServerClient = ClientFactory.CreateUiClient();
-                    window.Closed += OnWindowClosed;
-                    // A "dialog" here is a topmost, non-modal window shown with Show.
-                    if (showAsDialog)
+                    // If the placeholder is gone, the window was closed while being built.
+                    if (!_windows.TryUpdate(windowId, window, null))
                     {
-                        window.Topmost = true;
+                        window.Close();
+                        return;
                     }
-                    window.Show();
-                    window.Activate();
+
+                    try
+                    {
+                        // The initializer runs before the data context is cast, so it may set
+                        // DataContext. The context must be a TDataContext, otherwise the cast throws.
+                        initializer?.Invoke(window);
+                        var model = (TDataContext)window.DataContext;
+                        model.WindowId = windowId;
+                        model.ClientId = clientId;
+                        model.AppToServerClient = ClientFactory.CreateUiClient();
+                        window.Closed += OnWindowClosed;
+                        // A "dialog" here is a topmost, non-modal window shown with Show.
+                        if (showAsDialog)
+                        {
+                            window.Topmost = true;
+                        }
+                        window.Show();
+                        window.Activate();
+                    }
+                    catch (Exception ex)
+                    {
+                        // Logged here, as nobody observes this task; the id is freed, so the
+                        // caller's GetWindow answers null.
+                        Log.For(this).Error(ex, "Window {type} could not be shown.", typeof(TWindowType).Name);
+                        _windows.TryRemove(windowId, out _);
+                        window.Close();
+                    }
                 });
             });
 
@@ -100,6 +118,15 @@ namespace Velnonor.Licensing.BackgroundApp.Managers
             }
 
             var window = _windows[id];
+
+            if (window == null)
+            {
+                // Still being built: removing the placeholder makes the builder close the window.
+                if (_windows.TryRemove(new KeyValuePair<Guid, Window>(id, null)) || !_windows.TryGetValue(id, out window))
+                {
+                    return;
+                }
+            }
 
             // Close must run on the window's own dispatcher thread, so calls from other threads
             // are marshalled there synchronously.
