@@ -308,6 +308,7 @@ namespace GarviTor.ZEB.ZEBLocate.Tool.Common
             {
                 if (!integrator.WriteProcessingInformationToFile(OutputProcessingStatsFile, out outputMessage))
                 {
+                    message = "GPS integration failure: Cannot write processing statistics file: " + outputMessage;
                     return false;
                 }
             }
