@@ -191,12 +191,12 @@ internal class CatalogRepository(IContextFactory contextFactory, ILogger logger,
             })
             .ToDictionary(t => t.Name, t => t.Operation);
 
-        // Each app name may appear in only one of the two dictionaries. ToDictionary throws
-        // ArgumentException on a repeated key, so an app with both an installing version and a
-        // failure row makes this call throw.
+        // An app name may appear in both dictionaries. An app with both an installing version and
+        // a failure row keeps the installing entry.
         return new[] { installs, lastFailure }
             .SelectMany(dict => dict)
-            .ToDictionary(pair => pair.Key, pair => pair.Value);
+            .GroupBy(pair => pair.Key)
+            .ToDictionary(grp => grp.Key, grp => grp.First().Value);
     }
 
     private static App GetAppFromInstalledVersion(InstalledVersion version) => new()
