@@ -33,9 +33,10 @@ namespace InTouch.Sqlite.Repositories.Files
             try
             {
                 using var context = UnitOfWork;
-                // Filtering happens in memory against the whole table, so duplicates inside the
-                // batch itself are not removed.
-                var nonexistentFiles = GetNonexistentLegacyFiles(batch, context);
+                // Filtering happens in memory against the whole table; duplicates inside the
+                // batch itself are reduced to one entry per hash.
+                var nonexistentFiles = GetNonexistentLegacyFiles(batch, context)
+                    .GroupBy(f => f.Hash).Select(g => g.First()).ToList();
                 context.Files.AddRange(nonexistentFiles);
                 await SaveAsync(context);
             }
@@ -51,7 +52,8 @@ namespace InTouch.Sqlite.Repositories.Files
             try
             {
                 using var context = UnitOfWork;
-                var nonexistentFiles = GetNonexistentFiles(batch, context);
+                var nonexistentFiles = GetNonexistentFiles(batch, context)
+                    .GroupBy(f => (f.Hash, f.ContextId)).Select(g => g.First()).ToList();
                 context.FilesV2.AddRange(nonexistentFiles);
                 await SaveAsync(context);
             }
