@@ -92,6 +92,7 @@ internal class OperationsFailureMigratorRepository: BaseContextRepository, IOper
 		// Date is the time this upgrade runs, not the time of the failure. Every entry is recorded
 		// with the Timeout code.
 		Dictionary<string, OperationsFailure> stagingFailures = stagingFailureRecords
+			.Where(appStages => HasOperationLog(context, appStages.InstalledVersion))
 			.Select(appStages => (appStages.Application.Name, new OperationsFailure
 			{
 				Date = DateTimeOffset.UtcNow,
@@ -121,6 +122,7 @@ internal class OperationsFailureMigratorRepository: BaseContextRepository, IOper
 		// Unlike staging failures, whose channel comes from the staging record, here both the
 		// channel and the type come from the operation logs.
 		Dictionary<string, OperationsFailure> lifecycleFailureRecords = lifecycleFailures
+			.Where(installedVersion => HasOperationLog(context, installedVersion))
 			.Select(installedVersion =>
 			{
 				(string Channel, OperationType Type) details = GetDetailsFromOperationLogs(context, installedVersion);
@@ -153,9 +155,8 @@ internal class OperationsFailureMigratorRepository: BaseContextRepository, IOper
 				&& ((operation.Type != OperationType.Uninstall && operation.Version == installation.Version) || operation.Type == OperationType.Uninstall)
 			)
 			.OrderByDescending(operation => operation.Date);
-		// First throws when no operation log matches, which aborts the whole upgrade before
-		// anything is saved. Uninstall entries match any version, and the newest matching entry
-		// wins.
+		// Callers skip installations with no matching operation log. Uninstall entries match any
+		// version, and the newest matching entry wins.
 		var details = operations.Select(operation => new
 			{
 				operation.Channel,
@@ -163,6 +164,15 @@ internal class OperationsFailureMigratorRepository: BaseContextRepository, IOper
 			})
 			.First();
 		return (details.Channel, details.Type);
+	}
+
+	private static bool HasOperationLog(IDbContext context, InstalledVersion installation)
+	{
+		return context.OperationsLogs.Any(operation =>
+			operation.App == installation.Application.Name
+			&& operation.Type != OperationType.Lifecycle
+			&& operation.Type != OperationType.Logs
+			&& ((operation.Type != OperationType.Uninstall && operation.Version == installation.Version) || operation.Type == OperationType.Uninstall));
 	}
 	
 	private static void RecordFailures(IDbContext context, IDictionary<string, OperationsFailure> failures)
