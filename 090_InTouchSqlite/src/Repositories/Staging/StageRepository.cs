@@ -84,7 +84,7 @@ internal class StageRepository(IContextFactory contextFactory) : BaseContextRepo
         var stagedVersion = GetStagedVersion(app, context.StagingRecords);
         // Returns false when nothing is staged for the app. Example: staged 2.0.0 against 1.9.0
         // gives true.
-        return stagedVersion != null && stagedVersion.Version().CompareSortOrderTo(configAppVersion) >= 0;
+        return stagedVersion != null && SemVersion.Parse(stagedVersion.Version, SemVersionStyles.Any).CompareSortOrderTo(configAppVersion) >= 0;
     }
 
     public bool RelatedAppsRequirementsFulfilled(string app, string version)
