@@ -240,10 +240,8 @@ namespace InTouch.App
 
         protected override IEnumerable<object> GetAllInstances(Type service)
         {
-            // Requesting IEnumerable<T> makes StructureMap return every registration of T, not
-            // just the default.
-            Type enumerable = typeof(IEnumerable<>).MakeGenericType(service);
-            return Container.GetAllInstances(enumerable) as IEnumerable<object>;
+            // StructureMap returns every registration of the service type, not just the default.
+            return Container.GetAllInstances(service).Cast<object>();
         }
 
         protected override void BuildUp(object instance)
