@@ -35,10 +35,9 @@ internal class RequestingOperationsManager : EventListenerNano<LibraryCatalogNot
 					.Select(app => (app.Name, app.LastAttempt.Version, app.LastAttempt.CommercialVersion))
 					.ToList();
 
-				// In-progress apps whose name already existed in the old catalog are not re-added,
-				// even if they were not in progress before.
+				// In-progress apps that were already in progress in the old catalog are not re-added.
 				var previousRequestingApps = requestingApps
-					.Where(app => oldCatalog.Any(o => o.Name == app.Name))
+					.Where(app => oldCatalog.Any(o => o.Name == app.Name && o.LastAttempt?.Status == InstallationStatus.InProgress))
 					.ToList();
 
 				// Except compares name, version and commercial version tuples by value.
