@@ -55,9 +55,9 @@ namespace InTouch.App.Flow.Operations.Nanos.Commands
 
 		private IObservable<Unit> ExecuteOperation(TCommand command, Translations translations)
 		{ 
-			// Publish with RefCount shares one run of the async operation between the rejection
+			// Replay with AutoConnect shares one run of the async operation between the rejection
 			// and execution branches; without it each subscriber would start the operation again.
-			var operation = Observable.FromAsync(() => ExecuteOperation(command)).Publish().RefCount();
+			var operation = Observable.FromAsync(() => ExecuteOperation(command)).Replay().AutoConnect();
 
 			var rejection = operation
 				.Where(response => response.Item1 is false)

@@ -61,15 +61,15 @@ internal abstract class ServiceSideOperationCommandHandler<TStatus, TCommand> : 
     }
 
     private IObservable<Unit> ExecuteOperation(TCommand command, Translations translations) {
-        // Publish with RefCount shares one service call between the prompt and history branches;
+        // Replay with AutoConnect shares one service call between the prompt and history branches;
         // without it each subscriber would send the request again.
         var observableResponse = Observable
             .FromAsync(() => ExecuteOperation(command))
             .Select(response =>
                 (response.status, response.nanoId, on_request_failure(response.status),
                     response.errorParameters))
-            .Publish()
-            .RefCount();
+            .Replay()
+            .AutoConnect();
 
         var failureResponses = observableResponse
             .Where(response => response.Item3)
