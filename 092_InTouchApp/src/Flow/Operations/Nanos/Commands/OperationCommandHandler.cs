@@ -33,7 +33,7 @@ internal abstract class OperationCommandHandler<TStatus, TCommand> : HandlerNano
     public override IObservable<Unit> Connect() =>
         HandleAndQuery<Translations>()
                 .ConcatSelect(payload => RegisterOperation(payload.command).Concat(
-                                                                                   ExecuteOperation(payload.command, payload.query)));
+                                                                                   Observable.Defer(() => ExecuteOperation(payload.command, payload.query))));
 
     private IObservable<Unit> RegisterOperation(TCommand command)
     {
@@ -71,13 +71,14 @@ internal abstract class OperationCommandHandler<TStatus, TCommand> : HandlerNano
 
     private IObservable<Unit> ExecuteOperation(TCommand command, Translations translations)
     {
-        // The response is shared with Publish and RefCount so the prompt branch and the history
-        // branch both use the single execution instead of each starting the request.
+        // The response is shared with Replay and RefCount so the prompt branch and the history
+        // branch both use the single execution instead of each starting the request, and a branch
+        // that subscribes after the response arrived still receives it.
         IObservable<(TStatus response, string id, bool failed)> responses = ExecuteOperation(command).ToObservable()
                                                                                                      .Select(response =>
                                                                                                                      (response.Item1, response.Item2,
                                                                                                                       failed: on_request_failure(response.Item1)))
-                                                                                                     .Publish().RefCount();
+                                                                                                     .Replay(1).RefCount();
 
         IObservable<Unit> notifyIfFailed = responses.Where(response => response.failed)
                                                     .ObserveOnUIDispatcher()
