@@ -228,7 +228,7 @@ namespace InTouch.App
 
         /// <summary>
         /// Logs the exception, shuts down when the runtime is not already terminating, and then
-        /// always launches a new process from the resource assembly location.
+        /// always launches a new process from the running executable.
         /// </summary>
         private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
@@ -239,7 +239,7 @@ namespace InTouch.App
                 Shutdown();
             }
 
-            Process.Start(ResourceAssembly.Location);
+            Process.Start(Process.GetCurrentProcess().MainModule.FileName);
         }
 
         private void UpdateOsInfo()

@@ -26,7 +26,7 @@ namespace InTouch.App.Flow.Presentation.MainPage.Sagas
 
                     // The new instance must be started before Shutdown, because after shutdown
                     // this handler may not get to run.
-                    Process.Start(Application.ResourceAssembly.Location);
+                    Process.Start(Process.GetCurrentProcess().MainModule.FileName);
                     Application.Current.Shutdown();
                 })
                 .AddToDisposables(_composite);
