@@ -60,22 +60,32 @@ namespace InTouch.App
         }
 
         /// <summary>
-        /// Release is skipped if the action throws, so the semaphore keeps one fewer free slot.
+        /// Release happens even if the action throws, so the semaphore keeps its free slots.
         /// </summary>
         public static void Within(this Semaphore semaphore, Action action)
         {
             semaphore.WaitOne();
-            action();
-            semaphore.Release();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                semaphore.Release();
+            }
         }
 
         public static T Within<T>(this Semaphore semaphore, Func<T> func)
         {
             semaphore.WaitOne();
-            T result = func();
-            semaphore.Release();
-
-            return result;
+            try
+            {
+                return func();
+            }
+            finally
+            {
+                semaphore.Release();
+            }
         }
 
         /// <summary>
