@@ -97,22 +97,26 @@ namespace InTouch.App.Prompts {
     /// comes from the view model once the dialog returns.
     /// </summary>
     public PromptOption Prompt(Prompt prompt, TimeSpan autoCloseTimeSpan, CancellationToken cancellationToken) {
-      var promptView = new PromptView {
-        Owner = System.Windows.Application.Current.MainWindow,
-        WindowStartupLocation = WindowStartupLocation.CenterOwner
-      };
-      // The prompt keeps a handle to its own window, so whoever holds the prompt can reach the
-      // view that shows it.
-      prompt.Window = promptView;
-      // A zero auto-close span, as passed by the shorter overloads, together with the given token
-      // goes to the view model, which also supplies the returned result.
-      var promptViewModel = new PromptViewModel(prompt, autoCloseTimeSpan, cancellationToken);
-      var defaultOption = prompt.DefaultOption;
+      return System.Windows.Application.Current.Dispatcher.Invoke(() => {
+        var promptView = new PromptView {
+          Owner = System.Windows.Application.Current.MainWindow,
+          WindowStartupLocation = WindowStartupLocation.CenterOwner
+        };
+        // The prompt keeps a handle to its own window, so whoever holds the prompt can reach the
+        // view that shows it.
+        prompt.Window = promptView;
+        // A zero auto-close span, as passed by the shorter overloads, together with the given token
+        // goes to the view model, which also supplies the returned result.
+        var promptViewModel = new PromptViewModel(prompt, autoCloseTimeSpan, cancellationToken);
+        var defaultOption = prompt.DefaultOption;
 
-      // ShowDialog runs on the UI dispatcher and blocks this call until the window closes, so the
-      // result read below is final.
-      System.Windows.Application.Current.Dispatcher.Invoke(() => promptView.ShowDialog());
-      return promptViewModel.Result;
+        // ShowDialog runs on the UI dispatcher and blocks this call until the window closes, so the
+        // result read below is final.
+        promptView.ShowDialog();
+        // The closed prompt's timer and token registration are released here.
+        promptViewModel.Dispose();
+        return promptViewModel.Result;
+      });
     }
   }
 }
