@@ -25,8 +25,8 @@ namespace InTouch.App.Services.Shell.JumpLists
         }
 
         /// <summary>
-        /// Each launch adds a new entry; nothing here removes duplicates or limits the count, so
-        /// the stored list keeps growing.
+        /// Each launch puts the app's entry first and replaces any earlier entry for the same app,
+        /// so each app appears once in the stored list.
         /// </summary>
         public void UpdateRecentItemsWith(InTouch.DTO.App app)
         {
@@ -93,8 +93,10 @@ namespace InTouch.App.Services.Shell.JumpLists
                 Icon = app.ExecutablePath,
                 ExeArgument = "run_" + app.Name
             };
-            var items = UserJumpItems.ToList();
-            items.Add(item);
+            var items = UserJumpItems
+                .Where(existing => !(existing.ExeArgument == item.ExeArgument && existing.Category == item.Category))
+                .ToList();
+            items.Insert(0, item);
             // Assigning a new list writes through to the settings; changing the enumerable in
             // place would not be stored.
             UserJumpItems = items;
