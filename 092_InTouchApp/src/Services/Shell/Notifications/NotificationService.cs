@@ -117,8 +117,11 @@ namespace InTouch.App.Services.Shell.Notifications
         private void Toast_Activated(ToastNotificationActivatedEventArgsCompat e)
         {
             // A click on a toast reopens the main window only when no window is open at all.
-            if (Application.Current.Windows.Count == 0)
-                ((App)Application.Current).ShowMainWindow();
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                if (Application.Current.Windows.Count == 0)
+                    ((App)Application.Current).ShowMainWindow();
+            });
         }
 
         private void JustPrompt(PromptType type, string message, string? title)
