@@ -97,11 +97,11 @@ namespace InTouch.App.Services.Shell.Notifications
             var mask = new Regex(@"(?<Name>[^|]*)\|(?<Extension>[^|]*)\|?");
             foreach (Match match in mask.Matches(options.Filter))
             {
-                // Only the text after the last dot of the pattern counts; for example "Text
-                // files|*.txt" gives ".txt". A pattern list such as "*.a;*.b" gives ".b", and only
-                // that one is matched.
-                var extensionFromMask = "." + match.Groups["Extension"].Value.Split(new[] { "." }, StringSplitOptions.RemoveEmptyEntries).Last();
-                if (extension == extensionFromMask.Trim())
+                // Only the text after the last dot of each pattern counts; for example "Text
+                // files|*.txt" gives ".txt". A pattern list such as "*.a;*.b" gives ".a" and ".b"; "*.*" matches any extension.
+                var extensionsFromMask = match.Groups["Extension"].Value.Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries)
+                    .Select(pattern => "." + pattern.Split(new[] { "." }, StringSplitOptions.RemoveEmptyEntries).Last());
+                if (extensionsFromMask.Any(extensionFromMask => extension == extensionFromMask.Trim() || extensionFromMask.Trim() == ".*"))
                 {
                     return fileName;
                 }
@@ -149,7 +149,7 @@ namespace InTouch.App.Services.Shell.Notifications
 
         private PromptOption EnsureOpenedAndPrompt(Prompt prompt)
         {
-            EnsureWindowIsOpen();
+            Application.Current.Dispatcher?.Invoke(EnsureWindowIsOpen);
             // When no dispatcher exists the answer is Cancel, not the prompt's default.
             return Application.Current.Dispatcher?.Invoke(() => promptService.Prompt(prompt)) ?? PromptOption.Cancel;
         }

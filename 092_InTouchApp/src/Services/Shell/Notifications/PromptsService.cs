@@ -130,13 +130,14 @@ namespace InTouch.App.Services.Shell.Notifications
             var filterItems = filterRegex.Matches(options.Filter);
             foreach (Match match in filterItems)
             {
-                // Keeps only the text after the last dot of the pattern, so "*.txt" becomes
-                // ".txt".
-                var filterFileExtension = "." + match.Groups["Extension"].Value.Split(
-                    new[] {"."}, StringSplitOptions.RemoveEmptyEntries).Last();
+                // Keeps only the text after the last dot of each ";"-separated pattern, so "*.txt"
+                // becomes ".txt"; "*.*" matches any extension.
+                var filterFileExtensions = match.Groups["Extension"].Value.Split(
+                    new[] {";"}, StringSplitOptions.RemoveEmptyEntries).Select(pattern => "." + pattern.Split(
+                    new[] {"."}, StringSplitOptions.RemoveEmptyEntries).Last());
                 // Exact, case-sensitive comparison: "a.TXT" does not match ".txt" and gets the
                 // default extension appended, giving "a.TXT.txt".
-                if (chosedFileExtension == filterFileExtension.Trim())
+                if (filterFileExtensions.Any(filterFileExtension => chosedFileExtension == filterFileExtension.Trim() || filterFileExtension.Trim() == ".*"))
                 {
                     return fileName;
                 }
@@ -201,7 +202,7 @@ namespace InTouch.App.Services.Shell.Notifications
 
         private PromptOption EnsureOpenedAndPrompt(Prompt prompt)
         {
-            EnsureWindowIsOpen();
+            Application.Current.Dispatcher?.Invoke(() => EnsureWindowIsOpen());
             // Without a dispatcher the answer is Ok, not the prompt's default option.
             return Application.Current.Dispatcher?.Invoke(() => _promptService.Prompt(prompt)) ?? PromptOption.Ok;
         }
