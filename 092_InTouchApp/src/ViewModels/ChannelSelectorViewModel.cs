@@ -88,7 +88,7 @@ internal class ChannelSelectorViewModel : DialogViewModel
                         ?? app.Staged?.Channel
                         ?? app.Entitlement?.Channel;
 
-                    return app.AvailableVersions.ContainsKey(selected)
+                    return selected != null && app.AvailableVersions?.ContainsKey(selected) == true
                         ? selected
                         : app.LatestAvailableChannel;
                 });
@@ -122,7 +122,7 @@ internal class ChannelSelectorViewModel : DialogViewModel
                     // channel has no entry in AvailableVersions.
                     var selectedChannel = ChannelConventions.TranslationKey
                         .SingleOrDefault(resource => resource.Value == translations.Resources
-                            .SingleOrDefault(translation => translation.Value == selected).Key).Key;
+                            .FirstOrDefault(translation => translation.Value == selected).Key).Key;
 
                     return app.AvailableVersions[selectedChannel].First().BuildVersion;
                 })
@@ -134,7 +134,7 @@ internal class ChannelSelectorViewModel : DialogViewModel
                 {
                     var selectedChannel = ChannelConventions.TranslationKey
                         .SingleOrDefault(resource => resource.Value == translations.Resources
-                            .SingleOrDefault(translation => translation.Value == selected).Key).Key;
+                            .FirstOrDefault(translation => translation.Value == selected).Key).Key;
 
                     return app.AvailableVersions[selectedChannel].First().CommercialVersion;
                 })
