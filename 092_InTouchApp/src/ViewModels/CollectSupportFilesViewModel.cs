@@ -72,7 +72,7 @@ internal class CollectSupportFilesViewModel : DialogViewModel
 
     /// <summary>
     /// Runs on the calling thread while the modal dialog is shown asynchronously on the UI
-    /// dispatcher; the dialog always closes with true at the end, even after a fault or cancel.
+    /// dispatcher; the dialog closes with true at the end, even after a fault, unless already cancelled.
     /// </summary>
     internal void CollectSupportDataFile()
     {
@@ -86,7 +86,13 @@ internal class CollectSupportFilesViewModel : DialogViewModel
                 break;
         }
 
-        TryClose(true);
+        Application.Current.Dispatcher.InvokeAsync(() =>
+        {
+            if (CanCancel)
+            {
+                TryClose(true);
+            }
+        });
     }
 
     private SessionOperationResult TryToGenerateSupportDataFile(string supportDataFilePath, CancellationToken token)
@@ -133,6 +139,7 @@ internal class CollectSupportFilesViewModel : DialogViewModel
                 // Cancellation is checked between steps only; a running export is not interrupted.
                 if (token.IsCancellationRequested)
                 {
+                    archive.Dispose();
                     cleanup();
                     return result;
                 }
@@ -143,6 +150,7 @@ internal class CollectSupportFilesViewModel : DialogViewModel
                 {
                     if (token.IsCancellationRequested)
                     {
+                        archive.Dispose();
                         cleanup();
                         return result;
                     }
@@ -153,6 +161,7 @@ internal class CollectSupportFilesViewModel : DialogViewModel
                 //// Event Logs
                 if (token.IsCancellationRequested)
                 {
+                    archive.Dispose();
                     cleanup();
                     return result;
                 }
@@ -170,6 +179,7 @@ internal class CollectSupportFilesViewModel : DialogViewModel
                 ////Exporting the MsInfo file to a temp path, afterwards copying the file to the archive
                 if (token.IsCancellationRequested)
                 {
+                    archive.Dispose();
                     cleanup();
                     return result;
                 }
