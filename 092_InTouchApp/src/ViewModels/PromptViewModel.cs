@@ -20,6 +20,7 @@ internal sealed class PromptViewModel : DialogViewModel
 	private readonly CancellationToken _close;
 	private bool _disposed;
 	private DispatcherTimer? _closeTimer;
+	private CancellationTokenRegistration _closeRegistration;
 
 	public PromptViewModel(Prompt prompt, TimeSpan autoCloseDelay, CancellationToken close) : base(prompt.Window)
 	{
@@ -49,7 +50,7 @@ internal sealed class PromptViewModel : DialogViewModel
 	public IEnumerable<IButtonViewModel> Buttons { get; }
 	public PromptType PromptType { get; }
 	public PromptOption Result { get; private set; }
-	private double CloseDelay { get; }
+	private double CloseDelay { get; set; }
 	private ICommand? DefaultCommand { get; }
 	private ICommand AbortCommand { get; }
 
@@ -60,11 +61,12 @@ internal sealed class PromptViewModel : DialogViewModel
 	}
 
 	/// <summary>
-	/// Auto-accept fires only when CloseDelay is zero or negative; CloseDelay never changes after
-	/// construction.
+	/// Counts CloseDelay down by one second per tick; auto-accept fires once it is zero or
+	/// negative.
 	/// </summary>
 	private void OnCloseTimerTick(object? sender, EventArgs e)
 	{
+		CloseDelay--;
 		if (CloseDelay <= 0)
 		{
 			// Throws NullReferenceException if the prompt has no default option.
@@ -75,22 +77,23 @@ internal sealed class PromptViewModel : DialogViewModel
 	private void InitializeAutoClose()
 	{
 		// Epsilon comparison treats exactly zero seconds as "no auto-close"; negative delays still
-		// create a timer.
-		if (Math.Abs(CloseDelay) < double.Epsilon)
+		// create a timer. A later activation keeps the running timer.
+		if (Math.Abs(CloseDelay) < double.Epsilon || _closeTimer != null)
 			return;
 
-		// The timer is created and hooked up but not started here.
-		_closeTimer = new DispatcherTimer {Interval = TimeSpan.FromSeconds(1)};
+		// The timer is created on the UI dispatcher (activation handlers run on the thread pool),
+		// hooked up and started here.
+		_closeTimer = new DispatcherTimer(DispatcherPriority.Normal, System.Windows.Application.Current.Dispatcher) {Interval = TimeSpan.FromSeconds(1)};
 		_closeTimer.Tick += OnCloseTimerTick;
+		_closeTimer.Start();
 	}
 
 	private void InitializeCancellationTokenListener()
 	{
-		// Blocks a thread-pool thread until the token is cancelled; the Abort then runs off the UI
-		// thread.
-		Task.Run(() =>
+		// Registers a callback on the token; the Abort runs on the thread that cancels it.
+		_closeRegistration.Dispose();
+		_closeRegistration = _close.Register(() =>
 		{
-			_close.WaitHandle.WaitOne();
 			AbortCommand.Execute(null);
 		});
 	}
@@ -238,6 +241,7 @@ internal sealed class PromptViewModel : DialogViewModel
 		if (disposing)
 		{
 			base.Dispose();
+			_closeRegistration.Dispose();
 
 			if (_closeTimer != null)
 			{
