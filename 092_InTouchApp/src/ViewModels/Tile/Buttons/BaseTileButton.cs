@@ -68,10 +68,9 @@ namespace InTouch.App.ViewModels.Tile.Buttons
         public void Connect()
         {
             // A button that is not available is never executable, whatever Enabled reports. Each
-            // new Available value waits for the previous inner stream to complete before
-            // switching.
+            // new Available value drops the previous inner stream and switches at once.
             CanExecute = Available
-                .ConcatSelect(available => available ? Enabled : Observable.Return(false))
+                .SwitchSelect(available => available ? Enabled : Observable.Return(false))
                 .ToReactiveProperty(Properties);
 
             Command = CanExecute
