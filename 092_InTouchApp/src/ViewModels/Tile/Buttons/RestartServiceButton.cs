@@ -27,7 +27,7 @@ namespace InTouch.App.ViewModels.Tile.Buttons
             Available = isService
                 .WithLatestFrom(App, (_, resume) => resume)
                 .Select(resume => resume.IsService ? IsRestartAvailable(resume, flow) : Observable.Return(false))
-                .SelectMany(x => x);
+                .Switch();
 
             Enabled = Observable.Return(true);
             CommandFactory = () => new RestartServiceCommand(
