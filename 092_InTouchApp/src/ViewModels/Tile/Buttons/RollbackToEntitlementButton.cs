@@ -45,11 +45,10 @@ namespace InTouch.App.ViewModels.Tile.Buttons
                                     int.MaxValue :
                                         resume.Trials[resume.Channel].FirstOrDefault(e => e.SalesForceProductVersion == resume.Staged?.SalesForceProductVersion)?.Index ?? int.MaxValue);
 
-            // Fires only when the entitlement changes, sampling the index and install state. It
-            // emits nothing until both have produced a value.
+            // Fires whenever the entitlement, the index or the install state changes. It
+            // emits nothing until all three have produced a value.
             Available = latestEntitlement
-                .WithLatestFrom(latestIndexObs, (entitlement, currentIndex) => (entitlement, currentIndex))
-                .WithLatestFrom(IsInstalled, (payload, installed) => (payload.entitlement, payload.currentIndex, installed))
+                .CombineLatest(latestIndexObs, IsInstalled, (entitlement, currentIndex, installed) => (entitlement, currentIndex, installed))
                 .Select(payload => payload.installed && payload.entitlement is not null && payload.entitlement.Index > payload.currentIndex);
 
             Enabled = ServiceRunning.CombineLatest(Online, (running, online) => running && online);
