@@ -125,9 +125,9 @@ namespace InTouch.App.ViewModels.Tile
             // Connect runs after every subscriber is attached, so no early catalog value is lost;
             // catalogObs connects last because it feeds everything above.
             Buttons.Connect();
-            versionObs.Connect();
-            channelObs.Connect();
-            catalogObs.Connect();
+            versionObs.Connect().AddToDisposables(_properties);
+            channelObs.Connect().AddToDisposables(_properties);
+            catalogObs.Connect().AddToDisposables(_properties);
         }
 
         public void Dispose()
