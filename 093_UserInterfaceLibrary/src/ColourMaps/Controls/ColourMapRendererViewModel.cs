@@ -15,6 +15,9 @@ namespace UserInterfaceLibrary.ColourMaps.Controls
         /// When this is null, no renderer is created and WPFColourMapRenderer stays null.
         /// </summary>
         IColourMap m_ColourMap;
+        readonly double m_ScaleFactor;
+        readonly string m_ScaleName;
+        readonly int? m_NumberOfLabels;
         public WPFColourMapRenderer WPFColourMapRenderer
         {
             get => m_ColourMapRenderer;
@@ -38,6 +41,9 @@ namespace UserInterfaceLibrary.ColourMaps.Controls
         public ColourMapRendererViewModel(IColourMap colourMap, double scaleFactor, string scaleName, int? numberOfLabels = null)
         {
             m_ColourMap = colourMap;
+            m_ScaleFactor = scaleFactor;
+            m_ScaleName = scaleName;
+            m_NumberOfLabels = numberOfLabels;
             if (m_ColourMap is not null)
             {
                 var cmrenderer = new ColourMapRenderer(m_ColourMap, 150, 1000, scaleFactor, scaleName, System.Drawing.Color.White);
@@ -49,8 +55,8 @@ namespace UserInterfaceLibrary.ColourMaps.Controls
         }
 
         /// <summary>
-        /// Reacts only to a property named "m_ColourMap". The rebuild uses a fixed scale of 1000
-        /// and "mm" and default labels, so custom scale settings from the constructor are lost.
+        /// Reacts only to a property named "m_ColourMap". The rebuild uses the scale factor,
+        /// scale name and label count given to the constructor.
         /// </summary>
         private void OnColourMapChanged(object? sender, PropertyChangedEventArgs e)
         {
@@ -58,7 +64,9 @@ namespace UserInterfaceLibrary.ColourMaps.Controls
             {
                 if (m_ColourMap is not null)
                 {
-                    var cmrenderer = new ColourMapRenderer(m_ColourMap, 150, 1000, 1000, "mm", System.Drawing.Color.White);
+                    var cmrenderer = new ColourMapRenderer(m_ColourMap, 150, 1000, m_ScaleFactor, m_ScaleName, System.Drawing.Color.White);
+                    if (m_NumberOfLabels != null)
+                        cmrenderer.NumberOfIntermediateLabels = m_NumberOfLabels.Value;
                     WPFColourMapRenderer = new WPFColourMapRenderer(cmrenderer);
                 }
             }
