@@ -488,10 +488,13 @@ namespace UserInterfaceLibrary.ColourMaps.Controls
             };
             ColourMapTypeOptions = m_ColourMapTypeOptions.Select(x => x.Description).ToObservableCollection();
 
-            // Assigning through the property runs RefreshColourMap and the prefix setup.
+            // Assigning through the property runs RefreshColourMap when the type changes, and the
+            // prefix setup is always run afterwards.
             // SelectedColourMapRange is still null here, so the preview uses the incoming map's
             // limits.
-            SelectedColourMapType = m_CurrentColourMap.Type.TranslatedDescription();
+            ColourMapTypes initialColourMapType = m_CurrentColourMap.Type == ColourMapTypes.G_Duv ? ColourMapTypes.Jet : m_CurrentColourMap.Type;
+            SelectedColourMapType = initialColourMapType.TranslatedDescription();
+            SetNeutralZoneFormatString(m_SelectedColourMapType);
 
             double neutralZone = colourMap.NeutralZone;
 
