@@ -2,6 +2,7 @@ using PointsLib.Rendering;
 using System;
 using System.ComponentModel;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Media.Imaging;
 
 namespace UserInterfaceLibrary.ColourMaps
@@ -34,11 +35,18 @@ namespace UserInterfaceLibrary.ColourMaps
                 // CreateBitmapSource is an expensive operation, only create a new one when required.
                 if (!_bmp_source_valid)
                 {
-                    // The HBITMAP handle from GetHbitmap is never released here, so each
-                    // conversion holds a GDI handle.
-                    _bmp_source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(_colour_map_renderer.Bitmap.GetHbitmap(),
-                        IntPtr.Zero, System.Windows.Int32Rect.Empty,
-                        BitmapSizeOptions.FromEmptyOptions());
+                    // The HBITMAP handle from GetHbitmap is released once the source is created.
+                    IntPtr hbitmap = _colour_map_renderer.Bitmap.GetHbitmap();
+                    try
+                    {
+                        _bmp_source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hbitmap,
+                            IntPtr.Zero, System.Windows.Int32Rect.Empty,
+                            BitmapSizeOptions.FromEmptyOptions());
+                    }
+                    finally
+                    {
+                        DeleteObject(hbitmap);
+                    }
                 }
 
                 _bmp_source_valid = true;
@@ -98,10 +106,22 @@ namespace UserInterfaceLibrary.ColourMaps
         /// </summary>
         void updateBitmap()
         {
-            BitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(_colour_map_renderer.Bitmap.GetHbitmap(),
-                       IntPtr.Zero, System.Windows.Int32Rect.Empty,
-                       BitmapSizeOptions.FromEmptyOptions());
+            IntPtr hbitmap = _colour_map_renderer.Bitmap.GetHbitmap();
+            try
+            {
+                BitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hbitmap,
+                           IntPtr.Zero, System.Windows.Int32Rect.Empty,
+                           BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hbitmap);
+            }
         }
+
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// CallerMemberName fills in the name of the calling property.
