@@ -84,11 +84,11 @@ namespace UserInterfaceLibrary.CustomWPFControls
                     // The restored size is always a star size, even if the row or column was set
                     // to pixels or Auto before.
                     GridLength desiredSize = new GridLength(size, GridUnitType.Star);
-                    if (isRow)
+                    if (isRow && RowDefinitions.Any())
                     {
                         RowDefinitions[rowIndex].Height = desiredSize;
                     }
-                    else
+                    else if (!isRow && ColumnDefinitions.Any())
                     {
                         ColumnDefinitions[colIndex].Width = desiredSize;
                     }
@@ -97,16 +97,18 @@ namespace UserInterfaceLibrary.CustomWPFControls
                 {
                     // new GridLength(0) is 0 pixels.
                     var desiredSize = new GridLength(0);
-                    if (isRow)
+                    if (isRow && RowDefinitions.Any())
                     {
                         // The size is saved before it is zeroed. Saving again while already folded
                         // would store 0.
-                        m_ElementSizes[child] = RowDefinitions[rowIndex].Height.Value;
+                        if (RowDefinitions[rowIndex].Height.Value != 0)
+                            m_ElementSizes[child] = RowDefinitions[rowIndex].Height.Value;
                         RowDefinitions[rowIndex].Height = desiredSize;
                     }
-                    else
+                    else if (!isRow && ColumnDefinitions.Any())
                     {
-                        m_ElementSizes[child] = ColumnDefinitions[colIndex].Width.Value;
+                        if (ColumnDefinitions[colIndex].Width.Value != 0)
+                            m_ElementSizes[child] = ColumnDefinitions[colIndex].Width.Value;
                         ColumnDefinitions[colIndex].Width = desiredSize;
                     }
                 }
