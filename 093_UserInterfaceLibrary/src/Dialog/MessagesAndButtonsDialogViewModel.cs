@@ -41,8 +41,8 @@ namespace UserInterfaceLibrary.Dialog
             }
 
             /// <summary>
-            /// Only Blue, Red and Green have entries. Choosing Orange makes the indexer in the
-            /// constructor throw KeyNotFoundException. The resources are looked up once for each
+            /// Only Blue, Red and Green have entries. Choosing Orange leaves ButtonStyle null
+            /// in the constructor. The resources are looked up once for each
             /// button instance.
             /// </summary>
             private Dictionary<ButtonColours, Style> Styles = new()
@@ -69,7 +69,7 @@ namespace UserInterfaceLibrary.Dialog
                 Command = command;
                 Label = label;
                 // A resource that is missing or is not a Style gives a null ButtonStyle here.
-                ButtonStyle = this.Styles[colour];
+                ButtonStyle = this.Styles.TryGetValue(colour, out var style) ? style : null;
                 IsEnabled = isEnabled;
             }
         }
