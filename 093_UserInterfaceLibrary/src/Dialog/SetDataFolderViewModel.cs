@@ -285,6 +285,8 @@ namespace UserInterfaceLibrary.Dialog
         public SetDataFolderViewModel(IDataProvider dataProvider) : this(dataProvider, false)
         {
             m_ShowArchiveSettings = false;
+            ValidateModelSilently();
+            m_SaveAndCloseCommand.RaiseCanExecuteChanged();
         }
 
         #endregion CONSTRUCTORS
