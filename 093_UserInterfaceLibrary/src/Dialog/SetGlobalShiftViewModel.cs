@@ -148,7 +148,7 @@ namespace UserInterfaceLibrary.Dialog
         #region PRIVATE METHODS
 
         /// <summary>
-        /// For Yes, a true answer from the confirmation box returns early and leaves the earlier
+        /// For Yes, a false answer from the confirmation box returns early and leaves the earlier
         /// response in place. For No, ticking "apply to future scans" turns the answer into
         /// YesToAll.
         /// </summary>
@@ -156,7 +156,7 @@ namespace UserInterfaceLibrary.Dialog
         {
             if (response == GlobalShiftResponses.Yes)
             {
-                if (YesNoConfirmationDialogBox.Show(s_ViewerMayNotWorkText, s_ApplyGlobalShiftCaption))
+                if (!YesNoConfirmationDialogBox.Show(s_ViewerMayNotWorkText, s_ApplyGlobalShiftCaption))
                 {
                     return;
                 }
