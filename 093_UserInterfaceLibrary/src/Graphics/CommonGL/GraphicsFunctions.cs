@@ -101,7 +101,7 @@ namespace UserInterfaceLibrary.Graphics.CommonGL
         }
 
         /// <summary>
-        /// Retries on GLFWException with no limit, so a failure that keeps repeating never returns.
+        /// Retries once on GLFWException; a failure that repeats is passed on to the caller.
         /// </summary>
         private static void MakeCurrent(GLControl glControl)
         {
@@ -112,7 +112,7 @@ namespace UserInterfaceLibrary.Graphics.CommonGL
             catch (OpenTK.Windowing.GraphicsLibraryFramework.GLFWException)
             {
                 // resolution for wglMakeCurrent timing problem
-                MakeCurrent(glControl);
+                glControl.MakeCurrent();
             }
         }
     }
