@@ -80,8 +80,7 @@ namespace UserInterfaceLibrary.Graphics.CommonGL
         }
 
         /// <summary>
-        /// The finalizer also reaches this, so the delete can be marshalled onto the UI thread from
-        /// the finalizer thread.
+        /// Only explicit disposal reaches this; the delete is marshalled onto the UI thread.
         /// </summary>
         private void DisposeBuffers()
         {
@@ -103,7 +102,8 @@ namespace UserInterfaceLibrary.Graphics.CommonGL
         {
             if (!m_DisposedValue)
             {
-                DisposeBuffers();
+                if (disposing)
+                    DisposeBuffers();
                 m_GLControl = null;
                 m_DisposedValue = true;
             }

@@ -175,12 +175,13 @@ void main()
         {
             if (!m_DisposedValue)
             {
-                // The delete runs inside LockGLContext, so it can happen from any thread,
-                // including the finalizer thread.
-                m_GLControl.LockGLContext(() =>
-                {
-                    GL.DeleteProgram(m_Handle);
-                });
+                // The delete runs inside LockGLContext, so it can happen from any thread; the
+                // finalizer does not reach it.
+                if (disposing)
+                    m_GLControl.LockGLContext(() =>
+                    {
+                        GL.DeleteProgram(m_Handle);
+                    });
 
                 m_GLControl = null;
 

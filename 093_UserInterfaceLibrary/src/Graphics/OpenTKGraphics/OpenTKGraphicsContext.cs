@@ -228,19 +228,21 @@ namespace UserInterfaceLibrary.Graphics.OpenTKGraphics
         }
 
         /// <summary>
-        /// With force set every object is dropped whether or not it is marked; neither path frees
-        /// GPU resources here.
+        /// With force set every object is dropped whether or not it is marked; the dropped objects
+        /// free their GPU resources here.
         /// </summary>
         public void CleanUpBuffers(bool force = false)
         {
             if (force)
             {
+                m_VOAs.ForEach(vao => vao.Dispose());
                 m_VOAs.Clear();
                 return;
             }
             foreach (IVertexArrayObject vao in m_VOAs.Where(x => x.MarkForDisposal).ToList())
             {
                 m_VOAs.Remove(vao);
+                vao.Dispose();
             }
         }
 
