@@ -103,7 +103,7 @@ public class TriangleStripVAO : ITriangleStripVAO
         {
             // The blend state is global to the context, so it is switched off again after drawing
             // to keep other VAOs unaffected.
-            GL.BlendFunc(BlendingFactor.OneMinusSrcAlpha, BlendingFactor.SrcAlpha);
+            GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.OneMinusSrcAlpha);
             GL.Enable(EnableCap.Blend);
         }
         GL.DrawArrays(PrimitiveType.TriangleStrip, 0, m_VertexCount);
@@ -120,8 +120,7 @@ public class TriangleStripVAO : ITriangleStripVAO
     /// </summary>
     private void DisposeBuffers()
     {
-        // GL deletions must run with the control's context current, which may not hold on a
-        // finalizer thread, hence the lock helper.
+        // GL deletions must run with the control's context current, hence the lock helper.
         GraphicsFunctions.LockGLContext(m_GLControl, () =>
         {
             // Buffers and the VAO are unbound before deletion so no binding still points at
@@ -139,14 +138,14 @@ public class TriangleStripVAO : ITriangleStripVAO
     #region Disposing
 
     /// <summary>
-    /// Runs the GL cleanup on both the Dispose and finalizer paths; the flag makes repeated calls
-    /// do nothing.
+    /// Runs the GL cleanup on the Dispose path only; the flag makes repeated calls do nothing.
     /// </summary>
     protected virtual void Dispose(bool disposing)
     {
         if (!m_DisposedValue)
         {
-            DisposeBuffers();
+            if (disposing)
+                DisposeBuffers();
             m_GLControl = null;
             m_DisposedValue = true;
         }
