@@ -175,7 +175,7 @@ namespace UserInterfaceLibrary.Graphics.SharpGLGraphics
 
             if (needsBlending)
             {
-                OpenGL.BlendFunc(OpenGL.GL_ONE_MINUS_SRC_ALPHA, OpenGL.GL_SRC_ALPHA);
+                OpenGL.BlendFunc(OpenGL.GL_SRC_ALPHA, OpenGL.GL_ONE_MINUS_SRC_ALPHA);
                 OpenGL.Enable(OpenGL.GL_BLEND);
             }
 
