@@ -115,7 +115,7 @@ namespace UserInterfaceLibrary.MVVMComponents
                     {
                         // Leading and trailing '/' are trimmed so the resolved value joins cleanly
                         // with the rest of the path.
-                        var propValue = (string)prop.GetValue(validationContext.ObjectInstance).ToString().Trim('/');
+                        var propValue = $"{prop.GetValue(validationContext.ObjectInstance)}".Trim('/');
                         // If the property's value itself holds a bracket pair, the loop goes on to
                         // resolve that as well, and a value that names itself never ends the loop.
                         value = value.Replace('[' + inputPropertyName + ']', propValue);
