@@ -30,7 +30,7 @@ namespace UserInterfaceLibrary.MVVMComponents
         public static void LogValue(object obj, PropertyChangedEventArgs args)
         {
             // Properties not found by name, including ones raised with an empty name, are ignored.
-            if (obj.GetType().GetProperty(args.PropertyName) is PropertyInfo propInfo)
+            if (args.PropertyName != null && obj.GetType().GetProperty(args.PropertyName) is PropertyInfo propInfo)
             {
                 // Only properties carrying the attribute directly are logged; inherited attributes
                 // are not looked up.
