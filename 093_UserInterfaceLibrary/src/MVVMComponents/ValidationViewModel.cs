@@ -196,9 +196,9 @@ namespace UserInterfaceLibrary.MVVMComponents
             //Handle the validation errors
             foreach (var error in validationResults)
             {
-                // Every result must name at least one member; the first name picks the property
-                // the error is filed under.
-                var propertyName = error.MemberNames.ElementAt(0);    //There has to be one entry at zero or it will have thrown an exception
+                // The first member name picks the property the error is filed under; results
+                // naming no member are filed under an empty name.
+                var propertyName = error.MemberNames.FirstOrDefault() ?? string.Empty;
                 if (errorContainer.ContainsKey(propertyName))
                 {
                     errorContainer[propertyName].Add(new CustomErrorType(error.ErrorMessage, Severity.ERROR));
