@@ -91,7 +91,9 @@ namespace UserInterfaceLibrary.Reporting
 
             this.IsProcessingImage = true;
 
-            this.PreviewLogo = LoadLogo(this.m_NewLogoFilePath);
+            var logo = LoadLogo(this.m_NewLogoFilePath);
+            if (logo is null) { this.m_NewLogoFilePath = null; }
+            this.PreviewLogo = logo;
 
             this.IsProcessingImage = false;
         }
@@ -179,18 +181,22 @@ namespace UserInterfaceLibrary.Reporting
         /// </summary>
         private void Save()
         {
-            // Every file in the logo directory is deleted before the copy, so the directory holds
-            // one logo, which the parameterless LoadLogo picks up.
+            // The new logo is copied in first, then every other file in the logo directory is
+            // deleted, so the directory holds one logo, which the parameterless LoadLogo picks up.
             if (this.HasUnsavedChanges && this.CanSave)
             {
+                var tempPath = Path.Combine(m_LogoDirectoryPath, Path.GetRandomFileName());
+                File.Copy(this.m_NewLogoFilePath, tempPath);
+
                 // remove existing logo
                 foreach (var filePath in Directory.GetFiles(m_LogoDirectoryPath))
                 {
+                    if (Path.GetFileName(filePath) == Path.GetFileName(tempPath)) { continue; }
                     File.Delete(filePath);
                 }
 
                 // save new logo
-                File.Copy(this.m_NewLogoFilePath, Path.Combine(m_LogoDirectoryPath, Path.GetFileName(this.m_NewLogoFilePath)));
+                File.Move(tempPath, Path.Combine(m_LogoDirectoryPath, Path.GetFileName(this.m_NewLogoFilePath)));
 
                 // Reloading sets HasUnsavedChanges to true, so it is reset afterwards.
                 this.PreviewLogo = this.LoadLogo();
