@@ -8,6 +8,7 @@ using System.Windows.Data;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using System.Runtime.InteropServices;
 using Color = System.Windows.Media.Color;
 using PixelFormat = System.Drawing.Imaging.PixelFormat;
 
@@ -41,17 +42,24 @@ namespace UserInterfaceLibrary.ValueConverters
     
     public class BitmapToBitmapSoutceConverter : IValueConverter
     {
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
         public object Convert(object value, Type targetType, object parameter,
                               System.Globalization.CultureInfo culture)
         {
             Bitmap bitmap = (Bitmap)value;
             if (bitmap != null)
             {
-                // GetHbitmap allocates a GDI handle on every conversion, and this call does not
-                // release it.
-                return Imaging.CreateBitmapSourceFromHBitmap(
-                    bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty,
-                    BitmapSizeOptions.FromEmptyOptions());
+                // GetHbitmap allocates a GDI handle on every conversion, which is deleted once the
+                // source has been created.
+                IntPtr hBitmap = bitmap.GetHbitmap();
+                try
+                {
+                    return Imaging.CreateBitmapSourceFromHBitmap(
+                        hBitmap, IntPtr.Zero, Int32Rect.Empty,
+                        BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally { DeleteObject(hBitmap); }
             }
             else { return null; }
         }
