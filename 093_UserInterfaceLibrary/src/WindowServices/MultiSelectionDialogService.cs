@@ -1,4 +1,5 @@
 using UserInterfaceLibrary.Dialog;
+using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Windows;
@@ -7,12 +8,14 @@ using UserInterfaceLibrary.CustomWPFProperties;
 namespace UserInterfaceLibrary.WindowServices;
 
 /// <summary>
-/// The window and view model are built once in the constructor. Calling ShowDialog a second time
-/// reuses the same Window instance.
+/// The window and view model are built in the constructor. Calling ShowDialog a second time
+/// builds a new Window instance and view model.
 /// </summary>
 public class MultiSelectionDialogService
 {
     private MultiStringSelectionDialog m_Dialog;
+    private Func<MultiStringSelectionDialog, MultiStringSelectionDialogViewModel> m_CreateViewModel;
+    private bool m_Shown;
     public IEnumerable<MultiStringSelectionResult> Selections { get; private set; }
 
     /// <summary>
@@ -34,11 +37,12 @@ public class MultiSelectionDialogService
         bool ignoreCase = false, IEnumerable<ValidationAttribute> additionalOnEditableNameValidation = null,
         IEnumerable<ComboBoxDefinition> comboBoxes = null)
     {
-        m_Dialog = new MultiStringSelectionDialog();
-        MultiStringSelectionDialogViewModel theViewModel =
+        m_CreateViewModel = dialog =>
             new MultiStringSelectionDialogViewModel(title, header, options,
-            m_Dialog, invalidStrings, errorMessage, ignoreCase, 
+            dialog, invalidStrings, errorMessage, ignoreCase, 
             additionalOnEditableNameValidation, comboBoxes);
+        m_Dialog = new MultiStringSelectionDialog();
+        MultiStringSelectionDialogViewModel theViewModel = m_CreateViewModel(m_Dialog);
 
         m_Dialog.DataContext = theViewModel;
     }
@@ -48,6 +52,12 @@ public class MultiSelectionDialogService
     /// </summary>
     public void ShowDialog()
     {
+        if (m_Shown)
+        {
+            m_Dialog = new MultiStringSelectionDialog();
+            m_Dialog.DataContext = m_CreateViewModel(m_Dialog);
+        }
+        m_Shown = true;
         m_Dialog.ShowDialog();
         // Read whichever way the dialog closed. Cancel is not told apart here.
         Selections = ((MultiStringSelectionDialogViewModel)m_Dialog.DataContext).SelectedOptions;
