@@ -93,7 +93,7 @@ namespace UserInterfaceLibrary.WindowServices
             // even after renaming.
             this.Options = options.Select((x, index) =>
             {
-                Option option = new(additionalOnEditableNameValidation) 
+                Option option = new(additionalOnEditableNameValidation, ignoreCase) 
                 {
                     IgnoreCase = ignoreCase,
                     Name = x,
@@ -118,16 +118,17 @@ namespace UserInterfaceLibrary.WindowServices
 
         /// <summary>
         /// Returns the fixed invalid strings plus the names of other selected options, leaving out
-        /// the option at excludeIndex so it is not flagged against itself. Returns null if either
-        /// input is null; for example, two selected rows both named "A" each see the other's "A".
+        /// the option at excludeIndex so it is not flagged against itself. Returns null if options
+        /// is null, and a null invalidStrings counts as empty; for example, two selected rows both
+        /// named "A" each see the other's "A".
         /// </summary>
         private IEnumerable<string> GetInvalidStrings(IEnumerable<string> invalidStrings, IEnumerable<Option> options, int excludeIndex)
         {
-            if (invalidStrings != null && options != null)
+            if (options != null)
             {
                 // Evaluated lazily, so the list reflects current names whenever validation
                 // enumerates it.
-                return invalidStrings.Concat(options.Where(x => x.Selected && x.Index != excludeIndex).Select(x => x.EditableName));
+                return (invalidStrings ?? Enumerable.Empty<string>()).Concat(options.Where(x => x.Selected && x.Index != excludeIndex).Select(x => x.EditableName));
             }
             return null;
         }
@@ -249,11 +250,19 @@ namespace UserInterfaceLibrary.WindowServices
             }
 
             /// <summary>
-            /// Runs before the initializer sets IgnoreCase, so the uniqueness attribute gets the
-            /// default false whatever ignoreCase was passed.
+            /// Builds the uniqueness attribute with case-sensitive comparison.
             /// </summary>
-            public Option(IEnumerable<ValidationAttribute> additionalOnEditableNameValidation = null): base(false)
+            public Option(IEnumerable<ValidationAttribute> additionalOnEditableNameValidation = null): this(additionalOnEditableNameValidation, false)
             {
+            }
+
+            /// <summary>
+            /// Sets IgnoreCase before the uniqueness attribute is built, so the attribute uses the
+            /// given comparison.
+            /// </summary>
+            internal Option(IEnumerable<ValidationAttribute> additionalOnEditableNameValidation, bool ignoreCase): base(false)
+            {
+                this.IgnoreCase = ignoreCase;
                 // Extra rules are attached only when some are supplied.
                 if (additionalOnEditableNameValidation != null && additionalOnEditableNameValidation.Count() > 0)
                 {
