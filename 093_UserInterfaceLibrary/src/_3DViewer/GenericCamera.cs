@@ -32,7 +32,7 @@ namespace UserInterfaceLibrary._3DViewer
             {
                 // TargetFocused is applied by the initialiser after the constructor has run, so
                 // construction itself always runs unfocused.
-                return new GenericCamera(position, (position + direction)){TargetFocused = false};
+                return new GenericCamera(position, ((position ?? s_DefaultPosition) + direction)){TargetFocused = false};
             }
 
             public static ICamera CreateCameraWithTarget(Vector3d target, Vector3d? position = null)
@@ -145,7 +145,7 @@ namespace UserInterfaceLibrary._3DViewer
             if (TargetFocused is true && position != Target)
             {
                 //reset direction because the position has effectively changed
-                m_CameraDirection = OffsetToCamera(Target).Normalised;
+                m_CameraDirection = (Target - position).Normalised;
                 //if we dont do this, then calculating the camera direction from two 3D points being in a Z-aligned line
                 //segment will mean the camera direction will align to world Z which will break camera rotation and other stuff
                 CameraPosition = position.CorrectWhenZAligned(m_CameraDirection);
@@ -251,7 +251,7 @@ namespace UserInterfaceLibrary._3DViewer
                 // moved before target.
                 var translation = (m_CameraUp * moveUpDown + m_CameraRight * moveLeftRight) * OffsetToCamera(Target).Magnitude / s_PanScalar;
                 SetPosition(CameraPosition + translation);
-                SetTarget(Target + translation);
+                SetTarget(TargetFocused ? Target + translation : Target);
                 OnCameraChange?.Invoke();
             }
         }
@@ -413,7 +413,7 @@ namespace UserInterfaceLibrary._3DViewer
         public bool LockVerticalRotation { get; private set; }
         public ProjectionType ProjectionMode { get; private set; }
         public Angle FieldOfViewY => Angle.CreateFromDegrees(45);
-        public double FieldOfViewWidthAtTarget => Math.Atan(FieldOfViewY / 2) * OffsetToCamera(Target).Magnitude * 2;
+        public double FieldOfViewWidthAtTarget => Math.Tan(FieldOfViewY / 2) * OffsetToCamera(Target).Magnitude * 2;
         public double FarClipDistance => s_FarClipDistance;
         /// <summary>
         /// Only Perspective and Othographic are handled; reading this with any other projection
