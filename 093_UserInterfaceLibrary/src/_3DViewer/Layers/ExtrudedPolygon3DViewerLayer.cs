@@ -373,6 +373,7 @@ namespace UserInterfaceLibrary._3DViewer.Layers
             if (e.PropertyName == "PointSource")
             {
                 //only reload points when the point source changes
+                m_Polygon = ShapeFactory.Create2DPolygon(PointProvider.PointSource.Select(x => CoordinateFactory.Create2DCartesian(x.X, x.Y)));
                 Refresh();
             }
 
