@@ -12,7 +12,7 @@ namespace UserInterfaceLibrary._3DViewer.Layers
     //Class that can create a planar VAO from a given selection
     public class Plane3DViewerLayer<T> : BasicPointViewLayer<T>, IPlanarViewLayer where T : IColourable3DPoint
     {
-        private readonly Plane m_Plane;
+        private Plane m_Plane;
         /// <summary>
         /// Alpha 75 of 255 makes the plane see-through white.
         /// </summary>
@@ -26,8 +26,8 @@ namespace UserInterfaceLibrary._3DViewer.Layers
         {
             // The offset lifts the drawn quad off the plane, by zOffset in Z only.
             m_zOffset = new Vector3d(0, 0, zOffset);
-            // The plane is fixed from the three points at construction; moving those points later
-            // in the provider does not change it.
+            // The plane is built from the three points here and rebuilt from the provider's points
+            // on each layer update.
             m_Plane = new Plane((I3DCoordinate)point1, (I3DCoordinate)point2, (I3DCoordinate)point3);
             //construct a provider to store the points that make up the selection (just helps to move each vertex around on screen with the mouse)
             var provider = GenericPointProviderFactory.CreateGenericPointProvider(new[] { point1, point2, point3 }.AsI3DPointSet());
@@ -138,6 +138,8 @@ namespace UserInterfaceLibrary._3DViewer.Layers
 
         protected override void UpdateBehaviour(ILayerUpdateBehaviour behaviour)
         {
+            var points = PointProvider.PointSource.ToList();
+            m_Plane = new Plane((I3DCoordinate)points[0], (I3DCoordinate)points[1], (I3DCoordinate)points[2]);
             UpdatePointSource();
         }
 
