@@ -202,7 +202,10 @@ namespace UserInterfaceLibrary._3DViewer.UIBehaviours
         /// </summary>
         private void ViewerChanged(object sender, EventArgs e)
         {
-            IsSelectingPolygon = false;
+            if (IsSelectingPolygon)
+            {
+                IsSelectingPolygon = false;
+            }
         }
 
         private void FinaliseSelection()
