@@ -138,7 +138,7 @@ namespace UserInterfaceLibrary._3DViewer.UIBehaviours
             // closing.
             if (click_count >= 2)
             {
-                if (m_Selector.Points.Count() > 3)
+                if (m_Selector != null && m_Selector.Points.Count() > 3)
                 {
                     m_Selector.RemoveLastPoint();
                 }
@@ -176,7 +176,7 @@ namespace UserInterfaceLibrary._3DViewer.UIBehaviours
         {
             // A lone vertex after release means a plain click, so the point under the cursor is
             // selected as well and polygon mode is kept active.
-            if (m_Selector.CountPoints == 1)
+            if (m_Selector != null && m_Selector.CountPoints == 1)
             {
                 m_view.Model.SelectionPoint(position, false);
                 IsSelectingPolygon = true;
@@ -219,9 +219,12 @@ namespace UserInterfaceLibrary._3DViewer.UIBehaviours
         /// <param name="e">A <see cref="EventArgs"/> that contains the event data.</param>
         private void ViewerChanged(object sender, EventArgs e)
         {
-            // Any view update cancels an unfinished polygon and restores the camera locks, without
+            // A view update cancels an unfinished polygon and restores the camera locks, without
             // finalising the selection.
-            IsSelectingPolygon = false;
+            if (IsSelectingPolygon)
+            {
+                IsSelectingPolygon = false;
+            }
         }
 
         /// <summary>
