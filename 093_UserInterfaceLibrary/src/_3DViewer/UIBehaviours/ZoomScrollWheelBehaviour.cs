@@ -20,6 +20,11 @@ public class ZoomScrollWheelBehaviour : IScrollWheelBehaviour
     private int m_WheelDelta = SystemInformation.MouseWheelScrollDelta;
 
     /// <summary>
+    /// Wheel delta received but not yet applied as a whole step.
+    /// </summary>
+    private int m_PendingDelta;
+
+    /// <summary>
     /// Initialises a new instance of the <see cref="ZoomScrollWheelBehaviour"/> class.
     /// </summary>
     /// <param name="view">An <see cref="IViewable{T}"/>.</param>
@@ -42,9 +47,12 @@ public class ZoomScrollWheelBehaviour : IScrollWheelBehaviour
 
     private void DoZoom(int delta)
     {
-        // Integer division: with the common delta of 120, one notch moves 1 unit and deltas below
-        // 120 move 0. The sign of delta sets the direction, so up and down share this path.
-        m_View.Camera.MoveForwardAndBackward(delta / m_WheelDelta);
+        // Deltas are accumulated: with the common delta of 120, one notch moves 1 unit and smaller
+        // deltas add up until they reach 120. The sign of delta sets the direction, so up and down share this path.
+        m_PendingDelta += delta;
+        int steps = m_PendingDelta / m_WheelDelta;
+        m_PendingDelta -= steps * m_WheelDelta;
+        m_View.Camera.MoveForwardAndBackward(steps);
     }
 
     /// <inheritdoc/>
