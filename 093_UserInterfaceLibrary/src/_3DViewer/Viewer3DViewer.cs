@@ -33,15 +33,15 @@ namespace UserInterfaceLibrary._3DViewer
             public IViewable Create(object model,IGraphics graphics)
             {
                 if (model is Viewer3DViewModel viewModel)
-                    return new Viewer3DViewer(viewModel, graphics, m_camera);
+                    return new Viewer3DViewer(viewModel, graphics, m_camera ?? GenericCamera.Factory.CreateCamera(null, null));
 
                 return null;
             }
 
             /// <summary>
-            /// Default camera, used when WithCamera is never called.
+            /// Camera set by WithCamera; when null, each viewer gets its own default camera.
             /// </summary>
-            private ICamera m_camera = GenericCamera.Factory.CreateCamera(null, null);
+            private ICamera m_camera = null;
         }
 
         #region Private Member Variables
