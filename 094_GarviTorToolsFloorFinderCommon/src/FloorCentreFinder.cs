@@ -198,7 +198,7 @@ namespace GarviTor.Tools.FloorFinder.Common
 
             // The floor file is only written when an output path was given. Constructors that do
             // not take a path leave it empty.
-            if (!String.IsNullOrEmpty(m_FloorFileOut) && !WriteJsonFile(m_FloorFileOut, sliceThickness, sliceCentreOffset, null, out errorMessage))
+            if (!String.IsNullOrEmpty(m_FloorFileOut) && !WriteJsonFile(m_FloorFileOut, sliceCentreOffset, sliceThickness, null, out errorMessage))
             {
                 return false;
             }
