@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using GarviTor.Connect.ApplicationInfo;
@@ -384,8 +385,10 @@ namespace GarviTor.Tools.FloorFinder.Common
 					{
 						m_OnWarningOrError?.Invoke(message);
 					}
-
-					successfulSteps[SliceProcessingStep.AddScaleBar] = true;
+					else
+					{
+						successfulSteps[SliceProcessingStep.AddScaleBar] = true;
+					}
 				}
 
 				var pngFile = "";
@@ -395,8 +398,10 @@ namespace GarviTor.Tools.FloorFinder.Common
 					{
 						m_OnWarningOrError?.Invoke(message);
 					}
-
-					successfulSteps[SliceProcessingStep.CreatePng] = true;
+					else
+					{
+						successfulSteps[SliceProcessingStep.CreatePng] = true;
+					}
 				}
 
 				// Scaling runs last, after the PNG world file has been copied from the TIFF one.
@@ -407,8 +412,10 @@ namespace GarviTor.Tools.FloorFinder.Common
 					{
 						m_OnWarningOrError?.Invoke(message);
 					}
-
-					successfulSteps[SliceProcessingStep.ScaleRaster] = true;
+					else
+					{
+						successfulSteps[SliceProcessingStep.ScaleRaster] = true;
+					}
 				}
 
 				m_ProgressUpdate?.Invoke($"Processing of {floorName} complete.");
@@ -897,7 +904,7 @@ namespace GarviTor.Tools.FloorFinder.Common
 						outputLines.Add(x);
 						return;
 					}
-					outputLines.Add(((float.Parse(x))*scaleFactor).ToString());
+					outputLines.Add(((double.Parse(x, CultureInfo.InvariantCulture))*scaleFactor).ToString(CultureInfo.InvariantCulture));
 				});
 				using (StreamWriter imageWriter = new StreamWriter(imageMetadataFile))
 				{
