@@ -137,10 +137,9 @@ namespace GarviTor.Tools.FloorFinder.Common
                 if (!(normalVariance <= m_NormalZVarianceThreshold && heightVariance <= m_HeightVarianceThreshold && meanNormalZ >= m_FloorNormalZMeanThreshold))
                     continue;
 
-                // Bin offset is taken relative to the Z of the first key scanned, so Zitems and
-                // zsums rows line up with lowestZIndex only when that key sits at the lowest Z
-                // bin.
-                uint zgroupNum = zIndex - zlastIndex;
+                // Bin offset is taken relative to lowestZIndex, so Zitems and zsums rows line up
+                // with the bin votes.
+                uint zgroupNum = zIndex - lowestZIndex;
                 Zitems[zgroupNum][yIndex]++;
                 zsums[zgroupNum][yIndex] += ptInds.Select(x => cloudZs[x]).Average();
                 lastZindexOfGroup = (int)zIndex;
