@@ -243,7 +243,7 @@ namespace GarviTor.Tools.RigidCloudAligner.Tool
 				// after the iteration, epsilon or constraint assignments would silently discard
 				// them.
 				if (registrationMethodOption.HasValue() && (EstimationType)Enum.Parse(typeof(EstimationType), registrationMethodOption.Value()) != EstimationType.GICP)
-				  m_ICPOptions = new ICPOptions();
+				  m_ICPOptions = new ICPOptions() { TransformationEstimation = (EstimationType)Enum.Parse(typeof(EstimationType), registrationMethodOption.Value()) };
 
 				if (maxIterationsOption.HasValue())
 				  m_ICPOptions.MaxIterations = (int)maxIterationsOption.ParsedValue;
