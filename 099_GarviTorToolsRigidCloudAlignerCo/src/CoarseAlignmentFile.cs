@@ -252,7 +252,7 @@ namespace GarviTor.Tools.RigidCloudAligner.Common
         ///     The epoch time it was created - used to track out of sync alignment files.
         /// </summary>
         [JsonProperty(PropertyName = "createdTime")]
-        public int CreatedTime { get; set; }
+        public long CreatedTime { get; set; }
 
         /// <summary>
         ///     The source of the coarse alignment file. The product used to create the file.
