@@ -586,6 +586,13 @@ namespace GarviTor.Tools.RigidCloudAligner.Common
                 }
             }
 
+            // The last cloud is not reached by the loop above, so it is checked here.
+            if (m_NumberOfClouds > 1 && m_CloudProcessingInfo[m_NumberOfClouds - 1].CombinedOverlapPercentage.All(x => x.Value < s_MinimumOverlap))
+            {
+                errorMessage = $"Cloud {m_NumberOfClouds} does not have sufficient overlap with any other clouds.";
+                return false;
+            }
+
             // Return success.
             errorMessage = "";
             return true;
