@@ -43,7 +43,7 @@ public class RunActionWithUpdatesDisabledHandler : ICommandHandler<RunActionWith
 			// to stay disabled.
 			if (autoUpdatesEnable && !request.DisableAutoUpdates)
 			{
-				await _mediator.Send(new Sqlite.MediatR.Commands.Settings.Caching.EnableUseCachingCommand(), cancellationToken);
+				await _mediator.Send(new Sqlite.MediatR.Commands.Settings.AutoUpdates.EnableAutoUpdatesCommand(), cancellationToken);
 			}
 		}
 	}
