@@ -43,7 +43,14 @@ public class HeartBeatHostService : BackgroundService
         // does not delay the next tick.
         Heartbeat = Observable.Timer(TimeSpan.Zero, InTouchService.HeartBeatInterval).Subscribe(async _ =>
         {
-            await _messagePublisher.PublishAsync(new HeartBeat());
+            try
+            {
+                await _messagePublisher.PublishAsync(new HeartBeat());
+            }
+            catch (Exception)
+            {
+                // A failed publish is skipped; the next tick publishes again.
+            }
         });
 
         // Healing runs without being awaited, and the returned completed task lets host startup
