@@ -43,13 +43,16 @@ namespace InTouch.FilesManagement.Services.Fonts
             var fileName = CreateFileName(fontName, face);
             var destinationPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), fileName);
 
-            // An existing destination is neither overwritten nor reloaded, but registration below
-            // still runs every time.
+            // An existing destination is neither overwritten nor reloaded, but is still registered
+            // below.
             if (!_fileSystemController.FileExists(destinationPath))
             {
-                // CopyFile's false result is ignored, so AddFontResource and the debug log run
-                // even if the copy failed.
-                _fileSystemController.CopyFile(path, destinationPath);
+                // A failed copy is logged, and the font is then neither loaded nor registered.
+                if (!_fileSystemController.CopyFile(path, destinationPath))
+                {
+                    _logger.Error($"Failed to copy {fontName} {face.Name} with version {face.Version} to system fonts folder");
+                    return;
+                }
                 AddFontResource(destinationPath);
 
                 _logger.Debug($"Copied {fontName} {face.Name} with version {face.Version} to system fonts folder");
