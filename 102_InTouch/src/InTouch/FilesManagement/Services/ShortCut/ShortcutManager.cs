@@ -86,9 +86,10 @@ internal class ShortcutManager : IShortcutManager
 
     public string Rename(string lnkPath, string oldName, string newName)
     {
-        // Replace changes every occurrence of oldName in the whole path, folders included, not
-        // just the file name.
-        var newLnkPath = lnkPath.Replace(oldName, newName);
+        // Replace changes every occurrence of oldName in the file name only; the folders stay as
+        // they are.
+        var newLnkPath = Path.Combine(Path.GetDirectoryName(lnkPath) ?? string.Empty,
+            Path.GetFileName(lnkPath).Replace(oldName, newName));
         File.Move(lnkPath, newLnkPath);
         return newLnkPath;
     }
