@@ -23,9 +23,10 @@ public class LinkedAppFolderManager : ILinkedAppFolderManager
     {
         var linkedFolder = InTouchEnvironment.AppInstallationFolder(appName);
 
-        // The folder is ensured first, so the existence check below sees it whenever the ensure
-        // call creates it, and the update branch is then taken.
-        FileSystemController.EnsureFolderExistsAndCreate(new DirectoryInfo(linkedFolder));
+        // The folder holding the link and the version folder are ensured first, so the link can be
+        // made and always points at an existing target.
+        FileSystemController.EnsureFolderExistsAndCreate(new DirectoryInfo(InTouchEnvironment.AppsInstallationFolder));
+        FileSystemController.EnsureFolderExistsAndCreate(new DirectoryInfo(InTouchEnvironment.AppVersionRepositoryFolder(appName, version)));
         
         var versionFolder = InTouchEnvironment.AppVersionRepositoryFolder(appName, version);
 
