@@ -271,9 +271,9 @@ namespace InTouch.FilesManagement.Services.Registry
 
                 using (var commandKey = localProgIdKey.Open("shell", "open", "command"))
                 {
-                    // Only the exe file name goes into the command line, quoted, with "%1" quoted
+                    // The full exe path goes into the command line, quoted, with "%1" quoted
                     // so that paths containing spaces pass as one argument.
-                    var commandLine = "\"" + exe + "\" \"%1\"";
+                    var commandLine = "\"" + exePath + "\" \"%1\"";
                     commandKey.WriteDefault(commandLine);
                 }
             }
