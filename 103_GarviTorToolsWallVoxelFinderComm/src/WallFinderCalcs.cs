@@ -193,10 +193,14 @@ namespace GarviTor.Tools.WallVoxelFinder.Common {
 			int cloudIndex = 0;
 
 			//we need to step through the cloud to where the cloud points have an equal or greater timestamp than the trajectory point
-			while (cloudPoints[cloudIndex].GpsTime < currentTimestamp) {
+			while (cloudIndex < cloudCount && cloudPoints[cloudIndex].GpsTime < currentTimestamp) {
 				// Points timed before the first trajectory point are skipped and keep their normal
 				// as computed.
 				cloudIndex++;
+			}
+			if (cloudIndex >= cloudCount) {
+				errorMessage = "No point cloud points are timed at or after the start of the trajectory";
+				return false;
 			}
 
 			//since we know the next trajectory point, we can get all the cloud points between them and rotate them by the same translation.
