@@ -57,7 +57,7 @@ namespace GarviTor.Tools.WallVoxelFinder.Common {
 								//directions.
 								//to then see if we have stack of voxels counting towards a wall candidate, we keep
 								//track of the x-y indices, but have z free since we only take horizontals into consideration
-								if (Math.Abs(voxel.Select(x => normalZs[x]).Average()) <= normalHorizontalThreshold) {
+								if (voxel.Select(x => Math.Abs(normalZs[x])).Average() <= normalHorizontalThreshold) {
 									// The cube is held for a second pass, because its column total
 									// is only known after the whole column has been scanned.
 									voxelIndicesToCheck.Add(new int[] { x, y, z });
