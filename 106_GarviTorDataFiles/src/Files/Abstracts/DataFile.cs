@@ -81,7 +81,7 @@ namespace GarviTor.DataFiles.Files.Abstracts
                 // Any exception from validation or the derived reader becomes a false return with
                 // a message naming the file purpose and path. Callers never see the exception
                 // itself.
-                errorMessage = string.Format("Error while reading " + FileID + " file " + FilePath + ": " + ex.Message);
+                errorMessage = "Error while reading " + FileID + " file " + FilePath + ": " + ex.Message;
                 return false;
             }
             // Success needs both a true result and an empty message. A derived reader that returns
@@ -109,7 +109,7 @@ namespace GarviTor.DataFiles.Files.Abstracts
             catch (Exception ex)
             {
                 // Exceptions are turned into a false return here, just as in CommonRead.
-                errorMessage = string.Format("Error while writing " + FileID + " file " + FilePath + ": " + ex.Message);
+                errorMessage = "Error while writing " + FileID + " file " + FilePath + ": " + ex.Message;
                 return false;
             }
             // As in CommonRead, a non-empty message makes the result false even after the writer
@@ -212,7 +212,7 @@ namespace GarviTor.DataFiles.Files.Abstracts
             }
             catch (Exception ex)
             {
-                errorMessage = string.Format("Error while reading/transforming/writing " + FileID + " file " + FilePath + " ---> " + outputFilePath + ": " + ex.Message);
+                errorMessage = "Error while reading/transforming/writing " + FileID + " file " + FilePath + " ---> " + outputFilePath + ": " + ex.Message;
                 return false;
             }
             return string.IsNullOrEmpty(errorMessage);
