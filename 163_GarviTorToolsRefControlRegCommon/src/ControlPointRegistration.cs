@@ -15,6 +15,7 @@ using GarviTor.Utilities.FileHandling;
 using MathNet.Numerics.LinearAlgebra;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -154,7 +155,7 @@ namespace GarviTor.Tools.RefControlReg.Common
 		/// </summary>
 		private void WriteFileLine(StreamWriter fileWriter, int index, List<GeoXYZDataPoint> statics, string end = ",")
 		{
-			if (index < statics.Count) fileWriter.Write(string.Format("{0},{1},{2}{3}",statics[index].X, statics[index].Y, statics[index].Z, end));
+			if (index < statics.Count) fileWriter.Write(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}{3}",statics[index].X, statics[index].Y, statics[index].Z, end));
 			else fileWriter.Write(string.Format(",,{0}", end));
 		}
 

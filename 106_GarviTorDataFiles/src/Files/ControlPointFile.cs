@@ -178,8 +178,8 @@ namespace GarviTor.DataFiles.Files
     }
 
     /// <summary>
-    /// Writes the header if any, then one line per point with space-separated name, x, y and z,
-    /// always in metres and with no units column.
+    /// Writes the header if any, then one line per point with name, x, y and z separated by commas
+    /// when the header holds a comma and by spaces otherwise, always in metres and with no units column.
     /// </summary>
     protected override bool WriteDataFile(out string errorMessage)
     {
@@ -204,13 +204,18 @@ namespace GarviTor.DataFiles.Files
       {
         using (StreamWriter sw = new StreamWriter(FilePath))
         {
+          string separator = " ";
           if (!string.IsNullOrEmpty(FileContents.ColumnHeadings))
           {
             sw.WriteLine(FileContents.ColumnHeadings);
+            if (GetDelimiter(FileContents.ColumnHeadings) != null)
+            {
+              separator = ",";
+            }
           }
           foreach (ControlPoint point in FileContents.ControlPoints)
           {
-            sw.WriteLine($"{ point.Name} {point.Position.X} {point.Position.Y} {point.Position.Z}");
+            sw.WriteLine($"{ point.Name}{separator}{point.Position.X}{separator}{point.Position.Y}{separator}{point.Position.Z}");
           }
         }
       }
