@@ -74,6 +74,8 @@ namespace InTouch.Bootstrap.Behaviors
         {
             ((ScrollViewer)sender).Unloaded -= OnScrollViewerUnloaded;
             ((ScrollViewer)sender).ScrollChanged -= OnScrollViewerScrollChanged;
+            ((ScrollViewer)sender).Loaded -= OnScrollViewerLoaded;
+            ((ScrollViewer)sender).Loaded += OnScrollViewerLoaded;
         }
 
         private static void InvokeScrollAtBottomCommand(DependencyObject scrollViewer)
