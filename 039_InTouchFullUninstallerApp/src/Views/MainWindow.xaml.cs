@@ -135,7 +135,7 @@ namespace InTouch.FullUninstallerApp.Views
             server.WaitForConnection();
             server.Close();
             
-            Close();
+            Dispatcher.BeginInvoke(new Action(Close));
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.IO.Pipes;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -120,7 +121,7 @@ namespace InTouch.Bootstrap.Components
 
             pipeServer.WaitForConnection();
             pipeServer.Close();
-            Close();
+            Dispatcher.BeginInvoke(new Action(Close));
         }
     }
 
@@ -196,6 +197,8 @@ namespace InTouch.Bootstrap.Components
             // assigned from there and notify bindings when set.
             Task.Run(() =>
             {
+                try
+                {
                 var gdprCoreClientFactory = new GDPRCoreClientFactory();
                 var gdprCoreClient = gdprCoreClientFactory.NewGDPRCoreClient();
                 var fileSystemAdapter = new FileSystemAdapter(logger);
@@ -238,6 +241,12 @@ namespace InTouch.Bootstrap.Components
                     SetupRunner.Stage?.CancelSession();
                     Application.Current.Shutdown();
                 }, _ => true);
+                }
+                catch (Exception e)
+                {
+                    var error = ExceptionDispatchInfo.Capture(e);
+                    dispatcher.BeginInvoke(new Action(error.Throw));
+                }
             });
         }
 
