@@ -316,7 +316,7 @@ public class AcquisitionInstallationViewModel : WizardPage, IWizardAutoNavigatio
     private string DownloadActionText()
     {
         return
-            Translated("Extracting");
+            Translated("Downloading");
     }
 
     private void AddTaskResult(string name, TaskResult result, string[]? extraParameters)
