@@ -88,7 +88,14 @@ public class BundleAppsSelectorViewModel : WizardPage
 
         // Enabled entries start selected, so completion is normally reported at once; with no
         // enabled apps nothing is selected and Next stays blocked.
-        NotifyCompletion();
+        if (this.AnyAppSelected)
+        {
+            NotifyCompletion();
+        }
+        else
+        {
+            ResetCompletion();
+        }
     }
 
     private IEnumerable<AppChoice> GenerateRepairAppsList()
@@ -146,7 +153,7 @@ public class BundleAppsSelectorViewModel : WizardPage
             .ToList();
         
         // This logs the type name of the mode enum, not the mode value itself.
-        _logger.Debug($"Selected option {_session.Mode.GetType().Name} for applications: {string.Join(", ", list)}");
+        _logger?.Debug($"Selected option {_session.Mode.GetType().Name} for applications: {string.Join(", ", list)}");
         
         _session.SelectApps(list);
     }
