@@ -27,7 +27,7 @@ namespace InTouch.Bootstrap.Components.Wizard.Pages
         /// WPF pack URI pointing at the Resources folder of the executing assembly, so icons must
         /// be built as resources there.
         /// </summary>
-        private static string FolderName => $"pack://application:,,/{AssemblyName};component/Resources";
+        private static string FolderName => $"pack://application:,,,/{AssemblyName};component/Resources";
         private static Uri Convert(string iconName) => new($"{FolderName}/{iconName}", UriKind.Absolute);
 
         public Translation Title { get; }
