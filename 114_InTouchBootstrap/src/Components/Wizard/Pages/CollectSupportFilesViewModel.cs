@@ -144,6 +144,7 @@ namespace InTouch.Bootstrap.Components.Wizard.Pages
                     // or system info run is never interrupted.
                     if (token.IsCancellationRequested)
                     {
+                        archive.Dispose();
                         cleanup();
                         return result;
                     }
@@ -151,6 +152,7 @@ namespace InTouch.Bootstrap.Components.Wizard.Pages
                     {
                         if (token.IsCancellationRequested)
                         {
+                            archive.Dispose();
                             cleanup();
                             return result;
                         }
@@ -159,6 +161,7 @@ namespace InTouch.Bootstrap.Components.Wizard.Pages
 
                     if (token.IsCancellationRequested)
                     {
+                        archive.Dispose();
                         cleanup();
                         return result;
                     }
@@ -172,6 +175,7 @@ namespace InTouch.Bootstrap.Components.Wizard.Pages
                     
                     if (token.IsCancellationRequested)
                     {
+                        archive.Dispose();
                         cleanup();
                         return result;
                     }
