@@ -606,6 +606,9 @@ public class ConfirmationAndLaunchViewModel : WizardPage, IReadMessage<Operation
         IsOpenLogAvailable = false;
         IsInTouchInstalledAndRunning = false;
         IsRebootAutomaticallyAvailable = false;
+        RebootAutomatically = false;
+        LaunchInTouch = false;
+        PayloadAppResults = null;
         ClearTempFolder();
     }
 
