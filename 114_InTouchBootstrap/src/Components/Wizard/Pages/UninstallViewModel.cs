@@ -157,7 +157,7 @@ public class UninstallViewModel : WizardPage, IWizardAutoNavigationPage, IReadMe
                 FileName = executable.FullName,
                 WindowStyle = ProcessWindowStyle.Hidden,
                 UseShellExecute = false,
-                RedirectStandardOutput = true
+                RedirectStandardOutput = false
             });
 
         // Blocks the background task until the uninstaller exits.
