@@ -40,6 +40,7 @@ namespace InTouch.Bootstrap.Controls.Icons
         public SymbolIcon()
         {
             _icon = new FontIcon();
+            _icon.Glyph = new string((char)Symbol, 1);
 
             Loaded += OnLoaded;
 

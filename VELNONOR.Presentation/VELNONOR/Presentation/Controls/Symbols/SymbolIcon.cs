@@ -39,6 +39,7 @@ namespace VELNONOR.Presentation.Controls.Symbols
         public SymbolIcon()
         {
             _icon = new FontIcon();
+            _icon.Glyph = new string((char)Symbol, 1);
 
             Loaded += OnLoaded;
 
