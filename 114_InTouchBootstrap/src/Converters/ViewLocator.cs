@@ -34,17 +34,17 @@ namespace InTouch.Bootstrap.Converters
 
         public DataTemplate Create(Type viewType, Type viewModelType)
         {
-            // The view element is resolved through the view model's prefix, so it is looked up in
-            // the view model's namespace and assembly. Width follows the enclosing UserControl's
+            // The view element is resolved through its own prefix, so it is looked up in
+            // the view's namespace and assembly. Width follows the enclosing UserControl's
             // ActualWidth. Each view gets its own TranslateTransform.
             string xaml =
                 $@"<DataTemplate DataType=""{{ x:Type pageViewModels:{viewModelType.Name}}}"">
-                    <pageViewModels:{viewType.Name} DataContext = ""{{ Binding}}""
+                    <pageViews:{viewType.Name} DataContext = ""{{ Binding}}""
                                                    Width =""{{Binding RelativeSource={{RelativeSource FindAncestor, AncestorType=UserControl}},Path=ActualWidth}}"" >
-                        <pageViewModels:{viewType.Name}.RenderTransform>
+                        <pageViews:{viewType.Name}.RenderTransform>
                             <TranslateTransform />
-                        </pageViewModels:{viewType.Name}.RenderTransform>
-                    </pageViewModels:{viewType.Name}>
+                        </pageViews:{viewType.Name}.RenderTransform>
+                    </pageViews:{viewType.Name}>
                 </DataTemplate>";
 
             ParserContext pc = new ParserContext()
@@ -53,11 +53,13 @@ namespace InTouch.Bootstrap.Converters
             };
 
             pc.XamlTypeMapper.AddMappingProcessingInstruction("pageViewModels", viewModelType.Namespace, viewModelType.Assembly.FullName);
+            pc.XamlTypeMapper.AddMappingProcessingInstruction("pageViews", viewType.Namespace, viewType.Assembly.FullName);
             pc.XmlnsDictionary.Add(string.Empty, "http://schemas.microsoft.com/winfx/2006/xaml/presentation");
             pc.XmlnsDictionary.Add("x", "http://schemas.microsoft.com/winfx/2006/xaml");
-            // The prefix is a mapping key only, tied to the processing instruction above, not a
-            // real namespace URI.
+            // The prefixes are mapping keys only, tied to the processing instructions above, not
+            // real namespace URIs.
             pc.XmlnsDictionary.Add("pageViewModels", "pageViewModels");
+            pc.XmlnsDictionary.Add("pageViews", "pageViews");
 
             var dataTemplate = (DataTemplate)XamlReader.Parse(xaml, pc);
 
