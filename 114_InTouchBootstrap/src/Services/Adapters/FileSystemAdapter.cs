@@ -88,6 +88,7 @@ public class FileSystemAdapter : IFileSystemAdapter
         try
         {
             // Create all directories
+            Directory.CreateDirectory(destinationPath);
             foreach (var dirPath in Directory.GetDirectories(sourcePath, "*", SearchOption.AllDirectories))
             {
                 Directory.CreateDirectory(dirPath.Replace(sourcePath, destinationPath));
