@@ -128,9 +128,9 @@ internal class BundleManager : PropertyChangedBase, IBundleManager
     {
         var state = Apps.Select(payload =>
             {
-                // Every payload version is parsed with the Any style, matching the check done at
+                // Every non-empty payload version is parsed with the Any style, matching the check done at
                 // construction.
-                var version = SemVersion.Parse(payload.Version, SemVersionStyles.Any);
+                var version = string.IsNullOrWhiteSpace(payload.Version) ? null : SemVersion.Parse(payload.Version, SemVersionStyles.Any);
                 var installed = InTouchService.VersionFor(payload.AppName);
                 // A null installed version marks the app as not installed.
                 var installedVersion = installed is null ? null : SemVersion.Parse(installed, SemVersionStyles.Any);
@@ -151,14 +151,14 @@ internal class BundleManager : PropertyChangedBase, IBundleManager
         // Only strictly newer bundle versions count as updates; an installed version that is newer
         // is left out.
         AppsAvailableForUpdate = state
-            .Where(t => t.installedVersion is not null && t.version.ComparePrecedenceTo(t.installedVersion) > 0)
+            .Where(t => t.installedVersion is not null && t.version is not null && t.version.ComparePrecedenceTo(t.installedVersion) > 0)
             .Select(t => t.payload)
             .ToList();
 
         // Repair applies only when the installed version equals the bundle version exactly; a
         // missing install has a null version and never matches.
         AppsAvailableForRepair = state
-            .Where(t => t.version == t.installedVersion)
+            .Where(t => t.installedVersion is not null && t.version == t.installedVersion)
             .Select(t => t.payload)
             .ToList();
 
