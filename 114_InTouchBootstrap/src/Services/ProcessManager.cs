@@ -120,17 +120,29 @@ namespace InTouch.Bootstrap.Services
         private static ICollection<RunningProcess> GetChildProcesses(int pid)
         {
             var processes = new List<RunningProcess>();
-            var query =
-                $"SELECT Name, ProcessId, ParentProcessId , ExecutablePath FROM Win32_Process Where ParentProcessID={pid}";
+            var pending = new Queue<int>();
+            var seen = new HashSet<int> { pid };
+            pending.Enqueue(pid);
 
-            var searcher = new ManagementObjectSearcher(new ObjectQuery(query));
-            foreach (var managementObject in searcher.Get())
+            while (pending.Count > 0)
             {
-                var name = managementObject["Name"] as string;
-                var processId = System.Convert.ToInt32(managementObject["ProcessId"]);
-                var parentPid = System.Convert.ToInt32(managementObject["ParentProcessId"]);
-                var executablePath = (managementObject["ExecutablePath"] as string) ?? string.Empty;
-                processes.Add(new RunningProcess(name, processId, parentPid, executablePath));
+                var currentPid = pending.Dequeue();
+                var query =
+                    $"SELECT Name, ProcessId, ParentProcessId , ExecutablePath FROM Win32_Process Where ParentProcessID={currentPid}";
+
+                var searcher = new ManagementObjectSearcher(new ObjectQuery(query));
+                foreach (var managementObject in searcher.Get())
+                {
+                    var name = managementObject["Name"] as string;
+                    var processId = System.Convert.ToInt32(managementObject["ProcessId"]);
+                    var parentPid = System.Convert.ToInt32(managementObject["ParentProcessId"]);
+                    var executablePath = (managementObject["ExecutablePath"] as string) ?? string.Empty;
+                    if (seen.Add(processId))
+                    {
+                        processes.Add(new RunningProcess(name, processId, parentPid, executablePath));
+                        pending.Enqueue(processId);
+                    }
+                }
             }
 
             return processes;
@@ -140,8 +152,7 @@ namespace InTouch.Bootstrap.Services
         /// Roots are processes whose parent is not in the set. Each pass then adds the children of
         /// processes already ordered, giving parents before children. Example: pids 10(parent 1),
         /// 20(parent 10), 30(parent 20) come out 10, 20, 30. Every process reachable from a root
-        /// gets ordered; the loop only ends when each remaining process has its parent among those
-        /// already ordered.
+        /// gets ordered; processes left over in a parent cycle are appended at the end.
         /// </summary>
         private static IEnumerable<RunningProcess> OrderProcesses(ICollection<RunningProcess> processes)
         {
@@ -155,8 +166,17 @@ namespace InTouch.Bootstrap.Services
 
             while (processes.Count > 0)
             {
-                orderedProcesses.AddRange(
-                    processes.Where(process => orderedProcesses.Any(p => p.Pid == process.ParentPid)));
+                var nextProcesses = processes
+                    .Where(process => orderedProcesses.Any(p => p.Pid == process.ParentPid))
+                    .ToList();
+
+                if (nextProcesses.Count == 0)
+                {
+                    orderedProcesses.AddRange(processes);
+                    break;
+                }
+
+                orderedProcesses.AddRange(nextProcesses);
 
                 processes = processes
                     .Except(orderedProcesses)

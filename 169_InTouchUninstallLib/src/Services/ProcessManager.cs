@@ -44,8 +44,15 @@ namespace InTouch.Uninstall.Lib.Services
 
 			while (processes.Count > 0)
 			{
-				// Every process left here has a parent in the set, so each pass adds at least one.
-				orderedProcesses.AddRange(processes.Where(process => orderedProcesses.Any(p => p.Pid == process.ParentPid)));
+				var nextProcesses = processes.Where(process => orderedProcesses.Any(p => p.Pid == process.ParentPid)).ToList();
+				// Processes whose parents form a cycle are never reached from a root: they go last.
+				if (nextProcesses.Count == 0)
+				{
+					orderedProcesses.AddRange(processes);
+					break;
+				}
+
+				orderedProcesses.AddRange(nextProcesses);
 				processes = processes.Except(orderedProcesses).ToList();
 			}
 
