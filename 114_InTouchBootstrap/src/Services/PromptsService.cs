@@ -82,14 +82,17 @@ namespace InTouch.Bootstrap.Services
 
             foreach (Match match in expression.Matches(options.Filter))
             {
-                // Only the last dot-separated piece counts, so "*.tar.gz" matches ".gz", and a
-                // pattern list such as "*.a;*.b" yields ".b".
-                var matchExtension = "." + match.Groups["Extension"].Value.Split(new[] {"."}, StringSplitOptions.RemoveEmptyEntries).Last();
-                // The comparison is case-sensitive, so ".TXT" does not match ".txt" and gets the
-                // default extension appended.
-                if (extension == matchExtension.Trim())
+                // Each pattern of a list such as "*.a;*.b" is checked, and only its last
+                // dot-separated piece counts, so "*.tar.gz" matches ".gz"; "*.*" matches any extension.
+                foreach (var pattern in match.Groups["Extension"].Value.Split(new[] {";"}, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    return fileName;
+                    var matchExtension = "." + pattern.Split(new[] {"."}, StringSplitOptions.RemoveEmptyEntries).Last();
+                    // The comparison is case-sensitive, so ".TXT" does not match ".txt" and gets the
+                    // default extension appended.
+                    if (extension == matchExtension.Trim() || matchExtension.Trim() == ".*")
+                    {
+                        return fileName;
+                    }
                 }
             }
 
