@@ -64,6 +64,11 @@ internal class InTouchSelfHostedRunner
             return ResumeInTouchServiceAndReturnInstallResult(app, isRepair, runServiceAtTheEnd, InstallResult.Canceled);
         }
 
+        if (string.IsNullOrEmpty(args))
+        {
+            return ResumeInTouchServiceAndReturnInstallResult(app, isRepair, runServiceAtTheEnd, InstallResult.Failed);
+        }
+
         _selfHostedRunner = _processAdapter.CreateAndStartProcess(new ProcessStartInfo
         {
             CreateNoWindow = true,
@@ -134,6 +139,7 @@ internal class InTouchSelfHostedRunner
         var skipPrerequisites = !isRepair && Configurations.Conventions.IsInTouch(app) ? " --skipprerequisites" : string.Empty;
         var repairRelatedApps = isRepair ? " --repairRelatedApps" : string.Empty;
         var manifest = GetManifestFromExtractedDir(app, extractedRepositoryManifestsPath);
+        if (manifest == null) return string.Empty;
 
         return
             $"{repairOrInstall}{skipPrerequisites}{repairRelatedApps} --disableAutoUpdates --app \"{app}\" --channel \"{manifest!.Channel}\" --version \"{manifest.FullVersionName}\" --cache \"{ extractedRepositoryPath }\"";
