@@ -66,7 +66,12 @@ namespace InTouch.Bootstrap.Services.Tasks.InstallOrRepair
         private TaskResult RepairOrUpgrade()
         {
             // Versions are parsed leniently in any style; a string that cannot be parsed throws.
-            var setupInTouchVersion = SemVersion.Parse(_selfHostedRunner.GetManifestFromExtractedDir(nameof(InTouch), _session.ExtractedInTouchRepositoryManifestsDir).FullVersionName, SemVersionStyles.Any);
+            var setupManifest = _selfHostedRunner.GetManifestFromExtractedDir(nameof(InTouch), _session.ExtractedInTouchRepositoryManifestsDir);
+            if (setupManifest == null)
+            {
+                return CancellationSource.IsCanceled ? TaskResult.Canceled : TaskResult.Failed;
+            }
+            var setupInTouchVersion = SemVersion.Parse(setupManifest.FullVersionName, SemVersionStyles.Any);
             var currentInstalledVersion = SemVersion.Parse(InTouchService.Version, SemVersionStyles.Any);
             LogDebug($"Comparing versions in repair context. Installed: {currentInstalledVersion}; Setup version: {setupInTouchVersion}");
             // A downgrade is refused as standalone, but reports success when running as part of a

@@ -182,9 +182,12 @@ namespace InTouch.Bootstrap.Services.Tasks.InstallOrRepair
         /// </summary>
         private TaskResult Repair(string app, bool isLastApp)
         {
-            var setupVersion = SemVersion.Parse(_selfHostedRunner.GetManifestFromExtractedDir(
-                app, _session.ExtractedPayloadRepositoryManifestsDir
-            )!.FullVersionName, SemVersionStyles.Any);
+            var setupManifest = _selfHostedRunner.GetManifestFromExtractedDir(app, _session.ExtractedPayloadRepositoryManifestsDir);
+            if (setupManifest == null)
+            {
+                return CancellationSource.IsCanceled ? TaskResult.Canceled : TaskResult.Failed;
+            }
+            var setupVersion = SemVersion.Parse(setupManifest.FullVersionName, SemVersionStyles.Any);
             
             var installedVersion = _registryAdapter.VersionFor(app);
             LogDebug($"Comparing versions for {app} in repair context. Installed: {installedVersion}; Setup version: {setupVersion}");
