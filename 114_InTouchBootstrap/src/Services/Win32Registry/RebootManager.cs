@@ -171,7 +171,7 @@ namespace InTouch.Bootstrap.Services.Win32Registry
 
         private static string GetSetupLocation()
         {
-            return Path.Combine(Environment.CurrentDirectory, Process.GetCurrentProcess().MainModule?.ModuleName ?? "");
+            return Path.Combine(Environment.CurrentDirectory, Process.GetCurrentProcess().MainModule?.FileName ?? "");
         }
 
         private static RegistryKey GetCurrentUserRoot()
