@@ -90,10 +90,10 @@ namespace GarviTor.TerraUtilities
                 writer.WriteLine(HeaderLine);
                 for (int i = 0; i < numImages; i++)
                 {
-                    // Each value is written with four decimal places using the current culture.
+                    // Each value is written with four decimal places using the invariant culture.
                     // Image paths are written as they are, with no quoting, so a comma in a path
                     // adds a column.
-                    writer.WriteLine($"{imageFilePaths[i]},{imageTimes[i]:0.0000},{imageX[i]:0.0000},{imageY[i]:0.0000},{imageZ[i]:0.0000},{imageHeading[i]:0.0000},{imageRoll[i]:0.0000},{imagePitch[i]:0.0000}");
+                    writer.WriteLine(FormattableString.Invariant($"{imageFilePaths[i]},{imageTimes[i]:0.0000},{imageX[i]:0.0000},{imageY[i]:0.0000},{imageZ[i]:0.0000},{imageHeading[i]:0.0000},{imageRoll[i]:0.0000},{imagePitch[i]:0.0000}"));
                 }
             }
 
