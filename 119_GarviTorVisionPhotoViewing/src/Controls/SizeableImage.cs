@@ -241,9 +241,9 @@ namespace GarviTor.Vision.PhotoViewing.Controls
                     return;
 
                 var position = e.GetPosition(m_Child);
-                // Both operands are integers, so the division truncates before the 0.1 factor. A
-                // standard notch of 120 over 120 gives a step of 0.1, and a partial notch gives 0.
-                var zoomSize = e.Delta / System.Windows.Forms.SystemInformation.MouseWheelScrollDelta * 0.1;
+                // The division is done in floating point before the 0.1 factor. A standard
+                // notch of 120 over 120 gives a step of 0.1, and a partial notch a proportional step.
+                var zoomSize = (double)e.Delta / System.Windows.Forms.SystemInformation.MouseWheelScrollDelta * 0.1;
                 ZoomAroundPoint(position, x => x + zoomSize);
             }
         }
