@@ -281,6 +281,11 @@ namespace GarviTor.Classifiers
             // checked against the new exclusions.
             IncludeClassifications(previousExcludedClassifications.Except(nextExcludedClassifications));
             ExcludeClassifications(nextExcludedClassifications.Except(previousExcludedClassifications));
+
+            // Points just given the reclassification value may carry a code excluded in both sets,
+            // so they are moved out of the active list too.
+            if (previousReclassificationValue != null && previousExcludedClassifications.Contains(previousReclassificationValue.Value) && nextExcludedClassifications.Contains(previousReclassificationValue.Value))
+                ExcludeClassifications(new[] { previousReclassificationValue.Value });
         }
 
         public void CombineActiveAndExcludedIndices()
