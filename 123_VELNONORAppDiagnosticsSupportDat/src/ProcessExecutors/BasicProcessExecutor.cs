@@ -43,9 +43,15 @@ namespace VELNONOR.AppDiagnostics.SupportData.Files.ProcessExecutors
         public void Close()
         {
             // HasExited throws for a process that was never started, so cancelling before Execute
-            // raises here.
-            if (!_process.HasExited)
-                _process.Kill();
+            // has nothing to kill.
+            try
+            {
+                if (!_process.HasExited)
+                    _process.Kill();
+            }
+            catch (System.InvalidOperationException)
+            {
+            }
         }
 
         [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
