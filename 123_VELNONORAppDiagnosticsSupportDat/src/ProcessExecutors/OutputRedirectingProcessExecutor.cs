@@ -49,10 +49,16 @@ namespace VELNONOR.AppDiagnostics.SupportData.Files.ProcessExecutors
         [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
         public void Close()
         {
-            // HasExited throws for a process that was never started, so cancelling before Execute
-            // raises here.
-            if (!_process.HasExited)
-                _process.Kill();
+            // HasExited throws for a process that was never started; cancelling before Execute
+            // therefore has nothing to kill and is ignored here.
+            try
+            {
+                if (!_process.HasExited)
+                    _process.Kill();
+            }
+            catch (System.InvalidOperationException)
+            {
+            }
         }
 
         [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
