@@ -3,8 +3,7 @@ using System.Collections.Generic;
 namespace VELNONOR.AppDiagnostics.SupportData.Files.Services
 {
     /// <summary>
-    /// Builds JSON by string concatenation; values are wrapped in quotes but never escaped, so a
-    /// quote or backslash in a message yields text that is not valid JSON.
+    /// Builds JSON by string concatenation; values are wrapped in quotes and escaped as JSON strings.
     /// </summary>
     internal static class EventEntrySerializer
     {
@@ -31,7 +30,29 @@ namespace VELNONOR.AppDiagnostics.SupportData.Files.Services
 
         private static string ArgumentValuePair(string argument, string value)
         {
-            return "\"" + argument + "\" : \"" + value + "\"";
+            return "\"" + argument + "\" : \"" + EscapeJsonString(value) + "\"";
+        }
+
+        private static string EscapeJsonString(string value)
+        {
+            if (value == null) return string.Empty;
+            var sb = new System.Text.StringBuilder(value.Length);
+            foreach (char c in value)
+            {
+                switch (c)
+                {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    default:
+                        if (c < ' ') sb.Append("\\u").Append(((int)c).ToString("x4"));
+                        else sb.Append(c);
+                        break;
+                }
+            }
+            return sb.ToString();
         }
     }
 }
