@@ -18,7 +18,7 @@ namespace VELNONOR.AppDiagnostics.SupportData.Files.Services
         /// Win32 error code whose system message is compared against an EventLogException message
         /// to detect a missing log.
         /// </summary>
-        private const int EventLogNotFoundErrorCode = 267;
+        private const int EventLogNotFoundErrorCode = 15007;
 
         /// <inheritdoc />
         public bool GenerateEventLogFile(string logCategory, DateTime logTime, string logFilePath)
@@ -78,7 +78,7 @@ namespace VELNONOR.AppDiagnostics.SupportData.Files.Services
             }
             catch (EventLogException e)
             {
-                // An exception whose message matches error 267 counts as success, so a log that
+                // An exception whose message matches the channel-not-found error counts as success, so a log that
                 // does not exist still returns true without producing a file.
                 Console.WriteLine(e.ToString());
                 var errorMessage = new Win32Exception(EventLogNotFoundErrorCode).Message;
