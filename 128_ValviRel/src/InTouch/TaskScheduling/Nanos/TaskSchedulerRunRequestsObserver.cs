@@ -31,7 +31,7 @@ internal class TaskSchedulerRunRequestsObserver(ILogger logger) : EventListenerN
         // immediately.
         var check = Observable
             .Timer(TimeSpan.Zero, SchedulingCheckInterval)
-            .Where(_ => !stop.IsCancellationRequested)
+            .TakeWhile(_ => !stop.IsCancellationRequested)
             .Take(CheckAttempts)
             .Select(attempt => (Attempts: attempt + 1, runRequest.Task.State))
             .Publish();
