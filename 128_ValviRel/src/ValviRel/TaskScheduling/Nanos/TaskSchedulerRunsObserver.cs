@@ -78,7 +78,7 @@ internal class TaskSchedulerRunsObserver : Flow.Reactive.Services.EventListenerN
                 // call further down.
                 var checks = Observable
                     .Timer(TimeSpan.Zero, FinishCheckInterval)
-                    .Where(_ => !stop.IsCancellationRequested)
+                    .TakeWhile(_ => !stop.IsCancellationRequested)
                     .Take(maxAttempts)
                     .Trace((attempt) => $"attempt: {attempt} | state: {run.Request.State} | exitcode: {run.Request.LastTaskResult} | time: {run.Request.LastRunTime}", nameof(TaskSchedulerRunsObserver))
                     .Select((attempt) => ((long)attempt + 1, run.Request.State))
