@@ -241,6 +241,11 @@ namespace GarviTor.Tools.ImagePoseFileCreator.Tool
                     // If it does not, the exception is caught below and reported as a command line
                     // error.
                     m_ImagePoseFileCreatorSettings.ScannerType = (ScannerType)Enum.Parse(typeof(ScannerType), scannerTypeOption.Value());
+                    m_ImagePoseFileCreatorSettings.SetMetadataScannerTypeFromMain();
+                    if (Enum.TryParse(scannerTypeOption.Value(), out PoseFileScannerType poseFileScannerType))
+                    {
+                        m_ImagePoseFileCreatorSettings.ScannerTypeForMetadata = poseFileScannerType;
+                    }
                 }
 
                 if (trajectoryIndexOffsetOption.HasValue())
