@@ -209,17 +209,21 @@ public class UpdateApplicationsCommandHandler(IMediator mediator, IManageRunning
     /// <summary>
     /// Each pass moves every app whose related apps are all already in exclusions to the end of
     /// exclusions. For A related to B and B with none, pass one adds B and pass two adds A, giving
-    /// B, A. Apps with circular relations are never added and never leave stagedApplications, so
-    /// passes repeat without end.
+    /// B, A. Apps with circular relations, or related to an app not in the list, are never added;
+    /// when a pass adds nothing they are left out and the passes end.
     /// </summary>
     private static IEnumerable<StagingResume> CreateDependencyGraphWith(ICollection<StagingResume> stagedApplications, ICollection<StagingResume> exclusions)
     {
         if (!stagedApplications.Any()) { return exclusions; }
         
-        foreach (var record in stagedApplications
+        var readyApps = stagedApplications
             .Select(record => new { record, purgedRelatedApps = record.RelatedApps.Where(relatedApp => exclusions.All(exclusion => exclusion.App != relatedApp)) })
             .Where(a => !a.purgedRelatedApps.Any()).Select(a => a.record)
-            .ToList())
+            .ToList();
+
+        if (!readyApps.Any()) { return exclusions; }
+
+        foreach (var record in readyApps)
         {
             exclusions.Add(record);
         }
