@@ -58,8 +58,8 @@ public class CommonHostService(
 			_messageReporter.PublishAsync(new SystemReboot()).Wait(stoppingToken);
 		});
 
-		// Subscribing is what sends the command; the result is ignored.
-		_flow.Send(new UpdateLibraryCommand()).Subscribe();
+		// Subscribing is what sends the command; the result and any error are ignored.
+		_flow.Send(new UpdateLibraryCommand()).Subscribe(_ => { }, _ => { });
 
 		_logger.LogBootstrap("Launching " + GetType().Name + " with args: " + string.Join(" ", Environment.GetCommandLineArgs()));
 

@@ -59,7 +59,7 @@ public class OperationsReporter : IEventHandler<OperationStartedEvent>, IEventHa
             notification.CurrentStepId == OperationStepsEnum.LocalPackage)
         {
             // fire and forget on purpose
-            _flow.Send(new UpdateLibraryCommand()).ObserveOn(Scheduler.Default).Subscribe();
+            _flow.Send(new UpdateLibraryCommand()).ObserveOn(Scheduler.Default).Subscribe(_ => { }, _ => { });
         }
     }
 
@@ -75,7 +75,7 @@ public class OperationsReporter : IEventHandler<OperationStartedEvent>, IEventHa
         await _reporter.PublishAsync(new OperationCompleted(app, notification.Payload.Context, notification.Payload.Id, OperationState.Failed, notification.ExitCode, notification.ErrorParameters));
         
         // fire and forget on purpose
-        _flow.Send(new UpdateLibraryCommand()).ObserveOn(Scheduler.Default).Subscribe();
+        _flow.Send(new UpdateLibraryCommand()).ObserveOn(Scheduler.Default).Subscribe(_ => { }, _ => { });
     }
 
     public async Task Handle(OperationSuccessEvent notification, CancellationToken cancellationToken)
@@ -85,7 +85,7 @@ public class OperationsReporter : IEventHandler<OperationStartedEvent>, IEventHa
         await _reporter.PublishAsync(new OperationCompleted(app, notification.Payload.Context, notification.Payload.Id, OperationState.Success, OperationExitCodeEnum.Success));
 
         // fire and forget on purpose
-        _flow.Send(new UpdateLibraryCommand()).ObserveOn(Scheduler.Default).Subscribe();
+        _flow.Send(new UpdateLibraryCommand()).ObserveOn(Scheduler.Default).Subscribe(_ => { }, _ => { });
     }
 
     /// <summary>
