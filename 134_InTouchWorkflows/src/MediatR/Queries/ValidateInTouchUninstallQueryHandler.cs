@@ -23,13 +23,13 @@ public class ValidateInTouchUninstallQueryHandler : IQueryHandler<ValidateInTouc
 
     public Task<ValidateInTouchUninstallResult> Handle(ValidateInTouchUninstallQuery request, CancellationToken cancellationToken)
     {
-        // Installed apps are checked first, so that result wins over OperationInProgress.
+        // Installed apps are checked first, so that result wins over OnGoingOperation.
         if (IsAnyAppStillInstalled())
         {
             return Task.FromResult(ValidateInTouchUninstallResult.ExistsAppsInstalled);
         }
         var operationInProgress = !_operationsManager.CanExecuteOperationFor(InTouchService.ShortName);
-        return Task.FromResult(operationInProgress ? ValidateInTouchUninstallResult.OperationInProgress : ValidateInTouchUninstallResult.CanProceedWithUninstallation);
+        return Task.FromResult(operationInProgress ? ValidateInTouchUninstallResult.OnGoingOperation : ValidateInTouchUninstallResult.CanUninstall);
     }
 
     private bool IsAnyAppStillInstalled()
