@@ -70,8 +70,8 @@ internal class FirewallRuleManager : IFirewallRuleManager
           firewallRule,
           hasFilter = FirewallRule.ApplicationRegex(appName).IsMatch(firewallRule.Name)
         })
-        .Where(filter => filter.hasFilter)
-        .Do(filter =>
+        .Where(filter => filter.hasFilter).ToList()
+        .ForEach(filter =>
         {
           FirewallManager.Instance.Rules.Remove(filter.firewallRule);
           LogFormatters.LogService(_logger, "Removed rule " + filter.firewallRule.Name,
