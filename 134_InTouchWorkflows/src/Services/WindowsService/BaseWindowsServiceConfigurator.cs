@@ -266,7 +266,7 @@ internal abstract class BaseWindowsServiceConfigurator : IWindowsServiceConfigur
         => null;
 
     protected virtual string UpdateProcessArguments(string serviceName, string binPath, string displayName)
-        => $@"config ""{serviceName}"" binPath=""{binPath}"" DisplayName= ""{displayName}""";
+        => $@"config ""{serviceName}"" binPath= ""{binPath}"" DisplayName= ""{displayName}""";
 
     protected string GetInstallArguments(string serviceName, string displayName)
         => $@"install -servicename ""{serviceName}"" -displayname ""{displayName}""";
