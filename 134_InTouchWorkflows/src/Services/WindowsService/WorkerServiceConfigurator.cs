@@ -21,7 +21,7 @@ internal class WorkerServiceConfigurator : BaseWindowsServiceConfigurator
         string arguments,
         string binPath,
         IDictionary<string, string> properties) =>
-        $@"create ""{properties["ServiceName"]}"" binPath=""{binPath}"" DisplayName=""{properties["DisplayName"]}"" start=auto";
+        $@"create ""{properties["ServiceName"]}"" binPath= ""{binPath}"" DisplayName= ""{properties["DisplayName"]}"" start= auto";
 
     protected override string UninstallProcessArguments(
         string serviceFileName,
@@ -33,7 +33,7 @@ internal class WorkerServiceConfigurator : BaseWindowsServiceConfigurator
 
     /// <summary>
     /// The path is wrapped in escaped quotes so it stays quoted inside the already quoted binPath
-    /// value, e.g. binPath="\"C:\a b\svc.exe\"".
+    /// value, e.g. binPath= "\"C:\a b\svc.exe\"".
     /// </summary>
     protected override string BinPath(string fullPath, string serviceName)
         => @"\""" + fullPath + @"\""";
