@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using GarviTor.GPS.DataStructures;
@@ -100,13 +101,13 @@ namespace GarviTor.GPS.GPSFileReaders
                     // lines.
                     if (splitLine.Length == maxElementsPerLine)
                     {
-                        // Parsing uses the current culture, so files written with a dot decimal
-                        // fail to parse where a comma is the decimal mark.
-                        double time = Math.Round(double.Parse(splitLine[s_IndexOfTime]) * s_TimeToSecondsScalar, 3);
-                        double latitude = double.Parse(splitLine[latitudeIndex]);
-                        double longitude = double.Parse(splitLine[longitudeIndex]);
-                        double altitude = double.Parse(splitLine[altitudeIndex]);
-                        double accuracy = double.Parse(splitLine[accuracyIndex]);
+                        // Parsing uses the invariant culture, so files written with a dot decimal
+                        // parse the same on every machine.
+                        double time = Math.Round(double.Parse(splitLine[s_IndexOfTime], CultureInfo.InvariantCulture) * s_TimeToSecondsScalar, 3);
+                        double latitude = double.Parse(splitLine[latitudeIndex], CultureInfo.InvariantCulture);
+                        double longitude = double.Parse(splitLine[longitudeIndex], CultureInfo.InvariantCulture);
+                        double altitude = double.Parse(splitLine[altitudeIndex], CultureInfo.InvariantCulture);
+                        double accuracy = double.Parse(splitLine[accuracyIndex], CultureInfo.InvariantCulture);
                         if (!checkOnly)
                         {
                             gpsTrajectoryPoints.Add(new GpsTrajectoryLLAData(latitude, longitude, altitude, time, accuracy));

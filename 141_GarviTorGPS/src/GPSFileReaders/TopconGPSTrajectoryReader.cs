@@ -6,6 +6,7 @@ using MoreLinq;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -99,8 +100,7 @@ namespace GarviTor.GPS.GPSFileReaders
 
         /// <summary>
         /// Any exception, including a missing column or a bad number, becomes a false result.
-        /// Parsing follows the current culture, so decimal separators depend on the machine's
-        /// settings.
+        /// Numbers are parsed with the invariant culture (dot decimals) on every machine.
         /// </summary>
         private bool ParseALine(string[] line, out DateTime date, out DateTime time, out double latitude, out double longitude, out double altitude, out double accuracy)
         {
@@ -115,13 +115,13 @@ namespace GarviTor.GPS.GPSFileReaders
                 date = DateTime.Parse(line[s_IndexOfDate]);
                 time = DateTime.Parse(line[s_IndexOfTime]);
 
-                latitude = double.Parse(line[s_IndexOfLatitude]);
-                longitude = double.Parse(line[s_IndexOfLongitude]);
-                altitude = double.Parse(line[s_IndexOfAltitude]);
+                latitude = double.Parse(line[s_IndexOfLatitude], CultureInfo.InvariantCulture);
+                longitude = double.Parse(line[s_IndexOfLongitude], CultureInfo.InvariantCulture);
+                altitude = double.Parse(line[s_IndexOfAltitude], CultureInfo.InvariantCulture);
 
-                accuracy = double.Parse(line[s_IndexOfAccuracyAsGDOP]);
+                accuracy = double.Parse(line[s_IndexOfAccuracyAsGDOP], CultureInfo.InvariantCulture);
 
-                s_IndicesOfUnusedDoubles.ForEach(x => double.Parse(line[x]));
+                s_IndicesOfUnusedDoubles.ForEach(x => double.Parse(line[x], CultureInfo.InvariantCulture));
                 s_IndicesOfUnusedInts.ForEach(x => int.Parse(line[x]));
 
                 return true;
