@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using GarviTor.GPS.DataStructures;
@@ -165,8 +166,8 @@ namespace GarviTor.GPS.GPSFileReaders
                 {
                     return false;
                 }
-                altitude = double.Parse(line[m_AltitudeIndex]);
-                accuracy = double.Parse(line[m_AccuracyIndex]);
+                altitude = double.Parse(line[m_AltitudeIndex], CultureInfo.InvariantCulture);
+                accuracy = double.Parse(line[m_AccuracyIndex], CultureInfo.InvariantCulture);
                 return true;
             }
             catch
