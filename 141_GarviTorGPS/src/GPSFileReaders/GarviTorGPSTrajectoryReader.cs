@@ -1,6 +1,7 @@
 using System;
 using GarviTor.Utilities.FileHandling;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 namespace GarviTor.GPS.GPSFileReaders
@@ -88,11 +89,11 @@ namespace GarviTor.GPS.GPSFileReaders
             {
                 // Column order matches what GarviTorGPSTrajectoryWriter writes: time, longitude,
                 // latitude, altitude, accuracy.
-                time = double.Parse(line[s_IndexOfTime]);
-                latitude = double.Parse(line[s_IndexOfLatitude]);
-                longitude = double.Parse(line[s_IndexOfLongitude]);
-                altitude = double.Parse(line[s_IndexOfAltitude]);
-                accuracy = double.Parse(line[s_IndexOfAccuracy]);
+                time = double.Parse(line[s_IndexOfTime], CultureInfo.InvariantCulture);
+                latitude = double.Parse(line[s_IndexOfLatitude], CultureInfo.InvariantCulture);
+                longitude = double.Parse(line[s_IndexOfLongitude], CultureInfo.InvariantCulture);
+                altitude = double.Parse(line[s_IndexOfAltitude], CultureInfo.InvariantCulture);
+                accuracy = double.Parse(line[s_IndexOfAccuracy], CultureInfo.InvariantCulture);
                 return true;
             }
             catch

@@ -42,8 +42,8 @@ namespace GarviTor.GPS.GPSFileWriters
                     {
                         // Columns are time, longitude, latitude, altitude, accuracy; longitude
                         // precedes latitude, unlike the constructor's order.
-                        file.WriteLine(
-                            $@"{positionAndTime.Timestamp},{positionAndTime.LLA.Longitude},{positionAndTime.LLA.Latitude},{positionAndTime.LLA.Altitude},{positionAndTime.Accuracy}");
+                        file.WriteLine(System.FormattableString.Invariant(
+                            $@"{positionAndTime.Timestamp},{positionAndTime.LLA.Longitude},{positionAndTime.LLA.Latitude},{positionAndTime.LLA.Altitude},{positionAndTime.Accuracy}"));
                     }
                 }
             }
