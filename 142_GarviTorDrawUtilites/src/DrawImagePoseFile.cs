@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using GarviTor.General.Extensions;
@@ -68,14 +69,14 @@ namespace GarviTor.DrawUtilites
                                 var el = new XElement("ImageFrame",
                                     new XElement("Name", "Image" + (i + 1)),
                                     new XElement("Translation",
-                                        x.X.ToString(s_TransformFormat) + " " +
-                                        x.Y.ToString(s_TransformFormat) + " " +
-                                        x.Z.ToString(s_TransformFormat) + " "),
+                                        x.X.ToString(s_TransformFormat, CultureInfo.InvariantCulture) + " " +
+                                        x.Y.ToString(s_TransformFormat, CultureInfo.InvariantCulture) + " " +
+                                        x.Z.ToString(s_TransformFormat, CultureInfo.InvariantCulture) + " "),
                                     // Don't need orientation components for now
                                     new XElement("Rotation",
-                                        x.Heading.Value.ToString(s_TransformFormat)),
+                                        x.Heading.Value.ToString(s_TransformFormat, CultureInfo.InvariantCulture)),
                                     new XElement("Timestamp",
-                                        imageTimes[i].ToString(s_TimeFormat)),
+                                        imageTimes[i].ToString(s_TimeFormat, CultureInfo.InvariantCulture)),
                                     new XElement("Path", StringExtensions.UniversalRelativePathFrom(imageFilePaths[i], outputFilePath)));
                                 if (imageFloorNames != null)
                                 {
