@@ -180,15 +180,17 @@ namespace GarviTor.Tools.PLYFileCreator.Tool
                 // The parser or ParseCommandLine has already reported the problem, so only a
                 // separating blank line is written here.
                 Console.Error.WriteLine();
+                Environment.ExitCode = 1;
                 // Returning without processing leaves the output .ply file untouched.
                 return;
             }
 
             if (!plyFileCreatorAndSurfaceNormalComputerTool.ProcessData(out string errorMessage))
             {
-                // Failures are reported on standard error, but Main returns void, so the process
-                // exit code is the same whether processing succeeded or not.
+                // Failures are reported on standard error, and a non-zero process exit code is
+                // set so that callers can detect the failure.
                 Console.Error.WriteLine($"{s_ApplicationTitle}: Error: {errorMessage}");
+                Environment.ExitCode = 1;
                 // Nothing follows processing, so this return and falling off the end behave
                 // identically; both end the tool.
                 return;
