@@ -149,7 +149,9 @@ public class DataCleaningProcessor
 		//Update the final set classifications in the point cloud so they are written to file
 		pointCloudData.Classifications = classifier.Classifications;
 
-		Directory.CreateDirectory(Path.GetDirectoryName(outputFile));
+		var outputDirectory = Path.GetDirectoryName(outputFile);
+		if (!string.IsNullOrEmpty(outputDirectory))
+			Directory.CreateDirectory(outputDirectory);
 
 		//If interpolated points are present then do not update the offsets and extents
 		if (interpolatedData.Length != 0)
