@@ -225,7 +225,12 @@ namespace GarviTor.DataFiles.Files
 
 			try
 			{
-				Directory.CreateDirectory(Path.GetDirectoryName(m_FilePath));
+				// A bare file name has no directory to create.
+				var directory = Path.GetDirectoryName(m_FilePath);
+				if (!string.IsNullOrEmpty(directory))
+				{
+					Directory.CreateDirectory(directory);
+				}
 
 				const string format = "f3";
 				// Slot 1 holds either the time followed by a tab, or nothing. This lets one format
