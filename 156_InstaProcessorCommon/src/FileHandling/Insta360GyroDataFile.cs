@@ -53,7 +53,11 @@ namespace InstaProcessor.Common.FileHandling
 
 			// The value sits after the first ':' of each labelled token, and a token without a ':'
 			// throws IndexOutOfRangeException.
-			RawTimestamp = Int64.Parse(parsedLine[0].Split(s_CategoryDelimiter)[1].Trim());
+			string rawTimestampText = parsedLine[0].Split(s_CategoryDelimiter)[1].Trim();
+			// Raw camera timestamps can use the full unsigned 64-bit range, so they are kept as the same bits.
+			RawTimestamp = Int64.TryParse(rawTimestampText, out long rawTimestamp)
+				? rawTimestamp
+				: unchecked((long)UInt64.Parse(rawTimestampText));
 			DataloggerTimestampMS = Int64.Parse(parsedLine[1].Split(s_CategoryDelimiter)[1].Trim());
 			// For example, 92733 ms gives 92.733 s.
 			DataloggerTimestampS = DataloggerTimestampMS * 0.001;
