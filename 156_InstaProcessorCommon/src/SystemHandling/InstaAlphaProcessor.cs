@@ -139,8 +139,13 @@ public class InstaAlphaProcessor : InstaSystemProcessor
                 .Where(x => Path.GetFileNameWithoutExtension(x).Contains(InstaConstants.DualChannelVideoFileID)
                             && FileUtilities.ValidateFileForReading(x, "video", out _));
 
-            // An empty result is not rejected here, so First below throws when no dual-channel
-            // file exists.
+            // An empty result is rejected here, so First below always finds a dual-channel file.
+            if (!dualChannelFiles.Any())
+            {
+                errorMessage = "No video streams found.";
+                return false;
+            }
+
             if (dualChannelFiles.Count() > 1)
             {
                 errorMessage = "There should only be video stream.";
