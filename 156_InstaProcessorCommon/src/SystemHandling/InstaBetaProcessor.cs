@@ -364,8 +364,16 @@ public class InstaBetaProcessor : InstaSystemProcessor
     
     var medianOffset = ( timeOffset: 0.0, confidence: 0.0 );
 
-    // With no usable video offsets, none of these branches gives a result. The else branch would
-    // call Max on an empty sequence and throw.
+    // With no usable video offsets, the valid image offsets are used instead so the branches below
+    // have data to work with.
+    var noVideoOffsets = !orderedVideoOffsets.Any();
+    if ( noVideoOffsets )
+    {
+      orderedVideoOffsets = m_ScannerCameraTimeOffsets
+        .Where( x => IsMissingScannerCameraTimeOffset( x.Value.timeOffset ) is false )
+        .OrderBy( x => x.Value.timeOffset );
+    }
+
     if ( orderedVideoOffsets.Count() == 1 )
     {
       CheckSingleOffset(orderedVideoOffsets.First(),"one good video");
@@ -421,9 +429,12 @@ public class InstaBetaProcessor : InstaSystemProcessor
 
     //We've dealt with all the videos so now handle the single images.
     var videoOffsets = m_ScannerCameraTimeOffsets.Where( x => !m_HighResImageFilePaths.ContainsKey( x.Key ) );
-    // This is computed after the video fixes, so it includes any substituted medians. Median, Min
-    // and Max need at least one video entry; a data set with only images and more than one camera
-    // would have none.
+    // With offsets from the images alone there is no video range to check the images against.
+    if ( noVideoOffsets )
+    {
+      return;
+    }
+    // This is computed after the video fixes, so it includes any substituted medians.
     var medianTimeOffset = videoOffsets.Select( x => x.Value.timeOffset ).Median();
     var minTimeOffset = videoOffsets.Select( x => x.Value.timeOffset ).Min();
     var maxTimeOffset = videoOffsets.Select( x => x.Value.timeOffset ).Max();
