@@ -381,7 +381,7 @@ namespace InstaProcessor.Common.SystemHandling
         /// Two files with the same index make ToDictionary throw.
         /// </summary>
         protected Dictionary<int, string> IndexedDictionaryFromFileList(IEnumerable<string> fileList)
-            => fileList.ToDictionary(x => InstaUtilities.GetFileIndexFromFilePath(x), x => x).Where(x => x.Key >= 0).OrderBy(x => x.Key)
+            => fileList.Select(x => new KeyValuePair<int, string>(InstaUtilities.GetFileIndexFromFilePath(x), x)).Where(x => x.Key >= 0).OrderBy(x => x.Key)
                 .ToDictionary(x => x.Key, x => x.Value);
 
         /// <summary>
