@@ -3,6 +3,7 @@ using GarviTor.Spatial;
 using GarviTor.Utilities.FileHandling;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -52,9 +53,9 @@ namespace GarviTor.Tools.RefControlReg.Common
 								throw new ArgumentException(string.Format("Control point file data line not in correct format ({0}).", line));
 							}
 
-							// double.Parse uses the current culture, so a decimal comma in the
-							// file or locale can fail or misread values.
-							return new GeoXYZDataPoint(double.Parse(tokens[0]), double.Parse(tokens[1]), double.Parse(tokens[2]));
+							// double.Parse uses the invariant culture, so values must use a
+							// decimal point regardless of locale.
+							return new GeoXYZDataPoint(double.Parse(tokens[0], CultureInfo.InvariantCulture), double.Parse(tokens[1], CultureInfo.InvariantCulture), double.Parse(tokens[2], CultureInfo.InvariantCulture));
 						})
 					.ToList();
 			}
@@ -104,7 +105,7 @@ namespace GarviTor.Tools.RefControlReg.Common
 						if (useNames) file.Write(string.Format("CP{0}{1}", cpNumber++, s_FileDelimiter));
 						// Coordinates are rounded to four decimal places, e.g. 12.345678 is
 						// written as 12.3457.
-						file.WriteLine(string.Format("{0:0.0000}{1}{2:0.0000}{1}{3:0.0000}", pt.X, s_FileDelimiter, pt.Y, pt.Z));
+						file.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0:0.0000}{1}{2:0.0000}{1}{3:0.0000}", pt.X, s_FileDelimiter, pt.Y, pt.Z));
 					}
 				}
 			}
