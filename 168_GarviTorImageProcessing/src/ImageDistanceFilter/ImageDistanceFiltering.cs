@@ -320,8 +320,8 @@ namespace GarviTor.ImageProcessing.ImageDistanceFilter
                 System.Numerics.Quaternion quaternionB = new System.Numerics.Quaternion(-1 * (float)previousPoint.QX, -1 * (float)previousPoint.QY, -1 * (float)previousPoint.QZ, (float)previousPoint.QW);
 
                 System.Numerics.Quaternion quaternionDifference = quaternionB * quaternionA;
-                // The rotation angle is 2*atan2(|vector part|, w), given in radians.
-                imageRadiansTurned.Add(Math.Abs(2 * Math.Atan2(Math.Sqrt(Math.Pow(quaternionDifference.X, 2) + Math.Pow(quaternionDifference.Y, 2) + Math.Pow(quaternionDifference.Z, 2)), quaternionDifference.W)));
+                // The rotation angle is 2*atan2(|vector part|, |w|), given in radians.
+                imageRadiansTurned.Add(Math.Abs(2 * Math.Atan2(Math.Sqrt(Math.Pow(quaternionDifference.X, 2) + Math.Pow(quaternionDifference.Y, 2) + Math.Pow(quaternionDifference.Z, 2)), Math.Abs(quaternionDifference.W))));
 
                 imageAngularSpeeds.Add(imageRadiansTurned[imageIndex - 1] / imageTimeDifference);
             }
