@@ -73,11 +73,13 @@ namespace GarviTor.ImageProcessing.Projecting
                 return false;
             }
 
-            return CommonPreparationForProjection(
+            var prepared = CommonPreparationForProjection(
                 Path.GetFileName(originalFilePath), 
                 filePathAfterPreBalanceProcessing, outputFolder, 
                 preprocessingFileCanBeDeleted, ref imageFilesThatCouldntBeDeleted,
                 out outputFilePath, out errorMessage);
+            preprocessingFileCanBeDeleted |= m_ProcessingParameters.ApplyCLAHE || m_ProcessingParameters.ApplyAutoGamma;
+            return prepared;
         }
 
 
@@ -95,10 +97,12 @@ namespace GarviTor.ImageProcessing.Projecting
                 return false;
             }
 
-            return CommonPreparationForProjection(
+            var prepared = CommonPreparationForProjection(
                 Path.GetFileName(originalFilePath), filePathAfterPreBalanceProcessing, outputFolder,
                 preprocessingFileCanBeDeleted, ref imageFilesThatCouldntBeDeleted,
                 out outputFilePath, out errorMessage);
+            preprocessingFileCanBeDeleted |= m_ProcessingParameters.ApplyCLAHE || m_ProcessingParameters.ApplyAutoGamma;
+            return prepared;
         }
         
         /// <summary>
