@@ -192,14 +192,14 @@ namespace InTouch.Client.Clients.Installation
         #region Helpers
 
         /// <summary>
-        /// The channel and version are HTML-encoded, not URL-encoded, while appName and cache go in
+        /// The channel and version are URL-encoded, while appName and cache go in
         /// raw. checkLatest formats as "True" or "False".
         /// </summary>
         private Uri BuildInstallUri(string appName, string channel, string version, string cache, bool checkLatest)
         {
-            var encodedChannel = WebUtility.HtmlEncode(channel);
+            var encodedChannel = WebUtility.UrlEncode(channel);
             var versionParam = string.IsNullOrWhiteSpace(version) || string.Equals(version, DefaultVersion, StringComparison.InvariantCultureIgnoreCase)
-                ? string.Empty : "&appVersion=" + WebUtility.HtmlEncode(version);
+                ? string.Empty : "&appVersion=" + WebUtility.UrlEncode(version);
             var cacheParam = string.IsNullOrWhiteSpace(cache) ? string.Empty : "&cache=" + cache;
 
             // Example: appName "Foo", channel "prod", version "LATEST", cache "" gives
@@ -209,9 +209,9 @@ namespace InTouch.Client.Clients.Installation
 
         private Uri BuildUpdateUri(string appName, string channel, string version = null, string cache = "")
         {
-            var encodedChannel = WebUtility.HtmlEncode(channel);
+            var encodedChannel = WebUtility.UrlEncode(channel);
             var versionParam = string.IsNullOrWhiteSpace(version) || string.Equals(version, DefaultVersion, StringComparison.InvariantCultureIgnoreCase)
-                ? string.Empty : "&appVersion=" + WebUtility.HtmlEncode(version);
+                ? string.Empty : "&appVersion=" + WebUtility.UrlEncode(version);
             var cacheParam = string.IsNullOrWhiteSpace(cache) ? string.Empty : "&cache=" + cache;
 
             return new Uri($"{BaseUrl}update/{appName}?channel={encodedChannel}{versionParam}{cacheParam}");
@@ -233,9 +233,9 @@ namespace InTouch.Client.Clients.Installation
 
         private Uri BuildRepairUri(string appName, string channel, string version, string cache, bool repairRelatedApps)
         {
-            var encodedChannel = WebUtility.HtmlEncode(channel);
+            var encodedChannel = WebUtility.UrlEncode(channel);
             var versionParam = string.IsNullOrWhiteSpace(version) || string.Equals(version, DefaultVersion, StringComparison.InvariantCultureIgnoreCase)
-                ? string.Empty : "&appVersion=" + WebUtility.HtmlEncode(version);
+                ? string.Empty : "&appVersion=" + WebUtility.UrlEncode(version);
             // Added only when true; when false the service receives no repairRelatedApps
             // parameter.
             var relatedAppsParam = repairRelatedApps ? ("&repairRelatedApps=True") : string.Empty;
