@@ -102,6 +102,17 @@ namespace Foundation.Tests
             Assert.Equal(SessionOperationProgressInfo.SessionOperationCurrentStage.Completing, stages.Last());
         }
 
+        [Fact]
+        public void Process_executors_are_made_for_a_collection_cancelled_before_it_runs()
+        {
+            var configuration = new VELNONOR.AppDiagnostics.SupportData.Files.ProcessExecutors.ProcessConfiguration(
+                "msinfo32", "/nfo out.nfo", Path.Combine(_root, "out.nfo"), new CancellationToken(true));
+            var factory = new VELNONOR.AppDiagnostics.SupportData.Files.ProcessExecutors.WrappingExecutorFactory();
+
+            factory.GetExecutorFor(configuration, VELNONOR.AppDiagnostics.SupportData.Files.ProcessExecutors.ExecutorType.Basic).Dispose();
+            factory.GetExecutorFor(configuration, VELNONOR.AppDiagnostics.SupportData.Files.ProcessExecutors.ExecutorType.OutputRedirecting).Dispose();
+        }
+
         private sealed class SyncProgress : IProgress<SessionOperationProgressInfo>
         {
             private readonly Action<SessionOperationProgressInfo> _report;

@@ -88,6 +88,39 @@ public class DataCleaningPipelineTests : IDisposable
 	}
 
 	[Fact]
+	public void PointsGivenAClassThatBothStagesIgnore_BypassTheSecondStage()
+	{
+		var output = m_Data.Path("classified-twice.las");
+		var pipeline = WritePipeline(WriteSixPoints(), output,
+			"{\"type\": \"garvitor.filters.elevation\", \"maxElevation\": \"10\", \"classifyOrRemove\": \"Classify\", \"removedClassification\": \"7\", \"ignoredClassifications\": \"7\"}",
+			"{\"type\": \"garvitor.filters.intensity\", \"minIntensity\": \"600\", \"classifyOrRemove\": \"Classify\", \"removedClassification\": \"8\", \"ignoredClassifications\": \"2,7\"}");
+
+		Assert.True(RunPipeline(pipeline, out var error), error);
+
+		// The z 20 point (intensity 500) keeps class 7; the intensity stage only classifies the 50.
+		Assert.Equal(new byte[] { 8, 7, 1, 1, 1, 1 }, ReadLas(output).OrderBy(p => p.GpsTime).Select(p => p.Classification));
+	}
+
+	[Fact]
+	public void OutputFileWithoutAFolder_IsWrittenToTheWorkingFolder()
+	{
+		var pipeline = WritePipeline(WriteSixPoints(), "bare.las", "{\"type\": \"garvitor.filters.elevation\", \"maxElevation\": \"10\"}");
+
+		var folder = Directory.GetCurrentDirectory();
+		Directory.SetCurrentDirectory(m_Data.Folder);
+		try
+		{
+			Assert.True(RunPipeline(pipeline, out var error), error);
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(folder);
+		}
+
+		Assert.Equal(5, ReadLas(m_Data.Path("bare.las")).Count());
+	}
+
+	[Fact]
 	public void IgnoredClassesBypassTheStagesAndExtentsCropTheCloud()
 	{
 		var output = m_Data.Path("cropped.las");

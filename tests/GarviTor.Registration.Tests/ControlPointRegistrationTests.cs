@@ -129,6 +129,27 @@ namespace GarviTor.Registration.Tests
 		}
 
 		[Fact]
+		public void ControlPointFileIsWrittenAndReadWithADecimalPointInAnyCulture()
+		{
+			var controlPoints = Path.Combine(m_Folder, "cps.csv");
+			var culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				Assert.True(RefControlPointFile.WriteControlPointsToFile(controlPoints, new[] { new GeoXYZDataPoint(1.5, -2.25, 3) }, out var error), error);
+				Assert.Equal(new[] { "x,y,z", "1.5000,-2.2500,3.0000" }, File.ReadAllLines(controlPoints));
+
+				File.WriteAllLines(controlPoints, new[] { "x,y,z", "12.5,0.25,1000.75" });
+				Assert.True(RefControlPointFile.ReadControlPointsFromFile(controlPoints, out var points, out error), error);
+				Assert.Equal(new[] { 12.5, 0.25, 1000.75 }, new[] { points[0].X, points[0].Y, points[0].Z });
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentCulture = culture;
+			}
+		}
+
+		[Fact]
 		public void TooFewStopsOrControlPointsAreRefused()
 		{
 			var trajectory = Scans.WriteTrajectory(Path.Combine(m_Folder, "traj.txt"), Scans.Walk(s_Stops.Take(2).ToList(), 20));

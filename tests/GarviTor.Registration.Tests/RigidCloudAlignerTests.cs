@@ -75,6 +75,35 @@ namespace GarviTor.Registration.Tests
 			}
 		}
 
+		[Fact]
+		public void AlignmentFileWithAMillisecondCreatedTimeIsRead()
+		{
+			var json = Path.Combine(m_Folder, "clouds.json");
+			File.WriteAllText(json, $@"{{""metadata"":{{""format"":""rigid-cloud-aligner"",""version"":""1.0"",""createdTime"":1680014279555}},
+				""clouds"":[{{""cloudInPath"":{Quote(WriteCloud("reference.las", Room()))},""locked"":true}},
+				            {{""cloudInPath"":{Quote(WriteCloud("comparison.las", Room()))},""cloudOutPath"":{Quote(Path.Combine(m_Folder, "aligned.las"))}}}]}}");
+
+			var file = CoarseAlignmentFile.ReadFromJson(json, out var error);
+			Assert.True(file != null, error);
+			Assert.Equal(1680014279555, file.Metadata.CreatedTime);
+		}
+
+		[Fact]
+		public void LastCloudOverlappingNoOtherIsReported()
+		{
+			var room = Room();
+			var json = Path.Combine(m_Folder, "clouds.json");
+			File.WriteAllText(json, $@"{{""metadata"":{{""format"":""rigid-cloud-aligner"",""version"":""1.0""}},
+				""clouds"":[{{""cloudInPath"":{Quote(WriteCloud("reference.las", room))},""locked"":true}},
+				            {{""cloudInPath"":{Quote(WriteCloud("comparison.las", room))},""cloudOutPath"":{Quote(Path.Combine(m_Folder, "aligned.las"))}}},
+				            {{""cloudInPath"":{Quote(WriteCloud("far.las", room.Select(p => new GeoXYZDataPoint(p.X + 100, p.Y, p.Z))))},""cloudOutPath"":{Quote(Path.Combine(m_Folder, "far-aligned.las"))}}}]}}");
+
+			var processor = new RigidCloudAlignerProcessor(json, 1.0, 50, false, RigidCloudAlignerProcessor.DefaultOverlapFilterCount,
+				ICPOptions.CreateDefaultGeneralisedICP(), -1, false, null);
+			Assert.False(processor.AlignClouds(out var error));
+			Assert.Equal("Cloud 3 does not have sufficient overlap with any other clouds.", error);
+		}
+
 		private static string Quote(string path) => "\"" + path.Replace("\\", "\\\\") + "\"";
 	}
 }

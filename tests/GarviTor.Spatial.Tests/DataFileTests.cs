@@ -131,5 +131,19 @@ namespace GarviTor.Spatial.Tests
 			Assert.Equal(6, referencePoint.ReferencePointData.X, 6);
 			Assert.Equal(1 - 1.2, referencePoint.ReferencePointData.Z, 6);
 		}
+
+		[Fact]
+		public void ATransformedCommaControlPointFileReadsBack()
+		{
+			var inPath = Path.Combine(m_Folder, "points.gs-static");
+			File.WriteAllLines(inPath, new[] { "Name,x,y,z", "P1,1,2,3" });
+			var outPath = Path.Combine(m_Folder, "moved.gs-static");
+
+			Assert.True(new ControlPointFile(inPath).ReadTransformWrite(outPath, s_Turn, out var error), error);
+
+			var moved = new ControlPointFile(outPath);
+			Assert.True(moved.Read(out error), error);
+			Assert.Equal(10 - 2, moved.FileContents.ControlPoints[0].Position.X, 6);
+		}
 	}
 }

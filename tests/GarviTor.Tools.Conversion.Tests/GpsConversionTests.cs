@@ -69,4 +69,26 @@ public class GpsConversionTests : IDisposable
         Assert.Equal("GPS data file is not of the correct format.", error);
         Assert.False(File.Exists(output));
     }
+
+    [Fact]
+    public void ACatalystFileConvertsAndReadsBackUnderADecimalCommaCulture()
+    {
+        string input = Path.Combine(m_Folder, "in.csv");
+        File.WriteAllLines(input, new[] { "43200500,51.5,-0.125,45.25,0.05" });
+        string output = Path.Combine(m_Folder, "gps.txt");
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.True(new GpsConverter(input, output, GpsDataType.TrimbleCatalyst, false, null).Convert(out string error), error);
+            Assert.Equal(new[] { 43200.5, -0.125, 51.5, 45.25, 0.05 }, Columns(File.ReadAllLines(output).Single()));
+
+            Assert.True(new GarviTor.GPS.GPSFileReaders.GarviTorGPSTrajectoryReader().ReadGpsData(output, null, out var points, out error), error);
+            Assert.Equal(45.25, points.Single().LLA.Altitude, 9);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
 }

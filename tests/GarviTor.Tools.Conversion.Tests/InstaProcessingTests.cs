@@ -31,4 +31,15 @@ public class InstaProcessingTests : IDisposable
         Assert.False(Process(out error));
         Assert.Equal("System type cannot be determined from files in the camera data folder.", error);
     }
+
+    [Fact]
+    public void AGyroFileWithATwentyDigitCameraTimestampIsRead()
+    {
+        string path = Path.Combine(m_Folder, "gyro.txt");
+        File.WriteAllText(path, "Timestamp:11617791995927396831,Datalogger_Timestamp:92733,Acceleration:0.0647288,0.125813,0.008932955,Rotation:0.0266236,-0.00174812,-0.000931137\n");
+
+        Assert.True(InstaProcessor.Common.FileHandling.Insta360GyroDataFile.HasValidFirstLine(path));
+        Assert.True(InstaProcessor.Common.FileHandling.Insta360GyroDataFile.ParseGyroDataFile(path, out var gyroData, out string error), error);
+        Assert.Equal(92.733, gyroData.Single().DataloggerTimestampS, 6);
+    }
 }

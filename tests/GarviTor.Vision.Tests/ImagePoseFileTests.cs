@@ -140,5 +140,18 @@ namespace GarviTor.Vision.Tests
             Assert.False(ConnectImagePoseFile.ReadFile(visionFile, out _, out var error));
             Assert.Contains("no image poses", error);
         }
+
+        [Fact]
+        public void AStationaryRunKeepsOneImageWhenAPoseStoresItsOrientationWithTheOppositeSign()
+        {
+            // Six images at one spot; the fourth pose stores the unchanged orientation as -q.
+            var trajectory = Write("still.txt", string.Join("\n", Enumerable.Range(0, 6).Select(t => $"{t} 5 0 0 {(t == 3 ? -1 : 1)} 0 0 0")));
+            var filtering = new GarviTor.ImageProcessing.ImageDistanceFilter.ImageDistanceFiltering(new double[] { 0, 1, 2, 3, 4, 5 },
+                new GarviTor.ImageProcessing.ImageDistanceFilter.ImageDistanceFilteringSettings { TrajectoryFileIn = trajectory, ScannerType = ScannerType.HorizonX3 });
+
+            Assert.True(filtering.ChooseImagesToProcess(out var kept, out var error), error);
+            // The first image and one image of the stationary run.
+            Assert.Equal(2, kept.Count);
+        }
     }
 }

@@ -61,4 +61,59 @@ public class FloorExportTests
 		Assert.InRange(slice.Min(p => p.Z), 3.75, 5.25);
 		Assert.InRange(slice.Max(p => p.Z), 3.75, 5.25);
 	}
+
+	[Fact]
+	public void FindFloorCentresAndYaw_FloorFileHoldsTheGivenSliceOffsetAndThickness()
+	{
+		using var folder = new TestFolder();
+		var points = TwoStoreys();
+		var cloud = TestClouds.Write(folder.File("scan.las"), points, 1000, 20.0 / points.Count);
+		var trajectory = TestClouds.WriteTrajectory(folder.File("scan_traj.txt"), Walk(), 999.9, 0.0051);
+		var floorFile = folder.File("floors.json");
+
+		Assert.True(new FloorCentreFinder(trajectory, cloud, floorFile, null, null, null).FindFloorCentresAndYaw(0.25, 1.0, out string error), error);
+
+		// A 1 m slice centred 0.25 m above the 1.5 m floor centre.
+		var floor = JObject.Parse(File.ReadAllText(floorFile))["floors"][0];
+		Assert.Equal(1.25, (double)floor["sliceBottom"], 2);
+		Assert.Equal(2.25, (double)floor["sliceTop"], 2);
+	}
+
+	[Fact]
+	public void ExtractFloors_FloorHeightIsFoundAboveAnEmptyBottomOfItsSearchBand()
+	{
+		using var folder = new TestFolder();
+		// The ground storey's walls end at 1.3 m, so nothing lies between 1.5 m (3 m below the upper
+		// scanner height) and the upper floor. Dense floors give the floor cubes enough points.
+		var points = TwoStoreys().Where(p => p.Z < 1.3 || p.Z > 3)
+			.Concat(new[] { 0.01, 3.01 }.SelectMany(z => TestClouds.Block(0.03, 6, 0.03, 4, z, z, 0.03))).ToList();
+		var cloud = TestClouds.Write(folder.File("scan.las"), points, 1000, 20.0 / points.Count);
+		var trajectory = TestClouds.WriteTrajectory(folder.File("scan_traj.txt"), Walk(), 999.9, 0.0051);
+		var output = folder.File("floors");
+		var options = new FloorExporter.FloorExporterOptions { SliceOffsetHeightFromFloor = true };
+		options.SetOutputFormats(new List<string> { "laz" });
+
+		Assert.Equal(0, new FloorExporter(trajectory, cloud, output, options, null, null, null, null).ExtractFloors(out string error));
+
+		var floors = JObject.Parse(File.ReadAllText(Path.Combine(output, "floors.json")))["floors"].ToList();
+		Assert.Equal(3.01, (double)floors[1]["bottom"], 2);
+	}
+
+	[Fact]
+	public void ExtractFloors_MillimetreScaleMultipliesTheWorldFileExactly()
+	{
+		using var folder = new TestFolder();
+		var points = TwoStoreys();
+		var cloud = TestClouds.Write(folder.File("scan.las"), points, 1000, 20.0 / points.Count);
+		var trajectory = TestClouds.WriteTrajectory(folder.File("scan_traj.txt"), Walk(), 999.9, 0.0051);
+		var output = folder.File("floors");
+		var options = new FloorExporter.FloorExporterOptions();
+		options.SetOutputFormats(new List<string> { "tiff" });
+		options.SetRasterScale("mm");
+
+		Assert.Equal(0, new FloorExporter(trajectory, cloud, output, options, null, null, null, null).ExtractFloors(out string error));
+
+		// The 5 mm pixel size.
+		Assert.Equal("5", File.ReadLines(Path.Combine(output, "floor0.tfw")).First());
+	}
 }

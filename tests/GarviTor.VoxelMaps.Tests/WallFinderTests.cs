@@ -30,4 +30,31 @@ public class WallFinderTests
 		Assert.All(wallPoints, p => Assert.Equal(VoxelMapBase.Green, p.RGB));
 		Assert.All(floorPoints, p => Assert.Equal(VoxelMapBase.Grey, p.RGB));
 	}
+
+	[Fact]
+	public void CloudTimedBeforeTheTrajectory_IsReportedAsAnError()
+	{
+		using var folder = new TestFolder();
+		var cloud = TestClouds.Write(folder.File("scan.las"), TestClouds.Block(0.03, 4, 0.03, 4, 0.01, 0.01, 0.1), startTime: 1000, timeStep: 0.001);
+		var trajectory = TestClouds.WriteTrajectory(folder.File("scan_traj.txt"),
+			Enumerable.Range(0, 100).Select(i => (2.0, 2.0, 1.5)), startTime: 2000, timeStep: 0.01);
+
+		Assert.False(new WallFinderCalcs().FindWalls(cloud, trajectory, folder.File("classified.las"), null, null, null, null, null, out string error));
+		Assert.NotEmpty(error);
+	}
+
+	[Fact]
+	public void FindWalls_CubesWhoseNormalsPointUpAndDownAreNotWalls()
+	{
+		// A column of three cubes of horizontal points whose normals point up on one half and down
+		// on the other.
+		var points = TestClouds.Block(0.01, 0.08, 0.01, 0.08, 0.01, 0.29, 0.02);
+		var voxelMap = new IndexedVoxelMap(points, 0.1, 1);
+		Assert.True(voxelMap.CalculateVoxelEdges(null, out string error), error);
+		Assert.True(voxelMap.ProcessData(out error), error);
+
+		voxelMap.FindWalls(points.Select(p => p.X < 0.04 ? 1.0 : -1.0).ToArray(), 3, 0.1);
+
+		Assert.All(points, p => Assert.Equal(VoxelMapBase.Grey, p.RGB));
+	}
 }

@@ -113,6 +113,37 @@ public class ServiceApiTests
     }
 
     /// <summary>
+    /// The setup verb switches auto updates off while it installs and back on afterwards.
+    /// </summary>
+    [Fact]
+    public async Task The_setup_verb_turns_auto_updates_back_on()
+    {
+        await _service.Client.PutAsync("api/v1/settings/updates/automatic/enable", null);
+        await _service.Client.PutAsync("api/v1/settings/caching/disable", null);
+
+        await _service.RunWhileStopped($"setup --app {_service.PublishApp("1.0.0")} --channel {ServiceFixture.Channel} --version 1.0.0");
+
+        Assert.Equal("true", await _service.Text("api/v1/settings/updates/automatic"));
+        Assert.Equal("false", await _service.Text("api/v1/settings/caching"));
+    }
+
+    /// <summary>
+    /// The app's installation client sends a version with build metadata as it is.
+    /// </summary>
+    [Fact]
+    public async Task The_app_client_installs_a_version_with_build_metadata()
+    {
+        var app = _service.PublishApp("1.0.0+b1");
+        var container = new global::StructureMap.Container(cfg => cfg.For<Velnonor.Logging.ILogger>().Use(Velnonor.Logging.Log.For("InTouch.Service.Tests")));
+        var client = new InTouch.Client.Clients.InTouchClientFactory(container).GenerateInstallationClient();
+
+        var (status, _, _) = await client.RegisterInstallIntentFor(app, ServiceFixture.Channel, "1.0.0+b1");
+
+        Assert.Equal(InTouch.ApiControllers.Domain.RequestInstallStatusCodes.Success, status);
+        await ServiceFixture.Eventually(() => Task.FromResult(Installed(app, "1.0.0+b1")), "files of the installed version");
+    }
+
+    /// <summary>
     /// The version's folder holds the file its manifest lists, with the content the stand-in serves.
     /// </summary>
     private static bool Installed(string app, string version)

@@ -110,6 +110,32 @@ public sealed class ServiceFixture : IAsyncLifetime
         return response;
     }
 
+    /// <summary>
+    /// Stops the service, runs the verb (the verbs refuse to run beside it) and starts the service
+    /// again; returns the verb's exit code.
+    /// </summary>
+    public async Task<int> RunWhileStopped(string verb)
+    {
+        _service.Kill(entireProcessTree: true);
+        await _service.WaitForExitAsync();
+        var run = Start(verb);
+        await run.WaitForExitAsync(new CancellationTokenSource(TimeSpan.FromMinutes(2)).Token);
+        _service = Start("service");
+        await Eventually(async () =>
+        {
+            try
+            {
+                return (await Client.GetAsync("api/health")).StatusCode == HttpStatusCode.OK &&
+                       await Text("api/v1/healing/system/running") == "false";
+            }
+            catch (HttpRequestException)
+            {
+                return false;
+            }
+        }, "the service answered again");
+        return run.ExitCode;
+    }
+
     public async Task<string> Text(string path) => await (await Client.GetAsync(path)).Content.ReadAsStringAsync();
 
     /// <summary>

@@ -5,6 +5,10 @@ using InTouch.Metrics;
 using InTouch.Sqlite;
 using InTouch.Sqlite.Context;
 using InTouch.Sqlite.Repositories.Applications;
+using InTouch.Sqlite.Repositories.Catalog;
+using InTouch.Sqlite.Repositories.Files;
+using InTouch.Sqlite.Repositories.Healing;
+using InTouch.Sqlite.Repositories.Operations;
 using InTouch.Sqlite.Repositories.Settings;
 using InTouch.Sqlite.Services;
 using StructureMap;
@@ -98,6 +102,53 @@ public sealed class SqliteRepositoriesTests : IDisposable
         Assert.False(settings.UseCachingEnabled);
         Assert.True(settings.UpdatesEnabled);
         Assert.Equal(TimeSpan.FromHours(3), settings.UpdateTimeout);
+    }
+
+    [Fact]
+    public async Task A_batch_holding_the_same_file_twice_registers_it_once()
+    {
+        using var service = NewService();
+        await service.GetInstance<IContextMigrator>().Migrate();
+        var files = service.GetInstance<IFilesRepository>();
+        var context = Guid.NewGuid();
+
+        await files.RegisterLegacyFiles(new[] { new Domain.File { Hash = "h1", Size = 3 }, new Domain.File { Hash = "h1", Size = 3 } });
+        await files.RegisterFiles(new[] { new FileV2 { Hash = "h2", Size = 3, ContextId = context }, new FileV2 { Hash = "h2", Size = 3, ContextId = context } });
+
+        Assert.Equal(new[] { "h1" }, files.Files.Select(file => file.Hash));
+        Assert.Equal(new[] { "h2" }, files.GetOrphanFiles().Select(file => file.Hash));
+    }
+
+    [Fact]
+    public async Task The_library_shows_the_running_install_of_an_app_that_also_has_a_failure()
+    {
+        using var service = NewService();
+        await service.GetInstance<IContextMigrator>().Migrate();
+        var applications = service.GetInstance<IApplicationRepository>();
+        await applications.UpdateInstalledVersionStatus(Manifest("1.0.0"), InstallationStatus.FailedToDownloadFiles);
+        await service.GetInstance<IOperationsRepository>().AddOrUpdateFailure("PointsViewer", "Stable", "1.0.0", OperationType.Install, "FailedToDownloadFiles", Array.Empty<string>());
+        await applications.UpdateInstalledVersionStatus(Manifest("1.1.0"), InstallationStatus.Installing);
+
+        var attempt = service.GetInstance<ICatalogRepository>().GetLibraryCatalog().Single().LastAttempt;
+
+        Assert.Equal("1.1.0", attempt.Version);
+        Assert.Equal(DTO.InstallationStatus.InProgress, attempt.Status);
+    }
+
+    [Fact]
+    public async Task Failure_history_migrates_past_a_failed_version_with_no_operation_log()
+    {
+        using var service = NewService();
+        await service.GetInstance<IContextMigrator>().Migrate();
+        var applications = service.GetInstance<IApplicationRepository>();
+        await applications.UpdateInstalledVersionStatus(new Manifest { Name = "Unlogged", FullVersionName = "1.0.0", Channel = "Stable" }, InstallationStatus.FailedToDownloadFiles);
+        await applications.UpdateInstalledVersionStatus(Manifest("1.0.0"), InstallationStatus.FailedToDownloadFiles);
+        await service.GetInstance<IOperationsRepository>().Log(Guid.NewGuid().ToString(), "PointsViewer", "1.0.0", "Stable", "", OperationType.Install);
+
+        await service.GetInstance<IOperationsFailureMigratorRepository>().MigrateOperationsFailureHistory();
+
+        using var context = NewContext(_databaseFile);
+        Assert.Equal(new[] { "PointsViewer" }, context.OperationsFailure.Select(failure => failure.InstalledVersion.Application.Name));
     }
 
     public void Dispose()

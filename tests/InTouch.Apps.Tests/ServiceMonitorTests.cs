@@ -1,0 +1,45 @@
+using System.Reactive.Concurrency;
+using System.Reactive.Subjects;
+using InTouch.ServiceMonitor.Monitor.Service;
+using InTouch.ServiceMonitor.Services;
+using Xunit;
+
+namespace InTouch.Apps.Tests;
+
+/// <summary>
+/// The app's view of the InTouch service: the service poll or a healthy heartbeat marks it available.
+/// </summary>
+public class ServiceMonitorTests
+{
+    private sealed class StoppedServices : IWindowsServiceManager
+    {
+        public bool IsRunningByServiceName(string serviceName) => false;
+        public bool StartByServiceName(string serviceName) => false;
+        public string GetNameByAppProperties(string defaultValue, IDictionary<string, string> properties) => defaultValue;
+    }
+
+    private sealed class Heartbeats(IObservable<HeartbeatStatus> status) : IServiceHeartbeatMonitor
+    {
+        public IObservable<HeartbeatStatus> Status { get; } = status;
+        public void Dispose() { }
+    }
+
+    [Fact]
+    public void Service_polled_as_stopped_is_available_while_its_heartbeat_is_healthy_only()
+    {
+        var scheduler = new HistoricalScheduler();
+        var heartbeat = new Subject<HeartbeatStatus>();
+        using var monitor = new ServiceMonitor.Monitor.Service.ServiceMonitor(new StoppedServices(), new Heartbeats(heartbeat), scheduler);
+        var available = new List<bool>();
+        monitor.IsAvailable.Subscribe(available.Add);
+        scheduler.AdvanceBy(TimeSpan.FromSeconds(1));
+
+        heartbeat.OnNext(HeartbeatStatus.Healthy);
+        scheduler.AdvanceBy(TimeSpan.FromSeconds(1));
+        Assert.True(available.Last());
+
+        heartbeat.OnNext(HeartbeatStatus.Unhealthy);
+        scheduler.AdvanceBy(TimeSpan.FromSeconds(1));
+        Assert.False(available.Last());
+    }
+}
