@@ -98,7 +98,8 @@ namespace InTouch.App.Services.Shell.Notifications
             foreach (Match match in mask.Matches(options.Filter))
             {
                 // Only the text after the last dot of each pattern counts; for example "Text
-                // files|*.txt" gives ".txt". A pattern list such as "*.a;*.b" gives ".a" and ".b"; "*.*" matches any extension.
+                // files|*.txt" gives ".txt". A pattern list such as "*.a;*.b" gives ".a" and ".b", and
+                // "*.*" matches any extension.
                 var extensionsFromMask = match.Groups["Extension"].Value.Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(pattern => "." + pattern.Split(new[] { "." }, StringSplitOptions.RemoveEmptyEntries).Last());
                 if (extensionsFromMask.Any(extensionFromMask => extension == extensionFromMask.Trim() || extensionFromMask.Trim() == ".*"))
