@@ -2,8 +2,8 @@ using PointsLib.Rendering;
 using System;
 using System.ComponentModel;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Windows.Media.Imaging;
+using UserInterfaceLibrary.ValueConverters;
 
 namespace UserInterfaceLibrary.ColourMaps
 {
@@ -35,18 +35,7 @@ namespace UserInterfaceLibrary.ColourMaps
                 // CreateBitmapSource is an expensive operation, only create a new one when required.
                 if (!_bmp_source_valid)
                 {
-                    // The HBITMAP handle from GetHbitmap is released once the source is created.
-                    IntPtr hbitmap = _colour_map_renderer.Bitmap.GetHbitmap();
-                    try
-                    {
-                        _bmp_source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hbitmap,
-                            IntPtr.Zero, System.Windows.Int32Rect.Empty,
-                            BitmapSizeOptions.FromEmptyOptions());
-                    }
-                    finally
-                    {
-                        DeleteObject(hbitmap);
-                    }
+                    _bmp_source = BitmapToBitmapSoutceConverter.ToBitmapSource(_colour_map_renderer.Bitmap);
                 }
 
                 _bmp_source_valid = true;
@@ -106,22 +95,8 @@ namespace UserInterfaceLibrary.ColourMaps
         /// </summary>
         void updateBitmap()
         {
-            IntPtr hbitmap = _colour_map_renderer.Bitmap.GetHbitmap();
-            try
-            {
-                BitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hbitmap,
-                           IntPtr.Zero, System.Windows.Int32Rect.Empty,
-                           BitmapSizeOptions.FromEmptyOptions());
-            }
-            finally
-            {
-                DeleteObject(hbitmap);
-            }
+            BitmapSource = BitmapToBitmapSoutceConverter.ToBitmapSource(_colour_map_renderer.Bitmap);
         }
-
-        [DllImport("gdi32.dll")]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// CallerMemberName fills in the name of the calling property.

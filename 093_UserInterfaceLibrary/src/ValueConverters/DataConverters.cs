@@ -50,18 +50,25 @@ namespace UserInterfaceLibrary.ValueConverters
             Bitmap bitmap = (Bitmap)value;
             if (bitmap != null)
             {
-                // GetHbitmap allocates a GDI handle on every conversion, which is deleted once the
-                // source has been created.
-                IntPtr hBitmap = bitmap.GetHbitmap();
-                try
-                {
-                    return Imaging.CreateBitmapSourceFromHBitmap(
-                        hBitmap, IntPtr.Zero, Int32Rect.Empty,
-                        BitmapSizeOptions.FromEmptyOptions());
-                }
-                finally { DeleteObject(hBitmap); }
+                return ToBitmapSource(bitmap);
             }
             else { return null; }
+        }
+
+        /// <summary>
+        /// GetHbitmap allocates a GDI handle on every conversion, which is deleted once the source
+        /// has been created.
+        /// </summary>
+        internal static BitmapSource ToBitmapSource(Bitmap bitmap)
+        {
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            try
+            {
+                return Imaging.CreateBitmapSourceFromHBitmap(
+                    hBitmap, IntPtr.Zero, Int32Rect.Empty,
+                    BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally { DeleteObject(hBitmap); }
         }
 
         public object ConvertBack(object value, Type targetType,
