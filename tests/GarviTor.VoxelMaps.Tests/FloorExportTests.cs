@@ -34,13 +34,19 @@ public class FloorExportTests
 	internal static IEnumerable<(double, double, double)> Walk() =>
 		Enumerable.Range(0, 4000).Select(i => (1.0 + (i % 2000) * 0.002, 2.0, i < 2000 ? 1.5 : 4.5));
 
+	/// <summary>
+	/// Writes the points as scan.las, spread over 20 s, and the walk as its trajectory.
+	/// </summary>
+	private static (string Cloud, string Trajectory) WriteScan(TestFolder folder, List<PointCloudPoint> points) =>
+		(TestClouds.Write(folder.File("scan.las"), points, 1000, 20.0 / points.Count),
+		 TestClouds.WriteTrajectory(folder.File("scan_traj.txt"), Walk(), 999.9, 0.0051));
+
 	[Fact]
 	public void ExtractFloors_TwoStoreysGiveTwoFloorsInTheFloorFile()
 	{
 		using var folder = new TestFolder();
 		var points = TwoStoreys();
-		var cloud = TestClouds.Write(folder.File("scan.las"), points, 1000, 20.0 / points.Count);
-		var trajectory = TestClouds.WriteTrajectory(folder.File("scan_traj.txt"), Walk(), 999.9, 0.0051);
+		var (cloud, trajectory) = WriteScan(folder, points);
 		var output = folder.File("floors");
 		var options = new FloorExporter.FloorExporterOptions();
 		options.SetOutputFormats(new List<string> { "laz" });
@@ -67,8 +73,7 @@ public class FloorExportTests
 	{
 		using var folder = new TestFolder();
 		var points = TwoStoreys();
-		var cloud = TestClouds.Write(folder.File("scan.las"), points, 1000, 20.0 / points.Count);
-		var trajectory = TestClouds.WriteTrajectory(folder.File("scan_traj.txt"), Walk(), 999.9, 0.0051);
+		var (cloud, trajectory) = WriteScan(folder, points);
 		var floorFile = folder.File("floors.json");
 
 		Assert.True(new FloorCentreFinder(trajectory, cloud, floorFile, null, null, null).FindFloorCentresAndYaw(0.25, 1.0, out string error), error);
@@ -87,8 +92,7 @@ public class FloorExportTests
 		// scanner height) and the upper floor. Dense floors give the floor cubes enough points.
 		var points = TwoStoreys().Where(p => p.Z < 1.3 || p.Z > 3)
 			.Concat(new[] { 0.01, 3.01 }.SelectMany(z => TestClouds.Block(0.03, 6, 0.03, 4, z, z, 0.03))).ToList();
-		var cloud = TestClouds.Write(folder.File("scan.las"), points, 1000, 20.0 / points.Count);
-		var trajectory = TestClouds.WriteTrajectory(folder.File("scan_traj.txt"), Walk(), 999.9, 0.0051);
+		var (cloud, trajectory) = WriteScan(folder, points);
 		var output = folder.File("floors");
 		var options = new FloorExporter.FloorExporterOptions { SliceOffsetHeightFromFloor = true };
 		options.SetOutputFormats(new List<string> { "laz" });
@@ -104,8 +108,7 @@ public class FloorExportTests
 	{
 		using var folder = new TestFolder();
 		var points = TwoStoreys();
-		var cloud = TestClouds.Write(folder.File("scan.las"), points, 1000, 20.0 / points.Count);
-		var trajectory = TestClouds.WriteTrajectory(folder.File("scan_traj.txt"), Walk(), 999.9, 0.0051);
+		var (cloud, trajectory) = WriteScan(folder, points);
 		var output = folder.File("floors");
 		var options = new FloorExporter.FloorExporterOptions();
 		options.SetOutputFormats(new List<string> { "tiff" });
