@@ -151,10 +151,11 @@ namespace PointsLib.Monitoring.Alarming
         {
             if (pointset == null) throw new ArgumentNullException("pointset");
 
+            var alarm_displacements = _alarm_points.Where(ap => pointset.ContainsReference(ap)).Select(ap => pointset.Map(ap)).ToList();
             //using sqr values to avoid sqrt computation
-            return _alarm_points.Where(ap => pointset.ContainsReference(ap)).Select(ap => pointset.Map(ap)).
+            return alarm_displacements.
                    Select(dp => dp.Displacement.SqMagnitude).DefaultIfEmpty(0.0).Average() > _displacement_threshold * _displacement_threshold 
-                   ? AlarmStatusFactory.CreateTriggered(this, 1, _alarm_points.Where(ap => pointset.ContainsReference(ap)).Select(ap => pointset.Map(ap)).Where(dp => dp.Displacement.SqMagnitude > _displacement_threshold * _displacement_threshold)) 
+                   ? AlarmStatusFactory.CreateTriggered(this, 1, alarm_displacements.Where(dp => dp.Displacement.SqMagnitude > _displacement_threshold * _displacement_threshold)) 
                    : AlarmStatusFactory.CreateUntriggered(this);
         }
 
