@@ -52,9 +52,7 @@ namespace PointsLib.Maths.Fitting
 
         public void FindRotation(int max_iterations, double threshold)
         {
-            // This is the root of the summed squared distances between the rotated data points and
-            // the fixed points at the current angles.
-            _residual = Math.Sqrt(_data_2_fixed_points.Sum(data => (data.Key.RotateBy(Tilt).AsVector3d() - data.Value.AsVector3d()).SqMagnitude));
+            _residual = residualAtTilt();
 
             // An exact fit needs no iterations, and the check prevents division by zero in
             // change_r.
@@ -142,8 +140,14 @@ namespace PointsLib.Maths.Fitting
             _psi = _psi + (Math.Abs(_dpsi) > epsilon ? _dpsi : 0);
 
             // The value returned is the residual at the updated angles.
-            return Math.Sqrt(_data_2_fixed_points.Sum(data => (data.Key.RotateBy(Tilt).AsVector3d() - data.Value.AsVector3d()).SqMagnitude));
+            return residualAtTilt();
         }
+
+        /// <summary>
+        /// The root of the summed squared distances between the rotated data points and the fixed
+        /// points at the current angles.
+        /// </summary>
+        private double residualAtTilt() => Math.Sqrt(_data_2_fixed_points.Sum(data => (data.Key.RotateBy(Tilt).AsVector3d() - data.Value.AsVector3d()).SqMagnitude));
 
         private class PartialDerivatives
         {
