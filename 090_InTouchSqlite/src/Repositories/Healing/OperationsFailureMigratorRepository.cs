@@ -147,13 +147,7 @@ internal class OperationsFailureMigratorRepository: BaseContextRepository, IOper
 
 	private static (string Channel, OperationType Type) GetDetailsFromOperationLogs(IDbContext context, InstalledVersion installation)
 	{
-		// Lifecycle and Logs operations never count as the failed operation.
-		IOrderedQueryable<OperationsLog> operations = context.OperationsLogs.Where(operation =>
-				operation.App == installation.Application.Name
-				&& operation.Type != OperationType.Lifecycle
-				&& operation.Type != OperationType.Logs
-				&& ((operation.Type != OperationType.Uninstall && operation.Version == installation.Version) || operation.Type == OperationType.Uninstall)
-			)
+		IOrderedQueryable<OperationsLog> operations = OperationLogsOf(context, installation)
 			.OrderByDescending(operation => operation.Date);
 		// Callers skip installations with no matching operation log. Uninstall entries match any
 		// version, and the newest matching entry wins.
@@ -168,7 +162,13 @@ internal class OperationsFailureMigratorRepository: BaseContextRepository, IOper
 
 	private static bool HasOperationLog(IDbContext context, InstalledVersion installation)
 	{
-		return context.OperationsLogs.Any(operation =>
+		return OperationLogsOf(context, installation).Any();
+	}
+
+	private static IQueryable<OperationsLog> OperationLogsOf(IDbContext context, InstalledVersion installation)
+	{
+		// Lifecycle and Logs operations never count as the failed operation.
+		return context.OperationsLogs.Where(operation =>
 			operation.App == installation.Application.Name
 			&& operation.Type != OperationType.Lifecycle
 			&& operation.Type != OperationType.Logs
