@@ -149,9 +149,7 @@ public class DataCleaningProcessor
 		//Update the final set classifications in the point cloud so they are written to file
 		pointCloudData.Classifications = classifier.Classifications;
 
-		var outputDirectory = Path.GetDirectoryName(outputFile);
-		if (!string.IsNullOrEmpty(outputDirectory))
-			Directory.CreateDirectory(outputDirectory);
+		Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(outputFile)));
 
 		//If interpolated points are present then do not update the offsets and extents
 		if (interpolatedData.Length != 0)

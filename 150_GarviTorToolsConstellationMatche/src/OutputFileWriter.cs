@@ -23,13 +23,8 @@ internal class OutputFileWriter
     {
         try
         {
-            // GetDirectoryName returns an empty string for a bare file name. CreateDirectory
-            // throws on an empty string, so it is only called when a directory is named.
-            var resultsReportDirectory = Path.GetDirectoryName(resultsReportFilePath);
-            if (!string.IsNullOrEmpty(resultsReportDirectory))
-            {
-                Directory.CreateDirectory(resultsReportDirectory);
-            }
+            // The full path gives a bare file name the working folder as its directory.
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(resultsReportFilePath)));
             // Matrix entries are printed with 5 decimals and errors with 3. The transform is
             // assumed to be a 4x4 homogeneous matrix.
             var transformPrecision = "f5";

@@ -225,12 +225,8 @@ namespace GarviTor.DataFiles.Files
 
 			try
 			{
-				// A bare file name has no directory to create.
-				var directory = Path.GetDirectoryName(m_FilePath);
-				if (!string.IsNullOrEmpty(directory))
-				{
-					Directory.CreateDirectory(directory);
-				}
+				// The full path gives a bare file name the working folder as its directory.
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(m_FilePath)));
 
 				const string format = "f3";
 				// Slot 1 holds either the time followed by a tab, or nothing. This lets one format
