@@ -62,9 +62,8 @@ namespace Builders
             }
             public override bool Invoke(MathsLib.VectorNd a, MathsLib.VectorNd b)
             {
-                // The axis is wrapped modulo 3, so this comparison assumes three-component
-                // vectors.
-                return a[Axis % 3] < b[Axis % 3];
+                // Compares the two vectors on the component given by the axis.
+                return a[Axis] < b[Axis];
             }
         }
         [Serializable]
