@@ -62,9 +62,9 @@ namespace Builders
                 }
                 var neighbours1 = RadiusSearch(squareLength, point, sqRadius, first, neighbours);
                 FSharpList<VectorNd> neighbours2;
-                // A node is only added when it has at least one child, so nodes with two empty
-                // children are never reported.
-                if (tree is BinaryTree<Tuple<VectorNd,int>>.Node && (!((BinaryTree<Tuple<VectorNd,int>>.Node)tree).Item1.IsEmpty || !((BinaryTree<Tuple<VectorNd,int>>.Node)tree).Item3.IsEmpty) && squareLength.Invoke(point - ((BinaryTree<Tuple<VectorNd,int>>.Node)tree).Item2.Item1) < sqRadius)
+                // A node is added whenever its point lies within the radius, including nodes
+                // with two empty children.
+                if (tree is BinaryTree<Tuple<VectorNd,int>>.Node && squareLength.Invoke(point - ((BinaryTree<Tuple<VectorNd,int>>.Node)tree).Item2.Item1) < sqRadius)
                 {
                     neighbours2 = FSharpList<VectorNd>.Cons(((BinaryTree<Tuple<VectorNd,int>>.Node)tree).Item2.Item1, neighbours1);
                 }
