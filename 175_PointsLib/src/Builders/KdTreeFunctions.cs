@@ -59,11 +59,15 @@ namespace Builders
         /// <summary>
         /// Picks exactly stillToChoose elements at random, each round keeping each candidate with
         /// chance stillToChoose / possible.Length. Too many kept means retrying on that subset, too
-        /// few means banking them and drawing the rest from the leftovers. Loops forever if
-        /// stillToChoose exceeds the number of elements available.
+        /// few means banking them and drawing the rest from the leftovers. A stillToChoose larger
+        /// than the number of elements available is rejected.
         /// </summary>
         internal static T[] RandomSelect<T>(MailBoxRandom random, T[] possible, T[] keepAccumulator, int stillToChoose)
         {
+            if (stillToChoose > possible.Length)
+            {
+                throw new ArgumentOutOfRangeException(nameof(stillToChoose), "Cannot choose more items than there are candidates.");
+            }
             while (true)
             {
                 Tuple<T[], T[]> partition = ArrayModule.Partition<T>(new KdTreeFunctions.RandomSelector<T>(random, possible, stillToChoose), possible);

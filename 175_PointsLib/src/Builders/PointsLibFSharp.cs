@@ -66,6 +66,10 @@ namespace PointsLib
     /// </summary>
     internal static T[] PartitionToCount<T>(Random ran, T[] possible, T[] keepAccumulator, int stillToChoose)
     {
+      if (stillToChoose > possible.Length)
+      {
+        throw new ArgumentOutOfRangeException(nameof(stillToChoose), "Cannot choose more items than there are candidates.");
+      }
       while (true)
       {
         // Each pass keeps every candidate with probability stillToChoose / possible.Length, so a
@@ -75,9 +79,8 @@ namespace PointsLib
         var rest = partitioned.Item2;
         var chosen = partitioned.Item1;
         // This is the only exit. If stillToChoose is zero, a pass picks nothing and the method
-        // returns keepAccumulator at once. If stillToChoose is larger than the candidate count,
-        // every item is chosen, and the loop keeps moving on to an empty remainder that cannot
-        // fill the count.
+        // returns keepAccumulator at once. A stillToChoose larger than the candidate count is
+        // rejected before the loop, since an empty remainder could never fill the count.
         if (chosen.Length == stillToChoose)
         {
           return ArrayModule.Concat(FSharpList<T[]>.Cons(keepAccumulator, FSharpList<T[]>.Cons(chosen, FSharpList<T[]>.Empty)));

@@ -203,6 +203,9 @@ namespace PointsLib.DataStructures {
         RandomPivotFactory<TRandom> env =
           this.Parent;
 
+        if (stillToChoose > possible.Length)
+          throw new global::System.ArgumentOutOfRangeException(nameof(stillToChoose), "Cannot choose more items than there are candidates.");
+
         while (true)
         {
           // One pass splits possible into chosen (predicate true) and rest. The predicate is
@@ -311,6 +314,9 @@ namespace PointsLib.DataStructures {
       public override T[] Invoke(T[] possible, T[] keepAccumulator, int stillToChoose) {
         WeightedPivotFactory<TRandom> env =
           this.Parent;
+
+        if (stillToChoose > possible.Length)
+          throw new global::System.ArgumentOutOfRangeException(nameof(stillToChoose), "Cannot choose more items than there are candidates.");
 
         while (true)
         {
@@ -446,6 +452,9 @@ namespace PointsLib.DataStructures {
       public override T[] Invoke(T[] possible, T[] keepAccumulator, int stillToChoose) {
         MedianRandomFactory<TRandom> env =
           this.Parent;
+
+        if (stillToChoose > possible.Length)
+          throw new global::System.ArgumentOutOfRangeException(nameof(stillToChoose), "Cannot choose more items than there are candidates.");
 
         while (true)
         {
@@ -610,6 +619,9 @@ namespace PointsLib.DataStructures {
       public override T[] Invoke(T[] possible, T[] keepAccumulator, int stillToChoose) {
         WeightedMedianSpecializer<TRandom> env =
           this.Parent;
+
+        if (stillToChoose > possible.Length)
+          throw new global::System.ArgumentOutOfRangeException(nameof(stillToChoose), "Cannot choose more items than there are candidates.");
 
         while (true)
         {
