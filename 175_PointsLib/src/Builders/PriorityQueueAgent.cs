@@ -22,16 +22,17 @@ namespace Builders
                 FSharpFunc<SharedPQImpMsg<a>,FSharpAsync<Unit>> fSharpFunc = FSharpFunc<SharedPQImpMsg<a>, FSharpAsync<Unit>>.FromConverter((msg) =>
                 {
                     {
-                        // A TryTake pops first and then replies with Peek, so the caller receives
-                        // the element that is now at the front, not the one removed.
+                        // A TryTake reads the front with Peek, pops it, and then replies, so the
+                        // caller receives the element that was removed.
                         bool tryTake = msg is SharedPQImpMsg<a>.TryTake;
                         if (tryTake)
                         {
                             var _take = msg as SharedPQImpMsg<a>.TryTake;
 
                             var take = _take.item;
+                            var front = PQ.Peek();
                             PQ.Pop();
-                            take.Reply(PQ.Peek());
+                            take.Reply(front);
                             // Each handled message recurses into a new loop step; the loop keeps
                             // running only while messages match a known case.
                             return RunAgentLoop(PQ, inbox, null);
