@@ -42,10 +42,18 @@ namespace MathsLib.DataStructures
             int y = projectionChooser.Invoke(n);
 			var anchor = FSharpFunc<int, VectorNd[]>.InvokeFast(pivotStrategy, y, pointarray);
             var pivotposition = anchor[y];
+            bool pivotRemoved = false;
             FSharpFunc<VectorNd, bool> lessThanPivot = 
 					FuncConvert.FromFunc((VectorNd a) => a[y] <= pivotposition);
             FSharpFunc<VectorNd, bool> differfromPivot = 
-					FuncConvert.FromFunc((VectorNd a) => !LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(a, anchor));
+					FuncConvert.FromFunc((VectorNd a) => {
+						if (!pivotRemoved && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(a, anchor))
+						{
+							pivotRemoved = true;
+							return false;
+						}
+						return true;
+					});
 			// The low side includes the pivot itself, since its coordinate satisfies the <= test;
 			// the filter below removes it so the recursion shrinks.
 			var partition = ArrayModule.Parallel.Partition<VectorNd>(lessThanPivot, pointarray);
