@@ -241,12 +241,13 @@ namespace PointsLib.DataStructures.FSharpOctree
         /// </summary>
         internal static void insertElement<a>(a element, double scale, OctreeNode<a> tree) where a : I3DCoordinate
         {
+            var root = tree;
             while (true)
             {
                 // The strict bounds test makes a point lying exactly on the root's faces count as
                 // outside, so it throws.
                 FSharpOption<OctreeNode<a>> internalInsert =
-                    element.X > tree.MinX && element.X < tree.MaxX && element.Y > tree.MinY && element.Y < tree.MaxY && element.Z > tree.MinZ && element.Z < tree.MaxZ
+                    element.X > root.MinX && element.X < root.MaxX && element.Y > root.MinY && element.Y < root.MaxY && element.Z > root.MinZ && element.Z < root.MaxZ
                         ? FSharpOption<OctreeNode<a>>.Some(FindContainingLeafNode(element, tree))
                         : null;
                 if (internalInsert == null)
@@ -374,8 +375,8 @@ namespace PointsLib.DataStructures.FSharpOctree
 
         /// <summary>
         /// The leaf-capacity insert. A leaf takes the element while it holds num or fewer elements,
-        /// so it can reach num+1. A fuller leaf turns into an empty tree and its points are
-        /// re-inserted through it.
+        /// so it can reach num+1. A fuller leaf, unless all its points equal the element, turns
+        /// into an empty tree and its points are re-inserted through it.
         /// </summary>
         internal static void insertElementAlt<a>(a element, int num, OctreeNode<a> oNode) where a : I3DCoordinate
         {
@@ -398,7 +399,7 @@ namespace PointsLib.DataStructures.FSharpOctree
 
                     // The comparison is <=, so a leaf with exactly num elements still accepts one
                     // more.
-                    if (lNode.elementList.Length <= num)
+                    if (lNode.elementList.Length <= num || lNode.elementList.All(p => p.X == element.X && p.Y == element.Y && p.Z == element.Z))
                     {
                         lNode.Elements = FSharpList<a>.Cons(element, lNode.elementList);
                         return;
@@ -420,7 +421,7 @@ namespace PointsLib.DataStructures.FSharpOctree
                     while (list_tail1 != null)
                     {
                         moving = remaining_list.HeadOrDefault;
-                        insertElementAlt(moving, num, parentNode);
+                        insertElementAlt(moving, num, RootOf(parentNode));
 
                         remaining_list = list_tail1;
                         list_tail1 = remaining_list.TailOrNull;
@@ -428,7 +429,7 @@ namespace PointsLib.DataStructures.FSharpOctree
 
                     // The new element goes in after the old ones, into the node that is now a
                     // tree.
-                    insertElementAlt(element, num, parentNode);
+                    insertElementAlt(element, num, RootOf(parentNode));
                     break;
                 }
 
@@ -438,6 +439,13 @@ namespace PointsLib.DataStructures.FSharpOctree
                     break;
                 }
             }
+        }
+
+        private static OctreeNode<a> RootOf<a>(OctreeNode<a> node) where a : I3DCoordinate
+        {
+            while (node.ParentValue != null)
+                node = node.ParentValue.Value;
+            return node;
         }
 
         /// <summary>
