@@ -36,9 +36,9 @@ namespace PointsLib.Maths
             global::MathsLib.Vector3d vector3d = plane1.normalisedNormal.Cross(plane2.normalisedNormal).Normalised;
             I3DCoordinate item = plane1.planePoint.AddVector(plane1.planePoint.AsVector3d().PerpendicularProjection(plane1.normalisedNormal));
             I3DCoordinate i3DCoordinate = Lines.closestLinePointTo<I3DCoordinate>(new Line(item, vector3d), item);
-            // A normal dot product near zero means the normals are perpendicular. Within 1E-09 the
-            // line is returned.
-            if (Math.Abs(num) < 1E-09)
+            // A normal dot product near one in size means the normals are parallel. Unless within
+            // 1E-09 of that, the line is returned.
+            if (Math.Abs(num) < 1.0 - 1E-09)
             {
                 return new Line(i3DCoordinate, vector3d);
             }
