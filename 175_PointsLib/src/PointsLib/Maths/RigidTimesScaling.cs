@@ -53,14 +53,17 @@ namespace PointsLib.Maths
 
         /// <summary>
         /// The layout is scale, then the versor's x,y,z, then translation x,y,z, for 7 values. The
-        /// real part is dropped and restored by FromVectorN.
+        /// real part is dropped and restored by FromVectorN as non-negative, so a versor with a
+        /// negative real part is negated first; q and -q give the same rotation.
         /// </summary>
         internal static VectorNd ToVectorN(RigidTimesScaling trans) {
+            var versor = trans.rotation.Versor();
+            var sign = versor.W < 0 ? -1.0 : 1.0;
             var seq = new double[] {
                     trans.scaleFactor,
-                    trans.rotation.Versor().X,
-                    trans.rotation.Versor().Y,
-                    trans.rotation.Versor().Z,
+                    sign * versor.X,
+                    sign * versor.Y,
+                    sign * versor.Z,
                     trans.translation.X,
                     trans.translation.Y,
                     trans.translation.Z

@@ -207,11 +207,13 @@ namespace PointsLib.Maths
         internal static VectorNd ToVectorN(RigidTransform trans)
         {
             // Only the vector part of the normalised rotation is written out. FromVectorN rebuilds
-            // w as non-negative, so a rotation whose versor has w < 0 does not round-trip to the
-            // same quaternion.
+            // w as non-negative, so a versor with w < 0 is negated first; q and -q give the same
+            // rotation.
+            var versor = trans.rotation.Versor();
+            var sign = versor.W < 0 ? -1.0 : 1.0;
             return new VectorNd(new double[]
             {
-                trans.rotation.Versor().X, trans.rotation.Versor().Y, trans.rotation.Versor().Z, 
+                sign * versor.X, sign * versor.Y, sign * versor.Z, 
                 trans.translation.X, trans.translation.Y, trans.translation.Z
             });
         }
