@@ -139,14 +139,14 @@ namespace PointsLib.Maths
                 if (occ.TailOrNull.TailOrNull != null)
                 {
                     var occ1 = occ.TailOrNull;
-                    // The second pair is unpacked as (target1, target2) and the first as (source1,
-                    // source2); only source1 and target1 are used.
-                    var (target1, target2) = occ1.HeadOrDefault;
-                    var (source1, source2) = occ.HeadOrDefault;
-                    // Gives the ratio of the two vectors' lengths, e.g. |source1| = 4 and
-                    // |target1| = 2 gives 2; a zero-length target1 gives a division by zero.
-                    var size = source1.AsVector3d().Magnitude / target1.AsVector3d().Magnitude;
-                    var rot = Quaternion.FromVectors(source1.AsVector3d(), source1.AsVector3d(), target1.AsVector3d(), target1.AsVector3d());
+                    // The first pair is unpacked as (source1, target1) and the second as (source2,
+                    // target2).
+                    var (source1, target1) = occ.HeadOrDefault;
+                    var (source2, target2) = occ1.HeadOrDefault;
+                    // Gives the ratio of the two vectors' lengths, e.g. |source1| = 2 and
+                    // |target1| = 4 gives 2; a zero-length source1 gives a division by zero.
+                    var size = target1.AsVector3d().Magnitude / source1.AsVector3d().Magnitude;
+                    var rot = Quaternion.FromVectors(source1.AsVector3d(), source2.AsVector3d(), target1.AsVector3d(), target2.AsVector3d());
                     return new ScaleAndRotate(size*rot);
                 }
             }
