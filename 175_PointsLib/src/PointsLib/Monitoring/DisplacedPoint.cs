@@ -161,7 +161,7 @@ namespace PointsLib.Monitoring
         {
             get
             {
-                double errorProj = this.projectedStandardDev * Math.Sqrt(this.matchedCount) / (this.matchedCount - 1);
+                double errorProj = this.projectedStandardDev / Math.Sqrt(this.matchedCount);
                 return Distance.NewMetres(errorProj);
             }
         }
@@ -393,7 +393,7 @@ namespace PointsLib.Monitoring
 
         public double InverseVelocityDaysPerMM
         {
-            get { return (1d / 10000d) / displacementRate; }
+            get { return (1d / 1000d) / DisplacementRatePerDay; }
         }
 
         public bool Equals(DisplacementRateStatistics obj)
