@@ -37,12 +37,12 @@ namespace PointsLib
             }
 
             /// <summary>
-            /// Measures the angle between the displacement from 1 to 2 and the displacement from 2
-            /// to 3. This is the turn made at corner 2, not the interior angle there.
+            /// Measures the angle between the displacement from 2 to 1 and the displacement from 2
+            /// to 3. This is the interior angle at corner 2.
             /// </summary>
             public override double Invoke(Tuple<I3DCoordinate, I3DCoordinate, I3DCoordinate> tupledArg)
             {
-                var displacement1 = CoordinateExtensionsFSharp.DisplacementToPoint(tupledArg.Item1, tupledArg.Item2);  // from 1 to 2
+                var displacement1 = CoordinateExtensionsFSharp.DisplacementToPoint(tupledArg.Item2, tupledArg.Item1);  // from 2 to 1
                 var displacement2 = CoordinateExtensionsFSharp.DisplacementToPoint(tupledArg.Item2, tupledArg.Item3);  // from 2 to 3
                 var angle1 = displacement1.AngleBetween(displacement2);
                 // The absolute value makes the result the same whichever direction the turn goes.
