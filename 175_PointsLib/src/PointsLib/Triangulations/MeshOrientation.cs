@@ -298,9 +298,8 @@ namespace PointsLib.Triangulations
             // The accumulator starts empty, and the returned list holds the last-found component
             // first.
             Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpList<ITriangle>> components = CollectComponents<a, System.Collections.Generic.IEnumerable<ITriangle>>(startingTrianglesProcessor, Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpList<ITriangle>>.Empty, startingDictionary);
-            // For an empty mesh there are no components, and Head throws here before anything is
-            // returned.
-            var head = Microsoft.FSharp.Collections.SeqModule.Head<Microsoft.FSharp.Collections.FSharpList<ITriangle>>(components);
+            // For an empty mesh there are no components, and an empty list stands in for the head.
+            var head = components.IsEmpty ? Microsoft.FSharp.Collections.FSharpList<ITriangle>.Empty : Microsoft.FSharp.Collections.SeqModule.Head<Microsoft.FSharp.Collections.FSharpList<ITriangle>>(components);
             var _num = Microsoft.FSharp.Collections.SeqModule.Length<ITriangle>(head);
             // Each F# list is returned as a sequence without copying, since FSharpList already
             // implements IEnumerable.
