@@ -208,10 +208,10 @@ namespace PointsLib
       public override FSharpOption<I2DCoordinate> Invoke
         (I2DCoordinate lineIntersection)
       {
-        var dist = displacement(lineIntersection, edge.startPoint)
-                     .Dot(displacement(edge.startPoint, edge.endPoint));
+        var dist = -displacement(lineIntersection, edge.startPoint)
+                     .Dot(displacement(edge.startPoint, edge.endPoint)) / length(edge);
         
-        if (dist <= 0 && dist >= length(edge))
+        if (dist >= 0 && dist <= length(edge))
           return FSharpOption<I2DCoordinate>.Some(lineIntersection);
         
         return null;
