@@ -43,7 +43,7 @@ namespace PointsLib.Utility
         public static T raiseReflectiveArgumentOutOfRangeException<T>(FSharpExpr query, string exceptionMessage)
         {
             var name = ReflectionUtils.getLetNameFromExpression(FSharpExpr.ValueWithName(query, "query"));
-            throw new System.ArgumentOutOfRangeException(exceptionMessage, name);
+            throw new System.ArgumentOutOfRangeException(name, exceptionMessage);
         }
     }
 }
