@@ -14,7 +14,10 @@ namespace GDPR.Core.Services.Settings
         public GlobalSettingsMonitor(IConventionsProvider conventions)
         {
             if (conventions.Settings.Directory?.Exists != true)
+            {
+                SettingsUpdated = Observable.Never<Unit>();
                 return;
+            }
 
             _watcher = new FileSystemWatcher
             {
