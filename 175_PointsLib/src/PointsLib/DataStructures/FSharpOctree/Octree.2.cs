@@ -412,6 +412,9 @@ namespace PointsLib.DataStructures.FSharpOctree
                         NodeType<a>.NewTree(new TreeNode<a>(
                             Enumerable.Range(0, 8).Select(i => FSharpOption<OctreeNode<a>>.None).ToArray()));
 
+                    // Points on a centre plane fail the strict bounds test of a child, so they go in
+                    // from the root.
+                    var root = RootOf(parentNode);
                     FSharpList<a> remaining_list = remaining;
                     a moving;
                     var list_tail1 = remaining_list.TailOrNull;
@@ -421,7 +424,7 @@ namespace PointsLib.DataStructures.FSharpOctree
                     while (list_tail1 != null)
                     {
                         moving = remaining_list.HeadOrDefault;
-                        insertElementAlt(moving, num, RootOf(parentNode));
+                        insertElementAlt(moving, num, root);
 
                         remaining_list = list_tail1;
                         list_tail1 = remaining_list.TailOrNull;
@@ -429,7 +432,7 @@ namespace PointsLib.DataStructures.FSharpOctree
 
                     // The new element goes in after the old ones, into the node that is now a
                     // tree.
-                    insertElementAlt(element, num, RootOf(parentNode));
+                    insertElementAlt(element, num, root);
                     break;
                 }
 
