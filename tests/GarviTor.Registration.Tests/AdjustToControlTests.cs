@@ -40,23 +40,34 @@ namespace GarviTor.Registration.Tests
 			Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(m_Folder, "work")).FullName;
 		}
 
-		[Fact]
-		public void RigidAdjustmentMovesTheStopsOntoTheSurveyedControlPoints()
+		/// <summary>
+		/// A walk through the stops as the trajectory, and the stops moved by the known transform as
+		/// the surveyed control points.
+		/// </summary>
+		private (string trajectory, string controlPointsPath, List<ControlPoint> controlPoints) WriteScanAndSurvey()
 		{
-			WorkBesideRigidProgram();
 			var known = Scans.KnownTransform();
 			var trajectory = Scans.WriteTrajectory(Path.Combine(m_Folder, "traj.txt"), Scans.Walk(s_Stops, 20));
 			var controlPointsPath = Path.Combine(m_Folder, "survey.gs-control");
 			var controlPoints = s_Stops.Select((p, i) => new ControlPoint($"GCP{i + 1}", known * p)).ToList();
 			Assert.True(new ControlPointFile(controlPointsPath)
 				{ FileContents = new ControlPointFileContents(ControlPointFileContents.DefaultColumnHeadings, controlPoints) }.Write(out var error), error);
+			return (trajectory, controlPointsPath, controlPoints);
+		}
+
+		[Fact]
+		public void RigidAdjustmentMovesTheStopsOntoTheSurveyedControlPoints()
+		{
+			WorkBesideRigidProgram();
+			var known = Scans.KnownTransform();
+			var (trajectory, controlPointsPath, controlPoints) = WriteScanAndSurvey();
 			var outputFolder = Path.Combine(m_Folder, "out");
 			var mount = new MountDetails { ScannerType = ScannerType.Horizon };
 
 			// As the rigid tool (038) runs it: survey file, then rigid adjustment, then the viewer files.
 			var processor = new AdjustToControlProcessor(trajectory, controlPointsPath, null, null, mount, null, null, null, null, true, null, null,
 				Path.Combine(outputFolder, "survey.txt"), null, default, null);
-			Assert.True(processor.CheckForRigidA2CResources(out error), error);
+			Assert.True(processor.CheckForRigidA2CResources(out var error), error);
 			Assert.True(processor.ProduceSurveyFile(out error), error);
 			Assert.True(processor.RunRigidAdjustToControl(outputFolder, out var errorFile, out error), error);
 			Assert.True(processor.WriteViewerAndDashboardFiles(errorFile, outputFolder, "site", A2CMethod.Rigid, out error), error);
@@ -75,19 +86,14 @@ namespace GarviTor.Registration.Tests
 		[Fact]
 		public void SurveyFileIsWrittenWhenTheExpectedControlPointsAreAllMatchedAndAMaximumSeparationIsGiven()
 		{
-			var known = Scans.KnownTransform();
-			var trajectory = Scans.WriteTrajectory(Path.Combine(m_Folder, "traj.txt"), Scans.Walk(s_Stops, 20));
-			var controlPointsPath = Path.Combine(m_Folder, "survey.gs-control");
-			var controlPoints = s_Stops.Select((p, i) => new ControlPoint($"GCP{i + 1}", known * p)).ToList();
-			Assert.True(new ControlPointFile(controlPointsPath)
-				{ FileContents = new ControlPointFileContents(ControlPointFileContents.DefaultColumnHeadings, controlPoints) }.Write(out var error), error);
+			var (trajectory, controlPointsPath, _) = WriteScanAndSurvey();
 			var surveyFile = Path.Combine(m_Folder, "out", "survey.txt");
 			var mount = new MountDetails { ScannerType = ScannerType.Horizon };
 
 			// All five expected control points are matched, with a final separation limit of half a metre.
 			var processor = new AdjustToControlProcessor(trajectory, controlPointsPath, null, null, mount, null, null, null, 5, true, 0.5, null,
 				surveyFile, null, default, null);
-			Assert.True(processor.ProduceSurveyFile(out error), error);
+			Assert.True(processor.ProduceSurveyFile(out var error), error);
 			Assert.True(File.Exists(surveyFile));
 		}
 
