@@ -37,16 +37,16 @@ namespace MathsLib.DataStructures {
         if (@this is NonEmptySignPostTree<signpost, leaf>.NELeaf thisLeaf) {
           NonEmptySignPostTree<signpost, leaf>.NELeaf objLeaf = (NonEmptySignPostTree<signpost, leaf>.NELeaf)obj;
           IComparer genericComparer = LanguagePrimitives.GenericComparer;
-          leaf item1 = thisLeaf.item;
-          leaf obj3 = objLeaf.item;
-          return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, item1, obj3);
+          leaf thisValue = thisLeaf.item;
+          leaf objValue = objLeaf.item;
+          return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, thisValue, objValue);
         }
         NonEmptySignPostTree<signpost, leaf>.NENode thisNode = (NonEmptySignPostTree<signpost, leaf>.NENode)@this;
         NonEmptySignPostTree<signpost, leaf>.NENode objNode = (NonEmptySignPostTree<signpost, leaf>.NENode)obj;
         IComparer comparer = LanguagePrimitives.GenericComparer;
         NonEmptySignPostTree<signpost, leaf> thisChild = thisNode.item1;
         NonEmptySignPostTree<signpost, leaf> objChild = objNode.item1;
-        int leftResult = thisChild.CompareTo((object)objChild, comparer);
+        int leftResult = thisChild.CompareTo(objChild, comparer);
         if (leftResult < 0) {
           return leftResult;
         }
@@ -66,7 +66,7 @@ namespace MathsLib.DataStructures {
         comparer = LanguagePrimitives.GenericComparer;
         thisChild = thisNode.item3;
         objChild = objNode.item3;
-        return thisChild.CompareTo((object)objChild, comparer);
+        return thisChild.CompareTo(objChild, comparer);
       }
       // The tags differ, so the result is -1 or 1.
       return thisTag - objTag;
@@ -79,66 +79,66 @@ namespace MathsLib.DataStructures {
     /// </summary>
     internal static int CompareSplitOrLeafSameTag<intype, signpost, leaf>(SplitOrLeafValue<intype, signpost, leaf> @this, SplitOrLeafValue<intype, signpost, leaf> obj, Unit unitVar) {
       switch (@this) {
-        case SplitOrLeafValue<intype, signpost, leaf>.SerialSplit serialSplit: {
-          SplitOrLeafValue<intype, signpost, leaf>.SerialSplit obj2 = (SplitOrLeafValue<intype, signpost, leaf>.SerialSplit)obj;
+        case SplitOrLeafValue<intype, signpost, leaf>.SerialSplit thisSerial: {
+          SplitOrLeafValue<intype, signpost, leaf>.SerialSplit objSerial = (SplitOrLeafValue<intype, signpost, leaf>.SerialSplit)obj;
           IComparer genericComparer = LanguagePrimitives.GenericComparer;
-          intype item = serialSplit.item1;
-          intype item2 = obj2.item1;
-          int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, item, item2);
-          if (num < 0) {
-            return num;
+          intype thisInput = thisSerial.item1;
+          intype objInput = objSerial.item1;
+          int leftResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, thisInput, objInput);
+          if (leftResult < 0) {
+            return leftResult;
           }
-          if (num > 0) {
-            return num;
-          }
-          genericComparer = LanguagePrimitives.GenericComparer;
-          signpost item3 = serialSplit.item2;
-          signpost item4 = obj2.item2;
-          int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, item3, item4);
-          if (num2 < 0) {
-            return num2;
-          }
-          if (num2 > 0) {
-            return num2;
+          if (leftResult > 0) {
+            return leftResult;
           }
           genericComparer = LanguagePrimitives.GenericComparer;
-          item = serialSplit.item3;
-          item2 = obj2.item3;
-          return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, item, item2);
+          signpost thisSignpost = thisSerial.item2;
+          signpost objSignpost = objSerial.item2;
+          int signpostResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, thisSignpost, objSignpost);
+          if (signpostResult < 0) {
+            return signpostResult;
+          }
+          if (signpostResult > 0) {
+            return signpostResult;
+          }
+          genericComparer = LanguagePrimitives.GenericComparer;
+          thisInput = thisSerial.item3;
+          objInput = objSerial.item3;
+          return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, thisInput, objInput);
         }
-        case SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit parallelSplit: {
-          SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit obj4 = (SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit)obj;
+        case SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit thisParallel: {
+          SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit objParallel = (SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit)obj;
           IComparer genericComparer = LanguagePrimitives.GenericComparer;
-          intype item5 = parallelSplit.item1;
-          intype item6 = obj4.item1;
-          int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, item5, item6);
-          if (num3 < 0) {
-            return num3;
+          intype thisLeftInput = thisParallel.item1;
+          intype objLeftInput = objParallel.item1;
+          int leftResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, thisLeftInput, objLeftInput);
+          if (leftResult < 0) {
+            return leftResult;
           }
-          if (num3 > 0) {
-            return num3;
-          }
-          genericComparer = LanguagePrimitives.GenericComparer;
-          signpost item7 = parallelSplit.item2;
-          signpost item8 = obj4.item2;
-          int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, item7, item8);
-          if (num4 < 0) {
-            return num4;
-          }
-          if (num4 > 0) {
-            return num4;
+          if (leftResult > 0) {
+            return leftResult;
           }
           genericComparer = LanguagePrimitives.GenericComparer;
-          intype item9 = parallelSplit.item3;
-          intype item10 = obj4.item3;
-          return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, item9, item10);
+          signpost thisSignpost = thisParallel.item2;
+          signpost objSignpost = objParallel.item2;
+          int signpostResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, thisSignpost, objSignpost);
+          if (signpostResult < 0) {
+            return signpostResult;
+          }
+          if (signpostResult > 0) {
+            return signpostResult;
+          }
+          genericComparer = LanguagePrimitives.GenericComparer;
+          intype thisRightInput = thisParallel.item3;
+          intype objRightInput = objParallel.item3;
+          return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, thisRightInput, objRightInput);
         }
         default: {
-          SplitOrLeafValue<intype, signpost, leaf>.LeafValue leafValue = (SplitOrLeafValue<intype, signpost, leaf>.LeafValue)obj;
+          SplitOrLeafValue<intype, signpost, leaf>.LeafValue objLeaf = (SplitOrLeafValue<intype, signpost, leaf>.LeafValue)obj;
           IComparer genericComparer = LanguagePrimitives.GenericComparer;
-          leaf item11 = ((SplitOrLeafValue<intype, signpost, leaf>.LeafValue)@this).item;
-          leaf obj5 = leafValue.item;
-          return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, item11, obj5);
+          leaf thisValue = ((SplitOrLeafValue<intype, signpost, leaf>.LeafValue)@this).item;
+          leaf objValue = objLeaf.item;
+          return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(genericComparer, thisValue, objValue);
         }
       }
     }
@@ -147,61 +147,61 @@ namespace MathsLib.DataStructures {
     /// Same as CompareSplitOrLeafSameTag, but it uses the comparer that is passed in rather than
     /// GenericComparer. The caller must make sure both cases match.
     /// </summary>
-    internal static int CompareSplitOrLeafWithComparer<intype, signpost, leaf>(IComparer comp, SplitOrLeafValue<intype, signpost, leaf> @this, SplitOrLeafValue<intype, signpost, leaf> objTemp, Unit unitVar) {
+    internal static int CompareSplitOrLeafWithComparer<intype, signpost, leaf>(IComparer comp, SplitOrLeafValue<intype, signpost, leaf> @this, SplitOrLeafValue<intype, signpost, leaf> obj, Unit unitVar) {
       switch (@this) {
-        case SplitOrLeafValue<intype, signpost, leaf>.SerialSplit serialSplit: {
-          SplitOrLeafValue<intype, signpost, leaf>.SerialSplit serialSplit2 = (SplitOrLeafValue<intype, signpost, leaf>.SerialSplit)objTemp;
-          intype item = serialSplit.item1;
-          intype item2 = serialSplit2.item1;
-          int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, item, item2);
-          if (num < 0) {
-            return num;
+        case SplitOrLeafValue<intype, signpost, leaf>.SerialSplit thisSerial: {
+          SplitOrLeafValue<intype, signpost, leaf>.SerialSplit objSerial = (SplitOrLeafValue<intype, signpost, leaf>.SerialSplit)obj;
+          intype thisInput = thisSerial.item1;
+          intype objInput = objSerial.item1;
+          int leftResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisInput, objInput);
+          if (leftResult < 0) {
+            return leftResult;
           }
-          if (num > 0) {
-            return num;
+          if (leftResult > 0) {
+            return leftResult;
           }
-          signpost item3 = serialSplit.item2;
-          signpost item4 = serialSplit2.item2;
-          int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, item3, item4);
-          if (num2 < 0) {
-            return num2;
+          signpost thisSignpost = thisSerial.item2;
+          signpost objSignpost = objSerial.item2;
+          int signpostResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisSignpost, objSignpost);
+          if (signpostResult < 0) {
+            return signpostResult;
           }
-          if (num2 > 0) {
-            return num2;
+          if (signpostResult > 0) {
+            return signpostResult;
           }
-          item = serialSplit.item3;
-          item2 = serialSplit2.item3;
-          return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, item, item2);
+          thisInput = thisSerial.item3;
+          objInput = objSerial.item3;
+          return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisInput, objInput);
         }
-        case SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit parallelSplit: {
-          SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit parallelSplit2 = (SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit)objTemp;
-          intype item5 = parallelSplit.item1;
-          intype item6 = parallelSplit2.item1;
-          int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, item5, item6);
-          if (num3 < 0) {
-            return num3;
+        case SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit thisParallel: {
+          SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit objParallel = (SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit)obj;
+          intype thisInput = thisParallel.item1;
+          intype objInput = objParallel.item1;
+          int leftResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisInput, objInput);
+          if (leftResult < 0) {
+            return leftResult;
           }
-          if (num3 > 0) {
-            return num3;
+          if (leftResult > 0) {
+            return leftResult;
           }
-          signpost item7 = parallelSplit.item2;
-          signpost item8 = parallelSplit2.item2;
-          int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, item7, item8);
-          if (num4 < 0) {
-            return num4;
+          signpost thisSignpost = thisParallel.item2;
+          signpost objSignpost = objParallel.item2;
+          int signpostResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisSignpost, objSignpost);
+          if (signpostResult < 0) {
+            return signpostResult;
           }
-          if (num4 > 0) {
-            return num4;
+          if (signpostResult > 0) {
+            return signpostResult;
           }
-          item5 = parallelSplit.item3;
-          item6 = parallelSplit2.item3;
-          return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, item5, item6);
+          thisInput = thisParallel.item3;
+          objInput = objParallel.item3;
+          return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisInput, objInput);
         }
         default: {
-          SplitOrLeafValue<intype, signpost, leaf>.LeafValue leafValue = (SplitOrLeafValue<intype, signpost, leaf>.LeafValue)objTemp;
-          leaf item9 = ((SplitOrLeafValue<intype, signpost, leaf>.LeafValue)@this).item;
-          leaf obj = leafValue.item;
-          return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, item9, obj);
+          SplitOrLeafValue<intype, signpost, leaf>.LeafValue objLeaf = (SplitOrLeafValue<intype, signpost, leaf>.LeafValue)obj;
+          leaf thisValue = ((SplitOrLeafValue<intype, signpost, leaf>.LeafValue)@this).item;
+          leaf objValue = objLeaf.item;
+          return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisValue, objValue);
         }
       }
     }
@@ -216,29 +216,29 @@ namespace MathsLib.DataStructures {
       switch (@this) {
         case SplitOrLeafValue<intype, signpost, leaf>.SerialSplit serialSplit: {
           hash = 0;
-          intype item2 = serialSplit.item3;
-          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, item2) + ((hash << 6) + (hash >> 2)));
-          signpost item3 = serialSplit.item2;
-          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, item3) + ((hash << 6) + (hash >> 2)));
-          item2 = serialSplit.item1;
-          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, item2) + ((hash << 6) + (hash >> 2)));
+          intype input = serialSplit.item3;
+          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, input) + ((hash << 6) + (hash >> 2)));
+          signpost signpostValue = serialSplit.item2;
+          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, signpostValue) + ((hash << 6) + (hash >> 2)));
+          input = serialSplit.item1;
+          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, input) + ((hash << 6) + (hash >> 2)));
           return hash;
         }
         case SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit parallelSplit: {
           hash = 1;
-          intype item8 = parallelSplit.item3;
-          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, item8) + ((hash << 6) + (hash >> 2)));
-          signpost item9 = parallelSplit.item2;
-          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, item9) + ((hash << 6) + (hash >> 2)));
-          item8 = parallelSplit.item1;
-          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, item8) + ((hash << 6) + (hash >> 2)));
+          intype input = parallelSplit.item3;
+          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, input) + ((hash << 6) + (hash >> 2)));
+          signpost signpostValue = parallelSplit.item2;
+          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, signpostValue) + ((hash << 6) + (hash >> 2)));
+          input = parallelSplit.item1;
+          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, input) + ((hash << 6) + (hash >> 2)));
           return hash;
         }
         default: {
           SplitOrLeafValue<intype, signpost, leaf>.LeafValue leafValue = (SplitOrLeafValue<intype, signpost, leaf>.LeafValue)@this;
           hash = 2;
-          leaf item6 = leafValue.item;
-          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, item6) + ((hash << 6) + (hash >> 2)));
+          leaf value = leafValue.item;
+          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, value) + ((hash << 6) + (hash >> 2)));
           return hash;
         }
       }
@@ -250,44 +250,44 @@ namespace MathsLib.DataStructures {
     /// </summary>
     internal static bool EqualSplitOrLeafWithComparer<intype, signpost, leaf>(SplitOrLeafValue<intype, signpost, leaf> @this, SplitOrLeafValue<intype, signpost, leaf> that, IEqualityComparer comp, Unit unitVar) {
       switch (@this) {
-        case SplitOrLeafValue<intype, signpost, leaf>.SerialSplit serialSplit: {
-          SplitOrLeafValue<intype, signpost, leaf>.SerialSplit serialSplit2 = (SplitOrLeafValue<intype, signpost, leaf>.SerialSplit)that;
-          intype item = serialSplit.item1;
-          intype item2 = serialSplit2.item1;
-          if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, item, item2)) {
-            signpost item3 = serialSplit.item2;
-            signpost item4 = serialSplit2.item2;
-            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, item3, item4)) {
-              item = serialSplit.item3;
-              item2 = serialSplit2.item3;
-              return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, item, item2);
+        case SplitOrLeafValue<intype, signpost, leaf>.SerialSplit thisSerial: {
+          SplitOrLeafValue<intype, signpost, leaf>.SerialSplit thatSerial = (SplitOrLeafValue<intype, signpost, leaf>.SerialSplit)that;
+          intype thisInput = thisSerial.item1;
+          intype thatInput = thatSerial.item1;
+          if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisInput, thatInput)) {
+            signpost thisSignpost = thisSerial.item2;
+            signpost thatSignpost = thatSerial.item2;
+            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisSignpost, thatSignpost)) {
+              thisInput = thisSerial.item3;
+              thatInput = thatSerial.item3;
+              return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisInput, thatInput);
             }
             return false;
           }
           return false;
         }
-        case SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit parallelSplit: {
-          SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit parallelSplit2 = (SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit)that;
-          intype item5 = parallelSplit.item1;
-          intype item6 = parallelSplit2.item1;
-          if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, item5, item6)) {
-            signpost item7 = parallelSplit.item2;
-            signpost item8 = parallelSplit2.item2;
-            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, item7, item8)) {
-              item5 = parallelSplit.item3;
-              item6 = parallelSplit2.item3;
-              return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, item5, item6);
+        case SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit thisParallel: {
+          SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit thatParallel = (SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit)that;
+          intype thisInput = thisParallel.item1;
+          intype thatInput = thatParallel.item1;
+          if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisInput, thatInput)) {
+            signpost thisSignpost = thisParallel.item2;
+            signpost thatSignpost = thatParallel.item2;
+            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisSignpost, thatSignpost)) {
+              thisInput = thisParallel.item3;
+              thatInput = thatParallel.item3;
+              return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisInput, thatInput);
             }
             return false;
           }
           return false;
         }
         default: {
-          SplitOrLeafValue<intype, signpost, leaf>.LeafValue leafValue = (SplitOrLeafValue<intype, signpost, leaf>.LeafValue)@this;
-          SplitOrLeafValue<intype, signpost, leaf>.LeafValue leafValue2 = (SplitOrLeafValue<intype, signpost, leaf>.LeafValue)that;
-          leaf item9 = leafValue.item;
-          leaf item10 = leafValue2.item;
-          return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, item9, item10);
+          SplitOrLeafValue<intype, signpost, leaf>.LeafValue thisLeaf = (SplitOrLeafValue<intype, signpost, leaf>.LeafValue)@this;
+          SplitOrLeafValue<intype, signpost, leaf>.LeafValue thatLeaf = (SplitOrLeafValue<intype, signpost, leaf>.LeafValue)that;
+          leaf thisValue = thisLeaf.item;
+          leaf thatValue = thatLeaf.item;
+          return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisValue, thatValue);
         }
       }
     }
@@ -297,59 +297,59 @@ namespace MathsLib.DataStructures {
     /// property. Values of different cases are never equal.
     /// </summary>
     internal static bool EqualSplitOrLeaf<intype, signpost, leaf>(SplitOrLeafValue<intype, signpost, leaf> @this, SplitOrLeafValue<intype, signpost, leaf> obj, Unit unitVar) {
-      int a;
+      int thisTag;
       switch (@this) {
         case SplitOrLeafValue<intype, signpost, leaf>.LeafValue _:
-          a = 2;
+          thisTag = 2;
           break;
         case SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit _:
-          a = 1;
+          thisTag = 1;
           break;
         default:
-          a = 0;
+          thisTag = 0;
           break;
       }
-      int c;
+      int objTag;
       switch (obj) {
         case SplitOrLeafValue<intype, signpost, leaf>.LeafValue _:
-          c = 2;
+          objTag = 2;
           break;
         case SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit _:
-          c = 1;
+          objTag = 1;
           break;
         default:
-          c = 0;
+          objTag = 0;
           break;
       }
-      if (a == c) {
+      if (thisTag == objTag) {
         switch (@this) {
-          case SplitOrLeafValue<intype, signpost, leaf>.SerialSplit serialSplit: {
-            SplitOrLeafValue<intype, signpost, leaf>.SerialSplit serialSplit2 = (SplitOrLeafValue<intype, signpost, leaf>.SerialSplit)obj;
-            intype item = serialSplit.item1;
-            intype item2 = serialSplit2.item1;
-            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(item, item2)) {
-              signpost item3 = serialSplit.item2;
-              signpost item4 = serialSplit2.item2;
-              if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(item3, item4)) {
-                item = serialSplit.item3;
-                item2 = serialSplit2.item3;
-                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(item, item2);
+          case SplitOrLeafValue<intype, signpost, leaf>.SerialSplit thisSerial: {
+            SplitOrLeafValue<intype, signpost, leaf>.SerialSplit objSerial = (SplitOrLeafValue<intype, signpost, leaf>.SerialSplit)obj;
+            intype thisInput = thisSerial.item1;
+            intype objInput = objSerial.item1;
+            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisInput, objInput)) {
+              signpost thisSignpost = thisSerial.item2;
+              signpost objSignpost = objSerial.item2;
+              if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisSignpost, objSignpost)) {
+                thisInput = thisSerial.item3;
+                objInput = objSerial.item3;
+                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisInput, objInput);
               }
               return false;
             }
             return false;
           }
           case SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit thisParallel: {
-            SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit parallelSplit = (SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit)obj;
-            intype item5 = thisParallel.item1;
-            intype item6 = parallelSplit.item1;
-            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(item5, item6)) {
-              signpost item7 = thisParallel.item2;
-              signpost item8 = parallelSplit.item2;
-              if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(item7, item8)) {
-                item5 = thisParallel.item3;
-                item6 = parallelSplit.item3;
-                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(item5, item6);
+            SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit objParallel = (SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit)obj;
+            intype thisInput = thisParallel.item1;
+            intype objInput = objParallel.item1;
+            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisInput, objInput)) {
+              signpost thisSignpost = thisParallel.item2;
+              signpost objSignpost = objParallel.item2;
+              if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisSignpost, objSignpost)) {
+                thisInput = thisParallel.item3;
+                objInput = objParallel.item3;
+                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisInput, objInput);
               }
               return false;
             }
@@ -357,10 +357,10 @@ namespace MathsLib.DataStructures {
           }
           default: {
             SplitOrLeafValue<intype, signpost, leaf>.LeafValue thisLeaf = (SplitOrLeafValue<intype, signpost, leaf>.LeafValue)@this;
-            SplitOrLeafValue<intype, signpost, leaf>.LeafValue leafValue = (SplitOrLeafValue<intype, signpost, leaf>.LeafValue)obj;
-            leaf item9 = thisLeaf.item;
-            leaf item10 = leafValue.item;
-            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(item9, item10);
+            SplitOrLeafValue<intype, signpost, leaf>.LeafValue objLeaf = (SplitOrLeafValue<intype, signpost, leaf>.LeafValue)obj;
+            leaf thisValue = thisLeaf.item;
+            leaf objValue = objLeaf.item;
+            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisValue, objValue);
           }
         }
       }
@@ -379,7 +379,7 @@ namespace MathsLib.DataStructures {
         leaf leafValue = ((NonEmptySignPostTree<signpost, leaf>.NELeaf)nonEmpty.item).item;
         return FSharpChoice<leaf, Tuple<SignPostTree<signpost, leaf>, signpost, SignPostTree<signpost, leaf>>, Unit>.NewChoice1Of3(leafValue);
       }
-      return FSharpChoice<leaf, Tuple<SignPostTree<signpost, leaf>, signpost, SignPostTree<signpost, leaf>>, Unit>.NewChoice3Of3((Unit)null);
+      return FSharpChoice<leaf, Tuple<SignPostTree<signpost, leaf>, signpost, SignPostTree<signpost, leaf>>, Unit>.NewChoice3Of3(null);
     }
 
     [Serializable]
@@ -556,12 +556,12 @@ namespace MathsLib.DataStructures {
         // this is never null inside an instance method, so in practice the null branches below
         // only handle a null obj, which sorts before any tree.
         if (this != null) {
-          if ((object)obj != null) {
+          if (obj != null) {
             return CompareNonEmptyTrees(this, obj, null);
           }
           return 1;
         }
-        if ((object)obj != null) {
+        if (obj != null) {
           return -1;
         }
         return 0;
@@ -577,22 +577,20 @@ namespace MathsLib.DataStructures {
       /// </summary>
       public int GetHashCode(IEqualityComparer comp) {
         if (this != null) {
-          int num = 0;
-          if (this is NELeaf nELeaf) {
-            num = 0;
-            int num2 = -1640531527;
-            leaf item = nELeaf.item;
-            num = num2 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, item) + ((num << 6) + (num >> 2)));
-            return num;
+          int hash = 0;
+          if (this is NELeaf thisLeaf) {
+            hash = 0;
+            leaf leafValue = thisLeaf.item;
+            hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, leafValue) + ((hash << 6) + (hash >> 2)));
+            return hash;
           }
-          NENode nENode = (NENode)this;
-          num = 1;
-          num = -1640531527 + (nENode.item3.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-          int num3 = -1640531527;
-          signpost item2 = nENode.item2;
-          num = num3 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, item2) + ((num << 6) + (num >> 2)));
-          num = -1640531527 + (nENode.item1.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-          return num;
+          NENode thisNode = (NENode)this;
+          hash = 1;
+          hash = -1640531527 + (thisNode.item3.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+          signpost signpostValue = thisNode.item2;
+          hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, signpostValue) + ((hash << 6) + (hash >> 2)));
+          hash = -1640531527 + (thisNode.item1.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+          return hash;
         }
         return 0;
       }
@@ -738,40 +736,40 @@ namespace MathsLib.DataStructures {
       public int CompareTo(SignPostTree<signpost, leaf> obj) {
         // Empty (tag 0) sorts before NonEmpty (tag 1), and two Empty trees are equal.
         if (this != null) {
-          if ((object)obj != null) {
-            int num;
+          if (obj != null) {
+            int thisTag;
             switch (this) {
               case NonEmpty _:
-                num = 1;
+                thisTag = 1;
                 break;
               default:
-                num = 0;
+                thisTag = 0;
                 break;
             }
-            int num2;
+            int objTag;
             switch (obj) {
               case NonEmpty _:
-                num2 = 1;
+                objTag = 1;
                 break;
               default:
-                num2 = 0;
+                objTag = 0;
                 break;
             }
-            if (num == num2) {
-              if (this is NonEmpty nonEmpty) {
-                NonEmpty obj2 = (NonEmpty)obj;
+            if (thisTag == objTag) {
+              if (this is NonEmpty thisNonEmpty) {
+                NonEmpty objNonEmpty = (NonEmpty)obj;
                 IComparer genericComparer = LanguagePrimitives.GenericComparer;
-                NonEmptySignPostTree<signpost, leaf> item = nonEmpty.item;
-                NonEmptySignPostTree<signpost, leaf> obj3 = obj2.item;
-                return item.CompareTo((object)obj3, genericComparer);
+                NonEmptySignPostTree<signpost, leaf> thisTree = thisNonEmpty.item;
+                NonEmptySignPostTree<signpost, leaf> objTree = objNonEmpty.item;
+                return thisTree.CompareTo(objTree, genericComparer);
               }
               return 0;
             }
-            return num - num2;
+            return thisTag - objTag;
           }
           return 1;
         }
-        if ((object)obj != null) {
+        if (obj != null) {
           return -1;
         }
         return 0;
@@ -782,41 +780,41 @@ namespace MathsLib.DataStructures {
       }
 
       public int CompareTo(object obj, IComparer comp) {
-        SignPostTree<signpost, leaf> a = (SignPostTree<signpost, leaf>)obj;
+        SignPostTree<signpost, leaf> other = (SignPostTree<signpost, leaf>)obj;
         if (this != null) {
-          if ((object)a != null) {
-            int b;
+          if (other != null) {
+            int thisTag;
             switch (this) {
               case NonEmpty _:
-                b = 1;
+                thisTag = 1;
                 break;
               default:
-                b = 0;
+                thisTag = 0;
                 break;
             }
-            int d;
-            switch (a) {
+            int objTag;
+            switch (other) {
               case NonEmpty _:
-                d = 1;
+                objTag = 1;
                 break;
               default:
-                d = 0;
+                objTag = 0;
                 break;
             }
-            if (b == d) {
-              if (this is NonEmpty nonEmpty) {
-                NonEmpty obj2 = (NonEmpty)a;
-                NonEmptySignPostTree<signpost, leaf> item = nonEmpty.item;
-                NonEmptySignPostTree<signpost, leaf> obj3 = obj2.item;
-                return item.CompareTo((object)obj3, comp);
+            if (thisTag == objTag) {
+              if (this is NonEmpty thisNonEmpty) {
+                NonEmpty otherNonEmpty = (NonEmpty)other;
+                NonEmptySignPostTree<signpost, leaf> thisTree = thisNonEmpty.item;
+                NonEmptySignPostTree<signpost, leaf> otherTree = otherNonEmpty.item;
+                return thisTree.CompareTo(otherTree, comp);
               }
               return 0;
             }
-            return b - d;
+            return thisTag - objTag;
           }
           return 1;
         }
-        if ((object)a != null) {
+        if (other != null) {
           return -1;
         }
         return 0;
@@ -828,11 +826,11 @@ namespace MathsLib.DataStructures {
       /// </summary>
       public int GetHashCode(IEqualityComparer comp) {
         if (this != null) {
-          int num = 0;
+          int hash = 0;
           if (this is NonEmpty nonEmpty) {
-            num = 1;
-            num = -1640531527 + (nonEmpty.item.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-            return num;
+            hash = 1;
+            hash = -1640531527 + (nonEmpty.item.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+            return hash;
           }
           switch (this) {
             case NonEmpty _:
@@ -860,63 +858,63 @@ namespace MathsLib.DataStructures {
           if (!(obj is SignPostTree<signpost, leaf> signPostTree)) {
             return false;
           }
-          int num;
+          int thisTag;
           switch (this) {
             case NonEmpty _:
-              num = 1;
+              thisTag = 1;
               break;
             default:
-              num = 0;
+              thisTag = 0;
               break;
           }
-          int num2;
+          int objTag;
           switch (signPostTree) {
             case NonEmpty _:
-              num2 = 1;
+              objTag = 1;
               break;
             default:
-              num2 = 0;
+              objTag = 0;
               break;
           }
-          if (num == num2) {
-            if (this is NonEmpty nonEmpty) {
-              NonEmpty nonEmpty2 = (NonEmpty)signPostTree;
-              return nonEmpty.item.Equals((object)nonEmpty2.item, comp);
+          if (thisTag == objTag) {
+            if (this is NonEmpty thisNonEmpty) {
+              NonEmpty objNonEmpty = (NonEmpty)signPostTree;
+              return thisNonEmpty.item.Equals(objNonEmpty.item, comp);
             }
             return true;
           }
           return false;
         }
-        return (object)obj == null;
+        return obj == null;
       }
 
       public bool Equals(SignPostTree<signpost, leaf> obj) {
         if (this != null) {
-          if ((object)obj != null) {
-            int num;
+          if (obj != null) {
+            int thisTag;
             switch (this) {
               case NonEmpty _:
-                num = 1;
+                thisTag = 1;
                 break;
               default:
-                num = 0;
+                thisTag = 0;
                 break;
             }
-            int num2;
+            int objTag;
             switch (obj) {
               case NonEmpty _:
-                num2 = 1;
+                objTag = 1;
                 break;
               default:
-                num2 = 0;
+                objTag = 0;
                 break;
             }
-            if (num == num2) {
-              if (this is NonEmpty nonEmpty) {
-                NonEmpty nonEmpty2 = (NonEmpty)obj;
-                NonEmptySignPostTree<signpost, leaf> item = nonEmpty.item;
-                NonEmptySignPostTree<signpost, leaf> item2 = nonEmpty2.item;
-                return item.Equals(item2);
+            if (thisTag == objTag) {
+              if (this is NonEmpty thisNonEmpty) {
+                NonEmpty objNonEmpty = (NonEmpty)obj;
+                NonEmptySignPostTree<signpost, leaf> thisTree = thisNonEmpty.item;
+                NonEmptySignPostTree<signpost, leaf> objTree = objNonEmpty.item;
+                return thisTree.Equals(objTree);
               }
               return true;
             }
@@ -924,7 +922,7 @@ namespace MathsLib.DataStructures {
           }
           return false;
         }
-        return (object)obj == null;
+        return obj == null;
       }
     }
 
@@ -994,17 +992,17 @@ namespace MathsLib.DataStructures {
 
       public int CompareTo(DirectionChoice obj) {
         if (this != null) {
-          if ((object)obj != null) {
-            int tag = _tag;
-            int tag2 = obj._tag;
-            if (tag == tag2) {
+          if (obj != null) {
+            int thisTag = _tag;
+            int objTag = obj._tag;
+            if (thisTag == objTag) {
               return 0;
             }
-            return tag - tag2;
+            return thisTag - objTag;
           }
           return 1;
         }
-        if ((object)obj != null) {
+        if (obj != null) {
           return -1;
         }
         return 0;
@@ -1017,17 +1015,17 @@ namespace MathsLib.DataStructures {
       public int CompareTo(object obj, IComparer comp) {
         DirectionChoice directionChoice = (DirectionChoice)obj;
         if (this != null) {
-          if ((object)directionChoice != null) {
-            int tag = _tag;
-            int tag2 = directionChoice._tag;
-            if (tag == tag2) {
+          if (directionChoice != null) {
+            int thisTag = _tag;
+            int objTag = directionChoice._tag;
+            if (thisTag == objTag) {
               return 0;
             }
-            return tag - tag2;
+            return thisTag - objTag;
           }
           return 1;
         }
-        if ((object)directionChoice != null) {
+        if (directionChoice != null) {
           return -1;
         }
         return 0;
@@ -1049,23 +1047,23 @@ namespace MathsLib.DataStructures {
           if (!(obj is DirectionChoice directionChoice)) {
             return false;
           }
-          int tag = _tag;
-          int tag2 = directionChoice._tag;
-          return tag == tag2;
+          int thisTag = _tag;
+          int objTag = directionChoice._tag;
+          return thisTag == objTag;
         }
-        return (object)obj == null;
+        return obj == null;
       }
 
       public bool Equals(DirectionChoice obj) {
         if (this != null) {
-          if ((object)obj != null) {
-            int tag = _tag;
-            int tag2 = obj._tag;
-            return tag == tag2;
+          if (obj != null) {
+            int thisTag = _tag;
+            int objTag = obj._tag;
+            return thisTag == objTag;
           }
           return false;
         }
-        return (object)obj == null;
+        return obj == null;
       }
 
       public sealed override bool Equals(object obj) {
@@ -1338,39 +1336,39 @@ namespace MathsLib.DataStructures {
 
       public int CompareTo(SplitOrLeafValue<intype, signpost, leaf> obj) {
         if (this != null) {
-          if ((object)obj != null) {
-            int num;
+          if (obj != null) {
+            int thisTag;
             switch (this) {
               case LeafValue _:
-                num = 2;
+                thisTag = 2;
                 break;
               case ParallelSplit _:
-                num = 1;
+                thisTag = 1;
                 break;
               default:
-                num = 0;
+                thisTag = 0;
                 break;
             }
-            int num2;
+            int objTag;
             switch (obj) {
               case LeafValue _:
-                num2 = 2;
+                objTag = 2;
                 break;
               case ParallelSplit _:
-                num2 = 1;
+                objTag = 1;
                 break;
               default:
-                num2 = 0;
+                objTag = 0;
                 break;
             }
-            if (num == num2) {
+            if (thisTag == objTag) {
               return CompareSplitOrLeafSameTag(this, obj, null);
             }
-            return num - num2;
+            return thisTag - objTag;
           }
           return 1;
         }
-        if ((object)obj != null) {
+        if (obj != null) {
           return -1;
         }
         return 0;
@@ -1381,41 +1379,41 @@ namespace MathsLib.DataStructures {
       }
 
       public int CompareTo(object obj, IComparer comp) {
-        SplitOrLeafValue<intype, signpost, leaf> a = (SplitOrLeafValue<intype, signpost, leaf>)obj;
+        SplitOrLeafValue<intype, signpost, leaf> other = (SplitOrLeafValue<intype, signpost, leaf>)obj;
         if (this != null) {
-          if ((object)a != null) {
-            int b;
+          if (other != null) {
+            int thisTag;
             switch (this) {
               case LeafValue _:
-                b = 2;
+                thisTag = 2;
                 break;
               case ParallelSplit _:
-                b = 1;
+                thisTag = 1;
                 break;
               default:
-                b = 0;
+                thisTag = 0;
                 break;
             }
-            int d;
-            switch (a) {
+            int objTag;
+            switch (other) {
               case LeafValue _:
-                d = 2;
+                objTag = 2;
                 break;
               case ParallelSplit _:
-                d = 1;
+                objTag = 1;
                 break;
               default:
-                d = 0;
+                objTag = 0;
                 break;
             }
-            if (b == d) {
-              return CompareSplitOrLeafWithComparer(comp, this, a, null);
+            if (thisTag == objTag) {
+              return CompareSplitOrLeafWithComparer(comp, this, other, null);
             }
-            return b - d;
+            return thisTag - objTag;
           }
           return 1;
         }
-        if ((object)a != null) {
+        if (other != null) {
           return -1;
         }
         return 0;
@@ -1444,46 +1442,46 @@ namespace MathsLib.DataStructures {
           if (!(obj is SplitOrLeafValue<intype, signpost, leaf> splitOrLeafValue)) {
             return false;
           }
-          int num;
+          int thisTag;
           switch (this) {
             case LeafValue _:
-              num = 2;
+              thisTag = 2;
               break;
             case ParallelSplit _:
-              num = 1;
+              thisTag = 1;
               break;
             default:
-              num = 0;
+              thisTag = 0;
               break;
           }
-          int num2;
+          int objTag;
           switch (splitOrLeafValue) {
             case LeafValue _:
-              num2 = 2;
+              objTag = 2;
               break;
             case ParallelSplit _:
-              num2 = 1;
+              objTag = 1;
               break;
             default:
-              num2 = 0;
+              objTag = 0;
               break;
           }
-          if (num == num2) {
+          if (thisTag == objTag) {
             return EqualSplitOrLeafWithComparer(this, splitOrLeafValue, comp, null);
           }
           return false;
         }
-        return (object)obj == null;
+        return obj == null;
       }
 
       public bool Equals(SplitOrLeafValue<intype, signpost, leaf> obj) {
         if (this != null) {
-          if ((object)obj != null) {
+          if (obj != null) {
             return EqualSplitOrLeaf(this, obj, null);
           }
           return false;
         }
-        return (object)obj == null;
+        return obj == null;
       }
     }
 
@@ -1636,12 +1634,12 @@ namespace MathsLib.DataStructures {
     /// instead of a node with a missing child.
     /// </summary>
     public static SignPostTree<TSignpost, TLeaf> makenode<TSignpost, TLeaf>(SignPostTree<TSignpost, TLeaf> left, TSignpost signpost, SignPostTree<TSignpost, TLeaf> right) {
-      if (left is SignPostTree<TSignpost, TLeaf>.NonEmpty nonEmpty && right is SignPostTree<TSignpost, TLeaf>.NonEmpty nonEmpty2) {
-        NonEmptySignPostTree<TSignpost, TLeaf> item = nonEmpty2.item;
-        // item2 is the left subtree and item the right, so the order of the arguments to NewNENode
-        // is left, signpost, right.
-        NonEmptySignPostTree<TSignpost, TLeaf> item2 = nonEmpty.item;
-        return SignPostTree<TSignpost, TLeaf>.NewNonEmpty(NonEmptySignPostTree<TSignpost, TLeaf>.NewNENode(item2, signpost, item));
+      if (left is SignPostTree<TSignpost, TLeaf>.NonEmpty leftNonEmpty && right is SignPostTree<TSignpost, TLeaf>.NonEmpty rightNonEmpty) {
+        NonEmptySignPostTree<TSignpost, TLeaf> rightTree = rightNonEmpty.item;
+        // leftTree is the left subtree and rightTree the right, so the order of the arguments to
+        // NewNENode is left, signpost, right.
+        NonEmptySignPostTree<TSignpost, TLeaf> leftTree = leftNonEmpty.item;
+        return SignPostTree<TSignpost, TLeaf>.NewNonEmpty(NonEmptySignPostTree<TSignpost, TLeaf>.NewNENode(leftTree, signpost, rightTree));
       }
       throw new ArgumentException("Cannot make a node of a  Binary Leaf Tree with empty children. Use Leaf or Empty");
     }
@@ -1797,24 +1795,24 @@ namespace MathsLib.DataStructures {
       // input.
       if (!(splitOrLeafValue is SplitOrLeafValue<intype, signpost, leaf>.SerialSplit serialSplit)) {
         if (splitOrLeafValue is SplitOrLeafValue<intype, signpost, leaf>.LeafValue leafValue) {
-          leaf item = leafValue.item;
-          return SignPostTree<signpost, leaf>.NewNonEmpty(NonEmptySignPostTree<signpost, leaf>.NewNELeaf(item));
+          leaf value = leafValue.item;
+          return SignPostTree<signpost, leaf>.NewNonEmpty(NonEmptySignPostTree<signpost, leaf>.NewNELeaf(value));
         }
         // Anything that is neither SerialSplit nor LeafValue is cast to ParallelSplit. A null
         // result from splitOrLeaf would fail on this cast.
         SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit parallelSplit = (SplitOrLeafValue<intype, signpost, leaf>.ParallelSplit)splitOrLeafValue;
-        signpost item2 = parallelSplit.item2;
-        intype item3 = parallelSplit.item3;
-        intype item4 = parallelSplit.item1;
-        // Parallel.Map keeps order, so array[0] is built from item1 (the left input) and array[1]
-        // from item3 (the right input).
-        SignPostTree<signpost, leaf>[] array = ArrayModule.Parallel.Map(buildTree, new intype[] { item4, item3 });
-        return makenode(array[0], item2, array[1]);
+        signpost parallelSignpost = parallelSplit.item2;
+        intype parallelRightInput = parallelSplit.item3;
+        intype parallelLeftInput = parallelSplit.item1;
+        // Parallel.Map keeps order, so results[0] is built from item1 (the left input) and
+        // results[1] from item3 (the right input).
+        SignPostTree<signpost, leaf>[] results = ArrayModule.Parallel.Map(buildTree, new intype[] { parallelLeftInput, parallelRightInput });
+        return makenode(results[0], parallelSignpost, results[1]);
       }
-      signpost item5 = serialSplit.item2;
-      intype item6 = serialSplit.item3;
-      intype item7 = serialSplit.item1;
-      return makenode(BuildTreeFromSplits<intype, leaf, signpost>(splitOrLeaf, item7), item5, BuildTreeFromSplits<intype, leaf, signpost>(splitOrLeaf, item6));
+      signpost serialSignpost = serialSplit.item2;
+      intype serialRightInput = serialSplit.item3;
+      intype serialLeftInput = serialSplit.item1;
+      return makenode(BuildTreeFromSplits<intype, leaf, signpost>(splitOrLeaf, serialLeftInput), serialSignpost, BuildTreeFromSplits<intype, leaf, signpost>(splitOrLeaf, serialRightInput));
     }
 
     [CompilationArgumentCounts(new int[] { 1, 1 })]
