@@ -12,14 +12,14 @@ namespace MathsLib.DataStructures
             {
                 if (!(obj is NonEmptySignPostTree<signpost, leaf> other))
                     return false;
-                if (this is NELeaf nELeaf)
-                    return other is NELeaf otherLeaf && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, nELeaf.item, otherLeaf.item);
+                if (this is NELeaf thisLeaf)
+                    return other is NELeaf otherLeaf && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisLeaf.item, otherLeaf.item);
                 if (!(other is NENode otherNode))
                     return false;
-                var nENode = (NENode)this;
-                return nENode.item1.Equals(otherNode.item1, comp)
-                    && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, nENode.item2, otherNode.item2)
-                    && nENode.item3.Equals(otherNode.item3, comp);
+                var thisNode = (NENode)this;
+                return thisNode.item1.Equals(otherNode.item1, comp)
+                    && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisNode.item2, otherNode.item2)
+                    && thisNode.item3.Equals(otherNode.item3, comp);
             }
 
             public bool Equals(NonEmptySignPostTree<signpost, leaf> obj)
