@@ -21,48 +21,48 @@ namespace MathsLib.DataStructures
             {
                 // The cast of obj assumes its tag matches this one; a different case would throw
                 // InvalidCastException.
-                var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)@this;
-                var _obj = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)obj;
-                int num;
+                var thisParallel = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)@this;
+                var objParallel = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)obj;
+                int firstResult;
                 var comparer = LanguagePrimitives.GenericComparer;
-                var obj2 = _this.item1;
-                var objTemp = _obj.item1;
-                num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comparer, obj2, objTemp);
-                if (num < 0)
-                    return num;
-                if (num > 0)
-                    return num;
+                var thisSeed = thisParallel.item1;
+                var objSeed = objParallel.item1;
+                firstResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comparer, thisSeed, objSeed);
+                if (firstResult < 0)
+                    return firstResult;
+                if (firstResult > 0)
+                    return firstResult;
                 comparer = LanguagePrimitives.GenericComparer;
-                obj2 = _this.item2;
-                objTemp = _obj.item2;
-                return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comparer, obj2, objTemp);
+                thisSeed = thisParallel.item2;
+                objSeed = objParallel.item2;
+                return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comparer, thisSeed, objSeed);
             }
             else if (match is BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)
             {
-                var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)@this;
-                var _obj = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)obj;
+                var thisLeaf = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)@this;
+                var objLeaf = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)obj;
                 var comparer = LanguagePrimitives.GenericComparer;
-                var obj2 = _this.item;
-                var objTemp = _obj.item;
-                return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<b>(comparer, obj2, objTemp);
+                var thisValue = thisLeaf.item;
+                var objValue = objLeaf.item;
+                return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<b>(comparer, thisValue, objValue);
             }
             else
             {
-                var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)@this;
-                var _obj = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)obj;
-                int num;
+                var thisSerial = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)@this;
+                var objSerial = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)obj;
+                int firstResult;
                 var comparer = LanguagePrimitives.GenericComparer;
-                var obj2 = _this.item1;
-                var objTemp = _obj.item1;
-                num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comparer, obj2, objTemp);
-                if (num < 0)
-                    return num;
-                if (num > 0)
-                    return num;
+                var thisSeed = thisSerial.item1;
+                var objSeed = objSerial.item1;
+                firstResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comparer, thisSeed, objSeed);
+                if (firstResult < 0)
+                    return firstResult;
+                if (firstResult > 0)
+                    return firstResult;
                 comparer = LanguagePrimitives.GenericComparer;
-                obj2 = _this.item2;
-                objTemp = _obj.item2;
-                return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comparer, obj2, objTemp);
+                thisSeed = thisSerial.item2;
+                objSeed = objSerial.item2;
+                return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comparer, thisSeed, objSeed);
             }
         }
 
@@ -70,59 +70,59 @@ namespace MathsLib.DataStructures
         /// Same as CompareSplitOrLeaf, but using the given comparer. When the cases differ, it
         /// orders them by their tags: SerialSplit 0, ParallelSplit 1, LeafValue 2.
         /// </summary>
-        internal static int CompareSplitOrLeafWith<a, b>(IComparer comp, BinaryLeafTrees.SplitOrLeafValue<a, b> @this, BinaryLeafTrees.SplitOrLeafValue<a, b> objTemp, Unit unitVar)
+        internal static int CompareSplitOrLeafWith<a, b>(IComparer comp, BinaryLeafTrees.SplitOrLeafValue<a, b> @this, BinaryLeafTrees.SplitOrLeafValue<a, b> obj, Unit unitVar)
         {
             // These tag numbers must match SplitOrLeafValue.Tag, or comparing here and through
             // CompareTo would rank the cases differently.
-            int tag0 = (@this is BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue) ? 2 : ((@this is BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit) ? 1 : 0);
-            int tag1 = (objTemp is BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue) ? 2 : ((objTemp is BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit) ? 1 : 0);
-            if (tag0 == tag1)
+            int thisTag = (@this is BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue) ? 2 : ((@this is BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit) ? 1 : 0);
+            int objTag = (obj is BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue) ? 2 : ((obj is BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit) ? 1 : 0);
+            if (thisTag == objTag)
             {
                 var match = @this;
                 if (match is BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)
                 {
-                    var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)@this;
-                    var _obj = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)objTemp;
-                    int num;
-                    var obj = _this.item1;
-                    var objTemp1 = _obj.item1;
-                    num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, obj, objTemp1);
-                    if (num < 0)
-                        return num;
-                    if (num > 0)
-                        return num;
-                    obj = _this.item2;
-                    objTemp1 = _obj.item2;
-                    return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, obj, objTemp1);
+                    var thisParallel = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)@this;
+                    var objParallel = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)obj;
+                    int firstResult;
+                    var thisSeed = thisParallel.item1;
+                    var objSeed = objParallel.item1;
+                    firstResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, thisSeed, objSeed);
+                    if (firstResult < 0)
+                        return firstResult;
+                    if (firstResult > 0)
+                        return firstResult;
+                    thisSeed = thisParallel.item2;
+                    objSeed = objParallel.item2;
+                    return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, thisSeed, objSeed);
                 }
                 else if (match is BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)
                 {
-                    var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)@this;
-                    var _obj = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)objTemp;
-                    var obj = _this.item;
-                    var objTemp1 = _obj.item;
-                    return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<b>(comp, obj, objTemp1);
+                    var thisLeaf = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)@this;
+                    var objLeaf = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)obj;
+                    var thisValue = thisLeaf.item;
+                    var objValue = objLeaf.item;
+                    return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<b>(comp, thisValue, objValue);
                 }
                 else
                 {
-                    var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)@this;
-                    var _obj = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)objTemp;
-                    int num;
-                    var obj = _this.item1;
-                    var objTemp1 = _obj.item1;
-                    num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, obj, objTemp1);
-                    if (num < 0)
-                        return num;
-                    if (num > 0)
-                        return num;
-                    obj = _this.item2;
-                    objTemp1 = _obj.item2;
-                    return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, obj, objTemp1);
+                    var thisSerial = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)@this;
+                    var objSerial = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)obj;
+                    int firstResult;
+                    var thisSeed = thisSerial.item1;
+                    var objSeed = objSerial.item1;
+                    firstResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, thisSeed, objSeed);
+                    if (firstResult < 0)
+                        return firstResult;
+                    if (firstResult > 0)
+                        return firstResult;
+                    thisSeed = thisSerial.item2;
+                    objSeed = objSerial.item2;
+                    return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, thisSeed, objSeed);
                 }
             }
             // The tags lie between 0 and 2, so this difference cannot overflow, and its sign gives
             // the order. For example, SerialSplit against LeafValue gives 0 - 2 = -2.
-            return tag0 - tag1;
+            return thisTag - objTag;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -130,25 +130,25 @@ namespace MathsLib.DataStructures
         {
             if (tree is BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)
             {
-                var _tree = (BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)tree;
-                BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NENode _branch;
-                BinaryLeafTrees.NonEmptyBinaryLeafTree<a> _split1;
-                BinaryLeafTrees.NonEmptyBinaryLeafTree<a> _split0;
-                if (_tree.item is BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NENode)
+                var nonEmpty = (BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)tree;
+                BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NENode node;
+                BinaryLeafTrees.NonEmptyBinaryLeafTree<a> right;
+                BinaryLeafTrees.NonEmptyBinaryLeafTree<a> left;
+                if (nonEmpty.item is BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NENode)
                 {
-                    _branch = (BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NENode)_tree.item;
-                    _split1 = _branch.item2;
-                    _split0 = _branch.item1;
+                    node = (BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NENode)nonEmpty.item;
+                    right = node.item2;
+                    left = node.item1;
                 }
                 else
                 {
-                    var _leaf = ((BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NELeaf)_tree.item).item;
-                    return FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.NewChoice2Of3(_leaf);
+                    var leafValue = ((BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NELeaf)nonEmpty.item).item;
+                    return FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.NewChoice2Of3(leafValue);
                 }
                 // Each child is rewrapped in a new NonEmpty so callers can recurse on
                 // BinaryLeafTree values. The children themselves are never Empty, because NENode
                 // holds only NonEmptyBinaryLeafTree values.
-                return FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.NewChoice1Of3(new Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>(BinaryLeafTrees.BinaryLeafTree<a>.NewNonEmpty(_split0), BinaryLeafTrees.BinaryLeafTree<a>.NewNonEmpty(_split1)));
+                return FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.NewChoice1Of3(new Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>(BinaryLeafTrees.BinaryLeafTree<a>.NewNonEmpty(left), BinaryLeafTrees.BinaryLeafTree<a>.NewNonEmpty(right)));
             }
             // Reached only when the tree is not NonEmpty, that is Empty. Choice3Of3 carries Unit,
             // and F# represents its only value as null.
@@ -159,13 +159,13 @@ namespace MathsLib.DataStructures
         {
             if (children_0 is BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)
             {
-                var _children_0 = (BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)children_0;
+                var leftNonEmpty = (BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)children_0;
                 if (children_1 is BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)
                 {
-                    var _children_1 = (BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)children_1;
-                    var _child1 = _children_1.item;
-                    var _child0 = _children_0.item;
-                    return BinaryLeafTrees.BinaryLeafTree<a>.NewNonEmpty(BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NewNENode(_child0, _child1));
+                    var rightNonEmpty = (BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)children_1;
+                    var rightTree = rightNonEmpty.item;
+                    var leftTree = leftNonEmpty.item;
+                    return BinaryLeafTrees.BinaryLeafTree<a>.NewNonEmpty(BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NewNENode(leftTree, rightTree));
                 }
             }
             // Thrown whenever either child is Empty. The caller must build a leaf with NewNELeaf
@@ -183,18 +183,18 @@ namespace MathsLib.DataStructures
             // This closure rebinds f and parallelToDepth, so a parallel call only has to pass the
             // new depth and the subtree.
             FSharpFunc<int, FSharpFunc<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<b>>> self = new BinaryLeafTrees.MapClosure<a, b>(f, parallelToDepth);
-            var tupledArg = DecomposeNonEmpty<a>(branch);
-            var match = tupledArg;
+            var decomposed = DecomposeNonEmpty<a>(branch);
+            var match = decomposed;
             if (match is FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice2Of3)
             {
-                var _leafValue = ((FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice2Of3)tupledArg).Item;
-                var _l = f.Invoke(_leafValue);
-                return BinaryLeafTrees.BinaryLeafTree<b>.NewNonEmpty(BinaryLeafTrees.NonEmptyBinaryLeafTree<b>.NewNELeaf(_l));
+                var leafValue = ((FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice2Of3)decomposed).Item;
+                var mappedValue = f.Invoke(leafValue);
+                return BinaryLeafTrees.BinaryLeafTree<b>.NewNonEmpty(BinaryLeafTrees.NonEmptyBinaryLeafTree<b>.NewNELeaf(mappedValue));
             }
             else if (match is FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice1Of3)
             {
-                var right = ((FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice1Of3)tupledArg).Item.Item2;
-                var left = ((FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice1Of3)tupledArg).Item.Item1;
+                var right = ((FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice1Of3)decomposed).Item.Item2;
+                var left = ((FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice1Of3)decomposed).Item.Item1;
                 BinaryLeafTrees.BinaryLeafTree<b> mappedLeft = null;
                 BinaryLeafTrees.BinaryLeafTree<b> mappedRight = null;
                 // The parallel work is bounded by depth. For example, with depth starting at 0 and
@@ -232,17 +232,17 @@ namespace MathsLib.DataStructures
         internal static b FoldTree<a, b>(FSharpFunc<a, b> leafmap, FSharpFunc<b, FSharpFunc<b, b>> folder, int parallelToDepth, int depth, BinaryLeafTrees.BinaryLeafTree<a> branch)
         {
             FSharpFunc<int, FSharpFunc<BinaryLeafTrees.BinaryLeafTree<a>, b>> self = new BinaryLeafTrees.FoldClosure<a, b>(leafmap, folder, parallelToDepth);
-            var tupledArg = DecomposeNonEmpty<a>(branch);
-            var match = tupledArg;
+            var decomposed = DecomposeNonEmpty<a>(branch);
+            var match = decomposed;
             if (match is FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice2Of3)
             {
-                var _leafValue = ((FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice2Of3)tupledArg).Item;
-                return leafmap.Invoke(_leafValue);
+                var leafValue = ((FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice2Of3)decomposed).Item;
+                return leafmap.Invoke(leafValue);
             }
             else if (match is FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice1Of3)
             {
-                var right = ((FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice1Of3)tupledArg).Item.Item2;
-                var left = ((FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice1Of3)tupledArg).Item.Item1;
+                var right = ((FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice1Of3)decomposed).Item.Item2;
+                var left = ((FSharpChoice<Tuple<BinaryLeafTrees.BinaryLeafTree<a>, BinaryLeafTrees.BinaryLeafTree<a>>, a, Unit>.Choice1Of3)decomposed).Item.Item1;
                 b foldedLeft;
                 b foldedRight;
                 if (depth <= parallelToDepth)
@@ -277,21 +277,21 @@ namespace MathsLib.DataStructures
             var match = splitorleaf.Invoke(seed);
             if (match is BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)
             {
-                var _fixedInput = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)match;
-                var _splitOn1 = _fixedInput.item2;
-                var _splitOn0 = _fixedInput.item1;
+                var serialSplit = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)match;
+                var rightSeed = serialSplit.item2;
+                var leftSeed = serialSplit.item1;
                 // The left half is grown fully before the right half begins, so any side effects
                 // in splitorleaf run in the order of the seeds from left to right.
-                return BinaryLeafTrees.makenode<b>(BinaryLeafTrees.unfold<a, b>(splitorleaf, _splitOn0), BinaryLeafTrees.unfold<a, b>(splitorleaf, _splitOn1));
+                return BinaryLeafTrees.makenode<b>(BinaryLeafTrees.unfold<a, b>(splitorleaf, leftSeed), BinaryLeafTrees.unfold<a, b>(splitorleaf, rightSeed));
             }
             else if (match is BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)
             {
-                var _PsplitOn1 = ((BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)match).item2;
-                var _PsplitOn0 = ((BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)match).item1;
+                var rightSeed = ((BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)match).item2;
+                var leftSeed = ((BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)match).item1;
                 // Now can do splits in parallel using .NET Array
-                var pSplit = ArrayModule.Parallel.Map(new BinaryLeafTrees.UnfoldClosure<a, b>(splitorleaf), new a[] { _PsplitOn0, _PsplitOn1 });
+                var results = ArrayModule.Parallel.Map(new BinaryLeafTrees.UnfoldClosure<a, b>(splitorleaf), new a[] { leftSeed, rightSeed });
                 // The results keep input order, so the first seed always becomes the left child.
-                return BinaryLeafTrees.makenode<b>(pSplit[0], pSplit[1]);
+                return BinaryLeafTrees.makenode<b>(results[0], results[1]);
             }
             // Anything that is neither split case is taken to be a LeafValue. The result is always
             // a NonEmpty leaf, so unfold never yields Empty.
@@ -376,16 +376,16 @@ namespace MathsLib.DataStructures
                     return this.Tag - obj.Tag;
                 if (this is BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NELeaf)
                     return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(LanguagePrimitives.GenericComparer, ((BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NELeaf)this).item, ((BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NELeaf)obj).item);
-                var _this = (BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NENode)this;
-                var _obj = (BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NENode)obj;
+                var thisNode = (BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NENode)this;
+                var objNode = (BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NENode)obj;
                 // Nodes compare left subtree first, then right, so two trees are ordered by their
                 // first differing subtree in left-first order.
-                int num = _this.item1.CompareTo((object)_obj.item1, LanguagePrimitives.GenericComparer);
-                if (num < 0)
-                    return num;
-                if (num > 0)
-                    return num;
-                return _this.item2.CompareTo((object)_obj.item2, LanguagePrimitives.GenericComparer);
+                int leftResult = thisNode.item1.CompareTo(objNode.item1, LanguagePrimitives.GenericComparer);
+                if (leftResult < 0)
+                    return leftResult;
+                if (leftResult > 0)
+                    return leftResult;
+                return thisNode.item2.CompareTo(objNode.item2, LanguagePrimitives.GenericComparer);
             }
 
             public int CompareTo(object obj)
@@ -410,12 +410,12 @@ namespace MathsLib.DataStructures
                     hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, ((BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NELeaf)this).item) + ((hash << 6) + (hash >> 2)));
                     return hash;
                 }
-                var _node = (BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NENode)this;
+                var thisNode = (BinaryLeafTrees.NonEmptyBinaryLeafTree<a>.NENode)this;
                 hash = 1;
                 // item2 is folded in before item1, so swapping the children changes the hash,
                 // which keeps it consistent with ordered equality.
-                hash = -1640531527 + (_node.item2.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
-                hash = -1640531527 + (_node.item1.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+                hash = -1640531527 + (thisNode.item2.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+                hash = -1640531527 + (thisNode.item1.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
                 return hash;
             }
 
@@ -426,9 +426,9 @@ namespace MathsLib.DataStructures
 
             public sealed override bool Equals(object obj)
             {
-                var tupledArg = obj as BinaryLeafTrees.NonEmptyBinaryLeafTree<a>;
+                var other = obj as BinaryLeafTrees.NonEmptyBinaryLeafTree<a>;
                 // Another type or null gives false without an exception.
-                return tupledArg != null ? this.Equals(tupledArg) : false;
+                return other != null ? this.Equals(other) : false;
             }
 
             [Serializable]
@@ -615,7 +615,7 @@ namespace MathsLib.DataStructures
             {
                 // Null sorts first, then by Tag, and two NonEmpty trees are compared by their
                 // wrapped NonEmptyBinaryLeafTree; two Empty trees compare equal (0).
-                return this == null ? obj == null ? 0 : -1 : obj == null ? 1 : this.Tag < obj.Tag ? -1 : this.Tag > obj.Tag ? 1 : (this is BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty) ? ((BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)this).item.CompareTo((object)((BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)obj).item, LanguagePrimitives.GenericComparer) : 0;
+                return this == null ? obj == null ? 0 : -1 : obj == null ? 1 : this.Tag < obj.Tag ? -1 : this.Tag > obj.Tag ? 1 : (this is BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty) ? ((BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)this).item.CompareTo(((BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)obj).item, LanguagePrimitives.GenericComparer) : 0;
             }
 
             public int CompareTo(object obj)
@@ -625,10 +625,10 @@ namespace MathsLib.DataStructures
 
             public int CompareTo(object obj, System.Collections.IComparer comp)
             {
-                var objTemp = (BinaryLeafTrees.BinaryLeafTree<a>)obj;
+                var other = (BinaryLeafTrees.BinaryLeafTree<a>)obj;
                 // Like CompareTo, but passes comp down to the wrapped tree so the leaf values are
                 // compared with it.
-                return this == null ? (BinaryLeafTrees.BinaryLeafTree<a>)obj == null ? 0 : -1 : (BinaryLeafTrees.BinaryLeafTree<a>)obj == null ? 1 : this.Tag < objTemp.Tag ? -1 : this.Tag > objTemp.Tag ? 1 : (this is BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty) ? ((BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)this).item.CompareTo((object)((BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)objTemp).item, comp) : 0;
+                return this == null ? (BinaryLeafTrees.BinaryLeafTree<a>)obj == null ? 0 : -1 : (BinaryLeafTrees.BinaryLeafTree<a>)obj == null ? 1 : this.Tag < other.Tag ? -1 : this.Tag > other.Tag ? 1 : (this is BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty) ? ((BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)this).item.CompareTo(((BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)other).item, comp) : 0;
             }
 
             public int GetHashCode(System.Collections.IEqualityComparer comp)
@@ -648,14 +648,14 @@ namespace MathsLib.DataStructures
             {
                 if (this == null)
                 {
-                    return !((object)obj != null);
+                    return !(obj != null);
                 }
                 else
                 {
-                    var objTemp = obj as BinaryLeafTrees.BinaryLeafTree<a>;
+                    var other = obj as BinaryLeafTrees.BinaryLeafTree<a>;
                     // Equal only when the tags match. Two Empty values are always equal, and two
                     // NonEmpty trees compare their contents with comp.
-                    return objTemp == null ? false : this.Tag == objTemp.Tag ? (this is BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty) ? ((BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)this).item.Equals((object)((BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)objTemp).item, comp) : true : false;
+                    return other == null ? false : this.Tag == other.Tag ? (this is BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty) ? ((BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)this).item.Equals(((BinaryLeafTrees.BinaryLeafTree<a>.NonEmpty)other).item, comp) : true : false;
                 }
             }
 
@@ -668,8 +668,8 @@ namespace MathsLib.DataStructures
 
             public sealed override bool Equals(object obj)
             {
-                var tupledArg = obj as BinaryLeafTrees.BinaryLeafTree<a>;
-                return tupledArg != null ? this.Equals(tupledArg) : false;
+                var other = obj as BinaryLeafTrees.BinaryLeafTree<a>;
+                return other != null ? this.Equals(other) : false;
             }
 
             [Serializable]
@@ -834,9 +834,9 @@ namespace MathsLib.DataStructures
 
             public int CompareTo(object obj, System.Collections.IComparer comp)
             {
-                var objTemp = (BinaryLeafTrees.SplitOrLeafValue<a, b>)obj;
+                var other = (BinaryLeafTrees.SplitOrLeafValue<a, b>)obj;
                 // CompareSplitOrLeafWith checks the tags itself, so it is called directly here.
-                return this == null ? (BinaryLeafTrees.SplitOrLeafValue<a, b>)obj == null ? 0 : -1 : (BinaryLeafTrees.SplitOrLeafValue<a, b>)obj == null ? 1 : BinaryLeafTrees.CompareSplitOrLeafWith<a, b>(comp, this, objTemp, null);
+                return this == null ? (BinaryLeafTrees.SplitOrLeafValue<a, b>)obj == null ? 0 : -1 : (BinaryLeafTrees.SplitOrLeafValue<a, b>)obj == null ? 1 : BinaryLeafTrees.CompareSplitOrLeafWith<a, b>(comp, this, other, null);
             }
 
             public int GetHashCode(System.Collections.IEqualityComparer comp)
@@ -851,30 +851,30 @@ namespace MathsLib.DataStructures
                     var match = this;
                     if (match is BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)
                     {
-                        var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)this;
+                        var thisParallel = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)this;
                         hash = 1;
                         // The starting hash is the case tag (1 here), so two splits holding the
                         // same seeds still hash differently across the Serial and Parallel cases.
-                        hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, _this.item2) + ((hash << 6) + (hash >> 2)));
-                        hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, _this.item1) + ((hash << 6) + (hash >> 2)));
+                        hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, thisParallel.item2) + ((hash << 6) + (hash >> 2)));
+                        hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, thisParallel.item1) + ((hash << 6) + (hash >> 2)));
                         return hash;
                     }
                     else if (match is BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)
                     {
-                        var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)this;
+                        var thisLeaf = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)this;
                         // The seed is 2, matching this case's tag.
                         hash = 2;
-                        hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<b>(comp, _this.item) + ((hash << 6) + (hash >> 2)));
+                        hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<b>(comp, thisLeaf.item) + ((hash << 6) + (hash >> 2)));
                         return hash;
                     }
                     else
                     {
-                        var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)this;
+                        var thisSerial = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)this;
                         // The seed is 0, matching SerialSplit's tag; item2 is mixed in before
                         // item1, just as in the other split case.
                         hash = 0;
-                        hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, _this.item2) + ((hash << 6) + (hash >> 2)));
-                        hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, _this.item1) + ((hash << 6) + (hash >> 2)));
+                        hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, thisSerial.item2) + ((hash << 6) + (hash >> 2)));
+                        hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, thisSerial.item1) + ((hash << 6) + (hash >> 2)));
                         return hash;
                     }
                 }
@@ -889,36 +889,36 @@ namespace MathsLib.DataStructures
             {
                 if (this == null)
                 {
-                    return !((object)obj != null);
+                    return !(obj != null);
                 }
                 else
                 {
-                    var objTemp = obj as BinaryLeafTrees.SplitOrLeafValue<a, b>;
-                    if (objTemp == null)
+                    var other = obj as BinaryLeafTrees.SplitOrLeafValue<a, b>;
+                    if (other == null)
                     {
                         return false;
                     }
-                    else if (this.Tag != objTemp.Tag)
+                    else if (this.Tag != other.Tag)
                     {
                         return false;
                     }
                     else if (this is BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)
                     {
-                        var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)this;
-                        var _obj = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)objTemp;
-                        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, _this.item1, _obj.item1) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, _this.item2, _obj.item2);
+                        var thisParallel = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)this;
+                        var otherParallel = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)other;
+                        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, thisParallel.item1, otherParallel.item1) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, thisParallel.item2, otherParallel.item2);
                     }
                     else if (this is BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)
                     {
-                        var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)this;
-                        var _obj = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)objTemp;
-                        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<b>(comp, _this.item, _obj.item);
+                        var thisLeaf = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)this;
+                        var otherLeaf = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)other;
+                        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<b>(comp, thisLeaf.item, otherLeaf.item);
                     }
                     else
                     {
-                        var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)this;
-                        var _obj = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)objTemp;
-                        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, _this.item1, _obj.item1) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, _this.item2, _obj.item2);
+                        var thisSerial = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)this;
+                        var otherSerial = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)other;
+                        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, thisSerial.item1, otherSerial.item1) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, thisSerial.item2, otherSerial.item2);
                     }
                 }
             }
@@ -939,30 +939,30 @@ namespace MathsLib.DataStructures
                 }
                 else if (this is BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)
                 {
-                    var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)this;
-                    var _obj = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)obj;
+                    var thisParallel = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)this;
+                    var objParallel = (BinaryLeafTrees.SplitOrLeafValue<a, b>.ParallelSplit)obj;
                     // Uses F#'s ER equality, under which NaN equals NaN, while the overload that
                     // takes a comparer follows that comparer's rule.
-                    return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(_this.item1, _obj.item1) && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(_this.item2, _obj.item2);
+                    return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(thisParallel.item1, objParallel.item1) && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(thisParallel.item2, objParallel.item2);
                 }
                 else if (this is BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)
                 {
-                    var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)this;
-                    var _obj = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)obj;
-                    return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<b>(_this.item, _obj.item);
+                    var thisLeaf = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)this;
+                    var objLeaf = (BinaryLeafTrees.SplitOrLeafValue<a, b>.LeafValue)obj;
+                    return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<b>(thisLeaf.item, objLeaf.item);
                 }
                 else
                 {
-                    var _this = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)this;
-                    var _obj = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)obj;
-                    return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(_this.item1, _obj.item1) && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(_this.item2, _obj.item2);
+                    var thisSerial = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)this;
+                    var objSerial = (BinaryLeafTrees.SplitOrLeafValue<a, b>.SerialSplit)obj;
+                    return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(thisSerial.item1, objSerial.item1) && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(thisSerial.item2, objSerial.item2);
                 }
             }
 
             public sealed override bool Equals(object obj)
             {
-                var tupledArg = obj as BinaryLeafTrees.SplitOrLeafValue<a, b>;
-                return tupledArg != null ? this.Equals(tupledArg) : false;
+                var other = obj as BinaryLeafTrees.SplitOrLeafValue<a, b>;
+                return other != null ? this.Equals(other) : false;
             }
 
             [Serializable]
