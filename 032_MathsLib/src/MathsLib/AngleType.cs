@@ -95,45 +95,43 @@ namespace MathsLib
       {
         if (obj != null)
         {
-          int num1;
-          AngleType angleType1 = this;
-          if (angleType1 is AngleType._TwoPi)
-            num1 = 1;
+          int thisTag;
+          if (this is AngleType._TwoPi)
+            thisTag = 1;
           else
-            num1 = 0;
-          int num2;
-          AngleType angleType2 = obj;
-          if (angleType2 is AngleType._TwoPi)
-            num2 = 1;
+            thisTag = 0;
+          int objTag;
+          if (obj is AngleType._TwoPi)
+            objTag = 1;
           else
-            num2 = 0;
-          if (num1 == num2)
+            objTag = 0;
+          if (thisTag == objTag)
           {
             // The tags are equal and this is an AngleValue, so obj is one too and the cast below
             // holds.
             if (this is AngleType.AngleValue)
             {
-              AngleType.AngleValue angleValue1 = (AngleType.AngleValue) (object) this;
-              AngleType.AngleValue angleValue2 = (AngleType.AngleValue) (object) obj;
+              AngleType.AngleValue thisValue = (AngleType.AngleValue) this;
+              AngleType.AngleValue objValue = (AngleType.AngleValue) obj;
               IComparer genericComparer = LanguagePrimitives.GenericComparer;
-              double num3 = angleValue1.item;
-              double num4 = angleValue2.item;
-              if (num3 < num4)
+              double thisAngle = thisValue.item;
+              double objAngle = objValue.item;
+              if (thisAngle < objAngle)
                 return -1;
-              if (num3 > num4)
+              if (thisAngle > objAngle)
                 return 1;
-              if (num3 == num4)
+              if (thisAngle == objAngle)
                 return 0;
               // Reached only when at least one number is NaN, because the three tests above all
               // fail in that case. The generic comparer then decides the order.
-              return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(genericComparer, num3, num4);
+              return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(genericComparer, thisAngle, objAngle);
             }
             // Both sides are TwoPi, which is a single value.
             return 0;
           }
           // The cases differ, so the result is -1 or 1. Every AngleValue sorts before TwoPi,
           // whatever its number.
-          return num1 - num2;
+          return thisTag - objTag;
         }
         return 1;
       }
@@ -146,48 +144,46 @@ namespace MathsLib
 
     public int CompareTo(object obj, IComparer comp)
     {
-      AngleType angleType2 = (AngleType) obj;
+      AngleType objTemp = (AngleType) obj;
       if (this != null)
       {
-        if (angleType2 != null)
+        if (objTemp != null)
         {
-          int num1;
-          AngleType angleType3 = this;
-          if (angleType3 is AngleType._TwoPi)
-            num1 = 1;
+          int thisTag;
+          if (this is AngleType._TwoPi)
+            thisTag = 1;
           else
-            num1 = 0;
-          int num2;
-          AngleType angleType4 = angleType2;
-          if (angleType4 is AngleType._TwoPi)
-            num2 = 1;
+            thisTag = 0;
+          int objTag;
+          if (objTemp is AngleType._TwoPi)
+            objTag = 1;
           else
-            num2 = 0;
-          if (num1 == num2)
+            objTag = 0;
+          if (thisTag == objTag)
           {
             if (this is AngleType.AngleValue)
             {
-              AngleType.AngleValue angleValue1 = (AngleType.AngleValue) (object) this;
-              AngleType.AngleValue angleValue2 = (AngleType.AngleValue) (object) obj;
-              double num3 = angleValue1.item;
-              double num4 = angleValue2.item;
-              if (num3 < num4)
+              AngleType.AngleValue thisValue = (AngleType.AngleValue) this;
+              AngleType.AngleValue objValue = (AngleType.AngleValue) obj;
+              double thisAngle = thisValue.item;
+              double objAngle = objValue.item;
+              if (thisAngle < objAngle)
                 return -1;
-              if (num3 > num4)
+              if (thisAngle > objAngle)
                 return 1;
-              if (num3 == num4)
+              if (thisAngle == objAngle)
                 return 0;
               // Same NaN fallback as the other overload, but it uses the caller's comparer. comp
               // is consulted only on this path.
-              return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp, num3, num4);
+              return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp, thisAngle, objAngle);
             }
             return 0;
           }
-          return num1 - num2;
+          return thisTag - objTag;
         }
         return 1;
       }
-      if (angleType2 != null)
+      if (objTemp != null)
         return -1;
       return 0;
     }
@@ -196,16 +192,14 @@ namespace MathsLib
     {
       if (this != null)
       {
-        int num1 = 0;
         if (this is AngleType.AngleValue)
         {
-          AngleType.AngleValue angleValue = (AngleType.AngleValue) (object) this;
-          int num2 = 0;
-          int num3 = LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, angleValue.item);
-          // num2 is always 0, so the hash is -1640531527 plus the comparer's hash of the double.
+          AngleType.AngleValue angleValue = (AngleType.AngleValue) this;
+          int hash = 0;
+          int angleHash = LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, angleValue.item);
+          // hash is always 0, so the result is -1640531527 plus the comparer's hash of the double.
           // TwoPi always hashes as 1.
-          int num4 = -1640531527 + (num3 + ((num2 << 6) + (num2 >> 2)));
-          return num4;
+          return -1640531527 + (angleHash + ((hash << 6) + (hash >> 2)));
         }
         if (this is AngleType._TwoPi)
           return 1;
@@ -220,31 +214,29 @@ namespace MathsLib
     {
       if (this == null)
         return obj == null;
-      AngleType angleType2 = obj as AngleType;
-      if (angleType2 == null)
+      AngleType objTemp = obj as AngleType;
+      if (objTemp == null)
         return false;
-      int num1;
-      AngleType angleType3 = this;
-      if (angleType3 is AngleType._TwoPi)
-        num1 = 1;
+      int thisTag;
+      if (this is AngleType._TwoPi)
+        thisTag = 1;
       else
-        num1 = 0;
-      int num2;
-      AngleType angleType4 = angleType2;
-      if (angleType4 is AngleType._TwoPi)
-        num2 = 1;
+        thisTag = 0;
+      int objTag;
+      if (objTemp is AngleType._TwoPi)
+        objTag = 1;
       else
-        num2 = 0;
-      if (num1 != num2)
+        objTag = 0;
+      if (thisTag != objTag)
         return false;
       if (this is AngleType.AngleValue)
       {
-        AngleType.AngleValue angleValue1 = (AngleType.AngleValue) (object) this;
-        AngleType.AngleValue angleValue2 = (AngleType.AngleValue) (object) angleType2;
+        AngleType.AngleValue thisValue = (AngleType.AngleValue) this;
+        AngleType.AngleValue objValue = (AngleType.AngleValue) objTemp;
         // This path uses IEEE ==, so a NaN angle is never equal to itself here. Equals(AngleType)
         // below treats two NaNs as equal. Example: NewAngleValue(NaN) compared with itself gives
         // false here and true there.
-        return angleValue1.item == angleValue2.item;
+        return thisValue.item == objValue.item;
       }
       return true;
     }
@@ -253,12 +245,11 @@ namespace MathsLib
     {
       // Returns the two concrete case types. A throwaway AngleValue is built only to read its
       // type, and its number has no meaning.
-      Type[] typeArray = new Type[]
+      return new Type[]
       {
         NewAngleValue(1d).GetType(),
         TwoPi.GetType()
       };
-      return typeArray;
     }
 
     public bool Equals(AngleType obj)
@@ -267,33 +258,31 @@ namespace MathsLib
       {
         if (obj != null)
         {
-          int num1;
-          AngleType angleType1 = this;
-          if (angleType1 is AngleType._TwoPi)
-            num1 = 1;
+          int thisTag;
+          if (this is AngleType._TwoPi)
+            thisTag = 1;
           else
-            num1 = 0;
-          int num2;
-          AngleType angleType2 = obj;
-          if (angleType2 is AngleType._TwoPi)
-            num2 = 1;
+            thisTag = 0;
+          int objTag;
+          if (obj is AngleType._TwoPi)
+            objTag = 1;
           else
-            num2 = 0;
+            objTag = 0;
           // A TwoPi never equals any AngleValue, not even one whose number is a full turn.
-          if (num1 != num2)
+          if (thisTag != objTag)
             return false;
           if (this is AngleType.AngleValue)
           {
-            AngleType.AngleValue angleValue1 = (AngleType.AngleValue) (object) this;
-            AngleType.AngleValue angleValue2 = (AngleType.AngleValue) (object) obj;
-            double num3 = angleValue1.item;
-            double num4 = angleValue2.item;
-            if (num3 == num4)
+            AngleType.AngleValue thisValue = (AngleType.AngleValue) this;
+            AngleType.AngleValue objValue = (AngleType.AngleValue) obj;
+            double thisAngle = thisValue.item;
+            double objAngle = objValue.item;
+            if (thisAngle == objAngle)
               return true;
             // x != x holds only for NaN. So two NaN values count as equal, but NaN never equals a
             // number.
-            if (num3 != num3)
-              return num4 != num4;
+            if (thisAngle != thisAngle)
+              return objAngle != objAngle;
             return false;
           }
           return true;
