@@ -11,38 +11,37 @@ namespace MathsLib.DataStructures{
     {
       // This closure carries f and parallelToDepth so that Parallel.Map can call back into MapTree
       // with only a depth and a subtree.
-      global::Microsoft.FSharp.Core.FSharpFunc<int, global::Microsoft.FSharp.Core.FSharpFunc<global::MathsLib.DataStructures.BinaryTree<a>, global::MathsLib.DataStructures.BinaryTree<b>>> fsharpFunc = new global::MathsLib.DataStructures.BinaryTrees.MapTreeClosure<a, b>(f, parallelToDepth);
-      global::MathsLib.DataStructures.BinaryTree<a> binaryTree = branch;
-      if (!(binaryTree is global::MathsLib.DataStructures.BinaryTree<a>.Node)) {
+      global::Microsoft.FSharp.Core.FSharpFunc<int, global::Microsoft.FSharp.Core.FSharpFunc<global::MathsLib.DataStructures.BinaryTree<a>, global::MathsLib.DataStructures.BinaryTree<b>>> mapAtDepth = new global::MathsLib.DataStructures.BinaryTrees.MapTreeClosure<a, b>(f, parallelToDepth);
+      if (!(branch is global::MathsLib.DataStructures.BinaryTree<a>.Node)) {
         return global::MathsLib.DataStructures.BinaryTree<b>.Empty;
       }
-      global::MathsLib.DataStructures.BinaryTree<a>.Node node = (global::MathsLib.DataStructures.BinaryTree<a>.Node)binaryTree;
+      global::MathsLib.DataStructures.BinaryTree<a>.Node node = (global::MathsLib.DataStructures.BinaryTree<a>.Node)branch;
       global::MathsLib.DataStructures.BinaryTree<a> right = node.item3;
       a value = node.item2;
       global::MathsLib.DataStructures.BinaryTree<a> left = node.item1;
-      global::MathsLib.DataStructures.BinaryTree<b> branch2 = null;
-      global::MathsLib.DataStructures.BinaryTree<b> branch3 = null;
+      global::MathsLib.DataStructures.BinaryTree<b> mappedLeft = null;
+      global::MathsLib.DataStructures.BinaryTree<b> mappedRight = null;
       // The test is strict, so with parallelToDepth 0 no level runs in parallel. With
       // parallelToDepth 2, the root (depth 0) and its children (depth 1) split their work, and
       // deeper levels do not.
       if (depth < parallelToDepth) {
         // The left subtree is placed first in the array so that array[0] and array[1] line up with
         // left and right when they are read back.
-        global::MathsLib.DataStructures.BinaryTree<b>[] array = global::Microsoft.FSharp.Collections.ArrayModule.Parallel.Map<global::MathsLib.DataStructures.BinaryTree<a>, global::MathsLib.DataStructures.BinaryTree<b>>(fsharpFunc.Invoke(depth + 1), new global::MathsLib.DataStructures.BinaryTree<a>[2]
+        global::MathsLib.DataStructures.BinaryTree<b>[] array = global::Microsoft.FSharp.Collections.ArrayModule.Parallel.Map<global::MathsLib.DataStructures.BinaryTree<a>, global::MathsLib.DataStructures.BinaryTree<b>>(mapAtDepth.Invoke(depth + 1), new global::MathsLib.DataStructures.BinaryTree<a>[2]
         {
           left,
           right
         });
-        branch2 = array[0];
-        branch3 = array[1];
+        mappedLeft = array[0];
+        mappedRight = array[1];
       }
       else {
-        branch2 = MapTree<a, b>(f, parallelToDepth, depth + 1, left);
-        branch3 = MapTree<a, b>(f, parallelToDepth, depth + 1, right);
+        mappedLeft = MapTree<a, b>(f, parallelToDepth, depth + 1, left);
+        mappedRight = MapTree<a, b>(f, parallelToDepth, depth + 1, right);
       }
       // f runs on this node's value only after both subtrees are done. Neither f nor its call
       // order across nodes may be relied on to be sequential while subtrees run in parallel.
-      return global::MathsLib.DataStructures.BinaryTree<b>.NewNode(branch2, f.Invoke(value), branch3);
+      return global::MathsLib.DataStructures.BinaryTree<b>.NewNode(mappedLeft, f.Invoke(value), mappedRight);
     }
 
     /// <summary>
@@ -52,16 +51,15 @@ namespace MathsLib.DataStructures{
     /// </summary>
     internal static a FoldTree<b,a>(global::Microsoft.FSharp.Core.FSharpFunc<a, global::Microsoft.FSharp.Core.FSharpFunc<b, global::Microsoft.FSharp.Core.FSharpFunc<a, a>>> combine, global::Microsoft.FSharp.Core.FSharpFunc<global::MathsLib.DataStructures.BinaryTree<b>, global::Microsoft.FSharp.Core.FSharpOption<a>> baseCaseFunction, int parallelToDepth, int depth, global::MathsLib.DataStructures.BinaryTree<b> branch)
     {
-      global::Microsoft.FSharp.Core.FSharpFunc<int, global::Microsoft.FSharp.Core.FSharpFunc<global::MathsLib.DataStructures.BinaryTree<b>, a>> fsharpFunc = new global::MathsLib.DataStructures.BinaryTrees.FoldTreeClosure<b, a>(combine, baseCaseFunction, parallelToDepth);
+      global::Microsoft.FSharp.Core.FSharpFunc<int, global::Microsoft.FSharp.Core.FSharpFunc<global::MathsLib.DataStructures.BinaryTree<b>, a>> foldAtDepth = new global::MathsLib.DataStructures.BinaryTrees.FoldTreeClosure<b, a>(combine, baseCaseFunction, parallelToDepth);
       // Asking baseCaseFunction before the shape test lets callers cut the fold short at any
       // subtree, not just at Empty.
-      global::Microsoft.FSharp.Core.FSharpOption<a> fsharpOption = baseCaseFunction.Invoke(branch);
-      if (fsharpOption != null) {
-        return fsharpOption.Value;
+      global::Microsoft.FSharp.Core.FSharpOption<a> baseCase = baseCaseFunction.Invoke(branch);
+      if (baseCase != null) {
+        return baseCase.Value;
       }
-      global::MathsLib.DataStructures.BinaryTree<b> binaryTree = branch;
-      if (binaryTree is global::MathsLib.DataStructures.BinaryTree<b>.Node) {
-        global::MathsLib.DataStructures.BinaryTree<b>.Node node = (global::MathsLib.DataStructures.BinaryTree<b>.Node)binaryTree;
+      if (branch is global::MathsLib.DataStructures.BinaryTree<b>.Node) {
+        global::MathsLib.DataStructures.BinaryTree<b>.Node node = (global::MathsLib.DataStructures.BinaryTree<b>.Node)branch;
         global::MathsLib.DataStructures.BinaryTree<b> right = node.item3;
         b value = node.item2;
         global::MathsLib.DataStructures.BinaryTree<b> left = node.item1;
@@ -70,7 +68,7 @@ namespace MathsLib.DataStructures{
         // The test here is inclusive. With the same parallelToDepth, this fold splits one level
         // deeper than MapTree and AccumulateUpwards do.
         if (depth <= parallelToDepth) {
-          a[] array = global::Microsoft.FSharp.Collections.ArrayModule.Parallel.Map<global::MathsLib.DataStructures.BinaryTree<b>, a>(fsharpFunc.Invoke(depth + 1), new global::MathsLib.DataStructures.BinaryTree<b>[2]
+          a[] array = global::Microsoft.FSharp.Collections.ArrayModule.Parallel.Map<global::MathsLib.DataStructures.BinaryTree<b>, a>(foldAtDepth.Invoke(depth + 1), new global::MathsLib.DataStructures.BinaryTree<b>[2]
           {
             left,
             right
@@ -130,57 +128,52 @@ namespace MathsLib.DataStructures{
     /// </summary>
     internal static global::MathsLib.DataStructures.BinaryTree<b> AccumulateUpwards<a,b>(b zero, global::Microsoft.FSharp.Core.FSharpFunc<a, b> f, global::Microsoft.FSharp.Core.FSharpFunc<b, global::Microsoft.FSharp.Core.FSharpFunc<b, global::Microsoft.FSharp.Core.FSharpFunc<b, b>>> add3, int parallelToDepth, int depth, global::MathsLib.DataStructures.BinaryTree<a> tree)
     {
-      global::Microsoft.FSharp.Core.FSharpFunc<int, global::Microsoft.FSharp.Core.FSharpFunc<global::MathsLib.DataStructures.BinaryTree<a>, global::MathsLib.DataStructures.BinaryTree<b>>> fsharpFunc = new global::MathsLib.DataStructures.BinaryTrees.AccumulateUpwardsClosure<a, b>(zero, f, add3, parallelToDepth);
-      global::MathsLib.DataStructures.BinaryTree<a> binaryTree = tree;
-      if (!(binaryTree is global::MathsLib.DataStructures.BinaryTree<a>.Node)) {
+      global::Microsoft.FSharp.Core.FSharpFunc<int, global::Microsoft.FSharp.Core.FSharpFunc<global::MathsLib.DataStructures.BinaryTree<a>, global::MathsLib.DataStructures.BinaryTree<b>>> accumulateAtDepth = new global::MathsLib.DataStructures.BinaryTrees.AccumulateUpwardsClosure<a, b>(zero, f, add3, parallelToDepth);
+      if (!(tree is global::MathsLib.DataStructures.BinaryTree<a>.Node)) {
         return global::MathsLib.DataStructures.BinaryTree<b>.Empty;
       }
-      global::MathsLib.DataStructures.BinaryTree<a>.Node node = (global::MathsLib.DataStructures.BinaryTree<a>.Node)binaryTree;
+      global::MathsLib.DataStructures.BinaryTree<a>.Node node = (global::MathsLib.DataStructures.BinaryTree<a>.Node)tree;
       global::MathsLib.DataStructures.BinaryTree<a> right = node.item3;
       a value = node.item2;
       global::MathsLib.DataStructures.BinaryTree<a> left = node.item1;
-      global::MathsLib.DataStructures.BinaryTree<b> branch = null;
-      global::MathsLib.DataStructures.BinaryTree<b> branch2 = null;
+      global::MathsLib.DataStructures.BinaryTree<b> accumulatedLeft = null;
+      global::MathsLib.DataStructures.BinaryTree<b> accumulatedRight = null;
       // The test is strict, as in MapTree. Only depths below parallelToDepth split their work.
       if (depth < parallelToDepth) {
-        global::MathsLib.DataStructures.BinaryTree<b>[] array = global::Microsoft.FSharp.Collections.ArrayModule.Parallel.Map<global::MathsLib.DataStructures.BinaryTree<a>, global::MathsLib.DataStructures.BinaryTree<b>>(fsharpFunc.Invoke(depth + 1), new global::MathsLib.DataStructures.BinaryTree<a>[2]
+        global::MathsLib.DataStructures.BinaryTree<b>[] array = global::Microsoft.FSharp.Collections.ArrayModule.Parallel.Map<global::MathsLib.DataStructures.BinaryTree<a>, global::MathsLib.DataStructures.BinaryTree<b>>(accumulateAtDepth.Invoke(depth + 1), new global::MathsLib.DataStructures.BinaryTree<a>[2]
         {
           left,
           right
         });
-        branch = array[0];
-        branch2 = array[1];
+        accumulatedLeft = array[0];
+        accumulatedRight = array[1];
       }
       else {
-        branch = AccumulateUpwards<a, b>(zero, f, add3, parallelToDepth, depth + 1, left);
-        branch2 = AccumulateUpwards<a, b>(zero, f, add3, parallelToDepth, depth + 1, right);
+        accumulatedLeft = AccumulateUpwards<a, b>(zero, f, add3, parallelToDepth, depth + 1, left);
+        accumulatedRight = AccumulateUpwards<a, b>(zero, f, add3, parallelToDepth, depth + 1, right);
       }
       // The accumulated child subtrees are kept whole in the result. Only their root values are
       // read to build this node's value.
-      global::MathsLib.DataStructures.BinaryTree<b> branch3 = branch;
-      global::Microsoft.FSharp.Core.FSharpFunc<b, global::Microsoft.FSharp.Core.FSharpFunc<b, global::Microsoft.FSharp.Core.FSharpFunc<b, b>>> fSharpFunc = add3;
-      global::MathsLib.DataStructures.BinaryTree<b> binaryTree2 = branch;
       b evaluatedLeft;
       // An Empty child contributes zero. zero should therefore be neutral for add3 if a missing
       // child is to count as nothing.
-      if (binaryTree2 is global::MathsLib.DataStructures.BinaryTree<b>.Node) {
-        evaluatedLeft = ((global::MathsLib.DataStructures.BinaryTree<b>.Node)binaryTree2).item2;
+      if (accumulatedLeft is global::MathsLib.DataStructures.BinaryTree<b>.Node) {
+        evaluatedLeft = ((global::MathsLib.DataStructures.BinaryTree<b>.Node)accumulatedLeft).item2;
       }
       else {
         evaluatedLeft = zero;
       }
-      b evaluatedcenter = f.Invoke(value);
-      binaryTree2 = branch2;
-      b evaluatedright;
-      if (binaryTree2 is global::MathsLib.DataStructures.BinaryTree<b>.Node) {
-        evaluatedright = ((global::MathsLib.DataStructures.BinaryTree<b>.Node)binaryTree2).item2;
+      b evaluatedCenter = f.Invoke(value);
+      b evaluatedRight;
+      if (accumulatedRight is global::MathsLib.DataStructures.BinaryTree<b>.Node) {
+        evaluatedRight = ((global::MathsLib.DataStructures.BinaryTree<b>.Node)accumulatedRight).item2;
       }
       else {
-        evaluatedright = zero;
+        evaluatedRight = zero;
       }
       // The children must be fully accumulated before this line, because the parent value is built
       // from their root values.
-      return global::MathsLib.DataStructures.BinaryTree<b>.NewNode(branch3, global::Microsoft.FSharp.Core.FSharpFunc<b, b>.InvokeFast(fSharpFunc, evaluatedLeft, evaluatedcenter, evaluatedright), branch2);
+      return global::MathsLib.DataStructures.BinaryTree<b>.NewNode(accumulatedLeft, global::Microsoft.FSharp.Core.FSharpFunc<b, b>.InvokeFast(add3, evaluatedLeft, evaluatedCenter, evaluatedRight), accumulatedRight);
     }
 
     [global::Microsoft.FSharp.Core.CompilationArgumentCounts(new int[]
@@ -219,7 +212,7 @@ namespace MathsLib.DataStructures{
     public static bool isEmpty<a>(global::MathsLib.DataStructures.BinaryTree<a> tree)
     {
       // Compares against the shared Empty value with F# structural equality.
-      return tree.Equals((object)global::MathsLib.DataStructures.BinaryTree<a>.Empty, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer);
+      return tree.Equals(global::MathsLib.DataStructures.BinaryTree<a>.Empty, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer);
     }
 
     /// <summary>
@@ -227,15 +220,14 @@ namespace MathsLib.DataStructures{
     /// </summary>
     public static bool isLeaf<a>(global::MathsLib.DataStructures.BinaryTree<a> tree)
     {
-      global::MathsLib.DataStructures.BinaryTree<a> binaryTree = tree;
-      if (binaryTree is global::MathsLib.DataStructures.BinaryTree<a>.Node) {
-        global::MathsLib.DataStructures.BinaryTree<a>.Node node = (global::MathsLib.DataStructures.BinaryTree<a>.Node)binaryTree;
+      if (tree is global::MathsLib.DataStructures.BinaryTree<a>.Node) {
+        global::MathsLib.DataStructures.BinaryTree<a>.Node node = (global::MathsLib.DataStructures.BinaryTree<a>.Node)tree;
         global::MathsLib.DataStructures.BinaryTree<a> right = node.item3;
         global::MathsLib.DataStructures.BinaryTree<a> left = node.item1;
         // When the left child is not Empty, the check falls through to return false.
-        if (left.Equals((object)global::MathsLib.DataStructures.BinaryTree<a>.Empty, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer))
+        if (left.Equals(global::MathsLib.DataStructures.BinaryTree<a>.Empty, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer))
         {
-          return right.Equals((object)global::MathsLib.DataStructures.BinaryTree<a>.Empty, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer);
+          return right.Equals(global::MathsLib.DataStructures.BinaryTree<a>.Empty, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer);
         }
       }
       return false;
@@ -253,72 +245,71 @@ namespace MathsLib.DataStructures{
 
     internal static int CompareSplits<intype,nodetype>(global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> @this, global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> obj, global::Microsoft.FSharp.Core.Unit unitVar)
     {
-      global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> howToSplit = @this;
-      if (howToSplit is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)
+      if (@this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)
       {
-        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial serial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)@this;
-        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial serial2 = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)obj;
+        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial thisSerial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)@this;
+        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial objSerial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)obj;
         global::System.Collections.IComparer genericComparer = global::Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-        intype arg = serial.item1;
-        intype arg2 = serial2.item1;
-        int num = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(genericComparer, arg, arg2);
-        if (num < 0)
+        intype thisSeed = thisSerial.item1;
+        intype objSeed = objSerial.item1;
+        int leftResult = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(genericComparer, thisSeed, objSeed);
+        if (leftResult < 0)
         {
-          return num;
+          return leftResult;
         }
-        if (num > 0)
+        if (leftResult > 0)
         {
-          return num;
-        }
-        genericComparer = global::Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-        nodetype x = serial.item2;
-        nodetype y = serial2.item2;
-        int num2 = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<nodetype>(genericComparer, x, y);
-        if (num2 < 0)
-        {
-          return num2;
-        }
-        if (num2 > 0)
-        {
-          return num2;
+          return leftResult;
         }
         genericComparer = global::Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-        arg = serial.item3;
-        arg2 = serial2.item3;
-        return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(genericComparer, arg, arg2);
+        nodetype thisValue = thisSerial.item2;
+        nodetype objValue = objSerial.item2;
+        int valueResult = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<nodetype>(genericComparer, thisValue, objValue);
+        if (valueResult < 0)
+        {
+          return valueResult;
+        }
+        if (valueResult > 0)
+        {
+          return valueResult;
+        }
+        genericComparer = global::Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
+        thisSeed = thisSerial.item3;
+        objSeed = objSerial.item3;
+        return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(genericComparer, thisSeed, objSeed);
       }
-      if (howToSplit is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)
+      if (@this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)
       {
-        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel parallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)@this;
-        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel parallel2 = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)obj;
-        global::System.Collections.IComparer genericComparer4 = global::Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-        intype arg3 = parallel.item1;
-        intype arg4 = parallel2.item1;
-        int num3 = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(genericComparer4, arg3, arg4);
-        if (num3 < 0)
+        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel thisParallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)@this;
+        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel objParallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)obj;
+        global::System.Collections.IComparer genericComparer = global::Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
+        intype thisSeed = thisParallel.item1;
+        intype objSeed = objParallel.item1;
+        int leftResult = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(genericComparer, thisSeed, objSeed);
+        if (leftResult < 0)
         {
-          return num3;
+          return leftResult;
         }
-        if (num3 > 0)
+        if (leftResult > 0)
         {
-          return num3;
+          return leftResult;
         }
-        genericComparer4 = global::Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-        nodetype x2 = parallel.item2;
-        nodetype y2 = parallel2.item2;
-        int num4 = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<nodetype>(genericComparer4, x2, y2);
-        if (num4 < 0)
+        genericComparer = global::Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
+        nodetype thisValue = thisParallel.item2;
+        nodetype objValue = objParallel.item2;
+        int valueResult = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<nodetype>(genericComparer, thisValue, objValue);
+        if (valueResult < 0)
         {
-          return num4;
+          return valueResult;
         }
-        if (num4 > 0)
+        if (valueResult > 0)
         {
-          return num4;
+          return valueResult;
         }
-        genericComparer4 = global::Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-        arg3 = parallel.item3;
-        arg4 = parallel2.item3;
-        return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(genericComparer4, arg3, arg4);
+        genericComparer = global::Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
+        thisSeed = thisParallel.item3;
+        objSeed = objParallel.item3;
+        return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(genericComparer, thisSeed, objSeed);
       }
       // End has no fields, so two End values compare equal.
       return 0;
@@ -330,66 +321,65 @@ namespace MathsLib.DataStructures{
     /// </summary>
     internal static int CompareSplitsWith<intype,nodetype>(global::System.Collections.IComparer comp, global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> @this, global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> objTemp, global::Microsoft.FSharp.Core.Unit unitVar)
     {
-      global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> howToSplit = @this;
-      if (howToSplit is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)
+      if (@this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)
       {
-        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial serial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)@this;
-        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial serial2 = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)objTemp;
-        intype arg = serial.item1;
-        intype arg2 = serial2.item1;
-        int num = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(comp, arg, arg2);
-        if (num < 0)
+        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial thisSerial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)@this;
+        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial objSerial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)objTemp;
+        intype thisSeed = thisSerial.item1;
+        intype objSeed = objSerial.item1;
+        int leftResult = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(comp, thisSeed, objSeed);
+        if (leftResult < 0)
         {
-          return num;
+          return leftResult;
         }
-        if (num > 0)
+        if (leftResult > 0)
         {
-          return num;
+          return leftResult;
         }
-        nodetype x = serial.item2;
-        nodetype y = serial2.item2;
-        int num2 = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<nodetype>(comp, x, y);
-        if (num2 < 0)
+        nodetype thisValue = thisSerial.item2;
+        nodetype objValue = objSerial.item2;
+        int valueResult = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<nodetype>(comp, thisValue, objValue);
+        if (valueResult < 0)
         {
-          return num2;
+          return valueResult;
         }
-        if (num2 > 0)
+        if (valueResult > 0)
         {
-          return num2;
+          return valueResult;
         }
-        arg = serial.item3;
-        arg2 = serial2.item3;
-        return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(comp, arg, arg2);
+        thisSeed = thisSerial.item3;
+        objSeed = objSerial.item3;
+        return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(comp, thisSeed, objSeed);
       }
-      if (howToSplit is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)
+      if (@this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)
       {
-        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel parallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)@this;
-        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel parallel2 = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)objTemp;
-        intype arg3 = parallel.item1;
-        intype arg4 = parallel2.item1;
-        int num3 = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(comp, arg3, arg4);
-        if (num3 < 0)
+        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel thisParallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)@this;
+        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel objParallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)objTemp;
+        intype thisSeed = thisParallel.item1;
+        intype objSeed = objParallel.item1;
+        int leftResult = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(comp, thisSeed, objSeed);
+        if (leftResult < 0)
         {
-          return num3;
+          return leftResult;
         }
-        if (num3 > 0)
+        if (leftResult > 0)
         {
-          return num3;
+          return leftResult;
         }
-        nodetype x2 = parallel.item2;
-        nodetype y2 = parallel2.item2;
-        int num4 = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<nodetype>(comp, x2, y2);
-        if (num4 < 0)
+        nodetype thisValue = thisParallel.item2;
+        nodetype objValue = objParallel.item2;
+        int valueResult = global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<nodetype>(comp, thisValue, objValue);
+        if (valueResult < 0)
         {
-          return num4;
+          return valueResult;
         }
-        if (num4 > 0)
+        if (valueResult > 0)
         {
-          return num4;
+          return valueResult;
         }
-        arg3 = parallel.item3;
-        arg4 = parallel2.item3;
-        return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(comp, arg3, arg4);
+        thisSeed = thisParallel.item3;
+        objSeed = objParallel.item3;
+        return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<intype>(comp, thisSeed, objSeed);
       }
       return 0;
     }
@@ -401,50 +391,49 @@ namespace MathsLib.DataStructures{
     internal static bool EqualSplitsWith<intype,nodetype>(global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> @this, global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> that, global::System.Collections.IEqualityComparer comp, global::Microsoft.FSharp.Core.Unit unitVar)
     {
       // Case tags are Serial 0, Parallel 1 and End 2, matching the Tag property.
-      int num = @this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
+      int thisTag = @this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
         ? 2
         : (@this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel ? 1 : 0);
-      int num2 = that is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
+      int thatTag = that is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
         ? 2
         : (that is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel ? 1 : 0);
-      if (num == num2)
+      if (thisTag == thatTag)
       {
-        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> howToSplit = @this;
-        if (howToSplit is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)
+        if (@this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)
         {
-          global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial serial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)@this;
-          global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial serial2 = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)that;
-          intype x = serial.item1;
-          intype y = serial2.item1;
-          if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<intype>(comp, x, y))
+          global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial thisSerial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)@this;
+          global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial thatSerial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)that;
+          intype thisSeed = thisSerial.item1;
+          intype thatSeed = thatSerial.item1;
+          if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<intype>(comp, thisSeed, thatSeed))
           {
-            nodetype x2 = serial.item2;
-            nodetype y2 = serial2.item2;
-            if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<nodetype>(comp, x2, y2))
+            nodetype thisValue = thisSerial.item2;
+            nodetype thatValue = thatSerial.item2;
+            if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<nodetype>(comp, thisValue, thatValue))
             {
-              x = serial.item3;
-              y = serial2.item3;
-              return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<intype>(comp, x, y);
+              thisSeed = thisSerial.item3;
+              thatSeed = thatSerial.item3;
+              return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<intype>(comp, thisSeed, thatSeed);
             }
             return false;
           }
           return false;
         }
-        if (howToSplit is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)
+        if (@this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)
         {
-          global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel parallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)@this;
-          global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel parallel2 = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)that;
-          intype x3 = parallel.item1;
-          intype y3 = parallel2.item1;
-          if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<intype>(comp, x3, y3))
+          global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel thisParallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)@this;
+          global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel thatParallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)that;
+          intype thisSeed = thisParallel.item1;
+          intype thatSeed = thatParallel.item1;
+          if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<intype>(comp, thisSeed, thatSeed))
           {
-            nodetype x4 = parallel.item2;
-            nodetype y4 = parallel2.item2;
-            if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<nodetype>(comp, x4, y4))
+            nodetype thisValue = thisParallel.item2;
+            nodetype thatValue = thatParallel.item2;
+            if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<nodetype>(comp, thisValue, thatValue))
             {
-              x3 = parallel.item3;
-              y3 = parallel2.item3;
-              return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<intype>(comp, x3, y3);
+              thisSeed = thisParallel.item3;
+              thatSeed = thatParallel.item3;
+              return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<intype>(comp, thisSeed, thatSeed);
             }
             return false;
           }
@@ -462,50 +451,49 @@ namespace MathsLib.DataStructures{
     internal static bool EqualSplits<intype,nodetype>(global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> @this, global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> obj, global::Microsoft.FSharp.Core.Unit unitVar)
     {
       if (obj != null) {
-        int num = @this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
+        int thisTag = @this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
           ? 2
           : (@this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel ? 1 : 0);
-        int num2 = obj is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
+        int objTag = obj is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
           ? 2
           : (obj is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel ? 1 : 0);
-        if (num == num2)
+        if (thisTag == objTag)
         {
-          global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> howToSplit = @this;
-          if (howToSplit is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)
+          if (@this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)
           {
-            global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial serial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)@this;
-            global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial serial2 = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)obj;
-            intype x = serial.item1;
-            intype y = serial2.item1;
-            if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<intype>(x, y))
+            global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial thisSerial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)@this;
+            global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial objSerial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)obj;
+            intype thisSeed = thisSerial.item1;
+            intype objSeed = objSerial.item1;
+            if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<intype>(thisSeed, objSeed))
             {
-              nodetype x2 = serial.item2;
-              nodetype y2 = serial2.item2;
-              if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<nodetype>(x2, y2))
+              nodetype thisValue = thisSerial.item2;
+              nodetype objValue = objSerial.item2;
+              if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<nodetype>(thisValue, objValue))
               {
-                x = serial.item3;
-                y = serial2.item3;
-                return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<intype>(x, y);
+                thisSeed = thisSerial.item3;
+                objSeed = objSerial.item3;
+                return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<intype>(thisSeed, objSeed);
               }
               return false;
             }
             return false;
           }
-          if (howToSplit is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)
+          if (@this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)
           {
-            global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel parallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)@this;
-            global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel parallel2 = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)obj;
-            intype x3 = parallel.item1;
-            intype y3 = parallel2.item1;
-            if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<intype>(x3, y3))
+            global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel thisParallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)@this;
+            global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel objParallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)obj;
+            intype thisSeed = thisParallel.item1;
+            intype objSeed = objParallel.item1;
+            if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<intype>(thisSeed, objSeed))
             {
-              nodetype x4 = parallel.item2;
-              nodetype y4 = parallel2.item2;
-              if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<nodetype>(x4, y4))
+              nodetype thisValue = thisParallel.item2;
+              nodetype objValue = objParallel.item2;
+              if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<nodetype>(thisValue, objValue))
               {
-                x3 = parallel.item3;
-                y3 = parallel2.item3;
-                return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<intype>(x3, y3);
+                thisSeed = thisParallel.item3;
+                objSeed = objParallel.item3;
+                return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<intype>(thisSeed, objSeed);
               }
               return false;
             }
@@ -532,30 +520,29 @@ namespace MathsLib.DataStructures{
     })]
     public static global::MathsLib.DataStructures.BinaryTree<a> unfold<State,a>(global::Microsoft.FSharp.Core.FSharpFunc<State, global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a>> generator, State seed)
     {
-      global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a> howToSplit = generator.Invoke(seed);
-      global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a> howToSplit2 = howToSplit;
-      if (howToSplit2 is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a>.Parallel)
+      global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a> split = generator.Invoke(seed);
+      if (split is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a>.Parallel)
       {
-        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a>.Parallel parallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a>.Parallel)howToSplit;
-        State item = parallel.item3;
-        a item2 = parallel.item2;
-        State item3 = parallel.item1;
+        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a>.Parallel parallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a>.Parallel)split;
+        State rightSeed = parallel.item3;
+        a value = parallel.item2;
+        State leftSeed = parallel.item1;
         // Only the two direct children of this node are started in parallel. Deeper levels pick
         // their own mode from what generator returns for their seeds.
         global::MathsLib.DataStructures.BinaryTree<a>[] array = global::Microsoft.FSharp.Collections.ArrayModule.Parallel.Map<State, global::MathsLib.DataStructures.BinaryTree<a>>(new global::MathsLib.DataStructures.BinaryTrees.UnfoldClosure<State, a>(generator), new State[2]
         {
-          item3,
-          item
+          leftSeed,
+          rightSeed
         });
-        return global::MathsLib.DataStructures.BinaryTree<a>.NewNode(array[0], item2, array[1]);
+        return global::MathsLib.DataStructures.BinaryTree<a>.NewNode(array[0], value, array[1]);
       }
-      if (howToSplit2 is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a>.Serial)
+      if (split is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a>.Serial)
       {
-        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a>.Serial serial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a>.Serial)howToSplit;
-        State item = serial.item3;
-        a item2 = serial.item2;
-        State item3 = serial.item1;
-        return global::MathsLib.DataStructures.BinaryTree<a>.NewNode(global::MathsLib.DataStructures.BinaryTrees.unfold<State, a>(generator, item3), item2, global::MathsLib.DataStructures.BinaryTrees.unfold<State, a>(generator, item));
+        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a>.Serial serial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<State, a>.Serial)split;
+        State rightSeed = serial.item3;
+        a value = serial.item2;
+        State leftSeed = serial.item1;
+        return global::MathsLib.DataStructures.BinaryTree<a>.NewNode(global::MathsLib.DataStructures.BinaryTrees.unfold<State, a>(generator, leftSeed), value, global::MathsLib.DataStructures.BinaryTrees.unfold<State, a>(generator, rightSeed));
       }
       return global::MathsLib.DataStructures.BinaryTree<a>.Empty;
     }
@@ -571,11 +558,10 @@ namespace MathsLib.DataStructures{
     })]
     public static global::MathsLib.DataStructures.BinaryTree<a> child<a>(global::MathsLib.DataStructures.BinaryTrees.DirectionChoice direction, global::MathsLib.DataStructures.BinaryTree<a> tree)
     {
-      global::MathsLib.DataStructures.BinaryTree<a> binaryTree = tree;
       global::MathsLib.DataStructures.BinaryTree<a>.Node node;
       global::MathsLib.DataStructures.BinaryTree<a> result;
-      if (binaryTree is global::MathsLib.DataStructures.BinaryTree<a>.Node) {
-        node = (global::MathsLib.DataStructures.BinaryTree<a>.Node)binaryTree;
+      if (tree is global::MathsLib.DataStructures.BinaryTree<a>.Node) {
+        node = (global::MathsLib.DataStructures.BinaryTree<a>.Node)tree;
         if (direction.Tag != 1)
         {
           result = node.item1;
@@ -600,27 +586,26 @@ namespace MathsLib.DataStructures{
     internal static b FoldDirected<b,a>(global::Microsoft.FSharp.Core.FSharpFunc<a, global::MathsLib.DataStructures.BinaryTrees.DirectionChoice> downrule, global::Microsoft.FSharp.Core.FSharpFunc<b, global::Microsoft.FSharp.Core.FSharpFunc<a, b>> folder, global::Microsoft.FSharp.Core.FSharpFunc<a, global::Microsoft.FSharp.Core.FSharpFunc<global::MathsLib.DataStructures.BinaryTree<a>, global::Microsoft.FSharp.Core.FSharpFunc<b, bool>>> seeSecondRule, global::MathsLib.DataStructures.BinaryTree<a> branch, b current)
     {
       while (true) {
-        global::MathsLib.DataStructures.BinaryTree<a> binaryTree = branch;
-        global::MathsLib.DataStructures.BinaryTree<a> result;
-        if (!(binaryTree is global::MathsLib.DataStructures.BinaryTree<a>.Node)) {
+        global::MathsLib.DataStructures.BinaryTree<a> otherChild;
+        if (!(branch is global::MathsLib.DataStructures.BinaryTree<a>.Node)) {
           return current;
         }
-        global::MathsLib.DataStructures.BinaryTree<a>.Node node = (global::MathsLib.DataStructures.BinaryTree<a>.Node)binaryTree;
+        global::MathsLib.DataStructures.BinaryTree<a>.Node node = (global::MathsLib.DataStructures.BinaryTree<a>.Node)branch;
         a value = node.item2;
         global::MathsLib.DataStructures.BinaryTrees.DirectionChoice directionChoice = downrule.Invoke(value);
-        global::MathsLib.DataStructures.BinaryTree<a> tree = global::MathsLib.DataStructures.BinaryTrees.child<a>(directionChoice, branch);
+        global::MathsLib.DataStructures.BinaryTree<a> chosenChild = global::MathsLib.DataStructures.BinaryTrees.child<a>(directionChoice, branch);
         // The chosen side is handled by a recursive call, while the other side reuses this loop.
         // Stack depth therefore grows only along chosen-side paths.
-        b arg = global::MathsLib.DataStructures.BinaryTrees.FoldDirected<b, a>(downrule, folder, seeSecondRule, tree, current);
-        b current2 = global::Microsoft.FSharp.Core.FSharpFunc<b, a>.InvokeFast(folder, arg, value);
+        b chosenResult = global::MathsLib.DataStructures.BinaryTrees.FoldDirected<b, a>(downrule, folder, seeSecondRule, chosenChild, current);
+        b accumulated = global::Microsoft.FSharp.Core.FSharpFunc<b, a>.InvokeFast(folder, chosenResult, value);
         // seeSecondRule sees the accumulated value after this node has been folded in. It can use
         // that to prune the other subtree.
-        if (!global::Microsoft.FSharp.Core.FSharpFunc<a, global::MathsLib.DataStructures.BinaryTree<a>>.InvokeFast(seeSecondRule, value, global::MathsLib.DataStructures.BinaryTrees.child<a>(global::MathsLib.DataStructures.BinaryTrees.other(directionChoice), branch), current2)) {
-          return current2;
+        if (!global::Microsoft.FSharp.Core.FSharpFunc<a, global::MathsLib.DataStructures.BinaryTree<a>>.InvokeFast(seeSecondRule, value, global::MathsLib.DataStructures.BinaryTrees.child<a>(global::MathsLib.DataStructures.BinaryTrees.other(directionChoice), branch), accumulated)) {
+          return accumulated;
         }
-        result = global::MathsLib.DataStructures.BinaryTrees.child<a>(global::MathsLib.DataStructures.BinaryTrees.other(directionChoice), branch);
-        current = current2;
-        branch = result;
+        otherChild = global::MathsLib.DataStructures.BinaryTrees.child<a>(global::MathsLib.DataStructures.BinaryTrees.other(directionChoice), branch);
+        current = accumulated;
+        branch = otherChild;
       }
     }
 
@@ -706,8 +691,8 @@ namespace MathsLib.DataStructures{
 
     public override a Invoke(a x, a y, a z)
     {
-      a arg = @add.Invoke(y).Invoke(z);
-      return @add.Invoke(x).Invoke(arg);
+      a rightSum = @add.Invoke(y).Invoke(z);
+      return @add.Invoke(x).Invoke(rightSum);
     }
 
     public global::Microsoft.FSharp.Core.FSharpFunc<a, global::Microsoft.FSharp.Core.FSharpFunc<a, a>> @add;
@@ -791,8 +776,8 @@ namespace MathsLib.DataStructures{
       if (op.Item1 == null) {
         throw new global::System.Exception("this should be imposiible");
       }
-      global::Microsoft.FSharp.Core.FSharpOption<a> item = op.Item1;
-      return new global::System.Tuple<a, b>(item.Value, op.Item2);
+      global::Microsoft.FSharp.Core.FSharpOption<a> original = op.Item1;
+      return new global::System.Tuple<a, b>(original.Value, op.Item2);
     }
 
     internal static readonly global::MathsLib.DataStructures.BinaryTrees.OptionTupleUnwrapper<a, b> Instance = new global::MathsLib.DataStructures.BinaryTrees.OptionTupleUnwrapper<a, b>();
@@ -809,9 +794,9 @@ namespace MathsLib.DataStructures{
       this.Mapper = f;
     }
 
-    public override global::System.Tuple<global::Microsoft.FSharp.Core.FSharpOption<a>, b> Invoke(a c)
+    public override global::System.Tuple<global::Microsoft.FSharp.Core.FSharpOption<a>, b> Invoke(a value)
     {
-      return new global::System.Tuple<global::Microsoft.FSharp.Core.FSharpOption<a>, b>(new global::Microsoft.FSharp.Core.FSharpOption<a>(c), Mapper.Invoke(c));
+      return new global::System.Tuple<global::Microsoft.FSharp.Core.FSharpOption<a>, b>(new global::Microsoft.FSharp.Core.FSharpOption<a>(value), Mapper.Invoke(value));
     }
 
     public global::Microsoft.FSharp.Core.FSharpFunc<a, b> Mapper;
@@ -829,13 +814,13 @@ namespace MathsLib.DataStructures{
       this.add3 = add3;
     }
 
-    public override global::System.Tuple<global::Microsoft.FSharp.Core.FSharpOption<a>, b> Invoke(global::System.Tuple<global::Microsoft.FSharp.Core.FSharpOption<a>, b> f, global::System.Tuple<global::Microsoft.FSharp.Core.FSharpOption<a>, b> s, global::System.Tuple<global::Microsoft.FSharp.Core.FSharpOption<a>, b> t)
+    public override global::System.Tuple<global::Microsoft.FSharp.Core.FSharpOption<a>, b> Invoke(global::System.Tuple<global::Microsoft.FSharp.Core.FSharpOption<a>, b> left, global::System.Tuple<global::Microsoft.FSharp.Core.FSharpOption<a>, b> centre, global::System.Tuple<global::Microsoft.FSharp.Core.FSharpOption<a>, b> right)
     {
-      b item = t.Item2;
-      global::Microsoft.FSharp.Core.FSharpOption<a> item2 = s.Item1;
-      b item3 = s.Item2;
-      b item4 = f.Item2;
-      return new global::System.Tuple<global::Microsoft.FSharp.Core.FSharpOption<a>, b>(item2, global::Microsoft.FSharp.Core.FSharpFunc<b, b>.InvokeFast(add3, item4, item3, item));
+      b rightAnnotation = right.Item2;
+      global::Microsoft.FSharp.Core.FSharpOption<a> centreOption = centre.Item1;
+      b centreAnnotation = centre.Item2;
+      b leftAnnotation = left.Item2;
+      return new global::System.Tuple<global::Microsoft.FSharp.Core.FSharpOption<a>, b>(centreOption, global::Microsoft.FSharp.Core.FSharpFunc<b, b>.InvokeFast(add3, leftAnnotation, centreAnnotation, rightAnnotation));
     }
 
     public global::Microsoft.FSharp.Core.FSharpFunc<b, global::Microsoft.FSharp.Core.FSharpFunc<b, global::Microsoft.FSharp.Core.FSharpFunc<b, b>>> add3;
@@ -876,16 +861,16 @@ namespace MathsLib.DataStructures{
     {
     }
 
-    public override int Invoke(int leftdepth, a middlevalue, int rightdepth)
+    public override int Invoke(int leftDepth, a middleValue, int rightDepth)
     {
-      int num;
-      if (leftdepth < rightdepth) {
-        num = rightdepth;
+      int deeper;
+      if (leftDepth < rightDepth) {
+        deeper = rightDepth;
       }
       else {
-        num = leftdepth;
+        deeper = leftDepth;
       }
-      return num + 1;
+      return deeper + 1;
     }
 
     internal static readonly global::MathsLib.DataStructures.BinaryTrees.DepthCombiner<a> Instance = new global::MathsLib.DataStructures.BinaryTrees.DepthCombiner<a>();
@@ -1014,18 +999,18 @@ namespace MathsLib.DataStructures{
     {
       if (this != null) {
         if (obj != null) {
-          int num = this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
+          int thisTag = this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
             ? 2
             : (this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel ? 1 : 0);
-          int num2 = obj is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
+          int objTag = obj is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
             ? 2
             : (obj is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel ? 1 : 0);
-          if (num == num2)
+          if (thisTag == objTag)
           {
             return global::MathsLib.DataStructures.BinaryTrees.CompareSplits<intype, nodetype>(this, obj, null);
           }
           // Tags range from 0 to 2, so this difference stays within -2 to 2.
-          return num - num2;
+          return thisTag - objTag;
         }
         return 1;
       }
@@ -1044,24 +1029,24 @@ namespace MathsLib.DataStructures{
 
     public int CompareTo(object obj, global::System.Collections.IComparer comp)
     {
-      global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> obj2 = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>)obj;
+      global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> objTemp = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>)obj;
       if (this != null) {
-        if (obj2 != null) {
-          int num = this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
+        if (objTemp != null) {
+          int thisTag = this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
             ? 2
             : (this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel ? 1 : 0);
-          int num2 = obj2 is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
+          int objTag = objTemp is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
             ? 2
-            : (obj2 is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel ? 1 : 0);
-          if (num == num2)
+            : (objTemp is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel ? 1 : 0);
+          if (thisTag == objTag)
           {
-            return global::MathsLib.DataStructures.BinaryTrees.CompareSplitsWith<intype, nodetype>(comp, this, obj2, null);
+            return global::MathsLib.DataStructures.BinaryTrees.CompareSplitsWith<intype, nodetype>(comp, this, objTemp, null);
           }
-          return num - num2;
+          return thisTag - objTag;
         }
         return 1;
       }
-      if (obj2 != null) {
+      if (objTemp != null) {
         return -1;
       }
       return 0;
@@ -1076,32 +1061,31 @@ namespace MathsLib.DataStructures{
     public int GetHashCode(global::System.Collections.IEqualityComparer comp)
     {
       if (this != null) {
-        int num = 0;
+        int hash = 0;
         if (this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial) {
           global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial serial = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Serial)this;
-          intype item = serial.item3;
-          num = -1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<intype>(comp, item) + ((num << 6) + (num >> 2));
-          nodetype item2 = serial.item2;
-          num = -1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<nodetype>(comp, item2) + ((num << 6) + (num >> 2));
-          item = serial.item1;
-          num = -1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<intype>(comp, item) + ((num << 6) + (num >> 2));
-          return num;
+          intype seed = serial.item3;
+          hash = -1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<intype>(comp, seed) + ((hash << 6) + (hash >> 2));
+          nodetype value = serial.item2;
+          hash = -1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<nodetype>(comp, value) + ((hash << 6) + (hash >> 2));
+          seed = serial.item1;
+          hash = -1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<intype>(comp, seed) + ((hash << 6) + (hash >> 2));
+          return hash;
         }
         if (this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel) {
           global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel parallel = (global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel)this;
-          num = 1;
-          intype item3 = parallel.item3;
-          num = -1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<intype>(comp, item3) + ((num << 6) + (num >> 2));
-          nodetype item4 = parallel.item2;
-          num = -1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<nodetype>(comp, item4) + ((num << 6) + (num >> 2));
-          item3 = parallel.item1;
-          num = -1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<intype>(comp, item3) + ((num << 6) + (num >> 2));
-          return num;
+          hash = 1;
+          intype seed = parallel.item3;
+          hash = -1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<intype>(comp, seed) + ((hash << 6) + (hash >> 2));
+          nodetype value = parallel.item2;
+          hash = -1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<nodetype>(comp, value) + ((hash << 6) + (hash >> 2));
+          seed = parallel.item1;
+          hash = -1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<intype>(comp, seed) + ((hash << 6) + (hash >> 2));
+          return hash;
         }
-        global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype> howToSplit = this;
-        return (howToSplit is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
+        return (this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>._End
           ? 2
-          : (howToSplit is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel ? 1 : 0));
+          : (this is global::MathsLib.DataStructures.BinaryTrees.HowToSplit<intype, nodetype>.Parallel ? 1 : 0));
       }
       return 0;
     }
@@ -1501,13 +1485,13 @@ namespace MathsLib.DataStructures{
     {
       if (this != null) {
         if (obj != null) {
-          int num = _tag;
-          int num2 = obj._tag;
-          if (num == num2)
+          int thisTag = _tag;
+          int objTag = obj._tag;
+          if (thisTag == objTag)
           {
             return 0;
           }
-          return num - num2;
+          return thisTag - objTag;
         }
         return 1;
       }
@@ -1527,13 +1511,13 @@ namespace MathsLib.DataStructures{
       global::MathsLib.DataStructures.BinaryTrees.DirectionChoice directionChoice = (global::MathsLib.DataStructures.BinaryTrees.DirectionChoice)obj;
       if (this != null) {
         if (directionChoice != null) {
-          int num = _tag;
-          int num2 = directionChoice._tag;
-          if (num == num2)
+          int thisTag = _tag;
+          int objTag = directionChoice._tag;
+          if (thisTag == objTag)
           {
             return 0;
           }
-          return num - num2;
+          return thisTag - objTag;
         }
         return 1;
       }
@@ -1564,9 +1548,9 @@ namespace MathsLib.DataStructures{
       if (this != null) {
         global::MathsLib.DataStructures.BinaryTrees.DirectionChoice directionChoice = obj as global::MathsLib.DataStructures.BinaryTrees.DirectionChoice;
         if (directionChoice != null) {
-          int num = _tag;
-          int num2 = directionChoice._tag;
-          return num == num2;
+          int thisTag = _tag;
+          int objTag = directionChoice._tag;
+          return thisTag == objTag;
         }
         return false;
       }
@@ -1577,9 +1561,9 @@ namespace MathsLib.DataStructures{
     {
       if (this != null) {
         if (obj != null) {
-          int num = _tag;
-          int num2 = obj._tag;
-          return num == num2;
+          int thisTag = _tag;
+          int objTag = obj._tag;
+          return thisTag == objTag;
         }
         return false;
       }
