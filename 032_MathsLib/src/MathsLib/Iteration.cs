@@ -14,8 +14,7 @@ namespace MathsLib
             {
                 get
                 {
-                    var pat_res_0 = this;
-                    if (pat_res_0.IsHasConverged)
+                    if (this.IsHasConverged)
                     {
                         return true;
                     }
@@ -35,8 +34,7 @@ namespace MathsLib
             /// </summary>
             public static bool DidConverge<T0, b, c>(Iteration.IterationResult<T0, b, c> result)
             {
-                var pat_res_0 = result;
-                if (pat_res_0 is Iteration.IterationResult<T0, b, c>.Converged)
+                if (result is Iteration.IterationResult<T0, b, c>.Converged)
                 {
                     return true;
                 }
@@ -187,40 +185,37 @@ namespace MathsLib
             /// </summary>
             public int CompareTo(Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData> obj)
             {
-                var pat_res_0 = this;
-                if (pat_res_0 != null)
+                if (this != null)
                 {
-                    var pat_res_1 = obj;
-                    if (pat_res_1 != null)
+                    if (obj != null)
                     {
-                        var _var_tag = _tag;
-                        var objTemp_tag = pat_res_1._tag;
-                        if (_var_tag == objTemp_tag)
+                        var thisTag = _tag;
+                        var objTag = obj._tag;
+                        if (thisTag == objTag)
                         {
-                            var pat_res_2 = pat_res_0;
-                            if (pat_res_2._tag == 0)
+                            if (this._tag == 0)
                             {
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged item11 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)pat_res_0;
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged item2 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)pat_res_1;
-                                var compare0_gc = item11.item;
-                                var compare1_gc = item2.item;
-                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<ConvergedFeedback>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, compare0_gc, compare1_gc);
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged thisConverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)this;
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged objConverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)obj;
+                                var thisPayload = thisConverged.item;
+                                var objPayload = objConverged.item;
+                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<ConvergedFeedback>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, thisPayload, objPayload);
                             }
-                            else if (pat_res_2._tag == 1)
+                            else if (this._tag == 1)
                             {
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged item12 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)pat_res_0;
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged item21 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)pat_res_1;
-                                var compare0_gc = item12.item;
-                                var compare1_gc = item21.item;
-                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<UnconvergedFeedback>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, compare0_gc, compare1_gc);
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged thisUnconverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)this;
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged objUnconverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)obj;
+                                var thisPayload = thisUnconverged.item;
+                                var objPayload = objUnconverged.item;
+                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<UnconvergedFeedback>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, thisPayload, objPayload);
                             }
-                            else if (pat_res_2._tag == 2)
+                            else if (this._tag == 2)
                             {
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted item13 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)pat_res_0;
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted item22 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)pat_res_1;
-                                var compare0_gc = item13.item;
-                                var compare1_gc = item22.item;
-                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<InitialisationData>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, compare0_gc, compare1_gc);
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted thisNotStarted = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)this;
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted objNotStarted = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)obj;
+                                var thisPayload = thisNotStarted.item;
+                                var objPayload = objNotStarted.item;
+                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<InitialisationData>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, thisPayload, objPayload);
                             }
                             else
                             {
@@ -234,7 +229,7 @@ namespace MathsLib
                             // Statuses of different cases order by tag, giving HasConverged <
                             // NotYetConverged < NotStarted < FailedConverge. Tags lie in 0..3, so
                             // the difference stays within -3..3 and cannot overflow.
-                            return _var_tag - objTemp_tag;
+                            return thisTag - objTag;
                         }
                     }
                     else
@@ -245,8 +240,7 @@ namespace MathsLib
                 }
                 else
                 {
-                    var pat_res_3 = obj;
-                    if (pat_res_3 != null)
+                    if (obj != null)
                     {
                         // A null receiver sorts before any non-null status, and two nulls compare
                         // equal.
@@ -270,40 +264,37 @@ namespace MathsLib
                 // The cast throws InvalidCastException for an object of another type, before any
                 // comparison is made.
                 Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData> objTemp = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>)obj;
-                var pat_res_0 = this;
-                if (pat_res_0 != null)
+                if (this != null)
                 {
-                    var pat_res_1 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>)obj;
-                    if (pat_res_1 != null)
+                    if (objTemp != null)
                     {
-                        var _var_tag = _tag;
-                        var objTemp_tag = pat_res_1._tag;
-                        if (_var_tag == objTemp_tag)
+                        var thisTag = _tag;
+                        var objTag = objTemp._tag;
+                        if (thisTag == objTag)
                         {
-                            var pat_res_2 = pat_res_0;
-                            if (pat_res_2._tag == 0)
+                            if (this._tag == 0)
                             {
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged item11 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)pat_res_0;
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged item2 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)pat_res_1;
-                                var compare0_gc = item11.item;
-                                var compare1_gc = item2.item;
-                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<ConvergedFeedback>(comp, compare0_gc, compare1_gc);
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged thisConverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)this;
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged objConverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)objTemp;
+                                var thisPayload = thisConverged.item;
+                                var objPayload = objConverged.item;
+                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<ConvergedFeedback>(comp, thisPayload, objPayload);
                             }
-                            else if (pat_res_2._tag == 1)
+                            else if (this._tag == 1)
                             {
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged item12 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)pat_res_0;
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged item21 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)pat_res_1;
-                                var compare0_gc = item12.item;
-                                var compare1_gc = item21.item;
-                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<UnconvergedFeedback>(comp, compare0_gc, compare1_gc);
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged thisUnconverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)this;
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged objUnconverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)objTemp;
+                                var thisPayload = thisUnconverged.item;
+                                var objPayload = objUnconverged.item;
+                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<UnconvergedFeedback>(comp, thisPayload, objPayload);
                             }
-                            else if (pat_res_2._tag == 2)
+                            else if (this._tag == 2)
                             {
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted item13 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)pat_res_0;
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted item22 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)pat_res_1;
-                                var compare0_gc = item13.item;
-                                var compare1_gc = item22.item;
-                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<InitialisationData>(comp, compare0_gc, compare1_gc);
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted thisNotStarted = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)this;
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted objNotStarted = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)objTemp;
+                                var thisPayload = thisNotStarted.item;
+                                var objPayload = objNotStarted.item;
+                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<InitialisationData>(comp, thisPayload, objPayload);
                             }
                             else
                             {
@@ -312,7 +303,7 @@ namespace MathsLib
                         }
                         else
                         {
-                            return _var_tag - objTemp_tag;
+                            return thisTag - objTag;
                         }
                     }
                     else
@@ -322,8 +313,7 @@ namespace MathsLib
                 }
                 else
                 {
-                    var pat_res_3 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>)obj;
-                    if (pat_res_3 != null)
+                    if (objTemp != null)
                     {
                         return -1;
                     }
@@ -339,49 +329,47 @@ namespace MathsLib
             /// </summary>
             public int GetHashCode(System.Collections.IEqualityComparer comp)
             {
-                var pat_res_0 = this;
-                if (pat_res_0 != null)
+                if (this != null)
                 {
-                    var pat_res_1 = pat_res_0;
-                    if (pat_res_1._tag == 0)
+                    if (this._tag == 0)
                     {
-                        Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged item11 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)pat_res_0;
+                        Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged converged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)this;
                         // Cases with a payload seed the hash with their tag (0, 1 or 2), so two
                         // cases holding equal payloads still hash differently. The tag-0 branch
                         // starts from 0, so its result depends only on the payload hash.
-                        var hash0_gc = 0;
-                        var compare0_gc = item11.item;
+                        var hash = 0;
+                        var payload = converged.item;
                         // Mixes one field into the running hash: -1640531527 plus the field's hash
                         // plus (h << 6) plus (h >> 2). The arithmetic wraps on overflow rather
                         // than throwing, and the trailing ">> 0" has no effect. For tag 0 with a
                         // field hash of 5, the result is -1640531527 + 5 + 0 + 0 = -1640531522.
-                        hash0_gc = (((-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<ConvergedFeedback>(comp, compare0_gc))
-                          + ((((hash0_gc << 6))
-                              + ((hash0_gc >> 2))))) >> 0);
-                        return hash0_gc - 0;
+                        hash = (((-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<ConvergedFeedback>(comp, payload))
+                          + ((((hash << 6))
+                              + ((hash >> 2))))) >> 0);
+                        return hash - 0;
                     }
-                    else if (pat_res_1._tag == 1)
+                    else if (this._tag == 1)
                     {
-                        Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged item12 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)pat_res_0;
+                        Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged unconverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)this;
                         // The seed is 1 here, so (1 << 6) + (1 >> 2) adds 64 to the mixed value. A
                         // field hash of 5 gives -1640531527 + 5 + 64 = -1640531458.
-                        var hash0_gc = 1;
-                        var compare0_gc = item12.item;
-                        hash0_gc = (((-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<UnconvergedFeedback>(comp, compare0_gc))
-                          + ((((hash0_gc << 6))
-                              + ((hash0_gc >> 2))))) >> 0);
-                        return hash0_gc;
+                        var hash = 1;
+                        var payload = unconverged.item;
+                        hash = (((-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<UnconvergedFeedback>(comp, payload))
+                          + ((((hash << 6))
+                              + ((hash >> 2))))) >> 0);
+                        return hash;
                     }
-                    else if (pat_res_1._tag == 2)
+                    else if (this._tag == 2)
                     {
-                        Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted item13 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)pat_res_0;
+                        Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted notStarted = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)this;
                         // The seed is 2, so (2 << 6) + (2 >> 2) adds 128 + 0 to the mixed value.
-                        var hash0_gc = 2;
-                        var compare0_gc = item13.item;
-                        hash0_gc = (((-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<InitialisationData>(comp, compare0_gc))
-                          + ((((hash0_gc << 6))
-                              + ((hash0_gc >> 2))))) >> 0);
-                        return hash0_gc;
+                        var hash = 2;
+                        var payload = notStarted.item;
+                        hash = (((-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<InitialisationData>(comp, payload))
+                          + ((((hash << 6))
+                              + ((hash >> 2))))) >> 0);
+                        return hash;
                     }
                     else
                     {
@@ -403,42 +391,40 @@ namespace MathsLib
 
             public bool Equals(object obj, System.Collections.IEqualityComparer comp)
             {
-                var pat_res_0 = this;
-                if (pat_res_0 != null)
+                if (this != null)
                 {
                     // An argument of another type yields null from the "as" cast and is reported
                     // as not equal rather than throwing.
-                    var pat_res_1 = obj as Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>;
-                    if (pat_res_1 != null)
+                    var objTemp = obj as Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>;
+                    if (objTemp != null)
                     {
-                        var y_pub_tag = pat_res_1._tag;
-                        var _var_tag = _tag;
-                        if (_var_tag == y_pub_tag)
+                        var objTag = objTemp._tag;
+                        var thisTag = _tag;
+                        if (thisTag == objTag)
                         {
-                            var pat_res_2 = pat_res_0;
-                            if (pat_res_2._tag == 0)
+                            if (this._tag == 0)
                             {
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged item11 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)pat_res_0;
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged item2 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)pat_res_1;
-                                var compare0_gc = item11.item;
-                                var compare1_gc = item2.item;
-                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<ConvergedFeedback>(comp, compare0_gc, compare1_gc);
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged thisConverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)this;
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged objConverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)objTemp;
+                                var thisPayload = thisConverged.item;
+                                var objPayload = objConverged.item;
+                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<ConvergedFeedback>(comp, thisPayload, objPayload);
                             }
-                            else if (pat_res_2._tag == 1)
+                            else if (this._tag == 1)
                             {
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged item12 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)pat_res_0;
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged item21 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)pat_res_1;
-                                var compare0_gc = item12.item;
-                                var compare1_gc = item21.item;
-                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<UnconvergedFeedback>(comp, compare0_gc, compare1_gc);
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged thisUnconverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)this;
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged objUnconverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)objTemp;
+                                var thisPayload = thisUnconverged.item;
+                                var objPayload = objUnconverged.item;
+                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<UnconvergedFeedback>(comp, thisPayload, objPayload);
                             }
-                            else if (pat_res_2._tag == 2)
+                            else if (this._tag == 2)
                             {
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted item13 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)pat_res_0;
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted item22 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)pat_res_1;
-                                var compare0_gc = item13.item;
-                                var compare1_gc = item22.item;
-                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<InitialisationData>(comp, compare0_gc, compare1_gc);
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted thisNotStarted = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)this;
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted objNotStarted = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)objTemp;
+                                var thisPayload = thisNotStarted.item;
+                                var objPayload = objNotStarted.item;
+                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<InitialisationData>(comp, thisPayload, objPayload);
                             }
                             else
                             {
@@ -459,8 +445,7 @@ namespace MathsLib
                 }
                 else
                 {
-                    var pat_res_3 = obj;
-                    if (pat_res_3 != null)
+                    if (obj != null)
                     {
                         return false;
                     }
@@ -477,43 +462,40 @@ namespace MathsLib
             /// </summary>
             public bool Equals(Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData> obj)
             {
-                var pat_res_0 = this;
-                if (pat_res_0 != null)
+                if (this != null)
                 {
-                    var pat_res_1 = obj;
-                    if (pat_res_1 != null)
+                    if (obj != null)
                     {
-                        var y_pub_tag = pat_res_1._tag;
-                        var _var_tag = _tag;
-                        if (_var_tag == y_pub_tag)
+                        var objTag = obj._tag;
+                        var thisTag = _tag;
+                        if (thisTag == objTag)
                         {
-                            var pat_res_2 = pat_res_0;
-                            if (pat_res_2._tag == 0)
+                            if (this._tag == 0)
                             {
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged item11 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)pat_res_0;
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged item2 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)pat_res_1;
-                                var compare0_gc = item11.item;
-                                var compare1_gc = item2.item;
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged thisConverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)this;
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged objConverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.HasConverged)obj;
+                                var thisPayload = thisConverged.item;
+                                var objPayload = objConverged.item;
                                 // Uses equivalence-relation equality, under which NaN equals NaN,
                                 // so the result agrees with GetHashCode. The comparer overload
                                 // uses whatever semantics comp applies.
-                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<ConvergedFeedback>(compare0_gc, compare1_gc);
+                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<ConvergedFeedback>(thisPayload, objPayload);
                             }
-                            else if (pat_res_2._tag == 1)
+                            else if (this._tag == 1)
                             {
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged item12 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)pat_res_0;
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged item21 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)pat_res_1;
-                                var compare0_gc = item12.item;
-                                var compare1_gc = item21.item;
-                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<UnconvergedFeedback>(compare0_gc, compare1_gc);
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged thisUnconverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)this;
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged objUnconverged = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotYetConverged)obj;
+                                var thisPayload = thisUnconverged.item;
+                                var objPayload = objUnconverged.item;
+                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<UnconvergedFeedback>(thisPayload, objPayload);
                             }
-                            else if (pat_res_2._tag == 2)
+                            else if (this._tag == 2)
                             {
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted item13 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)pat_res_0;
-                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted item22 = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)pat_res_1;
-                                var compare0_gc = item13.item;
-                                var compare1_gc = item22.item;
-                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<InitialisationData>(compare0_gc, compare1_gc);
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted thisNotStarted = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)this;
+                                Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted objNotStarted = (Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>.NotStarted)obj;
+                                var thisPayload = thisNotStarted.item;
+                                var objPayload = objNotStarted.item;
+                                return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<InitialisationData>(thisPayload, objPayload);
                             }
                             else
                             {
@@ -532,8 +514,7 @@ namespace MathsLib
                 }
                 else
                 {
-                    var pat_res_3 = obj;
-                    if (pat_res_3 != null)
+                    if (obj != null)
                     {
                         return false;
                     }
@@ -549,10 +530,10 @@ namespace MathsLib
             /// </summary>
             public sealed override bool Equals(object obj)
             {
-                var pat_res_0 = obj as Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>;
-                if (pat_res_0 != null)
+                var status = obj as Iteration.ConvergenceStatus<ConvergedFeedback, UnconvergedFeedback, InitialisationData>;
+                if (status != null)
                 {
-                    return Equals(pat_res_0);
+                    return Equals(status);
                 }
                 else
                 {
@@ -637,69 +618,66 @@ namespace MathsLib
             /// </summary>
             public int CompareTo(Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback> obj)
             {
-                var pat_res_0 = this;
-                if (pat_res_0 != null)
+                if (this != null)
                 {
-                    var pat_res_1 = obj;
-                    if (pat_res_1 != null)
+                    if (obj != null)
                     {
                         // Computes the case number the same way as Tag: TimedOut is 2, Converged
                         // is 1, and everything else is 0.
-                        var _var_tag = pat_res_0 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 : pat_res_0 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
-                        var objTemp_tag = pat_res_1 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 :
-                                    pat_res_1 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
-                        if (_var_tag == objTemp_tag)
+                        var thisTag = this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 : this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
+                        var objTag = obj is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 :
+                                    obj is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
+                        if (thisTag == objTag)
                         {
-                            var pat_res_2 = pat_res_0;
-                            if (pat_res_2 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)
+                            if (this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)
                             {
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged item11 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)pat_res_0;
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged item2 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)pat_res_1;
-                                var gcA = item11.item1;
-                                var gcB = item2.item1;
-                                int k;
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged thisConverged = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)this;
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged objConverged = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)obj;
+                                var thisValue = thisConverged.item1;
+                                var objValue = objConverged.item1;
+                                int valueResult;
                                 // The value (item1) is compared first, and the feedback (item2)
                                 // only breaks ties. Two Converged results with values 1 and 2
                                 // therefore order by value alone, whatever their feedback.
-                                k = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, gcA, gcB);
-                                if (k < 0)
+                                valueResult = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, thisValue, objValue);
+                                if (valueResult < 0)
                                 {
-                                    return k;
+                                    return valueResult;
                                 }
-                                else if (k > 0)
+                                else if (valueResult > 0)
                                 {
-                                    return k;
+                                    return valueResult;
                                 }
                                 else
                                 {
-                                    var gcA1 = item11.item2;
-                                    var gcB1 = item2.item2;
-                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<ConvergedFeedback>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, gcA1, gcB1);
+                                    var thisFeedback = thisConverged.item2;
+                                    var objFeedback = objConverged.item2;
+                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<ConvergedFeedback>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, thisFeedback, objFeedback);
                                 }
                             }
-                            else if (pat_res_2 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)
+                            else if (this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)
                             {
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut item12 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)pat_res_0;
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut item21 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)pat_res_1;
-                                var gcA = item12.item1;
-                                var gcB = item21.item1;
-                                int k;
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut thisTimedOut = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)this;
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut objTimedOut = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)obj;
+                                var thisValue = thisTimedOut.item1;
+                                var objValue = objTimedOut.item1;
+                                int valueResult;
                                 // TimedOut uses the same order as Converged: value first, then
                                 // feedback.
-                                k = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, gcA, gcB);
-                                if (k < 0)
+                                valueResult = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, thisValue, objValue);
+                                if (valueResult < 0)
                                 {
-                                    return k;
+                                    return valueResult;
                                 }
-                                else if (k > 0)
+                                else if (valueResult > 0)
                                 {
-                                    return k;
+                                    return valueResult;
                                 }
                                 else
                                 {
-                                    var gcA1 = item12.item2;
-                                    var gcB1 = item21.item2;
-                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<TimedOutFeedback>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, gcA1, gcB1);
+                                    var thisFeedback = thisTimedOut.item2;
+                                    var objFeedback = objTimedOut.item2;
+                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<TimedOutFeedback>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, thisFeedback, objFeedback);
                                 }
                             }
                             else
@@ -713,7 +691,7 @@ namespace MathsLib
                         {
                             // Results of different cases order by tag, giving NotDone < Converged
                             // < TimedOut. The difference of two tags in 0..2 cannot overflow.
-                            return _var_tag - objTemp_tag;
+                            return thisTag - objTag;
                         }
                     }
                     else
@@ -723,8 +701,7 @@ namespace MathsLib
                 }
                 else
                 {
-                    var pat_res_3 = obj;
-                    if (pat_res_3 != null)
+                    if (obj != null)
                     {
                         return -1;
                     }
@@ -745,65 +722,62 @@ namespace MathsLib
                 // Throws InvalidCastException when obj is not an IterationResult of the same
                 // generic arguments.
                 Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback> objTemp = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>)obj;
-                var pat_res_0 = this;
-                if (pat_res_0 != null)
+                if (this != null)
                 {
-                    var pat_res_1 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>)obj;
-                    if (pat_res_1 != null)
+                    if (objTemp != null)
                     {
-                        var _var_tag = pat_res_0 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 : pat_res_0 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
-                        var objTemp_tag = pat_res_1 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 :
-                                    pat_res_1 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
-                        if (_var_tag == objTemp_tag)
+                        var thisTag = this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 : this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
+                        var objTag = objTemp is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 :
+                                    objTemp is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
+                        if (thisTag == objTag)
                         {
-                            var pat_res_2 = pat_res_0;
-                            if (pat_res_2 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)
+                            if (this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)
                             {
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged item11 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)pat_res_0;
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged item2 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)pat_res_1;
-                                var gcA = item11.item1;
-                                var gcB = item2.item1;
-                                int k;
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged thisConverged = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)this;
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged objConverged = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)objTemp;
+                                var thisValue = thisConverged.item1;
+                                var objValue = objConverged.item1;
+                                int valueResult;
                                 // Uses the supplied comparer rather than GenericComparer, so
                                 // structural comparison of the value goes through comp. The
                                 // feedback comparison below does the same.
-                                k = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, gcA, gcB);
-                                if (k < 0)
+                                valueResult = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, thisValue, objValue);
+                                if (valueResult < 0)
                                 {
-                                    return k;
+                                    return valueResult;
                                 }
-                                else if (k > 0)
+                                else if (valueResult > 0)
                                 {
-                                    return k;
+                                    return valueResult;
                                 }
                                 else
                                 {
-                                    var gcA1 = item11.item2;
-                                    var gcB1 = item2.item2;
-                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<ConvergedFeedback>(comp, gcA1, gcB1);
+                                    var thisFeedback = thisConverged.item2;
+                                    var objFeedback = objConverged.item2;
+                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<ConvergedFeedback>(comp, thisFeedback, objFeedback);
                                 }
                             }
-                            else if (pat_res_2 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)
+                            else if (this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)
                             {
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut item12 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)pat_res_0;
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut item21 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)pat_res_1;
-                                var gcA = item12.item1;
-                                var gcB = item21.item1;
-                                int k;
-                                k = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, gcA, gcB);
-                                if (k < 0)
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut thisTimedOut = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)this;
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut objTimedOut = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)objTemp;
+                                var thisValue = thisTimedOut.item1;
+                                var objValue = objTimedOut.item1;
+                                int valueResult;
+                                valueResult = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, thisValue, objValue);
+                                if (valueResult < 0)
                                 {
-                                    return k;
+                                    return valueResult;
                                 }
-                                else if (k > 0)
+                                else if (valueResult > 0)
                                 {
-                                    return k;
+                                    return valueResult;
                                 }
                                 else
                                 {
-                                    var gcA1 = item12.item2;
-                                    var gcB1 = item21.item2;
-                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<TimedOutFeedback>(comp, gcA1, gcB1);
+                                    var thisFeedback = thisTimedOut.item2;
+                                    var objFeedback = objTimedOut.item2;
+                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<TimedOutFeedback>(comp, thisFeedback, objFeedback);
                                 }
                             }
                             else
@@ -813,7 +787,7 @@ namespace MathsLib
                         }
                         else
                         {
-                            return _var_tag - objTemp_tag;
+                            return thisTag - objTag;
                         }
                     }
                     else
@@ -823,8 +797,7 @@ namespace MathsLib
                 }
                 else
                 {
-                    var pat_res_3 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>)obj;
-                    if (pat_res_3 != null)
+                    if (objTemp != null)
                     {
                         return -1;
                     }
@@ -839,48 +812,46 @@ namespace MathsLib
             /// </summary>
             public int GetHashCode(System.Collections.IEqualityComparer comp)
             {
-                var pat_res_0 = this;
-                if (pat_res_0 != null)
+                if (this != null)
                 {
-                    var pat_res_1 = pat_res_0;
-                    if (pat_res_1 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)
+                    if (this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)
                     {
-                        Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged item11 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)pat_res_0;
+                        Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged converged = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)this;
                         // Converged seeds the hash with tag 1, while TimedOut seeds it with 2.
                         // NotDone falls through to the bare tag 0.
-                        var hash0_gc = 1;
+                        var hash = 1;
                         // The feedback (item2) is mixed in first and the value (item1) second. The
                         // result therefore depends on this order, and the hash changes if the two
                         // steps are swapped.
-                        var compare0_gc = item11.item2;
-                        hash0_gc = (((-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<ConvergedFeedback>(comp, compare0_gc))
-                          + ((((hash0_gc << 6))
-                              + ((hash0_gc >> 2))))) >> 0);
-                        var compare1_gc = item11.item1;
+                        var feedback = converged.item2;
+                        hash = (((-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<ConvergedFeedback>(comp, feedback))
+                          + ((((hash << 6))
+                              + ((hash >> 2))))) >> 0);
+                        var value = converged.item1;
                         // Second mixing step: the previous result becomes h, so (h << 6) + (h >>
                         // 2) carries the feedback's hash into this one. Shifts and additions wrap
                         // on overflow.
-                        hash0_gc = (((-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, compare1_gc))
-                          + ((((hash0_gc << 6))
-                              + ((hash0_gc >> 2))))) >> 0);
-                        return hash0_gc;
+                        hash = (((-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, value))
+                          + ((((hash << 6))
+                              + ((hash >> 2))))) >> 0);
+                        return hash;
                     }
-                    else if (pat_res_1 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)
+                    else if (this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)
                     {
-                        Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut item12 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)pat_res_0;
-                        var hash0_gc = 2;
-                        var compare0_gc = item12.item2;
-                        hash0_gc = (((-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TimedOutFeedback>(comp, compare0_gc))
-                          + ((((hash0_gc << 6))
-                              + ((hash0_gc >> 2))))) >> 0);
-                        var compare1_gc = item12.item1;
-                        hash0_gc = (((-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, compare1_gc))
-                          + ((((hash0_gc << 6))
-                              + ((hash0_gc >> 2))))) >> 0);
-                        return hash0_gc;
+                        Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut timedOut = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)this;
+                        var hash = 2;
+                        var feedback = timedOut.item2;
+                        hash = (((-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TimedOutFeedback>(comp, feedback))
+                          + ((((hash << 6))
+                              + ((hash >> 2))))) >> 0);
+                        var value = timedOut.item1;
+                        hash = (((-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, value))
+                          + ((((hash << 6))
+                              + ((hash >> 2))))) >> 0);
+                        return hash;
                     }
                     else
-                        return pat_res_0 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 : (pat_res_0 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0);
+                        return this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 : (this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0);
                 }
                 else
                 {
@@ -893,50 +864,48 @@ namespace MathsLib
             }
             public bool Equals(object obj, System.Collections.IEqualityComparer comp)
             {
-                var pat_res_0 = this;
-                if (pat_res_0 != null)
+                if (this != null)
                 {
                     // An argument of another type yields null from the "as" cast and therefore
                     // compares unequal without throwing.
-                    var pat_res_1 = obj as Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>;
-                    if (pat_res_1 != null)
+                    var objTemp = obj as Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>;
+                    if (objTemp != null)
                     {
-                        var _var_tag = pat_res_0 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 : pat_res_0 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
-                        var y_pub_tag = pat_res_1 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 :
-                                      pat_res_1 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
-                        if (_var_tag == y_pub_tag)
+                        var thisTag = this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 : this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
+                        var objTag = objTemp is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 :
+                                      objTemp is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
+                        if (thisTag == objTag)
                         {
-                            var pat_res_2 = pat_res_0;
-                            if (pat_res_2 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)
+                            if (this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)
                             {
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged item11 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)pat_res_0;
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged item2 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)pat_res_1;
-                                var gcA = item11.item1;
-                                var gcB = item2.item1;
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged thisConverged = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)this;
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged objConverged = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)objTemp;
+                                var thisValue = thisConverged.item1;
+                                var objValue = objConverged.item1;
                                 // The value is checked first, and the feedback is only compared
                                 // when the values are equal.
-                                if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, gcA, gcB))
+                                if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, thisValue, objValue))
                                 {
-                                    var gcA1 = item11.item2;
-                                    var gcB1 = item2.item2;
-                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<ConvergedFeedback>(comp, gcA1, gcB1);
+                                    var thisFeedback = thisConverged.item2;
+                                    var objFeedback = objConverged.item2;
+                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<ConvergedFeedback>(comp, thisFeedback, objFeedback);
                                 }
                                 else
                                 {
                                     return false;
                                 }
                             }
-                            else if (pat_res_2 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)
+                            else if (this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)
                             {
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut item12 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)pat_res_0;
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut item21 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)pat_res_1;
-                                var gcA = item12.item1;
-                                var gcB = item21.item1;
-                                if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, gcA, gcB))
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut thisTimedOut = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)this;
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut objTimedOut = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)objTemp;
+                                var thisValue = thisTimedOut.item1;
+                                var objValue = objTimedOut.item1;
+                                if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, thisValue, objValue))
                                 {
-                                    var gcA1 = item12.item2;
-                                    var gcB1 = item21.item2;
-                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TimedOutFeedback>(comp, gcA1, gcB1);
+                                    var thisFeedback = thisTimedOut.item2;
+                                    var objFeedback = objTimedOut.item2;
+                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TimedOutFeedback>(comp, thisFeedback, objFeedback);
                                 }
                                 else
                                 {
@@ -961,8 +930,7 @@ namespace MathsLib
                 }
                 else
                 {
-                    var pat_res_3 = obj;
-                    if (pat_res_3 != null)
+                    if (obj != null)
                     {
                         return false;
                     }
@@ -978,48 +946,45 @@ namespace MathsLib
             /// </summary>
             public bool Equals(Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback> obj)
             {
-                var pat_res_0 = this;
-                if (pat_res_0 != null)
+                if (this != null)
                 {
-                    var pat_res_1 = obj;
-                    if (pat_res_1 != null)
+                    if (obj != null)
                     {
-                        var _var_tag = pat_res_0 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 : pat_res_0 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
-                        var y_pub_tag = pat_res_1 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 :
-                                      pat_res_1 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
-                        if (_var_tag == y_pub_tag)
+                        var thisTag = this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 : this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
+                        var objTag = obj is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut ? 2 :
+                                      obj is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged ? 1 : 0;
+                        if (thisTag == objTag)
                         {
-                            var pat_res_2 = pat_res_0;
-                            if (pat_res_2 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)
+                            if (this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)
                             {
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged item11 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)pat_res_0;
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged item2 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)pat_res_1;
-                                var gcA = item11.item1;
-                                var gcB = item2.item1;
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged thisConverged = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)this;
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged objConverged = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.Converged)obj;
+                                var thisValue = thisConverged.item1;
+                                var objValue = objConverged.item1;
                                 // Equivalence-relation equality keeps NaN values equal to
                                 // themselves here, which keeps Equals consistent with hashing.
-                                if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(gcA, gcB))
+                                if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(thisValue, objValue))
                                 {
-                                    var gcA1 = item11.item2;
-                                    var gcB1 = item2.item2;
-                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<ConvergedFeedback>(gcA1, gcB1);
+                                    var thisFeedback = thisConverged.item2;
+                                    var objFeedback = objConverged.item2;
+                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<ConvergedFeedback>(thisFeedback, objFeedback);
                                 }
                                 else
                                 {
                                     return false;
                                 }
                             }
-                            else if (pat_res_2 is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)
+                            else if (this is Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)
                             {
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut item12 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)pat_res_0;
-                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut item21 = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)pat_res_1;
-                                var gcA = item12.item1;
-                                var gcB = item21.item1;
-                                if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(gcA, gcB))
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut thisTimedOut = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)this;
+                                Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut objTimedOut = (Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>.TimedOut)obj;
+                                var thisValue = thisTimedOut.item1;
+                                var objValue = objTimedOut.item1;
+                                if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(thisValue, objValue))
                                 {
-                                    var gcA1 = item12.item2;
-                                    var gcB1 = item21.item2;
-                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<TimedOutFeedback>(gcA1, gcB1);
+                                    var thisFeedback = thisTimedOut.item2;
+                                    var objFeedback = objTimedOut.item2;
+                                    return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<TimedOutFeedback>(thisFeedback, objFeedback);
                                 }
                                 else
                                 {
@@ -1043,8 +1008,7 @@ namespace MathsLib
                 }
                 else
                 {
-                    var pat_res_3 = obj;
-                    if (pat_res_3 != null)
+                    if (obj != null)
                     {
                         return false;
                     }
@@ -1060,10 +1024,10 @@ namespace MathsLib
             /// </summary>
             public sealed override bool Equals(object obj)
             {
-                var pat_res_0 = obj as Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>;
-                if (pat_res_0 != null)
+                var result = obj as Iteration.IterationResult<a, ConvergedFeedback, TimedOutFeedback>;
+                if (result != null)
                 {
-                    return Equals(pat_res_0);
+                    return Equals(result);
                 }
                 else
                 {
