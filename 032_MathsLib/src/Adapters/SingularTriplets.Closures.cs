@@ -4,7 +4,7 @@ using Microsoft.FSharp.Core;
 
 namespace Adapters
 {
-    // The closures that RealMatrix (RealMatrix.2.cs) builds its matrices with.
+    // The closures that RealMatrix (RealMatrix.Operations.cs) builds its matrices with.
     internal static partial class SingularTriplets
     {
         internal sealed class Vector3ToArray : FSharpFunc<Vector3d, double[]>

@@ -1,6 +1,6 @@
 namespace MathsLib {
 
- // The constructors of RealMatrix (the rest of the class is in RealMatrix.2.cs).
+ // The constructors of RealMatrix (the rest of the class is in RealMatrix.Operations.cs).
  public partial class RealMatrix{
 
   internal RealMatrix(realmatrix matrix){
