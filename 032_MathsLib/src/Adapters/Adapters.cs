@@ -14,19 +14,19 @@ namespace Adapters {
 
     internal static class RngAgentSupport {
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly Microsoft.FSharp.Core.FSharpFunc<MathsLib.Angle, double> AngleSine;
+        internal static readonly Microsoft.FSharp.Core.FSharpFunc<MathsLib.Angle, double> AngleCosine;
         
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly Microsoft.FSharp.Core.FSharpFunc<MathsLib.Angle, double> AngleCosine;
+        internal static readonly Microsoft.FSharp.Core.FSharpFunc<MathsLib.Angle, double> AngleSine;
         
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
         internal static readonly Microsoft.FSharp.Core.FSharpFunc<MathsLib.Angle, double> AngleTangent;
         
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly Microsoft.FSharp.Core.FSharpFunc<double, MathsLib.Angle> ArcSine;
+        internal static readonly Microsoft.FSharp.Core.FSharpFunc<double, MathsLib.Angle> ArcCosine;
         
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly Microsoft.FSharp.Core.FSharpFunc<double, MathsLib.Angle> ArcCosine;
+        internal static readonly Microsoft.FSharp.Core.FSharpFunc<double, MathsLib.Angle> ArcSine;
         
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
         internal static readonly Microsoft.FSharp.Core.FSharpFunc<double, MathsLib.Angle> ArcTangent;
@@ -187,11 +187,11 @@ namespace Adapters {
             MathsLib.LockingRandom.seedGenerator = new System.Random();
             // The volatile write publishes the counter value to other threads without a lock.
             System.Threading.Volatile.Write(ref MathsLib.LockingRandom.StaticCounter, 1);
-            AngleSine = MathsLib.Trigonometry.CosineFunction.Instance;
-            AngleCosine = MathsLib.Trigonometry.SineFunction.Instance;
+            AngleCosine = MathsLib.Trigonometry.CosineFunction.Instance;
+            AngleSine = MathsLib.Trigonometry.SineFunction.Instance;
             AngleTangent = MathsLib.Trigonometry.TangentFunction.Instance;
-            ArcSine = MathsLib.Trigonometry.ArcCosineFunction.Instance;
-            ArcCosine = MathsLib.Trigonometry.ArcSineFunction.Instance;
+            ArcCosine = MathsLib.Trigonometry.ArcCosineFunction.Instance;
+            ArcSine = MathsLib.Trigonometry.ArcSineFunction.Instance;
             ArcTangent = MathsLib.Trigonometry.ArcTangentFunction.Instance;
         }
 
@@ -424,7 +424,7 @@ namespace Adapters {
             // product would then be the zero vector, which has no direction to normalise, so the
             // identity is returned instead. Only an exact zero takes this branch; a tiny nonzero
             // angle still goes through the cross product.
-            if (angle.Equals((object)zero, Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer)) {
+            if (angle.Equals(zero, Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer)) {
                 return MathsLib.Quaternion.One;
             } else {
                 return MathsLib.Quaternion.FromAngleAndAxis(angle, vec0.Cross(vec1).Normalised);

@@ -29,7 +29,7 @@ namespace MathsLib
             {
                 // The public getter and the value it returns are paired by these names only;
                 // callers receive whatever function this property hands back.
-                return RngAgentSupport.AngleSine;
+                return RngAgentSupport.AngleCosine;
             }
         }
 
@@ -40,7 +40,7 @@ namespace MathsLib
         {
             get
             {
-                return RngAgentSupport.AngleCosine;
+                return RngAgentSupport.AngleSine;
             }
         }
 
@@ -62,7 +62,7 @@ namespace MathsLib
         {
             get
             {
-                return RngAgentSupport.ArcSine;
+                return RngAgentSupport.ArcCosine;
             }
         }
 
@@ -73,7 +73,7 @@ namespace MathsLib
         {
             get
             {
-                return RngAgentSupport.ArcCosine;
+                return RngAgentSupport.ArcSine;
             }
         }
 
