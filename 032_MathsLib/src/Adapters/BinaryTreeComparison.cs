@@ -15,53 +15,53 @@ namespace Adapters
             // A null tree on the right always compares as smaller, so this returns 1.
             if (obj != null)
             {
-                int tag = @this is MathsLib.DataStructures.BinaryTree<T>.Node ? 1 : 0;
-                int tag2 = obj is MathsLib.DataStructures.BinaryTree<T>.Node ? 1 : 0;
-                // When the cases differ, tag - tag2 decides: 1 puts a Node after a non-Node, and
+                int thisTag = @this is MathsLib.DataStructures.BinaryTree<T>.Node ? 1 : 0;
+                int objTag = obj is MathsLib.DataStructures.BinaryTree<T>.Node ? 1 : 0;
+                // When the cases differ, thisTag - objTag decides: 1 puts a Node after a non-Node, and
                 // -1 puts it before.
-                if (tag == tag2)
+                if (thisTag == objTag)
                 {
                     if (@this is MathsLib.DataStructures.BinaryTree<T>.Node)
                     {
-                        MathsLib.DataStructures.BinaryTree<T>.Node node = (MathsLib.DataStructures.BinaryTree<T>.Node)@this;
-                        MathsLib.DataStructures.BinaryTree<T>.Node node2 = (MathsLib.DataStructures.BinaryTree<T>.Node)obj;
+                        MathsLib.DataStructures.BinaryTree<T>.Node thisNode = (MathsLib.DataStructures.BinaryTree<T>.Node)@this;
+                        MathsLib.DataStructures.BinaryTree<T>.Node objNode = (MathsLib.DataStructures.BinaryTree<T>.Node)obj;
                         {
                             // Fields are compared in order item1, item2, item3, and the first
                             // nonzero result wins. Later fields are only reached on a tie.
-                            IComparer gcomparer = LanguagePrimitives.GenericComparer;
-                            int num = node.item1.CompareTo(node2.item1, gcomparer);
-                            if (num < 0)
+                            IComparer comparer = LanguagePrimitives.GenericComparer;
+                            int leftResult = thisNode.item1.CompareTo(objNode.item1, comparer);
+                            if (leftResult < 0)
                             {
-                                return num;
+                                return leftResult;
                             }
-                            if (num > 0)
+                            if (leftResult > 0)
                             {
-                                return num;
+                                return leftResult;
                             }
                         }
                         {
-                            IComparer gcomparer = LanguagePrimitives.GenericComparer;
+                            IComparer comparer = LanguagePrimitives.GenericComparer;
                             // item2 has type T and is compared through F# generic comparison, so T
                             // does not need to implement IComparable<T>.
-                            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<T>(gcomparer, node.item2, node2.item2);
-                            if (num2 < 0)
+                            int valueResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<T>(comparer, thisNode.item2, objNode.item2);
+                            if (valueResult < 0)
                             {
-                                return num2;
+                                return valueResult;
                             }
-                            if (num2 > 0)
+                            if (valueResult > 0)
                             {
-                                return num2;
+                                return valueResult;
                             }
                         }
                         {
-                            IComparer gcomparer = LanguagePrimitives.GenericComparer;
-                            return node.item3.CompareTo(node2.item3, gcomparer);
+                            IComparer comparer = LanguagePrimitives.GenericComparer;
+                            return thisNode.item3.CompareTo(objNode.item3, comparer);
                         }
                     }
                     // Two non-Node values carry no fields, so they are always equal.
                     return 0;
                 }
-                return tag - tag2;
+                return thisTag - objTag;
             }
             return 1;
         }
