@@ -41,13 +41,13 @@ namespace Adapters
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpFunc<double, string> Inner;
       [DebuggerNonUserCode]
-      internal ToStringClosure(FSharpFunc<double, string> clo3) 
+      internal ToStringClosure(FSharpFunc<double, string> inner) 
       {
-        this.Inner = clo3;
+        this.Inner = inner;
       }
-      public override string Invoke(double arg30)
+      public override string Invoke(double value)
       {
-        return Inner.Invoke(arg30);
+        return Inner.Invoke(value);
       }
     }
     [Serializable]
@@ -56,17 +56,17 @@ namespace Adapters
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpFunc<double, FSharpFunc<double, string>> Inner;
       [DebuggerNonUserCode]
-      internal ToStringPairClosure(FSharpFunc<double, FSharpFunc<double, string>> clo2) 
+      internal ToStringPairClosure(FSharpFunc<double, FSharpFunc<double, string>> inner) 
       {
-        this.Inner = clo2;
+        this.Inner = inner;
       }
       /// <summary>
       /// Applying one argument wraps the remaining function, so each step of the chain stays a
       /// serializable closure of this module.
       /// </summary>
-      public override FSharpFunc<double, string> Invoke(double arg20)
+      public override FSharpFunc<double, string> Invoke(double value)
       {
-        FSharpFunc<double, string> next = Inner.Invoke(arg20);
+        FSharpFunc<double, string> next = Inner.Invoke(value);
         return new Closures.ToStringClosure(next);
       }
     }
@@ -76,17 +76,17 @@ namespace Adapters
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, string>>> Inner;
       [DebuggerNonUserCode]
-      internal TripleDoubleClosure(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, string>>> clo1) 
+      internal TripleDoubleClosure(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, string>>> inner) 
       {
-        this.Inner = clo1;
+        this.Inner = inner;
       }
       /// <summary>
       /// The first of three curried doubles. The result wraps the next step in ToStringPairClosure,
       /// and that wraps the last in ToStringClosure.
       /// </summary>
-      public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(double arg10)
+      public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(double value)
       {
-        FSharpFunc<double, FSharpFunc<double, string>> next = Inner.Invoke(arg10);
+        FSharpFunc<double, FSharpFunc<double, string>> next = Inner.Invoke(value);
         return new Closures.ToStringPairClosure(next);
       }
     }
@@ -96,13 +96,13 @@ namespace Adapters
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpFunc<double, string> Inner;
       [DebuggerNonUserCode]
-      internal ToStringCurried(FSharpFunc<double, string> clo2) 
+      internal ToStringCurried(FSharpFunc<double, string> inner) 
       {
-        this.Inner = clo2;
+        this.Inner = inner;
       }
-      public override string Invoke(double arg20)
+      public override string Invoke(double value)
       {
-        return Inner.Invoke(arg20);
+        return Inner.Invoke(value);
       }
     }
     [Serializable]
@@ -111,16 +111,16 @@ namespace Adapters
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpFunc<double, FSharpFunc<double, string>> Inner;
       [DebuggerNonUserCode]
-      internal PartialApplyClosure(FSharpFunc<double, FSharpFunc<double, string>> clo1) 
+      internal PartialApplyClosure(FSharpFunc<double, FSharpFunc<double, string>> inner) 
       {
-        this.Inner = clo1;
+        this.Inner = inner;
       }
       /// <summary>
       /// The first of two curried doubles. The remaining function is wrapped in ToStringCurried.
       /// </summary>
-      public override FSharpFunc<double, string> Invoke(double arg10)
+      public override FSharpFunc<double, string> Invoke(double value)
       {
-        FSharpFunc<double, string> next = Inner.Invoke(arg10);
+        FSharpFunc<double, string> next = Inner.Invoke(value);
         return new Closures.ToStringCurried(next);
       }
     }
@@ -141,13 +141,13 @@ namespace Adapters
         {
           // The sum starts at 0, so a vector with no components yields 0. Example: components {3,
           // 4} give 9 + 16 = 25.
-          double num = 0;
+          double sum = 0;
           int i = 0;
           for (; i < components.Length; i = i + 1)
           {
-            num = num + System.Math.Pow(components[i], 2);
+            sum = sum + System.Math.Pow(components[i], 2);
           }
-          return num;
+          return sum;
         }
       }
     }
@@ -192,11 +192,10 @@ namespace Adapters
         // Multiplies the running value by 104729 before adding the element's hash. Overflow wraps
         // because the code is unchecked by default, so large inputs never throw. Example: from 0,
         // elements hashing to 1 then 2 give 0*104729+1 = 1, then 1*104729+2 = 104731.
-        int num = accumulator * 104729;
-        T item = element;
+        int scaled = accumulator * 104729;
         // A null reference element throws NullReferenceException here, since GetHashCode is called
         // on it.
-        return num + item.GetHashCode();
+        return scaled + element.GetHashCode();
       }
       internal static readonly Closures.HashAccumulator<T> SharedHash = new Closures.HashAccumulator<T>();
     }
