@@ -85,7 +85,7 @@ namespace MathsLib
         [CompilationMapping(SourceConstructFlags.UnionCase, 1)]
         public static realmatrix NewMathNetNumericsMatrix(Matrix<double> item)
         {
-            return (realmatrix)new MathNetNumericsMatrix(item);
+            return new MathNetNumericsMatrix(item);
         }
 
         /// <exclude />
@@ -96,7 +96,7 @@ namespace MathsLib
             [DebuggerNonUserCode]
             get
             {
-                return (object)this is MathNetNumericsMatrix;
+                return this is MathNetNumericsMatrix;
             }
         }
 
@@ -108,8 +108,7 @@ namespace MathsLib
             [DebuggerNonUserCode]
             get
             {
-                int num = (object)this is MathNetNumericsMatrix ? 1 : 0;
-                return num;
+                return this is MathNetNumericsMatrix ? 1 : 0;
             }
         }
         [DebuggerNonUserCode]
@@ -118,7 +117,7 @@ namespace MathsLib
         {
             // The union is printed through F# formatting at eight-digit precision for the debugger
             // display.
-            return (object)ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<realmatrix, string>>(new PrintfFormat<FSharpFunc<realmatrix, string>, Unit, string, string, string>("%+0.8A")).Invoke(this);
+            return ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<realmatrix, string>>(new PrintfFormat<FSharpFunc<realmatrix, string>, Unit, string, string, string>("%+0.8A")).Invoke(this);
         }
         /// <exclude />
         public override string ToString()
@@ -133,15 +132,15 @@ namespace MathsLib
             if (this == null)
                 return 0;
 
-            int num = 0;
+            int hash = 0;
             {
                 MathNetNumericsMatrix mathNetNumericsMatrix = (MathNetNumericsMatrix)this;
 
-                num = 1;
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Matrix<double>>(comp, mathNetNumericsMatrix.item) + ((num << 6) + (num >> 2)));
+                hash = 1;
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Matrix<double>>(comp, mathNetNumericsMatrix.item) + ((hash << 6) + (hash >> 2)));
             }
          
-            return num;
+            return hash;
         }
 public sealed override int GetHashCode()
         {
@@ -157,18 +156,18 @@ public sealed override int GetHashCode()
             if (realmatrix == null)
                 return false;
 
-            int num;
+            int thisTag;
             // The tags are compared first, so matrices from different libraries are never equal,
             // even when their values match.
-            if ((num = ((object)this is MathNetNumericsMatrix ? 1 : 0)) == ((object)realmatrix is MathNetNumericsMatrix ? 1 : 0))
+            if ((thisTag = (this is MathNetNumericsMatrix ? 1 : 0)) == (realmatrix is MathNetNumericsMatrix ? 1 : 0))
             {
-                MathNetNumericsMatrix mathNetNumericsMatrix3 = (MathNetNumericsMatrix)this;
-                MathNetNumericsMatrix mathNetNumericsMatrix4 = (MathNetNumericsMatrix)realmatrix;
+                MathNetNumericsMatrix thisMatrix = (MathNetNumericsMatrix)this;
+                MathNetNumericsMatrix objMatrix = (MathNetNumericsMatrix)realmatrix;
 
                 return
 
-                    LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Matrix<double>>(comp, mathNetNumericsMatrix3.item,
-                     mathNetNumericsMatrix4.item);
+                    LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Matrix<double>>(comp, thisMatrix.item,
+                     objMatrix.item);
             }
 
             return false;
@@ -184,20 +183,20 @@ public sealed override int GetHashCode()
 
             if (obj == null)
                 return false;
-            int num;
+            int thisTag;
             // This is the same tag check as the comparer overload, but here the comparison uses F#
             // ER semantics, where NaN equals NaN, instead of the supplied comparer.
-            if ((num = ((object)this is MathNetNumericsMatrix ? 1 : 0)) == ((object)obj is MathNetNumericsMatrix ? 1 : 0))
+            if ((thisTag = (this is MathNetNumericsMatrix ? 1 : 0)) == (obj is MathNetNumericsMatrix ? 1 : 0))
             {
 
 
-                MathNetNumericsMatrix mathNetNumericsMatrix1 = (MathNetNumericsMatrix)this;
-                MathNetNumericsMatrix mathNetNumericsMatrix2 = (MathNetNumericsMatrix)(object)obj;
+                MathNetNumericsMatrix thisMatrix = (MathNetNumericsMatrix)this;
+                MathNetNumericsMatrix objMatrix = (MathNetNumericsMatrix)obj;
                 return
 
 
-                    LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Matrix<double>>(mathNetNumericsMatrix1.item,
-                     mathNetNumericsMatrix2.item);
+                    LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Matrix<double>>(thisMatrix.item,
+                     objMatrix.item);
             }
 
             return false;
