@@ -67,11 +67,11 @@ namespace MathsLib
 
     public int GetHashCode(IEqualityComparer comp)
     {
-      int num = 0;
-      // The hash mixing starts from num = 0, so the shifts add nothing; the result is the
+      int hash = 0;
+      // The hash mixing starts from hash = 0, so the shifts add nothing; the result is the
       // comparer's hash of diff plus a fixed constant.
-      num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, this.diff) + ((num << 6) + (num >> 2)));
-      return num;
+      hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, this.diff) + ((hash << 6) + (hash >> 2)));
+      return hash;
     }
 
      public override int GetHashCode()
@@ -264,9 +264,9 @@ namespace MathsLib
 
     public int GetHashCode(IEqualityComparer comp)
     {
-      int num = 0;
-      num = -1640531527 + (theta.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-      return num;
+      int hash = 0;
+      hash = -1640531527 + (theta.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+      return hash;
     }
 
     public override int GetHashCode()
@@ -401,8 +401,8 @@ namespace MathsLib
         return PrintfModule.PrintFormatToStringThen<FSharpFunc<double, string>>(new PrintfFormat<FSharpFunc<double, string>, Unit, string, string, double>("%f rad")).Invoke(0);
       }
       AngleType.AngleValue angleValue = (AngleType.AngleValue)angleType;
-      double arg10 = angleValue.item;
-      return PrintfModule.PrintFormatToStringThen<FSharpFunc<double, string>>(new PrintfFormat<FSharpFunc<double, string>, Unit, string, string, double>("%f rad")).Invoke(arg10);
+      double radians = angleValue.item;
+      return PrintfModule.PrintFormatToStringThen<FSharpFunc<double, string>>(new PrintfFormat<FSharpFunc<double, string>, Unit, string, string, double>("%f rad")).Invoke(radians);
     }
 
 
@@ -417,8 +417,8 @@ namespace MathsLib
         return new Angle(2 * Math.PI + angDiff.diff);
       }
       AngleType.AngleValue angleValue = (AngleType.AngleValue)angleType;
-      double arg10_ = angleValue.item;
-      return new Angle(arg10_ + angDiff.diff);
+      double radians = angleValue.item;
+      return new Angle(radians + angDiff.diff);
     }
 
      public static Angle operator +(AngleDifference angDiff, Angle ang)
@@ -435,8 +435,8 @@ namespace MathsLib
         return ang;
       }
       AngleType.AngleValue angleValue = (AngleType.AngleValue)angleType;
-      double arg10 = angleValue.item;
-      return new Angle(-(arg10));
+      double radians = angleValue.item;
+      return new Angle(-(radians));
     }
 
      public static Angle operator -(Angle ang, AngleDifference angDiff)
@@ -447,8 +447,8 @@ namespace MathsLib
         return new Angle(2 * Math.PI - angDiff.diff);
       }
       AngleType.AngleValue angleValue = (AngleType.AngleValue)angleType;
-      double arg10_ = angleValue.item;
-      return new Angle(arg10_ - angDiff.diff);
+      double radians = angleValue.item;
+      return new Angle(radians - angDiff.diff);
     }
 
     /// <summary>
@@ -470,9 +470,9 @@ namespace MathsLib
           return new AngleDifference(angleValue.item - (2 * Math.PI));
         }
         AngleType.AngleValue angleValue2 = (AngleType.AngleValue)angleType2;
-        double arg10 = angleValue2.item;
-        double arg10_2 = angleValue.item;
-        return new AngleDifference(arg10_2 - arg10);
+        double ang2Radians = angleValue2.item;
+        double ang1Radians = angleValue.item;
+        return new AngleDifference(ang1Radians - ang2Radians);
       }
       else if (angleType2 is AngleType._TwoPi)
       {
@@ -481,8 +481,8 @@ namespace MathsLib
         return new AngleDifference(0);
       }
       AngleType.AngleValue angleValue3 = (AngleType.AngleValue)angleType2;
-      double arg10_3 = angleValue3.item;
-      return new AngleDifference((2 * Math.PI) - arg10_3);
+      double radians = angleValue3.item;
+      return new AngleDifference((2 * Math.PI) - radians);
     }
 
      public static Angle operator *(Angle ang, double scalar)
@@ -494,8 +494,8 @@ namespace MathsLib
         return new Angle(2 * Math.PI * scalar);
       }
       AngleType.AngleValue angleValue = (AngleType.AngleValue)angleType;
-      double arg10 = angleValue.item;
-      return new Angle(arg10 * scalar);
+      double radians = angleValue.item;
+      return new Angle(radians * scalar);
     }
 
      public static Angle operator *(double scalar, Angle ang)
@@ -742,8 +742,8 @@ namespace MathsLib
       get
       {
         Vector3d vector3d = this;
-        double arg10 = Math.Sqrt(vector3d.SqMagnitude);
-        return new Vector3d(this.XComponent / arg10, this.YComponent / arg10, this.ZComponent / arg10);
+        double magnitude = Math.Sqrt(vector3d.SqMagnitude);
+        return new Vector3d(this.XComponent / magnitude, this.YComponent / magnitude, this.ZComponent / magnitude);
       }
     }
 
@@ -754,8 +754,8 @@ namespace MathsLib
     public Angle AngleBetween(Vector3d b)
     {
       Vector3d vector3d = this;
-      Vector3d vector3d2 = vector3d.Cross(b);
-      return new Angle(Math.Atan2(Math.Sqrt(vector3d2.SqMagnitude), vector3d.Dot(b)));
+      Vector3d cross = vector3d.Cross(b);
+      return new Angle(Math.Atan2(Math.Sqrt(cross.SqMagnitude), vector3d.Dot(b)));
     }
 
     /// <summary>
@@ -766,8 +766,8 @@ namespace MathsLib
     {
       Vector3d vector3d = this;
       double scalar = vector3d.Dot(b.Normalised);
-      Vector3d arg10 = b.Normalised;
-      return scalar * arg10;
+      Vector3d unitB = b.Normalised;
+      return scalar * unitB;
     }
 
     public Vector3d PerpendicularProjection(Vector3d b)
@@ -780,8 +780,8 @@ namespace MathsLib
     {
       if (obj != null && obj is Vector3d)
       {
-        Vector3d obj2 = (Vector3d)obj;
-        return this.XComponent == obj2.XComponent && this.YComponent == obj2.YComponent && this.ZComponent == obj2.ZComponent;
+        Vector3d other = (Vector3d)obj;
+        return this.XComponent == other.XComponent && this.YComponent == other.YComponent && this.ZComponent == other.ZComponent;
       }
       return false;
     }
@@ -791,20 +791,20 @@ namespace MathsLib
       // Order matters: X, Y and Z are mixed in turn with the multiplier, so swapping components
       // changes the hash.
       int hash = -1917366821;
-      double arg00_ = this.XComponent;
-      hash = (hash + arg00_.GetHashCode()) * 104729;
+      double x = this.XComponent;
+      hash = (hash + x.GetHashCode()) * 104729;
       
-      double arg01_ = this.YComponent;
-      hash = (hash + arg01_.GetHashCode()) * 104729;
+      double y = this.YComponent;
+      hash = (hash + y.GetHashCode()) * 104729;
       
-      double arg02_ = this.ZComponent;
-      return hash + arg02_.GetHashCode();
+      double z = this.ZComponent;
+      return hash + z.GetHashCode();
     }
 
     public override string ToString()
     {
-      FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, string>>> arg00 = PrintfModule.PrintFormatToStringThen<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, string>>>>(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, string>>>, Unit, string, string, Tuple<double, double, double>>("{%f, %f, %f}"));
-      return FSharpFunc<double, double>.InvokeFast<double, string>(arg00, this.XComponent, this.YComponent, this.ZComponent);
+      FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, string>>> format = PrintfModule.PrintFormatToStringThen<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, string>>>>(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, string>>>, Unit, string, string, Tuple<double, double, double>>("{%f, %f, %f}"));
+      return FSharpFunc<double, double>.InvokeFast<double, string>(format, this.XComponent, this.YComponent, this.ZComponent);
     }
 
     public static Vector3d operator +(Vector3d vec1, Vector3d vec2)
@@ -956,8 +956,8 @@ namespace MathsLib
     {
       get
       {
-        double num = this.xComponent;
-        return new Vector2d(-this.yComponent, num);
+        double x = this.xComponent;
+        return new Vector2d(-this.yComponent, x);
       }
     }
 
@@ -1008,8 +1008,8 @@ namespace MathsLib
     {
       if (obj != null && obj is Vector2d)
       {
-        Vector2d obj2 = (Vector2d)obj;
-        return this.xComponent == obj2.xComponent && this.yComponent == obj2.yComponent;
+        Vector2d other = (Vector2d)obj;
+        return this.xComponent == other.xComponent && this.yComponent == other.yComponent;
       }
       return false;
     }
@@ -1017,16 +1017,16 @@ namespace MathsLib
     public override int GetHashCode()
     {
       int hash = -1917366821;
-      double arg00_ = this.xComponent;
-      hash = (hash + arg00_.GetHashCode()) * 104729;
-      double arg01_ = this.yComponent;
-      return hash + arg01_.GetHashCode();
+      double x = this.xComponent;
+      hash = (hash + x.GetHashCode()) * 104729;
+      double y = this.yComponent;
+      return hash + y.GetHashCode();
     }
 
     public override string ToString()
     {
-      FSharpFunc<double, FSharpFunc<double, string>> arg00 = PrintfModule.PrintFormatToStringThen<FSharpFunc<double, FSharpFunc<double, string>>>(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, string>>, Unit, string, string, Tuple<double, double>>("{%f, %f}"));
-      return FSharpFunc<double, double>.InvokeFast<string>(arg00, this.xComponent, this.yComponent);
+      FSharpFunc<double, FSharpFunc<double, string>> format = PrintfModule.PrintFormatToStringThen<FSharpFunc<double, FSharpFunc<double, string>>>(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, string>>, Unit, string, string, Tuple<double, double>>("{%f, %f}"));
+      return FSharpFunc<double, double>.InvokeFast<string>(format, this.xComponent, this.yComponent);
     }
 
     public static Vector2d operator +(Vector2d vec1, Vector2d vec2)
