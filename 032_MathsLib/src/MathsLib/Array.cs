@@ -31,13 +31,13 @@ namespace MathsLib
       }
       else
       {
-        int num = ArrayModule.Length(array);
+        int count = ArrayModule.Length(array);
         // Only the middle of the sorted order is kept. For an even count of 4, Truncate(3) then
         // Skip(1) leaves sorted positions 1 and 2. For an odd count of 5, Truncate(3) then Skip(2)
         // leaves position 2 alone.
-        return num % 2 == 0
-          ? evenMedian.Invoke(SeqModule.Skip<T>(num / 2 - 1, SeqModule.Truncate<T>(num / 2 + 1, SeqModule.SortBy<T, T>(SortKeyIdentityFunction<T>.SortKeyIdentityInstance, array))))
-          : oddMedian.Invoke(SeqModule.Skip<T>(num / 2, SeqModule.Truncate<T>(num / 2 + 1, SeqModule.SortBy<T, T>(SortValueIdentityFunction<T>.SortValueIdentityInstance, array))));
+        return count % 2 == 0
+          ? evenMedian.Invoke(SeqModule.Skip<T>(count / 2 - 1, SeqModule.Truncate<T>(count / 2 + 1, SeqModule.SortBy<T, T>(SortKeyIdentityFunction<T>.SortKeyIdentityInstance, array))))
+          : oddMedian.Invoke(SeqModule.Skip<T>(count / 2, SeqModule.Truncate<T>(count / 2 + 1, SeqModule.SortBy<T, T>(SortValueIdentityFunction<T>.SortValueIdentityInstance, array))));
       }
     }
     /// <summary>
@@ -58,13 +58,13 @@ namespace MathsLib
       }
       else
       {
-        int num = ArrayModule.Length(array);
+        int count = ArrayModule.Length(array);
         // The same key function orders the items and produces the result, so the answer is always
         // a key value and never an item. For an odd count of 7, Skip(3) over Truncate(4) leaves
         // the item with the fourth-smallest key.
-        return num % 2 == 0
-          ? evenMedian.Invoke(SeqModule.Skip<T>(num / 2 - 1, SeqModule.Truncate<T>(num / 2 + 1, SeqModule.SortBy<T, N>(medianFunc, array))))
-          : oddMedian.Invoke(SeqModule.Skip<T>(num / 2, SeqModule.Truncate<T>(num / 2 + 1, SeqModule.SortBy<T, N>(medianFunc, array))));
+        return count % 2 == 0
+          ? evenMedian.Invoke(SeqModule.Skip<T>(count / 2 - 1, SeqModule.Truncate<T>(count / 2 + 1, SeqModule.SortBy<T, N>(medianFunc, array))))
+          : oddMedian.Invoke(SeqModule.Skip<T>(count / 2, SeqModule.Truncate<T>(count / 2 + 1, SeqModule.SortBy<T, N>(medianFunc, array))));
       }
     }
     /// <summary>
@@ -85,10 +85,10 @@ namespace MathsLib
       }
       else
       {
-        int num = ArrayModule.Length(array);
-        return num % 2 == 0
-          ? evenMedian.Invoke(SeqModule.Skip<T>(num / 2 - 1, SeqModule.Truncate<T>(num / 2 + 1, SeqModule.SortBy<T, N>(medianFunc, array))))
-          : oddMedian.Invoke(SeqModule.Skip<T>(num / 2, SeqModule.Truncate<T>(num / 2 + 1, SeqModule.SortBy<T, N>(medianFunc, array))));
+        int count = ArrayModule.Length(array);
+        return count % 2 == 0
+          ? evenMedian.Invoke(SeqModule.Skip<T>(count / 2 - 1, SeqModule.Truncate<T>(count / 2 + 1, SeqModule.SortBy<T, N>(medianFunc, array))))
+          : oddMedian.Invoke(SeqModule.Skip<T>(count / 2, SeqModule.Truncate<T>(count / 2 + 1, SeqModule.SortBy<T, N>(medianFunc, array))));
       }
     }
     /// <summary>
@@ -106,12 +106,12 @@ namespace MathsLib
       }
       else
       {
-        int num = ArrayModule.Length(array);
+        int count = ArrayModule.Length(array);
         // For an odd count the middle element comes back unchanged. For an even count the two
         // middle elements, in ascending order, go to AverageSeqFunction.
-        return num % 2 == 0
-          ? evenMedian.Invoke(SeqModule.Skip<T>(num / 2 - 1, SeqModule.Truncate<T>(num / 2 + 1, SeqModule.SortBy<T, T>(new AverageKeyFunction<T>(divideByInt, get_Zero, op_Addition), array))))
-          : oddMedian.Invoke(SeqModule.Skip<T>(num / 2, SeqModule.Truncate<T>(num / 2 + 1, SeqModule.SortBy<T, T>(new AverageIdentityFunction<T>(divideByInt, get_Zero, op_Addition), array))));
+        return count % 2 == 0
+          ? evenMedian.Invoke(SeqModule.Skip<T>(count / 2 - 1, SeqModule.Truncate<T>(count / 2 + 1, SeqModule.SortBy<T, T>(new AverageKeyFunction<T>(divideByInt, get_Zero, op_Addition), array))))
+          : oddMedian.Invoke(SeqModule.Skip<T>(count / 2, SeqModule.Truncate<T>(count / 2 + 1, SeqModule.SortBy<T, T>(new AverageIdentityFunction<T>(divideByInt, get_Zero, op_Addition), array))));
       }
     }
     /// <summary>
@@ -141,15 +141,15 @@ namespace MathsLib
       {
         // The first pass adds up the values. Addition is checked, so an integer sum that goes past
         // the range of S throws OverflowException instead of wrapping around.
-        S zero1 = GenericZeroDynamic<S>();
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        S sum = GenericZeroDynamic<S>();
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = CheckedAdditionDynamic<S, S, S>(zero1, values[j1]);
+          sum = CheckedAdditionDynamic<S, S, S>(sum, values[i]);
         }
-        int j2 = values.Length;
+        int valueCount = values.Length;
         // The mean must be complete before the second pass, because every deviation is measured
         // from it. Merging the two loops would change the result.
-        S mean = DivideByIntDynamic(zero1, j2);
+        S mean = DivideByIntDynamic(sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -160,18 +160,17 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = GenericZeroDynamic<N>();
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = GenericZeroDynamic<N>();
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
             // Subtraction goes from S to N, so a deviation may have a different type from the
             // values. Each deviation is squared with the exponent 2.0 and added with checked N
             // addition.
-            zero2 = CheckedAdditionDynamic<N, N, N>(zero2, PowDynamic<N, double>(SubtractionDynamic<S, S, N>(values[j1], mean), 2d));
+            sumOfSquares = CheckedAdditionDynamic<N, N, N>(sumOfSquares, PowDynamic<N, double>(SubtractionDynamic<S, S, N>(values[i], mean), 2d));
           }
-          S Item1 = mean;
-          int j3 = values.Length;
+          int deviationCount = values.Length;
           // The sum of squares is divided by the count n, which gives the population variance.
-          return new Tuple<S, N>(Item1, DivideByIntDynamic(zero2, j3));
+          return new Tuple<S, N>(mean, DivideByIntDynamic(sumOfSquares, deviationCount));
         }
       }
     }
@@ -204,15 +203,15 @@ namespace MathsLib
       else
       {
         // get_Zero is invoked with null, which is how the F# unit value is passed from C#.
-        S zero1 = get_Zero.Invoke(null);
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        S sum = get_Zero.Invoke(null);
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
           // InvokeFast applies the curried addition to both arguments in one call. The caller's
           // op_Addition decides whether overflow is checked.
-          zero1 = FSharpFunc<S, S>.InvokeFast(op_Addition, zero1, values[j1]);
+          sum = FSharpFunc<S, S>.InvokeFast(op_Addition, sum, values[i]);
         }
-        int j2 = values.Length;
-        S mean = FSharpFunc<S, int>.InvokeFast(divideByInt, zero1, j2);
+        int valueCount = values.Length;
+        S mean = FSharpFunc<S, int>.InvokeFast(divideByInt, sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -223,16 +222,15 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = get_Zero4.Invoke(null);
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = get_Zero4.Invoke(null);
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
             // pow receives the exponent 2.0. A caller-supplied pow that does not square its input
             // gives a result that is not a variance.
-            zero2 = FSharpFunc<N, N>.InvokeFast(op_Addition6, zero2, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<S, S>.InvokeFast(op_Subtraction, values[j1], mean), 2d));
+            sumOfSquares = FSharpFunc<N, N>.InvokeFast(op_Addition6, sumOfSquares, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<S, S>.InvokeFast(op_Subtraction, values[i], mean), 2d));
           }
-          S Item1 = mean;
-          int j3 = values.Length;
-          return new Tuple<S, N>(Item1, FSharpFunc<N, int>.InvokeFast(divideByInt1, zero2, j3));
+          int deviationCount = values.Length;
+          return new Tuple<S, N>(mean, FSharpFunc<N, int>.InvokeFast(divideByInt1, sumOfSquares, deviationCount));
         }
       }
     }
@@ -256,15 +254,15 @@ namespace MathsLib
       }
       else
       {
-        T zero1 = GenericZeroDynamic<T>();
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        T sum = GenericZeroDynamic<T>();
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = CheckedAdditionDynamic<T, T, T>(zero1, values[j1]);
+          sum = CheckedAdditionDynamic<T, T, T>(sum, values[i]);
         }
-        int j2 = values.Length;
+        int valueCount = values.Length;
         // With integer types, the mean is whatever T's division by an int count produces. Any
         // rounding there carries into every deviation.
-        T mean = DivideByIntDynamic(zero1, j2);
+        T mean = DivideByIntDynamic(sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -275,16 +273,15 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = GenericZeroDynamic<N>();
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = GenericZeroDynamic<N>();
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
             // Each deviation from the mean is squared in type N before it is added, so N must
             // support addition, a power with a double exponent and division by an int.
-            zero2 = CheckedAdditionDynamic<N, N, N>(zero2, PowDynamic<N, double>(SubtractionDynamic<T, T, N>(values[j1], mean), 2d));
+            sumOfSquares = CheckedAdditionDynamic<N, N, N>(sumOfSquares, PowDynamic<N, double>(SubtractionDynamic<T, T, N>(values[i], mean), 2d));
           }
-          T Item1 = mean;
-          int j3 = values.Length;
-          return new Tuple<T, N>(Item1, DivideByIntDynamic(zero2, j3));
+          int deviationCount = values.Length;
+          return new Tuple<T, N>(mean, DivideByIntDynamic(sumOfSquares, deviationCount));
         }
       }
     }
@@ -316,15 +313,15 @@ namespace MathsLib
       }
       else
       {
-        T zero1 = get_Zero.Invoke(null);
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        T sum = get_Zero.Invoke(null);
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = FSharpFunc<T, T>.InvokeFast(op_Addition, zero1, values[j1]);
+          sum = FSharpFunc<T, T>.InvokeFast(op_Addition, sum, values[i]);
         }
-        int j2 = values.Length;
+        int valueCount = values.Length;
         // The caller's divideByInt receives the total and the element count, which is never 0
         // here.
-        T mean = FSharpFunc<T, int>.InvokeFast(divideByInt, zero1, j2);
+        T mean = FSharpFunc<T, int>.InvokeFast(divideByInt, sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -335,16 +332,15 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = get_Zero4.Invoke(null);
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = get_Zero4.Invoke(null);
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
-            zero2 = FSharpFunc<N, N>.InvokeFast(op_Addition6, zero2, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<T, T>.InvokeFast(op_Subtraction, values[j1], mean), 2d));
+            sumOfSquares = FSharpFunc<N, N>.InvokeFast(op_Addition6, sumOfSquares, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<T, T>.InvokeFast(op_Subtraction, values[i], mean), 2d));
           }
-          T Item1 = mean;
-          int j3 = values.Length;
+          int deviationCount = values.Length;
           // The variance is the N sum of squared deviations divided by the count, using the
           // caller's divideByInt1.
-          return new Tuple<T, N>(Item1, FSharpFunc<N, int>.InvokeFast(divideByInt1, zero2, j3));
+          return new Tuple<T, N>(mean, FSharpFunc<N, int>.InvokeFast(divideByInt1, sumOfSquares, deviationCount));
         }
       }
     }
@@ -368,13 +364,13 @@ namespace MathsLib
       }
       else
       {
-        T zero1 = GenericZeroDynamic<T>();
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        T sum = GenericZeroDynamic<T>();
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = CheckedAdditionDynamic<T, T, T>(zero1, values[j1]);
+          sum = CheckedAdditionDynamic<T, T, T>(sum, values[i]);
         }
-        int j2 = values.Length;
-        T mean = DivideByIntDynamic(zero1, j2);
+        int valueCount = values.Length;
+        T mean = DivideByIntDynamic(sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -385,16 +381,16 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = GenericZeroDynamic<N>();
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = GenericZeroDynamic<N>();
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
-            zero2 = CheckedAdditionDynamic<N, N, N>(zero2, PowDynamic<N, double>(SubtractionDynamic<T, T, N>(values[j1], mean), 2d));
+            sumOfSquares = CheckedAdditionDynamic<N, N, N>(sumOfSquares, PowDynamic<N, double>(SubtractionDynamic<T, T, N>(values[i], mean), 2d));
           }
-          int j3 = values.Length;
+          int deviationCount = values.Length;
           // The combine step returns its second argument, so the result is the sum of squares
           // divided by n. Example: values 1 and 3 give a mean of 2, squared deviations of 1 and 1,
           // and a variance of 2 / 2 = 1.
-          return FSharpFunc<T, N>.InvokeFast(combine, mean, DivideByIntDynamic(zero2, j3));
+          return FSharpFunc<T, N>.InvokeFast(combine, mean, DivideByIntDynamic(sumOfSquares, deviationCount));
         }
       }
     }
@@ -426,13 +422,13 @@ namespace MathsLib
       }
       else
       {
-        T zero1 = get_Zero.Invoke(null);
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        T sum = get_Zero.Invoke(null);
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = FSharpFunc<T, T>.InvokeFast(op_Addition, zero1, values[j1]);
+          sum = FSharpFunc<T, T>.InvokeFast(op_Addition, sum, values[i]);
         }
-        int j2 = values.Length;
-        T mean = FSharpFunc<T, int>.InvokeFast(divideByInt, zero1, j2);
+        int valueCount = values.Length;
+        T mean = FSharpFunc<T, int>.InvokeFast(divideByInt, sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -443,14 +439,14 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = get_Zero4.Invoke(null);
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = get_Zero4.Invoke(null);
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
-            zero2 = FSharpFunc<N, N>.InvokeFast(op_Addition6, zero2, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<T, T>.InvokeFast(op_Subtraction, values[j1], mean), 2d));
+            sumOfSquares = FSharpFunc<N, N>.InvokeFast(op_Addition6, sumOfSquares, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<T, T>.InvokeFast(op_Subtraction, values[i], mean), 2d));
           }
-          int j3 = values.Length;
+          int deviationCount = values.Length;
           // The result is the caller's divideByInt1 applied to the sum of squares and the count.
-          return FSharpFunc<T, N>.InvokeFast(combine, mean, FSharpFunc<N, int>.InvokeFast(divideByInt1, zero2, j3));
+          return FSharpFunc<T, N>.InvokeFast(combine, mean, FSharpFunc<N, int>.InvokeFast(divideByInt1, sumOfSquares, deviationCount));
         }
       }
     }
@@ -474,13 +470,13 @@ namespace MathsLib
       }
       else
       {
-        S zero1 = GenericZeroDynamic<S>();
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        S sum = GenericZeroDynamic<S>();
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = CheckedAdditionDynamic<S, S, S>(zero1, values[j1]);
+          sum = CheckedAdditionDynamic<S, S, S>(sum, values[i]);
         }
-        int j2 = values.Length;
-        S mean = DivideByIntDynamic(zero1, j2);
+        int valueCount = values.Length;
+        S mean = DivideByIntDynamic(sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -491,15 +487,15 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = GenericZeroDynamic<N>();
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = GenericZeroDynamic<N>();
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
-            zero2 = CheckedAdditionDynamic<N, N, N>(zero2, PowDynamic<N, double>(SubtractionDynamic<S, S, N>(values[j1], mean), 2d));
+            sumOfSquares = CheckedAdditionDynamic<N, N, N>(sumOfSquares, PowDynamic<N, double>(SubtractionDynamic<S, S, N>(values[i], mean), 2d));
           }
-          int j3 = values.Length;
+          int deviationCount = values.Length;
           // Only the variance is returned; the mean of the keys is dropped by the combine
           // function.
-          return FSharpFunc<S, N>.InvokeFast(combine, mean, DivideByIntDynamic(zero2, j3));
+          return FSharpFunc<S, N>.InvokeFast(combine, mean, DivideByIntDynamic(sumOfSquares, deviationCount));
         }
       }
     }
@@ -531,13 +527,13 @@ namespace MathsLib
       }
       else
       {
-        S zero1 = get_Zero.Invoke(null);
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        S sum = get_Zero.Invoke(null);
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = FSharpFunc<S, S>.InvokeFast(op_Addition, zero1, values[j1]);
+          sum = FSharpFunc<S, S>.InvokeFast(op_Addition, sum, values[i]);
         }
-        int j2 = values.Length;
-        S mean = FSharpFunc<S, int>.InvokeFast(divideByInt, zero1, j2);
+        int valueCount = values.Length;
+        S mean = FSharpFunc<S, int>.InvokeFast(divideByInt, sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -548,15 +544,15 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = get_Zero4.Invoke(null);
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = get_Zero4.Invoke(null);
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
-            zero2 = FSharpFunc<N, N>.InvokeFast(op_Addition6, zero2, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<S, S>.InvokeFast(op_Subtraction, values[j1], mean), 2d));
+            sumOfSquares = FSharpFunc<N, N>.InvokeFast(op_Addition6, sumOfSquares, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<S, S>.InvokeFast(op_Subtraction, values[i], mean), 2d));
           }
-          int j3 = values.Length;
+          int deviationCount = values.Length;
           // The result is the caller's division of the sum of squares by the count, passed back
           // unchanged by the combine function.
-          return FSharpFunc<S, N>.InvokeFast(combine, mean, FSharpFunc<N, int>.InvokeFast(divideByInt1, zero2, j3));
+          return FSharpFunc<S, N>.InvokeFast(combine, mean, FSharpFunc<N, int>.InvokeFast(divideByInt1, sumOfSquares, deviationCount));
         }
       }
     }
@@ -580,13 +576,13 @@ namespace MathsLib
       }
       else
       {
-        S zero1 = GenericZeroDynamic<S>();
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        S sum = GenericZeroDynamic<S>();
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = CheckedAdditionDynamic<S, S, S>(zero1, values[j1]);
+          sum = CheckedAdditionDynamic<S, S, S>(sum, values[i]);
         }
-        int j2 = values.Length;
-        S mean = DivideByIntDynamic(zero1, j2);
+        int valueCount = values.Length;
+        S mean = DivideByIntDynamic(sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -597,15 +593,15 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = GenericZeroDynamic<N>();
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = GenericZeroDynamic<N>();
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
-            zero2 = CheckedAdditionDynamic<N, N, N>(zero2, PowDynamic<N, double>(SubtractionDynamic<S, S, N>(values[j1], mean), 2d));
+            sumOfSquares = CheckedAdditionDynamic<N, N, N>(sumOfSquares, PowDynamic<N, double>(SubtractionDynamic<S, S, N>(values[i], mean), 2d));
           }
-          int j3 = values.Length;
+          int deviationCount = values.Length;
           // The square root is applied last, to the population variance. SqrtDynamic converts N to
           // R, so the result type can differ from N.
-          return SqrtDynamic<N, R>(FSharpFunc<S, N>.InvokeFast(combine, mean, DivideByIntDynamic(zero2, j3)));
+          return SqrtDynamic<N, R>(FSharpFunc<S, N>.InvokeFast(combine, mean, DivideByIntDynamic(sumOfSquares, deviationCount)));
         }
       }
     }
@@ -638,13 +634,13 @@ namespace MathsLib
       }
       else
       {
-        S zero1 = get_Zero.Invoke(null);
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        S sum = get_Zero.Invoke(null);
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = FSharpFunc<S, S>.InvokeFast(op_Addition, zero1, values[j1]);
+          sum = FSharpFunc<S, S>.InvokeFast(op_Addition, sum, values[i]);
         }
-        int j2 = values.Length;
-        S mean = FSharpFunc<S, int>.InvokeFast(divideByInt, zero1, j2);
+        int valueCount = values.Length;
+        S mean = FSharpFunc<S, int>.InvokeFast(divideByInt, sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -655,15 +651,15 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = get_Zero5.Invoke(null);
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = get_Zero5.Invoke(null);
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
-            zero2 = FSharpFunc<N, N>.InvokeFast(op_Addition7, zero2, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<S, S>.InvokeFast(op_Subtraction, values[j1], mean), 2d));
+            sumOfSquares = FSharpFunc<N, N>.InvokeFast(op_Addition7, sumOfSquares, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<S, S>.InvokeFast(op_Subtraction, values[i], mean), 2d));
           }
-          int j3 = values.Length;
+          int deviationCount = values.Length;
           // sqrt receives the population variance. Negative values cannot arise from a sum of
           // squares with ordinary arithmetic, but a custom pow could produce one.
-          return sqrt.Invoke(FSharpFunc<S, N>.InvokeFast(combine, mean, FSharpFunc<N, int>.InvokeFast(divideByInt1, zero2, j3)));
+          return sqrt.Invoke(FSharpFunc<S, N>.InvokeFast(combine, mean, FSharpFunc<N, int>.InvokeFast(divideByInt1, sumOfSquares, deviationCount)));
         }
       }
     }
@@ -685,13 +681,13 @@ namespace MathsLib
       }
       else
       {
-        T zero1 = GenericZeroDynamic<T>();
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        T sum = GenericZeroDynamic<T>();
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = CheckedAdditionDynamic<T, T, T>(zero1, values[j1]);
+          sum = CheckedAdditionDynamic<T, T, T>(sum, values[i]);
         }
-        int j2 = values.Length;
-        T mean = DivideByIntDynamic(zero1, j2);
+        int valueCount = values.Length;
+        T mean = DivideByIntDynamic(sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -702,15 +698,15 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = GenericZeroDynamic<N>();
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = GenericZeroDynamic<N>();
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
-            zero2 = CheckedAdditionDynamic<N, N, N>(zero2, PowDynamic<N, double>(SubtractionDynamic<T, T, N>(values[j1], mean), 2d));
+            sumOfSquares = CheckedAdditionDynamic<N, N, N>(sumOfSquares, PowDynamic<N, double>(SubtractionDynamic<T, T, N>(values[i], mean), 2d));
           }
-          int j3 = values.Length;
+          int deviationCount = values.Length;
           // This is the square root of the sum of squares divided by n. Example: values 1 and 3
           // give a variance of 1 and a standard deviation of 1.
-          return SqrtDynamic<N, R>(FSharpFunc<T, N>.InvokeFast(combine, mean, DivideByIntDynamic(zero2, j3)));
+          return SqrtDynamic<N, R>(FSharpFunc<T, N>.InvokeFast(combine, mean, DivideByIntDynamic(sumOfSquares, deviationCount)));
         }
       }
     }
@@ -742,13 +738,13 @@ namespace MathsLib
       }
       else
       {
-        T zero1 = get_Zero.Invoke(null);
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        T sum = get_Zero.Invoke(null);
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = FSharpFunc<T, T>.InvokeFast(op_Addition, zero1, values[j1]);
+          sum = FSharpFunc<T, T>.InvokeFast(op_Addition, sum, values[i]);
         }
-        int j2 = values.Length;
-        T mean = FSharpFunc<T, int>.InvokeFast(divideByInt, zero1, j2);
+        int valueCount = values.Length;
+        T mean = FSharpFunc<T, int>.InvokeFast(divideByInt, sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -759,15 +755,15 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = get_Zero5.Invoke(null);
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = get_Zero5.Invoke(null);
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
-            zero2 = FSharpFunc<N, N>.InvokeFast(op_Addition7, zero2, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<T, T>.InvokeFast(op_Subtraction, values[j1], mean), 2d));
+            sumOfSquares = FSharpFunc<N, N>.InvokeFast(op_Addition7, sumOfSquares, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<T, T>.InvokeFast(op_Subtraction, values[i], mean), 2d));
           }
-          int j3 = values.Length;
+          int deviationCount = values.Length;
           // The combine function passes the variance through unchanged, and the caller's sqrt then
           // turns it into the result.
-          return sqrt.Invoke(FSharpFunc<T, N>.InvokeFast(combine, mean, FSharpFunc<N, int>.InvokeFast(divideByInt1, zero2, j3)));
+          return sqrt.Invoke(FSharpFunc<T, N>.InvokeFast(combine, mean, FSharpFunc<N, int>.InvokeFast(divideByInt1, sumOfSquares, deviationCount)));
         }
       }
     }
@@ -790,13 +786,13 @@ namespace MathsLib
       }
       else
       {
-        T zero1 = GenericZeroDynamic<T>();
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        T sum = GenericZeroDynamic<T>();
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = CheckedAdditionDynamic<T, T, T>(zero1, values[j1]);
+          sum = CheckedAdditionDynamic<T, T, T>(sum, values[i]);
         }
-        int j2 = values.Length;
-        T mean = DivideByIntDynamic(zero1, j2);
+        int valueCount = values.Length;
+        T mean = DivideByIntDynamic(sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -807,12 +803,12 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = GenericZeroDynamic<N>();
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = GenericZeroDynamic<N>();
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
-            zero2 = CheckedAdditionDynamic<N, N, N>(zero2, PowDynamic<N, double>(SubtractionDynamic<T, T, N>(values[j1], mean), 2d));
+            sumOfSquares = CheckedAdditionDynamic<N, N, N>(sumOfSquares, PowDynamic<N, double>(SubtractionDynamic<T, T, N>(values[i], mean), 2d));
           }
-          N variance = DivideByIntDynamic(zero2, values.Length);
+          N variance = DivideByIntDynamic(sumOfSquares, values.Length);
           // The mean stays in type T, while the standard deviation is in type R.
           return new Tuple<T, R>(mean, SqrtDynamic<N, R>(variance));
         }
@@ -844,13 +840,13 @@ namespace MathsLib
       }
       else
       {
-        T zero1 = get_Zero.Invoke(null);
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        T sum = get_Zero.Invoke(null);
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = FSharpFunc<T, T>.InvokeFast(op_Addition, zero1, values[j1]);
+          sum = FSharpFunc<T, T>.InvokeFast(op_Addition, sum, values[i]);
         }
-        int j2 = values.Length;
-        T mean = FSharpFunc<T, int>.InvokeFast(divideByInt, zero1, j2);
+        int valueCount = values.Length;
+        T mean = FSharpFunc<T, int>.InvokeFast(divideByInt, sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -861,13 +857,13 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = get_Zero5.Invoke(null);
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = get_Zero5.Invoke(null);
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
-            zero2 = FSharpFunc<N, N>.InvokeFast(op_Addition7, zero2, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<T, T>.InvokeFast(op_Subtraction, values[j1], mean), 2d));
+            sumOfSquares = FSharpFunc<N, N>.InvokeFast(op_Addition7, sumOfSquares, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<T, T>.InvokeFast(op_Subtraction, values[i], mean), 2d));
           }
-          int j3 = values.Length;
-          N variance = FSharpFunc<N, int>.InvokeFast(divideByInt1, zero2, j3);
+          int deviationCount = values.Length;
+          N variance = FSharpFunc<N, int>.InvokeFast(divideByInt1, sumOfSquares, deviationCount);
           // Both parts of the result come from one pair of passes over the same copied array, so
           // they always describe the same data.
           return new Tuple<T, R>(mean, sqrt.Invoke(variance));
@@ -894,13 +890,13 @@ namespace MathsLib
       }
       else
       {
-        S zero1 = GenericZeroDynamic<S>();
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        S sum = GenericZeroDynamic<S>();
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = CheckedAdditionDynamic<S, S, S>(zero1, values[j1]);
+          sum = CheckedAdditionDynamic<S, S, S>(sum, values[i]);
         }
-        int j2 = values.Length;
-        S mean = DivideByIntDynamic(zero1, j2);
+        int valueCount = values.Length;
+        S mean = DivideByIntDynamic(sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -911,13 +907,13 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = GenericZeroDynamic<N>();
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = GenericZeroDynamic<N>();
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
-            zero2 = CheckedAdditionDynamic<N, N, N>(zero2, PowDynamic<N, double>(SubtractionDynamic<S, S, N>(values[j1], mean), 2d));
+            sumOfSquares = CheckedAdditionDynamic<N, N, N>(sumOfSquares, PowDynamic<N, double>(SubtractionDynamic<S, S, N>(values[i], mean), 2d));
           }
-          int j3 = values.Length;
-          N variance = DivideByIntDynamic(zero2, j3);
+          int deviationCount = values.Length;
+          N variance = DivideByIntDynamic(sumOfSquares, deviationCount);
           // The mean is of the keys, not of the items, and has type S. The standard deviation has
           // type R.
           return new Tuple<S, R>(mean, SqrtDynamic<N, R>(variance));
@@ -952,13 +948,13 @@ namespace MathsLib
       }
       else
       {
-        S zero1 = get_Zero.Invoke(null);
-        for (int j1 = 0, loopTo = values.Length - 1; j1 <= loopTo; j1++)
+        S sum = get_Zero.Invoke(null);
+        for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
         {
-          zero1 = FSharpFunc<S, S>.InvokeFast(op_Addition, zero1, values[j1]);
+          sum = FSharpFunc<S, S>.InvokeFast(op_Addition, sum, values[i]);
         }
-        int j2 = values.Length;
-        S mean = FSharpFunc<S, int>.InvokeFast(divideByInt, zero1, j2);
+        int valueCount = values.Length;
+        S mean = FSharpFunc<S, int>.InvokeFast(divideByInt, sum, valueCount);
         if (values == null)
         {
           throw new System.ArgumentNullException("array");
@@ -969,13 +965,13 @@ namespace MathsLib
         }
         else
         {
-          N zero2 = get_Zero5.Invoke(null);
-          for (int j1 = 0, loopTo1 = values.Length - 1; j1 <= loopTo1; j1++)
+          N sumOfSquares = get_Zero5.Invoke(null);
+          for (int i = 0, lastIndex = values.Length - 1; i <= lastIndex; i++)
           {
-            zero2 = FSharpFunc<N, N>.InvokeFast(op_Addition7, zero2, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<S, S>.InvokeFast(op_Subtraction, values[j1], mean), 2d));
+            sumOfSquares = FSharpFunc<N, N>.InvokeFast(op_Addition7, sumOfSquares, FSharpFunc<N, double>.InvokeFast(pow, FSharpFunc<S, S>.InvokeFast(op_Subtraction, values[i], mean), 2d));
           }
-          int j3 = values.Length;
-          N variance = FSharpFunc<N, int>.InvokeFast(divideByInt1, zero2, j3);
+          int deviationCount = values.Length;
+          N variance = FSharpFunc<N, int>.InvokeFast(divideByInt1, sumOfSquares, deviationCount);
           // The variance is computed once and used only to produce the standard deviation. It is
           // not returned.
           return new Tuple<S, R>(mean, sqrt.Invoke(variance));
