@@ -114,13 +114,13 @@ namespace MathsLib
       {
         if (obj != null)
         {
-          int num1 = this._tag;
-          int num2 = obj._tag;
-          if (num1 == num2)
+          int thisTag = this._tag;
+          int objTag = obj._tag;
+          if (thisTag == objTag)
             return 0;
           // Tags are only 0 or 1, so the difference is -1, 0 or 1 and cannot overflow. ILNumerics
           // always sorts before MathNetNumerics.
-          return num1 - num2;
+          return thisTag - objTag;
         }
         // A non-null value sorts after null.
         return 1;
@@ -145,11 +145,11 @@ namespace MathsLib
       {
         if (matrixTypeSetting != null)
         {
-          int num1 = this._tag;
-          int num2 = matrixTypeSetting._tag;
-          if (num1 == num2)
+          int thisTag = this._tag;
+          int objTag = matrixTypeSetting._tag;
+          if (thisTag == objTag)
             return 0;
-          return num1 - num2;
+          return thisTag - objTag;
         }
         return 1;
       }
@@ -177,9 +177,9 @@ namespace MathsLib
       MatrixTypeSetting matrixTypeSetting = obj as MatrixTypeSetting;
       if (matrixTypeSetting == null)
         return false;
-      int num1 = this._tag;
-      int num2 = matrixTypeSetting._tag;
-      return num1 == num2;
+      int thisTag = this._tag;
+      int objTag = matrixTypeSetting._tag;
+      return thisTag == objTag;
     }
 
     public bool Equals(MatrixTypeSetting obj)
@@ -188,9 +188,9 @@ namespace MathsLib
       {
         if (obj != null)
         {
-          int num1 = this._tag;
-          int num2 = obj._tag;
-          return num1 == num2;
+          int thisTag = this._tag;
+          int objTag = obj._tag;
+          return thisTag == objTag;
         }
         return false;
       }
