@@ -78,9 +78,9 @@ namespace MathsLib{
   /// inverse because it divides by the squared norm.
   /// </summary>
   public Quaternion ConjugateBy(Quaternion p){
-   Quaternion p2 = p*this;
-   var quaternion2 = p.Inverse();
-   return p2*quaternion2;
+   Quaternion product = p*this;
+   var pInverse = p.Inverse();
+   return product*pInverse;
   }
   
   /// <summary>
@@ -88,9 +88,9 @@ namespace MathsLib{
   /// instead of throwing.
   /// </summary>
   public Quaternion Inverse(){
-   Quaternion quaternion = this.Conjugate();
-   var num = this.SqMagnitude();
-   return quaternion/num;
+   Quaternion conjugate = this.Conjugate();
+   var sqMagnitude = this.SqMagnitude();
+   return conjugate/sqMagnitude;
   }
 
   /// <summary>
@@ -98,11 +98,11 @@ namespace MathsLib{
   /// b.Multiply(a).
   /// </summary>
   public Quaternion Multiply(Quaternion other){
-   var w2 = this.w*other.w-this.x*other.x-this.y*other.y-this.z*other.z;
-   var x2 = this.w*other.x+this.x*other.w+this.y*other.z-this.z*other.y;
-   var y2 = this.w*other.y-this.x*other.z+this.y*other.w+this.z*other.x;
-   var z2 = this.w*other.z+this.x*other.y-this.y*other.x+this.z*other.w;
-   return new Quaternion(w2, x2, y2, z2);
+   var w = this.w*other.w-this.x*other.x-this.y*other.y-this.z*other.z;
+   var x = this.w*other.x+this.x*other.w+this.y*other.z-this.z*other.y;
+   var y = this.w*other.y-this.x*other.z+this.y*other.w+this.z*other.x;
+   var z = this.w*other.z+this.x*other.y-this.y*other.x+this.z*other.w;
+   return new Quaternion(w, x, y, z);
   }
 
   /// <summary>
@@ -113,16 +113,16 @@ namespace MathsLib{
    Quaternion vecQuaternion = new Quaternion(vec);
    var rotated = this.Multiply(vecQuaternion);
    var inverse = this.Inverse();
-   Quaternion quaternion = rotated.Multiply(inverse);
-   var result = new Vector3d(quaternion.x, quaternion.y, quaternion.z);
+   Quaternion product = rotated.Multiply(inverse);
+   var result = new Vector3d(product.x, product.y, product.z);
    return result;
   }
 
   public Vector3d ToVector3d(){
-   double result = this.x;
-   double result2 = this.y;
-   double result3 = this.z;
-   return new Vector3d(result, result2, result3);
+   double x = this.x;
+   double y = this.y;
+   double z = this.z;
+   return new Vector3d(x, y, z);
   }
   
   /// <summary>
@@ -144,9 +144,9 @@ namespace MathsLib{
   /// and alpha 0.5 gives norm 2 at half the angle.
   /// </summary>
   public static Quaternion Pow(Quaternion q, double alpha){
-   var num = System.Math.Pow(System.Math.Sqrt(q.SqMagnitude()), alpha);
-   var quaternion = Quaternion.FromAngleAndAxis(q.Angle()*alpha, q.Axis());
-   return num*quaternion;
+   var scaledNorm = System.Math.Pow(System.Math.Sqrt(q.SqMagnitude()), alpha);
+   var rotation = Quaternion.FromAngleAndAxis(q.Angle()*alpha, q.Axis());
+   return scaledNorm*rotation;
   }
 
   public static Quaternion operator*(double scalar, Quaternion quat){
@@ -163,33 +163,30 @@ namespace MathsLib{
   }
 
   public static Quaternion operator/(Quaternion quat, double scalar){
-   var scalar2 = 1.0/scalar;
-   return scalar2*quat;
+   var reciprocal = 1.0/scalar;
+   return reciprocal*quat;
   }
   
   public static Quaternion operator/(Quaternion first, Quaternion second){
-   var quaternion = second.Inverse();
-   return first*quaternion;
+   var secondInverse = second.Inverse();
+   return first*secondInverse;
   }
   
   public static Quaternion operator*(Quaternion first, Quaternion second){
    return first.Multiply(second);
   }
   
-  /// <summary>
-  /// The locals are named x, y, z, z2 but hold w, x, y, z in that order, matching the constructor.
-  /// </summary>
   public static Quaternion operator+(Quaternion first, Quaternion second){
-   var x = first.w+second.w;
-   var y = first.x+second.x;
-   var z = first.y+second.y;
-   var z2 = first.z+second.z;
-   return new Quaternion(x, y, z, z2);
+   var w = first.w+second.w;
+   var x = first.x+second.x;
+   var y = first.y+second.y;
+   var z = first.z+second.z;
+   return new Quaternion(w, x, y, z);
   }
 
   public static Quaternion operator-(Quaternion first, Quaternion second){
-   var quaternion = -second;
-   return first+quaternion;
+   var negatedSecond = -second;
+   return first+negatedSecond;
   }
   
   public static Quaternion operator-(Quaternion q){
@@ -202,8 +199,8 @@ namespace MathsLib{
   /// </summary>
   public static Quaternion FromAngleAndAxis(Angle angle, Vector3d axis){
    var sinHalfAngle = System.Math.Sin(angle.InPositiveRadians/2.0);
-   var axis2 = axis.Normalised;
-   return new Quaternion(System.Math.Cos(angle.InPositiveRadians/2.0), axis2.XComponent*sinHalfAngle, axis2.YComponent*sinHalfAngle, axis2.ZComponent*sinHalfAngle);
+   var unitAxis = axis.Normalised;
+   return new Quaternion(System.Math.Cos(angle.InPositiveRadians/2.0), unitAxis.XComponent*sinHalfAngle, unitAxis.YComponent*sinHalfAngle, unitAxis.ZComponent*sinHalfAngle);
   }
 
   public static Quaternion RotationQuaternion(Vector3d axis, Angle angle){
@@ -219,15 +216,15 @@ namespace MathsLib{
   /// perpendicular to after0 line up.
   /// </summary>
   public static Quaternion FromVectors(Vector3d before0, Vector3d before1, Vector3d after0, Vector3d after1){
-   var quaternion = Adapters.QuaternionBuilder.FromVectors(before0, after0);
-   var rotatedBefore1 = quaternion.Rotate(before1);
+   var alignment = Adapters.QuaternionBuilder.FromVectors(before0, after0);
+   var rotatedBefore1 = alignment.Rotate(before1);
    var beforeResidual = rotatedBefore1-rotatedBefore1.Projection(after0);
    var afterResidual = after1-after1.Projection(after0);
    var angle = beforeResidual.AngleBetween(afterResidual);
    var turnAxis = beforeResidual.Cross(afterResidual).Dot(after0) < 0.0 ? Vector3d.Zero-after0 : after0;
    // If either perpendicular part is zero, the second rotation is undefined and the call throws.
    if(!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Vector3d>(afterResidual, Vector3d.Zero) && !LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Vector3d>(beforeResidual, Vector3d.Zero)){
-    var result = Quaternion.FromAngleAndAxis(angle, turnAxis).Multiply(quaternion);
+    var result = Quaternion.FromAngleAndAxis(angle, turnAxis).Multiply(alignment);
     return result;
    }
    var ex = new System.ArgumentException("Vectors not enough to define rotation, some must have been parallel");
@@ -243,26 +240,26 @@ namespace MathsLib{
     return false;
    }
    var q = (Quaternion)obj;
-   var w2 = this.w;
-   var x2 = this.x;
-   var y2 = this.y;
-   var z2 = this.z;
-   var w3 = q.w;
-   var x3 = q.x;
-   var y3 = q.y;
-   var z3 = q.z;
-   if(w2 == w3 && x2 == x3 && y2 == y3){
-    return z2 == z3;
+   var thisW = this.w;
+   var thisX = this.x;
+   var thisY = this.y;
+   var thisZ = this.z;
+   var qW = q.w;
+   var qX = q.x;
+   var qY = q.y;
+   var qZ = q.z;
+   if(thisW == qW && thisX == qX && thisY == qY){
+    return thisZ == qZ;
    }
    return false;
   }
   
   public override Int32 GetHashCode(){
-   var num = -1917366821;
-   num = (num + this.x.GetHashCode())*104729;
-   num = (num + this.y.GetHashCode())*104729;
-   num = (num + this.z.GetHashCode())*104729;
-   return num + this.w.GetHashCode();
+   var hash = -1917366821;
+   hash = (hash + this.x.GetHashCode())*104729;
+   hash = (hash + this.y.GetHashCode())*104729;
+   hash = (hash + this.z.GetHashCode())*104729;
+   return hash + this.w.GetHashCode();
   }
   public static Quaternion Zero{
     get{
