@@ -41,16 +41,15 @@ namespace MathsLib
 
     public virtual int GetHashCode(IEqualityComparer comp)
     {
-      if ((object) this != null)
+      if (this != null)
       {
-        int num1 = 0;
-        string data = ((LMathsException) (object) this).Data0;
-        int num2 = data == null ? 0 : data.GetHashCode();
-        // num1 is always 0, so the shift terms vanish and the hash is -1640531527 plus the hash of
+        int hash = 0;
+        string data = this.Data0;
+        int dataHash = data == null ? 0 : data.GetHashCode();
+        // hash is always 0, so the shift terms vanish and the hash is -1640531527 plus the hash of
         // the text. A null text hashes as 0, which gives -1640531527. The sum wraps silently in
         // unchecked arithmetic.
-        int num3 = -1640531527 + (num2 + ((num1 << 6) + (num1 >> 2)));
-        return num3;
+        return -1640531527 + (dataHash + ((hash << 6) + (hash >> 2)));
       }
       return 0;
     }
@@ -59,32 +58,32 @@ namespace MathsLib
 
     public virtual bool Equals(object obj, IEqualityComparer comp)
     {
-      if ((object) this == null)
+      if (this == null)
         return obj == null;
       Exception exception = obj as Exception;
-      if ((object) exception == null)
+      if (exception == null)
         return false;
       // Any other Exception type is unequal, even with the same message.
-      if (!((object) exception is LMathsException))
+      if (!(exception is LMathsException))
         return false;
-      return string.Equals(((LMathsException) (object) this).Data0, ((LMathsException) (object) exception).Data0);
+      return string.Equals(this.Data0, ((LMathsException) exception).Data0);
     }
 
     public bool Equals(Exception obj)
     {
-      if ((object) this == null)
+      if (this == null)
         return obj == null;
       if (obj == null)
         return false;
       if (!(obj is LMathsException))
         return false;
-      return string.Equals(((LMathsException) (object) this).Data0, ((LMathsException) (object) obj).Data0);
+      return string.Equals(this.Data0, ((LMathsException) obj).Data0);
     }
 
     public override bool Equals(object obj)
     {
       Exception exception = obj as Exception;
-      if ((object) exception != null)
+      if (exception != null)
         return this.Equals(exception);
       return false;
     }
