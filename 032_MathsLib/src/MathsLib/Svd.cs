@@ -79,13 +79,13 @@ namespace MathsLib
             if (this == null)
                 return 0;
 
-            int num = 0;
+            int hash = 0;
             // The fields are folded in reverse order (right, values, left) using the same combine
             // step as realmatrix. Reordering them would change every hash.
-            num = -1640531527 + (this.rightSingularVectors.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (this.singularValues.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (this.leftSingularVectors.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-            return num;
+            hash = -1640531527 + (this.rightSingularVectors.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+            hash = -1640531527 + (this.singularValues.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+            hash = -1640531527 + (this.leftSingularVectors.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+            return hash;
         }
         /// <exclude />
         public sealed override int GetHashCode()
@@ -107,10 +107,10 @@ namespace MathsLib
 
             // The comparison short-circuits from left to right, so a mismatch in the left vectors
             // skips the remaining comparisons.
-            if (this.leftSingularVectors.Equals((object)svd.leftSingularVectors, comp))
+            if (this.leftSingularVectors.Equals(svd.leftSingularVectors, comp))
             {
-                if (this.singularValues.Equals((object)svd.singularValues, comp))
-                    return this.rightSingularVectors.Equals((object)svd.rightSingularVectors, comp);
+                if (this.singularValues.Equals(svd.singularValues, comp))
+                    return this.rightSingularVectors.Equals(svd.rightSingularVectors, comp);
                 else
                     return false;
             }
