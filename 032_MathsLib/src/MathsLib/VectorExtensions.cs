@@ -12,11 +12,11 @@ namespace MathsLib{
   public static Vector3d AffineTransformBy(this Vector3d vec, RealMatrix mat){
    double[] affinevector = new double[]{vec.XComponent, vec.YComponent, vec.ZComponent, 1.0};
    var result = RealMatrixOps.multiplyArray(affinevector, mat.matrix);
-   var num = result[0];
-   var num2 = result[1];
-   var num3 = result[2];
+   var x = result[0];
+   var y = result[1];
+   var z = result[2];
 
-   return new Vector3d(num, num2, num3);
+   return new Vector3d(x, y, z);
   }
  }
 

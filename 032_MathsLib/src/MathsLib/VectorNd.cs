@@ -44,21 +44,19 @@ namespace MathsLib
         {
             // Map2 requires both arrays to have the same length and throws when they differ, so a
             // dot product of vectors of different lengths fails here instead of being truncated.
-            double[] array = ArrayModule.Map2<double, double, double>(Closures.ProductOperator.SharedProduct, this.components, vec.components);
+            double[] products = ArrayModule.Map2<double, double, double>(Closures.ProductOperator.SharedProduct, this.components, vec.components);
 
-            if (array == null)
+            if (products == null)
                 throw new ArgumentNullException("array");
 
 
             // An empty vector gives a dot product of 0.0, since the loop never runs.
-            double num = 0.0;
+            double sum = 0.0;
 
-            for (int i = 0; i < array.Length; ++i)
-                num = num + array[i];
+            for (int i = 0; i < products.Length; ++i)
+                sum = sum + products[i];
 
-            double result = num;
-
-            return result;
+            return sum;
         }
 
         /// <summary>
@@ -94,12 +92,12 @@ namespace MathsLib
                     throw new ArgumentNullException("array");
 
 
-                double[] array = new double[components.Length];
+                double[] unitComponents = new double[components.Length];
 
-                for (int i = 0; i < array.Length; ++i)
-                    array[i] = components[i] / Math.Sqrt(this.lazySqMagnitude.Value);
+                for (int i = 0; i < unitComponents.Length; ++i)
+                    unitComponents[i] = components[i] / Math.Sqrt(this.lazySqMagnitude.Value);
 
-                return new VectorNd(array);
+                return new VectorNd(unitComponents);
             }
         }
         /// <summary>
@@ -201,12 +199,12 @@ namespace MathsLib
             if (components == null)
                 throw new ArgumentNullException("array");
 
-            double[] array = new double[components.Length];
+            double[] negated = new double[components.Length];
 
-            for (int i = 0; i < array.Length; ++i)
-                array[i] = -components[i];
+            for (int i = 0; i < negated.Length; ++i)
+                negated[i] = -components[i];
 
-            return new VectorNd(array);
+            return new VectorNd(negated);
         }
 
         /// <summary>
@@ -222,11 +220,11 @@ namespace MathsLib
                 throw new ArgumentNullException("array");
 
 
-            double[] array = new double[components.Length];
-            for (int i = 0; i < array.Length; ++i)
-                array[i] = components[i] * scalar;
+            double[] scaled = new double[components.Length];
+            for (int i = 0; i < scaled.Length; ++i)
+                scaled[i] = components[i] * scalar;
 
-            return new VectorNd(array);
+            return new VectorNd(scaled);
         }
 
         /// <summary>
