@@ -257,16 +257,16 @@ namespace MathsLib
                 {
                     if (this is EigenValues.RealEigenvalues)
                     {
-                        EigenValues.RealEigenvalues realEigenvalues1 = (EigenValues.RealEigenvalues)this;
-                        EigenValues.RealEigenvalues realEigenvalues2 = (EigenValues.RealEigenvalues)eigenValues;
+                        EigenValues.RealEigenvalues thisReal = (EigenValues.RealEigenvalues)this;
+                        EigenValues.RealEigenvalues objReal = (EigenValues.RealEigenvalues)eigenValues;
                         // This uses the supplied comparer. Under F#'s default comparer a NaN
                         // element is not equal to itself, so a list holding NaN may compare
                         // unequal here.
-                        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IReadOnlyList<double>>(comp, realEigenvalues1.item, realEigenvalues2.item);
+                        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IReadOnlyList<double>>(comp, thisReal.item, objReal.item);
                     }
-                    EigenValues.ComplexEigenvalues complexEigenvalues1 = (EigenValues.ComplexEigenvalues)this;
-                    EigenValues.ComplexEigenvalues complexEigenvalues2 = (EigenValues.ComplexEigenvalues)eigenValues;
-                    return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IReadOnlyList<System.Numerics.Complex>>(comp, complexEigenvalues1.item, complexEigenvalues2.item);
+                    EigenValues.ComplexEigenvalues thisComplex = (EigenValues.ComplexEigenvalues)this;
+                    EigenValues.ComplexEigenvalues objComplex = (EigenValues.ComplexEigenvalues)eigenValues;
+                    return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IReadOnlyList<System.Numerics.Complex>>(comp, thisComplex.item, objComplex.item);
                 }
                 return false;
             }
@@ -283,16 +283,16 @@ namespace MathsLib
                     {
                         if (this is EigenValues.RealEigenvalues)
                         {
-                            EigenValues.RealEigenvalues realEigenvalues1 = (EigenValues.RealEigenvalues)this;
-                            EigenValues.RealEigenvalues realEigenvalues2 = (EigenValues.RealEigenvalues)obj;
+                            EigenValues.RealEigenvalues thisReal = (EigenValues.RealEigenvalues)this;
+                            EigenValues.RealEigenvalues objReal = (EigenValues.RealEigenvalues)obj;
                             // This uses F# ER equality, under which NaN equals NaN. As a result,
                             // Equals(EigenValues) can return true where Equals(object, comp)
                             // returns false for the same pair of lists.
-                            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<IReadOnlyList<double>>(realEigenvalues1.item, realEigenvalues2.item);
+                            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<IReadOnlyList<double>>(thisReal.item, objReal.item);
                         }
-                        EigenValues.ComplexEigenvalues complexEigenvalues1 = (EigenValues.ComplexEigenvalues)this;
-                        EigenValues.ComplexEigenvalues complexEigenvalues2 = (EigenValues.ComplexEigenvalues)obj;
-                        return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<IReadOnlyList<System.Numerics.Complex>>(complexEigenvalues1.item, complexEigenvalues2.item);
+                        EigenValues.ComplexEigenvalues thisComplex = (EigenValues.ComplexEigenvalues)this;
+                        EigenValues.ComplexEigenvalues objComplex = (EigenValues.ComplexEigenvalues)obj;
+                        return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<IReadOnlyList<System.Numerics.Complex>>(thisComplex.item, objComplex.item);
                     }
                     return false;
                 }
@@ -546,12 +546,12 @@ namespace MathsLib
                 throw new ArgumentException(string.Format("{0}\n{1} = {2}", LanguagePrimitives.ErrorStrings.InputMustBeNonNegativeString, "count", columns), "count");
             // The array is filled eagerly, so every triplet is computed before the method returns.
             // Pairs come in index order, starting at 0.
-            var realArray = new Tuple<double, VectorNd>[columns];
-            for (int index = 0; index < realArray.Length; ++index)
-                realArray[index] = Adapters.SingularTriplets.SingularTriplet(this, index);
+            var pairs = new Tuple<double, VectorNd>[columns];
+            for (int index = 0; index < pairs.Length; ++index)
+                pairs[index] = Adapters.SingularTriplets.SingularTriplet(this, index);
             // The array is returned as IEnumerable, but callers can still cast it back and change
             // its elements.
-            return realArray;
+            return pairs;
         }
     }
     /// <summary>
