@@ -59,8 +59,8 @@ namespace MathsLib
                 throw new ArgumentException(Mathematics.MATRIX_SIZE_MUST_MATCH);
             // Both operands must be MathNet-backed to reach the arithmetic, and the sum is wrapped
             // in a new realmatrix, so neither input is modified.
-            if (matrixA is realmatrix.MathNetNumericsMatrix itemA && matrixB is realmatrix.MathNetNumericsMatrix itemB)
-                return realmatrix.NewMathNetNumericsMatrix(itemA.item + itemB.item); //outcome matches type switch
+            if (matrixA is realmatrix.MathNetNumericsMatrix mathNetA && matrixB is realmatrix.MathNetNumericsMatrix mathNetB)
+                return realmatrix.NewMathNetNumericsMatrix(mathNetA.item + mathNetB.item); //outcome matches type switch
             // Any other pairing of cases reaches NotSupportedException instead.
             if (!(matrixA is realmatrix.MathNetNumericsMatrix) && !(matrixB is realmatrix.MathNetNumericsMatrix))
                 throw new LMathsException("ILNumerics is not referenced and enabled in this build.  Use alternative maths provider.");
@@ -77,8 +77,8 @@ namespace MathsLib
             // matrixA minus matrixB, so operand order matters.
             if (!(rows(matrixA) == rows(matrixB) && columns(matrixA) == columns(matrixB)))
                 throw new ArgumentException(Mathematics.MATRIX_SIZE_MUST_MATCH);
-            if (matrixA is realmatrix.MathNetNumericsMatrix itemA && matrixB is realmatrix.MathNetNumericsMatrix itemB)
-                return realmatrix.NewMathNetNumericsMatrix(itemA.item - itemB.item); //outcome matches type switch
+            if (matrixA is realmatrix.MathNetNumericsMatrix mathNetA && matrixB is realmatrix.MathNetNumericsMatrix mathNetB)
+                return realmatrix.NewMathNetNumericsMatrix(mathNetA.item - mathNetB.item); //outcome matches type switch
             if (!(matrixA is realmatrix.MathNetNumericsMatrix) && !(matrixB is realmatrix.MathNetNumericsMatrix))
                 throw new LMathsException("ILNumerics is not referenced and enabled in this build.  Use alternative maths provider.");
             throw new NotSupportedException();
@@ -95,8 +95,8 @@ namespace MathsLib
             // while a 2x3 times a 2x3 throws.
             if (columns(matrixA) != rows(matrixB))
                 throw new ArgumentException(Mathematics.MATRIX_COLUMNS_MUST_EQUAL_VECTOR_LENGTH);
-            if (matrixA is realmatrix.MathNetNumericsMatrix itemA && matrixB is realmatrix.MathNetNumericsMatrix itemB)
-                return realmatrix.NewMathNetNumericsMatrix(itemA.item * itemB.item); //outcome matches type switch
+            if (matrixA is realmatrix.MathNetNumericsMatrix mathNetA && matrixB is realmatrix.MathNetNumericsMatrix mathNetB)
+                return realmatrix.NewMathNetNumericsMatrix(mathNetA.item * mathNetB.item); //outcome matches type switch
             if (!(matrixA is realmatrix.MathNetNumericsMatrix) && !(matrixB is realmatrix.MathNetNumericsMatrix))
                 throw new LMathsException("ILNumerics is not referenced and enabled in this build.  Use alternative maths provider.");
             throw new NotSupportedException();
