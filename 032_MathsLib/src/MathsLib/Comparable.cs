@@ -20,11 +20,11 @@ namespace MathsLib
             {
                 return 1;
             }
-            if (obj is Comparable<T0> _obj)
+            if (obj is Comparable<T0> other)
             {
                 // Only the supplied comparison decides the order; the comparison does not read any
                 // of the other instance's state.
-                return FSharpFunc<T0, T0>.InvokeFast<int>(this.comparison, this.a, _obj.a);
+                return FSharpFunc<T0, T0>.InvokeFast<int>(this.comparison, this.a, other.a);
             }
             // Only another Comparable of the same type argument can be compared.
             throw new ArgumentException("types don't match");
@@ -36,14 +36,14 @@ namespace MathsLib
             {
                 return false;
             }
-            if (obj is Comparable<T0> _obj)
+            if (obj is Comparable<T0> other)
             {
-                T0 gi = this.a;
-                T0 gi2 = _obj.a;
+                T0 thisValue = this.a;
+                T0 otherValue = other.a;
                 // Equality uses F# structural equality on the wrapped values and ignores the
                 // comparison function. Because of this, Equals can disagree with CompareTo
                 // returning 0.
-                return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<T0>(gi, gi2);
+                return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<T0>(thisValue, otherValue);
             }
             return false;
         }

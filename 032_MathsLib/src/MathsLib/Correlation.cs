@@ -44,30 +44,30 @@ namespace MathsLib
         {
             // The range starts at max(n, 0) and ends at the last function index. An empty function
             // array gives an empty range and a result of 0.
-            var ints = SeqModule.ToList(Operators.CreateSequence(Operators.OperatorIntrinsics.RangeInt32((n < 0) ? 0 : n, 1, functionAsArray.Length - 1)));
+            var indices = SeqModule.ToList(Operators.CreateSequence(Operators.OperatorIntrinsics.RangeInt32((n < 0) ? 0 : n, 1, functionAsArray.Length - 1)));
             // Example: function [1, 2, 3], kernel [4, 5] and n = 1 give 2*4 + 3*5 = 23.
             FSharpFunc<int, double> mapping = FuncConvert.FromFunc((int i) => functionAsArray[i] * Correlation.CreateKernelAccessor(n, kernalAsArray).Invoke(i));
-            var lst = ListModule.Map(mapping, ints);
+            var products = ListModule.Map(mapping, indices);
 
             // A null TailOrNull marks the empty list.
-            if (lst.TailOrNull is null)
+            if (products.TailOrNull is null)
             {
                 return 0.0;
             }
             else
             {
-                double head = 0.0;
-                FSharpList<double> tail = lst;
+                double sum = 0.0;
+                FSharpList<double> tail = products;
 
                 // The terminal empty node has a null tail, so the loop adds every element exactly
                 // once.
                 while (!(tail.TailOrNull is null))
                 {
-                    double head1 = tail.HeadOrDefault;
-                    head += head1;
+                    double product = tail.HeadOrDefault;
+                    sum += product;
                     tail = tail.TailOrNull;
                 }
-                return head;
+                return sum;
             }
         }
     }

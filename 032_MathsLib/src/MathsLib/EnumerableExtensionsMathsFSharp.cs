@@ -15,12 +15,12 @@ namespace MathsLib
         /// </summary>
         public static double Median<TSource>(this IEnumerable<TSource> sequence, Func<TSource, double> medianFunc)
         {
-            var func = FuncConvert.FromFunc(medianFunc);
+            var sortKey = FuncConvert.FromFunc(medianFunc);
             if (SeqModule.IsEmpty(sequence)) throw new InvalidOperationException(Mathematics.MEDIAN_OF_EMPTY_SEQUENCE);
             var length = SeqModule.Length(sequence);
             // Only the sorted prefix up to one past the middle is kept. For 4 items that is 3, for
             // 5 items also 3.
-            var upToMiddle = SeqModule.Truncate(length / 2 + 1, SeqModule.SortBy(func, sequence));
+            var upToMiddle = SeqModule.Truncate(length / 2 + 1, SeqModule.SortBy(sortKey, sequence));
             // Even length averages the two middle items: for 4 items, skip 1 of the 3 kept and
             // average items 2 and 3.
             if (length % 2 == 0)
@@ -49,10 +49,10 @@ namespace MathsLib
         /// </summary>
         public static float Median<TSource>(this IEnumerable<TSource> sequence, Func<TSource, float> medianFunc)
         {
-			var func = FuncConvert.FromFunc(medianFunc);
+			var sortKey = FuncConvert.FromFunc(medianFunc);
 			if (SeqModule.IsEmpty(sequence)) throw new InvalidOperationException(Mathematics.MEDIAN_OF_EMPTY_SEQUENCE);
 			var length = SeqModule.Length(sequence);
-			var upToMiddle = SeqModule.Truncate(length / 2 + 1, SeqModule.SortBy(func, sequence));
+			var upToMiddle = SeqModule.Truncate(length / 2 + 1, SeqModule.SortBy(sortKey, sequence));
 			if (length % 2 == 0)
 				return SeqModule.Skip(length / 2 - 1, upToMiddle).Average(medianFunc);
 			return medianFunc(SeqModule.Head(SeqModule.Skip(length / 2, upToMiddle)));

@@ -21,9 +21,9 @@ namespace MathsLib
             // A negative dimension cannot size the direction array.
             if (dimension < 0)
             {
-                object[] objArray = new object[] { ErrorStrings.InputMustBeNonNegativeString, "count", dimension };
-                string str = string.Format("{0}\n{1} = {2}", objArray);
-                throw new ArgumentException(str, "count");
+                object[] formatArgs = new object[] { ErrorStrings.InputMustBeNonNegativeString, "count", dimension };
+                string message = string.Format("{0}\n{1} = {2}", formatArgs);
+                throw new ArgumentException(message, "count");
             }
             else
             {

@@ -8,11 +8,11 @@ namespace MathsLib
         /// </summary>
         public static RealMatrix CreateZYXRotation(Angle yaw, Angle pitch, Angle roll)
         {
-            var rz1 = TransformationMatrices4d.createRoatationAboutZ(yaw);
+            var rz = TransformationMatrices4d.createRoatationAboutZ(yaw);
             var ry = TransformationMatrices4d.createRoatationAboutY(pitch);
-            var rz1xry = new RealMatrix(RealMatrixOps.multiplyMatrix(rz1.matrix, ry.matrix));
+            var rzRy = new RealMatrix(RealMatrixOps.multiplyMatrix(rz.matrix, ry.matrix));
             var rx = TransformationMatrices4d.createRoatationAboutX(roll);
-            return new RealMatrix(RealMatrixOps.multiplyMatrix(rz1xry.matrix, rx.matrix));
+            return new RealMatrix(RealMatrixOps.multiplyMatrix(rzRy.matrix, rx.matrix));
         }
 
         /// <summary>

@@ -37,9 +37,9 @@ namespace MathsLib
         /// </summary>
         public static e CombineThreeOperations<a,b,c,d,e>(FSharpFunc<a,FSharpFunc<b,d>> f, FSharpFunc<c,FSharpFunc<a,b>> X, FSharpFunc<d,FSharpFunc<a,e>> Y, a first, c second)
         {
-            var c1 = X.Invoke(second).Invoke(first);
-            var d1 = f.Invoke(first).Invoke(c1);
-            return Y.Invoke(d1).Invoke(first);
+            var xResult = X.Invoke(second).Invoke(first);
+            var fResult = f.Invoke(first).Invoke(xResult);
+            return Y.Invoke(fResult).Invoke(first);
 
         }
     }
