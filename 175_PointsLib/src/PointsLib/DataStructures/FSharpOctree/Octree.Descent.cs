@@ -5,7 +5,7 @@ using Microsoft.FSharp.Core;
 
 namespace PointsLib.DataStructures.FSharpOctree
 {
-    // The descent and collection steps that the octree module (Octree.2.cs) and its node types
+    // The descent and collection steps that the octree module (Octree.Module.cs) and its node types
     // (FSharpOctree.cs) call.
     internal static partial class Octree
     {

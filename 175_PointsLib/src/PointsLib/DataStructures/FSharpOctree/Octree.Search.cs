@@ -4,7 +4,7 @@ using System.Linq;
 namespace PointsLib.DataStructures.FSharpOctree
 {
   // The constructor and nearest-neighbour searches of Octree<a> (its range search and building are
-  // in Octree.cs; the node helpers in Octree.2.cs).
+  // in Octree.cs; the node helpers in Octree.Module.cs).
   public partial class Octree<a>
   {
     internal Octree(OctreeNode<a> root)

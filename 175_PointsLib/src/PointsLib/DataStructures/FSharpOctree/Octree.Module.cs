@@ -79,11 +79,11 @@ namespace PointsLib.DataStructures.FSharpOctree
           FSharpFunc<LeafNode<a>, b> leafFunc,
           FSharpFunc<TreeNode<a>, b> treeFunc,
           OctreeNode<a> node) where a : I3DCoordinate {
-            var variable0 = node.NodeTypeValue;
-            if (variable0 is NodeType<a>.Leaf leaf)
+            var nodeType = node.NodeTypeValue;
+            if (nodeType is NodeType<a>.Leaf leaf)
                 return leafFunc.Invoke(leaf.item);
             else {
-                var tr = (NodeType<a>.Tree) variable0;
+                var tr = (NodeType<a>.Tree) nodeType;
                 return treeFunc.Invoke(tr.item);
             }
         }
@@ -104,14 +104,14 @@ namespace PointsLib.DataStructures.FSharpOctree
               OctreeNode<a> node_) {
 
                 if(func_.Invoke(node_)) {
-                    var variable0 = node_.NodeTypeValue;
-                    if(variable0 is NodeType<a>.Leaf) {
+                    var nodeType = node_.NodeTypeValue;
+                    if(nodeType is NodeType<a>.Leaf) {
                         // Results are prepended, so the output order is the reverse of the visit
                         // order.
                         return FSharpList<OctreeNode<a>>.Cons(node_, results_);
                     }
                     else {
-                        var tr = (NodeType<a>.Tree) variable0;
+                        var tr = (NodeType<a>.Tree) nodeType;
 
                         return ArrayModule.Fold(
                             FSharpFunc<FSharpList<OctreeNode<a>>, FSharpFunc<OctreeNode<a>, FSharpList<OctreeNode<a>>>>.FromConverter(
@@ -182,14 +182,14 @@ namespace PointsLib.DataStructures.FSharpOctree
             // Each child sits a quarter of the parent's size off its centre along each axis and is
             // half the parent's size. Example: centre 0, width 8 gives child centres at -2 or +2
             // with width 4.
-            var num1 = node.DimensionsValue.widthValue / 4.0;
-            var one = xaxis ? cx + num1 : cx - num1;
+            var quarterWidth = node.DimensionsValue.widthValue / 4.0;
+            var childX = xaxis ? cx + quarterWidth : cx - quarterWidth;
             var cy = node.PositionValue.Y;
-            var num2 = node.DimensionsValue.heightValue / 4.0;
-            var two = yaxis ? cy + num2 : cy - num2;
+            var quarterHeight = node.DimensionsValue.heightValue / 4.0;
+            var childY = yaxis ? cy + quarterHeight : cy - quarterHeight;
             var cz = node.PositionValue.Z;
-            var num3 = node.DimensionsValue.depthValue / 4.0;
-            PointsLib.I3DCoordinate coordinate3D = CoordinateFactory3D.createCartesian(one, two, zaxis ? cz + num3 : cz - num3);
+            var quarterDepth = node.DimensionsValue.depthValue / 4.0;
+            PointsLib.I3DCoordinate coordinate3D = CoordinateFactory3D.createCartesian(childX, childY, zaxis ? cz + quarterDepth : cz - quarterDepth);
             Size newSize = new Size(node.DimensionsValue.widthValue / 2.0, node.DimensionsValue.heightValue / 2.0, node.DimensionsValue.depthValue / 2.0);
             // The child gets a parent link here, but the parent's child slot is left unset. The
             // caller must store the node in the matching slot.
@@ -208,24 +208,24 @@ namespace PointsLib.DataStructures.FSharpOctree
           OctreeNode<a> node) where a : I3DCoordinate
         {
             var cx = node.PositionValue.X;
-            var num1 = node.DimensionsValue.widthValue / 4.0;
-            var one = xaxis ? cx + num1 : cx - num1;
+            var quarterWidth = node.DimensionsValue.widthValue / 4.0;
+            var childX = xaxis ? cx + quarterWidth : cx - quarterWidth;
             var cy = node.PositionValue.Y;
-            var num2 = node.DimensionsValue.heightValue / 4.0;
-            var two = yaxis ? cy + num2 : cy - num2;
+            var quarterHeight = node.DimensionsValue.heightValue / 4.0;
+            var childY = yaxis ? cy + quarterHeight : cy - quarterHeight;
             var cz = node.PositionValue.Z;
-            var num3 = node.DimensionsValue.depthValue / 4.0;
-            PointsLib.I3DCoordinate coordinate3D = CoordinateFactory3D.createCartesian(one, two, zaxis ? cz + num3 : cz - num3);
+            var quarterDepth = node.DimensionsValue.depthValue / 4.0;
+            PointsLib.I3DCoordinate coordinate3D = CoordinateFactory3D.createCartesian(childX, childY, zaxis ? cz + quarterDepth : cz - quarterDepth);
             return new OctreeNode<a>(coordinate3D, new Size(node.DimensionsValue.widthValue / 2.0, node.DimensionsValue.heightValue / 2.0, node.DimensionsValue.depthValue / 2.0), FSharpOption<OctreeNode<a>>.Some(node), NodeType<a>.NewLeaf(new LeafNode<a>(elements)), null);
         }
 
         internal static IEnumerable<a> containedPoints<a>(
           OctreeNode<a> oNode) where a : I3DCoordinate
         {
-            var variable0 = oNode.NodeTypeValue;
-            if(variable0 is NodeType<a>.Leaf leaf)
+            var nodeType = oNode.NodeTypeValue;
+            if(nodeType is NodeType<a>.Leaf leaf)
                 return leaf.item.elementList;
-            NodeType<a>.Tree tree = (NodeType<a>.Tree) variable0;
+            NodeType<a>.Tree tree = (NodeType<a>.Tree) nodeType;
             return ContainedPointsOfTree(tree.item);
         }
 
@@ -246,14 +246,14 @@ namespace PointsLib.DataStructures.FSharpOctree
             {
                 // The strict bounds test makes a point lying exactly on the root's faces count as
                 // outside, so it throws.
-                FSharpOption<OctreeNode<a>> internalInsert =
+                FSharpOption<OctreeNode<a>> containing =
                     element.X > root.MinX && element.X < root.MaxX && element.Y > root.MinY && element.Y < root.MaxY && element.Z > root.MinZ && element.Z < root.MaxZ
                         ? FSharpOption<OctreeNode<a>>.Some(FindContainingLeafNode(element, tree))
                         : null;
-                if (internalInsert == null)
+                if (containing == null)
                     throw new Exception("Outside bounds of root");
 
-                var oNode = internalInsert.Value;
+                var oNode = containing.Value;
 
                 NodeType<a> nodeType = oNode.NodeTypeValue;
 
@@ -270,17 +270,17 @@ namespace PointsLib.DataStructures.FSharpOctree
                 var yPositive = element.Y >= oNode.PositionValue.Y;
                 var zPositive = element.Z >= oNode.PositionValue.Z;
 
-                var x = oNode.PositionValue.X;
-                var y2 = oNode.DimensionsValue.widthValue / 4.0;
-                var one = xPositive ? x + y2 : x - y2;
-                var y3 = oNode.PositionValue.Y;
-                var y4 = oNode.DimensionsValue.heightValue / 4.0;
-                var two = yPositive ? y3 + y4 : y3 - y4;
-                var z = oNode.PositionValue.Z;
-                var y5 = oNode.DimensionsValue.depthValue / 4.0;
-                var three = zPositive ? z + y5 : z - y5;
+                var cx = oNode.PositionValue.X;
+                var quarterWidth = oNode.DimensionsValue.widthValue / 4.0;
+                var childX = xPositive ? cx + quarterWidth : cx - quarterWidth;
+                var cy = oNode.PositionValue.Y;
+                var quarterHeight = oNode.DimensionsValue.heightValue / 4.0;
+                var childY = yPositive ? cy + quarterHeight : cy - quarterHeight;
+                var cz = oNode.PositionValue.Z;
+                var quarterDepth = oNode.DimensionsValue.depthValue / 4.0;
+                var childZ = zPositive ? cz + quarterDepth : cz - quarterDepth;
 
-                PointsLib.I3DCoordinate coordinate3D = new Point3D(new Vector3d(one, two, three));
+                PointsLib.I3DCoordinate coordinate3D = new Point3D(new Vector3d(childX, childY, childZ));
                 var newSize = new Size(oNode.DimensionsValue.widthValue / 2.0, oNode.DimensionsValue.heightValue / 2.0, oNode.DimensionsValue.depthValue / 2.0);
 
                 // A new child is created and written into the slot on every pass through a tree
@@ -292,17 +292,17 @@ namespace PointsLib.DataStructures.FSharpOctree
                         : NodeType<a>.NewLeaf(new LeafNode<a>(FSharpList<a>.Empty)),
                     null);
 
-                var tNode_tNode = tNode.childSlots;
+                var childSlots = tNode.childSlots;
                 {
                     var xisPositive = element.X >= oNode.PositionValue.X;
                     var yisPositive = element.Y >= oNode.PositionValue.Y;
                     var zisPositive = element.Z >= oNode.PositionValue.Z;
 
-                    var x2 = Convert.ToInt32(xisPositive) << 2;
-                    var y6 = Convert.ToInt32(yisPositive) << 1;
-                    var z2 = Convert.ToInt32(zisPositive);
-                    var index = x2 | y6 | z2;
-                    tNode_tNode[index] = FSharpOption<OctreeNode<a>>.Some(sNode);
+                    var xBit = Convert.ToInt32(xisPositive) << 2;
+                    var yBit = Convert.ToInt32(yisPositive) << 1;
+                    var zBit = Convert.ToInt32(zisPositive);
+                    var index = xBit | yBit | zBit;
+                    childSlots[index] = FSharpOption<OctreeNode<a>>.Some(sNode);
                 }
 
                 var sNodeType = sNode.NodeTypeValue;
@@ -342,52 +342,52 @@ namespace PointsLib.DataStructures.FSharpOctree
             var newLeaf = FSharpList<a>.Cons(element, FSharpList<a>.Empty);
 
             var parentNodeX = parentNode.PositionValue.X;
-            var x = parentNode.DimensionsValue.widthValue / 4.0;
-            var one = xisPositive ? parentNodeX + x : parentNodeX - x;
+            var quarterWidth = parentNode.DimensionsValue.widthValue / 4.0;
+            var childX = xisPositive ? parentNodeX + quarterWidth : parentNodeX - quarterWidth;
             var parentNodeY = parentNode.PositionValue.Y;
-            var y = parentNode.DimensionsValue.heightValue / 4.0;
-            var two = yisPositive ? parentNodeY + y : parentNodeY - y;
+            var quarterHeight = parentNode.DimensionsValue.heightValue / 4.0;
+            var childY = yisPositive ? parentNodeY + quarterHeight : parentNodeY - quarterHeight;
             var parentNodeZ = parentNode.PositionValue.Z;
-            var z = parentNode.DimensionsValue.depthValue / 4.0;
-            var three = zisPositive ? parentNodeZ + z : parentNodeZ - z;
+            var quarterDepth = parentNode.DimensionsValue.depthValue / 4.0;
+            var childZ = zisPositive ? parentNodeZ + quarterDepth : parentNodeZ - quarterDepth;
 
-            PointsLib.I3DCoordinate coordinate3D = new Point3D(new Vector3d(one, two, three));
+            PointsLib.I3DCoordinate coordinate3D = new Point3D(new Vector3d(childX, childY, childZ));
             var newSize = new Size(parentNode.DimensionsValue.widthValue / 2.0, parentNode.DimensionsValue.heightValue / 2.0, parentNode.DimensionsValue.depthValue / 2.0);
 
             var generatedChildNode = new OctreeNode<a>(coordinate3D, newSize, FSharpOption<OctreeNode<a>>.Some(parentNode),
                 NodeType<a>.NewLeaf(new LeafNode<a>(newLeaf)), null);
 
-            FSharpOption<OctreeNode<a>> internalInsert = FSharpOption<OctreeNode<a>>.Some(generatedChildNode);
+            FSharpOption<OctreeNode<a>> childSlot = FSharpOption<OctreeNode<a>>.Some(generatedChildNode);
 
-            var tNode_tNode = tNode.childSlots;
+            var childSlots = tNode.childSlots;
             {
                 var xisPositive_1 = element.X >= parentNode.PositionValue.X;
                 var yisPositive_1 = element.Y >= parentNode.PositionValue.Y;
                 var zisPositive_1 = element.Z >= parentNode.PositionValue.Z;
 
-                var x2 = Convert.ToInt32(xisPositive_1) << 2;
-                var y4 = Convert.ToInt32(yisPositive_1) << 1;
-                var z2 = Convert.ToInt32(zisPositive_1);
-                var index = x2 | y4 | z2;
-                tNode_tNode[index] = internalInsert;
+                var xBit = Convert.ToInt32(xisPositive_1) << 2;
+                var yBit = Convert.ToInt32(yisPositive_1) << 1;
+                var zBit = Convert.ToInt32(zisPositive_1);
+                var index = xBit | yBit | zBit;
+                childSlots[index] = childSlot;
             }
         }
 
         /// <summary>
-        /// The leaf-capacity insert. A leaf takes the element while it holds num or fewer elements,
-        /// so it can reach num+1. A fuller leaf, unless all its points equal the element, turns
-        /// into an empty tree and its points are re-inserted through it.
+        /// The leaf-capacity insert. A leaf takes the element while it holds leafCapacity or fewer
+        /// elements, so it can reach leafCapacity+1. A fuller leaf, unless all its points equal the
+        /// element, turns into an empty tree and its points are re-inserted through it.
         /// </summary>
-        internal static void insertElementAlt<a>(a element, int num, OctreeNode<a> oNode) where a : I3DCoordinate
+        internal static void insertElementAlt<a>(a element, int leafCapacity, OctreeNode<a> oNode) where a : I3DCoordinate
         {
-            var internalInsert =
+            var target =
                 element.X > oNode.MinX && element.X < oNode.MaxX && element.Y > oNode.MinY && element.Y < oNode.MaxY && element.Z > oNode.MinZ && element.Z < oNode.MaxZ
                     ? FSharpOption<OctreeNode<a>>.Some(FindInsertLeafNode(element, oNode))
                     : null;
-            if (internalInsert == null)
+            if (target == null)
                 throw new Exception("Cannot insert element which is outside the bounds of root");
 
-            var parentNode = internalInsert.Value;
+            var parentNode = target.Value;
 
             NodeType<a> nodeType = parentNode.NodeTypeValue;
 
@@ -397,9 +397,9 @@ namespace PointsLib.DataStructures.FSharpOctree
                 {
                     var lNode = nLeaf.item;
 
-                    // The comparison is <=, so a leaf with exactly num elements still accepts one
-                    // more.
-                    if (lNode.elementList.Length <= num || lNode.elementList.All(p => p.X == element.X && p.Y == element.Y && p.Z == element.Z))
+                    // The comparison is <=, so a leaf with exactly leafCapacity elements still
+                    // accepts one more.
+                    if (lNode.elementList.Length <= leafCapacity || lNode.elementList.All(p => p.X == element.X && p.Y == element.Y && p.Z == element.Z))
                     {
                         lNode.Elements = FSharpList<a>.Cons(element, lNode.elementList);
                         return;
@@ -417,22 +417,22 @@ namespace PointsLib.DataStructures.FSharpOctree
                     var root = RootOf(parentNode);
                     FSharpList<a> remaining_list = remaining;
                     a moving;
-                    var list_tail1 = remaining_list.TailOrNull;
+                    var tail = remaining_list.TailOrNull;
 
                     // The loop stops while the tail is still non-null, so it re-inserts every
                     // element except the last cell of the list.
-                    while (list_tail1 != null)
+                    while (tail != null)
                     {
                         moving = remaining_list.HeadOrDefault;
-                        insertElementAlt(moving, num, root);
+                        insertElementAlt(moving, leafCapacity, root);
 
-                        remaining_list = list_tail1;
-                        list_tail1 = remaining_list.TailOrNull;
+                        remaining_list = tail;
+                        tail = remaining_list.TailOrNull;
                     }
 
                     // The new element goes in after the old ones, into the node that is now a
                     // tree.
-                    insertElementAlt(element, num, root);
+                    insertElementAlt(element, leafCapacity, root);
                     break;
                 }
 
@@ -466,8 +466,7 @@ namespace PointsLib.DataStructures.FSharpOctree
                 FSharpOption<OctreeNode<a>> parent = oNode.ParentValue;
                 if (parent != null)
                 {
-                    FSharpOption<OctreeNode<a>> fSharpOption = parent;
-                    oNode = fSharpOption.Value;
+                    oNode = parent.Value;
                 }
                 else
                     break;
@@ -514,11 +513,11 @@ namespace PointsLib.DataStructures.FSharpOctree
           double maxRange,
           OctreeNode<c> tree) where a : I3DCoordinate where c : I3DCoordinate
         {
-            var variable0 = Math.Pow(LanguagePrimitives.ExplicitDynamic<b, double>(k) / 15.0, 0.3333) / 2.0;
+            var widthFraction = Math.Pow(LanguagePrimitives.ExplicitDynamic<b, double>(k) / 15.0, 0.3333) / 2.0;
 
             {
-                var fSharpOption = Octree.findNodeContaining(element, tree);
-                return fSharpOption == null ? maxRange : fSharpOption.Value.DimensionsValue.widthValue * variable0;
+                var containing = Octree.findNodeContaining(element, tree);
+                return containing == null ? maxRange : containing.Value.DimensionsValue.widthValue * widthFraction;
             }
         }
 
@@ -529,11 +528,11 @@ namespace PointsLib.DataStructures.FSharpOctree
           double maxRange,
           OctreeNode<c> tree) where a : I3DCoordinate where c : I3DCoordinate
         {
-            var variable0 = Math.Pow(op_Explicit.Invoke(k) / 15.0, 0.3333) / 2.0;
+            var widthFraction = Math.Pow(op_Explicit.Invoke(k) / 15.0, 0.3333) / 2.0;
 
             {
-                var fSharpOption = Octree.findNodeContaining(element, tree);
-                return fSharpOption == null ? maxRange : fSharpOption.Value.DimensionsValue.widthValue * variable0;
+                var containing = Octree.findNodeContaining(element, tree);
+                return containing == null ? maxRange : containing.Value.DimensionsValue.widthValue * widthFraction;
             }
         }
 
@@ -566,8 +565,8 @@ namespace PointsLib.DataStructures.FSharpOctree
             if(!func.Invoke(node))
                 return results;
 
-            var variable0 = node.NodeTypeValue;
-            if(variable0 is NodeType<b>.Tree tree)
+            var nodeType = node.NodeTypeValue;
+            if(nodeType is NodeType<b>.Tree tree)
                 return Octree.CollectMatchingSubnodes(func, results, tree.item);
 
             return FSharpList<OctreeNode<b>>.Cons(node, results);
@@ -598,12 +597,12 @@ namespace PointsLib.DataStructures.FSharpOctree
             IEnumerable<b> points;
             while (true)
             {
-                var num1 = Math.Min(range, maxRange);
-                var variable0 = tree.NodeTypeValue;
-                if (variable0 is NodeType<b>.Leaf leaf)
-                    points = LeafPointsWithinRange(element, num1, leaf.item);
+                var searchRange = Math.Min(range, maxRange);
+                var nodeType = tree.NodeTypeValue;
+                if (nodeType is NodeType<b>.Leaf leaf)
+                    points = LeafPointsWithinRange(element, searchRange, leaf.item);
                 else
-                    points = ContainedPointsInRange(element, tree, num1, ((NodeType<b>.Tree) variable0).item);
+                    points = ContainedPointsInRange(element, tree, searchRange, ((NodeType<b>.Tree) nodeType).item);
 
                 // Truncate(k) stops counting once k points are found. Tree results come from
                 // overlapping cubes, so they can include points beyond the range.
@@ -612,8 +611,8 @@ namespace PointsLib.DataStructures.FSharpOctree
                 {
                     // k = 1 doubles the radius. Otherwise it grows by (k/found)^(1/3), counting
                     // found as at least 1. Example: k 8 with 1 found doubles it.
-                    var one = k == 1 ? 2.0 : Math.Pow(k / Math.Max((double) length, 1.0), 0.3333);
-                    range = num1 * one;
+                    var growth = k == 1 ? 2.0 : Math.Pow(k / Math.Max((double) length, 1.0), 0.3333);
+                    range = searchRange * growth;
                 }
                 else
                 {
@@ -636,11 +635,11 @@ namespace PointsLib.DataStructures.FSharpOctree
         {
             double range;
             {
-                var variable0 = Math.Pow(k / 15.0, 0.3333) / 2.0;
+                var widthFraction = Math.Pow(k / 15.0, 0.3333) / 2.0;
 
                 {
-                    var variable1 = findNodeContaining(element, tree);
-                    range = variable1 == null ? maxRange : variable1.Value.DimensionsValue.widthValue * variable0;
+                    var containing = findNodeContaining(element, tree);
+                    range = containing == null ? maxRange : containing.Value.DimensionsValue.widthValue * widthFraction;
                 }
             }
 
@@ -661,39 +660,39 @@ namespace PointsLib.DataStructures.FSharpOctree
           a scale,
           PointsLib.I3DPointSet<b> pointSet) where b : I3DCoordinate
         {
-            double one;
+            double side;
             {
-                var fSharpList = FSharpList<double>.Cons(pointSet.MaxX - pointSet.MinX + 0.1,
+                var extents = FSharpList<double>.Cons(pointSet.MaxX - pointSet.MinX + 0.1,
                     FSharpList<double>.Cons(pointSet.MaxY - pointSet.MinY + 0.1,
                         FSharpList<double>.Cons(pointSet.MaxZ - pointSet.MinZ + 0.1, FSharpList<double>.Empty)));
 
-                var head_ = fSharpList.HeadOrDefault;
-                var tail = fSharpList.TailOrNull;
+                var largest = extents.HeadOrDefault;
+                var tail = extents.TailOrNull;
 
                 // Keeps the largest of the three padded extents.
                 while(!tail.IsEmpty) {
                     var next = tail.HeadOrDefault;
-                    if(next > head_)
-                        head_ = next;
+                    if(next > largest)
+                        largest = next;
                     tail = tail.TailOrNull;
                 }
-                one = head_;
+                side = largest;
             }
 
             OctreeNode<b> root = new OctreeNode<b>(CoordinateFactory3D.createCartesian(
                 (pointSet.MaxX + pointSet.MinX) / 2.0, (pointSet.MaxY + pointSet.MinY) / 2.0,
-                (pointSet.MaxZ + pointSet.MinZ) / 2.0), new Size(one, one, one), null, NodeType<b>.NewTree(new TreeNode<b>(Enumerable.Range(0, 8).Select(i => FSharpOption<OctreeNode<b>>.None).ToArray())), null);
+                (pointSet.MaxZ + pointSet.MinZ) / 2.0), new Size(side, side, side), null, NodeType<b>.NewTree(new TreeNode<b>(Enumerable.Range(0, 8).Select(i => FSharpOption<OctreeNode<b>>.None).ToArray())), null);
 
-            FSharpFunc<b, Microsoft.FSharp.Core.Unit> fSharpFunc1 = FSharpFunc<b, Microsoft.FSharp.Core.Unit>.FromConverter(
+            FSharpFunc<b, Microsoft.FSharp.Core.Unit> insertPoint = FSharpFunc<b, Microsoft.FSharp.Core.Unit>.FromConverter(
               pt =>
               {
                   Octree.insertElementAlt(pt, 15, root);
                   return null;
               });
 
-            IEnumerable<b> variable7 = (IEnumerable<b>) pointSet;
-            foreach (var iNode in variable7)
-                fSharpFunc1.Invoke(iNode);
+            IEnumerable<b> points = pointSet;
+            foreach (var point in points)
+                insertPoint.Invoke(point);
 
             return root;
         }
