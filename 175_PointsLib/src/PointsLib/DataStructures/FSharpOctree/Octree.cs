@@ -51,18 +51,18 @@ namespace PointsLib.DataStructures.FSharpOctree
     {
       if (this != null)
       {
-        int num = 0;
+        int hash = 0;
         int tag = this.Tag;
         switch (tag)
         {
           case 0:
             LeafNode<a> leafNode = ((NodeType<a>.Leaf)this).item;
-            num = 0;
-            return -1640531527 + (leafNode.GetHashCode(comp) + ((num << 6) + (num >> 2)));
+            hash = 0;
+            return -1640531527 + (leafNode.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
           case 1:
             TreeNode<a> treeNode = ((NodeType<a>.Tree)this).item;
-            num = 1;
-            return -1640531527 + (treeNode.GetHashCode(comp) + ((num << 6) + (num >> 2)));
+            hash = 1;
+            return -1640531527 + (treeNode.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
         }
       }
       // Reached only when the tag is neither 0 nor 1. No such case exists, since Tag always
@@ -79,23 +79,23 @@ namespace PointsLib.DataStructures.FSharpOctree
         {
           // Values of different cases are never equal, so the tags are compared before either side
           // is cast to a case type.
-          int num = this is NodeType<a>.Tree ? 1 : 0;
-          int num2 = nodeType is NodeType<a>.Tree ? 1 : 0;
-          if (num == num2)
+          int thisTag = this is NodeType<a>.Tree ? 1 : 0;
+          int objTag = nodeType is NodeType<a>.Tree ? 1 : 0;
+          if (thisTag == objTag)
           {
             if (this is NodeType<a>.Leaf)
             {
-              NodeType<a>.Leaf leaf = (NodeType<a>.Leaf)this;
-              NodeType<a>.Leaf leaf2 = (NodeType<a>.Leaf)nodeType;
-              LeafNode<a> leafNode = leaf.item;
-              LeafNode<a> leafNode2 = leaf2.item;
-              return leafNode.Equals(leafNode2, comp);
+              NodeType<a>.Leaf thisLeaf = (NodeType<a>.Leaf)this;
+              NodeType<a>.Leaf objLeaf = (NodeType<a>.Leaf)nodeType;
+              LeafNode<a> thisLeafNode = thisLeaf.item;
+              LeafNode<a> objLeafNode = objLeaf.item;
+              return thisLeafNode.Equals(objLeafNode, comp);
             }
-            NodeType<a>.Tree tree = (NodeType<a>.Tree)this;
-            NodeType<a>.Tree tree2 = (NodeType<a>.Tree)nodeType;
-            TreeNode<a> treeNode = tree.item;
-            TreeNode<a> treeNode2 = tree2.item;
-            return treeNode.Equals(treeNode2, comp);
+            NodeType<a>.Tree thisTree = (NodeType<a>.Tree)this;
+            NodeType<a>.Tree objTree = (NodeType<a>.Tree)nodeType;
+            TreeNode<a> thisTreeNode = thisTree.item;
+            TreeNode<a> objTreeNode = objTree.item;
+            return thisTreeNode.Equals(objTreeNode, comp);
           }
         }
         return false;
@@ -109,19 +109,19 @@ namespace PointsLib.DataStructures.FSharpOctree
       {
         if (obj != null)
         {
-          int num = this is NodeType<a>.Tree ? 1 : 0;
-          int num2 = obj is NodeType<a>.Tree ? 1 : 0;
-          if (num == num2)
+          int thisTag = this is NodeType<a>.Tree ? 1 : 0;
+          int objTag = obj is NodeType<a>.Tree ? 1 : 0;
+          if (thisTag == objTag)
           {
             if (this is NodeType<a>.Leaf)
             {
-              NodeType<a>.Leaf obj2 = (NodeType<a>.Leaf)this;
-              NodeType<a>.Leaf obj3 = (NodeType<a>.Leaf)obj;
-              return obj2.item.Equals(obj3.item);
+              NodeType<a>.Leaf thisLeaf = (NodeType<a>.Leaf)this;
+              NodeType<a>.Leaf objLeaf = (NodeType<a>.Leaf)obj;
+              return thisLeaf.item.Equals(objLeaf.item);
             }
-            NodeType<a>.Tree obj4 = (NodeType<a>.Tree)this;
-            NodeType<a>.Tree obj5 = (NodeType<a>.Tree)obj;
-            return obj4.item.Equals(obj5.item);
+            NodeType<a>.Tree thisTree = (NodeType<a>.Tree)this;
+            NodeType<a>.Tree objTree = (NodeType<a>.Tree)obj;
+            return thisTree.item.Equals(objTree.item);
           }
         }
         return false;
@@ -211,8 +211,8 @@ namespace PointsLib.DataStructures.FSharpOctree
     {
       if (this != null)
       {
-        int num = 0;
-        return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, childSlots) + ((num << 6) + (num >> 2)));
+        int hash = 0;
+        return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, childSlots) + ((hash << 6) + (hash >> 2)));
       }
       return 0;
     }
@@ -280,10 +280,10 @@ namespace PointsLib.DataStructures.FSharpOctree
     {
       if (this != null)
       {
-        int num = 0;
-        // With num at 0, the added term (0 << 6) + (0 >> 2) is 0, so the hash is -1640531527 plus
+        int hash = 0;
+        // With hash at 0, the added term (0 << 6) + (0 >> 2) is 0, so the hash is -1640531527 plus
         // the list's hash.
-        return -1640531527 + (this.elementList.GetHashCode(comp) + ((num << 6) + (num >> 2)));
+        return -1640531527 + (this.elementList.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
       }
       return 0;
     }
@@ -329,37 +329,35 @@ namespace PointsLib.DataStructures.FSharpOctree
       else { return Builders.OctreeHelpers.FilterWithinRangeB(pt, range, ((NodeType<a>.Leaf)nodeType).item); }
     }
     /// <summary>
-    /// Builds a cubic octree that covers the whole point set and inserts every point. The num
-    /// argument and the T0 type parameter are not used in this body.
+    /// Builds a cubic octree that covers the whole point set and inserts every point. The
+    /// leafCapacity argument and the T0 type parameter are not used in this body.
     /// </summary>
-    public static Octree<a> BuildOctree<T0>(int num, I3DPointSet<a> pointSet)
+    public static Octree<a> BuildOctree<T0>(int leafCapacity, I3DPointSet<a> pointSet)
     {
       // Each extent is padded by 0.1 so the cube never has zero size, even when every point shares
       // one coordinate or the set holds a single point. Example: X from 2 to 5 gives an extent of
       // 3.1.
       FSharpList<double> extents = FSharpList<double>.Cons(pointSet.MaxX - pointSet.MinX + 0.100000000000000005551115123125783, FSharpList<double>.Cons(pointSet.MaxY - pointSet.MinY + 0.100000000000000005551115123125783, FSharpList<double>.Cons(pointSet.MaxZ - pointSet.MinZ + 0.100000000000000005551115123125783, FSharpList<double>.Empty)));
-      FSharpList<double> list = extents;
-      FSharpList<double> tail = list.TailOrNull;
-      double x = list.HeadOrDefault;
-      double num2 = x;
+      FSharpList<double> tail = extents.TailOrNull;
+      double largest = extents.HeadOrDefault;
       FSharpList<double> current = tail;
       // Walks the remaining extents and keeps the largest, so the root is a cube whose side is the
       // longest padded extent of the set. Example: extents 3.1, 1.1 and 7.1 give a side of 7.1 on
       // all three axes.
       for (tail = current.TailOrNull; tail != null; tail = current.TailOrNull)
       {
-        double headOrDefault = current.HeadOrDefault;
-        if (headOrDefault > num2) { num2 = headOrDefault; }
+        double next = current.HeadOrDefault;
+        if (next > largest) { largest = next; }
         current = tail;
       }
-      double num3 = num2;
+      double side = largest;
       // The root cube is centred on the midpoint of the bounding box on each axis, so the padding
       // spreads evenly on both sides. Example: X from 2 to 5 gives a centre of 3.5.
-      x = (pointSet.MaxX + pointSet.MinX) / 2.0;
-      num2 = (pointSet.MaxY + pointSet.MinY) / 2.0;
-      double num5 = (pointSet.MaxZ + pointSet.MinZ) / 2.0;
-      I3DCoordinate centre = new Point3D(new Vector3d(x, num2, num5));
-      Size size = new Size(num3, num3, num3);
+      double centreX = (pointSet.MaxX + pointSet.MinX) / 2.0;
+      double centreY = (pointSet.MaxY + pointSet.MinY) / 2.0;
+      double centreZ = (pointSet.MaxZ + pointSet.MinZ) / 2.0;
+      I3DCoordinate centre = new Point3D(new Vector3d(centreX, centreY, centreZ));
+      Size size = new Size(side, side, side);
       // The root always starts as a Tree node with eight empty child slots, one per octant, so the
       // query's Leaf branch is never taken on a tree built here.
       NodeType<a> treeType = NodeType<a>.NewTree(new TreeNode<a>(new FSharpOption<OctreeNode<a>>[]
@@ -370,7 +368,7 @@ namespace PointsLib.DataStructures.FSharpOctree
       OctreeNode<a> node = new OctreeNode<a>(centre, size, null, treeType, null);
       // Every point of the set is inserted into the root in enumeration order. Insertion works on
       // this node in place, and the Octree is wrapped around it only after all points are in.
-      SeqModule.Iterate<a>(new Builders.OctreeHelpers.InsertElementFunc<a>(node), (IEnumerable<a>)pointSet);
+      SeqModule.Iterate<a>(new Builders.OctreeHelpers.InsertElementFunc<a>(node), pointSet);
       return new Octree<a>(node);
     }
   }
