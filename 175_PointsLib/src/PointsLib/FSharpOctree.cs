@@ -153,38 +153,38 @@ namespace PointsLib
             if (obj != null)
             {
               IComparer comparer = LanguagePrimitives.GenericComparer;
-              double value1 = this.MinXValue;
-              double value2 = obj.MinXValue;
-              int num;
-              if (value1 < value2)
+              double thisMinX = this.MinXValue;
+              double objMinX = obj.MinXValue;
+              int minXResult;
+              if (thisMinX < objMinX)
               {
-                num = -1;
+                minXResult = -1;
               }
-              else if (value1 > value2)
+              else if (thisMinX > objMinX)
               {
-                num = 1;
+                minXResult = 1;
               }
-              else if (value1 == value2)
+              else if (thisMinX == objMinX)
               {
-                num = 0;
+                minXResult = 0;
               }
               else
               {
                 // This branch is reached only when neither <, > nor == holds, which means at least
                 // one value is NaN. The decision about how NaN sorts is handed to the generic
                 // comparer.
-                num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comparer, value1, value2);
+                minXResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comparer, thisMinX, objMinX);
               }
               // A negative result on MinX settles the order right away. Zero and positive results
-              // both go on to the helper together with num, so the helper must take a positive num
-              // into account and not just compare the remaining fields.
-              if (num < 0)
+              // both go on to the helper together with minXResult, so the helper must take a
+              // positive minXResult into account and not just compare the remaining fields.
+              if (minXResult < 0)
               {
-                return num;
+                return minXResult;
               }
               // The helper receives the comparison result computed so far and produces the final
               // ordering from it.
-              return global::Builders.OctreeHelpers.CompareMinMaxOffset(this, obj, num, null);
+              return global::Builders.OctreeHelpers.CompareMinMaxOffset(this, obj, minXResult, null);
             }
             else
             {
@@ -213,32 +213,32 @@ namespace PointsLib
           {
             if ((MinMax)obj != null)
             {
-              double value1 = this.MinXValue;
-              double value2 = objTemp.MinXValue;
-              int num;
-              if (value1 < value2)
+              double thisMinX = this.MinXValue;
+              double objMinX = objTemp.MinXValue;
+              int minXResult;
+              if (thisMinX < objMinX)
               {
-                num = -1;
+                minXResult = -1;
               }
-              else if (value1 > value2)
+              else if (thisMinX > objMinX)
               {
-                num = 1;
+                minXResult = 1;
               }
-              else if (value1 == value2)
+              else if (thisMinX == objMinX)
               {
-                num = 0;
+                minXResult = 0;
               }
               else
               {
                 // Same NaN fallback as in CompareTo(MinMax), but here the comparer passed in by
                 // the caller decides. It replaces the generic comparer.
-                num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp, value1, value2);
+                minXResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp, thisMinX, objMinX);
               }
-              if (num < 0)
+              if (minXResult < 0)
               {
-                return num;
+                return minXResult;
               }
-              return global::Builders.OctreeHelpers.CompareMinMaxWithOffset(comp, this, objTemp, num, null);
+              return global::Builders.OctreeHelpers.CompareMinMaxWithOffset(comp, this, objTemp, minXResult, null);
             }
             else
             {
@@ -255,21 +255,20 @@ namespace PointsLib
         {
           if (this != null)
           {
-            var tuple = this;
-            var num = 0;
+            var hash = 0;
             // Combine the six fields in reverse declaration order, MaxZ first and MinX last, so
             // MinX lands in the lowest bits after the final step. Each step adds the constant
-            // -1640531527, the field's hash and a mix of the running value, (num << 6) + (num >>
-            // 2). Starting from num = 0, the first step gives -1640531527 + h(MaxZ). Reordering
+            // -1640531527, the field's hash and a mix of the running value, (hash << 6) + (hash >>
+            // 2). Starting from hash = 0, the first step gives -1640531527 + h(MaxZ). Reordering
             // these lines changes every hash value while equality stays the same, so hashes stored
             // elsewhere would no longer match.
-            num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, (tuple.MaxZValue)) + ((num << 6) + (num >> 2));
-            num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, tuple.MinZValue) + ((num << 6) + (num >> 2));
-            num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, tuple.MaxYValue) + ((num << 6) + (num >> 2));
-            num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, tuple.MinYValue) + ((num << 6) + (num >> 2));
-            num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, tuple.MaxXValue) + ((num << 6) + (num >> 2));
-            num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, tuple.MinXValue) + ((num << 6) + (num >> 2));
-            return num;
+            hash = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, (this.MaxZValue)) + ((hash << 6) + (hash >> 2));
+            hash = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, this.MinZValue) + ((hash << 6) + (hash >> 2));
+            hash = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, this.MaxYValue) + ((hash << 6) + (hash >> 2));
+            hash = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, this.MinYValue) + ((hash << 6) + (hash >> 2));
+            hash = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, this.MaxXValue) + ((hash << 6) + (hash >> 2));
+            hash = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, this.MinXValue) + ((hash << 6) + (hash >> 2));
+            return hash;
           }
           else
           {
@@ -289,11 +288,9 @@ namespace PointsLib
             var objTemp = obj as MinMax;
             if (objTemp != null)
             {
-              var tuple0 = this;
-              var tuple1 = objTemp;
               // Plain double == is used here and the comparer is never consulted. Any NaN field
               // makes this return false, even when the same instance is compared with itself.
-              if ((tuple0.MinXValue == tuple1.MinXValue) && (tuple0.MaxXValue == tuple1.MaxXValue) && (tuple0.MinYValue == tuple1.MinYValue) && (tuple0.MaxYValue == tuple1.MaxYValue) && (tuple0.MinZValue == tuple1.MinZValue) && (tuple0.MaxZValue == tuple1.MaxZValue))
+              if ((this.MinXValue == objTemp.MinXValue) && (this.MaxXValue == objTemp.MaxXValue) && (this.MinYValue == objTemp.MinYValue) && (this.MaxYValue == objTemp.MaxYValue) && (this.MinZValue == objTemp.MinZValue) && (this.MaxZValue == objTemp.MaxZValue))
                 return true;
               return false;
             }
@@ -308,18 +305,18 @@ namespace PointsLib
           {
             if (obj != null)
             {
-              double value1 = this.MinXValue;
-              double value2 = obj.MinXValue;
+              double thisValue = this.MinXValue;
+              double objValue = obj.MinXValue;
               // NaN never equals itself, so this treats two NaN values as equal. Equals(MinMax)
               // therefore counts a pair of NaN bounds as a match. The comparer-based
               // Equals(object, IEqualityComparer) uses plain ==, so it gives false for the same
               // pair.
-              bool minXEqual = value1 == value2 || (value1 != value1 && value2 != value2);
+              bool minXEqual = thisValue == objValue || (thisValue != thisValue && objValue != objValue);
               if (minXEqual)
               {
-                value1 = this.MaxXValue;
-                value2 = obj.MaxXValue;
-                bool maxXEqual = value1 == value2 || (value1 != value1 && value2 != value2);
+                thisValue = this.MaxXValue;
+                objValue = obj.MaxXValue;
+                bool maxXEqual = thisValue == objValue || (thisValue != thisValue && objValue != objValue);
                 if (maxXEqual)
                   return global::Builders.OctreeHelpers.MinMaxEquals(this, obj, null);
                 return false;
@@ -462,9 +459,9 @@ namespace PointsLib
           {
             if (obj != null)
             {
-              int num1 = this._tag;
-              int num2 = obj._tag;
-              if (num1 == num2)
+              int thisTag = this._tag;
+              int objTag = obj._tag;
+              if (thisTag == objTag)
               {
                 return 0;
               }
@@ -472,7 +469,7 @@ namespace PointsLib
               {
                 // Tags are 0 to 2, so the difference is always between -2 and 2 and cannot
                 // overflow. Callers should test only the sign, not expect exactly -1 or 1.
-                return num1 - num2;
+                return thisTag - objTag;
               }
             }
             else
@@ -497,16 +494,16 @@ namespace PointsLib
           {
             if ((Axis)obj != null)
             {
-              int num1 = this._tag;
+              int thisTag = this._tag;
               // obj has already been cast and checked above, so this `as` never yields null.
-              int num2 = (obj as Axis)._tag;
-              if (num1 == num2)
+              int objTag = (obj as Axis)._tag;
+              if (thisTag == objTag)
               {
                 return 0;
               }
               else
               {
-                return num1 - num2;
+                return thisTag - objTag;
               }
             }
             else
@@ -543,9 +540,9 @@ namespace PointsLib
             var objTemp = obj as Axis;
             if (objTemp != null)
             {
-              int index1 = this._tag;
-              int index2 = objTemp._tag;
-              return index1 == index2;
+              int thisTag = this._tag;
+              int objTag = objTemp._tag;
+              return thisTag == objTag;
             }
             return false;
           }
@@ -558,9 +555,9 @@ namespace PointsLib
           {
             if (obj != null)
             {
-              int index1 = this._tag;
-              int index2 = obj._tag;
-              if (index1 == index2)
+              int thisTag = this._tag;
+              int objTag = obj._tag;
+              if (thisTag == objTag)
                 return true;
               return false;
             }
@@ -678,19 +675,18 @@ namespace PointsLib
         {
           if (this != null)
           {
-            var tuple = this;
-            var num = 0;
+            var hash = 0;
             // Fields are folded from last to first, Bounds through Position, using the same
             // constant and shift mix as MinMax. Parent is part of the hash, so the hash of a node
             // also depends on the whole chain of ancestors.
-            num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<MinMax>>(comp, tuple.BoundsValue) + ((num << 6) + (num >> 2));
-            num = -1640531527 + tuple.NodeTypeValue.GetHashCode(comp) + ((num << 6) + (num >> 2));
+            hash = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<MinMax>>(comp, this.BoundsValue) + ((hash << 6) + (hash >> 2));
+            hash = -1640531527 + this.NodeTypeValue.GetHashCode(comp) + ((hash << 6) + (hash >> 2));
             // Hashing Parent recurses up through the ancestors, so the cost grows with the node's
             // depth.
-            num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<OctreeNode<T>>>(comp, tuple.ParentValue) + ((num << 6) + (num >> 2));
-            num = -1640531527 + tuple.DimensionsValue.GetHashCode(comp) + ((num << 6) + (num >> 2));
-            num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::PointsLib.I3DCoordinate>(comp, tuple.PositionValue) + ((num << 6) + (num >> 2));
-            return num;
+            hash = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<OctreeNode<T>>>(comp, this.ParentValue) + ((hash << 6) + (hash >> 2));
+            hash = -1640531527 + this.DimensionsValue.GetHashCode(comp) + ((hash << 6) + (hash >> 2));
+            hash = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::PointsLib.I3DCoordinate>(comp, this.PositionValue) + ((hash << 6) + (hash >> 2));
+            return hash;
           }
           else
           {
@@ -710,21 +706,19 @@ namespace PointsLib
             var objTemp = obj as OctreeNode<T>;
             if (objTemp != null)
             {
-              var tuple0 = this;
-              var tuple1 = objTemp;
-              if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<global::PointsLib.I3DCoordinate>(comp, tuple0.PositionValue, tuple1.PositionValue))
+              if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<global::PointsLib.I3DCoordinate>(comp, this.PositionValue, objTemp.PositionValue))
               {
-                if (tuple0.DimensionsValue.Equals((object)tuple1.DimensionsValue, comp))
+                if (this.DimensionsValue.Equals((object)objTemp.DimensionsValue, comp))
                 {
                   // Parent equality recurses as well, so two nodes are equal only when their whole
                   // ancestor chains are equal field by field.
-                  if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<OctreeNode<T>>>(comp, tuple0.ParentValue, tuple1.ParentValue))
+                  if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<OctreeNode<T>>>(comp, this.ParentValue, objTemp.ParentValue))
                   {
                     // This uses the comparer overload of NodeType's equality, which keeps the
                     // comparer's rules in effect for the node contents.
-                    if (tuple0.NodeTypeValue.Equals((object)tuple1.NodeTypeValue, comp))
+                    if (this.NodeTypeValue.Equals((object)objTemp.NodeTypeValue, comp))
                     {
-                      if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<MinMax>>(comp, tuple0.BoundsValue, tuple1.BoundsValue))
+                      if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<MinMax>>(comp, this.BoundsValue, objTemp.BoundsValue))
                         return true;
                       return false;
                     }
@@ -750,10 +744,7 @@ namespace PointsLib
         {
           get
           {
-            var tuple = this;
-            var tuple1 = tuple.getBounds();
-            double minX = tuple1.MinXValue;
-            return minX;
+            return this.getBounds().MinXValue;
           }
         }
 
@@ -761,10 +752,7 @@ namespace PointsLib
         {
           get
           {
-            var tuple = this;
-            var tuple1 = tuple.getBounds();
-            double maxX = tuple1.MaxXValue;
-            return maxX;
+            return this.getBounds().MaxXValue;
           }
         }
 
@@ -772,10 +760,7 @@ namespace PointsLib
         {
           get
           {
-            var tuple = this;
-            var tuple1 = tuple.getBounds();
-            double minY = tuple1.MinYValue;
-            return minY;
+            return this.getBounds().MinYValue;
           }
         }
 
@@ -783,10 +768,7 @@ namespace PointsLib
         {
           get
           {
-            var tuple = this;
-            var tuple1 = tuple.getBounds();
-            double maxY = tuple1.MaxYValue;
-            return maxY;
+            return this.getBounds().MaxYValue;
           }
         }
 
@@ -794,10 +776,7 @@ namespace PointsLib
         {
           get
           {
-            var tuple = this;
-            var tuple1 = tuple.getBounds();
-            double minZ = tuple1.MinZValue;
-            return minZ;
+            return this.getBounds().MinZValue;
           }
         }
 
@@ -805,10 +784,7 @@ namespace PointsLib
         {
           get
           {
-            var tuple = this;
-            var tuple1 = tuple.getBounds();
-            double maxZ = tuple1.MaxZValue;
-            return maxZ;
+            return this.getBounds().MaxZValue;
           }
         }
 
@@ -818,20 +794,18 @@ namespace PointsLib
           {
             if (obj != null)
             {
-              var tuple0 = this;
-              var tuple1 = obj;
               // ER equality follows F# rules, under which NaN equals NaN. The comparer-based
               // Equals above uses whatever rules the supplied comparer has, so the two methods can
               // disagree on NaN coordinates.
-              if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::PointsLib.I3DCoordinate>(tuple0.PositionValue, tuple1.PositionValue))
+              if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::PointsLib.I3DCoordinate>(this.PositionValue, obj.PositionValue))
               {
-                if (tuple0.DimensionsValue.Equals(tuple1.DimensionsValue))
+                if (this.DimensionsValue.Equals(obj.DimensionsValue))
                 {
-                  if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<OctreeNode<T>>>(tuple0.ParentValue, tuple1.ParentValue))
+                  if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<OctreeNode<T>>>(this.ParentValue, obj.ParentValue))
                   {
-                    if (tuple0.NodeTypeValue.Equals(tuple1.NodeTypeValue))
+                    if (this.NodeTypeValue.Equals(obj.NodeTypeValue))
                     {
-                      if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<MinMax>>(tuple0.BoundsValue, tuple1.BoundsValue))
+                      if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<MinMax>>(this.BoundsValue, obj.BoundsValue))
                         return true;
                       return false;
                     }
