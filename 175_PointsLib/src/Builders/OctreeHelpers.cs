@@ -13,35 +13,35 @@ namespace Builders {
     /// </summary>
     internal static int CompareSizes(Size @this, Size obj, Unit unitVar) {
       var comp = LanguagePrimitives.GenericComparer;
-      var item11 = @this.widthValue;
-      var item21 = obj.widthValue;
+      var thisWidth = @this.widthValue;
+      var objWidth = obj.widthValue;
       // Plain operators settle ordinary values, so the comparer runs only when none of <, > and ==
       // holds, which means at least one value is NaN.
-      int compareTo1 = item11 < item21
+      int widthResult = thisWidth < objWidth
           ? -1
-          : (item11 > item21 ? 1 : (item11 == item21 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp, item11, item21)));
-      if (compareTo1 < 0)
-        return compareTo1;
-      if (compareTo1 > 0)
-        return compareTo1;
+          : (thisWidth > objWidth ? 1 : (thisWidth == objWidth ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp, thisWidth, objWidth)));
+      if (widthResult < 0)
+        return widthResult;
+      if (widthResult > 0)
+        return widthResult;
       // Height is read only when the widths tie, so the order of these three blocks sets the sort
       // priority.
       var comp1 = LanguagePrimitives.GenericComparer;
-      var item12 = @this.heightValue;
-      var item22 = obj.heightValue;
-      int compareTo2 = item12 < item22
+      var thisHeight = @this.heightValue;
+      var objHeight = obj.heightValue;
+      int heightResult = thisHeight < objHeight
           ? -1
-          : (item12 > item22 ? 1 : (item12 == item22 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp1, item12, item22)));
-      if (compareTo2 < 0)
-        return compareTo2;
-      if (compareTo2 > 0)
-        return compareTo2;
+          : (thisHeight > objHeight ? 1 : (thisHeight == objHeight ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp1, thisHeight, objHeight)));
+      if (heightResult < 0)
+        return heightResult;
+      if (heightResult > 0)
+        return heightResult;
       var comp2 = LanguagePrimitives.GenericComparer;
-      var item13 = @this.depthValue;
-      var item23 = obj.depthValue;
-      return item13 < item23
+      var thisDepth = @this.depthValue;
+      var objDepth = obj.depthValue;
+      return thisDepth < objDepth
           ? -1
-          : (item13 > item23 ? 1 : (item13 == item23 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp2, item13, item23)));
+          : (thisDepth > objDepth ? 1 : (thisDepth == objDepth ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp2, thisDepth, objDepth)));
     }
 
     /// <summary>
@@ -49,30 +49,30 @@ namespace Builders {
     /// the generic one.
     /// </summary>
     internal static int CompareSizesWith(IComparer comp, Size @this, Size objTemp, Unit unitVar) {
-      var item11 = @this.widthValue;
-      var item21 = objTemp.widthValue;
+      var thisWidth = @this.widthValue;
+      var objWidth = objTemp.widthValue;
       // The comparer is reached only when a NaN stops <, > and == from deciding.
-      int compareTo1 = item11 < item21
+      int widthResult = thisWidth < objWidth
           ? -1
-          : (item11 > item21 ? 1 : (item11 == item21 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp, item11, item21)));
-      if (compareTo1 < 0)
-        return compareTo1;
-      if (compareTo1 > 0)
-        return compareTo1;
-      var item12 = @this.heightValue;
-      var item22 = objTemp.heightValue;
-      int compareTo2 = item12 < item22
+          : (thisWidth > objWidth ? 1 : (thisWidth == objWidth ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp, thisWidth, objWidth)));
+      if (widthResult < 0)
+        return widthResult;
+      if (widthResult > 0)
+        return widthResult;
+      var thisHeight = @this.heightValue;
+      var objHeight = objTemp.heightValue;
+      int heightResult = thisHeight < objHeight
           ? -1
-          : (item12 > item22 ? 1 : (item12 == item22 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp, item12, item22)));
-      if (compareTo2 < 0)
-        return compareTo2;
-      if (compareTo2 > 0)
-        return compareTo2;
-      var item13 = @this.depthValue;
-      var item23 = objTemp.depthValue;
-      return item13 < item23
+          : (thisHeight > objHeight ? 1 : (thisHeight == objHeight ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp, thisHeight, objHeight)));
+      if (heightResult < 0)
+        return heightResult;
+      if (heightResult > 0)
+        return heightResult;
+      var thisDepth = @this.depthValue;
+      var objDepth = objTemp.depthValue;
+      return thisDepth < objDepth
           ? -1
-          : (item13 > item23 ? 1 : (item13 == item23 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp, item13, item23)));
+          : (thisDepth > objDepth ? 1 : (thisDepth == objDepth ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<double>(comp, thisDepth, objDepth)));
     }
 
     /// <summary>
@@ -81,26 +81,26 @@ namespace Builders {
     /// </summary>
     internal static int CompareMinMaxBounds(MinMax @this, MinMax obj, Unit unitVar) {
       System.Collections.IComparer comp = LanguagePrimitives.GenericComparer;
-      double item11 = @this.MaxYValue;
-      double item21 = obj.MaxYValue;
+      double thisMaxY = @this.MaxYValue;
+      double objMaxY = obj.MaxYValue;
       // The generic comparer is used only for NaN cases that the operators cannot order.
-      int compareTo1 = item11 < item21 ? -1 : (item11 > item21 ? 1 : (item11 == item21 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, item11, item21)));
-      if (compareTo1 < 0) 
-        return compareTo1;
-      if (compareTo1 > 0)
-        return compareTo1;
+      int maxYResult = thisMaxY < objMaxY ? -1 : (thisMaxY > objMaxY ? 1 : (thisMaxY == objMaxY ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisMaxY, objMaxY)));
+      if (maxYResult < 0) 
+        return maxYResult;
+      if (maxYResult > 0)
+        return maxYResult;
       IComparer comp1 = LanguagePrimitives.GenericComparer;
-      double item12 = @this.MinZValue;
-      double item22 = obj.MinZValue;
-      int compareTo2 = item12 < item22 ? -1 : (item12 > item22 ? 1 : (item12 == item22 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp1, item12, item22)));
-      if (compareTo2 < 0) 
-        return compareTo2;
-      if (compareTo2 > 0)
-        return compareTo2;
+      double thisMinZ = @this.MinZValue;
+      double objMinZ = obj.MinZValue;
+      int minZResult = thisMinZ < objMinZ ? -1 : (thisMinZ > objMinZ ? 1 : (thisMinZ == objMinZ ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp1, thisMinZ, objMinZ)));
+      if (minZResult < 0) 
+        return minZResult;
+      if (minZResult > 0)
+        return minZResult;
       IComparer comp2 = LanguagePrimitives.GenericComparer;
-      double item13 = @this.MaxZValue;
-      double item23 = obj.MaxZValue;
-      return item13 < item23 ? -1 : (item13 > item23 ? 1 : (item13 == item23 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp2, item13, item23)));
+      double thisMaxZ = @this.MaxZValue;
+      double objMaxZ = obj.MaxZValue;
+      return thisMaxZ < objMaxZ ? -1 : (thisMaxZ > objMaxZ ? 1 : (thisMaxZ == objMaxZ ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp2, thisMaxZ, objMaxZ)));
     }
 
     /// <summary>
@@ -112,45 +112,45 @@ namespace Builders {
       if (n > 0)
         return n;
       System.Collections.IComparer comp = LanguagePrimitives.GenericComparer;
-      double item11 = @this.MaxXValue;
-      double item21 = obj.MaxXValue;
-      int compareTo1 = item11 < item21 ? -1 : (item11 > item21 ? 1 : (item11 == item21 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, item11, item21)));
-      if (compareTo1 < 0) 
-        return compareTo1;
-      if (compareTo1 > 0)
-        return compareTo1;
+      double thisMaxX = @this.MaxXValue;
+      double objMaxX = obj.MaxXValue;
+      int maxXResult = thisMaxX < objMaxX ? -1 : (thisMaxX > objMaxX ? 1 : (thisMaxX == objMaxX ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisMaxX, objMaxX)));
+      if (maxXResult < 0) 
+        return maxXResult;
+      if (maxXResult > 0)
+        return maxXResult;
       IComparer comp1 = LanguagePrimitives.GenericComparer;
-      double item12 = @this.MinYValue;
-      double item22 = obj.MinYValue;
-      int compareTo2 = item12 < item22 ? -1 : (item12 > item22 ? 1 : (item12 == item22 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp1, item12, item22)));
-      if (compareTo2 < 0) 
-        return compareTo2;
+      double thisMinY = @this.MinYValue;
+      double objMinY = obj.MinYValue;
+      int minYResult = thisMinY < objMinY ? -1 : (thisMinY > objMinY ? 1 : (thisMinY == objMinY ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp1, thisMinY, objMinY)));
+      if (minYResult < 0) 
+        return minYResult;
       // When MinY ties too, the remaining fields are handed to CompareMinMaxBounds, giving the
       // order MaxX, MinY, MaxY, MinZ, MaxZ.
-      return compareTo2 > 0 ? compareTo2 : CompareMinMaxBounds(@this, obj, null);
+      return minYResult > 0 ? minYResult : CompareMinMaxBounds(@this, obj, null);
     }
 
     /// <summary>
     /// Same tail as CompareMinMaxBounds, with NaN cases resolved by the supplied comparer.
     /// </summary>
     internal static int CompareMinMaxWith(IComparer comp, MinMax @this, MinMax objTemp, Unit unitVar) {
-      double item11 = @this.MaxYValue;
-      double item21 = objTemp.MaxYValue;
-      int compareTo1 = item11 < item21 ? -1 : (item11 > item21 ? 1 : (item11 == item21 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, item11, item21)));
-      if (compareTo1 < 0) 
-        return compareTo1;
-      if (compareTo1 > 0)
-        return compareTo1;
-      double item12 = @this.MinZValue;
-      double item22 = objTemp.MinZValue;
-      int compareTo2 = item12 < item22 ? -1 : (item12 > item22 ? 1 : (item12 == item22 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, item12, item22)));
-      if (compareTo2 < 0) 
-        return compareTo2;
-      if (compareTo2 > 0)
-        return compareTo2;
-      double item13 = @this.MaxZValue;
-      double item23 = objTemp.MaxZValue;
-      return item13 < item23 ? -1 : (item13 > item23 ? 1 : (item13 == item23 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, item13, item23)));
+      double thisMaxY = @this.MaxYValue;
+      double objMaxY = objTemp.MaxYValue;
+      int maxYResult = thisMaxY < objMaxY ? -1 : (thisMaxY > objMaxY ? 1 : (thisMaxY == objMaxY ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisMaxY, objMaxY)));
+      if (maxYResult < 0) 
+        return maxYResult;
+      if (maxYResult > 0)
+        return maxYResult;
+      double thisMinZ = @this.MinZValue;
+      double objMinZ = objTemp.MinZValue;
+      int minZResult = thisMinZ < objMinZ ? -1 : (thisMinZ > objMinZ ? 1 : (thisMinZ == objMinZ ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisMinZ, objMinZ)));
+      if (minZResult < 0) 
+        return minZResult;
+      if (minZResult > 0)
+        return minZResult;
+      double thisMaxZ = @this.MaxZValue;
+      double objMaxZ = objTemp.MaxZValue;
+      return thisMaxZ < objMaxZ ? -1 : (thisMaxZ > objMaxZ ? 1 : (thisMaxZ == objMaxZ ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisMaxZ, objMaxZ)));
     }
 
     /// <summary>
@@ -159,20 +159,20 @@ namespace Builders {
     internal static int CompareMinMaxWithOffset(IComparer comp, MinMax @this, MinMax objTemp, int n, Unit unitVar) {
       if (n > 0)
         return n;
-      double item11 = @this.MaxXValue;
-      double item21 = objTemp.MaxXValue;
-      int compareTo1 = item11 < item21 ? -1 : (item11 > item21 ? 1 : (item11 == item21 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, item11, item21)));
-      if (compareTo1 < 0) 
-        return compareTo1;
-      if (compareTo1 > 0)
-        return compareTo1;
-      double item12 = @this.MinYValue;
-      double item22 = objTemp.MinYValue;
-      int compareTo2 = item12 < item22 ? -1 : (item12 > item22 ? 1 : (item12 == item22 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, item12, item22)));
-      if (compareTo2 < 0)
-        return compareTo2;
+      double thisMaxX = @this.MaxXValue;
+      double objMaxX = objTemp.MaxXValue;
+      int maxXResult = thisMaxX < objMaxX ? -1 : (thisMaxX > objMaxX ? 1 : (thisMaxX == objMaxX ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisMaxX, objMaxX)));
+      if (maxXResult < 0) 
+        return maxXResult;
+      if (maxXResult > 0)
+        return maxXResult;
+      double thisMinY = @this.MinYValue;
+      double objMinY = objTemp.MinYValue;
+      int minYResult = thisMinY < objMinY ? -1 : (thisMinY > objMinY ? 1 : (thisMinY == objMinY ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisMinY, objMinY)));
+      if (minYResult < 0)
+        return minYResult;
       // The supplied comparer is passed on so that NaN handling stays the same through the tail.
-      return compareTo2 > 0 ? compareTo2 : CompareMinMaxWith(comp, @this, objTemp, null);
+      return minYResult > 0 ? minYResult : CompareMinMaxWith(comp, @this, objTemp, null);
     }
 
     /// <summary>
@@ -189,12 +189,12 @@ namespace Builders {
     internal static OctreeNode<c> FindNodeContainingOrSelf<c>(
       I3DCoordinate pos,
       OctreeNode<c> oNode,
-      FSharpOption<OctreeNode<c>> tNode)
+      FSharpOption<OctreeNode<c>> subnode)
       where c : I3DCoordinate
     {
       // F# represents None as null, so the type test fails for None and the given node is returned
       // unchanged.
-      return !(tNode is FSharpOption<OctreeNode<c>> fsharpOption) ? oNode : FindNodeContaining(pos, fsharpOption.Value);
+      return !(subnode is FSharpOption<OctreeNode<c>> child) ? oNode : FindNodeContaining(pos, child.Value);
     }
 
     /// <summary>
@@ -244,13 +244,13 @@ namespace Builders {
         where a : I3DCoordinate
     {
       FSharpFunc<FSharpList<OctreeNode<a>>, FSharpFunc<OctreeNode<a>, FSharpList<OctreeNode<a>>>> folder = new CollectNodesFold<a>(func);
-      var x = OptionIdentityFunc<a>.Instance;
+      var identity = OptionIdentityFunc<a>.Instance;
       // Choose with an identity function drops the empty (None) slots, so the fold sees only
       // children that exist.
-      OctreeNode<a>[] array = ArrayModule.Choose<FSharpOption<OctreeNode<a>>, OctreeNode<a>>(x, tNode.childSlots);
+      OctreeNode<a>[] children = ArrayModule.Choose<FSharpOption<OctreeNode<a>>, OctreeNode<a>>(identity, tNode.childSlots);
       // Children are visited in slot order. Each one is prepended, so matches come out in reverse
       // order of visiting.
-      return ArrayModule.Fold<OctreeNode<a>, FSharpList<OctreeNode<a>>>(folder, results, array);
+      return ArrayModule.Fold<OctreeNode<a>, FSharpList<OctreeNode<a>>>(folder, results, children);
     }
 
     /// <summary>
@@ -276,10 +276,10 @@ namespace Builders {
     internal static OctreeNode<c> FindNodeContainingOrSelfAlt<c>(
       I3DCoordinate pos,
       OctreeNode<c> oNode,
-      FSharpOption<OctreeNode<c>> tNode)
+      FSharpOption<OctreeNode<c>> subnode)
       where c : I3DCoordinate
     {
-      return !(tNode is FSharpOption<OctreeNode<c>> fsharpOption) ? oNode : FindNodeContainingAlt(pos, fsharpOption.Value);
+      return !(subnode is FSharpOption<OctreeNode<c>> child) ? oNode : FindNodeContainingAlt(pos, child.Value);
     }
 
     /// <summary>
@@ -297,10 +297,10 @@ namespace Builders {
     internal static OctreeNode<c> FindNodeContainingOrSelfB<c>(
       I3DCoordinate pos,
       OctreeNode<c> oNode,
-      FSharpOption<OctreeNode<c>> tNode)
+      FSharpOption<OctreeNode<c>> subnode)
       where c : I3DCoordinate
     {
-      return !(tNode is FSharpOption<OctreeNode<c>> fsharpOption) ? oNode : FindNodeContainingB(pos, fsharpOption.Value);
+      return !(subnode is FSharpOption<OctreeNode<c>> child) ? oNode : FindNodeContainingB(pos, child.Value);
     }
 
     /// <summary>
@@ -318,10 +318,10 @@ namespace Builders {
     internal static OctreeNode<c> FindNodeContainingOrSelfC<c>(
       I3DCoordinate pos,
       OctreeNode<c> oNode,
-      FSharpOption<OctreeNode<c>> tNode)
+      FSharpOption<OctreeNode<c>> subnode)
       where c : I3DCoordinate
     {
-      return !(tNode is FSharpOption<OctreeNode<c>> fsharpOption) ? oNode : FindNodeContainingC(pos, fsharpOption.Value);
+      return !(subnode is FSharpOption<OctreeNode<c>> child) ? oNode : FindNodeContainingC(pos, child.Value);
     }
 
     /// <summary>
@@ -365,8 +365,8 @@ namespace Builders {
         where a : I3DCoordinate
     {
       FSharpFunc<FSharpList<OctreeNode<a>>, FSharpFunc<OctreeNode<a>, FSharpList<OctreeNode<a>>>> folder = new CollectNodesFoldAlt<a>(func);
-      OctreeNode<a>[] array = ArrayModule.Choose<FSharpOption<OctreeNode<a>>, OctreeNode<a>>(OptionIdentityFuncAlt<a>.Instance, tNode.childSlots);
-      return ArrayModule.Fold<OctreeNode<a>, FSharpList<OctreeNode<a>>>(folder, results, array);
+      OctreeNode<a>[] children = ArrayModule.Choose<FSharpOption<OctreeNode<a>>, OctreeNode<a>>(OptionIdentityFuncAlt<a>.Instance, tNode.childSlots);
+      return ArrayModule.Fold<OctreeNode<a>, FSharpList<OctreeNode<a>>>(folder, results, children);
     }
 
     /// <summary>
@@ -415,8 +415,8 @@ namespace Builders {
         where a : I3DCoordinate
     {
       FSharpFunc<FSharpList<OctreeNode<a>>, FSharpFunc<OctreeNode<a>, FSharpList<OctreeNode<a>>>> folder = new CollectNodesFoldB<a>(func);
-      OctreeNode<a>[] array = ArrayModule.Choose<FSharpOption<OctreeNode<a>>, OctreeNode<a>>(OptionIdentityFuncB<a>.Instance, tNode.childSlots);
-      return ArrayModule.Fold<OctreeNode<a>, FSharpList<OctreeNode<a>>>(folder, results, array);
+      OctreeNode<a>[] children = ArrayModule.Choose<FSharpOption<OctreeNode<a>>, OctreeNode<a>>(OptionIdentityFuncB<a>.Instance, tNode.childSlots);
+      return ArrayModule.Fold<OctreeNode<a>, FSharpList<OctreeNode<a>>>(folder, results, children);
     }
 
     /// <summary>
@@ -476,9 +476,9 @@ namespace Builders {
         Inner = inner;
       }
 
-      public override OctreeNode<a> Invoke(OctreeNode<a> arg10)
+      public override OctreeNode<a> Invoke(OctreeNode<a> node)
       {
-        return Inner.Invoke(arg10);
+        return Inner.Invoke(node);
       }
     }
 
@@ -495,11 +495,11 @@ namespace Builders {
         this.internalFindNodeContaining = internalFindNodeContaining;
       }
 
-      public override FSharpFunc<OctreeNode<a>, OctreeNode<a>> Invoke(I3DCoordinate arg00)
+      public override FSharpFunc<OctreeNode<a>, OctreeNode<a>> Invoke(I3DCoordinate pos)
       {
         // The stored object must be a FindNodeContainingFactory; anything else makes this cast
         // throw InvalidCastException.
-        FSharpFunc<OctreeNode<a>, OctreeNode<a>> inner = ((FindNodeContainingFactory)internalFindNodeContaining).DirectInvoke<a>().Invoke(arg00);
+        FSharpFunc<OctreeNode<a>, OctreeNode<a>> inner = ((FindNodeContainingFactory)internalFindNodeContaining).DirectInvoke<a>().Invoke(pos);
         return new NodeFuncWrapper<a>(inner);
       }
     }
@@ -686,9 +686,9 @@ namespace Builders {
         Inner = inner;
       }
 
-      public override OctreeNode<a> Invoke(OctreeNode<a> arg10)
+      public override OctreeNode<a> Invoke(OctreeNode<a> node)
       {
-        return Inner.Invoke(arg10);
+        return Inner.Invoke(node);
       }
     }
 
@@ -702,10 +702,10 @@ namespace Builders {
         this.internalFindNodeContaining = internalFindNodeContaining;
       }
 
-      public override FSharpFunc<OctreeNode<a>, OctreeNode<a>> Invoke(I3DCoordinate arg00)
+      public override FSharpFunc<OctreeNode<a>, OctreeNode<a>> Invoke(I3DCoordinate pos)
       {
         // The stored object must be a FindNodeContainingAltFactory, or this cast throws.
-        FSharpFunc<OctreeNode<a>, OctreeNode<a>> inner = ((FindNodeContainingAltFactory)internalFindNodeContaining).DirectInvoke<a>().Invoke(arg00);
+        FSharpFunc<OctreeNode<a>, OctreeNode<a>> inner = ((FindNodeContainingAltFactory)internalFindNodeContaining).DirectInvoke<a>().Invoke(pos);
         return new NodeFuncWrapperAlt<a>(inner);
       }
     }
@@ -785,9 +785,9 @@ namespace Builders {
         Inner = inner;
       }
 
-      public override OctreeNode<a> Invoke(OctreeNode<a> arg10)
+      public override OctreeNode<a> Invoke(OctreeNode<a> node)
       {
-        return Inner.Invoke(arg10);
+        return Inner.Invoke(node);
       }
     }
 
@@ -801,10 +801,10 @@ namespace Builders {
         this.internalFindNodeContaining = internalFindNodeContaining;
       }
 
-      public override FSharpFunc<OctreeNode<a>, OctreeNode<a>> Invoke(I3DCoordinate arg00)
+      public override FSharpFunc<OctreeNode<a>, OctreeNode<a>> Invoke(I3DCoordinate pos)
       {
         // The stored object must be a FindNodeInnerFactory, or this cast throws.
-        FSharpFunc<OctreeNode<a>, OctreeNode<a>> inner = ((FindNodeInnerFactory)internalFindNodeContaining).DirectInvoke<a>().Invoke(arg00);
+        FSharpFunc<OctreeNode<a>, OctreeNode<a>> inner = ((FindNodeInnerFactory)internalFindNodeContaining).DirectInvoke<a>().Invoke(pos);
         return new NodeFuncWrapperB<a>(inner);
       }
     }
@@ -865,9 +865,9 @@ namespace Builders {
         Inner = inner;
       }
 
-      public override OctreeNode<a> Invoke(OctreeNode<a> arg10)
+      public override OctreeNode<a> Invoke(OctreeNode<a> node)
       {
-        return Inner.Invoke(arg10);
+        return Inner.Invoke(node);
       }
     }
 
@@ -881,10 +881,10 @@ namespace Builders {
         this.internalFindNodeContaining = internalFindNodeContaining;
       }
 
-      public override FSharpFunc<OctreeNode<a>, OctreeNode<a>> Invoke(I3DCoordinate arg00)
+      public override FSharpFunc<OctreeNode<a>, OctreeNode<a>> Invoke(I3DCoordinate pos)
       {
         // The stored object must be a FindNodeDeepFactory, or this cast throws.
-        FSharpFunc<OctreeNode<a>, OctreeNode<a>> inner = ((FindNodeDeepFactory)internalFindNodeContaining).DirectInvoke<a>().Invoke(arg00);
+        FSharpFunc<OctreeNode<a>, OctreeNode<a>> inner = ((FindNodeDeepFactory)internalFindNodeContaining).DirectInvoke<a>().Invoke(pos);
         return new NodeFuncWrapperC<a>(inner);
       }
     }
