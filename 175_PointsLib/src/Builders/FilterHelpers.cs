@@ -72,14 +72,14 @@ namespace Builders
             public FSharpFunc<double, string> Inner;
 
             [DebuggerNonUserCode]
-            internal ValueFormatter(FSharpFunc<double, string> clo2)
+            internal ValueFormatter(FSharpFunc<double, string> inner)
             {
-                this.Inner = clo2;
+                this.Inner = inner;
             }
 
-            public override string Invoke(double arg20)
+            public override string Invoke(double value)
             {
-                return this.Inner.Invoke(arg20);
+                return this.Inner.Invoke(value);
             }
         }
 
@@ -90,15 +90,15 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<double, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal LabelFormatterFactory(FSharpFunc<string, FSharpFunc<double, string>> clo1)
+            internal LabelFormatterFactory(FSharpFunc<string, FSharpFunc<double, string>> inner)
             {
-                this.Inner = clo1;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<double, string> Invoke(string arg10)
+            public override FSharpFunc<double, string> Invoke(string text)
             {
-                FSharpFunc<double, string> item = this.Inner.Invoke(arg10);
-                return new ValueFormatter(item);
+                FSharpFunc<double, string> formatter = this.Inner.Invoke(text);
+                return new ValueFormatter(formatter);
             }
         }
 
@@ -109,14 +109,14 @@ namespace Builders
             public FSharpFunc<double, string> Inner;
 
             [DebuggerNonUserCode]
-            internal TertiaryValueFormatter(FSharpFunc<double, string> clo3)
+            internal TertiaryValueFormatter(FSharpFunc<double, string> inner)
             {
-                this.Inner = clo3;
+                this.Inner = inner;
             }
 
-            public override string Invoke(double arg30)
+            public override string Invoke(double value)
             {
-                return this.Inner.Invoke(arg30);
+                return this.Inner.Invoke(value);
             }
         }
 
@@ -127,15 +127,15 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<double, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal SecondLabelFormatterFactory(FSharpFunc<string, FSharpFunc<double, string>> clo2)
+            internal SecondLabelFormatterFactory(FSharpFunc<string, FSharpFunc<double, string>> inner)
             {
-                this.Inner = clo2;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<double, string> Invoke(string arg20)
+            public override FSharpFunc<double, string> Invoke(string text)
             {
-                FSharpFunc<double, string> item = this.Inner.Invoke(arg20);
-                return new TertiaryValueFormatter(item);
+                FSharpFunc<double, string> formatter = this.Inner.Invoke(text);
+                return new TertiaryValueFormatter(formatter);
             }
         }
 
@@ -146,14 +146,14 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<string, FSharpFunc<double, string>>> Inner;
 
             [DebuggerNonUserCode]
-            internal NestedLabelFormatterFactory(FSharpFunc<string, FSharpFunc<string, FSharpFunc<double, string>>> clo1)
+            internal NestedLabelFormatterFactory(FSharpFunc<string, FSharpFunc<string, FSharpFunc<double, string>>> inner)
             {
-                this.Inner = clo1;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<string, FSharpFunc<double, string>> Invoke(string arg10)
+            public override FSharpFunc<string, FSharpFunc<double, string>> Invoke(string text)
             {
-                var func = this.Inner.Invoke(arg10);
+                var func = this.Inner.Invoke(text);
                 return new SecondLabelFormatterFactory(func);
             }
         }
@@ -168,13 +168,13 @@ namespace Builders
             {
             }
 
-            public override PointsLib.Filtering.FilterByRange<T> Invoke(Tuple<FilterSelection, double> tupledArg)
+            public override PointsLib.Filtering.FilterByRange<T> Invoke(Tuple<FilterSelection, double> selectionAndThreshold)
             {
-                FilterSelection item = tupledArg.Item1;
-                double item2 = tupledArg.Item2;
+                FilterSelection selection = selectionAndThreshold.Item1;
+                double threshold = selectionAndThreshold.Item2;
                 // The constructor takes the threshold before the selection, which is the reverse
                 // of the tuple order.
-                return new PointsLib.Filtering.FilterByRange<T>(item2, item);
+                return new PointsLib.Filtering.FilterByRange<T>(threshold, selection);
             }
         }
 
@@ -230,14 +230,14 @@ namespace Builders
             public FSharpFunc<double, string> Inner;
 
             [DebuggerNonUserCode]
-            internal SecondValueFormatter(FSharpFunc<double, string> clo2)
+            internal SecondValueFormatter(FSharpFunc<double, string> inner)
             {
-                this.Inner = clo2;
+                this.Inner = inner;
             }
 
-            public override string Invoke(double arg20)
+            public override string Invoke(double value)
             {
-                return this.Inner.Invoke(arg20);
+                return this.Inner.Invoke(value);
             }
         }
 
@@ -248,15 +248,15 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<double, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal SecondLabelFormatterFactoryAlt(FSharpFunc<string, FSharpFunc<double, string>> clo1)
+            internal SecondLabelFormatterFactoryAlt(FSharpFunc<string, FSharpFunc<double, string>> inner)
             {
-                this.Inner = clo1;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<double, string> Invoke(string arg10)
+            public override FSharpFunc<double, string> Invoke(string text)
             {
-                FSharpFunc<double, string> item = this.Inner.Invoke(arg10);
-                return new SecondValueFormatter(item);
+                FSharpFunc<double, string> formatter = this.Inner.Invoke(text);
+                return new SecondValueFormatter(formatter);
             }
         }
 
@@ -267,14 +267,14 @@ namespace Builders
             public FSharpFunc<double, string> Inner;
 
             [DebuggerNonUserCode]
-            internal ScaledValueFormatter(FSharpFunc<double, string> clo2)
+            internal ScaledValueFormatter(FSharpFunc<double, string> inner)
             {
-                this.Inner = clo2;
+                this.Inner = inner;
             }
 
-            public override string Invoke(double arg20)
+            public override string Invoke(double value)
             {
-                return this.Inner.Invoke(arg20);
+                return this.Inner.Invoke(value);
             }
         }
 
@@ -285,15 +285,15 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<double, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal ScaledLabelFormatterFactory(FSharpFunc<string, FSharpFunc<double, string>> clo1)
+            internal ScaledLabelFormatterFactory(FSharpFunc<string, FSharpFunc<double, string>> inner)
             {
-                this.Inner = clo1;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<double, string> Invoke(string arg10)
+            public override FSharpFunc<double, string> Invoke(string text)
             {
-                FSharpFunc<double, string> item = this.Inner.Invoke(arg10);
-                return new ScaledValueFormatter(item);
+                FSharpFunc<double, string> formatter = this.Inner.Invoke(text);
+                return new ScaledValueFormatter(formatter);
             }
         }
 
@@ -304,14 +304,14 @@ namespace Builders
             public FSharpFunc<double, string> Inner;
 
             [DebuggerNonUserCode]
-            internal ScaledTertiaryFormatter(FSharpFunc<double, string> clo3)
+            internal ScaledTertiaryFormatter(FSharpFunc<double, string> inner)
             {
-                this.Inner = clo3;
+                this.Inner = inner;
             }
 
-            public override string Invoke(double arg30)
+            public override string Invoke(double value)
             {
-                return this.Inner.Invoke(arg30);
+                return this.Inner.Invoke(value);
             }
         }
 
@@ -322,15 +322,15 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<double, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal ScaledSecondLabelFactory(FSharpFunc<string, FSharpFunc<double, string>> clo2)
+            internal ScaledSecondLabelFactory(FSharpFunc<string, FSharpFunc<double, string>> inner)
             {
-                this.Inner = clo2;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<double, string> Invoke(string arg20)
+            public override FSharpFunc<double, string> Invoke(string text)
             {
-                FSharpFunc<double, string> item = this.Inner.Invoke(arg20);
-                return new ScaledTertiaryFormatter(item);
+                FSharpFunc<double, string> formatter = this.Inner.Invoke(text);
+                return new ScaledTertiaryFormatter(formatter);
             }
         }
 
@@ -341,14 +341,14 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<string, FSharpFunc<double, string>>> Inner;
 
             [DebuggerNonUserCode]
-            internal ScaledNestedLabelFactory(FSharpFunc<string, FSharpFunc<string, FSharpFunc<double, string>>> clo1)
+            internal ScaledNestedLabelFactory(FSharpFunc<string, FSharpFunc<string, FSharpFunc<double, string>>> inner)
             {
-                this.Inner = clo1;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<string, FSharpFunc<double, string>> Invoke(string arg10)
+            public override FSharpFunc<string, FSharpFunc<double, string>> Invoke(string text)
             {
-                var func = this.Inner.Invoke(arg10);
+                var func = this.Inner.Invoke(text);
                 return new ScaledSecondLabelFactory(func);
             }
         }
@@ -363,11 +363,11 @@ namespace Builders
             {
             }
 
-            public override PointsLib.Filtering.FilterByReflectance<T> Invoke(Tuple<FilterSelection, double> tupledArg)
+            public override PointsLib.Filtering.FilterByReflectance<T> Invoke(Tuple<FilterSelection, double> selectionAndThreshold)
             {
-                FilterSelection item = tupledArg.Item1;
-                double item2 = tupledArg.Item2;
-                return new PointsLib.Filtering.FilterByReflectance<T>(item2, item);
+                FilterSelection selection = selectionAndThreshold.Item1;
+                double threshold = selectionAndThreshold.Item2;
+                return new PointsLib.Filtering.FilterByReflectance<T>(threshold, selection);
             }
         }
 
@@ -431,14 +431,14 @@ namespace Builders
             public FSharpFunc<double, string> Inner;
 
             [DebuggerNonUserCode]
-            internal ThresholdValueFormatter(FSharpFunc<double, string> clo2)
+            internal ThresholdValueFormatter(FSharpFunc<double, string> inner)
             {
-                this.Inner = clo2;
+                this.Inner = inner;
             }
 
-            public override string Invoke(double arg20)
+            public override string Invoke(double value)
             {
-                return this.Inner.Invoke(arg20);
+                return this.Inner.Invoke(value);
             }
         }
 
@@ -449,15 +449,15 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<double, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal ThresholdLabelFactory(FSharpFunc<string, FSharpFunc<double, string>> clo1)
+            internal ThresholdLabelFactory(FSharpFunc<string, FSharpFunc<double, string>> inner)
             {
-                this.Inner = clo1;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<double, string> Invoke(string arg10)
+            public override FSharpFunc<double, string> Invoke(string text)
             {
-                FSharpFunc<double, string> item = this.Inner.Invoke(arg10);
-                return new ThresholdValueFormatter(item);
+                FSharpFunc<double, string> formatter = this.Inner.Invoke(text);
+                return new ThresholdValueFormatter(formatter);
             }
         }
 
@@ -468,14 +468,14 @@ namespace Builders
             public FSharpFunc<double, string> Inner;
 
             [DebuggerNonUserCode]
-            internal ThresholdSecondFormatter(FSharpFunc<double, string> clo2)
+            internal ThresholdSecondFormatter(FSharpFunc<double, string> inner)
             {
-                this.Inner = clo2;
+                this.Inner = inner;
             }
 
-            public override string Invoke(double arg20)
+            public override string Invoke(double value)
             {
-                return this.Inner.Invoke(arg20);
+                return this.Inner.Invoke(value);
             }
         }
 
@@ -486,15 +486,15 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<double, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal ThresholdSecondLabelFactory(FSharpFunc<string, FSharpFunc<double, string>> clo1)
+            internal ThresholdSecondLabelFactory(FSharpFunc<string, FSharpFunc<double, string>> inner)
             {
-                this.Inner = clo1;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<double, string> Invoke(string arg10)
+            public override FSharpFunc<double, string> Invoke(string text)
             {
-                FSharpFunc<double, string> item = this.Inner.Invoke(arg10);
-                return new ThresholdSecondFormatter(item);
+                FSharpFunc<double, string> formatter = this.Inner.Invoke(text);
+                return new ThresholdSecondFormatter(formatter);
             }
         }
 
@@ -505,14 +505,14 @@ namespace Builders
             public FSharpFunc<double, string> Inner;
 
             [DebuggerNonUserCode]
-            internal ThresholdTertiaryFormatter(FSharpFunc<double, string> clo3)
+            internal ThresholdTertiaryFormatter(FSharpFunc<double, string> inner)
             {
-                this.Inner = clo3;
+                this.Inner = inner;
             }
 
-            public override string Invoke(double arg30)
+            public override string Invoke(double value)
             {
-                return this.Inner.Invoke(arg30);
+                return this.Inner.Invoke(value);
             }
         }
 
@@ -523,15 +523,15 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<double, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal ThresholdSecondaryLabelFactory(FSharpFunc<string, FSharpFunc<double, string>> clo2)
+            internal ThresholdSecondaryLabelFactory(FSharpFunc<string, FSharpFunc<double, string>> inner)
             {
-                this.Inner = clo2;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<double, string> Invoke(string arg20)
+            public override FSharpFunc<double, string> Invoke(string text)
             {
-                FSharpFunc<double, string> item = this.Inner.Invoke(arg20);
-                return new ThresholdTertiaryFormatter(item);
+                FSharpFunc<double, string> formatter = this.Inner.Invoke(text);
+                return new ThresholdTertiaryFormatter(formatter);
             }
         }
 
@@ -542,14 +542,14 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<string, FSharpFunc<double, string>>> Inner;
 
             [DebuggerNonUserCode]
-            internal ThresholdNestedLabelFactory(FSharpFunc<string, FSharpFunc<string, FSharpFunc<double, string>>> clo1)
+            internal ThresholdNestedLabelFactory(FSharpFunc<string, FSharpFunc<string, FSharpFunc<double, string>>> inner)
             {
-                this.Inner = clo1;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<string, FSharpFunc<double, string>> Invoke(string arg10)
+            public override FSharpFunc<string, FSharpFunc<double, string>> Invoke(string text)
             {
-                var func = this.Inner.Invoke(arg10);
+                var func = this.Inner.Invoke(text);
                 return new ThresholdSecondaryLabelFactory(func);
             }
         }
@@ -564,11 +564,11 @@ namespace Builders
             {
             }
 
-            public override PointsLib.Filtering.FilterByScaledReflectance<T> Invoke(Tuple<FilterSelection, double> tupledArg)
+            public override PointsLib.Filtering.FilterByScaledReflectance<T> Invoke(Tuple<FilterSelection, double> selectionAndThreshold)
             {
-                FilterSelection item = tupledArg.Item1;
-                double item2 = tupledArg.Item2;
-                return new PointsLib.Filtering.FilterByScaledReflectance<T>(item2, item);
+                FilterSelection selection = selectionAndThreshold.Item1;
+                double threshold = selectionAndThreshold.Item2;
+                return new PointsLib.Filtering.FilterByScaledReflectance<T>(threshold, selection);
             }
         }
 
@@ -614,14 +614,14 @@ namespace Builders
             public FSharpFunc<int, string> Inner;
 
             [DebuggerNonUserCode]
-            internal IntFormatter(FSharpFunc<int, string> clo1)
+            internal IntFormatter(FSharpFunc<int, string> inner)
             {
-                this.Inner = clo1;
+                this.Inner = inner;
             }
 
-            public override string Invoke(int arg10)
+            public override string Invoke(int value)
             {
-                return this.Inner.Invoke(arg10);
+                return this.Inner.Invoke(value);
             }
         }
 
@@ -650,14 +650,14 @@ namespace Builders
             public FSharpFunc<string, string> Inner;
 
             [DebuggerNonUserCode]
-            internal StringFormatter(FSharpFunc<string, string> clo2)
+            internal StringFormatter(FSharpFunc<string, string> inner)
             {
-                this.Inner = clo2;
+                this.Inner = inner;
             }
 
-            public override string Invoke(string arg20)
+            public override string Invoke(string text)
             {
-                return this.Inner.Invoke(arg20);
+                return this.Inner.Invoke(text);
             }
         }
 
@@ -668,15 +668,15 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<string, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal StringLabelFactory(FSharpFunc<string, FSharpFunc<string, string>> clo1)
+            internal StringLabelFactory(FSharpFunc<string, FSharpFunc<string, string>> inner)
             {
-                this.Inner = clo1;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<string, string> Invoke(string arg10)
+            public override FSharpFunc<string, string> Invoke(string text)
             {
-                FSharpFunc<string, string> item = this.Inner.Invoke(arg10);
-                return new StringFormatter(item);
+                FSharpFunc<string, string> formatter = this.Inner.Invoke(text);
+                return new StringFormatter(formatter);
             }
         }
 
@@ -750,14 +750,14 @@ namespace Builders
             public FSharpFunc<double, string> Inner;
 
             [DebuggerNonUserCode]
-            internal DeviationValueFormatter(FSharpFunc<double, string> clo2)
+            internal DeviationValueFormatter(FSharpFunc<double, string> inner)
             {
-                this.Inner = clo2;
+                this.Inner = inner;
             }
 
-            public override string Invoke(double arg20)
+            public override string Invoke(double value)
             {
-                return this.Inner.Invoke(arg20);
+                return this.Inner.Invoke(value);
             }
         }
 
@@ -768,15 +768,15 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<double, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal DeviationLabelFactory(FSharpFunc<string, FSharpFunc<double, string>> clo1)
+            internal DeviationLabelFactory(FSharpFunc<string, FSharpFunc<double, string>> inner)
             {
-                this.Inner = clo1;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<double, string> Invoke(string arg10)
+            public override FSharpFunc<double, string> Invoke(string text)
             {
-                FSharpFunc<double, string> item = this.Inner.Invoke(arg10);
-                return new DeviationValueFormatter(item);
+                FSharpFunc<double, string> formatter = this.Inner.Invoke(text);
+                return new DeviationValueFormatter(formatter);
             }
         }
 
@@ -787,14 +787,14 @@ namespace Builders
             public FSharpFunc<double, string> Inner;
 
             [DebuggerNonUserCode]
-            internal DeviationTertiaryFormatter(FSharpFunc<double, string> clo3)
+            internal DeviationTertiaryFormatter(FSharpFunc<double, string> inner)
             {
-                this.Inner = clo3;
+                this.Inner = inner;
             }
 
-            public override string Invoke(double arg30)
+            public override string Invoke(double value)
             {
-                return this.Inner.Invoke(arg30);
+                return this.Inner.Invoke(value);
             }
         }
 
@@ -805,15 +805,15 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<double, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal DeviationSecondLabelFactory(FSharpFunc<string, FSharpFunc<double, string>> clo2)
+            internal DeviationSecondLabelFactory(FSharpFunc<string, FSharpFunc<double, string>> inner)
             {
-                this.Inner = clo2;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<double, string> Invoke(string arg20)
+            public override FSharpFunc<double, string> Invoke(string text)
             {
-                FSharpFunc<double, string> item = this.Inner.Invoke(arg20);
-                return new DeviationTertiaryFormatter(item);
+                FSharpFunc<double, string> formatter = this.Inner.Invoke(text);
+                return new DeviationTertiaryFormatter(formatter);
             }
         }
 
@@ -824,14 +824,14 @@ namespace Builders
             public FSharpFunc<string, FSharpFunc<string, FSharpFunc<double, string>>> Inner;
 
             [DebuggerNonUserCode]
-            internal DeviationNestedLabelFactory(FSharpFunc<string, FSharpFunc<string, FSharpFunc<double, string>>> clo1)
+            internal DeviationNestedLabelFactory(FSharpFunc<string, FSharpFunc<string, FSharpFunc<double, string>>> inner)
             {
-                this.Inner = clo1;
+                this.Inner = inner;
             }
 
-            public override FSharpFunc<string, FSharpFunc<double, string>> Invoke(string arg10)
+            public override FSharpFunc<string, FSharpFunc<double, string>> Invoke(string text)
             {
-                var func = this.Inner.Invoke(arg10);
+                var func = this.Inner.Invoke(text);
                 return new DeviationSecondLabelFactory(func);
             }
         }
@@ -846,11 +846,11 @@ namespace Builders
             {
             }
 
-            public override PointsLib.Filtering.FilterByDeviation<T> Invoke(Tuple<FilterSelection, double> tupledArg)
+            public override PointsLib.Filtering.FilterByDeviation<T> Invoke(Tuple<FilterSelection, double> selectionAndThreshold)
             {
-                FilterSelection item = tupledArg.Item1;
-                double item2 = tupledArg.Item2;
-                return new PointsLib.Filtering.FilterByDeviation<T>(item2, item);
+                FilterSelection selection = selectionAndThreshold.Item1;
+                double threshold = selectionAndThreshold.Item2;
+                return new PointsLib.Filtering.FilterByDeviation<T>(threshold, selection);
             }
         }
 
