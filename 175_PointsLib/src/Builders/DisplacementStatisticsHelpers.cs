@@ -26,37 +26,37 @@ namespace Builders
                 {
                     if (@this.maximumDisplacementVector.Equals(obj.maximumDisplacementVector))
                     {
-                        double num = @this.projectedMovementValue;
-                        double other = obj.projectedMovementValue;
-                        int num2;
+                        double thisValue = @this.projectedMovementValue;
+                        double objValue = obj.projectedMovementValue;
+                        int movementEqual;
 
                         // The first case is plain equality; if this value is NaN, it matches only
                         // when the other value is NaN as well.
-                        if (num == other)
-                            num2 = 1;
-                        else if (num != num)
-                            num2 = !(other == other) ? 1 : 0;
+                        if (thisValue == objValue)
+                            movementEqual = 1;
+                        else if (thisValue != thisValue)
+                            movementEqual = !(objValue == objValue) ? 1 : 0;
                         else
-                            num2 = 0;
+                            movementEqual = 0;
 
-                        if (num2 != 0)
+                        if (movementEqual != 0)
                         {
-                            num = @this.projectedStandardDevValue;
-                            other = obj.projectedStandardDevValue;
-                            int num3;
+                            thisValue = @this.projectedStandardDevValue;
+                            objValue = obj.projectedStandardDevValue;
+                            int standardDevEqual;
 
-                            if (num == other)
-                                num3 = 1;
-                            else if (num != num)
-                                num3 = !(other == other) ? 1 : 0;
+                            if (thisValue == objValue)
+                                standardDevEqual = 1;
+                            else if (thisValue != thisValue)
+                                standardDevEqual = !(objValue == objValue) ? 1 : 0;
                             else
-                                num3 = 0;
+                                standardDevEqual = 0;
 
-                            if (num3 != 0)
+                            if (standardDevEqual != 0)
                             {
-                                Angle result = @this.averageTiltAngle;
+                                Angle thisTiltAngle = @this.averageTiltAngle;
 
-                                if (result.Equals(obj.averageTiltAngle))
+                                if (thisTiltAngle.Equals(obj.averageTiltAngle))
                                 {
                                     if (@this.matchedCountValue == obj.matchedCountValue)
                                         return true;
@@ -97,9 +97,9 @@ namespace Builders
             {
             }
 
-            public override DateTime Invoke(Tuple<DateTime, DisplacementStatistics> tupledArg)
+            public override DateTime Invoke(Tuple<DateTime, DisplacementStatistics> timeAndStatistics)
             {
-                return tupledArg.Item1;
+                return timeAndStatistics.Item1;
             }
         }
 
@@ -112,9 +112,9 @@ namespace Builders
             {
             }
 
-            public override Tuple<DateTime, DisplacementStatistics> Invoke(KeyValuePair<DateTime, DisplacementStatistics> odj)
+            public override Tuple<DateTime, DisplacementStatistics> Invoke(KeyValuePair<DateTime, DisplacementStatistics> entry)
             {
-                return new Tuple<DateTime, DisplacementStatistics>(odj.Key, odj.Value);
+                return new Tuple<DateTime, DisplacementStatistics>(entry.Key, entry.Value);
             }
         }
 
@@ -131,10 +131,10 @@ namespace Builders
             {
             }
 
-            public override Tuple<DateTime, DisplacementRateStatistics> Invoke(Tuple<Tuple<DateTime, DisplacementStatistics>, Tuple<DateTime, DisplacementStatistics>> tupledArg)
+            public override Tuple<DateTime, DisplacementRateStatistics> Invoke(Tuple<Tuple<DateTime, DisplacementStatistics>, Tuple<DateTime, DisplacementStatistics>> samples)
             {
-                var statsT1 = tupledArg.Item1;
-                var statsT2 = tupledArg.Item2;
+                var statsT1 = samples.Item1;
+                var statsT2 = samples.Item2;
                 // A negative span, where the second sample comes first, produces a midpoint before
                 // the first time and flips the sign of the rate.
                 var timeSpan = statsT2.Item1 - statsT1.Item1;
