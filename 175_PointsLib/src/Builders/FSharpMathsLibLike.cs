@@ -17,11 +17,11 @@ namespace Builders
         {
             public CoordinateDictionaryByValue<a> @this;
 
-            public override Tuple<Tuple<double, double, double>, a> Invoke(Tuple<I3DCoordinate, a> tupledArg)
+            public override Tuple<Tuple<double, double, double>, a> Invoke(Tuple<I3DCoordinate, a> coordinateAndValue)
             {
-                I3DCoordinate item1 = tupledArg.Item1;
-                a item2 = tupledArg.Item2;
-                return @this.asTuplePair(item1, item2);
+                I3DCoordinate coordinate = coordinateAndValue.Item1;
+                a value = coordinateAndValue.Item2;
+                return @this.asTuplePair(coordinate, value);
             }
         }
 
@@ -35,10 +35,10 @@ namespace Builders
                 this.objectArg = objectArg;
             }
 
-            public override Unit Invoke(Tuple<Tuple<double, double, double>, a> tupledArg)
+            public override Unit Invoke(Tuple<Tuple<double, double, double>, a> keyAndValue)
             {
-                Tuple<double, double, double> key = tupledArg.Item1;
-                a value = tupledArg.Item2;
+                Tuple<double, double, double> key = keyAndValue.Item1;
+                a value = keyAndValue.Item2;
                 objectArg.Add(key, value);
                 return null;
             }
@@ -61,9 +61,9 @@ namespace PointsLib
             Dictionary<a, b> dictionary = (seqT is ICollection<Tuple<a, b>> ? new Dictionary<a, b>(((ICollection<Tuple<a, b>>) seqT).Count) : (!(seqT is IReadOnlyCollection<Tuple<a, b>>) ? new Dictionary<a, b>() : new Dictionary<a, b>(((IReadOnlyCollection<Tuple<a, b>>) seqT).Count)));
             // Dictionary.Add throws on a duplicate key, so two entries with the same first element
             // make the whole conversion fail.
-            SeqModule.Iterate(FSharpFunc<Tuple<a, b>, Unit>.FromConverter(tupledArg =>
+            SeqModule.Iterate(FSharpFunc<Tuple<a, b>, Unit>.FromConverter(pair =>
             {
-                dictionary.Add(tupledArg.Item1, tupledArg.Item2);
+                dictionary.Add(pair.Item1, pair.Item2);
                 return null;
             }), seqT);
             return dictionary;
