@@ -32,8 +32,8 @@ namespace PointsLib
       // The vector runs from the point to the anchor. Its component perpendicular to the direction
       // is the shortest offset between the point and the line, so the direction vector does not
       // need to be unit length.
-      var mathsLibVector3d = line.anchorPoint.AsVector3d() - otherPoint.AsVector3d();
-      return mathsLibVector3d.PerpendicularProjection(line.directionVector).Magnitude;
+      var toAnchor = line.anchorPoint.AsVector3d() - otherPoint.AsVector3d();
+      return toAnchor.PerpendicularProjection(line.directionVector).Magnitude;
     }
 
     /// <summary>
@@ -42,8 +42,8 @@ namespace PointsLib
     /// </summary>
     public static double sqDistance<T>(Line line, T otherPoint) where T : I3DCoordinate
     {
-      var mathsLibVector3d = line.anchorPoint.AsVector3d() - otherPoint.AsVector3d();
-      return mathsLibVector3d.PerpendicularProjection(line.directionVector).SqMagnitude;
+      var toAnchor = line.anchorPoint.AsVector3d() - otherPoint.AsVector3d();
+      return toAnchor.PerpendicularProjection(line.directionVector).SqMagnitude;
     }
 
     public static I3DCoordinate closestLinePointTo<T>(Line line, T point) where T : I3DCoordinate
@@ -51,8 +51,8 @@ namespace PointsLib
       // The displacement runs from the point toward the anchor. Adding its perpendicular part
       // moves the point straight onto the line. The returned value keeps the point's own
       // coordinate type.
-      var mathsLibVector3d = CoordinateExtensionsFSharp.DisplacementToPoint(point, line.anchorPoint).PerpendicularProjection(line.directionVector);
-      return point.AddVector(mathsLibVector3d);
+      var perpendicular = CoordinateExtensionsFSharp.DisplacementToPoint(point, line.anchorPoint).PerpendicularProjection(line.directionVector);
+      return point.AddVector(perpendicular);
     }
   }
 
@@ -128,7 +128,7 @@ namespace PointsLib
       /// probability stillToChoose / possible.Length. If possible is empty, Next(0) returns 0, and
       /// the draw is true only while stillToChoose is positive.
       /// </summary>
-      public override bool Invoke(T _arg1) => ran.Next(possible.Length) < stillToChoose;
+      public override bool Invoke(T element) => ran.Next(possible.Length) < stillToChoose;
     }
   }
 
@@ -183,7 +183,7 @@ namespace PointsLib
       /// Orders score tuples by score alone, so items with equal scores compare as not less. A NaN
       /// score makes every comparison false.
       /// </summary>
-      public override bool Invoke(Tuple<T, double> c, Tuple<T, double> b) => c.Item2 < b.Item2;
+      public override bool Invoke(Tuple<T, double> left, Tuple<T, double> right) => left.Item2 < right.Item2;
 
       internal static readonly ScoreComparerOne<T> Default;
 
@@ -201,7 +201,7 @@ namespace PointsLib
       {
       }
 
-      public override bool Invoke(Tuple<T, double> c, Tuple<T, double> b) => c.Item2 < b.Item2;
+      public override bool Invoke(Tuple<T, double> left, Tuple<T, double> right) => left.Item2 < right.Item2;
 
       internal static readonly ScoreComparerTwo<T> Default;
 
@@ -223,7 +223,7 @@ namespace PointsLib
       /// Ignores the item and returns its score, so a mapping over the (item, score) pairs yields
       /// just the score values.
       /// </summary>
-      public override double Invoke(T tupledArg0, double tupledArg1) => tupledArg1;
+      public override double Invoke(T item, double score) => score;
 
       internal static readonly SecondArgumentSelector<T> Default;
 
@@ -258,9 +258,9 @@ namespace PointsLib
       [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
       public FSharpFunc<double, bool> func2;
 
-      internal ValueMapperFilterOne(FSharpFunc<T, FSharpFunc<double, double>> b, FSharpFunc<double, bool> func2)
+      internal ValueMapperFilterOne(FSharpFunc<T, FSharpFunc<double, double>> mapper, FSharpFunc<double, bool> func2)
       {
-        this.Mapper = b;
+        this.Mapper = mapper;
         this.func2 = func2;
       }
     }
@@ -273,7 +273,7 @@ namespace PointsLib
       {
       }
 
-      public override double Invoke(T tupledArg0, double tupledArg1) => tupledArg1;
+      public override double Invoke(T item, double score) => score;
 
       internal static readonly SecondArgumentSelectorTwo<T> Default;
 
@@ -300,9 +300,9 @@ namespace PointsLib
       [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
       public FSharpFunc<double, bool> func2;
 
-      internal ValueMapperFilterTwo(FSharpFunc<T, FSharpFunc<double, double>> b, FSharpFunc<double, bool> func2)
+      internal ValueMapperFilterTwo(FSharpFunc<T, FSharpFunc<double, double>> mapper, FSharpFunc<double, bool> func2)
       {
-        this.Mapper = b;
+        this.Mapper = mapper;
         this.func2 = func2;
       }
     }
@@ -319,7 +319,7 @@ namespace PointsLib
       /// Drops the score once filtering is done, so callers get back their original items, not the
       /// tuples.
       /// </summary>
-      public override T Invoke(Tuple<T, double> tupledArg) => tupledArg.Item1;
+      public override T Invoke(Tuple<T, double> itemAndScore) => itemAndScore.Item1;
 
       internal static readonly ItemOneSelector<T> Default;
 
@@ -337,7 +337,7 @@ namespace PointsLib
       {
       }
 
-      public override T Invoke(Tuple<T, double> tupledArg) => tupledArg.Item1;
+      public override T Invoke(Tuple<T, double> itemAndScore) => itemAndScore.Item1;
 
       internal static readonly ItemOneSelectorTwo<T> Default;
 
@@ -364,7 +364,7 @@ namespace PointsLib
       {
       }
 
-      public override bool Invoke(Tuple<T, double> c, Tuple<T, double> b) => c.Item2 < b.Item2;
+      public override bool Invoke(Tuple<T, double> left, Tuple<T, double> right) => left.Item2 < right.Item2;
 
       internal static readonly ScoreComparerThree<T> Default;
 
@@ -382,7 +382,7 @@ namespace PointsLib
       {
       }
 
-      public override bool Invoke(Tuple<T, double> c, Tuple<T, double> b) => c.Item2 < b.Item2;
+      public override bool Invoke(Tuple<T, double> left, Tuple<T, double> right) => left.Item2 < right.Item2;
 
       internal static readonly ScoreComparerFour<T> Default;
 
@@ -424,7 +424,7 @@ namespace PointsLib
       {
       }
 
-      public override T Invoke(Tuple<T, double> tupledArg) => tupledArg.Item1;
+      public override T Invoke(Tuple<T, double> itemAndScore) => itemAndScore.Item1;
 
       internal static readonly ItemOneSelectorThree<T> Default;
 
@@ -442,7 +442,7 @@ namespace PointsLib
       {
       }
 
-      public override T Invoke(Tuple<T, double> tupledArg) => tupledArg.Item1;
+      public override T Invoke(Tuple<T, double> itemAndScore) => itemAndScore.Item1;
 
       internal static readonly ItemOneSelectorFour<T> Default;
 
@@ -482,7 +482,7 @@ namespace PointsLib
       {
       }
 
-      public override bool Invoke(Tuple<T, double> c, Tuple<T, double> b) => c.Item2 < b.Item2;
+      public override bool Invoke(Tuple<T, double> left, Tuple<T, double> right) => left.Item2 < right.Item2;
 
       internal static readonly ScoreComparerFive<T> Default;
 
@@ -500,7 +500,7 @@ namespace PointsLib
       {
       }
 
-      public override bool Invoke(Tuple<T, double> c, Tuple<T, double> b) => c.Item2 < b.Item2;
+      public override bool Invoke(Tuple<T, double> left, Tuple<T, double> right) => left.Item2 < right.Item2;
 
       internal static readonly ScoreComparerSix<T> Default;
 
@@ -538,7 +538,7 @@ namespace PointsLib
       {
       }
 
-      public override T Invoke(Tuple<T, double> tupledArg) => tupledArg.Item1;
+      public override T Invoke(Tuple<T, double> itemAndScore) => itemAndScore.Item1;
 
       internal static readonly ItemOneSelectorFive<T> Default;
 
@@ -556,7 +556,7 @@ namespace PointsLib
       {
       }
 
-      public override T Invoke(Tuple<T, double> tupledArg) => tupledArg.Item1;
+      public override T Invoke(Tuple<T, double> itemAndScore) => itemAndScore.Item1;
 
       internal static readonly ItemOneSelectorSix<T> Default;
 
