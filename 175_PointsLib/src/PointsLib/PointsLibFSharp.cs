@@ -21,8 +21,7 @@ namespace PointsLib
     {
         // Compose is called as compose this other, so the argument order matters for functions
         // that are not symmetric.
-        var b = (a)FSharpFunc<a, a>.InvokeFast(compose, @this, other);
-        return b;
+        return FSharpFunc<a, a>.InvokeFast(compose, @this, other);
     }
 
   [Serializable]
@@ -86,7 +85,7 @@ namespace PointsLib
     {
       [Diagnostics.DebuggerNonUserCode] get
       {
-        return (object) this is Expressions.PassFail<a, b>.Pass;
+        return this is Expressions.PassFail<a, b>.Pass;
       }
     }
 
@@ -103,7 +102,7 @@ namespace PointsLib
     {
       [Diagnostics.DebuggerNonUserCode] get
       {
-        return (object) this is Expressions.PassFail<a, b>.Fail;
+        return this is Expressions.PassFail<a, b>.Fail;
       }
     }
 
@@ -115,7 +114,7 @@ namespace PointsLib
       {
         // Tags match the UnionCase indices: 0 for Pass, 1 for Fail. Any instance that is not a
         // Fail reports 0.
-        return (object) this is Expressions.PassFail<a, b>.Fail ? 1 : 0;
+        return this is Expressions.PassFail<a, b>.Fail ? 1 : 0;
       }
     }
 
@@ -138,30 +137,30 @@ namespace PointsLib
       {
         if (obj != null)
         {
-          int num1 = (object) this is Expressions.PassFail<a, b>.Fail ? 1 : 0;
-          bool flag = (object) obj is Expressions.PassFail<a, b>.Fail;
-          int num2 = flag ? 1 : 0;
-          if (num1 == num2)
+          int thisTag = this is Expressions.PassFail<a, b>.Fail ? 1 : 0;
+          bool objIsFail = obj is Expressions.PassFail<a, b>.Fail;
+          int objTag = objIsFail ? 1 : 0;
+          if (thisTag == objTag)
           {
-            if ((object) this is Expressions.PassFail<a, b>.Pass)
+            if (this is Expressions.PassFail<a, b>.Pass)
             {
-              Expressions.PassFail<a, b>.Pass pass1 = (Expressions.PassFail<a, b>.Pass) this;
-              Expressions.PassFail<a, b>.Pass pass2 = (Expressions.PassFail<a, b>.Pass) obj;
+              Expressions.PassFail<a, b>.Pass thisPass = (Expressions.PassFail<a, b>.Pass) this;
+              Expressions.PassFail<a, b>.Pass objPass = (Expressions.PassFail<a, b>.Pass) obj;
               System.Collections.IComparer genericComparer = LanguagePrimitives.GenericComparer;
-              a obj1 = pass1.item;
-              a obj2 = pass2.item;
-              return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(genericComparer, obj1, obj2);
+              a thisPassItem = thisPass.item;
+              a objPassItem = objPass.item;
+              return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(genericComparer, thisPassItem, objPassItem);
             }
-            Expressions.PassFail<a, b>.Fail fail1 = (Expressions.PassFail<a, b>.Fail) this;
-            Expressions.PassFail<a, b>.Fail fail2 = (Expressions.PassFail<a, b>.Fail) obj;
+            Expressions.PassFail<a, b>.Fail thisFail = (Expressions.PassFail<a, b>.Fail) this;
+            Expressions.PassFail<a, b>.Fail objFail = (Expressions.PassFail<a, b>.Fail) obj;
             System.Collections.IComparer genericComparer1 = LanguagePrimitives.GenericComparer;
-            b obj3 = fail1.item;
-            b obj4 = fail2.item;
-            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<b>(genericComparer1, obj3, obj4);
+            b thisFailItem = thisFail.item;
+            b objFailItem = objFail.item;
+            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<b>(genericComparer1, thisFailItem, objFailItem);
           }
           // Pass has tag 0 and Fail has tag 1, so every Pass sorts before every Fail (0 - 1 = -1).
           // Only values of the same case get as far as comparing their items.
-          return num1 - num2;
+          return thisTag - objTag;
         }
         else
             return 1;
@@ -184,34 +183,34 @@ namespace PointsLib
       Expressions.PassFail<a, b> other = (Expressions.PassFail<a, b>) obj;
       if (this != null)
       {
-        if ((Expressions.PassFail<a, b>) obj != null)
+        if (other != null)
         {
-          int num1 = (object) this is Expressions.PassFail<a, b>.Fail ? 1 : 0;
-          bool flag = (object) other is Expressions.PassFail<a, b>.Fail;
-          int num2 = flag ? 1 : 0;
-          if (num1 == num2)
+          int thisTag = this is Expressions.PassFail<a, b>.Fail ? 1 : 0;
+          bool otherIsFail = other is Expressions.PassFail<a, b>.Fail;
+          int otherTag = otherIsFail ? 1 : 0;
+          if (thisTag == otherTag)
           {
-            if ((object) this is Expressions.PassFail<a, b>.Pass)
+            if (this is Expressions.PassFail<a, b>.Pass)
             {
-              Expressions.PassFail<a, b>.Pass pass = (Expressions.PassFail<a, b>.Pass) this;
-              Expressions.PassFail<a, b>.Pass obj1 = (Expressions.PassFail<a, b>.Pass) other;
-              a obj2 = pass.item;
-              a obj3 = obj1.item;
-              return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, obj2, obj3);
+              Expressions.PassFail<a, b>.Pass thisPass = (Expressions.PassFail<a, b>.Pass) this;
+              Expressions.PassFail<a, b>.Pass otherPass = (Expressions.PassFail<a, b>.Pass) other;
+              a thisPassItem = thisPass.item;
+              a otherPassItem = otherPass.item;
+              return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, thisPassItem, otherPassItem);
             }
-            Expressions.PassFail<a, b>.Fail fail = (Expressions.PassFail<a, b>.Fail) this;
-            Expressions.PassFail<a, b>.Fail obj4 = (Expressions.PassFail<a, b>.Fail) other;
-            b obj5 = fail.item;
-            b obj6 = obj4.item;
-            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<b>(comp, obj5, obj6);
+            Expressions.PassFail<a, b>.Fail thisFail = (Expressions.PassFail<a, b>.Fail) this;
+            Expressions.PassFail<a, b>.Fail otherFail = (Expressions.PassFail<a, b>.Fail) other;
+            b thisFailItem = thisFail.item;
+            b otherFailItem = otherFail.item;
+            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<b>(comp, thisFailItem, otherFailItem);
           }
-          return num1 - num2;
+          return thisTag - otherTag;
         }
         else
             return 1;
       }
       else
-          return (Expressions.PassFail<a, b>) obj != null ? -1 : 0;
+          return other != null ? -1 : 0;
     }
 
     public int GetHashCode(System.Collections.IEqualityComparer comp)
@@ -220,27 +219,27 @@ namespace PointsLib
       if (this != null)
       {
         hc = 0;
-        if ((object) this is Expressions.PassFail<a, b>.Pass)
+        if (this is Expressions.PassFail<a, b>.Pass)
         {
           Expressions.PassFail<a, b>.Pass pass = (Expressions.PassFail<a, b>.Pass) this;
           hc = 0;
-          int num = -1640531527;
-          a obj = pass.item;
-          int genericHashWithComparerIntrinsic = LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, obj);
+          int hashSeed = -1640531527;
+          a item = pass.item;
+          int itemHash = LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, item);
           // hc is 0 here, so the shift term adds nothing: y = -1640531527 + itemHash.
-          int y = num + (genericHashWithComparerIntrinsic + ((hc << 6) + (hc >> 2)));
+          int y = hashSeed + (itemHash + ((hc << 6) + (hc >> 2)));
           hc = y;
         }
         else
         {
           Expressions.PassFail<a, b>.Fail fail = (Expressions.PassFail<a, b>.Fail) this;
           hc = 1;
-          int num = -1640531527;
-          b obj = fail.item;
-          int genericHashWithComparerIntrinsic = LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<b>(comp, obj);
+          int hashSeed = -1640531527;
+          b item = fail.item;
+          int itemHash = LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<b>(comp, item);
           // hc is 1 here, so (1 << 6) + (1 >> 2) = 64 + 0 = 64. A Fail therefore hashes 64 higher
           // than a Pass holding an item with the same hash, which keeps the two cases apart.
-          int y = num + (genericHashWithComparerIntrinsic + ((hc << 6) + (hc >> 2)));
+          int y = hashSeed + (itemHash + ((hc << 6) + (hc >> 2)));
           hc = y;
         }
       }
@@ -264,24 +263,24 @@ namespace PointsLib
         Expressions.PassFail<a, b> other = obj as Expressions.PassFail<a, b>;
         if (other != null)
         {
-          int num1 = (object) this is Expressions.PassFail<a, b>.Fail ? 1 : 0;
-          bool flag = (object) other is Expressions.PassFail<a, b>.Fail;
-          int num2 = flag ? 1 : 0;
-          if (num1 == num2)
+          int thisTag = this is Expressions.PassFail<a, b>.Fail ? 1 : 0;
+          bool otherIsFail = other is Expressions.PassFail<a, b>.Fail;
+          int otherTag = otherIsFail ? 1 : 0;
+          if (thisTag == otherTag)
           {
-            if ((object) this is Expressions.PassFail<a, b>.Pass)
+            if (this is Expressions.PassFail<a, b>.Pass)
             {
-              Expressions.PassFail<a, b>.Pass pass = (Expressions.PassFail<a, b>.Pass) this;
-              Expressions.PassFail<a, b>.Pass obj1 = (Expressions.PassFail<a, b>.Pass) other;
-              a obj2 = pass.item;
-              a obj3 = obj1.item;
-              return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, obj2, obj3);
+              Expressions.PassFail<a, b>.Pass thisPass = (Expressions.PassFail<a, b>.Pass) this;
+              Expressions.PassFail<a, b>.Pass otherPass = (Expressions.PassFail<a, b>.Pass) other;
+              a thisPassItem = thisPass.item;
+              a otherPassItem = otherPass.item;
+              return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, thisPassItem, otherPassItem);
             }
-            Expressions.PassFail<a, b>.Fail fail = (Expressions.PassFail<a, b>.Fail) this;
-            Expressions.PassFail<a, b>.Fail obj4 = (Expressions.PassFail<a, b>.Fail) other;
-            b obj5 = fail.item;
-            b obj6 = obj4.item;
-            return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<b>(comp, obj5, obj6);
+            Expressions.PassFail<a, b>.Fail thisFail = (Expressions.PassFail<a, b>.Fail) this;
+            Expressions.PassFail<a, b>.Fail otherFail = (Expressions.PassFail<a, b>.Fail) other;
+            b thisFailItem = thisFail.item;
+            b otherFailItem = otherFail.item;
+            return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<b>(comp, thisFailItem, otherFailItem);
           }
           return false;
         }
@@ -298,26 +297,26 @@ namespace PointsLib
       {
         if (obj != null)
         {
-          int num1 = (object) this is Expressions.PassFail<a, b>.Fail ? 1 : 0;
-          bool flag = (object) obj is Expressions.PassFail<a, b>.Fail;
-          int num2 = flag ? 1 : 0;
-          if (num1 == num2)
+          int thisTag = this is Expressions.PassFail<a, b>.Fail ? 1 : 0;
+          bool objIsFail = obj is Expressions.PassFail<a, b>.Fail;
+          int objTag = objIsFail ? 1 : 0;
+          if (thisTag == objTag)
           {
-            if ((object) this is Expressions.PassFail<a, b>.Pass)
+            if (this is Expressions.PassFail<a, b>.Pass)
             {
-              Expressions.PassFail<a, b>.Pass pass = (Expressions.PassFail<a, b>.Pass) this;
-              Expressions.PassFail<a, b>.Pass obj1 = (Expressions.PassFail<a, b>.Pass) obj;
-              a obj2 = pass.item;
-              a obj3 = obj1.item;
+              Expressions.PassFail<a, b>.Pass thisPass = (Expressions.PassFail<a, b>.Pass) this;
+              Expressions.PassFail<a, b>.Pass objPass = (Expressions.PassFail<a, b>.Pass) obj;
+              a thisPassItem = thisPass.item;
+              a objPassItem = objPass.item;
               // ER equality treats NaN as equal to itself. This keeps Equals reflexive for float
               // payloads, so these values behave consistently as dictionary keys.
-              return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(obj2, obj3);
+              return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(thisPassItem, objPassItem);
             }
-            Expressions.PassFail<a, b>.Fail fail1 = (Expressions.PassFail<a, b>.Fail) this;
-            Expressions.PassFail<a, b>.Fail fail2 = (Expressions.PassFail<a, b>.Fail) obj;
-            b obj4 = fail1.item;
-            b obj5 = fail2.item;
-            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<b>(obj4, obj5);
+            Expressions.PassFail<a, b>.Fail thisFail = (Expressions.PassFail<a, b>.Fail) this;
+            Expressions.PassFail<a, b>.Fail objFail = (Expressions.PassFail<a, b>.Fail) obj;
+            b thisFailItem = thisFail.item;
+            b objFailItem = objFail.item;
+            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<b>(thisFailItem, objFailItem);
           }
           return false;
         }
@@ -453,7 +452,7 @@ namespace PointsLib
         public Expressions.PassFail<f, e> Bind<d, e, f>(Expressions.PassFail<d, e> x, FSharpFunc<d, Expressions.PassFail<f, e>> a)
     
         {
-            if ((object) x is Expressions.PassFail<d, e>.Fail)
+            if (x is Expressions.PassFail<d, e>.Fail)
             {
                 Expressions.PassFail<d, e>.Fail fail = (Expressions.PassFail<d, e>.Fail) x;
                 // A new Fail is built because PassFail<d, e> and PassFail<f, e> are different
