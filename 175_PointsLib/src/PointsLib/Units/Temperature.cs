@@ -108,15 +108,15 @@ namespace PointsLib.Units
                     // Tag order is Celsius 0, Kelvin 1, Fahrenheit 2. It must match the Tag
                     // property and the CompilationMapping case indexes, or ordering will disagree
                     // with Tag.
-                    int tag1 = this is Fahrenheit ? 2 : this is Kelvin ? 1 : 0;
-                    int tag2 = obj is Fahrenheit ? 2 : obj is Kelvin ? 1 : 0;
-                    if (tag1 != tag2)
+                    int thisTag = this is Fahrenheit ? 2 : this is Kelvin ? 1 : 0;
+                    int objTag = obj is Fahrenheit ? 2 : obj is Kelvin ? 1 : 0;
+                    if (thisTag != objTag)
                     {
                         // Different scales never compare by value: every Celsius reading sorts
                         // before every Kelvin reading, and every Kelvin reading before every
                         // Fahrenheit one. So 500 K sorts before 0 °F, and -300 °C sorts before 0
                         // K. The result is the tag difference, which is always between -2 and 2.
-                        return tag1 - tag2;
+                        return thisTag - objTag;
                     }
                     return Builders.TemperatureComparer.CompareTemperatures(this, obj, null);
                 }
@@ -146,11 +146,11 @@ namespace PointsLib.Units
             {
                 if (temperature != null)
                 {
-                    int tag1 = this is Fahrenheit ? 2 : this is Kelvin ? 1 : 0;
-                    int tag2 = temperature is Fahrenheit ? 2 : temperature is Kelvin ? 1 : 0;
-                    if (tag1 != tag2)
+                    int thisTag = this is Fahrenheit ? 2 : this is Kelvin ? 1 : 0;
+                    int objTag = temperature is Fahrenheit ? 2 : temperature is Kelvin ? 1 : 0;
+                    if (thisTag != objTag)
                     {
-                        return tag1 - tag2;
+                        return thisTag - objTag;
                     }
                     // Within one scale, the supplied comparer decides the order of the two values.
                     // Across scales, only the tags decide, as in CompareTo(Temperature).
@@ -172,25 +172,25 @@ namespace PointsLib.Units
         {
             if (this != null)
             {
-                int num;
+                int tag;
                 if (this is Kelvin)
                 {
                     Kelvin kelvin = (Kelvin)this;
-                    num = 1;
+                    tag = 1;
                     // Hash = -1640531527 + hash(item) + ((tag << 6) + (tag >> 2)). The tag term is
                     // 0 for Celsius, 64 for Kelvin and 128 for Fahrenheit. So 20 °C and 20 K hash
                     // differently, which fits Equals treating them as unequal.
-                    return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, kelvin.item) + ((num << 6) + (num >> 2)));
+                    return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, kelvin.item) + ((tag << 6) + (tag >> 2)));
                 }
                 if (this is Fahrenheit)
                 {
                     Fahrenheit fahrenheit = (Fahrenheit)this;
-                    num = 2;
-                    return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, fahrenheit.item) + ((num << 6) + (num >> 2)));
+                    tag = 2;
+                    return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, fahrenheit.item) + ((tag << 6) + (tag >> 2)));
                 }
                 Celsius celsius = (Celsius)this;
-                num = 0;
-                return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, celsius.item) + ((num << 6) + (num >> 2)));
+                tag = 0;
+                return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, celsius.item) + ((tag << 6) + (tag >> 2)));
             }
             // This branch can only run when the method is called on a null reference through a
             // static or reflective path. It gives null a fixed hash of 0.
@@ -211,30 +211,30 @@ namespace PointsLib.Units
                 Temperature temperature = obj as Temperature;
                 if (temperature != null)
                 {
-                    int tag1 = this is Fahrenheit ? 2 : this is Kelvin ? 1 : 0;
-                    int tag2 = temperature is Fahrenheit ? 2 : temperature is Kelvin ? 1 : 0;
+                    int thisTag = this is Fahrenheit ? 2 : this is Kelvin ? 1 : 0;
+                    int objTag = temperature is Fahrenheit ? 2 : temperature is Kelvin ? 1 : 0;
                     // Equality is per scale and never converts. 0 °C and 273.15 K are not equal,
                     // even though InKelvin maps one to the other.
-                    if (tag1 == tag2)
+                    if (thisTag == objTag)
                     {
                         if (this is Kelvin)
                         {
-                            Kelvin kelvin = (Kelvin)this;
-                            Kelvin kelvin2 = (Kelvin)temperature;
+                            Kelvin thisKelvin = (Kelvin)this;
+                            Kelvin objKelvin = (Kelvin)temperature;
                             // This uses the == operator on double, so NaN is never equal to itself
                             // here and 0.0 equals -0.0. The hash goes through the F# generic
                             // comparer and may not treat these values the same way.
-                            return kelvin.item == kelvin2.item;
+                            return thisKelvin.item == objKelvin.item;
                         }
                         if (this is Fahrenheit)
                         {
-                            Fahrenheit fahrenheit = (Fahrenheit)this;
-                            Fahrenheit fahrenheit2 = (Fahrenheit)temperature;
-                            return fahrenheit.item == fahrenheit2.item;
+                            Fahrenheit thisFahrenheit = (Fahrenheit)this;
+                            Fahrenheit objFahrenheit = (Fahrenheit)temperature;
+                            return thisFahrenheit.item == objFahrenheit.item;
                         }
-                        Celsius celsius = (Celsius)this;
-                        Celsius celsius2 = (Celsius)temperature;
-                        return celsius.item == celsius2.item;
+                        Celsius thisCelsius = (Celsius)this;
+                        Celsius objCelsius = (Celsius)temperature;
+                        return thisCelsius.item == objCelsius.item;
                     }
                     return false;
                 }
@@ -251,18 +251,18 @@ namespace PointsLib.Units
                 if (this is Kelvin)
                 {
                     Kelvin kelvin = (Kelvin)this;
-                    double num = kelvin.item;
+                    double reading = kelvin.item;
                     // Worked example: 300 K becomes 300 - 273.15 = 26.85 °C. The result is
                     // floating-point, so converting from Kelvin and back can differ in the last
                     // bits.
-                    return NewCelsius(num - 273.15);
+                    return NewCelsius(reading - 273.15);
                 }
                 if (this is Fahrenheit)
                 {
                     Fahrenheit fahrenheit = (Fahrenheit)this;
-                    double num = fahrenheit.item;
+                    double reading = fahrenheit.item;
                     // Worked example: 212 °F becomes (212 - 32) / 1.8 = 100 °C.
-                    return NewCelsius((num - 32.0) / 1.8);
+                    return NewCelsius((reading - 32.0) / 1.8);
                 }
                 Celsius celsius = (Celsius)this;
                 // The getter always returns a new instance, even when the reading is already
@@ -275,14 +275,14 @@ namespace PointsLib.Units
         {
             get
             {
-                double num;
+                double reading;
                 if (this is Kelvin)
                 {
                     Kelvin kelvin = (Kelvin)this;
-                    num = kelvin.item;
+                    reading = kelvin.item;
                     // This converts Kelvin to Celsius first, then Celsius to Fahrenheit. Worked
                     // example: 273.15 K becomes 0 * 1.8 + 32 = 32 °F.
-                    return NewFahrenheit((num - 273.15) * 1.8 + 32.0);
+                    return NewFahrenheit((reading - 273.15) * 1.8 + 32.0);
                 }
                 if (this is Fahrenheit)
                 {
@@ -290,10 +290,10 @@ namespace PointsLib.Units
                     return NewFahrenheit(fahrenheit.item);
                 }
                 Celsius celsius = (Celsius)this;
-                num = celsius.item;
+                reading = celsius.item;
                 // Worked example: 100 °C becomes 100 * 1.8 + 32 = 212 °F, and -40 °C becomes -40
                 // °F.
-                return NewFahrenheit(num * 1.8 + 32.0);
+                return NewFahrenheit(reading * 1.8 + 32.0);
             }
         }
 
@@ -301,7 +301,7 @@ namespace PointsLib.Units
         {
             get
             {
-                double num;
+                double reading;
                 if (this is Kelvin)
                 {
                     Kelvin kelvin = (Kelvin)this;
@@ -310,15 +310,15 @@ namespace PointsLib.Units
                 if (this is Fahrenheit)
                 {
                     Fahrenheit fahrenheit = (Fahrenheit)this;
-                    num = fahrenheit.item;
+                    reading = fahrenheit.item;
                     // Worked example: 32 °F becomes 0 / 1.8 + 273.15 = 273.15 K.
-                    return NewKelvin((num - 32.0) / 1.8 + 273.15);
+                    return NewKelvin((reading - 32.0) / 1.8 + 273.15);
                 }
                 Celsius celsius = (Celsius)this;
-                num = celsius.item;
+                reading = celsius.item;
                 // No range check is made, so a value below -273.15 °C produces a negative Kelvin
                 // reading.
-                return NewKelvin(num + 273.15);
+                return NewKelvin(reading + 273.15);
             }
         }
 
@@ -437,9 +437,8 @@ namespace PointsLib.Units
         {
             get
             {
-                PointsLib.Units.Temperature temperature = this;
                 // This delegates to the public property, so both routes to UnitValue always agree.
-                return temperature.UnitValue;
+                return UnitValue;
             }
         }
 
