@@ -59,37 +59,37 @@ namespace Builders
             // The case tags are reduced to 0 for Metres and 1 for Millimetres, so values of
             // different units are ordered by unit alone, with every Metres before every
             // Millimetres. No conversion is done: 1 m still sorts before 5 mm.
-            int num = @this is Units.Distance.Millimetres ? 1 : 0;
-            int num2 = obj is Units.Distance.Millimetres ? 1 : 0;
+            int thisTag = @this is Units.Distance.Millimetres ? 1 : 0;
+            int objTag = obj is Units.Distance.Millimetres ? 1 : 0;
             // A null right-hand side sorts before any value, so the result is 1.
             if (obj != null)
             {
-                if (num == num2)
+                if (thisTag == objTag)
                 {
                     if (@this is Units.Distance.Metres)
                     {
-                        var metre = (Units.Distance.Metres)@this;
-                        var obj2 = (Units.Distance.Metres)obj;
+                        var thisMetres = (Units.Distance.Metres)@this;
+                        var objMetres = (Units.Distance.Metres)obj;
                         var comp = LanguagePrimitives.GenericComparer;
-                        double metre2 = metre.item;
-                        double mm = obj2.item;
+                        double thisMetresItem = thisMetres.item;
+                        double objMetresItem = objMetres.item;
                         // The three explicit tests decide every ordinary double. The generic
                         // comparer is reached only when one side is NaN, so its rules alone decide
                         // where NaN goes.
-                        return metre2 < mm ? -1 : (metre2 > mm ? 1 : (metre2 == mm ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, metre2, mm)));
+                        return thisMetresItem < objMetresItem ? -1 : (thisMetresItem > objMetresItem ? 1 : (thisMetresItem == objMetresItem ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisMetresItem, objMetresItem)));
                     }
                     // When the tags match and the left side is not Metres, both sides must be
                     // Millimetres, so these casts cannot fail.
-                    var mm2 = (Units.Distance.Millimetres)@this;
-                    var obj3 = (Units.Distance.Millimetres)obj;
-                    var e = LanguagePrimitives.GenericComparer;
-                    double mm3 = mm2.item;
-                    double metre3 = obj3.item;
-                    return mm3 < metre3 ? -1 : (mm3 > metre3 ? 1 : (mm3 == metre3 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(e, mm3, metre3)));
+                    var thisMillimetres = (Units.Distance.Millimetres)@this;
+                    var objMillimetres = (Units.Distance.Millimetres)obj;
+                    var comparer = LanguagePrimitives.GenericComparer;
+                    double thisMillimetresItem = thisMillimetres.item;
+                    double objMillimetresItem = objMillimetres.item;
+                    return thisMillimetresItem < objMillimetresItem ? -1 : (thisMillimetresItem > objMillimetresItem ? 1 : (thisMillimetresItem == objMillimetresItem ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comparer, thisMillimetresItem, objMillimetresItem)));
                 }
                 // Gives -1 or 1 from the tags alone, for example Metres against Millimetres gives
                 // 0 - 1 = -1.
-                return num - num2;
+                return thisTag - objTag;
             }
             return 1;
         }
@@ -103,27 +103,27 @@ namespace Builders
             // as in CompareDistances.
             if ((Units.Distance)obj != null)
             {
-                int num = @this is Units.Distance.Millimetres ? 1 : 0;
-                int num2 = objTemp is Units.Distance.Millimetres ? 1 : 0;
-                if (num == num2)
+                int thisTag = @this is Units.Distance.Millimetres ? 1 : 0;
+                int objTag = objTemp is Units.Distance.Millimetres ? 1 : 0;
+                if (thisTag == objTag)
                 {
                     if (@this is Units.Distance.Metres)
                     {
-                        var metre = (Units.Distance.Metres)@this;
-                        var obj2 = (Units.Distance.Metres)objTemp;
-                        double metre2 = metre.item;
-                        double mm = obj2.item;
+                        var thisMetres = (Units.Distance.Metres)@this;
+                        var objMetres = (Units.Distance.Metres)objTemp;
+                        double thisMetresItem = thisMetres.item;
+                        double objMetresItem = objMetres.item;
                         // The supplied comparer is consulted only when neither ordering test nor
                         // equality holds, which means one side is NaN.
-                        return metre2 < mm ? -1 : (metre2 > mm ? 1 : (metre2 == mm ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, metre2, mm)));
+                        return thisMetresItem < objMetresItem ? -1 : (thisMetresItem > objMetresItem ? 1 : (thisMetresItem == objMetresItem ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisMetresItem, objMetresItem)));
                     }
-                    var mm2 = (Units.Distance.Millimetres)@this;
-                    var obj3 = (Units.Distance.Millimetres)objTemp;
-                    double mm3 = mm2.item;
-                    double metre3 = obj3.item;
-                    return mm3 < metre3 ? -1 : (mm3 > metre3 ? 1 : (mm3 == metre3 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, mm3, metre3)));
+                    var thisMillimetres = (Units.Distance.Millimetres)@this;
+                    var objMillimetres = (Units.Distance.Millimetres)objTemp;
+                    double thisMillimetresItem = thisMillimetres.item;
+                    double objMillimetresItem = objMillimetres.item;
+                    return thisMillimetresItem < objMillimetresItem ? -1 : (thisMillimetresItem > objMillimetresItem ? 1 : (thisMillimetresItem == objMillimetresItem ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisMillimetresItem, objMillimetresItem)));
                 }
-                return num - num2;
+                return thisTag - objTag;
             }
             return 1;
         }
@@ -142,31 +142,31 @@ namespace Builders
             {
                 if (@this is Units.Temperature.Kelvin)
                 {
-                    var kelvin = (Units.Temperature.Kelvin)@this;
-                    var obj4 = (Units.Temperature.Kelvin)obj;
-                    var comp3 = LanguagePrimitives.GenericComparer;
-                    double kelvin2 = kelvin.item;
-                    double kelvin3 = obj4.item;
+                    var thisKelvin = (Units.Temperature.Kelvin)@this;
+                    var objKelvin = (Units.Temperature.Kelvin)obj;
+                    var comp = LanguagePrimitives.GenericComparer;
+                    double thisKelvinItem = thisKelvin.item;
+                    double objKelvinItem = objKelvin.item;
                     // Kelvin values are compared raw. NaN is handled by the generic comparer, as
                     // in the distance comparisons.
-                    return kelvin2 < kelvin3 ? -1 : (kelvin2 > kelvin3 ? 1 : (kelvin2 == kelvin3 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp3, kelvin2, kelvin3)));
+                    return thisKelvinItem < objKelvinItem ? -1 : (thisKelvinItem > objKelvinItem ? 1 : (thisKelvinItem == objKelvinItem ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisKelvinItem, objKelvinItem)));
                 }
                 if (@this is Units.Temperature.Fahrenheit)
                 {
-                    var fahrenheit = (Units.Temperature.Fahrenheit)@this;
-                    var obj2 = (Units.Temperature.Fahrenheit)obj;
+                    var thisFahrenheit = (Units.Temperature.Fahrenheit)@this;
+                    var objFahrenheit = (Units.Temperature.Fahrenheit)obj;
                     var comp = LanguagePrimitives.GenericComparer;
-                    double fahrenheit2 = fahrenheit.item;
-                    double fahrenheit3 = obj2.item;
-                    return fahrenheit2 < fahrenheit3 ? -1 : (fahrenheit2 > fahrenheit3 ? 1 : (fahrenheit2 == fahrenheit3 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, fahrenheit2, fahrenheit3)));
+                    double thisFahrenheitItem = thisFahrenheit.item;
+                    double objFahrenheitItem = objFahrenheit.item;
+                    return thisFahrenheitItem < objFahrenheitItem ? -1 : (thisFahrenheitItem > objFahrenheitItem ? 1 : (thisFahrenheitItem == objFahrenheitItem ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisFahrenheitItem, objFahrenheitItem)));
                 }
             }
-            var celsius = (Units.Temperature.Celsius)@this;
-            var obj3 = (Units.Temperature.Celsius)obj;
-            var comp2 = LanguagePrimitives.GenericComparer;
-            double celsius2 = celsius.item;
-            double celsius3 = obj3.item;
-            return celsius2 < celsius3 ? -1 : (celsius2 > celsius3 ? 1 : (celsius2 == celsius3 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp2, celsius2, celsius3)));
+            var thisCelsius = (Units.Temperature.Celsius)@this;
+            var objCelsius = (Units.Temperature.Celsius)obj;
+            var comparer = LanguagePrimitives.GenericComparer;
+            double thisCelsiusItem = thisCelsius.item;
+            double objCelsiusItem = objCelsius.item;
+            return thisCelsiusItem < objCelsiusItem ? -1 : (thisCelsiusItem > objCelsiusItem ? 1 : (thisCelsiusItem == objCelsiusItem ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comparer, thisCelsiusItem, objCelsiusItem)));
         }//end method
         /// <summary>
         /// This is the comparer-taking twin of CompareTemperatures, with the same rule that both
@@ -178,26 +178,26 @@ namespace Builders
             {
                 if (@this is Units.Temperature.Kelvin)
                 {
-                    var kelvin = (Units.Temperature.Kelvin)@this;
-                    var obj3 = (Units.Temperature.Kelvin)objTemp;
-                    double kelvin2 = kelvin.item;
-                    double kelvin1 = obj3.item;
-                    return kelvin2 < kelvin1 ? -1 : (kelvin2 > kelvin1 ? 1 : (kelvin2 == kelvin1 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, kelvin2, kelvin1)));
+                    var thisKelvin = (Units.Temperature.Kelvin)@this;
+                    var objKelvin = (Units.Temperature.Kelvin)objTemp;
+                    double thisKelvinItem = thisKelvin.item;
+                    double objKelvinItem = objKelvin.item;
+                    return thisKelvinItem < objKelvinItem ? -1 : (thisKelvinItem > objKelvinItem ? 1 : (thisKelvinItem == objKelvinItem ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisKelvinItem, objKelvinItem)));
                 }
                 if (@this is Units.Temperature.Fahrenheit)
                 {
-                    var fahrenheit = (Units.Temperature.Fahrenheit)@this;
-                    var obj = (Units.Temperature.Fahrenheit)objTemp;
-                    double fahrenheit2 = fahrenheit.item;
-                    double f2 = obj.item;
-                    return fahrenheit2 < f2 ? -1 : (fahrenheit2 > f2 ? 1 : (fahrenheit2 == f2 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, fahrenheit2, f2)));
+                    var thisFahrenheit = (Units.Temperature.Fahrenheit)@this;
+                    var objFahrenheit = (Units.Temperature.Fahrenheit)objTemp;
+                    double thisFahrenheitItem = thisFahrenheit.item;
+                    double objFahrenheitItem = objFahrenheit.item;
+                    return thisFahrenheitItem < objFahrenheitItem ? -1 : (thisFahrenheitItem > objFahrenheitItem ? 1 : (thisFahrenheitItem == objFahrenheitItem ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisFahrenheitItem, objFahrenheitItem)));
                 }
             }
-            var celsius = (Units.Temperature.Celsius)@this;
-            var obj2 = (Units.Temperature.Celsius)objTemp;
-            double celsius2 = celsius.item;
-            double f1 = obj2.item;
-            return celsius2 < f1 ? -1 : (celsius2 > f1 ? 1 : (celsius2 == f1 ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, celsius2, f1)));
+            var thisCelsius = (Units.Temperature.Celsius)@this;
+            var objCelsius = (Units.Temperature.Celsius)objTemp;
+            double thisCelsiusItem = thisCelsius.item;
+            double objCelsiusItem = objCelsius.item;
+            return thisCelsiusItem < objCelsiusItem ? -1 : (thisCelsiusItem > objCelsiusItem ? 1 : (thisCelsiusItem == objCelsiusItem ? 0 : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisCelsiusItem, objCelsiusItem)));
         }//end method
         /// <summary>
         /// Equality checks the case tags first, so mixed units return false instead of throwing:
@@ -207,59 +207,59 @@ namespace Builders
         {
             // The tags map Celsius to 0, Kelvin to 1 and Fahrenheit to 2. A null obj throws once
             // its item is read, since the type tests alone do not catch null.
-            var num = @this is Units.Temperature.Fahrenheit ? 2 : (@this is Units.Temperature.Kelvin ? 1 : 0);
-            var num2 = obj is Units.Temperature.Fahrenheit ? 2 : (obj is Units.Temperature.Kelvin ? 1 : 0);
-            if (num == num2)
+            var thisTag = @this is Units.Temperature.Fahrenheit ? 2 : (@this is Units.Temperature.Kelvin ? 1 : 0);
+            var objTag = obj is Units.Temperature.Fahrenheit ? 2 : (obj is Units.Temperature.Kelvin ? 1 : 0);
+            if (thisTag == objTag)
             {
                 if (!(@this is Units.Temperature.Celsius))
                 {
                     if (@this is Units.Temperature.Kelvin)
                     {
-                        var kelvin = (Units.Temperature.Kelvin)@this;
-                        var kelvin2 = (Units.Temperature.Kelvin)obj;
-                        double f4 = kelvin.item;
-                        double kelvin3 = kelvin2.item;
-                        if (f4 == kelvin3)
+                        var thisKelvin = (Units.Temperature.Kelvin)@this;
+                        var objKelvin = (Units.Temperature.Kelvin)obj;
+                        double thisKelvinItem = thisKelvin.item;
+                        double objKelvinItem = objKelvin.item;
+                        if (thisKelvinItem == objKelvinItem)
                         {
                             return true;
                         }
                         // x != x is true only for NaN, so two NaN readings count as equal here.
                         // This differs from the == operator on double.
-                        if (f4 != f4)
+                        if (thisKelvinItem != thisKelvinItem)
                         {
-                            return kelvin3 != kelvin3;
+                            return objKelvinItem != objKelvinItem;
                         }
                         return false;
                     }
                     if (@this is Units.Temperature.Fahrenheit)
                     {
-                        var fahrenheit = (Units.Temperature.Fahrenheit)@this;
-                        var fahrenheit2 = (Units.Temperature.Fahrenheit)obj;
-                        double f = fahrenheit.item;
-                        double f2 = fahrenheit2.item;
-                        if (f == f2)
+                        var thisFahrenheit = (Units.Temperature.Fahrenheit)@this;
+                        var objFahrenheit = (Units.Temperature.Fahrenheit)obj;
+                        double thisFahrenheitItem = thisFahrenheit.item;
+                        double objFahrenheitItem = objFahrenheit.item;
+                        if (thisFahrenheitItem == objFahrenheitItem)
                         {
                             return true;
                         }
-                        if (f != f)
+                        if (thisFahrenheitItem != thisFahrenheitItem)
                         {
-                            return f2 != f2;
+                            return objFahrenheitItem != objFahrenheitItem;
                         }
                         return false;
                     }
                 }
                 // Celsius is reached only when both tags are 0, so the casts hold.
-                var celsius = (Units.Temperature.Celsius)@this;
-                var celsius2 = (Units.Temperature.Celsius)obj;
-                double f3 = celsius.item;
-                double f22 = celsius2.item;
-                if (f3 == f22)
+                var thisCelsius = (Units.Temperature.Celsius)@this;
+                var objCelsius = (Units.Temperature.Celsius)obj;
+                double thisCelsiusItem = thisCelsius.item;
+                double objCelsiusItem = objCelsius.item;
+                if (thisCelsiusItem == objCelsiusItem)
                 {
                     return true;
                 }
-                if (f3 != f3)
+                if (thisCelsiusItem != thisCelsiusItem)
                 {
-                    return f22 != f22;
+                    return objCelsiusItem != objCelsiusItem;
                 }
                 return false;
             }
@@ -279,8 +279,8 @@ namespace Builders
         internal static double PhiInDegrees<TPoint>(TPoint pt)
             where TPoint : I2DCoordinate
         {
-            var item = pt.Phi;
-            return item.InPositiveRadians * 180.0 / Math.PI;
+            var phi = pt.Phi;
+            return phi.InPositiveRadians * 180.0 / Math.PI;
         }
         /// <summary>
         /// This computes exactly the same thing as PhiInDegrees.
@@ -288,8 +288,8 @@ namespace Builders
         internal static double AngleInDegrees<TPoint>(TPoint pt)
             where TPoint : I2DCoordinate
         {
-            var item = pt.Phi;
-            return item.InPositiveRadians * 180.0 / Math.PI;
+            var phi = pt.Phi;
+            return phi.InPositiveRadians * 180.0 / Math.PI;
         }
 
 
@@ -361,9 +361,9 @@ namespace Builders
                 this.projDict = projDict;
             }
 
-            public override Unit Invoke(Tuple<TPoint2D, TPoint3D> tupledArg)
+            public override Unit Invoke(Tuple<TPoint2D, TPoint3D> pair)
             {
-                Utilities.Extensions.DictionaryExtensions.AddSafe(projDict, tupledArg.Item1, tupledArg.Item2);
+                Utilities.Extensions.DictionaryExtensions.AddSafe(projDict, pair.Item1, pair.Item2);
                 return null;
             }
         }
