@@ -67,8 +67,8 @@ public abstract class AlarmStatus : IEquatable<AlarmStatus>, IStructuralEquatabl
     /// </summary>
     public bool Equals(object? obj, IEqualityComparer comp) => (obj is AlarmStatus other) && ((this, other) switch
     {
-        (AlarmStatus.SUntriggered x, AlarmStatus.SUntriggered y) => LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, x.item, y.item),
-        (AlarmStatus.STriggered x, AlarmStatus.STriggered y) => LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, x.item1, y.item1) && x.item2 == y.item2 && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, x.item3, y.item3),
+        (AlarmStatus.SUntriggered thisUntriggered, AlarmStatus.SUntriggered objUntriggered) => LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisUntriggered.item, objUntriggered.item),
+        (AlarmStatus.STriggered thisTriggered, AlarmStatus.STriggered objTriggered) => LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisTriggered.item1, objTriggered.item1) && thisTriggered.item2 == objTriggered.item2 && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisTriggered.item3, objTriggered.item3),
         _ => false
     });
 
@@ -77,7 +77,7 @@ public abstract class AlarmStatus : IEquatable<AlarmStatus>, IStructuralEquatabl
     /// </summary>
     public IAlarm Alarm => this switch
     {
-        AlarmStatus.STriggered obj => obj.item1,
+        AlarmStatus.STriggered triggered => triggered.item1,
         _ => ((AlarmStatus.SUntriggered)this).item
     };
 
@@ -86,7 +86,7 @@ public abstract class AlarmStatus : IEquatable<AlarmStatus>, IStructuralEquatabl
     /// </summary>
     public byte AlarmLevel => this switch
     {
-        AlarmStatus.STriggered obj => obj.item2,
+        AlarmStatus.STriggered triggered => triggered.item2,
         _ => 0
     };
 
@@ -104,7 +104,7 @@ public abstract class AlarmStatus : IEquatable<AlarmStatus>, IStructuralEquatabl
     /// </summary>
     public IEnumerable<IDisplacedPoint> TriggeringPoints => this switch
     {
-        AlarmStatus.STriggered obj => obj.item3,
+        AlarmStatus.STriggered triggered => triggered.item3,
         _ => SeqModule.Empty<IDisplacedPoint>()
     };
 
@@ -119,13 +119,13 @@ public abstract class AlarmStatus : IEquatable<AlarmStatus>, IStructuralEquatabl
     IAlarm IAlarmStatus.Alarm => Alarm;
     byte IAlarmStatus.AlarmLevel => this switch
     {
-        AlarmStatus.STriggered obj => obj.item2,
+        AlarmStatus.STriggered triggered => triggered.item2,
         _ => 0
     };
     bool IAlarmStatus.IsTriggered => this is AlarmStatus.STriggered;
     IEnumerable<IDisplacedPoint> IAlarmStatus.TriggeringPoints => this switch
     {
-        AlarmStatus.STriggered obj => obj.item3,
+        AlarmStatus.STriggered triggered => triggered.item3,
         _ => SeqModule.Empty<IDisplacedPoint>()
     };
     string IAlarmStatus.StatusDescriptor => "";
@@ -137,10 +137,10 @@ public abstract class AlarmStatus : IEquatable<AlarmStatus>, IStructuralEquatabl
     /// </summary>
     public bool Equals(AlarmStatus? obj) => obj is not null && ((this, obj) switch
     {
-        (AlarmStatus.SUntriggered x, AlarmStatus.SUntriggered y) => LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(x.item, y.item),
-        (AlarmStatus.STriggered x, AlarmStatus.STriggered y) => LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(x.item1, y.item1)
-            ? (x.item2 == y.item2)
-                ? LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(x.item3, y.item3)
+        (AlarmStatus.SUntriggered thisUntriggered, AlarmStatus.SUntriggered objUntriggered) => LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisUntriggered.item, objUntriggered.item),
+        (AlarmStatus.STriggered thisTriggered, AlarmStatus.STriggered objTriggered) => LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisTriggered.item1, objTriggered.item1)
+            ? (thisTriggered.item2 == objTriggered.item2)
+                ? LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisTriggered.item3, objTriggered.item3)
                 : false
             : false,
         _ => false
@@ -148,7 +148,7 @@ public abstract class AlarmStatus : IEquatable<AlarmStatus>, IStructuralEquatabl
     /// <summary>
     /// Non-AlarmStatus objects and null are unequal without reaching the typed comparison.
     /// </summary>
-    public sealed override bool Equals(object? obj) => (obj as AlarmStatus is var x && x is not null) ? Equals(x) : false;
+    public sealed override bool Equals(object? obj) => (obj as AlarmStatus is var other && other is not null) ? Equals(other) : false;
 
     [Serializable]
     public class SUntriggered : AlarmStatus
