@@ -82,8 +82,7 @@ namespace PointsLib.Filtering
 
     IEnumerable<a> IPointFilter<a>.Filter(IEnumerable<a> points)
       {
-      var _unit = this;
-      return _unit.Filter(points);
+      return this.Filter(points);
       }
 
     string IPointFilter<a>.SerialiseToString()

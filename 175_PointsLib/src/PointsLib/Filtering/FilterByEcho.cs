@@ -40,51 +40,51 @@ namespace PointsLib.Filtering
           // Echo values outside 0 to 5 are dropped even if echoSet holds them, so a cast such as
           // (LaserEcho)9 from parsed text can never pass.
           LaserEcho echo = point.Echo;
-          int tag1 = (int)echo;
-          bool flag1;
-          switch (tag1)
+          int echoValue = (int)echo;
+          bool isKnownEcho;
+          switch (echoValue)
             {
             case (0):
-              flag1 = true;;
+              isKnownEcho = true;;
               break;
             case (1):
-              flag1 = true;;
+              isKnownEcho = true;;
               break;
             case (2):
-              flag1 = true;;
+              isKnownEcho = true;;
               break;
             case (3):
-              flag1 = true;;
+              isKnownEcho = true;;
               break;
             case (4):
-              flag1 = true;;
+              isKnownEcho = true;;
               break;
             case (5):
-              flag1 = true;;
+              isKnownEcho = true;;
               break;
             default:
-              flag1 = false;;
+              isKnownEcho = false;;
               break;
             }
-          bool flag2;
-          if (flag1)
+          bool isSelected;
+          if (isKnownEcho)
             {
-            flag2 = echoSet.Contains(echo);
+            isSelected = echoSet.Contains(echo);
             }
           else
             {
-            flag2 = false;
+            isSelected = false;
             }
-          bool flag3;
-          if (flag2)
+          bool keep;
+          if (isSelected)
             {
-            flag3 = true;
+            keep = true;
             }
           else
             {
-            flag3 = false;
+            keep = false;
             }
-          return flag3;
+          return keep;
         }), points);
       }
 
@@ -108,7 +108,7 @@ namespace PointsLib.Filtering
             // Each echo is written by its enum name with no separator between entries; an empty
             // set gives an empty string.
             return string.Concat(echo);
-          }), (IEnumerable<LaserEcho>)echolist));
+          }), echolist));
         }
       }
 
@@ -133,11 +133,11 @@ namespace PointsLib.Filtering
         {
         // Select is lazy, so echos is re-run over the parsed list each time it is enumerated; the
         // set is built from it once, here.
-        IEnumerable<LaserEcho> enumerable = echolist.Select((i) =>
+        IEnumerable<LaserEcho> parsedEchos = echolist.Select((i) =>
           {
               return (LaserEcho)i;
           });
-        return new FilterByEcho<a>() { echos = enumerable, echoSet = new FSharpSet<LaserEcho>(enumerable) };
+        return new FilterByEcho<a>() { echos = parsedEchos, echoSet = new FSharpSet<LaserEcho>(parsedEchos) };
         }));
       }
 
@@ -153,15 +153,13 @@ namespace PointsLib.Filtering
       {
         get
         {
-          var _unit = this;
-          return _unit.FilterState;
+          return this.FilterState;
         }
       }
 
     IEnumerable<a> IPointFilter<a>.Filter(IEnumerable<a> points)
       {
-      var _unit = this;
-      return _unit.Filter(points);
+      return this.Filter(points);
       }
 
     string IPointFilter<a>.SerialiseToString()
