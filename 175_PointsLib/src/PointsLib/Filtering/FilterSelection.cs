@@ -64,7 +64,7 @@ namespace PointsLib.Filtering
         /// Cases order by tag: Above &lt; Below &lt; StandardDeviation. A non-null value compares
         /// greater than null, returning 1.
         /// </summary>
-        public int CompareTo(global::PointsLib.Filtering.FilterSelection obj) { if ((object)this == (object)obj) return 0; else if ((object)obj == null) return 1; else { int index1 = this._tag; int index2 = obj._tag; return index1 == index2 ? 0 : index1 < index2 ? -1 : 1; } }
+        public int CompareTo(global::PointsLib.Filtering.FilterSelection obj) { if (this == obj) return 0; else if (obj == null) return 1; else { int thisTag = this._tag; int objTag = obj._tag; return thisTag == objTag ? 0 : thisTag < objTag ? -1 : 1; } }
         /// <summary>
         /// The cast throws InvalidCastException for a non-FilterSelection argument. A null argument
         /// returns 1.
@@ -84,7 +84,7 @@ namespace PointsLib.Filtering
         /// Objects of any other type, and null, are never equal to this. Two instances with the
         /// same tag are equal even when they are distinct objects.
         /// </summary>
-        public bool Equals(object obj, System.Collections.IEqualityComparer comp) { if ((object)this == (object)obj) { return true; } else { global::PointsLib.Filtering.FilterSelection objTyped = obj as global::PointsLib.Filtering.FilterSelection; return objTyped != null && this._tag == objTyped._tag; } }
+        public bool Equals(object obj, System.Collections.IEqualityComparer comp) { if (this == obj) { return true; } else { global::PointsLib.Filtering.FilterSelection objTyped = obj as global::PointsLib.Filtering.FilterSelection; return objTyped != null && this._tag == objTyped._tag; } }
         public bool Equals(global::PointsLib.Filtering.FilterSelection obj) { return this.Equals(obj, System.Collections.Generic.EqualityComparer<object>.Default); }
         /// <summary>
         /// The "as" cast turns a foreign type into null, which returns false rather than throwing.
