@@ -205,11 +205,11 @@ namespace PointsLib
         {
             if (this != null)
             {
-                int num = 0;
+                int hash = 0;
                 // Hash combining starts from the projection and then folds in the pose.
                 // -1640531527 is the combining constant used in both steps.
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, projection) + ((num << 6) + (num >> 2)));
-                return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, poseTransform) + ((num << 6) + (num >> 2)));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, projection) + ((hash << 6) + (hash >> 2)));
+                return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, poseTransform) + ((hash << 6) + (hash >> 2)));
             }
             return 0;
         }

@@ -15,12 +15,12 @@ namespace PointsLib.Maths
 		})]
         public static double distance(Plane plane, I3DCoordinate point)
         {
-            global::MathsLib.Vector3d vector3d = point.AsVector3d();
-            global::MathsLib.Vector3d vector3d2 = plane.planePoint.AsVector3d();
+            global::MathsLib.Vector3d pointVector = point.AsVector3d();
+            global::MathsLib.Vector3d planePointVector = plane.planePoint.AsVector3d();
             // The normal is normalised again here, so the result stays a true perpendicular
             // distance even if the stored normal is not unit length. Abs makes it independent of
             // which side the point lies on.
-            return Math.Abs((vector3d - vector3d2).Dot(plane.normalisedNormal.Normalised));
+            return Math.Abs((pointVector - planePointVector).Dot(plane.normalisedNormal.Normalised));
         }
 
         [global::Microsoft.FSharp.Core.CompilationArgumentCounts(new int[]
@@ -30,20 +30,19 @@ namespace PointsLib.Maths
 		})]
         public static Line lineOfIntersection(Plane plane1, Plane plane2)
         {
-            double num = plane1.normalisedNormal.Dot(plane2.normalisedNormal);
+            double normalsDot = plane1.normalisedNormal.Dot(plane2.normalisedNormal);
             // The cross product of the two normals lies in both planes and gives the direction of
             // their shared line.
-            global::MathsLib.Vector3d vector3d = plane1.normalisedNormal.Cross(plane2.normalisedNormal).Normalised;
-            I3DCoordinate item = plane1.planePoint.AddVector(plane1.planePoint.AsVector3d().PerpendicularProjection(plane1.normalisedNormal));
-            I3DCoordinate i3DCoordinate = Lines.closestLinePointTo<I3DCoordinate>(new Line(item, vector3d), item);
+            global::MathsLib.Vector3d direction = plane1.normalisedNormal.Cross(plane2.normalisedNormal).Normalised;
+            I3DCoordinate basePoint = plane1.planePoint.AddVector(plane1.planePoint.AsVector3d().PerpendicularProjection(plane1.normalisedNormal));
+            I3DCoordinate linePoint = Lines.closestLinePointTo<I3DCoordinate>(new Line(basePoint, direction), basePoint);
             // A normal dot product near one in size means the normals are parallel. Unless within
             // 1E-09 of that, the line is returned.
-            if (Math.Abs(num) < 1.0 - 1E-09)
+            if (Math.Abs(normalsDot) < 1.0 - 1E-09)
             {
-                return new Line(i3DCoordinate, vector3d);
+                return new Line(linePoint, direction);
             }
-            var ex = new ArgumentException("Planes are parallel");
-            throw ex;
+            throw new ArgumentException("Planes are parallel");
         }
     }
 }
