@@ -95,28 +95,28 @@ namespace PointsLib
         internal TTwoD projectPoint(TThreeD point)
         {
              
-                ProjectionType<TTwoD> tTwoD = projectionType;
-                switch (tTwoD.Tag)
+                ProjectionType<TTwoD> projection = projectionType;
+                switch (projection.Tag)
                 {
                     case 0:
                     // The default branch makes an unknown tag behave as the XY orthographic view.
-                    default: return FSharpFunc<double, double>.InvokeFast<TTwoD>(((ProjectionType<TTwoD>.OrthographicXY)(object)tTwoD)._pointCreator, point.X, point.Y);
-                    case 1: return FSharpFunc<double, double>.InvokeFast<TTwoD>(((ProjectionType<TTwoD>.OrthographicXZ)(object)tTwoD)._pointCreator, point.X, point.Z);
-                    case 2: return FSharpFunc<double, double>.InvokeFast<TTwoD>(((ProjectionType<TTwoD>.OrthographicYZ)(object)tTwoD)._pointCreator, point.Y, point.Z);
+                    default: return FSharpFunc<double, double>.InvokeFast<TTwoD>(((ProjectionType<TTwoD>.OrthographicXY)projection)._pointCreator, point.X, point.Y);
+                    case 1: return FSharpFunc<double, double>.InvokeFast<TTwoD>(((ProjectionType<TTwoD>.OrthographicXZ)projection)._pointCreator, point.X, point.Z);
+                    case 2: return FSharpFunc<double, double>.InvokeFast<TTwoD>(((ProjectionType<TTwoD>.OrthographicYZ)projection)._pointCreator, point.Y, point.Z);
                     case 3:
                         {
-                            ProjectionType<TTwoD>.OrthographicCustom tOrthographicCustom = (ProjectionType<TTwoD>.OrthographicCustom)(object)tTwoD;
-                            FSharpFunc<double, FSharpFunc<double, TTwoD>> _pointCreator = tOrthographicCustom._pointCreator;
-                            OrthographicCustomHelper _helper = tOrthographicCustom._helper;
+                            ProjectionType<TTwoD>.OrthographicCustom orthographicCustom = (ProjectionType<TTwoD>.OrthographicCustom)projection;
+                            FSharpFunc<double, FSharpFunc<double, TTwoD>> pointCreator = orthographicCustom._pointCreator;
+                            OrthographicCustomHelper helper = orthographicCustom._helper;
                             // The helper solves for the point's two coordinates in the plane's own
                             // basis; element 0 and element 1 become the 2D x and y.
-                            VectorNd vectorNd = _helper.Solution((I3DCoordinate)(object)point);
-                            return FSharpFunc<double, double>.InvokeFast<TTwoD>(_pointCreator, vectorNd[0], vectorNd[1]);
+                            VectorNd planeCoordinates = helper.Solution((I3DCoordinate)(object)point);
+                            return FSharpFunc<double, double>.InvokeFast<TTwoD>(pointCreator, planeCoordinates[0], planeCoordinates[1]);
                         }
                     case 4:
                         {
-                            ProjectionType<TTwoD>.PerspectiveCustom tPerspectiveCustom = (ProjectionType<TTwoD>.PerspectiveCustom)(object)tTwoD;
-                            FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, TTwoD>>> _pointCreator2 = tPerspectiveCustom._pointCreator;
+                            ProjectionType<TTwoD>.PerspectiveCustom perspectiveCustom = (ProjectionType<TTwoD>.PerspectiveCustom)projection;
+                            FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, TTwoD>>> pointCreator = perspectiveCustom._pointCreator;
                             double[] homogeneous = new double[4]
                             {
                                 point.X,
@@ -147,45 +147,45 @@ namespace PointsLib
                             // third value. Example: transformed (4, 2, 7, 2) gives x 2, y 1, w 2.
                             // When w is 0 the division yields infinity or NaN rather than
                             // throwing.
-                            return FSharpFunc<double, double>.InvokeFast<double, TTwoD>(_pointCreator2, projected[0] / projected[3], projected[1] / projected[3], projected[3]);
+                            return FSharpFunc<double, double>.InvokeFast<double, TTwoD>(pointCreator, projected[0] / projected[3], projected[1] / projected[3], projected[3]);
                         }
                     case 5:
                         {
-                            ProjectionType<TTwoD>.Equirectangular tEquirectangular = (ProjectionType<TTwoD>.Equirectangular)(object)tTwoD;
-                            FSharpFunc<double, FSharpFunc<double, TTwoD>> _pointCreator3 = tEquirectangular._pointCreator;
+                            ProjectionType<TTwoD>.Equirectangular equirectangular = (ProjectionType<TTwoD>.Equirectangular)projection;
+                            FSharpFunc<double, FSharpFunc<double, TTwoD>> pointCreator = equirectangular._pointCreator;
                             // Phi and theta are measured from the data set minimums, so the
                             // smallest angles map to 0. Example: phi 0.5 rad with MinPhi 0.2 rad
                             // gives x 0.3.
-                            return FSharpFunc<double, double>.InvokeFast<TTwoD>(_pointCreator3, Angle.op_HatMinusHat(point.Phi, dataSet.MinPhi).InRadians, Angle.op_HatMinusHat(point.Theta, dataSet.MinTheta).InRadians);
+                            return FSharpFunc<double, double>.InvokeFast<TTwoD>(pointCreator, Angle.op_HatMinusHat(point.Phi, dataSet.MinPhi).InRadians, Angle.op_HatMinusHat(point.Theta, dataSet.MinTheta).InRadians);
                         }
                     case 6:
                         {
-                            ProjectionType<TTwoD>.ReverseEquirectangular tReverseEquirectangular = (ProjectionType<TTwoD>.ReverseEquirectangular)(object)tTwoD;
-                            FSharpFunc<double, FSharpFunc<double, TTwoD>> _pointCreator4 = tReverseEquirectangular._pointCreator;
+                            ProjectionType<TTwoD>.ReverseEquirectangular reverseEquirectangular = (ProjectionType<TTwoD>.ReverseEquirectangular)projection;
+                            FSharpFunc<double, FSharpFunc<double, TTwoD>> pointCreator = reverseEquirectangular._pointCreator;
                             // x runs down from MaxPhi, mirroring the equirectangular view;
                             // positive radians are used on both sides so the difference is taken
                             // in one range. Example: MaxPhi 3.0, phi 1.0 gives x 2.0.
-                            return FSharpFunc<double, double>.InvokeFast<TTwoD>(_pointCreator4, dataSet.MaxPhi.InPositiveRadians - point.Phi.InPositiveRadians, Angle.op_HatMinusHat(point.Theta, dataSet.MinTheta).InRadians);
+                            return FSharpFunc<double, double>.InvokeFast<TTwoD>(pointCreator, dataSet.MaxPhi.InPositiveRadians - point.Phi.InPositiveRadians, Angle.op_HatMinusHat(point.Theta, dataSet.MinTheta).InRadians);
                         }
                     case 7:
                         {
-                            ProjectionType<TTwoD>.Cylinder tCylinder = (ProjectionType<TTwoD>.Cylinder)(object)tTwoD;
-                            double _radius = tCylinder._radius;
-                            I3DCoordinate _pointOnAxis = tCylinder._pointOnAxis;
-                            FSharpFunc<double, FSharpFunc<double, TTwoD>> _pointCreator5 = tCylinder._pointCreator;
-                            Vector3d normal = tCylinder._normal;
-                            Vector3d _axisDirection = tCylinder._axisDirection;
+                            ProjectionType<TTwoD>.Cylinder cylinder = (ProjectionType<TTwoD>.Cylinder)projection;
+                            double radius = cylinder._radius;
+                            I3DCoordinate pointOnAxis = cylinder._pointOnAxis;
+                            FSharpFunc<double, FSharpFunc<double, TTwoD>> pointCreator = cylinder._pointCreator;
+                            Vector3d normal = cylinder._normal;
+                            Vector3d axisDirection = cylinder._axisDirection;
                             // Both vectors are normalised so the dot products below are true
                             // lengths along each direction; a zero vector gives no usable
                             // direction.
                             Vector3d unitNormal = normal.Normalised;
-                            Vector3d unitAxis = _axisDirection.Normalised;
-                            double alongAxis = CoordinateExtensionsFSharp.DisplacementToPoint(_pointOnAxis, point).Dot(unitAxis);
-                            double alongNormal = CoordinateExtensionsFSharp.DisplacementToPoint(_pointOnAxis, point).Dot(unitNormal);
+                            Vector3d unitAxis = axisDirection.Normalised;
+                            double alongAxis = CoordinateExtensionsFSharp.DisplacementToPoint(pointOnAxis, point).Dot(unitAxis);
+                            double alongNormal = CoordinateExtensionsFSharp.DisplacementToPoint(pointOnAxis, point).Dot(unitNormal);
                             // The third basis direction is axis cross normal; the normal should be
                             // perpendicular to the axis for the three components to be
                             // independent.
-                            double alongCross = CoordinateExtensionsFSharp.DisplacementToPoint(_pointOnAxis, point).Dot(unitAxis.Cross(unitNormal));
+                            double alongCross = CoordinateExtensionsFSharp.DisplacementToPoint(pointOnAxis, point).Dot(unitAxis.Cross(unitNormal));
 
                             // Atan2 gives the angle around the axis in (-pi, pi], measured from
                             // the normal, so points on either side of the normal land on opposite
@@ -194,7 +194,7 @@ namespace PointsLib
                             // Arc length is radius times angle. Example: radius 2 and angle pi/2
                             // give y about 3.14; the point's own distance from the axis is
                             // dropped.
-                            return FSharpFunc<double, double>.InvokeFast<TTwoD>(_pointCreator5, alongAxis, _radius * angle);
+                            return FSharpFunc<double, double>.InvokeFast<TTwoD>(pointCreator, alongAxis, radius * angle);
                         }
                 }
             
@@ -211,47 +211,47 @@ namespace PointsLib
         /// </summary>
         public static IProjection<TTwoD, TThreeD> CreateOrthographicXYProjection<TThreeD, TTwoD>(I3DPointSet<TThreeD> dataSet, Func<double, double, TTwoD> pointCreator) where TTwoD : I2DCoordinate where TThreeD: I3DCoordinate
         {
-            FSharpFunc<double, FSharpFunc<double, TTwoD>> pointCreator2 = FuncConvert.FromFunc(pointCreator);
-            return new Projection2D<TTwoD, TThreeD>(dataSet, ProjectionType<TTwoD>.NewOrthographicXY(pointCreator2));
+            FSharpFunc<double, FSharpFunc<double, TTwoD>> curriedPointCreator = FuncConvert.FromFunc(pointCreator);
+            return new Projection2D<TTwoD, TThreeD>(dataSet, ProjectionType<TTwoD>.NewOrthographicXY(curriedPointCreator));
         }
 
         public static IProjection<TTwoD, TThreeD> CreateOrthographicXZProjection<TThreeD, TTwoD>(I3DPointSet<TThreeD> dataSet, Func<double, double, TTwoD> pointCreator) where TTwoD : I2DCoordinate where TThreeD : I3DCoordinate
         {
-            FSharpFunc<double, FSharpFunc<double, TTwoD>> pointCreator2 = FuncConvert.FromFunc(pointCreator);
-            return new Projection2D<TTwoD, TThreeD>(dataSet, ProjectionType<TTwoD>.NewOrthographicXZ(pointCreator2));
+            FSharpFunc<double, FSharpFunc<double, TTwoD>> curriedPointCreator = FuncConvert.FromFunc(pointCreator);
+            return new Projection2D<TTwoD, TThreeD>(dataSet, ProjectionType<TTwoD>.NewOrthographicXZ(curriedPointCreator));
         }
 
         public static IProjection<TTwoD, TThreeD> CreateOrthographicYZProjection<TThreeD, TTwoD>(I3DPointSet<TThreeD> dataSet, Func<double, double, TTwoD> pointCreator) where TTwoD : I2DCoordinate where TThreeD : I3DCoordinate
         {
-            FSharpFunc<double, FSharpFunc<double, TTwoD>> pointCreator2 = FuncConvert.FromFunc(pointCreator);
-            return new Projection2D<TTwoD, TThreeD>(dataSet, ProjectionType<TTwoD>.NewOrthographicYZ(pointCreator2));
+            FSharpFunc<double, FSharpFunc<double, TTwoD>> curriedPointCreator = FuncConvert.FromFunc(pointCreator);
+            return new Projection2D<TTwoD, TThreeD>(dataSet, ProjectionType<TTwoD>.NewOrthographicYZ(curriedPointCreator));
         }
 
         public static IProjection<TTwoD, TThreeD> CreateCustomOrthographicProjection<TThreeD, TTwoD>(I3DPointSet<TThreeD> dataSet, Func<double, double, TTwoD> pointCreator, OrientedPlane plane) where TTwoD : I2DCoordinate where TThreeD : I3DCoordinate
         {
-            FSharpFunc<double, FSharpFunc<double, TTwoD>> pointCreator2 = FuncConvert.FromFunc(pointCreator);
+            FSharpFunc<double, FSharpFunc<double, TTwoD>> curriedPointCreator = FuncConvert.FromFunc(pointCreator);
             // The helper is built once from the plane and reused for every point.
-            return new Projection2D<TTwoD, TThreeD>(dataSet, ProjectionType<TTwoD>.NewOrthographicCustom(pointCreator2, new OrthographicCustomHelper(plane)));
+            return new Projection2D<TTwoD, TThreeD>(dataSet, ProjectionType<TTwoD>.NewOrthographicCustom(curriedPointCreator, new OrthographicCustomHelper(plane)));
         }
 
         public static IProjection<TTwoD, TThreeD> CreatePerspectiveProjection<TThreeD, TTwoD>(I3DPointSet<TThreeD> dataSet, Func<double, double, double, TTwoD> pointCreator, RealMatrix transfromationMatrix, RealMatrix persepctiveMatrix) where TTwoD : I2DCoordinate where TThreeD : I3DCoordinate
         {
-            FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, TTwoD>>> pointCreator2 = FuncConvert.FromFunc(pointCreator);
+            FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, TTwoD>>> curriedPointCreator = FuncConvert.FromFunc(pointCreator);
             // The perspective case goes through Projection2D.createPerspectiveProjection, which
             // takes both matrices; the other factories call the constructor directly.
-            return Projection2D.createPerspectiveProjection<TThreeD, TTwoD>(dataSet, pointCreator2, transfromationMatrix, persepctiveMatrix);
+            return Projection2D.createPerspectiveProjection<TThreeD, TTwoD>(dataSet, curriedPointCreator, transfromationMatrix, persepctiveMatrix);
         }
 
         public static IProjection<TTwoD, TThreeD> CreateEquirectangularProjection<TThreeD, TTwoD>(I3DPointSet<TThreeD> dataSet, Func<double, double, TTwoD> pointCreator) where TTwoD : I2DCoordinate where TThreeD : I3DCoordinate
         {
-            FSharpFunc<double, FSharpFunc<double, TTwoD>> pointCreator2 = FuncConvert.FromFunc(pointCreator);
-            return new Projection2D<TTwoD, TThreeD>(dataSet, ProjectionType<TTwoD>.NewEquirectangular(pointCreator2));
+            FSharpFunc<double, FSharpFunc<double, TTwoD>> curriedPointCreator = FuncConvert.FromFunc(pointCreator);
+            return new Projection2D<TTwoD, TThreeD>(dataSet, ProjectionType<TTwoD>.NewEquirectangular(curriedPointCreator));
         }
 
         public static IProjection<TTwoD, TThreeD> CreateReverseEquirectangularProjection<TThreeD, TTwoD>(I3DPointSet<TThreeD> dataSet, Func<double, double, TTwoD> pointCreator) where TTwoD : I2DCoordinate where TThreeD : I3DCoordinate
         {
-            FSharpFunc<double, FSharpFunc<double, TTwoD>> pointCreator2 = FuncConvert.FromFunc(pointCreator);
-            return new Projection2D<TTwoD, TThreeD>(dataSet, ProjectionType<TTwoD>.NewReverseEquirectangular(pointCreator2));
+            FSharpFunc<double, FSharpFunc<double, TTwoD>> curriedPointCreator = FuncConvert.FromFunc(pointCreator);
+            return new Projection2D<TTwoD, TThreeD>(dataSet, ProjectionType<TTwoD>.NewReverseEquirectangular(curriedPointCreator));
         }
 
         /// <summary>
@@ -260,8 +260,8 @@ namespace PointsLib
         /// </summary>
         public static IProjection<TTwoD, TThreeD> CreateCylinderProjection<TThreeD,TTwoD>(I3DPointSet<TThreeD> dataSet,Func<double, double,TTwoD>pointCreator,double radius,Vector3d axisDirection,I3DCoordinate pointOnAxis,Vector3d normal ) where TTwoD : I2DCoordinate where TThreeD : I3DCoordinate
         {
-            FSharpFunc<double, FSharpFunc<double, TTwoD>> pointCreator2 = FuncConvert.FromFunc(pointCreator);
-            return new Projection2D<TTwoD, TThreeD>(dataSet, ProjectionType<TTwoD>.NewCylinder(pointCreator2, radius, axisDirection, pointOnAxis, normal));
+            FSharpFunc<double, FSharpFunc<double, TTwoD>> curriedPointCreator = FuncConvert.FromFunc(pointCreator);
+            return new Projection2D<TTwoD, TThreeD>(dataSet, ProjectionType<TTwoD>.NewCylinder(curriedPointCreator, radius, axisDirection, pointOnAxis, normal));
         }
 
     }
