@@ -15,8 +15,8 @@ namespace PointsLib
         public VectorNd Solution(I3DCoordinate point)
         {
             // The offset is taken from the plane's point, so that point maps to the zero offset.
-            var vectorNd = new VectorNd(((Vector3d)point.AsVector3d() - (Vector3d)plane.planePoint.AsVector3d()).Elements.ToArray());
-            return matrix * vectorNd;
+            var offset = new VectorNd((point.AsVector3d() - plane.planePoint.AsVector3d()).Elements.ToArray());
+            return matrix * offset;
         }
     }
 }

@@ -21,22 +21,22 @@ namespace PointsLib
         {
             if (container is PointContainerType<T>.PointHashSet)
             {
-                PointContainerType<T>.PointHashSet ps = (PointContainerType<T>.PointHashSet)container;
-                return ps.item;
+                PointContainerType<T>.PointHashSet hashSet = (PointContainerType<T>.PointHashSet)container;
+                return hashSet.item;
             }
 
             if (container is PointContainerType<T>.DisplacedPointDictionary)
             {
-                PointContainerType<T>.DisplacedPointDictionary ps2 = (PointContainerType<T>.DisplacedPointDictionary)container;
-                IDictionary<Monitoring.IMonitorable, T> dct = ps2.item;
-                return dct.Values;
+                PointContainerType<T>.DisplacedPointDictionary displacedPoints = (PointContainerType<T>.DisplacedPointDictionary)container;
+                IDictionary<Monitoring.IMonitorable, T> dictionary = displacedPoints.item;
+                return dictionary.Values;
 
             }
 
             // Anything not matched above is cast as a PointArray; a new container case added later
             // would throw InvalidCastException here.
-            PointContainerType<T>.PointArray psa = (PointContainerType<T>.PointArray)container;
-            return psa.item;
+            PointContainerType<T>.PointArray pointArray = (PointContainerType<T>.PointArray)container;
+            return pointArray.item;
         }
 
         internal static int countPoints<T>(PointContainerType<T> container)
@@ -44,22 +44,22 @@ namespace PointsLib
         {
             if (container is PointContainerType<T>.PointHashSet)
             {
-                PointContainerType<T>.PointHashSet ps = (PointContainerType<T>.PointHashSet)container;
-                return ps.item.Count;
+                PointContainerType<T>.PointHashSet hashSet = (PointContainerType<T>.PointHashSet)container;
+                return hashSet.item.Count;
             }
 
             if (container is PointContainerType<T>.DisplacedPointDictionary)
             {
-                PointContainerType<T>.DisplacedPointDictionary ps2 = (PointContainerType<T>.DisplacedPointDictionary)container;
-                IDictionary<Monitoring.IMonitorable, T> dct = ps2.item;
-                return dct.Count;
+                PointContainerType<T>.DisplacedPointDictionary displacedPoints = (PointContainerType<T>.DisplacedPointDictionary)container;
+                IDictionary<Monitoring.IMonitorable, T> dictionary = displacedPoints.item;
+                return dictionary.Count;
 
             }
 
-            PointContainerType<T>.PointArray psa = (PointContainerType<T>.PointArray)container;
+            PointContainerType<T>.PointArray pointArray = (PointContainerType<T>.PointArray)container;
             // For the dictionary case only the values are counted, so the result always matches
             // what pointContainerAsSequence yields.
-            return ArrayModule.Length(psa.item);
+            return ArrayModule.Length(pointArray.item);
         }
 
 
@@ -72,10 +72,10 @@ namespace PointsLib
         {
             if (pct is PointContainerType<T>.PointArray)
             {
-                PointContainerType<T>.PointArray psa = (PointContainerType<T>.PointArray)pct;
+                PointContainerType<T>.PointArray pointArray = (PointContainerType<T>.PointArray)pct;
                 // An index outside 0 to length minus 1 throws IndexOutOfRangeException from the
                 // array access.
-                return psa.item[indx];
+                return pointArray.item[indx];
             }
             InvalidOperationException op = new InvalidOperationException();
             throw op;

@@ -27,8 +27,8 @@ namespace PointsLib.Maths
             }
             IEnumerable<double[]> rows = SeqModule.Map<a, double[]>(new PrincipleComponentAnalysis.CentringMapper<a>(pointset), (IEnumerable<a>)pointset);
             // Each centred point becomes one column, giving a 3 x n matrix.
-            global::MathsLib.RealMatrix realMatrix = global::MathsLib.RealMatrix.FromColumnVectors(rows);
-            return realMatrix.GetSingularValueDecomposition();
+            global::MathsLib.RealMatrix pointMatrix = global::MathsLib.RealMatrix.FromColumnVectors(rows);
+            return pointMatrix.GetSingularValueDecomposition();
         }
 
         /// <summary>
@@ -43,15 +43,15 @@ namespace PointsLib.Maths
                             FSharpExpr.Cast<I3DPointSet<a>>(FSharpExpr.ValueWithName<I3DPointSet<a>>(pointset, "pointset")), "Cannot calculate PCA of empty set");
             }
             IEnumerable<double[]> rows = SeqModule.Map<a, double[]>(new PrincipleComponentAnalysis.CentringMapperCopy<a>(pointset), (IEnumerable<a>)pointset);
-            global::MathsLib.RealMatrix realMatrix = global::MathsLib.RealMatrix.FromColumnVectors(rows);
-            global::MathsLib.RealMatrix realMatrix1;
+            global::MathsLib.RealMatrix pointMatrix = global::MathsLib.RealMatrix.FromColumnVectors(rows);
+            global::MathsLib.RealMatrix scatter;
             {
-                global::MathsLib.RealMatrix transpose = realMatrix.Transpose;
+                global::MathsLib.RealMatrix transpose = pointMatrix.Transpose;
                 // With centred 3 x n columns, M * Mᵀ is the 3 x 3 scatter matrix. Its eigenvalues
                 // are the squares of the SVD's singular values.
-                realMatrix1 = realMatrix * transpose;
+                scatter = pointMatrix * transpose;
             }
-            return realMatrix1.SolveEigensystem();
+            return scatter.SolveEigensystem();
         }
 
         /// <summary>

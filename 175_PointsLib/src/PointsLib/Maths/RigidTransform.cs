@@ -187,17 +187,17 @@ namespace PointsLib.Maths
             switch (quaternionXYZThenVectorXYZ.Count - 6)
             {
                 case 0:
-                    var a0 = quaternionXYZThenVectorXYZ[0];
-                    var a1 = quaternionXYZThenVectorXYZ[1];
-                    var a2 = quaternionXYZThenVectorXYZ[2];
+                    var qx = quaternionXYZThenVectorXYZ[0];
+                    var qy = quaternionXYZThenVectorXYZ[1];
+                    var qz = quaternionXYZThenVectorXYZ[2];
                     // The real part is recovered as sqrt(1 − |xyz|²), so it is never negative. For
                     // example, (0.6, 0, 0) gives w = 0.8. If |xyz| > 1, the square root is of a
                     // negative number and gives NaN.
-                    var quat = new Quaternion(Math.Sqrt(1 - (a0 * a0 + a1 * a1 + a2 * a2)), a0, a1, a2);
-                    var a3 = quaternionXYZThenVectorXYZ[3];
-                    var a4 = quaternionXYZThenVectorXYZ[4];
-                    var a5 = quaternionXYZThenVectorXYZ[5];
-                    var vec = new Vector3d(a3, a4, a5);
+                    var quat = new Quaternion(Math.Sqrt(1 - (qx * qx + qy * qy + qz * qz)), qx, qy, qz);
+                    var tx = quaternionXYZThenVectorXYZ[3];
+                    var ty = quaternionXYZThenVectorXYZ[4];
+                    var tz = quaternionXYZThenVectorXYZ[5];
+                    var vec = new Vector3d(tx, ty, tz);
                     return new RigidTransform(quat, vec);
                 default:
                     throw new ArgumentException($"The length of {nameof(quaternionXYZThenVectorXYZ)} must be 6");

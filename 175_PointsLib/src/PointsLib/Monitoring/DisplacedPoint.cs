@@ -73,23 +73,23 @@ namespace PointsLib.Monitoring
         /// </summary>
         public int GetHashCode(System.Collections.IEqualityComparer comp)
         {
-            DisplacementStatistics _obj = this;
+            DisplacementStatistics _this = this;
             // The self null check keeps the shape of the structural-equality pattern; an instance
             // method always runs on a non-null object.
-            if (_obj == null)
+            if (_this == null)
             {
                 return 0;
             }
             else
             {
                 int _acc = 0;
-                _acc = ((_obj.matchedCount + ((_acc << 6) + (_acc >> 2))) - 1640531527);
-                _acc = ((_obj.averageTilt.GetHashCode(comp) + ((_acc << 6) + (_acc >> 2))) - 1640531527);
-                _acc = ((Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, _obj.projectedStandardDev) + ((_acc << 6) + (_acc >> 2))) - 1640531527);
-                _acc = ((Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, _obj.projectedMovement) + ((_acc << 6) + (_acc >> 2))) - 1640531527);
-                _acc = ((Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Vector3d>(comp, _obj.maximumDisplacement) + ((_acc << 6) + (_acc >> 2))) - 1640531527);
-                _acc = ((Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Vector3d>(comp, _obj.averageDisplacement) + ((_acc << 6) + (_acc >> 2))) - 1640531527);
-                _acc = ((Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Vector3d>(comp, _obj.minimumDisplacement) + ((_acc << 6) + (_acc >> 2))) - 1640531527);
+                _acc = ((_this.matchedCount + ((_acc << 6) + (_acc >> 2))) - 1640531527);
+                _acc = ((_this.averageTilt.GetHashCode(comp) + ((_acc << 6) + (_acc >> 2))) - 1640531527);
+                _acc = ((Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, _this.projectedStandardDev) + ((_acc << 6) + (_acc >> 2))) - 1640531527);
+                _acc = ((Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, _this.projectedMovement) + ((_acc << 6) + (_acc >> 2))) - 1640531527);
+                _acc = ((Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Vector3d>(comp, _this.maximumDisplacement) + ((_acc << 6) + (_acc >> 2))) - 1640531527);
+                _acc = ((Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Vector3d>(comp, _this.averageDisplacement) + ((_acc << 6) + (_acc >> 2))) - 1640531527);
+                _acc = ((Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Vector3d>(comp, _this.minimumDisplacement) + ((_acc << 6) + (_acc >> 2))) - 1640531527);
                 return _acc;
             }
         }
