@@ -392,104 +392,104 @@ namespace GarroDex.Net
 
         public virtual event EventHandler<GarroDexUpdateEventArgs> GarroDexUpdate;
 
-        protected virtual void raise_GarroDexUpdate(object value0, GarroDexUpdateEventArgs value1)
+        protected virtual void raise_GarroDexUpdate(object sender, GarroDexUpdateEventArgs e)
         {
             // Copying the delegate to a local first means a handler removed on another thread
             // between the null check and the call cannot cause a NullReferenceException.
             EventHandler<GarroDexUpdateEventArgs> invocationListHandler = this.GarroDexUpdate;
             if (invocationListHandler != null)
             {
-                invocationListHandler(value0, value1);
+                invocationListHandler(sender, e);
             }
         }
         public virtual event EventHandler<GarroDexButtonStateChangedEventArgs> GarroDexButtonStateChanged;
 
-        protected virtual void raise_GarroDexButtonStateChanged(object value0, GarroDexButtonStateChangedEventArgs value1)
+        protected virtual void raise_GarroDexButtonStateChanged(object sender, GarroDexButtonStateChangedEventArgs e)
         {
             EventHandler<GarroDexButtonStateChangedEventArgs> invocationListHandler = this.GarroDexButtonStateChanged;
             if (invocationListHandler != null)
             {
-                invocationListHandler(value0, value1);
+                invocationListHandler(sender, e);
             }
         }
         public virtual event EventHandler<IProbeConnectedEventArgs> IProbeConnected;
 
-        protected virtual void raise_IProbeConnected(object value0, IProbeConnectedEventArgs value1)
+        protected virtual void raise_IProbeConnected(object sender, IProbeConnectedEventArgs e)
         {
             EventHandler<IProbeConnectedEventArgs> invocationListHandler = this.IProbeConnected;
             if (invocationListHandler != null)
             {
-                invocationListHandler(value0, value1);
+                invocationListHandler(sender, e);
             }
         }
         public virtual event EventHandler<IProbeDisconnectedEventArgs> IProbeDisconnected;
 
-        protected virtual void raise_IProbeDisconnected(object value0, IProbeDisconnectedEventArgs value1)
+        protected virtual void raise_IProbeDisconnected(object sender, IProbeDisconnectedEventArgs e)
         {
             EventHandler<IProbeDisconnectedEventArgs> invocationListHandler = this.IProbeDisconnected;
             if (invocationListHandler != null)
             {
-                invocationListHandler(value0, value1);
+                invocationListHandler(sender, e);
             }
         }
         public virtual event EventHandler<ActiveProbeChangedUpdateEventArgs> ActiveProbeChanged;
 
-        protected virtual void raise_ActiveProbeChanged(object value0, ActiveProbeChangedUpdateEventArgs value1)
+        protected virtual void raise_ActiveProbeChanged(object sender, ActiveProbeChangedUpdateEventArgs e)
         {
             EventHandler<ActiveProbeChangedUpdateEventArgs> invocationListHandler = this.ActiveProbeChanged;
             if (invocationListHandler != null)
             {
-                invocationListHandler(value0, value1);
+                invocationListHandler(sender, e);
             }
         }
         public virtual event EventHandler<LaserLineProbeConnectedEventArgs> LaserLineProbeConnected;
 
-        protected virtual void raise_LaserLineProbeConnected(object value0, LaserLineProbeConnectedEventArgs value1)
+        protected virtual void raise_LaserLineProbeConnected(object sender, LaserLineProbeConnectedEventArgs e)
         {
             EventHandler<LaserLineProbeConnectedEventArgs> invocationListHandler = this.LaserLineProbeConnected;
             if (invocationListHandler != null)
             {
-                invocationListHandler(value0, value1);
+                invocationListHandler(sender, e);
             }
         }
         public virtual event EventHandler<LaserLineProbeDisconnectedEventArgs> LaserLineProbeDisconnected;
 
-        protected virtual void raise_LaserLineProbeDisconnected(object value0, LaserLineProbeDisconnectedEventArgs value1)
+        protected virtual void raise_LaserLineProbeDisconnected(object sender, LaserLineProbeDisconnectedEventArgs e)
         {
             EventHandler<LaserLineProbeDisconnectedEventArgs> invocationListHandler = this.LaserLineProbeDisconnected;
             if (invocationListHandler != null)
             {
-                invocationListHandler(value0, value1);
+                invocationListHandler(sender, e);
             }
         }
         public virtual event EventHandler<LaserLineProbeAttachedEventArgs> LaserLineProbeAttached;
 
-        protected virtual void raise_LaserLineProbeAttached(object value0, LaserLineProbeAttachedEventArgs value1)
+        protected virtual void raise_LaserLineProbeAttached(object sender, LaserLineProbeAttachedEventArgs e)
         {
             EventHandler<LaserLineProbeAttachedEventArgs> invocationListHandler = this.LaserLineProbeAttached;
             if (invocationListHandler != null)
             {
-                invocationListHandler(value0, value1);
+                invocationListHandler(sender, e);
             }
         }
         public virtual event EventHandler<LaserLineProbeDetachedEventArgs> LaserLineProbeDetached;
 
-        protected virtual void raise_LaserLineProbeDetached(object value0, LaserLineProbeDetachedEventArgs value1)
+        protected virtual void raise_LaserLineProbeDetached(object sender, LaserLineProbeDetachedEventArgs e)
         {
             EventHandler<LaserLineProbeDetachedEventArgs> invocationListHandler = this.LaserLineProbeDetached;
             if (invocationListHandler != null)
             {
-                invocationListHandler(value0, value1);
+                invocationListHandler(sender, e);
             }
         }
         public virtual event EventHandler<VelnonorEightAxisDisconnectedEventArgs> EightAxisDisconnected;
 
-        protected virtual void raise_EightAxisDisconnected(object value0, VelnonorEightAxisDisconnectedEventArgs value1)
+        protected virtual void raise_EightAxisDisconnected(object sender, VelnonorEightAxisDisconnectedEventArgs e)
         {
             EventHandler<VelnonorEightAxisDisconnectedEventArgs> invocationListHandler = this.EightAxisDisconnected;
             if (invocationListHandler != null)
             {
-                invocationListHandler(value0, value1);
+                invocationListHandler(sender, e);
             }
         }
 

@@ -40,22 +40,22 @@ namespace GarroDex.Net
 
         public virtual event EventHandler<GarroDexConnectedEventArgs> GarroDexConnected;
 
-        protected virtual void raise_GarroDexConnected(object value0, GarroDexConnectedEventArgs value1)
+        protected virtual void raise_GarroDexConnected(object sender, GarroDexConnectedEventArgs e)
         {
             EventHandler<GarroDexConnectedEventArgs> invocationListHandler = this.GarroDexConnected;
             if (invocationListHandler != null)
             {
-                invocationListHandler(value0, value1);
+                invocationListHandler(sender, e);
             }
         }
         public virtual event EventHandler<GarroDexDisconnectedEventArgs> GarroDexDisconnected;
 
-        protected virtual void raise_GarroDexDisconnected(object value0, GarroDexDisconnectedEventArgs value1)
+        protected virtual void raise_GarroDexDisconnected(object sender, GarroDexDisconnectedEventArgs e)
         {
             EventHandler<GarroDexDisconnectedEventArgs> invocationListHandler = this.GarroDexDisconnected;
             if (invocationListHandler != null)
             {
-                invocationListHandler(value0, value1);
+                invocationListHandler(sender, e);
             }
         }
 

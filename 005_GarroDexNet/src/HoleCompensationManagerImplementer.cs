@@ -144,14 +144,14 @@ namespace GarroDex.Net
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_HoleCompensationErrorMessage(object value0, HoleCompensationErrorEventArgs value1)
+        protected virtual void raise_HoleCompensationErrorMessage(object sender, HoleCompensationErrorEventArgs e)
         {
             // The field is copied to a local first, so an unsubscribe on another thread between
             // the null check and the call cannot cause a null reference.
             EventHandler<HoleCompensationErrorEventArgs> eh = error_message_handler;
             // With no subscribers the event is dropped without any error.
             if (null != eh)
-                eh(value0, value1);
+                eh(sender, e);
         }
 
 
@@ -175,11 +175,11 @@ namespace GarroDex.Net
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_HoleCompensationUpdate(object value0, HoleCompensationUpdateEventArgs value1)
+        protected virtual void raise_HoleCompensationUpdate(object sender, HoleCompensationUpdateEventArgs e)
         {
             EventHandler<HoleCompensationUpdateEventArgs> eh = update_handler;
             if (null != eh)
-                eh(value0, value1);
+                eh(sender, e);
         }
 
 
@@ -203,11 +203,11 @@ namespace GarroDex.Net
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_HoleCompensationSixAxisGuidedUpdate(object value0, HoleCompensationSixAxisGuidedUpdateEventArgs value1)
+        protected virtual void raise_HoleCompensationSixAxisGuidedUpdate(object sender, HoleCompensationSixAxisGuidedUpdateEventArgs e)
         {
             EventHandler<HoleCompensationSixAxisGuidedUpdateEventArgs> eh = six_axis_guided_update_handler;
             if (null != eh)
-                eh(value0, value1);
+                eh(sender, e);
         }
 
 
@@ -232,11 +232,11 @@ namespace GarroDex.Net
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_HoleCompensationCompleted(object value0, HoleCompensationCompleteEventArgs value1)
+        protected virtual void raise_HoleCompensationCompleted(object sender, HoleCompensationCompleteEventArgs e)
         {
             EventHandler<HoleCompensationCompleteEventArgs> eh = completed_handler;
             if (null != eh)
-                eh(value0, value1);
+                eh(sender, e);
         }
 
 
@@ -264,11 +264,11 @@ namespace GarroDex.Net
         /// Uses the same copy-then-check pattern, so a concurrent unsubscribe is safe.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_HoleCompensationResults(object value0, HoleCompensationResultsEventArgs value1)
+        protected virtual void raise_HoleCompensationResults(object sender, HoleCompensationResultsEventArgs e)
         {
             EventHandler<HoleCompensationResultsEventArgs> eh = results_handler;
             if (null != eh)
-                eh(value0, value1);
+                eh(sender, e);
         }
 
 
@@ -292,11 +292,11 @@ namespace GarroDex.Net
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_HoleCompensation7AxisRotationUpdate(object value0, HoleCompensation7AxisRotationUpdateEventArgs value1)
+        protected virtual void raise_HoleCompensation7AxisRotationUpdate(object sender, HoleCompensation7AxisRotationUpdateEventArgs e)
         {
             EventHandler<HoleCompensation7AxisRotationUpdateEventArgs> eh = seven_axis_rotation_update_handler;
             if (null != eh)
-                eh(value0, value1);
+                eh(sender, e);
         }
 
 
@@ -320,11 +320,11 @@ namespace GarroDex.Net
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_HoleCompensationProbeAdapterUpdate(object value0, HoleCompensationProbeAdapterUpdateEventArgs value1)
+        protected virtual void raise_HoleCompensationProbeAdapterUpdate(object sender, HoleCompensationProbeAdapterUpdateEventArgs e)
         {
             EventHandler<HoleCompensationProbeAdapterUpdateEventArgs> eh = probe_adapter_update_handler;
             if (null != eh)
-                eh(value0, value1);
+                eh(sender, e);
         }
 
         #endregion

@@ -1581,13 +1581,13 @@ namespace GarroDex.Net
         /// handler stops the remaining handlers and passes to the caller.
         /// </summary>
         [SpecialName]
-        protected virtual void raise_LaserLineProbeUpdate(System.Object value0, LaserLineProbeUpdateEventArgs value1)
+        protected virtual void raise_LaserLineProbeUpdate(System.Object sender, LaserLineProbeUpdateEventArgs e)
         {
             // Copying the field first means a handler removed on another thread between the null
             // test and the call cannot leave a null to be invoked; the raise itself takes no lock.
             EventHandler<LaserLineProbeUpdateEventArgs> handler = this.LaserLineProbeUpdateEvent;
             if (handler != null)
-                handler(value0, value1);
+                handler(sender, e);
         }
         /// <summary>
         /// The backing field for the LaserLineProbeUpdate event. It is changed only under the
@@ -1612,13 +1612,13 @@ namespace GarroDex.Net
         }
 
         [SpecialName]
-        protected virtual void raise_ColorLaserLineProbeUpdate(System.Object value0, ColorLaserLineProbeUpdateEventArgs value1)
+        protected virtual void raise_ColorLaserLineProbeUpdate(System.Object sender, ColorLaserLineProbeUpdateEventArgs e)
         {
             // Uses the same local-copy pattern as raise_LaserLineProbeUpdate, so a removal on
             // another thread cannot cause a null call.
             EventHandler<ColorLaserLineProbeUpdateEventArgs> handler = this.ColorLaserLineProbeUpdateEvent;
             if (handler != null)
-                handler(value0, value1);
+                handler(sender, e);
         }
         private EventHandler<ColorLaserLineProbeUpdateEventArgs> ColorLaserLineProbeUpdateEvent;
 
@@ -1639,13 +1639,13 @@ namespace GarroDex.Net
         }
 
         [SpecialName]
-        protected virtual void raise_CogUpdate(System.Object value0, CogUpdateEventArgs value1)
+        protected virtual void raise_CogUpdate(System.Object sender, CogUpdateEventArgs e)
         {
             // Reads the field once so that the null test and the invocation see the same delegate
             // list.
             EventHandler<CogUpdateEventArgs> handler = this.CogUpdateEvent;
             if (handler != null)
-                handler(value0, value1);
+                handler(sender, e);
         }
         private EventHandler<CogUpdateEventArgs> CogUpdateEvent;
 
@@ -1666,13 +1666,13 @@ namespace GarroDex.Net
         }
 
         [SpecialName]
-        protected virtual void raise_AutoLaserLineProbeSettingsUpdate(System.Object value0, AutoLaserLineProbeSettingsUpdateEventArgs value1)
+        protected virtual void raise_AutoLaserLineProbeSettingsUpdate(System.Object sender, AutoLaserLineProbeSettingsUpdateEventArgs e)
         {
             // Reads the field once so that the null test and the invocation see the same delegate
             // list.
             EventHandler<AutoLaserLineProbeSettingsUpdateEventArgs> handler = this.AutoLaserLineProbeSettingsUpdateEvent;
             if (handler != null)
-                handler(value0, value1);
+                handler(sender, e);
         }
         private EventHandler<AutoLaserLineProbeSettingsUpdateEventArgs> AutoLaserLineProbeSettingsUpdateEvent;
 
@@ -1693,13 +1693,13 @@ namespace GarroDex.Net
         }
 
         [SpecialName]
-        protected virtual void raise_ImageUpdate(System.Object value0, ImageUpdateEventArgs value1)
+        protected virtual void raise_ImageUpdate(System.Object sender, ImageUpdateEventArgs e)
         {
             // Reads the field once so that the null test and the invocation see the same delegate
             // list.
             EventHandler<ImageUpdateEventArgs> handler = this.ImageUpdateEvent;
             if (handler != null)
-                handler(value0, value1);
+                handler(sender, e);
         }
         private EventHandler<ImageUpdateEventArgs> ImageUpdateEvent;
     }

@@ -77,13 +77,13 @@ namespace GarroDex.Net
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_LevelUpdate(object value0, LevelUpdateEventArgs value1)
+        protected virtual void raise_LevelUpdate(object sender, LevelUpdateEventArgs e)
         {
             // Copies the handler to a local before the null check, so a concurrent unsubscribe
             // cannot cause a null call.
             EventHandler<LevelUpdateEventArgs> eh = level_update_handler;
             if (null != eh)
-                eh(value0, value1);
+                eh(sender, e);
         }
 
         #endregion

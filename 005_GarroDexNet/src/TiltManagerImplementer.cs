@@ -78,13 +78,13 @@ namespace GarroDex.Net
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_TiltUpdate(object value0, TiltUpdateEventArgs value1)
+        protected virtual void raise_TiltUpdate(object sender, TiltUpdateEventArgs e)
         {
             // Copies the handler to a local before the null check, so a concurrent unsubscribe
             // cannot cause a null call.
             EventHandler<TiltUpdateEventArgs> eh = tilt_update_handler;
             if (null != eh)
-                eh(value0, value1);
+                eh(sender, e);
         }
 
         #endregion

@@ -124,11 +124,11 @@ namespace GarroDex.Net
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_UserCompensationUpdate(object value0, UserCompensationUpdateEventArgs value1)
+        protected virtual void raise_UserCompensationUpdate(object sender, UserCompensationUpdateEventArgs e)
         {
             EventHandler<UserCompensationUpdateEventArgs> eh = update_handler;
             if (null != eh)
-                eh(value0, value1);
+                eh(sender, e);
         }
 
 
@@ -153,11 +153,11 @@ namespace GarroDex.Net
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_UserCompensationCompleted(object value0, UserCompensationCompleteEventArgs value1)
+        protected virtual void raise_UserCompensationCompleted(object sender, UserCompensationCompleteEventArgs e)
         {
             EventHandler<UserCompensationCompleteEventArgs> eh = completed_handler;
             if (null != eh)
-                eh(value0, value1);
+                eh(sender, e);
         }
 
 
@@ -182,11 +182,11 @@ namespace GarroDex.Net
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_UserCompensationResults(object value0, UserCompensationResultsEventArgs value1)
+        protected virtual void raise_UserCompensationResults(object sender, UserCompensationResultsEventArgs e)
         {
             EventHandler<UserCompensationResultsEventArgs> eh = results_handler;
             if (null != eh)
-                eh(value0, value1);
+                eh(sender, e);
         }
 
 
@@ -210,13 +210,13 @@ namespace GarroDex.Net
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_UserCompensationErrorMessage(object value0, UserCompensationErrorEventArgs value1)
+        protected virtual void raise_UserCompensationErrorMessage(object sender, UserCompensationErrorEventArgs e)
         {
             // Copies the handler to a local before the null check, so a concurrent unsubscribe
             // cannot cause a null call.
             EventHandler<UserCompensationErrorEventArgs> eh = error_message_handler;
             if (null != eh)
-                eh(value0, value1);
+                eh(sender, e);
         }
 
         #endregion

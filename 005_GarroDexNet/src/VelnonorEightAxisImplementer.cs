@@ -87,7 +87,7 @@ namespace GarroDex.Net
             int currentHighestId = 0;
 
 			int i;
-			int loopTo = (int)(existingLog.Count - 1);
+			int loopTo = existingLog.Count - 1;
 			for (i = 0; i <= loopTo; i++)
 			{
 				if (existingLog[i].Id > currentHighestId)
@@ -101,7 +101,7 @@ namespace GarroDex.Net
 
 
 			int j;
-			int loopTo1 = (int)(existingLog.Count - 1);
+			int loopTo1 = existingLog.Count - 1;
 			for (j = 0; j <= loopTo1; j++)
 			{
 				if (AccuracySpec > 0f && existingLog[j].RadialError < AccuracySpec && existingLog[j].VerticalError < AccuracySpec && existingLog[j].TangentialError < AccuracySpec)
@@ -110,17 +110,17 @@ namespace GarroDex.Net
 					var timeSpan = (existingLog[j].CompensationDate.ToUniversalTime() - startTime).TotalSeconds;
 					var dl_setID_result = Module1._time32(0L);
 				}
-				GarroDex.Net.Serialization.VelnonorEightAxisCompensation adding_item3;
-				GarroDex.Net.Serialization.VelnonorVector3D normal3;
-				normal3.I = existingLog[j].Normal.I;
-				normal3.J = existingLog[j].Normal.J;
-				normal3.K = existingLog[j].Normal.K;
-				GarroDex.Net.Serialization.VelnonorPoint3D centroid3;
-				centroid3.X = existingLog[j].Centroid.X;
-				centroid3.Y = existingLog[j].Centroid.Y;
-				centroid3.Z = existingLog[j].Centroid.Z;
-				adding_item3 = new GarroDex.Net.Serialization.VelnonorEightAxisCompensation(centroid3, normal3, existingLog[j].RadialError, existingLog[j].VerticalError, existingLog[j].TangentialError, existingLog[j].CompensationDate, existingLog[j].Id);
-				tempNewLog.Add(adding_item3);
+				GarroDex.Net.Serialization.VelnonorEightAxisCompensation entryCopy;
+				GarroDex.Net.Serialization.VelnonorVector3D entryNormal;
+				entryNormal.I = existingLog[j].Normal.I;
+				entryNormal.J = existingLog[j].Normal.J;
+				entryNormal.K = existingLog[j].Normal.K;
+				GarroDex.Net.Serialization.VelnonorPoint3D entryCentroid;
+				entryCentroid.X = existingLog[j].Centroid.X;
+				entryCentroid.Y = existingLog[j].Centroid.Y;
+				entryCentroid.Z = existingLog[j].Centroid.Z;
+				entryCopy = new GarroDex.Net.Serialization.VelnonorEightAxisCompensation(entryCentroid, entryNormal, existingLog[j].RadialError, existingLog[j].VerticalError, existingLog[j].TangentialError, existingLog[j].CompensationDate, existingLog[j].Id);
+				tempNewLog.Add(entryCopy);
 			}
 			if (AccuracySpec > 0f)
 			{
@@ -186,13 +186,13 @@ namespace GarroDex.Net
 		/// The handler is copied to a local first, so a subscriber leaving between the null check
 		/// and the call cannot make the call hit null.
 		/// </summary>
-		protected virtual void raise_VelnonorEightAxisUpdate(object value0, Interfaces.VelnonorEightAxisUpdateEventArgs value1)
+		protected virtual void raise_VelnonorEightAxisUpdate(object sender, Interfaces.VelnonorEightAxisUpdateEventArgs e)
 		{
-			EventHandler<GarroDex.Interfaces.VelnonorEightAxisUpdateEventArgs> loc_update_event;
-			loc_update_event = VelnonorEightAxisUpdate;
-			if (loc_update_event != null)
+			EventHandler<GarroDex.Interfaces.VelnonorEightAxisUpdateEventArgs> handler;
+			handler = VelnonorEightAxisUpdate;
+			if (handler != null)
 			{
-				loc_update_event(value0, value1);
+				handler(sender, e);
 			}
 		}
 
