@@ -26,51 +26,50 @@ namespace GarroDex.Net
         /// </summary>
         private List<Tuple<string, string>> GetBluetoothDeviceNamesForWindows7()
         {
-            var list = new List<Tuple<string, string>>();
+            var devices = new List<Tuple<string, string>>();
             string comname;
             string deviceToken;
 
-            RegistryKey key2 = null;
-            RegistryKey key3 = null;
-            RegistryKey key4 = null;
+            RegistryKey deviceKey = null;
+            RegistryKey subKey = null;
+            RegistryKey setupKey = null;
             // Get the setup data
             var setupKeyString = @"SYSTEM\CurrentControlSet\services\BTHPORT\Parameters\LocalServices";
-            key4 = Registry.LocalMachine.OpenSubKey(setupKeyString);
+            setupKey = Registry.LocalMachine.OpenSubKey(setupKeyString);
             // The key is missing on systems without this Bluetooth stack; an empty list is
             // returned instead of throwing.
-            if (key4 == null)
+            if (setupKey == null)
             {
                 return new List<Tuple<string, string>>(0);
             }
 
 
-            var subKeys = key4.GetSubKeyNames();
+            var subKeys = setupKey.GetSubKeyNames();
             for (int k = 0; k<subKeys.Length; k++)
             {
-                key3 = OpenSubKey(key4, subKeys[k]);
-                if (key3 != null)
+                subKey = OpenSubKey(setupKey, subKeys[k]);
+                if (subKey != null)
                 {
-                    var deviceKeys = key3.GetSubKeyNames();
+                    var deviceKeys = subKey.GetSubKeyNames();
                     for (int i = 0; i < deviceKeys.Length; ++i)
                     {
-                        key2 = OpenSubKey(key3, deviceKeys[i]);
-                        if (key2 != null)
+                        deviceKey = OpenSubKey(subKey, deviceKeys[i]);
+                        if (deviceKey != null)
                         {
-                            comname = GetValue(key2, "ServiceName");
+                            comname = GetValue(deviceKey, "ServiceName");
                             // AssocBdAddr is binary, so GetValue turns it into dashed hex before
                             // GetDeviceToken reorders the bytes.
-                            deviceToken = GetDeviceToken(GetValue(key2, "AssocBdAddr"));
+                            deviceToken = GetDeviceToken(GetValue(deviceKey, "AssocBdAddr"));
                             if (!string.IsNullOrEmpty(deviceToken))
                             {
-                                var tuple = new Tuple<string, string>(deviceToken, comname);
-                                list.Add(tuple);
+                                devices.Add(new Tuple<string, string>(deviceToken, comname));
                             }
                         }
                     }
                 }
             }
 
-            return list;
+            return devices;
         }
 
 
@@ -80,49 +79,48 @@ namespace GarroDex.Net
         /// </summary>
         private List<Tuple<string, string>> GetBluetoothDeviceNamesForWindows8()
         {
-            var list = new List<Tuple<string, string>>();
+            var devices = new List<Tuple<string, string>>();
             string comname;
             string deviceToken;
 
-            RegistryKey key2 = null;
-            RegistryKey key3 = null;
-            RegistryKey key4 = null;
+            RegistryKey deviceKey = null;
+            RegistryKey subKey = null;
+            RegistryKey setupKey = null;
             // Get the setup data
             var setupKeyString = @"SYSTEM\CurrentControlSet\Enum\BTHENUM";
-            key4 = Registry.LocalMachine.OpenSubKey(setupKeyString);
-            if (key4 == null)
+            setupKey = Registry.LocalMachine.OpenSubKey(setupKeyString);
+            if (setupKey == null)
             {
                 return new List<Tuple<string, string>>(0);
             }
 
-            var subKeys = key4.GetSubKeyNames();
+            var subKeys = setupKey.GetSubKeyNames();
             for (int j = 0; j<subKeys.Length; j++)
             {
-                key3 = OpenSubKey(key4, subKeys[j]);
-                if (key3 != null)
+                subKey = OpenSubKey(setupKey, subKeys[j]);
+                if (subKey != null)
                 {
-                    var deviceInstanceKeys = key3.GetSubKeyNames();
+                    var deviceInstanceKeys = subKey.GetSubKeyNames();
                     for (int i = 0; i < deviceInstanceKeys.Length; ++i)
                     {
-                        key2 = OpenSubKey(key3, deviceInstanceKeys[i]);
+                        deviceKey = OpenSubKey(subKey, deviceInstanceKeys[i]);
 
-                        if (key2 != null)
+                        if (deviceKey != null)
                         {
                             // The token comes from the instance key name, not from a value, so
                             // instances whose name has no underscore drop out.
-                            deviceToken = GetDeviceName2(deviceInstanceKeys[i]);
+                            deviceToken = GetInstanceDeviceToken(deviceInstanceKeys[i]);
                             if (!string.IsNullOrEmpty(deviceToken))
                             {
-                                comname = GetValue(key2, "FriendlyName");
-                                var tuple = new Tuple<string, string>(deviceToken, comname);
-                                list.Add(tuple);
+                                comname = GetValue(deviceKey, "FriendlyName");
+                                devices.Add(new Tuple<string, string>(deviceToken, comname));
                             }
                         }
                     }
                 }
             }
 
-            return list;
+            return devices;
         }
 
         /// <summary>
@@ -150,7 +148,7 @@ namespace GarroDex.Net
         /// Returns the part between the first and second underscore; "X_001122_Y" gives "001122",
         /// and "X" or "X_" give "".
         /// </summary>
-        private string GetDeviceName2(string value)
+        private string GetInstanceDeviceToken(string value)
         {
             var split = value.Split('_');
             if (split.Length <= 1)
@@ -177,9 +175,7 @@ namespace GarroDex.Net
 
             var baseName = key.Name.Replace(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\", "");
 
-            var subKey = key.OpenSubKey(name);
-
-            return subKey;
+            return key.OpenSubKey(name);
         }
 
 
@@ -194,11 +190,11 @@ namespace GarroDex.Net
             {
                 if (valueName.Contains(name))
                 {
-                    var x = key.GetValue(name);
-                    var s = x as string;
-                    if (s != null)
-                        return s;
-                    var bytes = x as byte[];
+                    var value = key.GetValue(name);
+                    var text = value as string;
+                    if (text != null)
+                        return text;
+                    var bytes = value as byte[];
                     if (bytes != null)
                         return BitConverter.ToString(bytes);
                     return null;
@@ -220,13 +216,7 @@ namespace GarroDex.Net
             var split = value.Split('-');
             if (split.Length < 6)
                 return null;
-            var str0 = split[0];
-            var str1 = split[1];
-            var str2 = split[2];
-            var str3 = split[3];
-            value = split[5] + split[4] + str3 + str2 + str1 + str0;
-
-            return value;
+            return split[5] + split[4] + split[3] + split[2] + split[1] + split[0];
         }
 
         /// <summary>
@@ -235,18 +225,16 @@ namespace GarroDex.Net
         /// </summary>
         private string GetPortName(RegistryKey key)
         {
-            var k2 = OpenSubKey(key, "Device Parameters");
-            if (k2 == null)
+            var deviceParametersKey = OpenSubKey(key, "Device Parameters");
+            if (deviceParametersKey == null)
                 return null;
 
-            var valueNames = k2.GetValueNames();
+            var valueNames = deviceParametersKey.GetValueNames();
             foreach (var valueName in valueNames)
             {
                 if (valueName.Contains("PortName"))
                 {
-                    var x = (string)k2.GetValue("PortName");
-
-                    return x;
+                    return (string)deviceParametersKey.GetValue("PortName");
                 }
             }
             return null;
