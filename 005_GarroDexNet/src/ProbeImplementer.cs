@@ -55,24 +55,24 @@ namespace GarroDex.Net
             seat = 0;
             // Every probe starts with a zeroed active compensation, so ActiveCompensation is never
             // null after construction.
-            ProbeCompensationImplementer loc_temp_active_comp;
-            loc_temp_active_comp = new Net.ProbeCompensationImplementer();
-            active_compensation = loc_temp_active_comp;
-            loc_temp_active_comp.X = 0;
-            loc_temp_active_comp.Y = 0;
-            loc_temp_active_comp.Z = 0;
-            loc_temp_active_comp.A = 0;
-            loc_temp_active_comp.B = 0;
-            loc_temp_active_comp.C = 0;
-            loc_temp_active_comp.TwoSigma = 0.0;
-            loc_temp_active_comp.MaxError = 0;
-            loc_temp_active_comp.ProbeTemperature = 0;
-            loc_temp_active_comp.IsCompensated = false;
+            ProbeCompensationImplementer activeCompensation;
+            activeCompensation = new Net.ProbeCompensationImplementer();
+            active_compensation = activeCompensation;
+            activeCompensation.X = 0;
+            activeCompensation.Y = 0;
+            activeCompensation.Z = 0;
+            activeCompensation.A = 0;
+            activeCompensation.B = 0;
+            activeCompensation.C = 0;
+            activeCompensation.TwoSigma = 0.0;
+            activeCompensation.MaxError = 0;
+            activeCompensation.ProbeTemperature = 0;
+            activeCompensation.IsCompensated = false;
             // The default compensation is flagged as the active one while still marked not
             // compensated.
-            loc_temp_active_comp.IsActiveCompensation = true;
-            loc_temp_active_comp.CompensationMethod = 0;
-            loc_temp_active_comp.Seat = 0;
+            activeCompensation.IsActiveCompensation = true;
+            activeCompensation.CompensationMethod = 0;
+            activeCompensation.Seat = 0;
             // Keeps this instance reachable until the constructor finishes.
             System.GC.KeepAlive(this);
         }
