@@ -644,10 +644,10 @@ namespace GarroDex.Interfaces
             _centroid = centroid;
             // Squared length of the normal is built up one component at a time: I² + J² + K². For
             // (0.6, 0.8, 0.0) that is 0.36 + 0.64 + 0 = 1.0, so the modulus is exactly 1.
-            double temp1 = normal.I * normal.I;
-            double temp2 = normal.J * normal.J + temp1;
-            double temp3 = normal.K * normal.K + temp2;
-            double unitVectorModulus = Math.Sqrt(temp3);
+            double squaredI = normal.I * normal.I;
+            double squaredIJ = normal.J * normal.J + squaredI;
+            double squaredLength = normal.K * normal.K + squaredIJ;
+            double unitVectorModulus = Math.Sqrt(squaredLength);
             // The normal is accepted when its length is within 0.001 of one, so 0.9995 or 1.0008
             // pass and 1.002 throws. The vector is stored as given, not rescaled, so callers
             // reading Normal may see a length slightly off 1. A zero vector has modulus 0 and is
@@ -714,10 +714,10 @@ namespace GarroDex.Interfaces
             double tangentialError, DateTime compensationDate, Boolean isValid)
         {
             _centroid = centroid;
-            double temp1 = normal.I * normal.I;
-            double temp2 = normal.J * normal.J + temp1;
-            double temp3 = normal.K * normal.K + temp2;
-            double unitVectorModulus = Math.Sqrt(temp3);
+            double squaredI = normal.I * normal.I;
+            double squaredIJ = normal.J * normal.J + squaredI;
+            double squaredLength = normal.K * normal.K + squaredIJ;
+            double unitVectorModulus = Math.Sqrt(squaredLength);
             if (Math.Abs(1.0 - unitVectorModulus) > 0.001)
             {
                 throw new ArgumentException("VelnonorEightAxisParameters - Normal must be a unit vector with an absolute error of 0.001.", "normal");
