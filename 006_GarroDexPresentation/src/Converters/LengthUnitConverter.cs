@@ -28,15 +28,15 @@ namespace GarroDex.Presentation.Converters
                 return ret;
             }
 
-            double val;
+            double millimeters;
 
             // Accepts either a double or text; the text is parsed with the current thread culture,
             // not the binding culture.
-            if (value[0] is double) { val = (double)value[0]; }
+            if (value[0] is double) { millimeters = (double)value[0]; }
 
             else if (value[0] is string)
             {
-                if (!double.TryParse((string)value[0], out val)) { return ret; }
+                if (!double.TryParse((string)value[0], out millimeters)) { return ret; }
             }
 
             else { return ret; }
@@ -46,7 +46,7 @@ namespace GarroDex.Presentation.Converters
             _unitTo = (LengthUnitEnum)(value[1]);
 
             // Example: 25.4 mm with Inch gives 1, formatted with that unit's format string.
-            return LengthUnitHelper.Convert(LengthUnitEnum.Millimeter, _unitTo, val).ToString(LengthUnitHelper.GetUnitStringFormat(_unitTo));
+            return LengthUnitHelper.Convert(LengthUnitEnum.Millimeter, _unitTo, millimeters).ToString(LengthUnitHelper.GetUnitStringFormat(_unitTo));
         }
 
         public object?[] ConvertBack(object value, Type[] types, object parameter, CultureInfo culture)
@@ -55,13 +55,13 @@ namespace GarroDex.Presentation.Converters
             // source is not updated.
             object valNorm = DependencyProperty.UnsetValue;//back ground binding converter should be OneWay only.
 
-            double val;
+            double unitValue;
 
-            if (value is double) { val = (double)value; }
+            if (value is double) { unitValue = (double)value; }
 
             else if (value is string)
             {
-                if (!double.TryParse((string)value, out val))
+                if (!double.TryParse((string)value, out unitValue))
                 {
                     return new object[] { valNorm, _unitTo };
                 }
@@ -69,7 +69,7 @@ namespace GarroDex.Presentation.Converters
             else { return new object[] { valNorm, _unitTo }; }
 
             // Converts back to millimetres, the unit the source holds.
-            double mm = LengthUnitHelper.Convert(_unitTo, LengthUnitEnum.Millimeter, val);
+            double mm = LengthUnitHelper.Convert(_unitTo, LengthUnitEnum.Millimeter, unitValue);
 
             return new object[] { mm, _unitTo };//back convert to mm
         }

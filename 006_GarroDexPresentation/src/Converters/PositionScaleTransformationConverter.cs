@@ -8,7 +8,7 @@ namespace GarroDex.Presentation.Converters
 {
     /// <summary>
     /// Maps a graph value to a pixel offset along an axis of rangeMax pixels, centering an element
-    /// of size val.
+    /// of size elementSize.
     /// </summary>
     public class PositionScaleTransformationConverter : IMultiValueConverter
     {
@@ -45,13 +45,13 @@ namespace GarroDex.Presentation.Converters
 
             double rangeMax = (double)(values[0]);//targetActualLength
 
-            double min1 = (double)(values[1]);//graphMin
-            double max1 = (double)(values[2]);//graphMax
+            double graphMin = (double)(values[1]);
+            double graphMax = (double)(values[2]);
 
             double size = (double)(values[3]);//size
             
-            double val = (double)(values[4]);//val
-            double val2 = (double)(values[5]);//val
+            double elementSize = (double)(values[4]);
+            double graphValue = (double)(values[5]);
 
             bool isReversed = false;
 
@@ -74,26 +74,26 @@ namespace GarroDex.Presentation.Converters
             }          
 
             // Shifts the range so that it starts at zero.
-            var offset = -min1;
+            var offset = -graphMin;
 
-            min1 += offset;
-            max1 += offset;
-            val2 += offset;
+            graphMin += offset;
+            graphMax += offset;
+            graphValue += offset;
 
             // Vertical is inverted by default because screen Y grows downward; reversing swaps
             // both axes.
             if (((param == Parameters.Horizontal) && (isReversed)) ||
                 ((param == Parameters.Vertical) && (!isReversed)))
             {
-              // Example: rangeMax 110, size 10, range 0..100, val2 25, val 4 gives 100 - 25 + 5 -
-              // 2 = 78.
-              ret = (rangeMax - size) - (rangeMax - size) / (max1 - min1) * val2 + size / 2 - val / 2;
+              // Example: rangeMax 110, size 10, range 0..100, graphValue 25, elementSize 4 gives
+              // 100 - 25 + 5 - 2 = 78.
+              ret = (rangeMax - size) - (rangeMax - size) / (graphMax - graphMin) * graphValue + size / 2 - elementSize / 2;
             }
             else
             {
-                // Same example, not inverted: 25 + 5 - 2 = 28. Equal min1 and max1 divide by zero
-                // and give infinity or NaN.
-                ret = ((rangeMax - size) * 1 / (max1 - min1) * val2) + (size / 2) - (val / 2);
+                // Same example, not inverted: 25 + 5 - 2 = 28. Equal graphMin and graphMax divide
+                // by zero and give infinity or NaN.
+                ret = ((rangeMax - size) * 1 / (graphMax - graphMin) * graphValue) + (size / 2) - (elementSize / 2);
             }
 
             return ret;
