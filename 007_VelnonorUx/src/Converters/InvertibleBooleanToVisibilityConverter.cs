@@ -22,7 +22,7 @@ namespace Velnonor.Ux.Converters
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var val = value as bool?;
+            var boolValue = value as bool?;
             Parameters par = Parameters.Normal;
             // The parameter name is matched case-insensitively. A missing or unknown parameter
             // leaves par at Normal, because a failed TryParse writes the enum default and Normal
@@ -34,13 +34,13 @@ namespace Velnonor.Ux.Converters
                 case Parameters.Inverted:
                     // Null and non-bool values count as false, so the inverted modes show the
                     // element for them.
-                    return val == null || val == false ? Visibility.Visible : Visibility.Collapsed;
+                    return boolValue == null || boolValue == false ? Visibility.Visible : Visibility.Collapsed;
                 case Parameters.InvertedAndFalseIsHidden:
-                    return val == null || val == false ? Visibility.Visible : Visibility.Hidden;
+                    return boolValue == null || boolValue == false ? Visibility.Visible : Visibility.Hidden;
                 case Parameters.NormalAndFalseIsHidden:
-                    return val != null && (bool)val ? Visibility.Visible : Visibility.Hidden;
+                    return boolValue != null && (bool)boolValue ? Visibility.Visible : Visibility.Hidden;
                 default:
-                    return val != null && (bool)val ? Visibility.Visible : Visibility.Collapsed;
+                    return boolValue != null && (bool)boolValue ? Visibility.Visible : Visibility.Collapsed;
             }
 
         }

@@ -57,7 +57,7 @@ namespace Velnonor.Ux.Converters
             var oldRangeMax = (double)values[1];
             var newRangeMin = (double)values[2];
             var newRangeMax = (double)values[3];
-            var val = (double)values[4];
+            var oldValue = (double)values[4];
 
 
             if (par == Parameters.CenterAndLengthValues)
@@ -72,19 +72,19 @@ namespace Velnonor.Ux.Converters
             }
 
             // The value is clamped to the old range so the result never leaves the new range.
-            if (val > oldRangeMax)
+            if (oldValue > oldRangeMax)
             {
-                val = oldRangeMax;
+                oldValue = oldRangeMax;
             }
-            if (val < oldRangeMin)
+            if (oldValue < oldRangeMin)
             {
-                val = oldRangeMin;
+                oldValue = oldRangeMin;
             }
 
 
             // Example: an old range of 0 to 100, a new range of 0 to 1 and a value of 25 give
             // 0.25. When old min equals old max, the double division yields NaN.
-            return (newRangeMax - newRangeMin) / (oldRangeMax - oldRangeMin) * (val - oldRangeMin) + newRangeMin;
+            return (newRangeMax - newRangeMin) / (oldRangeMax - oldRangeMin) * (oldValue - oldRangeMin) + newRangeMin;
         }
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
