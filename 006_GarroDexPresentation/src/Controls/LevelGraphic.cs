@@ -83,18 +83,18 @@ namespace GarroDex.Presentation.Controls
         /// until the first width or range change.
         /// </summary>
         private static readonly DependencyPropertyKey RatioPropertyKey = DependencyProperty.RegisterReadOnly("Ratio",
-			typeof(double), typeof(LevelGraphic), new UIPropertyMetadata((object) 1.0, null));
+			typeof(double), typeof(LevelGraphic), new UIPropertyMetadata(1.0, null));
 		public static readonly DependencyProperty RatioProperty = RatioPropertyKey.DependencyProperty;
 
 		/// <summary>
 		/// Clamped X for binding in the template. It is set only by HandlerX.
 		/// </summary>
 		private static readonly DependencyPropertyKey CalculatedXPropertyKey = DependencyProperty.RegisterReadOnly("CalculatedX",
-			typeof(double), typeof(LevelGraphic), new UIPropertyMetadata((object) 0.0, null));
+			typeof(double), typeof(LevelGraphic), new UIPropertyMetadata(0.0, null));
 		public static readonly DependencyProperty CalculatedXProperty = CalculatedXPropertyKey.DependencyProperty;
 
 		private static readonly DependencyPropertyKey CalculatedYPropertyKey = DependencyProperty.RegisterReadOnly("CalculatedY",
-			typeof (double), typeof (LevelGraphic), new UIPropertyMetadata((object) 0.0, null));
+			typeof (double), typeof (LevelGraphic), new UIPropertyMetadata(0.0, null));
 		public static readonly DependencyProperty CalculatedYProperty = CalculatedYPropertyKey.DependencyProperty;
 
 		#endregion
