@@ -163,10 +163,10 @@ namespace GarroDex.Presentation.Controls
                 case VerticalAlignment.Bottom:
                     // Bottom resizing is rejected if it would shrink below the minimum or extend
                     // past the canvas height.
-                    var newHeight1 = Windowing.Height + e.VerticalChange;
-                    if (!(newHeight1 < SelectedAreaMinHeight) &&
-                        !(Canvas.GetTop(Windowing) + newHeight1 > MainContent.ActualHeight))
-                        Windowing.Height = newHeight1;
+                    var newHeight = Windowing.Height + e.VerticalChange;
+                    if (!(newHeight < SelectedAreaMinHeight) &&
+                        !(Canvas.GetTop(Windowing) + newHeight > MainContent.ActualHeight))
+                        Windowing.Height = newHeight;
                     break;
             }
 
@@ -185,10 +185,10 @@ namespace GarroDex.Presentation.Controls
 
                     break;
                 case HorizontalAlignment.Right:
-                    var newWidth2 = Windowing.Width + e.HorizontalChange;
-                    if (!(newWidth2 < SelectedAreaMinWidth) && !(Canvas.GetLeft(Windowing) + newWidth2 >
+                    var newWidth = Windowing.Width + e.HorizontalChange;
+                    if (!(newWidth < SelectedAreaMinWidth) && !(Canvas.GetLeft(Windowing) + newWidth >
                         MainContent.ActualWidth))
-                        Windowing.Width = newWidth2;
+                        Windowing.Width = newWidth;
                     break;
             }
 

@@ -323,7 +323,7 @@ namespace GarroDex.Presentation.EightAxis
             double g_pivot = 0;
             double temp = 0;
             double det_mtx = 1;
-            double dummy;
+            double swapValue;
             double[] mul_vec = new double[n + 1];
             double[] row_mtx = new double[n];
             int[] p_index = new int[n + 1];
@@ -385,28 +385,28 @@ namespace GarroDex.Presentation.EightAxis
                 if (p_index_v != g_count)
                 {
                     det_mtx = -det_mtx;
-                    int tempint = return_index[p_index_v];
+                    int swapIndex = return_index[p_index_v];
                     return_index[p_index_v] = return_index[g_count];
-                    return_index[g_count] = tempint;
+                    return_index[g_count] = swapIndex;
                     for (i = 0; i < n; i++)
                     {
-                        dummy = reg_mtx[p_index_v * n + i];
+                        swapValue = reg_mtx[p_index_v * n + i];
                         reg_mtx[p_index_v * n + i] = reg_mtx[g_count * n + i];
-                        reg_mtx[g_count * n + i] = dummy;
+                        reg_mtx[g_count * n + i] = swapValue;
                     }
                 }
 
                 if (p_index_c != g_count)
                 {
                     det_mtx = -det_mtx;
-                    int tempint = p_index[p_index_c];
+                    int swapIndex = p_index[p_index_c];
                     p_index[p_index_c] = p_index[g_count];
-                    p_index[g_count] = tempint;
+                    p_index[g_count] = swapIndex;
                     for (i = 0; i < ssize; i++)
                     {
-                        dummy = reg_mtx[i * n + p_index_c];
+                        swapValue = reg_mtx[i * n + p_index_c];
                         reg_mtx[i * n + p_index_c] = reg_mtx[i * n + g_count];
-                        reg_mtx[i * n + g_count] = dummy;
+                        reg_mtx[i * n + g_count] = swapValue;
                     }
                 }
 

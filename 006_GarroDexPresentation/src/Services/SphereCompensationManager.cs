@@ -128,13 +128,13 @@ namespace GarroDex.Presentation.Services
             const int TIMEOUT_MS = 15000;
             // Both the wrapper's completion flag and the SDK's own result must be true; either a
             // timeout or an SDK refusal leads to the reset error.
-            bool operationResult2 = await AsyncTaskHelper.ExecuteTaskWithTimeOut(() => _sphereCompensationImplementer.ResetCompensation(deviceSerialNumber, useKnownSphere, knownSphereDiameter, hasGuidance, enableAdapter),
+            bool completed = await AsyncTaskHelper.ExecuteTaskWithTimeOut(() => _sphereCompensationImplementer.ResetCompensation(deviceSerialNumber, useKnownSphere, knownSphereDiameter, hasGuidance, enableAdapter),
                 result =>
                 {
                     operationResult = result;
                 }, TIMEOUT_MS);
 
-            if (!operationResult || !operationResult2)
+            if (!operationResult || !completed)
             {
                 _logger.Error("An error occurred while restarting compensation.");
                 throw new Exception(Resources.CompensationManager_ErrorOnReset);
@@ -238,13 +238,13 @@ namespace GarroDex.Presentation.Services
             bool operationResult = false;
 
             const int TIMEOUT_MS = 15000;
-            bool operationResult2 = await AsyncTaskHelper.ExecuteTaskWithTimeOut(() => _sphereCompensationImplementer.GoBackAPoint(deviceSerialNumber),
+            bool completed = await AsyncTaskHelper.ExecuteTaskWithTimeOut(() => _sphereCompensationImplementer.GoBackAPoint(deviceSerialNumber),
                 result =>
                 {
                     operationResult = result;
                 }, TIMEOUT_MS);
 
-            if (!operationResult || !operationResult2)
+            if (!operationResult || !completed)
             {
                 _logger.Error("An error occurred while discarding the last point.");
                 throw new Exception(Resources.CompensationManager_ErrorOnDiscardLastPoint);

@@ -319,8 +319,8 @@ namespace GarroDex.Presentation.ViewModels.Probe
                     // Fields that are new go through SaveNewLlpSetting and loaded ones through
                     // UpdateLlpSetting, so IsModelNew must be set by one of the Load methods
                     // first.
-                    var resultSuc = await LlpManager.SaveNewLlpSetting(CurrentModel);
-                    if (!resultSuc)
+                    var succeeded = await LlpManager.SaveNewLlpSetting(CurrentModel);
+                    if (!succeeded)
                     {
                         _logger.Error($"The new LLP setting was not saved.");
                         PromptManager.ShowPrompt(new Prompt(Resources.MessageBox_LlpSettingsSaveNew_Unsuccess,
@@ -346,8 +346,8 @@ namespace GarroDex.Presentation.ViewModels.Probe
                 BusyIndicatorService.ShowBusyIndicator();
                 try
                 {
-                    var resultSuc = await LlpManager.UpdateLlpSetting(CurrentModel);
-                    if (!resultSuc)
+                    var succeeded = await LlpManager.UpdateLlpSetting(CurrentModel);
+                    if (!succeeded)
                     {
                         _logger.Error($"The LLP setting was not saved.");
                         PromptManager.ShowPrompt(new Prompt(Resources.MessageBox_LlpSettingsSave_Unsuccess,
@@ -392,9 +392,9 @@ namespace GarroDex.Presentation.ViewModels.Probe
             BusyIndicatorService.ShowBusyIndicator();
             try
             {
-                var resultSuc = await LlpManager.DeleteLlpSetting(CurrentModel);
+                var succeeded = await LlpManager.DeleteLlpSetting(CurrentModel);
 
-                if (!resultSuc)
+                if (!succeeded)
                 {
                     _logger.Error($"The LLP setting was not erased.");
                     PromptManager.ShowPrompt(new Prompt(Resources.MessageBox_LlpSettingsDelete_Unsuccess,

@@ -31,10 +31,10 @@ namespace GarroDex.Presentation.Views.Probe
         /// </summary>
         private void OnPicked(object sender, EventArgs e)
         {
-            var list = (ComboBox)sender;
-            if (list.SelectedItem != null)
+            var comboBox = (ComboBox)sender;
+            if (comboBox.SelectedItem != null)
             {
-                (list.Tag as ICommand)?.Execute(list.SelectedItem);
+                (comboBox.Tag as ICommand)?.Execute(comboBox.SelectedItem);
             }
         }
     }
