@@ -345,17 +345,17 @@ namespace GarroDex.Server.ProbeManagement
     /// </summary>
     private GarroDex GetGarroDex(string serialNumber)
     {
-      var item = _farArmRepository.GetGarroDex(serialNumber);
+      var garroDex = _farArmRepository.GetGarroDex(serialNumber);
 
-      if (item != null)
-        return item;
+      if (garroDex != null)
+        return garroDex;
 
       // no record in DB matching the serial number
       // create default and save to DB
-      item = CreateDefaultGarroDex(serialNumber);
-      _farArmRepository.SaveGarroDex(item);
+      garroDex = CreateDefaultGarroDex(serialNumber);
+      _farArmRepository.SaveGarroDex(garroDex);
 
-      return item;
+      return garroDex;
     }
 
     /// <summary>

@@ -45,14 +45,14 @@ namespace GarroDex.Presentation.Server.ViewModels.Arm
         protected override EncoderViewModel CreateEncoderViewModel(int encoderId)
         {
             // Image names are one-based: encoder 0 maps to "Q_Enc1", "Q_Enc1_ok" and so on.
-            int num = encoderId + 1;
+            int encoderNumber = encoderId + 1;
 
             return new EncoderViewModel(encoderId, false, 0)
             {
-                EncoderImage = $"Q_Enc{num}",
-                EncoderReferencedImage = $"Q_Enc{num}_ok",
-                EncoderEndStopWarningImage = $"Q_Enc{num}_EndStop",
-                EncoderStressWarningImage = $"Q_Enc{num}_Stress",
+                EncoderImage = $"Q_Enc{encoderNumber}",
+                EncoderReferencedImage = $"Q_Enc{encoderNumber}_ok",
+                EncoderEndStopWarningImage = $"Q_Enc{encoderNumber}_EndStop",
+                EncoderStressWarningImage = $"Q_Enc{encoderNumber}_Stress",
                 EncoderWidth = ArmImageWidth,
                 EncoderHeight = ArmImageHeight
             };
