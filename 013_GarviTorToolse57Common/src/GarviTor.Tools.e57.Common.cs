@@ -40,7 +40,7 @@ public class E57Processor
     /// </summary>
     public bool Process(out string errorMessage)
     {
-        bool flag = false;
+        bool computeNormals = false;
         // Normals need a trajectory to orient them, so a request without a trajectory file only
         // logs a warning and continues without normals.
         if (m_E57ProcessorSettings.ComputePointNormals)
@@ -51,7 +51,7 @@ public class E57Processor
             }
             else
             {
-                flag = true;
+                computeNormals = true;
             }
         }
 
@@ -89,7 +89,7 @@ public class E57Processor
                     if (!E57ProcessorUtilities.GetPointCloudData(
                             staticScanInfo.StaticScanFilePath,
                             m_E57ProcessorSettings.PointCloudSubsample,
-                            flag,
+                            computeNormals,
                             m_E57ProcessorSettings.TrajectoryFileIn,
                             m_E57ProcessorSettings.NearestNeighbourCount,
                             out var pointCloudData,
@@ -158,40 +158,38 @@ public class E57Processor
             if (!E57ProcessorUtilities.GetPointCloudData(
                     m_E57ProcessorSettings.PointCloudFileInPath,
                     m_E57ProcessorSettings.PointCloudSubsample,
-                    flag,
+                    computeNormals,
                     m_E57ProcessorSettings.TrajectoryFileIn,
                     m_E57ProcessorSettings.NearestNeighbourCount,
-                    out var pointCloudData2,
-                    out var pointCount2,
+                    out var pointCloudData,
+                    out var pointCount,
                     out errorMessage,
                     m_Logger))
             {
                 return false;
             }
 
-            using (E57FileBuilderWrapper e57FileBuilderWrapper2 =
+            using (E57FileBuilderWrapper e57FileBuilderWrapper =
                    new E57FileBuilderWrapper(m_Logger))
             {
-                e57FileBuilderWrapper2.SetGlobalSensorMetaData(
+                e57FileBuilderWrapper.SetGlobalSensorMetaData(
                     m_E57ProcessorSettings.SensorVendor, m_E57ProcessorSettings.SensorModel,
                     m_E57ProcessorSettings.SensorSerialNumber);
 
-                if (!e57FileBuilderWrapper2.OpenWriter(m_E57ProcessorSettings.E57FileOutPath,
+                if (!e57FileBuilderWrapper.OpenWriter(m_E57ProcessorSettings.E57FileOutPath,
                         out errorMessage))
                 {
                     return false;
                 }
 
-                bool hasWrittenScanWithoutImage = false;
+                bool splitByTime = false;
                 if (m_E57ProcessorSettings.SplitPointCloudByTime)
                 {
                     // Splitting needs at least two images to form a time boundary; with one or
                     // none the whole cloud is written as a single scan.
                     if (imagePoses is { Count: > 1 })
                     {
-                        // Despite its name, this flag selects the split-by-time path in the branch
-                        // below.
-                        hasWrittenScanWithoutImage = true;
+                        splitByTime = true;
                     }
                     else if (string.IsNullOrEmpty(m_E57ProcessorSettings.VisionFileInPath))
                     {
@@ -204,45 +202,45 @@ public class E57Processor
                     }
                 }
 
-                if (!hasWrittenScanWithoutImage)
+                if (!splitByTime)
                 {
                     Vector<double> translation = default;
 
-                    E57Scan e57Scan2;
+                    E57Scan e57Scan;
 
                     // Large coordinates are moved near the origin before writing, with 10000.0 as
                     // the limit given to the check. The scan pose is the negated translation, so
                     // adding it back restores the input coordinates.
-                    if (Translations.CheckTranslateToOrigin(pointCloudData2.XValues, pointCloudData2.YValues,
-                            pointCloudData2.ZValues, 10000.0, ref translation))
+                    if (Translations.CheckTranslateToOrigin(pointCloudData.XValues, pointCloudData.YValues,
+                            pointCloudData.ZValues, 10000.0, ref translation))
                     {
-                        if (!Translations.TranslateBy(translation, pointCloudData2.XValues, pointCloudData2.YValues,
-                                pointCloudData2.ZValues, ref errorMessage))
+                        if (!Translations.TranslateBy(translation, pointCloudData.XValues, pointCloudData.YValues,
+                                pointCloudData.ZValues, ref errorMessage))
                         {
                             return false;
                         }
 
-                        e57Scan2 = E57ProcessorUtilities.CreateNewScan(pointCloudData2, pointCount2,
+                        e57Scan = E57ProcessorUtilities.CreateNewScan(pointCloudData, pointCount,
                             Path.GetFileNameWithoutExtension(m_E57ProcessorSettings.PointCloudFileInPath),
                             new PoseData(-translation[0], -translation[1], -translation[2]));
                     }
                     else
                     {
-                        e57Scan2 = E57ProcessorUtilities.CreateNewScan(pointCloudData2, pointCount2,
+                        e57Scan = E57ProcessorUtilities.CreateNewScan(pointCloudData, pointCount,
                             Path.GetFileNameWithoutExtension(m_E57ProcessorSettings.PointCloudFileInPath));
                     }
 
-                    if (!e57FileBuilderWrapper2.Write(e57Scan2, out errorMessage))
+                    if (!e57FileBuilderWrapper.Write(e57Scan, out errorMessage))
                     {
                         return false;
                     }
 
                     if (imagePoses != null)
                     {
-                        foreach (var imagePose2 in imagePoses)
+                        foreach (var imagePose in imagePoses)
                         {
-                            var newImage = E57ProcessorUtilities.CreateNewImage(imagePose2, imageBaseDirectory, true);
-                            if (!e57FileBuilderWrapper2.Write(newImage, out errorMessage))
+                            var newImage = E57ProcessorUtilities.CreateNewImage(imagePose, imageBaseDirectory, true);
+                            if (!e57FileBuilderWrapper.Write(newImage, out errorMessage))
                             {
                                 return false;
                             }
@@ -251,12 +249,12 @@ public class E57Processor
                 }
                 else
                 {
-                    var array = Enumerable.ToArray<int>(Enumerable.Range(0, pointCount2));
+                    var sortedIndices = Enumerable.ToArray<int>(Enumerable.Range(0, pointCount));
                     // Orders point indices by GPS time without moving the point arrays, so each
                     // time window below is a contiguous run of this index array; the comparer
                     // never returns 0, so equal times have no defined relative order.
-                    Array.Sort(array, (i, j)
-                        => pointCloudData2.GpsTime[i] < pointCloudData2.GpsTime[j] ? -1 : 1);
+                    Array.Sort(sortedIndices, (i, j)
+                        => pointCloudData.GpsTime[i] < pointCloudData.GpsTime[j] ? -1 : 1);
 
 
                     // Images must be in time order so that each midpoint between neighbouring
@@ -266,22 +264,22 @@ public class E57Processor
                     int start = 0, index = 0;
                     // Becomes true once every sorted point has been assigned; later images are
                     // then written with no scan of their own.
-                    bool flag2 = pointCount2 <= start;
-                    bool hasWrittenImage = false;
+                    bool allPointsAssigned = pointCount <= start;
+                    bool linkToLastScan = false;
 
-                    foreach (var imagePose3 in imagePoses)
+                    foreach (var imagePose in imagePoses)
                     {
-                        if (!flag2)
+                        if (!allPointsAssigned)
                         {
-                            var list = new List<int>();
+                            var windowIndexList = new List<int>();
                             // The last image takes every point not yet assigned, including points
                             // later than any capture time.
                             if (index + 1 == imagePoses.Count)
                             {
                                 do
                                 {
-                                    list.Add(array[start++]);
-                                } while (start < pointCount2);
+                                    windowIndexList.Add(sortedIndices[start++]);
+                                } while (start < pointCount);
                             }
                             else
                             {
@@ -289,41 +287,41 @@ public class E57Processor
                                 // boundary is the midpoint to the next image. For images at 10.0
                                 // and 12.0, points with GPS time up to 11.0 go to the first.
                                 double timestamp =
-                                    (imagePose3.Time + imagePoses[index + 1].Time) / 2.0;
+                                    (imagePose.Time + imagePoses[index + 1].Time) / 2.0;
 
                                 // Checked before the loop so that an image whose window holds no
                                 // points gets an empty list; the do-while would otherwise take one
                                 // point regardless of its time.
-                                if (pointCloudData2.GpsTime[array[start]] <= timestamp)
+                                if (pointCloudData.GpsTime[sortedIndices[start]] <= timestamp)
                                 {
                                     do
                                     {
-                                        list.Add(array[start++]);
-                                    } while (start < pointCount2 && pointCloudData2.GpsTime[array[start]] <= timestamp);
+                                        windowIndexList.Add(sortedIndices[start++]);
+                                    } while (start < pointCount && pointCloudData.GpsTime[sortedIndices[start]] <= timestamp);
                                 }
                             }
 
-                            flag2 = pointCount2 <= start;
-                            if (list.Count > 0)
+                            allPointsAssigned = pointCount <= start;
+                            if (windowIndexList.Count > 0)
                             {
-                                hasWrittenImage = true;
-                                var array2 = list.ToArray();
+                                linkToLastScan = true;
+                                var windowIndices = windowIndexList.ToArray();
                                 var pose = new PoseData(
-                                    imagePose3.X,
-                                    imagePose3.Y,
-                                    imagePose3.Z);
+                                    imagePose.X,
+                                    imagePose.Y,
+                                    imagePose.Z);
 
                                 // Shifts only this window's points so they are relative to the
                                 // image position, which is stored as the scan pose; each point is
                                 // shifted once because the windows never overlap.
-                                PointCloudUtilities.InPlaceTranslateBy(pointCloudData2.XValues,
-                                    pointCloudData2.YValues, pointCloudData2.ZValues, array2, (int)array2.LongLength,
+                                PointCloudUtilities.InPlaceTranslateBy(pointCloudData.XValues,
+                                    pointCloudData.YValues, pointCloudData.ZValues, windowIndices, windowIndices.Length,
                                     -pose.X, -pose.Y, -pose.Z);
 
-                                var e57Scan3 = E57ProcessorUtilities.CreateNewScan(pointCloudData2, array2,
-                                    array2.Length, null, pose);
+                                var windowScan = E57ProcessorUtilities.CreateNewScan(pointCloudData, windowIndices,
+                                    windowIndices.Length, null, pose);
 
-                                if (!e57FileBuilderWrapper2.Write(e57Scan3, out errorMessage))
+                                if (!e57FileBuilderWrapper.Write(windowScan, out errorMessage))
                                 {
                                     return false;
                                 }
@@ -332,18 +330,18 @@ public class E57Processor
 
                         // The image links to the last scan only when this image just produced one;
                         // otherwise it is written unlinked.
-                        var newImage2 = E57ProcessorUtilities.CreateNewImage(imagePose3, imageBaseDirectory, hasWrittenImage);
-                        if (!e57FileBuilderWrapper2.Write(newImage2, out errorMessage))
+                        var newImage = E57ProcessorUtilities.CreateNewImage(imagePose, imageBaseDirectory, linkToLastScan);
+                        if (!e57FileBuilderWrapper.Write(newImage, out errorMessage))
                         {
                             return false;
                         }
 
-                        hasWrittenImage = false;
+                        linkToLastScan = false;
                         index++;
                     }
                 }
 
-                if (!e57FileBuilderWrapper2.CloseWriter(out errorMessage))
+                if (!e57FileBuilderWrapper.CloseWriter(out errorMessage))
                 {
                     return false;
                 }
