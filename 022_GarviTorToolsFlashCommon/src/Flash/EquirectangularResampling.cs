@@ -18,9 +18,9 @@ public class EquirectangularResampling
 
 	private const double s_DepthSortRange = 0.05;
 
-	public double EdgeDetectionRangeThreshold { get; set; } = 0.05;
+	public double EdgeDetectionRangeThreshold { get; set; } = DefaultEdgeDetectionRangeThreshold;
 
-	public int MaxWindowSize { get; set; } = 6;
+	public int MaxWindowSize { get; set; } = DefaultMaxWindowSize;
 
 	private GarviTor.Spatial.Rasters.PanoramicRasterProperties m_RasterProperties = null;
 
@@ -36,8 +36,8 @@ public class EquirectangularResampling
 	{
 		// A non-null list asks for tracking. It is replaced by a fresh list that holds every cell
 		// written by this call.
-		bool num = populatedCells != null;
-		if (num)
+		bool trackPopulatedCells = populatedCells != null;
+		if (trackPopulatedCells)
 		{
 			populatedCells = new List<(int, int)>();
 		}
@@ -57,11 +57,11 @@ public class EquirectangularResampling
 						// When the cell spans an edge, the far points are dropped so the median
 						// comes from the nearest surface. For ranges 2.00, 2.03 and 5.10, only
 						// 2.00 and 2.03 remain.
-						pointIndices = pointIndices.Where((int x) => depthMapData.SphericalRange[x] <= min + 0.05).ToList();
+						pointIndices = pointIndices.Where((int x) => depthMapData.SphericalRange[x] <= min + s_DepthSortRange).ToList();
 					}
 				}
 				UpdateResultsWithMedianPoint(i, j, depthMapData, reader, pointIndices.ToArray(), readerIndicesToUse);
-				if (num)
+				if (trackPopulatedCells)
 				{
 					populatedCells.Add((i, j));
 				}
@@ -73,25 +73,25 @@ public class EquirectangularResampling
 	{
 		// Builds the square rings around a cell, one list per size up to MaxWindowSize. Ring i
 		// holds 8*i offsets, so ring 1 has the 8 direct neighbours.
-		List<List<(int heightOffset, int widthOffset)>> list = new List<List<(int, int)>>();
+		List<List<(int heightOffset, int widthOffset)>> rings = new List<List<(int, int)>>();
 		for (int i = 1; i <= MaxWindowSize; i++)
 		{
-			List<(int, int)> list2 = new List<(int, int)>();
+			List<(int, int)> ring = new List<(int, int)>();
 			for (int j = -i; j <= i; j++)
 			{
-				list2.Add((j, -i));
-				list2.Add((j, i));
+				ring.Add((j, -i));
+				ring.Add((j, i));
 			}
 			for (int k = -i + 1; k <= i - 1; k++)
 			{
-				list2.Add((-i, k));
-				list2.Add((i, k));
+				ring.Add((-i, k));
+				ring.Add((i, k));
 			}
-			list.Add(list2);
+			rings.Add(ring);
 		}
-		bool num = populatedCells != null;
+		bool trackPopulatedCells = populatedCells != null;
 		double[,] distances = new double[m_RasterProperties.Height, m_RasterProperties.Width];
-		if (num)
+		if (trackPopulatedCells)
 		{
 			populatedCells = new List<(int, int)>();
 		}
@@ -105,60 +105,60 @@ public class EquirectangularResampling
 				}
 				if (templateIndexDepthMap[l, m] == null)
 				{
-					double num2 = double.MaxValue;
-					double num3 = double.MinValue;
-					int num4 = 0;
-					double num5 = 0.0;
+					double minNeighbourDistance = double.MaxValue;
+					double maxNeighbourDistance = double.MinValue;
+					int neighbourCount = 0;
+					double neighbourDistanceSum = 0.0;
 					for (int n = 0; n < MaxWindowSize; n++)
 					{
-						foreach (var item in list[n])
+						foreach (var offset in rings[n])
 						{
 							// Offsets wrap in both directions, so a search past the first or last
 							// row or column continues on the opposite side.
-							int num6 = ModularArithmetic.ModularReduction(l + item.heightOffset, m_RasterProperties.Height);
-							int num7 = ModularArithmetic.ModularReduction(m + item.widthOffset, m_RasterProperties.Width);
-							if (UpdateDistances(num6, num7, templateIndexDepthMap, templateDepthMapData, ref distances))
+							int neighbourHeightIndex = ModularArithmetic.ModularReduction(l + offset.heightOffset, m_RasterProperties.Height);
+							int neighbourWidthIndex = ModularArithmetic.ModularReduction(m + offset.widthOffset, m_RasterProperties.Width);
+							if (UpdateDistances(neighbourHeightIndex, neighbourWidthIndex, templateIndexDepthMap, templateDepthMapData, ref distances))
 							{
-								double num8 = distances[num6, num7];
-								if (num3 < num8)
+								double neighbourDistance = distances[neighbourHeightIndex, neighbourWidthIndex];
+								if (maxNeighbourDistance < neighbourDistance)
 								{
-									num3 = num8;
+									maxNeighbourDistance = neighbourDistance;
 								}
-								if (num2 > num8)
+								if (minNeighbourDistance > neighbourDistance)
 								{
-									num2 = num8;
+									minNeighbourDistance = neighbourDistance;
 								}
-								num5 += num8;
-								num4++;
+								neighbourDistanceSum += neighbourDistance;
+								neighbourCount++;
 							}
 						}
 						// Stop at the first ring that has any template value, so the nearest
 						// neighbours decide the reference.
-						if (num4 != 0)
+						if (neighbourCount != 0)
 						{
 							break;
 						}
 					}
 					// No template data within MaxWindowSize rings leaves this cell unpopulated.
-					if (num4 == 0)
+					if (neighbourCount == 0)
 					{
 						continue;
 					}
-					double num9 = num3 - num2;
-					double num10 = 0.0;
+					double neighbourDistanceSpread = maxNeighbourDistance - minNeighbourDistance;
+					double referenceDistance = 0.0;
 					// If the neighbours agree exactly or straddle an edge, the nearest one is the
 					// reference; otherwise it is their mean. For 3.00 and 3.02, the mean is 3.01,
 					// so points from 2.96 to 3.06 are kept.
-					if (num9 == 0.0 || num9 > EdgeDetectionRangeThreshold)
+					if (neighbourDistanceSpread == 0.0 || neighbourDistanceSpread > EdgeDetectionRangeThreshold)
 					{
-						num10 = num2;
+						referenceDistance = minNeighbourDistance;
 					}
 					else
 					{
-						num10 = num5 / num4;
+						referenceDistance = neighbourDistanceSum / neighbourCount;
 					}
-					double minTemplateDistance = num10 - 0.05;
-					double maxTemplateDistance = num10 + 0.05;
+					double minTemplateDistance = referenceDistance - s_DepthSortRange;
+					double maxTemplateDistance = referenceDistance + s_DepthSortRange;
 					pointIndices = pointIndices.Where((int x) => depthMapData.SphericalRange[x] <= maxTemplateDistance && depthMapData.SphericalRange[x] >= minTemplateDistance).ToList();
 					// The cell is skipped when no point falls inside the template window.
 					if (pointIndices.Count == 0)
@@ -172,8 +172,8 @@ public class EquirectangularResampling
 					// point is kept without this check.
 					UpdateDistances(l, m, templateIndexDepthMap, templateDepthMapData, ref distances);
 					double medianDistance = distances[l, m];
-					double minTemplateDistance = medianDistance - 0.05;
-					double maxTemplateDistance = medianDistance + 0.05;
+					double minTemplateDistance = medianDistance - s_DepthSortRange;
+					double maxTemplateDistance = medianDistance + s_DepthSortRange;
 					pointIndices = pointIndices.Where((int x) => depthMapData.SphericalRange[x] <= maxTemplateDistance && depthMapData.SphericalRange[x] >= minTemplateDistance).ToList();
 					if (pointIndices.Count == 0)
 					{
@@ -181,7 +181,7 @@ public class EquirectangularResampling
 					}
 				}
 				UpdateResultsWithMedianPoint(l, m, depthMapData, reader, pointIndices.ToArray(), readerIndicesToUse);
-				if (num)
+				if (trackPopulatedCells)
 				{
 					populatedCells.Add((l, m));
 				}
@@ -200,7 +200,7 @@ public class EquirectangularResampling
 		}
 		if (GetPointIndices(heightIndex, widthIndex, indexDepthMap, out var pointIndices))
 		{
-			int num = 0;
+			int medianIndex = 0;
 			if (pointIndices.Count > 1)
 			{
 				GetMinMax(pointIndices, depthMapData.SphericalRange, out min, out var max);
@@ -208,18 +208,18 @@ public class EquirectangularResampling
 				{
 					// Near an edge, only points within 0.05 of the nearest are kept. For ranges
 					// 2.00, 2.03 and 5.10, the median is taken from 2.00 and 2.03 only.
-					pointIndices = pointIndices.Where((int x) => depthMapData.SphericalRange[x] <= min + 0.05).ToList();
+					pointIndices = pointIndices.Where((int x) => depthMapData.SphericalRange[x] <= min + s_DepthSortRange).ToList();
 				}
 				pointIndices.Sort(new DoubleArrayAscendingComparer(depthMapData.SphericalRange));
 				// Median index picks the lower middle for even counts: 4 points give 2 - 1 = 1,
 				// while 5 points give 2.
-				num = (int)((double)pointIndices.Count / 2.0);
-				if ((double)pointIndices.Count % 2.0 == 0.0)
+				medianIndex = (int)(pointIndices.Count / 2.0);
+				if (pointIndices.Count % 2.0 == 0.0)
 				{
-					num--;
+					medianIndex--;
 				}
 			}
-			distances[heightIndex, widthIndex] = depthMapData.SphericalRange[pointIndices[num]];
+			distances[heightIndex, widthIndex] = depthMapData.SphericalRange[pointIndices[medianIndex]];
 			return true;
 		}
 		return false;
@@ -244,26 +244,26 @@ public class EquirectangularResampling
 
 	private void UpdateResultsWithMedianPoint(int heightIndex, int widthIndex, PointCloudData sphericalData, PointCloudData reader, int[] indexMapIndicesToUse, int[] readerIndicesToUse)
 	{
-		int num = indexMapIndicesToUse.Length;
-		int num2;
-		if (num == 1)
+		int pointCount = indexMapIndicesToUse.Length;
+		int medianPointIndex;
+		if (pointCount == 1)
 		{
-			num2 = indexMapIndicesToUse[0];
+			medianPointIndex = indexMapIndicesToUse[0];
 		}
 		else
 		{
 			// The indices are sorted by range in place, so the caller's array is reordered.
 			Array.Sort(indexMapIndicesToUse, new DoubleArrayAscendingComparer(sphericalData.SphericalRange));
-			int num3 = (int)((double)num / 2.0);
-			if ((double)num % 2.0 == 0.0)
+			int medianPosition = (int)(pointCount / 2.0);
+			if (pointCount % 2.0 == 0.0)
 			{
-				num3--;
+				medianPosition--;
 			}
-			num2 = indexMapIndicesToUse[num3];
+			medianPointIndex = indexMapIndicesToUse[medianPosition];
 		}
 		// The range is stored rounded to 3 decimals, and the angles are read as degrees. Intensity
 		// and GPS time come from the original reader through readerIndicesToUse.
-		m_FlashedResults.PersistedUpdate(heightIndex, widthIndex, Math.Round(sphericalData.SphericalRange[num2], 3), Angle.FromDegrees(sphericalData.SphericalElevation[num2]), Angle.FromDegrees(sphericalData.SphericalAzimuth[num2]), reader.Intensity[readerIndicesToUse[num2]], reader.GpsTime[readerIndicesToUse[num2]]);
+		m_FlashedResults.PersistedUpdate(heightIndex, widthIndex, Math.Round(sphericalData.SphericalRange[medianPointIndex], 3), Angle.FromDegrees(sphericalData.SphericalElevation[medianPointIndex]), Angle.FromDegrees(sphericalData.SphericalAzimuth[medianPointIndex]), reader.Intensity[readerIndicesToUse[medianPointIndex]], reader.GpsTime[readerIndicesToUse[medianPointIndex]]);
 	}
 
 	private bool GetPointIndices(int baseBinHeightIndex, int baseBinWidthIndex, List<int>[,] indexMap, out List<int> pointIndices)
