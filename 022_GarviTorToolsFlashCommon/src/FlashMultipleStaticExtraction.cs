@@ -615,11 +615,11 @@ namespace GarviTor.Tools.Flash.Common
 				{
 					// The period is stretched so the selected image's time falls inside it. The -1
 					// arguments are the values passed for the new period's remaining fields.
-					staticEvent.StaticTimePeriod = new StaticPeriod(staticEvent.StaticTimePeriod.StartTime, (double)imageInfo.Time, -1, -1);
+					staticEvent.StaticTimePeriod = new StaticPeriod(staticEvent.StaticTimePeriod.StartTime, imageInfo.Time, -1, -1);
 				}
 				else if (imageInfo.Time < staticEvent.StaticTimePeriod.StartTime)
 				{
-					staticEvent.StaticTimePeriod = new StaticPeriod((double)imageInfo.Time, staticEvent.StaticTimePeriod.EndTime, -1, -1);
+					staticEvent.StaticTimePeriod = new StaticPeriod(imageInfo.Time, staticEvent.StaticTimePeriod.EndTime, -1, -1);
 				}
 			}
 		}
