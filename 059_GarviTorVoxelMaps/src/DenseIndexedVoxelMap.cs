@@ -130,7 +130,7 @@ namespace GarviTor.VoxelMaps
                 return false;
             }
 
-            int num = PointsToVoxelise.Count;
+            int pointCount = PointsToVoxelise.Count;
 
             // Scalars depend on the bin counts, so they must be recalculated here before any key
             // is built and before their inverses are taken.
@@ -139,7 +139,7 @@ namespace GarviTor.VoxelMaps
             m_YIndexScalarInv = 1.0 / m_YIndexScalar;
             m_ZIndexScalarInv = 1.0 / m_ZIndexScalar;
 
-            for (int i = 0; i < num; ++i) {
+            for (int i = 0; i < pointCount; ++i) {
                 int xIndex, yIndex, zIndex;
                 // Only points that AddPointToVoxel accepts are stored, each under the key of the
                 // voxel it returned.
