@@ -79,8 +79,8 @@ namespace GarviTor.Tools.RangeFiltering.Common
                 return false;
             }
 
-            double? num = null;
-            double? num2 = null;
+            double? givenMinRange = null;
+            double? givenMaxRange = null;
             string fileErrorMessage = null;
             string parameterErrorMessage = null;
             foreach (KeyValuePair<string, string> parameterPair in parameterPairs)
@@ -102,23 +102,23 @@ namespace GarviTor.Tools.RangeFiltering.Common
                 }
                 else if (parameterPair.Key == "minRange")
                 {
-                    if (!double.TryParse(parameterPair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result))
+                    if (!double.TryParse(parameterPair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var parsedMinRange))
                     {
                         return false;
                     }
 
-                    num = result;
-                    minFilterRange = result;
+                    givenMinRange = parsedMinRange;
+                    minFilterRange = parsedMinRange;
                 }
                 else if (parameterPair.Key == "maxRange")
                 {
-                    if (!double.TryParse(parameterPair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result2))
+                    if (!double.TryParse(parameterPair.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var parsedMaxRange))
                     {
                         return false;
                     }
 
-                    num2 = result2;
-                    maxFilterRange = result2;
+                    givenMaxRange = parsedMaxRange;
+                    maxFilterRange = parsedMaxRange;
                 }
                 else if (!classifierParameters.SetParameterFromFileStrings(parameterPair, out parameterErrorMessage))
                 {
@@ -128,7 +128,7 @@ namespace GarviTor.Tools.RangeFiltering.Common
 
             // A trajectory path and at least one of minRange or maxRange are required. Negative
             // limits are rejected here, but their order is checked only by CreateRangeFilter.
-            if (string.IsNullOrEmpty(zebTrajectoryFile) || (!num.HasValue && !num2.HasValue) || minFilterRange < 0.0 || maxFilterRange < 0.0)
+            if (string.IsNullOrEmpty(zebTrajectoryFile) || (!givenMinRange.HasValue && !givenMaxRange.HasValue) || minFilterRange < 0.0 || maxFilterRange < 0.0)
             {
                 return false;
             }
@@ -160,64 +160,64 @@ namespace GarviTor.Tools.RangeFiltering.Common
             // forward, and lets points before or after the trajectory be skipped or end the loop.
             Array.Sort(m_Classifier.ActiveIndices, 0, m_Classifier.ActiveIndicesCount, new DoubleArrayAscendingComparer(gpsTime));
             List<double> trajectoryTimes = trajectoryPoints.Select((RevoTrajectoryPoint x) => x.TimeStamp).ToList();
-            int num = trajectoryPoints.Count() - 1;
-            List<int> list = new List<int>(m_Classifier.ActiveIndicesCount);
-            int num2 = 0;
+            int lastTrajectoryIndex = trajectoryPoints.Count() - 1;
+            List<int> retainedIndices = new List<int>(m_Classifier.ActiveIndicesCount);
+            int trajectoryCursor = 0;
             for (int i = 0; i < m_Classifier.ActiveIndicesCount; i++)
             {
-                int num3 = m_Classifier.ActiveIndices[i];
-                double num4 = cloudPoints.GpsTime[num3];
+                int pointIndex = m_Classifier.ActiveIndices[i];
+                double pointTime = cloudPoints.GpsTime[pointIndex];
                 // Points older than the first trajectory sample have no enclosing interval and are
                 // left out.
-                if (num4 < trajectoryTimes[0])
+                if (pointTime < trajectoryTimes[0])
                 {
                     continue;
                 }
 
                 // The points are sorted, so every later point is also past the last trajectory
                 // sample.
-                if (num4 > trajectoryTimes[num])
+                if (pointTime > trajectoryTimes[lastTrajectoryIndex])
                 {
                     break;
                 }
 
                 // The cursor stops at the first sample whose time is not less than the point's
                 // time, or at the last sample.
-                while (num2 < num && num4 > trajectoryTimes[num2])
+                while (trajectoryCursor < lastTrajectoryIndex && pointTime > trajectoryTimes[trajectoryCursor])
                 {
-                    num2++;
+                    trajectoryCursor++;
                 }
 
-                int num5 = num2;
+                int nearestTrajectoryIndex = trajectoryCursor;
                 // On an exact time match the sample at the cursor is used. Otherwise the cursor is
                 // above index 0 here, because equality with the first time is handled above, so
-                // the index num2 - 1 is valid.
-                if (num4 != trajectoryTimes[num2])
+                // the index trajectoryCursor - 1 is valid.
+                if (pointTime != trajectoryTimes[trajectoryCursor])
                 {
                     // This picks the nearer of the two bracketing samples. For example, with
                     // samples at 10.0 and 11.0 and a point at 10.3, the gaps are 0.3 and 0.7, so
                     // sample 10.0 is used.
-                    double num6 = num4 - trajectoryTimes[num2 - 1];
-                    double num7 = trajectoryTimes[num2] - num4;
-                    if (num6 < num7)
+                    double gapToPrevious = pointTime - trajectoryTimes[trajectoryCursor - 1];
+                    double gapToNext = trajectoryTimes[trajectoryCursor] - pointTime;
+                    if (gapToPrevious < gapToNext)
                     {
-                        num5--;
+                        nearestTrajectoryIndex--;
                     }
                 }
 
-                double num8 = trajectoryPoints[num5].X - cloudPoints.XValues[num3];
-                double num9 = trajectoryPoints[num5].Y - cloudPoints.YValues[num3];
-                double num10 = trajectoryPoints[num5].Z - cloudPoints.ZValues[num3];
-                double num11 = Math.Sqrt(num8 * num8 + num9 * num9 + num10 * num10);
+                double dx = trajectoryPoints[nearestTrajectoryIndex].X - cloudPoints.XValues[pointIndex];
+                double dy = trajectoryPoints[nearestTrajectoryIndex].Y - cloudPoints.YValues[pointIndex];
+                double dz = trajectoryPoints[nearestTrajectoryIndex].Z - cloudPoints.ZValues[pointIndex];
+                double range = Math.Sqrt(dx * dx + dy * dy + dz * dz);
                 // Both range bounds are inclusive.
-                if (num11 >= m_MinFilterRange && num11 <= m_MaxFilterRange)
+                if (range >= m_MinFilterRange && range <= m_MaxFilterRange)
                 {
                     numberOfRetainedIndices++;
-                    list.Add(i);
+                    retainedIndices.Add(i);
                 }
             }
 
-            return list.ToArray();
+            return retainedIndices.ToArray();
         }
     }
 }
