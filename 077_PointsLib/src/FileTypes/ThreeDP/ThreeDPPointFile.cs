@@ -100,30 +100,30 @@ namespace PointsLib.FileTypes.ThreeDP
         public override IReadOnlyList<I3DCoordinate> Read(Action<double> progressCallback, int maxPointCount = 0)
         {
             IThreeDPHeader header = ReadHeader();
-            int num = m_BinaryReader.ReadInt32();
+            int recordCount = m_BinaryReader.ReadInt32();
             // The skip factor keeps roughly every Nth record so the result stays near
             // maxPointCount; zero is passed when no limit is requested.
-            uint skipFactor = CalculateSkipFactor((uint)num, (uint)maxPointCount);
+            uint skipFactor = CalculateSkipFactor((uint)recordCount, (uint)maxPointCount);
             // Version 2 records carry a trailing intensity byte, so the record layout must match
             // the header version or every later point is misaligned.
             if (header.Version == 2)
             {
-                return Read3DPointsWithIntensity(m_BinaryReader, num, skipFactor, progressCallback);
+                return Read3DPointsWithIntensity(m_BinaryReader, recordCount, skipFactor, progressCallback);
             }
-            return Read3DPoints(m_BinaryReader, num, skipFactor, progressCallback);
+            return Read3DPoints(m_BinaryReader, recordCount, skipFactor, progressCallback);
         }
 
         public override IReadOnlyList<I3DIntensityPoint> ReadWithIntensity(Action<double> progressCallback, int maxPointCount = 0)
         {
             IThreeDPHeader header = ReadHeader();
-            int num = m_BinaryReader.ReadInt32();
-            uint skipFactor = CalculateSkipFactor((uint)num, (uint)maxPointCount);
+            int recordCount = m_BinaryReader.ReadInt32();
+            uint skipFactor = CalculateSkipFactor((uint)recordCount, (uint)maxPointCount);
             if (header.Version == 2)
             {
-                return Read3DPointsWithIntensity(m_BinaryReader, num, skipFactor, progressCallback);
+                return Read3DPointsWithIntensity(m_BinaryReader, recordCount, skipFactor, progressCallback);
             }
             // Version 1 files have no intensity, so every point is given intensity zero.
-            return (from x in Read3DPoints(m_BinaryReader, num, skipFactor, progressCallback)
+            return (from x in Read3DPoints(m_BinaryReader, recordCount, skipFactor, progressCallback)
                 select CoordinateFactory.CreateIntensity3DCartesian(x.X, x.Y, x.Z, 0)).ToList();
         }
 
@@ -199,7 +199,7 @@ namespace PointsLib.FileTypes.ThreeDP
         {
             // Every record is read even when skipped, because records are fixed-size and must be
             // consumed to reach the next one; only the filter drops points.
-            List<I3DCoordinate> list = (from x in (from i in Enumerable.Range(0, recordCount)
+            List<I3DCoordinate> points = (from x in (from i in Enumerable.Range(0, recordCount)
                         select ReadRecord(i)).Where(delegate (I3DCoordinate x, int i)
                     {
                         // Index 0 is always kept; with a skip factor of 3, records 0, 3, 6 are
@@ -208,7 +208,7 @@ namespace PointsLib.FileTypes.ThreeDP
                     })
                 select x).ToList();
             ClearProgress();
-            return list;
+            return points;
             I3DCoordinate ReadRecord(int index)
             {
                 double x = reader.ReadDouble();
@@ -221,14 +221,14 @@ namespace PointsLib.FileTypes.ThreeDP
 
         private IReadOnlyList<I3DIntensityPoint> Read3DPointsWithIntensity(BinaryReader reader, int recordCount, uint skipFactor, Action<double> progressCallback)
         {
-            List<I3DIntensityPoint> list = (from x in (from i in Enumerable.Range(0, recordCount)
+            List<I3DIntensityPoint> points = (from x in (from i in Enumerable.Range(0, recordCount)
                         select ReadRecord(i)).Where(delegate (I3DIntensityPoint x, int i)
                     {
                         return i % skipFactor == 0L;
                     })
                 select x).ToList();
             ClearProgress();
-            return list;
+            return points;
             I3DIntensityPoint ReadRecord(int index)
             {
                 double x = reader.ReadDouble();
@@ -255,15 +255,15 @@ namespace PointsLib.FileTypes.ThreeDP
             // Seeking to the start lets the header be re-read on each call, so every Read overload
             // starts from a known position.
             m_BinaryReader.BaseStream.Seek(0L, SeekOrigin.Begin);
-            int num = m_BinaryReader.ReadInt32();
+            int headerValue = m_BinaryReader.ReadInt32();
             // A non-negative first int is the older header, which ReadVersion0 parses from the
             // current position.
-            if (num >= 0)
+            if (headerValue >= 0)
             {
                 return ThreeDPHeader.ReadVersion0(m_BinaryReader);
             }
-            num = m_BinaryReader.ReadInt32();
-            return num switch
+            headerValue = m_BinaryReader.ReadInt32();
+            return headerValue switch
             {
                 1 => ThreeDPHeader.ReadVersion1(m_BinaryReader),
                 2 => ThreeDPHeader.ReadVersion2(m_BinaryReader),
@@ -276,10 +276,10 @@ namespace PointsLib.FileTypes.ThreeDP
             try
             {
                 IThreeDPHeader threeDPHeader = ReadHeader();
-                int num = m_BinaryReader.ReadInt32();
+                int recordCount = m_BinaryReader.ReadInt32();
                 // At most five records are read as a quick check that the data after the header
                 // parses.
-                int count = ((num >= 5) ? 5 : num);
+                int count = ((recordCount >= 5) ? 5 : recordCount);
 
                 (from i in Enumerable.Range(0, count)
                     select ReadRecord()).ToList();
