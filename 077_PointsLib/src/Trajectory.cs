@@ -135,19 +135,19 @@ namespace PointsLib
         {
             if (path == null) throw new ArgumentNullException(nameof(path));
 
-            List<TrajectoryPoint> list = new List<TrajectoryPoint>();
+            List<TrajectoryPoint> points = new List<TrajectoryPoint>();
 
             TrajectoryFile file = TrajectoryFile.GetTrajectoryFile(path);
             file.OpenForReading();
             // Reads group by group until end of file; an exception while reading skips Close.
             while (!file.EOF())
             {
-                list.AddRange(file.ReadNextGroup());
+                points.AddRange(file.ReadNextGroup());
             }
 
             file.Close();
 
-            return new Trajectory(list);
+            return new Trajectory(points);
         }
     }
 }

@@ -71,7 +71,7 @@ namespace PointsLib.FileTypes.PLY
         /// </summary>
         public override IReadOnlyList<PointCloudRecord> ReadNextGroup()
         {
-            var num = 0;
+            var recordsRead = 0;
             var res = Enumerable.Range(0, _record_count)
                 .Select((rc) => readRecord())
                 .Select((rc) =>
@@ -80,7 +80,7 @@ namespace PointsLib.FileTypes.PLY
                     res2.Red = rc.r;
                     res2.Green = rc.g;
                     res2.Blue = rc.b;
-                    num++;
+                    recordsRead++;
                     if (Math.Abs(rc.x) > 1e6 || Math.Abs(rc.y) > 1e6 || Math.Abs(rc.z) > 1e6)
                         Console.WriteLine("what?");
                     return res2;
