@@ -1154,8 +1154,7 @@ namespace Vision.CameraCalibrator.ViewModels
 		private ImageSource CreateImageSourceFromBitmapFile(string bitmapFile)
 		{
 			using var bmp = new Bitmap(bitmapFile);
-			var source = CreateImageSourceFromBitmap(bmp);
-			return source;
+			return CreateImageSourceFromBitmap(bmp);
 		}
 
 		/// <summary>

@@ -43,7 +43,7 @@ namespace PointsLib.Maths
             double a3 = -0.5 * x_m1 + 1.5 * x_0 - 1.5 * x_p1 + 0.5 * x_p2;
             double a2 = x_m1 - 2.5 * x_0 + 2.0 * x_p1 - 0.5 * x_p2;
             double a1 = -0.5 * x_m1 + 0.5 * x_p1;
-            double a0 = (double)x_0;
+            double a0 = x_0;
 
 
             // This evaluates the cubic in delta. For example, all four inputs equal to 5 give 5

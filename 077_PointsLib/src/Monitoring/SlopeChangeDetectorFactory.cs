@@ -42,8 +42,7 @@ namespace PointsLib.Monitoring
             }
             // The cast cannot fail to a null here because the interface check above has already
             // passed.
-            var ret = constructor.Invoke(new object[] { }) as ISlopeChangeDetector;
-            return ret;
+            return constructor.Invoke(new object[] { }) as ISlopeChangeDetector;
         }
 
         /// <summary>
