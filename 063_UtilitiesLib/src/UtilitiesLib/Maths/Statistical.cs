@@ -73,39 +73,39 @@ namespace UtilitiesLib.Maths
         public static bool FindOutlierUsingInterquartileRange(double[] sortedValues, double centre, out int outlierIndex, double iQRMultiplier = 1.5)
         {
             // Only the two extremes are candidates; values in between are never flagged.
-            int index1 = 0;
-            int index2 = sortedValues.Length - 1;
+            int lowestIndex = 0;
+            int highestIndex = sortedValues.Length - 1;
             double percentile25 = GetPercentile(sortedValues, 25);
             double percentile75 = GetPercentile(sortedValues, 75);
             double allowableRange = (percentile75 - percentile25) * iQRMultiplier;
             // An empty array throws here or inside GetPercentile.
-            double val1 = sortedValues[index1];
-            double val2 = sortedValues[index2];
+            double lowest = sortedValues[lowestIndex];
+            double highest = sortedValues[highestIndex];
             // The end farther from the centre is tested first, so when both ends are outliers the
             // more distant one is reported.
-            if (centre - val1 > val2 - centre)
+            if (centre - lowest > highest - centre)
             {
-                if (percentile25 - val1 > allowableRange)
+                if (percentile25 - lowest > allowableRange)
                 {
-                    outlierIndex = index1;
+                    outlierIndex = lowestIndex;
                     return true;
                 }
-                else if (val2 - percentile75 > allowableRange)
+                else if (highest - percentile75 > allowableRange)
                 {
-                    outlierIndex = index2;
+                    outlierIndex = highestIndex;
                     return true;
                 }
             }
             else
             {
-                if (val2 - percentile75 > allowableRange)
+                if (highest - percentile75 > allowableRange)
                 {
-                    outlierIndex = index2;
+                    outlierIndex = highestIndex;
                     return true;
                 }
-                else if (percentile25 - val1 > allowableRange)
+                else if (percentile25 - lowest > allowableRange)
                 {
-                    outlierIndex = index1;
+                    outlierIndex = lowestIndex;
                     return true;
                 }
             }
