@@ -15,21 +15,21 @@ namespace Utilities.Extensions
   public static class TExtensions
   {
     /// <summary>
-    /// Compares only the public instance fields of val1's runtime type; properties are not
-    /// compared. Prop holds the field name, valA the value from val1 and valB the value from val2.
+    /// Compares only the public instance fields of first's runtime type; properties are not
+    /// compared. Prop holds the field name, valA the value from first and valB the value from second.
     /// </summary>
-    public static List<Variance> DetailedCompare<T>(this T val1, T val2)
+    public static List<Variance> DetailedCompare<T>(this T first, T second)
     {
       var variances = new List<Variance>();
 
-      FieldInfo[] fi = val1.GetType().GetFields();
+      FieldInfo[] fi = first.GetType().GetFields();
 
       foreach (var f in fi)
       {
         var v = new Variance();
         v.Prop = f.Name;
-        v.valA = f.GetValue(val1);
-        v.valB = f.GetValue(val2);
+        v.valA = f.GetValue(first);
+        v.valB = f.GetValue(second);
 
         // The static Equals handles nulls and uses the values' own Equals. For example, boxed 1
         // and boxed 1 are equal.
@@ -42,10 +42,10 @@ namespace Utilities.Extensions
       return variances;
     }
 
-    public static bool DetailedEquals<T>(this T val1, T val2)
+    public static bool DetailedEquals<T>(this T first, T second)
     {
       // True when no public field differs.
-      return val1.DetailedCompare(val2)?.Count == 0;
+      return first.DetailedCompare(second)?.Count == 0;
     }
   }
 }

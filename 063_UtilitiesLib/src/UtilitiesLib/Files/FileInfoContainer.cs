@@ -71,9 +71,9 @@ namespace UtilitiesLib.Files
 
         public void Delete() => file.Delete();
 
-        public void DetailedCompare(FileInfo val2) => file.DetailedCompare(val2);
+        public void DetailedCompare(FileInfo other) => file.DetailedCompare(other);
 
-        public void DetailedEquals(FileInfo val2) => file.DetailedEquals(val2);
+        public void DetailedEquals(FileInfo other) => file.DetailedEquals(other);
 
         public void Encrypt() => file.Encrypt();
 
