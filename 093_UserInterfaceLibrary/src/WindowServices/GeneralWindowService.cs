@@ -33,16 +33,16 @@ namespace UserInterfaceLibrary.WindowServices
                 this.m_Userwindow.WindowState = WindowState.Maximized;
             this.m_Userwindow.WindowStyle = this.ShowTitleBar ? WindowStyle.SingleBorderWindow : WindowStyle.None;
             this.m_Userwindow.DataContext = dataContext;
-            this.m_Userwindow.Content = (object)this.m_WindowContent;
+            this.m_Userwindow.Content = this.m_WindowContent;
             this.m_Userwindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             this.m_Userwindow.DataContext = dataContext;
             // Blocks until the window closes; Closed is raised only after that.
             this.m_Userwindow.ShowDialog();
-            this.Closed?.Invoke((object)this, EventArgs.Empty);
+            this.Closed?.Invoke(this, EventArgs.Empty);
             // Detaching content and data context lets the same UserControl be parented by a later
             // window, since a WPF element can have only one logical parent.
-            this.m_Userwindow.Content = (object)null;
-            this.m_Userwindow.DataContext = (object)null;
+            this.m_Userwindow.Content = null;
+            this.m_Userwindow.DataContext = null;
         }
 
         public void CloseWindow()

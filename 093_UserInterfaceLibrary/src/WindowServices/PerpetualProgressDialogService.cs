@@ -24,7 +24,7 @@ namespace UserInterfaceLibrary.WindowServices
             this.m_ProgressDialogViewModel = new PerpetualProgressDialogViewModel(status);
             this.m_ProgressDialog = new PerpetualProgressDialog();
             this.m_ProgressDialog.Style = style;
-            this.m_ProgressDialog.DataContext = (object)this.m_ProgressDialogViewModel;
+            this.m_ProgressDialog.DataContext = this.m_ProgressDialogViewModel;
         }
 
         public void SetStatus(string status) => this.m_ProgressDialogViewModel.Status = status;
