@@ -28,8 +28,7 @@ namespace InTouch.Configurations.Client.Services.Configurations
             get
             {
                 var serializedFile = File.ReadAllText(_globalSettingsFilePath);
-                var file = JsonConvert.DeserializeObject<IDictionary<string, object>>(serializedFile);
-                return file;
+                return JsonConvert.DeserializeObject<IDictionary<string, object>>(serializedFile);
             }
         }
 
