@@ -133,8 +133,8 @@ internal class CollectSupportFilesViewModel : DialogViewModel
         {
             // The archive file is created before the first cancel check, so every cancel path must
             // delete it.
-            using (var memoryStream = File.Create(supportDataFilePath))
-            using (var archive = new ZipArchive(memoryStream, ZipArchiveMode.Create))
+            using (var archiveFile = File.Create(supportDataFilePath))
+            using (var archive = new ZipArchive(archiveFile, ZipArchiveMode.Create))
             {
                 // Cancellation is checked between steps only; a running export is not interrupted.
                 if (token.IsCancellationRequested)
