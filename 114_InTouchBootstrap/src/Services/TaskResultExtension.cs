@@ -78,6 +78,6 @@ namespace InTouch.Bootstrap.Services
         /// <summary>
         /// Throws for the same unlisted values that Faulted throws for.
         /// </summary>
-        public static bool Succeeded(this TaskResult val) => !Faulted(val);
+        public static bool Succeeded(this TaskResult result) => !Faulted(result);
     }
 }

@@ -147,15 +147,15 @@ public class BundleAppsSelectorViewModel : WizardPage
 
     private void StoreOnSessionSelectedOptions()
     {
-        var list = Apps
+        var selectedApps = Apps
             .Where(a => a.Selected)
             .Select(a => a.Name)
             .ToList();
         
         // This logs the type name of the mode enum, not the mode value itself.
-        _logger?.Debug($"Selected option {_session.Mode.GetType().Name} for applications: {string.Join(", ", list)}");
+        _logger?.Debug($"Selected option {_session.Mode.GetType().Name} for applications: {string.Join(", ", selectedApps)}");
         
-        _session.SelectApps(list);
+        _session.SelectApps(selectedApps);
     }
 }
 
