@@ -150,9 +150,9 @@ public class InstallCommandHandler : ICommandHandler<InstallCommand, OperationRe
 		string switcherExe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ?? throw new NullReferenceException("Failed to load Root path"), _configurationsProvider.SwitcherRelativePath));
 		string switcherExeFolder = Path.GetDirectoryName(switcherExe);
 		var previousVersion = string.IsNullOrWhiteSpace(stagedVersion) ? string.Empty : $" --previousversion {QuoteArgument(stagedVersion)}";
-		var arg = $"--app {QuoteArgument(payload.Manifest.Name)} --version {QuoteArgument(payload.Manifest.FullVersionName)} --channel {QuoteArgument(payload.Manifest.Channel)} --guid {payload.Id}{previousVersion}";
+		var arguments = $"--app {QuoteArgument(payload.Manifest.Name)} --version {QuoteArgument(payload.Manifest.FullVersionName)} --channel {QuoteArgument(payload.Manifest.Channel)} --guid {payload.Id}{previousVersion}";
 
-		(int processExitCode, string processStandardOutput) = _processLauncher.NewProcessUsingShell(switcherExe, arg, switcherExeFolder);
+		(int processExitCode, string processStandardOutput) = _processLauncher.NewProcessUsingShell(switcherExe, arguments, switcherExeFolder);
 		// Both exit codes count as success. Any other code is logged with the helper's output and
 		// reported as a general installation error.
 		if (processExitCode is 0 or -532462766) // Why `-532462766` cmd code? https://stackoverflow.com/a/60894952
