@@ -307,47 +307,42 @@ public abstract class DictionaryMessage<a, b> : IEquatable<DictionaryMessage<a, 
 
     /// <summary>
     /// Hash mixes the case number first and then the fields, each step as 0x9E3779B9 plus field
-    /// hash plus (num &lt;&lt; 6) plus (num &gt;&gt; 2), in int arithmetic that wraps on overflow.
+    /// hash plus (hash &lt;&lt; 6) plus (hash &gt;&gt; 2), in int arithmetic that wraps on overflow.
     /// Die hashes to 0.
     /// </summary>
     public int GetHashCode([SuppressMessage("Microsoft.Usage", "CA2208:InstantiateArgumentExceptionsCorrectly", Justification = "Pass through")] IEqualityComparer comp)
     {
         if (this != null)
         {
-            int num = 0;
-            DictionaryMessage<a, b> dictionaryMessage = this;
-            if (dictionaryMessage is AskValue)
+            int hash = 0;
+            if (this is AskValue)
             {
-                AskValue askValue = (AskValue)(object?)this;
-                num = 1;
+                AskValue thisAsk = (AskValue)this;
+                hash = 1;
                 // For AskValue the reply channel is folded in before the key, so two asks for the
                 // same key from different callers will usually hash differently.
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, askValue.item2) + ((num << 6) + (num >> 2)));
-                int num2 = -1640531527;
-                a item = askValue.item1;
-                return num = num2 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, item) + ((num << 6) + (num >> 2)));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, thisAsk.item2) + ((hash << 6) + (hash >> 2)));
+                a key = thisAsk.item1;
+                return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, key) + ((hash << 6) + (hash >> 2)));
             }
-            if (dictionaryMessage is SetValue)
+            if (this is SetValue)
             {
-                SetValue setValue = (SetValue)(object?)this;
-                num = 2;
-                int num3 = -1640531527;
-                b item2 = setValue.item2;
+                SetValue thisSet = (SetValue)this;
+                hash = 2;
+                b value = thisSet.item2;
                 // For SetValue the value is folded in before the key, the reverse of the field
                 // order; changing that order changes every stored hash.
-                num = num3 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, item2) + ((num << 6) + (num >> 2)));
-                int num4 = -1640531527;
-                a item = setValue.item1;
-                return num = num4 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, item) + ((num << 6) + (num >> 2)));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, value) + ((hash << 6) + (hash >> 2)));
+                a key = thisSet.item1;
+                return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, key) + ((hash << 6) + (hash >> 2)));
             }
             // Reached only for Die, so this always returns 0; the extra checks repeat the tag
             // mapping.
-            DictionaryMessage<a, b> dictionaryMessage2 = this;
-            if (dictionaryMessage2 is SetValue)
+            if (this is SetValue)
             {
                 return 2;
             }
-            if (dictionaryMessage2 is AskValue)
+            if (this is AskValue)
             {
                 return 1;
             }
@@ -370,56 +365,53 @@ public abstract class DictionaryMessage<a, b> : IEquatable<DictionaryMessage<a, 
     {
         if (this != null)
         {
-            if (obj is DictionaryMessage<a, b> dictionaryMessage)
+            if (obj is DictionaryMessage<a, b> objMessage)
             {
-                int num;
-                DictionaryMessage<a, b> dictionaryMessage2 = this;
-                if (dictionaryMessage2 is not AskValue)
+                int thisTag;
+                if (this is not AskValue)
                 {
-                    num = ((dictionaryMessage2 is SetValue) ? 2 : 0);
+                    thisTag = ((this is SetValue) ? 2 : 0);
                 }
                 else
                 {
-                    num = 1;
+                    thisTag = 1;
                 }
-                DictionaryMessage<a, b> dictionaryMessage3 = dictionaryMessage;
-                int rhs;
-                if (dictionaryMessage3 is not AskValue)
+                int objTag;
+                if (objMessage is not AskValue)
                 {
-                    rhs = ((dictionaryMessage3 is SetValue) ? 2 : 0);
+                    objTag = ((objMessage is SetValue) ? 2 : 0);
                 }
                 else
                 {
-                    rhs = 1;
+                    objTag = 1;
                 }
-                if (num == rhs)
+                if (thisTag == objTag)
                 {
-                    DictionaryMessage<a, b> dictionaryMessage4 = this;
-                    if (dictionaryMessage4 is AskValue)
+                    if (this is AskValue)
                     {
-                        AskValue askValue = (AskValue)(object?)this;
-                        AskValue askValue2 = (AskValue)(object?)dictionaryMessage;
-                        a item = askValue.item1;
-                        a item2 = askValue2.item1;
-                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, item, item2))
+                        AskValue thisAsk = (AskValue)this;
+                        AskValue objAsk = (AskValue)objMessage;
+                        a thisKey = thisAsk.item1;
+                        a objKey = objAsk.item1;
+                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisKey, objKey))
                         {
                             // Two AskValue messages are equal only when the reply channels also
                             // compare equal, not just the keys.
-                            return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, askValue.item2, askValue2.item2);
+                            return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisAsk.item2, objAsk.item2);
                         }
                         return false;
                     }
-                    if (dictionaryMessage4 is SetValue)
+                    if (this is SetValue)
                     {
-                        SetValue setValue = (SetValue)(object?)this;
-                        SetValue setValue2 = (SetValue)(object?)dictionaryMessage;
-                        a item = setValue.item1;
-                        a item2 = setValue2.item1;
-                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, item, item2))
+                        SetValue thisSet = (SetValue)this;
+                        SetValue objSet = (SetValue)objMessage;
+                        a thisKey = thisSet.item1;
+                        a objKey = objSet.item1;
+                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisKey, objKey))
                         {
-                            b item3 = setValue.item2;
-                            b item4 = setValue2.item2;
-                            return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, item3, item4);
+                            b thisValue = thisSet.item2;
+                            b objValue = objSet.item2;
+                            return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, thisValue, objValue);
                         }
                         return false;
                     }
@@ -442,54 +434,51 @@ public abstract class DictionaryMessage<a, b> : IEquatable<DictionaryMessage<a, 
         {
             if (obj != null)
             {
-                DictionaryMessage<a, b> dictionaryMessage = this;
-                int num;
-                if (dictionaryMessage is not AskValue)
+                int thisTag;
+                if (this is not AskValue)
                 {
-                    num = (dictionaryMessage is SetValue) ? 2 : 0;
+                    thisTag = (this is SetValue) ? 2 : 0;
                 }
                 else
                 {
-                    num = 1;
+                    thisTag = 1;
                 }
-                DictionaryMessage<a, b> dictionaryMessage2 = obj;
-                int num2;
-                if (dictionaryMessage2 is not AskValue)
+                int objTag;
+                if (obj is not AskValue)
                 {
-                    num2 = (dictionaryMessage2 is SetValue) ? 2 : 0;
+                    objTag = (obj is SetValue) ? 2 : 0;
                 }
                 else
                 {
-                    num2 = 1;
+                    objTag = 1;
                 }
-                if (num == num2)
+                if (thisTag == objTag)
                 {
-                    DictionaryMessage<a, b> dictionaryMessage3 = this;
-                    if (dictionaryMessage3 is AskValue)
+                    if (this is AskValue)
                     {
-                        AskValue askValue = (AskValue)(object?)this;
-                        AskValue askValue2 = (AskValue)(object?)obj;
-                        a item = askValue.item1;
-                        a item2 = askValue2.item1;
+                        AskValue thisAsk = (AskValue)this;
+                        AskValue objAsk = (AskValue)obj;
+                        a thisKey = thisAsk.item1;
+                        a objKey = objAsk.item1;
                         // ER equality treats NaN as equal to NaN, unlike the comparer overload,
                         // which matters for float keys or values from the geometry code.
-                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(item, item2))
+                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisKey, objKey))
                         {
-                            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(askValue.item2, askValue2.item2);
+                            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisAsk.item2, objAsk.item2);
                         }
                         return false;
                     }
-                    if (dictionaryMessage3 is SetValue)
+                    if (this is SetValue)
                     {
-                        SetValue setValue = (SetValue)(object?)this;
-                        SetValue setValue2 = (SetValue)(object?)obj;
-                        a item = setValue.item1;
-                        a item2 = setValue2.item1;
-                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(item, item2))
+                        SetValue thisSet = (SetValue)this;
+                        SetValue objSet = (SetValue)obj;
+                        a thisKey = thisSet.item1;
+                        a objKey = objSet.item1;
+                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisKey, objKey))
                         {
-                            b item3 = setValue.item2;
-                            b item4 = setValue2.item2;
-                            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(item3, item4);
+                            b thisValue = thisSet.item2;
+                            b objValue = objSet.item2;
+                            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisValue, objValue);
                         }
                         return false;
                     }
