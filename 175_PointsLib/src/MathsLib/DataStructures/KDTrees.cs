@@ -89,16 +89,16 @@ namespace MathsLib.DataStructures
 		{
 			var kdTree = makeKDTree(dimension, projectionChooser, pivotStrategy, vectors);
             return BinaryTrees.map<Tuple<Tuple<VectorNd,int>,NDimensionalCuboid>,Tuple<VectorNd,int,NDimensionalCuboid>>
-				(FuncConvert.FromFunc((Tuple<Tuple<VectorNd,int>,NDimensionalCuboid> tupledArg) => {
-					Tuple<VectorNd, int> tuple_vector_index = tupledArg.Item1;
-                    NDimensionalCuboid cuboid = tupledArg.Item2;
+				(FuncConvert.FromFunc((Tuple<Tuple<VectorNd,int>,NDimensionalCuboid> boxedNode) => {
+					Tuple<VectorNd, int> pivotAndAxis = boxedNode.Item1;
+                    NDimensionalCuboid cuboid = boxedNode.Item2;
                     return new Tuple<VectorNd,int,NDimensionalCuboid>(
-                        tuple_vector_index.Item1, tuple_vector_index.Item2, cuboid);
+                        pivotAndAxis.Item1, pivotAndAxis.Item2, cuboid);
 				}), 
 					5, 
 					BinaryTrees.annotate<Tuple<VectorNd,int>,NDimensionalCuboid>(
-							FuncConvert.FromFunc((Tuple<VectorNd,int> tupledArg) => {
-									var vec = tupledArg.Item1;
+							FuncConvert.FromFunc((Tuple<VectorNd,int> pivotAndAxis) => {
+									var vec = pivotAndAxis.Item1;
 									return NDimensionalCuboid.Singleton(vec);
 							}),
 							new NDimensionalCuboid(

@@ -18,19 +18,19 @@ namespace MathsLib.Geometry
         /// </summary>
         public static NDimensionalCuboid Singleton(VectorNd vec)
         {
-            double[] a = SeqModule.ToArray(vec.Elements);
-            if (a == null)
+            double[] coordinates = SeqModule.ToArray(vec.Elements);
+            if (coordinates == null)
             {
                 throw new ArgumentNullException("array");
             }
             // The cuboid has the same dimension as vec, so an empty vector gives a
             // zero-dimensional cuboid.
-            Interval[] array = new Interval[a.Length];
-            for (int i = 0; i < array.Length; i++)
+            Interval[] intervals = new Interval[coordinates.Length];
+            for (int i = 0; i < intervals.Length; i++)
             {
-                array[i] = new Interval(a[i], a[i]);
+                intervals[i] = new Interval(coordinates[i], coordinates[i]);
             }
-            return new NDimensionalCuboid(array);
+            return new NDimensionalCuboid(intervals);
         }
 
     }

@@ -10,9 +10,9 @@ namespace MathsLib.Geometry {
             // Zip would silently drop extra axes, so the dimensions are checked first and a
             // mismatch raises an argument exception.
             if (vec.Count == @this.Dimension) {
-                return vec.Elements.ToArray().Zip(@this.Intervals).All(tupledArg => {
-                    double v = tupledArg.Item1;
-                    Interval interval = tupledArg.Item2;
+                return vec.Elements.ToArray().Zip(@this.Intervals).All(coordinateAndInterval => {
+                    double v = coordinateAndInterval.Item1;
+                    Interval interval = coordinateAndInterval.Item2;
                     return interval.Min <= v && interval.Max >= v;
                 });
             } else {
@@ -51,18 +51,18 @@ namespace MathsLib.Geometry {
         /// </summary>
         public static double manhattenDistance(NDimensionalCuboid @this, VectorNd vec) {
             if (vec.Count == @this.Dimension) {
-                return @this.Intervals.Zip(vec.Elements.ToArray()).Aggregate(0.0, (acc, tupledArg) => {
-                    var interval = tupledArg.Item1;
-                    var point = tupledArg.Item2;
-                    double num;
+                return @this.Intervals.Zip(vec.Elements.ToArray()).Aggregate(0.0, (acc, intervalAndPoint) => {
+                    var interval = intervalAndPoint.Item1;
+                    var point = intervalAndPoint.Item2;
+                    double axisDistance;
                     if (interval.Min <= point && interval.Max >= point) {
-                        num = 0.0;
+                        axisDistance = 0.0;
                     } else {
                         // Only one of the two differences is positive when the point is outside,
                         // so Max picks it.
-                        num = Math.Max(interval.Min - point, point - interval.Max);
+                        axisDistance = Math.Max(interval.Min - point, point - interval.Max);
                     }
-                    return acc + num;
+                    return acc + axisDistance;
                 });
             } else {
                 return PointsLib.Utility.ReflectionUtils.raiseReflectiveArgumentException<double>(Microsoft.FSharp.Quotations.FSharpExpr.ValueWithName<VectorNd>(vec, "vec"), "Dimension does not match");
@@ -76,9 +76,9 @@ namespace MathsLib.Geometry {
         /// </summary>
         public static double manhattanBoundaryDistance(NDimensionalCuboid @this, VectorNd vec) {
             if (vec.Count == @this.Dimension) {
-                return @this.Intervals.Zip(vec.Elements.ToArray()).Aggregate(0.0, (acc, tupledArg) => {
-                    Interval interval = tupledArg.Item1;
-                    double point = tupledArg.Item2;
+                return @this.Intervals.Zip(vec.Elements.ToArray()).Aggregate(0.0, (acc, intervalAndPoint) => {
+                    Interval interval = intervalAndPoint.Item1;
+                    double point = intervalAndPoint.Item2;
                     return acc + (interval.Min <= interval.Max ? Math.Min(Math.Abs(interval.Min - point), Math.Abs(interval.Max - point)) : Double.PositiveInfinity);
                 });
             } else {
@@ -93,33 +93,33 @@ namespace MathsLib.Geometry {
         /// </summary>
         public static Tuple<Interval, double> infinityDistance(NDimensionalCuboid @this, VectorNd vec) {
             if (vec.Count == @this.Dimension) {
-                var array = @this.Intervals.Zip(vec.Elements.ToArray());
-                var array1 = array.ToArray();
-                Func<Interval, double, double> func = (interval, point) => (interval.Min <= point && interval.Max >= point) ? 0.0 : Math.Max(interval.Min - point, point - interval.Max);
-                if (array1 == null) {
+                var pairs = @this.Intervals.Zip(vec.Elements.ToArray());
+                var checkedPairs = pairs.ToArray();
+                Func<Interval, double, double> axisDistance = (interval, point) => (interval.Min <= point && interval.Max >= point) ? 0.0 : Math.Max(interval.Min - point, point - interval.Max);
+                if (checkedPairs == null) {
                     throw new ArgumentNullException("array");
-                } else if (array1.Length == 0) {
+                } else if (checkedPairs.Length == 0) {
                     throw new ArgumentException(Microsoft.FSharp.Core.LanguagePrimitives.ErrorStrings.InputArrayEmptyString, "array");
                 } else {
-                    var array2 = array.ToArray();
-                    var tupledArg = array2[0];
-                    var interval = tupledArg.Item1;
-                    var point = tupledArg.Item2;
+                    var pairArray = pairs.ToArray();
+                    var farthest = pairArray[0];
+                    var interval = farthest.Item1;
+                    var point = farthest.Item2;
 
-                    double r = func(interval, point);
+                    double farthestDistance = axisDistance(interval, point);
                     int j = 1;
-                    while (j < array2.Length) {
-                        var tupledArg2 = array2[j];
-                        var interval2 = tupledArg2.Item1;
-                        var point2 = tupledArg2.Item2;
-                        double d = func(interval2, point2);
-                        if (d > r) {
-                            r = d;
-                            tupledArg = tupledArg2;
+                    while (j < pairArray.Length) {
+                        var candidate = pairArray[j];
+                        var candidateInterval = candidate.Item1;
+                        var candidatePoint = candidate.Item2;
+                        double distance = axisDistance(candidateInterval, candidatePoint);
+                        if (distance > farthestDistance) {
+                            farthestDistance = distance;
+                            farthest = candidate;
                         }
                         j++;
                     }
-                    return new Tuple<Interval, double>(tupledArg.Item1, tupledArg.Item2);
+                    return new Tuple<Interval, double>(farthest.Item1, farthest.Item2);
                 }
             } else {
                 return PointsLib.Utility.ReflectionUtils.raiseReflectiveArgumentException<Tuple<Interval, double>>(Microsoft.FSharp.Quotations.FSharpExpr.ValueWithName<VectorNd>(vec, "vec"), "Dimension does not match");
@@ -133,35 +133,35 @@ namespace MathsLib.Geometry {
         /// </summary>
         public static Tuple<Interval, double> infinityBoundaryDistance(NDimensionalCuboid @this, VectorNd vec) {
             if (vec.Count == @this.Dimension) {
-                var array = @this.Intervals.Zip(vec.Elements.ToArray());
-                var array1 = array.ToArray();
+                var pairs = @this.Intervals.Zip(vec.Elements.ToArray());
+                var checkedPairs = pairs.ToArray();
                 // The point's position relative to the box does not matter: [0,4] with point 1
                 // gives 1, with point 6 gives 2.
-                Func<Interval, double, double> func = (interval, point) => (interval.Min <= interval.Max) ? Math.Min(Math.Abs(interval.Min - point), Math.Abs(interval.Max - point)) : Double.PositiveInfinity;
-                if (array1 == null) {
+                Func<Interval, double, double> axisDistance = (interval, point) => (interval.Min <= interval.Max) ? Math.Min(Math.Abs(interval.Min - point), Math.Abs(interval.Max - point)) : Double.PositiveInfinity;
+                if (checkedPairs == null) {
                     throw new ArgumentNullException("array");
-                } else if (array1.Length == 0) {
+                } else if (checkedPairs.Length == 0) {
                     throw new ArgumentException(Microsoft.FSharp.Core.LanguagePrimitives.ErrorStrings.InputArrayEmptyString, "array");
                 } else {
-                    var array2 = array.ToArray();
-                    var tupledArg = array2[0];
-                    var interval = tupledArg.Item1;
-                    var point = tupledArg.Item2;
+                    var pairArray = pairs.ToArray();
+                    var farthest = pairArray[0];
+                    var interval = farthest.Item1;
+                    var point = farthest.Item2;
 
-                    double r = func(interval, point);
+                    double farthestDistance = axisDistance(interval, point);
                     int j = 1;
-                    while (j < array2.Length) {
-                        var tupledArg2 = array2[j];
-                        var interval2 = tupledArg2.Item1;
-                        var point2 = tupledArg2.Item2;
-                        double d = func(interval2, point2);
-                        if (d > r) {
-                            r = d;
-                            tupledArg = tupledArg2;
+                    while (j < pairArray.Length) {
+                        var candidate = pairArray[j];
+                        var candidateInterval = candidate.Item1;
+                        var candidatePoint = candidate.Item2;
+                        double distance = axisDistance(candidateInterval, candidatePoint);
+                        if (distance > farthestDistance) {
+                            farthestDistance = distance;
+                            farthest = candidate;
                         }
                         j++;
                     }
-                    return new Tuple<Interval, double>(tupledArg.Item1, tupledArg.Item2);
+                    return new Tuple<Interval, double>(farthest.Item1, farthest.Item2);
                 }
             } else {
                 return PointsLib.Utility.ReflectionUtils.raiseReflectiveArgumentException<Tuple<Interval, double>>(Microsoft.FSharp.Quotations.FSharpExpr.ValueWithName<VectorNd>(vec, "vec"), "Dimension does not match");
