@@ -31,18 +31,18 @@ namespace MathsLib
             }
             VectorNd step = new VectorNd(((Func<double[]>)(() =>
             {
-                double[] array = new double[dimension];
-                for (int i = 0; i < array.Length; i++)
+                double[] components = new double[dimension];
+                for (int i = 0; i < components.Length; i++)
                 {
-                    array[i] = GaussNewton.oa(epsilon, j, i);
+                    components[i] = GaussNewton.oa(epsilon, j, i);
                 }
-                return array;
+                return components;
             }))());
-            double num = func.Invoke(point);
+            double valueAtPoint = func.Invoke(point);
             // Forward difference: (f(point + step) - f(point)) / epsilon. With f(point) = 4,
             // f(point + step) = 4.004001 and epsilon = 0.001, the result is 4.001. An epsilon of
             // zero gives an infinity or NaN, not an exception.
-            return (func.Invoke(point + step) - num) / epsilon;
+            return (func.Invoke(point + step) - valueAtPoint) / epsilon;
         }
 
         [CompilationArgumentCounts(new int[]
@@ -62,12 +62,12 @@ namespace MathsLib
             // 0..dimension-1.
             return ((Func<double[]>)(() =>
             {
-                double[] array = new double[dimension];
-                for (int i = 0; i < array.Length; i++)
+                double[] row = new double[dimension];
+                for (int i = 0; i < row.Length; i++)
                 {
-                    array[i] = GaussNewton.@partial(dimension, epsilon, func, point, i);
+                    row[i] = GaussNewton.@partial(dimension, epsilon, func, point, i);
                 }
-                return array;
+                return row;
             }))();
         }
 
@@ -88,12 +88,12 @@ namespace MathsLib
             // the order of funcs.
             IEnumerable<double[]> rows = ((Func<double[][]>)(() =>
             {
-                double[][] array = new double[funcs.Length][];
-                for (int i = 0; i < array.Length; i++)
+                double[][] rowArrays = new double[funcs.Length][];
+                for (int i = 0; i < rowArrays.Length; i++)
                 {
-                    array[i] = GaussNewton.jacobianRow(dimension, epsilon, point, funcs[i]);
+                    rowArrays[i] = GaussNewton.jacobianRow(dimension, epsilon, point, funcs[i]);
                 }
-                return array;
+                return rowArrays;
             }))();
             return RealMatrix.FromRowVectors(rows);
         }
@@ -116,12 +116,12 @@ namespace MathsLib
             }
             VectorNd values = new VectorNd(((Func<double[]>)(() =>
             {
-                double[] array = new double[funcs.Length];
-                for (int i = 0; i < array.Length; i++)
+                double[] residuals = new double[funcs.Length];
+                for (int i = 0; i < residuals.Length; i++)
                 {
-                    array[i] = funcs[i].Invoke(point);
+                    residuals[i] = funcs[i].Invoke(point);
                 }
-                return array;
+                return residuals;
             }))());
             // The pseudoinverse allows non-square systems, where there are more or fewer functions
             // than dimensions.
@@ -147,9 +147,8 @@ namespace MathsLib
                 // 3.
                 if (convergedOutput is ConvergenceStatus<TConverged, TTimedOut, Unit>.HasConverged converged)
                 {
-                    TConverged item = converged.item;
-                    int num = remainingIterations;
-                    return IterationResult<VectorNd, Tuple<TConverged, int>, TTimedOut>.NewConverged(point, new Tuple<TConverged, int>(item, maxiterations - num));
+                    TConverged payload = converged.item;
+                    return IterationResult<VectorNd, Tuple<TConverged, int>, TTimedOut>.NewConverged(point, new Tuple<TConverged, int>(payload, maxiterations - remainingIterations));
                 }
                 // The iteration times out only when it has not yet converged and no iterations are
                 // left. The last point is returned together with the criterion's payload.
@@ -187,13 +186,13 @@ namespace MathsLib
             // sqrt(25 / 2) ≈ 3.536.
             double[] squares = ((Func<double[]>)(() =>
             {
-                double[] array = new double[funcs.Length];
-                for (int i = 0; i < array.Length; i++)
+                double[] squared = new double[funcs.Length];
+                for (int i = 0; i < squared.Length; i++)
                 {
                     double value = funcs[i].Invoke(point);
-                    array[i] = value * value;
+                    squared[i] = value * value;
                 }
-                return array;
+                return squared;
             }))();
             if (squares == null)
             {
@@ -204,12 +203,11 @@ namespace MathsLib
             {
                 throw new ArgumentException(LanguagePrimitives.ErrorStrings.InputArrayEmptyString, "array");
             }
-            double num = 0.0;
+            double sum = 0.0;
             for (int i = 0; i < squares.Length; i++)
             {
-                num += squares[i];
+                sum += squares[i];
             }
-            double sum = num;
             int count = squares.Length;
             return Math.Sqrt(sum / count);
         }
