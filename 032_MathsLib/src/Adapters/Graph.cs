@@ -15,11 +15,11 @@ namespace Adapters {
     /// vertex). For vertex 1 with neighbours [2,3] this yields (2,1),(3,1). An empty neighbour list
     /// yields no pairs. The mapping is lazy, so nothing is paired until the result is enumerated.
     /// </summary>
-    internal static IEnumerable<Tuple<c, b>> PairWithVertex<b, c>(Tuple<b, IEnumerable<c>> tupledArg) {
-      b item1 = tupledArg.Item1;
+    internal static IEnumerable<Tuple<c, b>> PairWithVertex<b, c>(Tuple<b, IEnumerable<c>> vertexAndNeighbours) {
+      b vertex = vertexAndNeighbours.Item1;
       return Microsoft.FSharp.Collections.SeqModule.Map<c, Tuple<c, b>>(
-        new VertexPairer<b, c>(item1),
-        tupledArg.Item2
+        new VertexPairer<b, c>(vertex),
+        vertexAndNeighbours.Item2
           );
     }
     internal sealed class VertexPairer<b, c> : FSharpFunc<c, Tuple<c, b>> {
@@ -57,8 +57,8 @@ namespace Adapters {
         Factory = factory;
         Specializer = specializer;
       }
-      public override IEnumerable<Tuple<c, b>> Invoke(Tuple<b, IEnumerable<c>> tupledArg) {
-        return PairWithVertex<b, c>(tupledArg);
+      public override IEnumerable<Tuple<c, b>> Invoke(Tuple<b, IEnumerable<c>> vertexAndNeighbours) {
+        return PairWithVertex<b, c>(vertexAndNeighbours);
       }
     }
     /// <summary>
@@ -68,9 +68,9 @@ namespace Adapters {
     internal sealed class SetEdgeReverser<a> : FSharpFunc<Tuple<a, FSharpSet<a>>, IEnumerable<Tuple<a, a>>> {
       internal SetEdgeReverser() {
       }
-      public override IEnumerable<Tuple<a, a>> Invoke(Tuple<a, FSharpSet<a>> tupledArg) {
-        var vertex = tupledArg.Item1;
-        var neighbours = tupledArg.Item2;
+      public override IEnumerable<Tuple<a, a>> Invoke(Tuple<a, FSharpSet<a>> vertexAndNeighbours) {
+        var vertex = vertexAndNeighbours.Item1;
+        var neighbours = vertexAndNeighbours.Item2;
         return PairWithVertex<a, a>(new Tuple<a, IEnumerable<a>>(vertex, neighbours));
       }
       internal static readonly SetEdgeReverser<a> Instance = new SetEdgeReverser<a>();
@@ -87,7 +87,7 @@ namespace Adapters {
         FSharpFunc<Tuple<a, FSharpSet<a>>, IEnumerable<Tuple<a, a>>> func2) {
         this.func2 = func2;
       }
-      public override IEnumerable<Tuple<a, a>> Invoke(KeyValuePair<a, FSharpSet<a>> x) => func2.Invoke(Tuple.Create(x.Key, x.Value));
+      public override IEnumerable<Tuple<a, a>> Invoke(KeyValuePair<a, FSharpSet<a>> entry) => func2.Invoke(Tuple.Create(entry.Key, entry.Value));
     }
     /// <summary>
     /// Folder step that adds one directed edge from Item1 to Item2. The Digraph passed in is not
@@ -106,32 +106,32 @@ namespace Adapters {
     internal sealed class VertexMerger<a> : FSharpFunc<Digraph<a>, a, Digraph<a>> {
       public Digraph<a> @this;
       public override Digraph<a> Invoke(Digraph<a> digraph, a vertex) {
-        var value = Microsoft.FSharp.Collections.MapModule.TryFind<a, FSharpSet<a>>(vertex, digraph.map);
+        var digraphEntry = Microsoft.FSharp.Collections.MapModule.TryFind<a, FSharpSet<a>>(vertex, digraph.map);
         var optionAfterRemoval = Microsoft.FSharp.Collections.MapModule.TryFind<a, FSharpSet<a>>(vertex, @this.map);
-        FSharpOption<FSharpSet<a>> option;
-        FSharpOption<FSharpSet<a>> option2;
+        FSharpOption<FSharpSet<a>> ownEntry;
+        FSharpOption<FSharpSet<a>> unmergedEntry;
         // The vertex is always expected to be a key of @this.map, as when folding over @this's own
         // keys; any other vertex throws.
         if (optionAfterRemoval != null) {
-          option = optionAfterRemoval;
-          if (value != null) {
-            var beforeRemoval = value.Value;
-            var afterRemoval = option.Value;
+          ownEntry = optionAfterRemoval;
+          if (digraphEntry != null) {
+            var beforeRemoval = digraphEntry.Value;
+            var afterRemoval = ownEntry.Value;
             // The old entry is removed before the merged set is added under the same key, so the
             // result holds one entry per vertex.
             var mapAfterRemoval = digraph.map.Remove(vertex);
             // Set union: {1,2} + {2,3} gives {1,2,3}, so a neighbour present in both graphs is
             // kept once.
-            var value3 = beforeRemoval + afterRemoval;
-            return new Digraph<a>(mapAfterRemoval.Add(vertex, value3));
+            var mergedNeighbours = beforeRemoval + afterRemoval;
+            return new Digraph<a>(mapAfterRemoval.Add(vertex, mergedNeighbours));
           }
-          option2 = option;
+          unmergedEntry = ownEntry;
         }
         else {
           throw new Exception("This should never happen");
         }
-        var afterRemoval2 = option2.Value;
-        return new Digraph<a>(digraph.map.Add(vertex, afterRemoval2));
+        var ownNeighbours = unmergedEntry.Value;
+        return new Digraph<a>(digraph.map.Add(vertex, ownNeighbours));
       }
     }
     internal sealed class KeyExtractor<a> : FSharpFunc<KeyValuePair<a, FSharpSet<a>>, a> {
@@ -141,7 +141,7 @@ namespace Adapters {
       /// <summary>
       /// Returns only the key; the neighbour set is not used.
       /// </summary>
-      public override a Invoke(KeyValuePair<a, FSharpSet<a>> _arg1) => Tuple.Create(_arg1.Key, _arg1.Value).Item1;
+      public override a Invoke(KeyValuePair<a, FSharpSet<a>> entry) => Tuple.Create(entry.Key, entry.Value).Item1;
       internal static readonly KeyExtractor<a> Instance = new KeyExtractor<a>();
     }
   }
