@@ -193,10 +193,10 @@ namespace MathsLib
                 if (obj != null)
                 {
                     // Ordering is by slope first, with the intercept deciding only ties.
-                    int c = CompareFloats(LanguagePrimitives.GenericComparer, slopeValue, obj.slopeValue);
-                    if (c != 0)
+                    int slopeResult = CompareFloats(LanguagePrimitives.GenericComparer, slopeValue, obj.slopeValue);
+                    if (slopeResult != 0)
                     {
-                        return c;
+                        return slopeResult;
                     }
                     return CompareFloats(LanguagePrimitives.GenericComparer, interceptValue, obj.interceptValue);
                 }
@@ -213,10 +213,10 @@ namespace MathsLib
                 Linear line = (Linear)obj;
                 if (line != null)
                 {
-                    int c = CompareFloats(comp, slopeValue, line.slopeValue);
-                    if (c != 0)
+                    int slopeResult = CompareFloats(comp, slopeValue, line.slopeValue);
+                    if (slopeResult != 0)
                     {
-                        return c;
+                        return slopeResult;
                     }
                     return CompareFloats(comp, interceptValue, line.interceptValue);
                 }
@@ -897,19 +897,19 @@ namespace MathsLib
             {
                 var thisReal = (RealQuadraticSolution.Real)@this;
                 var objReal = (RealQuadraticSolution.Real)obj;
-                int c = CompareFloats(LanguagePrimitives.GenericComparer, thisReal.item1, objReal.item1);
-                if (c != 0)
+                int realResult = CompareFloats(LanguagePrimitives.GenericComparer, thisReal.item1, objReal.item1);
+                if (realResult != 0)
                 {
-                    return c;
+                    return realResult;
                 }
                 return CompareFloats(LanguagePrimitives.GenericComparer, thisReal.item2, objReal.item2);
             }
             var thisConjugate = (RealQuadraticSolution.Conjugate)@this;
             var objConjugate = (RealQuadraticSolution.Conjugate)obj;
-            int cc = CompareFloats(LanguagePrimitives.GenericComparer, thisConjugate.item1, objConjugate.item1);
-            if (cc != 0)
+            int conjugateResult = CompareFloats(LanguagePrimitives.GenericComparer, thisConjugate.item1, objConjugate.item1);
+            if (conjugateResult != 0)
             {
-                return cc;
+                return conjugateResult;
             }
             return CompareFloats(LanguagePrimitives.GenericComparer, thisConjugate.item2, objConjugate.item2);
         }
@@ -917,24 +917,24 @@ namespace MathsLib
         /// <summary>
         /// The same as CompareRealSolutions, but NaN ordering goes through the supplied comparer.
         /// </summary>
-        internal static int CompareRealSolutionsWith(IComparer comp, RealQuadraticSolution @this, RealQuadraticSolution objTemp, Unit unitVar) {
+        internal static int CompareRealSolutionsWith(IComparer comp, RealQuadraticSolution @this, RealQuadraticSolution obj, Unit unitVar) {
             if (@this.IsReal)
             {
                 var thisReal = (RealQuadraticSolution.Real)@this;
-                var objReal = (RealQuadraticSolution.Real)objTemp;
-                int c = CompareFloats(comp, thisReal.item1, objReal.item1);
-                if (c != 0)
+                var objReal = (RealQuadraticSolution.Real)obj;
+                int realResult = CompareFloats(comp, thisReal.item1, objReal.item1);
+                if (realResult != 0)
                 {
-                    return c;
+                    return realResult;
                 }
                 return CompareFloats(comp, thisReal.item2, objReal.item2);
             }
             var thisConjugate = (RealQuadraticSolution.Conjugate)@this;
-            var objConjugate = (RealQuadraticSolution.Conjugate)objTemp;
-            int cc = CompareFloats(comp, thisConjugate.item1, objConjugate.item1);
-            if (cc != 0)
+            var objConjugate = (RealQuadraticSolution.Conjugate)obj;
+            int conjugateResult = CompareFloats(comp, thisConjugate.item1, objConjugate.item1);
+            if (conjugateResult != 0)
             {
-                return cc;
+                return conjugateResult;
             }
             return CompareFloats(comp, thisConjugate.item2, objConjugate.item2);
         }
@@ -956,10 +956,10 @@ namespace MathsLib
                     {
                         var thisRoots = (PossibleRootsInRange.BothRoots)@this;
                         var objRoots = (PossibleRootsInRange.BothRoots)obj;
-                        int c = CompareFloats(LanguagePrimitives.GenericComparer, thisRoots.item1, objRoots.item1);
-                        if (c != 0)
+                        int lowerResult = CompareFloats(LanguagePrimitives.GenericComparer, thisRoots.item1, objRoots.item1);
+                        if (lowerResult != 0)
                         {
-                            return c;
+                            return lowerResult;
                         }
                         return CompareFloats(LanguagePrimitives.GenericComparer, thisRoots.item2, objRoots.item2);
                     }
@@ -971,23 +971,23 @@ namespace MathsLib
         /// <summary>
         /// The same as CompareRootsInRange, but NaN ordering goes through the supplied comparer.
         /// </summary>
-        internal static int CompareRootsInRangeWith(IComparer comp, PossibleRootsInRange @this, PossibleRootsInRange objTemp, Unit unitVar) {
+        internal static int CompareRootsInRangeWith(IComparer comp, PossibleRootsInRange @this, PossibleRootsInRange obj, Unit unitVar) {
             switch (@this.Tag)
             {
                 case 1:
                     {
                         var thisRoot = (PossibleRootsInRange.OneRoot)@this;
-                        var objRoot = (PossibleRootsInRange.OneRoot)objTemp;
+                        var objRoot = (PossibleRootsInRange.OneRoot)obj;
                         return CompareFloats(comp, thisRoot.item, objRoot.item);
                     }
                 case 2:
                     {
                         var thisRoots = (PossibleRootsInRange.BothRoots)@this;
-                        var objRoots = (PossibleRootsInRange.BothRoots)objTemp;
-                        int c = CompareFloats(comp, thisRoots.item1, objRoots.item1);
-                        if (c != 0)
+                        var objRoots = (PossibleRootsInRange.BothRoots)obj;
+                        int lowerResult = CompareFloats(comp, thisRoots.item1, objRoots.item1);
+                        if (lowerResult != 0)
                         {
-                            return c;
+                            return lowerResult;
                         }
                         return CompareFloats(comp, thisRoots.item2, objRoots.item2);
                     }
