@@ -28,50 +28,50 @@ namespace MathsLib
             {
                 // The cast cannot fail because the tags were already found equal above.
                 FitType.Polynomial objPolynomial = (FitType.Polynomial)obj;
-                int left = thisPolynomial.item;
-                int right = objPolynomial.item;
+                int thisDegree = thisPolynomial.item;
+                int objDegree = objPolynomial.item;
                 // Yields -1, 0 or 1 without subtracting, so extreme degrees cannot overflow the
-                // way left - right could.
-                return (left > right ? 1 : 0) - (left < right ? 1 : 0);
+                // way thisDegree - objDegree could.
+                return (thisDegree > objDegree ? 1 : 0) - (thisDegree < objDegree ? 1 : 0);
             }
 
             if (@this is FitType.Fourier thisFourier)
             {
                 FitType.Fourier objFourier = (FitType.Fourier)obj;
                 IComparer comparer = LanguagePrimitives.GenericComparer;
-                double leftFrequency = thisFourier.item1;
-                double rightFrequency = objFourier.item1;
-                int result;
+                double thisFrequency = thisFourier.item1;
+                double objFrequency = objFourier.item1;
+                int frequencyResult;
                 // Frequency is compared first and the order only breaks ties, so Fourier(1.0, 9)
                 // sorts before Fourier(2.0, 1).
-                if (leftFrequency < rightFrequency)
+                if (thisFrequency < objFrequency)
                 {
-                    result = -1;
+                    frequencyResult = -1;
                 }
-                else if (leftFrequency > rightFrequency)
+                else if (thisFrequency > objFrequency)
                 {
-                    result = 1;
+                    frequencyResult = 1;
                 }
-                else if (leftFrequency == rightFrequency)
+                else if (thisFrequency == objFrequency)
                 {
-                    result = 0;
+                    frequencyResult = 0;
                 }
                 else
                 {
                     // Reached only when neither the less-than, greater-than nor equality test
                     // holds, which for doubles means at least one side is NaN; the generic
                     // comparer then decides the order.
-                    result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comparer, leftFrequency, rightFrequency);
+                    frequencyResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comparer, thisFrequency, objFrequency);
                 }
 
-                if (result != 0)
+                if (frequencyResult != 0)
                 {
-                    return result;
+                    return frequencyResult;
                 }
 
-                int leftOrder = thisFourier.item2;
-                int rightOrder = objFourier.item2;
-                return (leftOrder > rightOrder ? 1 : 0) - (leftOrder < rightOrder ? 1 : 0);
+                int thisOrder = thisFourier.item2;
+                int objOrder = objFourier.item2;
+                return (thisOrder > objOrder ? 1 : 0) - (thisOrder < objOrder ? 1 : 0);
             }
 
             // Only Simple reaches here, and all Simple values are equal.
@@ -82,10 +82,10 @@ namespace MathsLib
         /// Same ordering as CompareFitTypes, except NaN frequencies are ordered by the supplied
         /// comparer rather than the generic one.
         /// </summary>
-        internal static int CompareFitTypesWithComparer(IComparer comp, FitType @this, FitType objTemp, Unit unitVar)
+        internal static int CompareFitTypesWithComparer(IComparer comp, FitType @this, FitType obj, Unit unitVar)
         {
             int thisTag = @this.Tag;
-            int objTag = objTemp.Tag;
+            int objTag = obj.Tag;
             if (thisTag != objTag)
             {
                 return thisTag - objTag;
@@ -93,43 +93,43 @@ namespace MathsLib
 
             if (@this is FitType.Polynomial thisPolynomial)
             {
-                FitType.Polynomial objPolynomial = (FitType.Polynomial)objTemp;
-                int left = thisPolynomial.item;
-                int right = objPolynomial.item;
-                return (left > right ? 1 : 0) - (left < right ? 1 : 0);
+                FitType.Polynomial objPolynomial = (FitType.Polynomial)obj;
+                int thisDegree = thisPolynomial.item;
+                int objDegree = objPolynomial.item;
+                return (thisDegree > objDegree ? 1 : 0) - (thisDegree < objDegree ? 1 : 0);
             }
 
             if (@this is FitType.Fourier thisFourier)
             {
-                FitType.Fourier objFourier = (FitType.Fourier)objTemp;
-                double leftFrequency = thisFourier.item1;
-                double rightFrequency = objFourier.item1;
-                int result;
-                if (leftFrequency < rightFrequency)
+                FitType.Fourier objFourier = (FitType.Fourier)obj;
+                double thisFrequency = thisFourier.item1;
+                double objFrequency = objFourier.item1;
+                int frequencyResult;
+                if (thisFrequency < objFrequency)
                 {
-                    result = -1;
+                    frequencyResult = -1;
                 }
-                else if (leftFrequency > rightFrequency)
+                else if (thisFrequency > objFrequency)
                 {
-                    result = 1;
+                    frequencyResult = 1;
                 }
-                else if (leftFrequency == rightFrequency)
+                else if (thisFrequency == objFrequency)
                 {
-                    result = 0;
+                    frequencyResult = 0;
                 }
                 else
                 {
-                    result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, leftFrequency, rightFrequency);
+                    frequencyResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisFrequency, objFrequency);
                 }
 
-                if (result != 0)
+                if (frequencyResult != 0)
                 {
-                    return result;
+                    return frequencyResult;
                 }
 
-                int leftOrder = thisFourier.item2;
-                int rightOrder = objFourier.item2;
-                return (leftOrder > rightOrder ? 1 : 0) - (leftOrder < rightOrder ? 1 : 0);
+                int thisOrder = thisFourier.item2;
+                int objOrder = objFourier.item2;
+                return (thisOrder > objOrder ? 1 : 0) - (thisOrder < objOrder ? 1 : 0);
             }
 
             return 0;
@@ -368,8 +368,7 @@ namespace MathsLib
                 [DebuggerNonUserCode]
                 get
                 {
-                    FitType fitType = this;
-                    return fitType switch
+                    return this switch
                     {
                         Fourier => 2,
                         Polynomial => 1,
@@ -406,11 +405,11 @@ namespace MathsLib
 
             public int CompareTo(object obj, IComparer comp)
             {
-                FitType objTemp = (FitType)obj;
+                FitType fitType = (FitType)obj;
                 return this switch
                 {
-                    null => (objTemp != null) ? (-1) : 0,
-                    _ => (objTemp == null) ? 1 : CompareFitTypesWithComparer(comp, this, objTemp, null),
+                    null => (fitType != null) ? (-1) : 0,
+                    _ => (fitType == null) ? 1 : CompareFitTypesWithComparer(comp, this, fitType, null),
                 };
             }
 
@@ -418,23 +417,23 @@ namespace MathsLib
             {
                 if (this != null)
                 {
-                    int num = 0;
-                    if (this is Polynomial polynomial)
+                    int hash = 0;
+                    if (this is Polynomial thisPolynomial)
                     {
-                        num = 1;
+                        hash = 1;
                         // Combines the case tag with the field using a golden-ratio constant and
                         // shifts, so Polynomial(3) and Fourier with the same order hash
                         // differently.
-                        num = -1640531527 + (polynomial.item + ((num << 6) + (num >> 2)));
-                        return num;
+                        hash = -1640531527 + (thisPolynomial.item + ((hash << 6) + (hash >> 2)));
+                        return hash;
                     }
 
-                    if (this is Fourier fourier)
+                    if (this is Fourier thisFourier)
                     {
-                        num = 2;
-                        num = -1640531527 + (fourier.item2 + ((num << 6) + (num >> 2)));
-                        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, fourier.item1) + ((num << 6) + (num >> 2)));
-                        return num;
+                        hash = 2;
+                        hash = -1640531527 + (thisFourier.item2 + ((hash << 6) + (hash >> 2)));
+                        hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, thisFourier.item1) + ((hash << 6) + (hash >> 2)));
+                        return hash;
                     }
 
                     // Simple has no fields, so its tag (0) serves as its hash.
@@ -453,27 +452,27 @@ namespace MathsLib
             {
                 if (this != null)
                 {
-                    if (!(obj is FitType fitType))
+                    if (!(obj is FitType objFitType))
                     {
                         return false;
                     }
 
-                    if (Tag != fitType.Tag)
+                    if (Tag != objFitType.Tag)
                     {
                         return false;
                     }
 
                     if (this is Polynomial thisPolynomial)
                     {
-                        return thisPolynomial.item == ((Polynomial)fitType).item;
+                        return thisPolynomial.item == ((Polynomial)objFitType).item;
                     }
 
                     if (this is Fourier thisFourier)
                     {
-                        Fourier otherFourier = (Fourier)fitType;
+                        Fourier objFourier = (Fourier)objFitType;
                         // Plain == on doubles, so a NaN frequency never equals itself on this
                         // path.
-                        return thisFourier.item1 == otherFourier.item1 && thisFourier.item2 == otherFourier.item2;
+                        return thisFourier.item1 == objFourier.item1 && thisFourier.item2 == objFourier.item2;
                     }
 
                     return true;
@@ -503,14 +502,14 @@ namespace MathsLib
 
                     if (this is Fourier thisFourier)
                     {
-                        Fourier otherFourier = (Fourier)obj;
-                        double left = thisFourier.item1;
-                        double right = otherFourier.item1;
+                        Fourier objFourier = (Fourier)obj;
+                        double thisFrequency = thisFourier.item1;
+                        double objFrequency = objFourier.item1;
                         // Unlike Equals(object, IEqualityComparer), this overload treats two NaN
                         // frequencies as equal, so the two equality paths can disagree when a
                         // frequency is NaN.
-                        bool sameFrequency = left == right || (double.IsNaN(left) && double.IsNaN(right));
-                        return sameFrequency && thisFourier.item2 == otherFourier.item2;
+                        bool sameFrequency = thisFrequency == objFrequency || (double.IsNaN(thisFrequency) && double.IsNaN(objFrequency));
+                        return sameFrequency && thisFourier.item2 == objFourier.item2;
                     }
 
                     return true;
@@ -749,7 +748,7 @@ namespace MathsLib
             public override double Invoke(int i, double c, double x)
             {
                 // Index 0 gives c * x^0 = c, so coefs [|2.;3.|] gives the terms 2 and 3x.
-                return c * Math.Pow(x, (double)i);
+                return c * Math.Pow(x, i);
             }
 
             internal static readonly PolynomialTerm Instance = new PolynomialTerm();
@@ -782,7 +781,7 @@ namespace MathsLib
 
             public override double Invoke(double x)
             {
-                return Math.Sin(2.0 * Math.PI * ((double)Index / 2.0) * Frequency * x);
+                return Math.Sin(2.0 * Math.PI * (Index / 2.0) * Frequency * x);
             }
         }
 
@@ -802,7 +801,7 @@ namespace MathsLib
 
             public override double Invoke(double x)
             {
-                return Math.Cos(2.0 * Math.PI * ((double)Index / 2.0) * Frequency * x);
+                return Math.Cos(2.0 * Math.PI * (Index / 2.0) * Frequency * x);
             }
         }
 
@@ -824,9 +823,8 @@ namespace MathsLib
             /// </summary>
             public override FSharpFunc<double, double> Invoke(int i, a c)
             {
-                FSharpChoice<Unit, Unit> fSharpChoice = ((i % 2 != 0) ? FSharpChoice<Unit, Unit>.NewChoice2Of2(null) : FSharpChoice<Unit, Unit>.NewChoice1Of2(null));
-                FSharpChoice<Unit, Unit> fSharpChoice2 = fSharpChoice;
-                if (!(fSharpChoice2 is FSharpChoice<Unit, Unit>.Choice2Of2))
+                FSharpChoice<Unit, Unit> parity = ((i % 2 != 0) ? FSharpChoice<Unit, Unit>.NewChoice2Of2(null) : FSharpChoice<Unit, Unit>.NewChoice1Of2(null));
+                if (!(parity is FSharpChoice<Unit, Unit>.Choice2Of2))
                 {
                     return new SineHalfHarmonic(Frequency, i);
                 }
@@ -938,21 +936,21 @@ namespace MathsLib
                     throw new ArgumentNullException("array");
                 }
 
-                double[] array = new double[polyFunArray.Length];
-                int num = 0;
+                double[] row = new double[polyFunArray.Length];
+                int index = 0;
                 while (true)
                 {
-                    if (num < array.Length)
+                    if (index < row.Length)
                     {
-                        array[num] = polyFunArray[num].Invoke(xy.Key);
-                        num++;
+                        row[index] = polyFunArray[index].Invoke(xy.Key);
+                        index++;
                         continue;
                     }
 
                     break;
                 }
 
-                return array;
+                return row;
             }
         }
 
@@ -997,8 +995,8 @@ namespace MathsLib
             // The result starts as an all-zero dense matrix with the same shape as singVals, so
             // only the diagonal is ever written and every off-diagonal entry stays zero.
             RealMatrix realMatrix = new RealMatrix(realmatrix.NewMathNetNumericsMatrix(MathNet.Numerics.LinearAlgebra.Matrix<double>.Build.Dense(RealMatrixOps.rows(singVals.matrix), RealMatrixOps.columns(singVals.matrix))));
-            IReadOnlyList<double> lst = (IReadOnlyList<double>)RealMatrixOps.diagonalElements(singVals.matrix);
-            SeqModule.IterateIndexed(new InverseDiagonalSetter(realMatrix), lst);
+            IReadOnlyList<double> diagonal = RealMatrixOps.diagonalElements(singVals.matrix);
+            SeqModule.IterateIndexed(new InverseDiagonalSetter(realMatrix), diagonal);
             // Transposing swaps the shape, so an m-by-n singular-value matrix yields an n-by-m
             // result, which is the shape the pseudo-inverse needs in V * S+ * U^T.
             return new RealMatrix(RealMatrixOps.tranpose(realMatrix.matrix));
@@ -1033,14 +1031,14 @@ namespace MathsLib
                 }
 
                 double result = 0.0;
-                int num = 0;
+                int index = 0;
                 while (true)
                 {
-                    if (num < resultFunction.Length)
+                    if (index < resultFunction.Length)
                     {
                         // A zero-length function array gives yMean for every x.
-                        result += resultFunction[num].Invoke(x - xMean);
-                        num++;
+                        result += resultFunction[index].Invoke(x - xMean);
+                        index++;
                         continue;
                     }
 
