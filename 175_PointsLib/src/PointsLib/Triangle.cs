@@ -76,14 +76,14 @@ namespace PointsLib
         {
             if (this != null)
             {
-                int num = 0;
+                int hash = 0;
                 // The fields are mixed from last to first, each step adding the next field's hash
-                // to num shifted left 6 plus num shifted right 2, then adding the constant. Int
+                // to hash shifted left 6 plus hash shifted right 2, then adding the constant. Int
                 // arithmetic wraps on overflow, which is fine for a hash.
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<I3DCoordinate>(comp, ThirdCorner) + ((num << 6) + (num >> 2)));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<I3DCoordinate>(comp, SecondCorner) + ((num << 6) + (num >> 2)));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<I3DCoordinate>(comp, FirstCorner) + ((num << 6) + (num >> 2)));
-                return num;
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<I3DCoordinate>(comp, ThirdCorner) + ((hash << 6) + (hash >> 2)));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<I3DCoordinate>(comp, SecondCorner) + ((hash << 6) + (hash >> 2)));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<I3DCoordinate>(comp, FirstCorner) + ((hash << 6) + (hash >> 2)));
+                return hash;
             }
             return 0;
         }
@@ -104,7 +104,7 @@ namespace PointsLib
             if (this != null)
             {
                 Triangle triangle = obj as Triangle;
-                if ((Triangle)(object)triangle != null)
+                if (triangle != null)
                 {
                     // Corners are compared one by one and the check stops at the first mismatch,
                     // so corner order matters.
@@ -142,7 +142,7 @@ namespace PointsLib
                 }
                 return false;
             }
-            return (Triangle)obj == null;
+            return obj == null;
         }
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace PointsLib
         public sealed override bool Equals(object obj)
         {
             Triangle triangle = obj as Triangle;
-            if ((Triangle)(object)triangle != null)
+            if (triangle != null)
             {
                 return this.Equals(triangle);
             }

@@ -79,40 +79,40 @@ namespace PointsLib
             {
                 if (obj != null)
             {
-                Triangle2DRecord triangle2DRecord = obj;
-                int num;
+                Triangle2DRecord objRecord = obj;
+                int firstResult;
                 System.Collections.IComparer comparer = LanguagePrimitives.GenericComparer;
-                Bare2DPoint triangle2DRecord2 = FirstPoint;
-                Bare2DPoint obj2 = triangle2DRecord.FirstPoint;
+                Bare2DPoint thisPoint = FirstPoint;
+                Bare2DPoint objPoint = objRecord.FirstPoint;
                 // A negative result returns at once; a positive one falls through to the final
-                // return of num. Only zero goes on to the next vertex.
-                num = triangle2DRecord2.CompareTo(obj2, comparer);
-                if (num < 0)
+                // return of firstResult. Only zero goes on to the next vertex.
+                firstResult = thisPoint.CompareTo(objPoint, comparer);
+                if (firstResult < 0)
                 {
-                        return num;
+                        return firstResult;
                     }
-                    // Given the check above, num <= 0 here means num == 0, a tie that is broken by
+                    // Given the check above, firstResult <= 0 here means firstResult == 0, a tie that is broken by
                     // the next vertex.
-                    if (num <= 0)
+                    if (firstResult <= 0)
                     {
                     comparer = LanguagePrimitives.GenericComparer;
-                    triangle2DRecord2 = SecondPoint;
-                    obj2 = triangle2DRecord.SecondPoint;
-                    int num2 = triangle2DRecord2.CompareTo(obj2, comparer);
-                    if (num2 < 0)
+                    thisPoint = SecondPoint;
+                    objPoint = objRecord.SecondPoint;
+                    int secondResult = thisPoint.CompareTo(objPoint, comparer);
+                    if (secondResult < 0)
                     {
-                        return num2;
+                        return secondResult;
                     }
-                    if (num2 <= 0)
+                    if (secondResult <= 0)
                     {
                             comparer = LanguagePrimitives.GenericComparer;
-                            triangle2DRecord2 = ThirdPoint;
-                            obj2 = triangle2DRecord.ThirdPoint;
-                            return triangle2DRecord2.CompareTo(obj2, comparer);
+                            thisPoint = ThirdPoint;
+                            objPoint = objRecord.ThirdPoint;
+                            return thisPoint.CompareTo(objPoint, comparer);
                         }
-                        return num2;
+                        return secondResult;
                     }
-                    return num;
+                    return firstResult;
                 }
                 // A non-null instance compared with null ranks greater.
                 return 1;
@@ -141,41 +141,41 @@ namespace PointsLib
         /// </summary>
         public int CompareTo(object obj, System.Collections.IComparer comp)
         {
-            Triangle2DRecord triangle2DRecord = (Triangle2DRecord)obj;
+            Triangle2DRecord objRecord = (Triangle2DRecord)obj;
             if (this != null)
             {
-                if ((Triangle2DRecord)obj != null)
+                if (obj != null)
                 {
-                    int num;
-                    Bare2DPoint triangle2DRecord2 = FirstPoint;
-                    Bare2DPoint obj2 = triangle2DRecord.FirstPoint;
-                    num = triangle2DRecord2.CompareTo(obj2, comp);
-                    if (num < 0)
+                    int firstResult;
+                    Bare2DPoint thisPoint = FirstPoint;
+                    Bare2DPoint objPoint = objRecord.FirstPoint;
+                    firstResult = thisPoint.CompareTo(objPoint, comp);
+                    if (firstResult < 0)
                     {
-                        return num;
+                        return firstResult;
                     }
-                    if (num <= 0)
+                    if (firstResult <= 0)
                     {
-                        triangle2DRecord2 = SecondPoint;
-                        obj2 = triangle2DRecord.SecondPoint;
-                        int num2 = triangle2DRecord2.CompareTo(obj2, comp);
-                        if (num2 < 0)
+                        thisPoint = SecondPoint;
+                        objPoint = objRecord.SecondPoint;
+                        int secondResult = thisPoint.CompareTo(objPoint, comp);
+                        if (secondResult < 0)
                         {
-                            return num2;
+                            return secondResult;
                         }
-                        if (num2 <= 0)
+                        if (secondResult <= 0)
                         {
-                            triangle2DRecord2 = ThirdPoint;
-                            obj2 = triangle2DRecord.ThirdPoint;
-                            return triangle2DRecord2.CompareTo(obj2, comp);
+                            thisPoint = ThirdPoint;
+                            objPoint = objRecord.ThirdPoint;
+                            return thisPoint.CompareTo(objPoint, comp);
                         }
-                        return num2;
+                        return secondResult;
                     }
-                    return num;
+                    return firstResult;
                 }
                 return 1;
             }
-            if ((Triangle2DRecord)obj != null)
+            if (obj != null)
             {
                 return -1;
             }
@@ -190,11 +190,11 @@ namespace PointsLib
         {
             if (this != null)
             {
-                int num = 0;
-                num = -1640531527 + (this.ThirdPoint.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-                num = -1640531527 + (this.SecondPoint.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-                num = -1640531527 + (this.FirstPoint.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-                return num;
+                int hash = 0;
+                hash = -1640531527 + (this.ThirdPoint.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+                hash = -1640531527 + (this.SecondPoint.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+                hash = -1640531527 + (this.FirstPoint.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+                return hash;
             }
             return 0;
         }
@@ -214,20 +214,20 @@ namespace PointsLib
         {
             if (this != null)
             {
-                Triangle2DRecord triangle2DRecord = obj as Triangle2DRecord;
-                if ((Triangle2DRecord)(object)triangle2DRecord != null)
+                Triangle2DRecord objRecord = obj as Triangle2DRecord;
+                if (objRecord != null)
                 {
-                    Bare2DPoint triangle2DRecord2 = FirstPoint;
-                    Bare2DPoint obj2 = triangle2DRecord.FirstPoint;
-                    if (triangle2DRecord2.Equals(obj2, comp))
+                    Bare2DPoint thisPoint = FirstPoint;
+                    Bare2DPoint objPoint = objRecord.FirstPoint;
+                    if (thisPoint.Equals(objPoint, comp))
                     {
-                        triangle2DRecord2 = SecondPoint;
-                        obj2 = triangle2DRecord.SecondPoint;
-                        if (triangle2DRecord2.Equals(obj2, comp))
+                        thisPoint = SecondPoint;
+                        objPoint = objRecord.SecondPoint;
+                        if (thisPoint.Equals(objPoint, comp))
                         {
-                            triangle2DRecord2 = ThirdPoint;
-                            obj2 = triangle2DRecord.ThirdPoint;
-                            return triangle2DRecord2.Equals(obj2, comp);
+                            thisPoint = ThirdPoint;
+                            objPoint = objRecord.ThirdPoint;
+                            return thisPoint.Equals(objPoint, comp);
                         }
                     }
                 }
@@ -308,7 +308,7 @@ namespace PointsLib
                 }
                 return false;
             }
-            return (Triangle2DRecord)obj == null;
+            return obj == null;
         }
 
         /// <summary>
@@ -316,10 +316,10 @@ namespace PointsLib
         /// </summary>
         public sealed override bool Equals(object obj)
         {
-            Triangle2DRecord triangle2DRecord = obj as Triangle2DRecord;
-            if ((Triangle2DRecord)(object)triangle2DRecord != null)
+            Triangle2DRecord objRecord = obj as Triangle2DRecord;
+            if (objRecord != null)
             {
-                return this.Equals(triangle2DRecord);
+                return this.Equals(objRecord);
             }
             return false;
         }
