@@ -56,25 +56,25 @@ namespace PointsLib
         /// </summary>
         public int CompareTo(object obj, global::System.Collections.IComparer comp)
         {
-            PointsLib.TwoDEdge obj2 = (PointsLib.TwoDEdge)obj;
+            PointsLib.TwoDEdge objEdge = (PointsLib.TwoDEdge)obj;
             if (this != null)
             {
-                if (obj2 != null)
+                if (objEdge != null)
                 {
-                    int num = this.startPoint.CompareTo(obj2.startPoint, comp);
-                    if (num < 0)
+                    int startResult = this.startPoint.CompareTo(objEdge.startPoint, comp);
+                    if (startResult < 0)
                     {
-                        return num;
+                        return startResult;
                     }
-                    if (num > 0)
+                    if (startResult > 0)
                     {
-                        return num;
+                        return startResult;
                     }
-                    return this.endPoint.CompareTo(obj2.endPoint, comp);
+                    return this.endPoint.CompareTo(objEdge.endPoint, comp);
                 }
                 return 1;
             }
-            if (obj2 != null)
+            if (objEdge != null)
             {
                 return -1;
             }
@@ -90,14 +90,14 @@ namespace PointsLib
             {
                 if (obj != null)
                 {
-                    int num = this.startPoint.CompareTo(obj.startPoint, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer);
-                    if (num < 0)
+                    int startResult = this.startPoint.CompareTo(obj.startPoint, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer);
+                    if (startResult < 0)
                     {
-                        return num;
+                        return startResult;
                     }
-                    if (num > 0)
+                    if (startResult > 0)
                     {
-                        return num;
+                        return startResult;
                     }
                     return this.endPoint.CompareTo(obj.endPoint, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer);
                 }
@@ -122,10 +122,10 @@ namespace PointsLib
         {
             if (this != null)
             {
-                int i2 = 0;
-                i2 = -1640531527 + (this.endPoint.GetHashCode(comp) + (((i2) << 6) + ((i2) >> 2)));
-                i2 = -1640531527 + (this.startPoint.GetHashCode(comp) + (((i2) << 6) + ((i2) >> 2)));
-                return i2;
+                int hash = 0;
+                hash = -1640531527 + (this.endPoint.GetHashCode(comp) + (((hash) << 6) + ((hash) >> 2)));
+                hash = -1640531527 + (this.startPoint.GetHashCode(comp) + (((hash) << 6) + ((hash) >> 2)));
+                return hash;
             }
             return 0;
         }
@@ -143,12 +143,12 @@ namespace PointsLib
         {
             if (this != null)
             {
-                PointsLib.TwoDEdge a = obj as PointsLib.TwoDEdge;
-                if (a != null)
+                PointsLib.TwoDEdge objEdge = obj as PointsLib.TwoDEdge;
+                if (objEdge != null)
                 {
-                    if (this.startPoint.Equals(a.startPoint, comp))
+                    if (this.startPoint.Equals(objEdge.startPoint, comp))
                     {
-                        return this.endPoint.Equals(a.endPoint, comp);
+                        return this.endPoint.Equals(objEdge.endPoint, comp);
                     }
                     return false;
                 }
@@ -171,7 +171,7 @@ namespace PointsLib
                 }
                 return false;
             }
-            return (object)obj == null;
+            return obj == null;
         }
 
         /// <summary>
@@ -179,10 +179,10 @@ namespace PointsLib
         /// </summary>
         public sealed override bool Equals(object obj)
         {
-            PointsLib.TwoDEdge a = obj as PointsLib.TwoDEdge;
-            if (a != null)
+            PointsLib.TwoDEdge objEdge = obj as PointsLib.TwoDEdge;
+            if (objEdge != null)
             {
-                return this.Equals(a);
+                return this.Equals(objEdge);
             }
             return false;
         }
