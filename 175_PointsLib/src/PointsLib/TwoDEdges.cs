@@ -30,22 +30,22 @@ namespace PointsLib
 
     public static bool shareAVertex(TwoDEdge edge1, TwoDEdge edge2)
     {
-      var start1 = edge2.startPoint;
-      var end1 = edge1.startPoint;
+      var edge2Start = edge2.startPoint;
+      var edge1Start = edge1.startPoint;
 
-      var start2 = edge2.endPoint;
-      var end2 = edge1.endPoint;
+      var edge2End = edge2.endPoint;
+      var edge1End = edge1.endPoint;
       
-      if (start1.XValue == end1.XValue && start1.YValue == end1.YValue)
+      if (edge2Start.XValue == edge1Start.XValue && edge2Start.YValue == edge1Start.YValue)
         return true;
 
-      if (start1.XValue == end2.XValue && start1.YValue == end2.YValue)
+      if (edge2Start.XValue == edge1End.XValue && edge2Start.YValue == edge1End.YValue)
         return true;
       
-      if (start2.XValue == end1.XValue && start2.YValue == end1.YValue)
+      if (edge2End.XValue == edge1Start.XValue && edge2End.YValue == edge1Start.YValue)
         return true;
 
-      if (start2.XValue == end2.XValue && start2.YValue == end2.YValue)
+      if (edge2End.XValue == edge1End.XValue && edge2End.YValue == edge1End.YValue)
         return true;
 
       return false;
