@@ -40,13 +40,13 @@ namespace PointsLib
             /// Measures the angle between the displacement from 2 to 1 and the displacement from 2
             /// to 3. This is the interior angle at corner 2.
             /// </summary>
-            public override double Invoke(Tuple<I3DCoordinate, I3DCoordinate, I3DCoordinate> tupledArg)
+            public override double Invoke(Tuple<I3DCoordinate, I3DCoordinate, I3DCoordinate> corners)
             {
-                var displacement1 = CoordinateExtensionsFSharp.DisplacementToPoint(tupledArg.Item2, tupledArg.Item1);  // from 2 to 1
-                var displacement2 = CoordinateExtensionsFSharp.DisplacementToPoint(tupledArg.Item2, tupledArg.Item3);  // from 2 to 3
-                var angle1 = displacement1.AngleBetween(displacement2);
+                var displacement1 = CoordinateExtensionsFSharp.DisplacementToPoint(corners.Item2, corners.Item1);  // from 2 to 1
+                var displacement2 = CoordinateExtensionsFSharp.DisplacementToPoint(corners.Item2, corners.Item3);  // from 2 to 3
+                var angle = displacement1.AngleBetween(displacement2);
                 // The absolute value makes the result the same whichever direction the turn goes.
-                return Math.Abs(angle1.InRadians);
+                return Math.Abs(angle.InRadians);
             }
         }
     }
