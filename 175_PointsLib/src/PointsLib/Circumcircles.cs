@@ -28,15 +28,15 @@ namespace PointsLib
 				return thisTag - objTag;
 			}
 			IComparer comp = LanguagePrimitives.GenericComparer;
-			if (@this is Circumcircles.RectilinearLine.VerticalLine verticalLine)
+			if (@this is Circumcircles.RectilinearLine.VerticalLine thisVertical)
 			{
 				// The tags are equal here, so the other line is the same case and the cast holds.
-				Circumcircles.RectilinearLine.VerticalLine verticalLine2 = (Circumcircles.RectilinearLine.VerticalLine)obj;
-				return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, verticalLine.item, verticalLine2.item);
+				Circumcircles.RectilinearLine.VerticalLine objVertical = (Circumcircles.RectilinearLine.VerticalLine)obj;
+				return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisVertical.item, objVertical.item);
 			}
-			Circumcircles.RectilinearLine.HorizontalLine horizontalLine = (Circumcircles.RectilinearLine.HorizontalLine)@this;
-			Circumcircles.RectilinearLine.HorizontalLine horizontalLine2 = (Circumcircles.RectilinearLine.HorizontalLine)obj;
-			return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, horizontalLine.item, horizontalLine2.item);
+			Circumcircles.RectilinearLine.HorizontalLine thisHorizontal = (Circumcircles.RectilinearLine.HorizontalLine)@this;
+			Circumcircles.RectilinearLine.HorizontalLine objHorizontal = (Circumcircles.RectilinearLine.HorizontalLine)obj;
+			return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisHorizontal.item, objHorizontal.item);
 		}
 
 		/// <summary>
@@ -55,14 +55,14 @@ namespace PointsLib
 			{
 				return thisTag - objTag;
 			}
-			if (@this is Circumcircles.RectilinearLine.VerticalLine verticalLine)
+			if (@this is Circumcircles.RectilinearLine.VerticalLine thisVertical)
 			{
-				Circumcircles.RectilinearLine.VerticalLine verticalLine2 = (Circumcircles.RectilinearLine.VerticalLine)objTemp;
-				return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, verticalLine.item, verticalLine2.item);
+				Circumcircles.RectilinearLine.VerticalLine objVertical = (Circumcircles.RectilinearLine.VerticalLine)objTemp;
+				return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisVertical.item, objVertical.item);
 			}
-			Circumcircles.RectilinearLine.HorizontalLine horizontalLine = (Circumcircles.RectilinearLine.HorizontalLine)@this;
-			Circumcircles.RectilinearLine.HorizontalLine horizontalLine2 = (Circumcircles.RectilinearLine.HorizontalLine)objTemp;
-			return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, horizontalLine.item, horizontalLine2.item);
+			Circumcircles.RectilinearLine.HorizontalLine thisHorizontal = (Circumcircles.RectilinearLine.HorizontalLine)@this;
+			Circumcircles.RectilinearLine.HorizontalLine objHorizontal = (Circumcircles.RectilinearLine.HorizontalLine)objTemp;
+			return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, thisHorizontal.item, objHorizontal.item);
 		}
 
 		/// <summary>
@@ -188,15 +188,15 @@ namespace PointsLib
 			// dropped. For length 4 or 5 that keeps 3.
 			IEnumerable<Bare2DPoint> truncated = SeqModule.Truncate((length / 2) + 1, sorted);
 			Tuple<double, double> pair = orderPair(direction, SeqModule.Head(SeqModule.Skip(skip, truncated)));
-			double item2 = pair.Item2;
-			double item1 = pair.Item1;
+			double secondary = pair.Item2;
+			double primary = pair.Item1;
 			// When direction is Y, the pair's items are placed in reverse order to rebuild the
 			// point in (x, y) form.
 			if (direction.Tag == 1)
 			{
-				return new Bare2DPoint(item2, item1);
+				return new Bare2DPoint(secondary, primary);
 			}
-			return new Bare2DPoint(item1, item2);
+			return new Bare2DPoint(primary, secondary);
 		}
 
 		/// <summary>
