@@ -208,20 +208,20 @@ namespace PointsLib
 
 			public int GetHashCode(IEqualityComparer comp)
 			{
-				int num = 0;
+				int hash = 0;
 				if (this is Circumcircles.RectilinearLine.VerticalLine)
 				{
 					Circumcircles.RectilinearLine.VerticalLine verticalLine = (Circumcircles.RectilinearLine.VerticalLine)this;
-					num = 0;
+					hash = 0;
 					// Mixes the coordinate's hash with the case tag, so a vertical and a
 					// horizontal line at the same value usually hash differently.
-					return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, verticalLine.item) + ((num << 6) + (num >> 2)));
+					return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, verticalLine.item) + ((hash << 6) + (hash >> 2)));
 				}
 				else
 				{
 					Circumcircles.RectilinearLine.HorizontalLine horizontalLine = (Circumcircles.RectilinearLine.HorizontalLine)this;
-					num = 1;
-					return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, horizontalLine.item) + ((num << 6) + (num >> 2)));
+					hash = 1;
+					return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, horizontalLine.item) + ((hash << 6) + (hash >> 2)));
 				}
 			}
 
@@ -241,17 +241,17 @@ namespace PointsLib
 				{
 					if (this is Circumcircles.RectilinearLine.VerticalLine)
 					{
-						Circumcircles.RectilinearLine.VerticalLine verticalLine = (Circumcircles.RectilinearLine.VerticalLine)this;
-						Circumcircles.RectilinearLine.VerticalLine verticalLine2 = (Circumcircles.RectilinearLine.VerticalLine)that;
+						Circumcircles.RectilinearLine.VerticalLine thisVertical = (Circumcircles.RectilinearLine.VerticalLine)this;
+						Circumcircles.RectilinearLine.VerticalLine objVertical = (Circumcircles.RectilinearLine.VerticalLine)that;
 						// Plain == here, so two NaN lines are unequal through this overload but
 						// equal through Equals(RectilinearLine).
-						return verticalLine.item == verticalLine2.item;
+						return thisVertical.item == objVertical.item;
 					}
 					else
 					{
-						Circumcircles.RectilinearLine.HorizontalLine horizontalLine = (Circumcircles.RectilinearLine.HorizontalLine)this;
-						Circumcircles.RectilinearLine.HorizontalLine horizontalLine2 = (Circumcircles.RectilinearLine.HorizontalLine)that;
-						return horizontalLine.item == horizontalLine2.item;
+						Circumcircles.RectilinearLine.HorizontalLine thisHorizontal = (Circumcircles.RectilinearLine.HorizontalLine)this;
+						Circumcircles.RectilinearLine.HorizontalLine objHorizontal = (Circumcircles.RectilinearLine.HorizontalLine)that;
+						return thisHorizontal.item == objHorizontal.item;
 					}
 				}
 				else
@@ -363,14 +363,14 @@ namespace PointsLib
 				if (!object.ReferenceEquals(obj, null))
 				{
 					// Boxes order by MinX first; ties pass to the remaining-field comparison.
-					int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(LanguagePrimitives.GenericComparer, this.MinX, obj.MinX);
-					if (num < 0)
+					int minXResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(LanguagePrimitives.GenericComparer, this.MinX, obj.MinX);
+					if (minXResult < 0)
 					{
-						return num;
+						return minXResult;
 					}
-					else if (num > 0)
+					else if (minXResult > 0)
 					{
-						return num;
+						return minXResult;
 					}
 					else
 					{
@@ -390,14 +390,14 @@ namespace PointsLib
 				Circumcircles.RectilinearRectangle that = (Circumcircles.RectilinearRectangle)obj;
 				if (!object.ReferenceEquals(that, null))
 				{
-					int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, this.MinX, that.MinX);
-					if (num < 0)
+					int minXResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic(comp, this.MinX, that.MinX);
+					if (minXResult < 0)
 					{
-						return num;
+						return minXResult;
 					}
-					else if (num > 0)
+					else if (minXResult > 0)
 					{
-						return num;
+						return minXResult;
 					}
 					else
 					{
@@ -412,12 +412,12 @@ namespace PointsLib
 
 			public int GetHashCode(IEqualityComparer comp)
 			{
-				int num = 0;
+				int hash = 0;
 				// Fields are folded from MaxY back to MinX, each step mixing in the running value.
-				num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this.MaxY) + ((num << 6) + (num >> 2)));
-				num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this.MinY) + ((num << 6) + (num >> 2)));
-				num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this.MaxX) + ((num << 6) + (num >> 2)));
-				return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this.MinX) + ((num << 6) + (num >> 2)));
+				hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this.MaxY) + ((hash << 6) + (hash >> 2)));
+				hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this.MinY) + ((hash << 6) + (hash >> 2)));
+				hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this.MaxX) + ((hash << 6) + (hash >> 2)));
+				return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this.MinX) + ((hash << 6) + (hash >> 2)));
 			}
 
 			public sealed override int GetHashCode()
@@ -467,9 +467,9 @@ namespace PointsLib
 			{
 			}
 
-			public override TwoDEdge Invoke(Bare2DPoint s, Bare2DPoint e)
+			public override TwoDEdge Invoke(Bare2DPoint start, Bare2DPoint end)
 			{
-				return new TwoDEdge(s, e);
+				return new TwoDEdge(start, end);
 			}
 
 			internal static readonly Circumcircles.TwoDEdgeFactory Instance = new Circumcircles.TwoDEdgeFactory();
@@ -488,9 +488,9 @@ namespace PointsLib
 		/// <summary>
 		/// Unwraps the edge from either case; the label is dropped.
 		/// </summary>
-		internal static TwoDEdge asEdge(Circumcircles.TriangulationEdge _arg1)
+		internal static TwoDEdge asEdge(Circumcircles.TriangulationEdge edge)
 		{
-			TwoDEdge item = _arg1 is Circumcircles.TriangulationEdge.Generic ? ((Circumcircles.TriangulationEdge.Generic)_arg1).item : ((Circumcircles.TriangulationEdge.Hypoteneuse)_arg1).item;
+			TwoDEdge item = edge is Circumcircles.TriangulationEdge.Generic ? ((Circumcircles.TriangulationEdge.Generic)edge).item : ((Circumcircles.TriangulationEdge.Hypoteneuse)edge).item;
 			return item;
 		}
 
@@ -568,15 +568,15 @@ namespace PointsLib
 					{
 						if (this is Circumcircles.TriangulationEdge.Hypoteneuse)
 						{
-							Circumcircles.TriangulationEdge.Hypoteneuse hypoteneuse = (Circumcircles.TriangulationEdge.Hypoteneuse)this;
-							Circumcircles.TriangulationEdge.Hypoteneuse hypoteneuse2 = (Circumcircles.TriangulationEdge.Hypoteneuse)obj;
-							return hypoteneuse.item.CompareTo((object)hypoteneuse2.item, LanguagePrimitives.GenericComparer);
+							Circumcircles.TriangulationEdge.Hypoteneuse thisHypoteneuse = (Circumcircles.TriangulationEdge.Hypoteneuse)this;
+							Circumcircles.TriangulationEdge.Hypoteneuse objHypoteneuse = (Circumcircles.TriangulationEdge.Hypoteneuse)obj;
+							return thisHypoteneuse.item.CompareTo(objHypoteneuse.item, LanguagePrimitives.GenericComparer);
 						}
 						else
 						{
-							Circumcircles.TriangulationEdge.Generic generic = (Circumcircles.TriangulationEdge.Generic)this;
-							Circumcircles.TriangulationEdge.Generic generic2 = (Circumcircles.TriangulationEdge.Generic)obj;
-							return generic.item.CompareTo((object)generic2.item, LanguagePrimitives.GenericComparer);
+							Circumcircles.TriangulationEdge.Generic thisGeneric = (Circumcircles.TriangulationEdge.Generic)this;
+							Circumcircles.TriangulationEdge.Generic objGeneric = (Circumcircles.TriangulationEdge.Generic)obj;
+							return thisGeneric.item.CompareTo(objGeneric.item, LanguagePrimitives.GenericComparer);
 						}
 					}
 					else
@@ -602,15 +602,15 @@ namespace PointsLib
 					{
 						if (this is Circumcircles.TriangulationEdge.Hypoteneuse)
 						{
-							Circumcircles.TriangulationEdge.Hypoteneuse hypoteneuse = (Circumcircles.TriangulationEdge.Hypoteneuse)this;
-							Circumcircles.TriangulationEdge.Hypoteneuse hypoteneuse2 = (Circumcircles.TriangulationEdge.Hypoteneuse)that;
-							return hypoteneuse.item.CompareTo((object)hypoteneuse2.item, comp);
+							Circumcircles.TriangulationEdge.Hypoteneuse thisHypoteneuse = (Circumcircles.TriangulationEdge.Hypoteneuse)this;
+							Circumcircles.TriangulationEdge.Hypoteneuse objHypoteneuse = (Circumcircles.TriangulationEdge.Hypoteneuse)that;
+							return thisHypoteneuse.item.CompareTo(objHypoteneuse.item, comp);
 						}
 						else
 						{
-							Circumcircles.TriangulationEdge.Generic generic = (Circumcircles.TriangulationEdge.Generic)this;
-							Circumcircles.TriangulationEdge.Generic generic2 = (Circumcircles.TriangulationEdge.Generic)that;
-							return generic.item.CompareTo((object)generic2.item, comp);
+							Circumcircles.TriangulationEdge.Generic thisGeneric = (Circumcircles.TriangulationEdge.Generic)this;
+							Circumcircles.TriangulationEdge.Generic objGeneric = (Circumcircles.TriangulationEdge.Generic)that;
+							return thisGeneric.item.CompareTo(objGeneric.item, comp);
 						}
 					}
 					else
@@ -626,20 +626,20 @@ namespace PointsLib
 
 			public int GetHashCode(IEqualityComparer comp)
 			{
-				int num = 0;
+				int hash = 0;
 				if (this is Circumcircles.TriangulationEdge.Hypoteneuse)
 				{
 					Circumcircles.TriangulationEdge.Hypoteneuse hypoteneuse = (Circumcircles.TriangulationEdge.Hypoteneuse)this;
-					num = 0;
+					hash = 0;
 					// The tag goes into the hash so that the same edge under different labels
 					// usually hashes differently.
-					return -1640531527 + (hypoteneuse.item.GetHashCode(comp) + ((num << 6) + (num >> 2)));
+					return -1640531527 + (hypoteneuse.item.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
 				}
 				else
 				{
 					Circumcircles.TriangulationEdge.Generic generic = (Circumcircles.TriangulationEdge.Generic)this;
-					num = 1;
-					return -1640531527 + (generic.item.GetHashCode(comp) + ((num << 6) + (num >> 2)));
+					hash = 1;
+					return -1640531527 + (generic.item.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
 				}
 			}
 
@@ -659,15 +659,15 @@ namespace PointsLib
 				{
 					if (this is Circumcircles.TriangulationEdge.Hypoteneuse)
 					{
-						Circumcircles.TriangulationEdge.Hypoteneuse hypoteneuse = (Circumcircles.TriangulationEdge.Hypoteneuse)this;
-						Circumcircles.TriangulationEdge.Hypoteneuse hypoteneuse2 = (Circumcircles.TriangulationEdge.Hypoteneuse)that;
-						return hypoteneuse.item.Equals((object)hypoteneuse2.item, comp);
+						Circumcircles.TriangulationEdge.Hypoteneuse thisHypoteneuse = (Circumcircles.TriangulationEdge.Hypoteneuse)this;
+						Circumcircles.TriangulationEdge.Hypoteneuse objHypoteneuse = (Circumcircles.TriangulationEdge.Hypoteneuse)that;
+						return thisHypoteneuse.item.Equals(objHypoteneuse.item, comp);
 					}
 					else
 					{
-						Circumcircles.TriangulationEdge.Generic generic = (Circumcircles.TriangulationEdge.Generic)this;
-						Circumcircles.TriangulationEdge.Generic generic2 = (Circumcircles.TriangulationEdge.Generic)that;
-						return generic.item.Equals((object)generic2.item, comp);
+						Circumcircles.TriangulationEdge.Generic thisGeneric = (Circumcircles.TriangulationEdge.Generic)this;
+						Circumcircles.TriangulationEdge.Generic objGeneric = (Circumcircles.TriangulationEdge.Generic)that;
+						return thisGeneric.item.Equals(objGeneric.item, comp);
 					}
 				}
 				else
@@ -733,11 +733,11 @@ namespace PointsLib
 				this.tolerance = tolerance;
 			}
 
-			public override Circumcircles.TriangulationEdge Invoke(Tuple<Bare2DPoint, Bare2DPoint, Bare2DPoint> tupledArg)
+			public override Circumcircles.TriangulationEdge Invoke(Tuple<Bare2DPoint, Bare2DPoint, Bare2DPoint> vertices)
 			{
-				Bare2DPoint first = tupledArg.Item1;
-				Bare2DPoint second = tupledArg.Item2;
-				Bare2DPoint third = tupledArg.Item3;
+				Bare2DPoint first = vertices.Item1;
+				Bare2DPoint second = vertices.Item2;
+				Bare2DPoint third = vertices.Item3;
 				return Circumcircles.classifiedEdge(tolerance, first, second, third);
 			}
 		}
