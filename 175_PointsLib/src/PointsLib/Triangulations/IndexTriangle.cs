@@ -67,37 +67,37 @@ namespace PointsLib.Triangulations
         /// </summary>
         public int CompareTo(object obj, global::System.Collections.IComparer comp)
         {
-          PointsLib.Triangulations.IndexTriangle obj2 = (PointsLib.Triangulations.IndexTriangle) obj;
+          PointsLib.Triangulations.IndexTriangle objTriangle = (PointsLib.Triangulations.IndexTriangle) obj;
           if (this != null)
           {
-            if (obj2 != null)
+            if (objTriangle != null)
             {
-              int num = this.firstIndex;
-              int num2 = obj2.firstIndex;
+              int thisFirst = this.firstIndex;
+              int objFirst = objTriangle.firstIndex;
               // Gives -1, 0 or 1 without subtraction, so extreme int values cannot overflow.
-              int num3 = (num > num2) ? 1 : (-(num < num2 ? 1 : 0));
-              if (num3 < 0)
+              int firstResult = (thisFirst > objFirst) ? 1 : (-(thisFirst < objFirst ? 1 : 0));
+              if (firstResult < 0)
               {
-                return num3;
+                return firstResult;
               }
-              if (num3 > 0)
+              if (firstResult > 0)
               {
-                return num3;
+                return firstResult;
               }
-              int num4 = this.secondIndex;
-              int num5 = obj2.secondIndex;
-              int num6 = (num4 > num5) ? 1 : (-(num4 < num5 ? 1 : 0));
-              if (num6 < 0)
+              int thisSecond = this.secondIndex;
+              int objSecond = objTriangle.secondIndex;
+              int secondResult = (thisSecond > objSecond) ? 1 : (-(thisSecond < objSecond ? 1 : 0));
+              if (secondResult < 0)
               {
-                return num6;
+                return secondResult;
               }
-              if (num6 > 0)
+              if (secondResult > 0)
               {
-                return num6;
+                return secondResult;
               }
-              int num7 = this.thirdIndex;
-              int num8 = obj2.thirdIndex;
-              return (num7 > num8) ? 1 : (-(num7 < num8 ? 1 : 0));
+              int thisThird = this.thirdIndex;
+              int objThird = objTriangle.thirdIndex;
+              return (thisThird > objThird) ? 1 : (-(thisThird < objThird ? 1 : 0));
             }
             else
             {
@@ -106,7 +106,7 @@ namespace PointsLib.Triangulations
           }
           else
           {
-            if (obj2 != null)
+            if (objTriangle != null)
             {
               return -1;
             }
@@ -126,31 +126,31 @@ namespace PointsLib.Triangulations
           {
             if (obj != null)
             {
-              int num = this.firstIndex;
-              int num2 = obj.firstIndex;
-              int num3 = (num > num2) ? 1 : (-(num < num2 ? 1 : 0));
-              if (num3 < 0)
+              int thisFirst = this.firstIndex;
+              int objFirst = obj.firstIndex;
+              int firstResult = (thisFirst > objFirst) ? 1 : (-(thisFirst < objFirst ? 1 : 0));
+              if (firstResult < 0)
               {
-                return num3;
+                return firstResult;
               }
-              if (num3 > 0)
+              if (firstResult > 0)
               {
-                return num3;
+                return firstResult;
               }
-              int num4 = this.secondIndex;
-              int num5 = obj.secondIndex;
-              int num6 = (num4 > num5) ? 1 : (-(num4 < num5 ? 1 : 0));
-              if (num6 < 0)
+              int thisSecond = this.secondIndex;
+              int objSecond = obj.secondIndex;
+              int secondResult = (thisSecond > objSecond) ? 1 : (-(thisSecond < objSecond ? 1 : 0));
+              if (secondResult < 0)
               {
-                return num6;
+                return secondResult;
               }
-              if (num6 > 0)
+              if (secondResult > 0)
               {
-                return num6;
+                return secondResult;
               }
-              int num7 = this.thirdIndex;
-              int num8 = obj.thirdIndex;
-              return (num7 > num8) ? 1 : (-(num7 < num8 ? 1 : 0));
+              int thisThird = this.thirdIndex;
+              int objThird = obj.thirdIndex;
+              return (thisThird > objThird) ? 1 : (-(thisThird < objThird ? 1 : 0));
             }
             else
             {
@@ -183,13 +183,13 @@ namespace PointsLib.Triangulations
         {
           if (this != null)
           {
-            int i2 = 0;
-            // The shifts of i2 are 0 on the first step, so this seed is only the constant plus
+            int hash = 0;
+            // The shifts of hash are 0 on the first step, so this seed is only the constant plus
             // thirdIndex.
-            i2 = -1640531527 + (this.thirdIndex + (((i2) << 6) + ((i2) >> 2)));
-            i2 = -1640531527 + (this.secondIndex + (((i2) << 6) + ((i2) >> 2)));
-            i2 = -1640531527 + (this.firstIndex + (((i2) << 6) + ((i2) >> 2)));
-            return i2;
+            hash = -1640531527 + (this.thirdIndex + (((hash) << 6) + ((hash) >> 2)));
+            hash = -1640531527 + (this.secondIndex + (((hash) << 6) + ((hash) >> 2)));
+            hash = -1640531527 + (this.firstIndex + (((hash) << 6) + ((hash) >> 2)));
+            return hash;
           }
           else
           {
@@ -210,18 +210,18 @@ namespace PointsLib.Triangulations
         {
           if (this != null)
           {
-            PointsLib.Triangulations.IndexTriangle a = obj as PointsLib.Triangulations.IndexTriangle;
-            if (a != null)
+            PointsLib.Triangulations.IndexTriangle objTriangle = obj as PointsLib.Triangulations.IndexTriangle;
+            if (objTriangle != null)
             {
-              if (this.firstIndex == a.firstIndex)
+              if (this.firstIndex == objTriangle.firstIndex)
               {
-                if (this.secondIndex != a.secondIndex)
+                if (this.secondIndex != objTriangle.secondIndex)
                 {
                   return false;
                 }
                 else
                 {
-                  return this.thirdIndex == a.thirdIndex;
+                  return this.thirdIndex == objTriangle.thirdIndex;
                 }
               }
               else
@@ -269,7 +269,7 @@ namespace PointsLib.Triangulations
           }
           else
           {
-            return (object) obj == null;
+            return obj == null;
           }
         }
         
@@ -278,10 +278,10 @@ namespace PointsLib.Triangulations
         /// </summary>
         public sealed override bool Equals(object obj)
         {
-          PointsLib.Triangulations.IndexTriangle a = obj as PointsLib.Triangulations.IndexTriangle;
-          if (a != null)
+          PointsLib.Triangulations.IndexTriangle objTriangle = obj as PointsLib.Triangulations.IndexTriangle;
+          if (objTriangle != null)
           {
-            return this.Equals(a);
+            return this.Equals(objTriangle);
           }
           else
           {
