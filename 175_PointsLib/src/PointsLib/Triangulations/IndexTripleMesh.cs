@@ -31,18 +31,18 @@ namespace PointsLib.Triangulations
             // and a wrong vertex count both end in the throw.
             if (indexedVertices.TailOrNull != null)
             {
-                var occ = indexedVertices;
-                if (occ.HeadOrDefault.Item1 && occ.TailOrNull.TailOrNull != null)
+                var firstNode = indexedVertices;
+                if (firstNode.HeadOrDefault.Item1 && firstNode.TailOrNull.TailOrNull != null)
                 {
-                    var occ1 = occ.TailOrNull;
-                    if (occ1.HeadOrDefault.Item1 && occ1.TailOrNull.TailOrNull != null)
+                    var secondNode = firstNode.TailOrNull;
+                    if (secondNode.HeadOrDefault.Item1 && secondNode.TailOrNull.TailOrNull != null)
                     {
-                        var occ2 = occ1.TailOrNull;
-                        if (occ2.HeadOrDefault.Item1 && occ2.TailOrNull.TailOrNull == null)
+                        var thirdNode = secondNode.TailOrNull;
+                        if (thirdNode.HeadOrDefault.Item1 && thirdNode.TailOrNull.TailOrNull == null)
                         {
-                            var i3 = occ2.HeadOrDefault.Item2;
-                            var i2 = occ1.HeadOrDefault.Item2;
-                            var i1 = occ.HeadOrDefault.Item2;
+                            var i3 = thirdNode.HeadOrDefault.Item2;
+                            var i2 = secondNode.HeadOrDefault.Item2;
+                            var i1 = firstNode.HeadOrDefault.Item2;
                             return new IndexTriangle(i1, i2, i3);
                         }
                     }   
@@ -57,18 +57,18 @@ namespace PointsLib.Triangulations
             var indexedVertices = ListModule.Map<I3DCoordinate, Tuple<bool, int>>(lookup, SeqModule.ToList(triangle.Vertices));
             if (indexedVertices.TailOrNull != null)
             {
-                var occ = indexedVertices;
-                if (occ.HeadOrDefault.Item1 && occ.TailOrNull.TailOrNull != null)
+                var firstNode = indexedVertices;
+                if (firstNode.HeadOrDefault.Item1 && firstNode.TailOrNull.TailOrNull != null)
                 {
-                    var occ1 = occ.TailOrNull;
-                    if (occ1.HeadOrDefault.Item1 && occ1.TailOrNull.TailOrNull != null)
+                    var secondNode = firstNode.TailOrNull;
+                    if (secondNode.HeadOrDefault.Item1 && secondNode.TailOrNull.TailOrNull != null)
                     {
-                        var occ2 = occ1.TailOrNull;
-                        if (occ2.HeadOrDefault.Item1 && occ2.TailOrNull.TailOrNull == null)
+                        var thirdNode = secondNode.TailOrNull;
+                        if (thirdNode.HeadOrDefault.Item1 && thirdNode.TailOrNull.TailOrNull == null)
                         {
-                            var i3 = occ2.HeadOrDefault.Item2;
-                            var i2 = occ1.HeadOrDefault.Item2;
-                            var i1 = occ.HeadOrDefault.Item2;
+                            var i3 = thirdNode.HeadOrDefault.Item2;
+                            var i2 = secondNode.HeadOrDefault.Item2;
+                            var i1 = firstNode.HeadOrDefault.Item2;
                             return new IndexTriangle(i1 + 1, i2 + 1, i3 + 1);
                         }
                     }
