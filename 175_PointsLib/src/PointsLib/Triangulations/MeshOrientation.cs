@@ -31,32 +31,32 @@ namespace PointsLib.Triangulations
         /// </summary>
         /// <param name="edge"></param>
         /// <param name="e"></param>
-        /// <param name="xs1"></param>
+        /// <param name="remaining"></param>
         /// <returns></returns>
-        internal static bool ContainsEdge<a>(Edge edge, a e, Microsoft.FSharp.Collections.FSharpList<Edge> xs1) 
+        internal static bool ContainsEdge<a>(Edge edge, a e, Microsoft.FSharp.Collections.FSharpList<Edge> remaining) 
         {
             // This walks the list in a loop. It stops at the empty list, whose TailOrNull is null,
             // so an empty list returns false.
             while (true) {
-                if (xs1.TailOrNull == null)
+                if (remaining.TailOrNull == null)
                     return false;
                 else {
-                    var current = xs1;
-                    var xs = current.TailOrNull;
-                    var x = current.HeadOrDefault;
+                    var current = remaining;
+                    var rest = current.TailOrNull;
+                    var candidate = current.HeadOrDefault;
                     // The match is ordered and structural: Edge(a,b) does not match Edge(b,a). To
                     // treat either direction as the same edge, use UnorderedEquality, as the
                     // dictionaries here do.
-                    if (edge.Equals((object)x, Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer)) {
+                    if (edge.Equals(candidate, Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer)) {
                         return true;
                     }
                     else {
-                        var edge1 = edge;
-                        var e_ = e;
-                        var xs11 = xs;
-                        e = e_;
-                        xs1 = xs11;
-                        edge = edge1;
+                        var nextEdge = edge;
+                        var nextE = e;
+                        var nextRemaining = rest;
+                        e = nextE;
+                        remaining = nextRemaining;
+                        edge = nextEdge;
                        continue;
                     }
                 }
@@ -186,23 +186,23 @@ namespace PointsLib.Triangulations
                     // The neighbours are gathered before tri is removed, because NeighboursOf
                     // needs tri as a key. Swapping these two steps would throw
                     // KeyNotFoundException.
-                    var inpile_ = Microsoft.FSharp.Core.Operators.op_Append(ts, NeighboursOf(unorderedneighboutDictionary, tri));
+                    var nextInpile = Microsoft.FSharp.Core.Operators.op_Append(ts, NeighboursOf(unorderedneighboutDictionary, tri));
                     // ContainsKey has just succeeded with the same comparer, so Remove is expected
                     // to return true. False means the keys disagree with the comparer.
-                    var test = unorderedneighboutDictionary.Remove(tri);
-                    if (test) { }
+                    var removed = unorderedneighboutDictionary.Remove(tri);
+                    if (removed) { }
                     else 
                     {
                         throw new System.Exception(" this is set up wrong");
                     }
                      
-                    var unorderedneighboutDictionary_ = unorderedneighboutDictionary;
+                    var sameDictionary = unorderedneighboutDictionary;
                     // Visited triangles are prepended, so outpile ends in reverse visiting order,
                     // with the start triangle last.
-                    var outpile_ = Microsoft.FSharp.Collections.FSharpList<ITriangle>.Cons(tri, outpile);
-                    inpile = inpile_;
-                    outpile = outpile_;
-                    unorderedneighboutDictionary = unorderedneighboutDictionary_;
+                    var nextOutpile = Microsoft.FSharp.Collections.FSharpList<ITriangle>.Cons(tri, outpile);
+                    inpile = nextInpile;
+                    outpile = nextOutpile;
+                    unorderedneighboutDictionary = sameDictionary;
                    
                     continue;
                 }
@@ -212,8 +212,8 @@ namespace PointsLib.Triangulations
                 ts = current.TailOrNull;
                 tri = current.HeadOrDefault;
                 var unchangedDictionary = unorderedneighboutDictionary;
-                var inpile_1 = ts;
-                inpile = inpile_1;
+                var restOfInpile = ts;
+                inpile = restOfInpile;
                 unorderedneighboutDictionary = unchangedDictionary;
                 continue;
                 
@@ -250,8 +250,8 @@ namespace PointsLib.Triangulations
                 Microsoft.FSharp.Core.FSharpOption<ITriangle> head;
                 // Every pass starts from whichever key the dictionary enumerates first, so which
                 // triangle seeds a component depends on dictionary order, not input order.
-                var enumerable = inDic.Keys;
-                head = Microsoft.FSharp.Collections.SeqModule.TryHead(enumerable);
+                var keys = inDic.Keys;
+                head = Microsoft.FSharp.Collections.SeqModule.TryHead(keys);
                 // An empty dictionary ends the loop. Termination depends on each remnant being
                 // smaller than the dictionary passed in.
                 if (head != null) {
@@ -269,13 +269,13 @@ namespace PointsLib.Triangulations
                 Microsoft.FSharp.Core.PrintfModule.PrintFormatToTextWriter(Console.Out,
                     new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<int, Microsoft.FSharp.Core.Unit>,
                     System.IO.TextWriter, Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit, int>("%d")).Invoke(comp.Length);
-                var startingTrianglesProcessor_1 = startingTrianglesProcessor;
+                var sameProcessor = startingTrianglesProcessor;
                 // Components are prepended, so the finished list is in reverse order of discovery.
-                var components_1 = Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpList<ITriangle>>.Cons(comp, components);
+                var nextComponents = Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpList<ITriangle>>.Cons(comp, components);
                 
                 inDic = remnant;
-                components = components_1;
-                startingTrianglesProcessor = startingTrianglesProcessor_1;
+                components = nextComponents;
+                startingTrianglesProcessor = sameProcessor;
                 continue;
             }
         }
@@ -300,7 +300,7 @@ namespace PointsLib.Triangulations
             Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpList<ITriangle>> components = CollectComponents<a, System.Collections.Generic.IEnumerable<ITriangle>>(startingTrianglesProcessor, Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpList<ITriangle>>.Empty, startingDictionary);
             // For an empty mesh there are no components, and an empty list stands in for the head.
             var head = components.IsEmpty ? Microsoft.FSharp.Collections.FSharpList<ITriangle>.Empty : Microsoft.FSharp.Collections.SeqModule.Head<Microsoft.FSharp.Collections.FSharpList<ITriangle>>(components);
-            var _num = Microsoft.FSharp.Collections.SeqModule.Length<ITriangle>(head);
+            var firstComponentSize = Microsoft.FSharp.Collections.SeqModule.Length<ITriangle>(head);
             // Each F# list is returned as a sequence without copying, since FSharpList already
             // implements IEnumerable.
             return Microsoft.FSharp.Collections.SeqModule.Map(ListToSequence.Instance, components);
@@ -397,12 +397,12 @@ namespace PointsLib.Triangulations
                     // This is an order-sensitive hash combine, with the end vertex mixed in first
                     // and then the start. A reversed edge normally hashes differently, consistent
                     // with the ordered Equals.
-                    int num = 0;
-                    num = (-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare
-                        .GenericHashWithComparerIntrinsic(comp, this.endVertex) + (((num << 6) + (num >> 2))));
-                    num = (-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare
-                        .GenericHashWithComparerIntrinsic(comp, this.startVertex) + (((num << 6) + (num >> 2))));
-                    return num;
+                    int hash = 0;
+                    hash = (-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare
+                        .GenericHashWithComparerIntrinsic(comp, this.endVertex) + (((hash << 6) + (hash >> 2))));
+                    hash = (-1640531527 + Microsoft.FSharp.Core.LanguagePrimitives.HashCompare
+                        .GenericHashWithComparerIntrinsic(comp, this.startVertex) + (((hash << 6) + (hash >> 2))));
+                    return hash;
                 }
             }
             public sealed override int GetHashCode()
@@ -416,14 +416,14 @@ namespace PointsLib.Triangulations
                 {
                     return obj == null;
                 }
-                var obj1 = obj as Edge;
-                if (obj1 != null)
+                var objEdge = obj as Edge;
+                if (objEdge != null)
                 {
                     // Both vertices must match in position, start to start and end to end, using
                     // the comparer passed in.
-                    if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, this.startVertex, obj1.startVertex))
+                    if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, this.startVertex, objEdge.startVertex))
                     {
-                        return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, this.endVertex, obj1.endVertex);
+                        return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, this.endVertex, objEdge.endVertex);
                     }
                     else
                     { 
@@ -536,10 +536,10 @@ namespace PointsLib.Triangulations
             {
                 this.triangle = triangle;
             }
-            public override bool Invoke(a y)
+            public override bool Invoke(a other)
             {
                 // Keeps triangles that differ from the captured one under F# generic equality.
-                return  (!Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<a>(this.triangle, y));
+                return  (!Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<a>(this.triangle, other));
             }
         }
         [Serializable]
@@ -625,10 +625,10 @@ namespace PointsLib.Triangulations
             {
                 this.startingDictionary = startingDictionary;
             }
-            public override Microsoft.FSharp.Core.Unit Invoke(Tuple<ITriangle, System.Collections.Generic.IEnumerable<ITriangle>> tupledArg)
+            public override Microsoft.FSharp.Core.Unit Invoke(Tuple<ITriangle, System.Collections.Generic.IEnumerable<ITriangle>> triangleAndNeighbours)
             {
-                var triangle = tupledArg.Item1;
-                var neighbours = tupledArg.Item2;
+                var triangle = triangleAndNeighbours.Item1;
+                var neighbours = triangleAndNeighbours.Item2;
                 // Add throws on a key already present under the unordered comparer, so each
                 // triangle must reach here once.
                 this.startingDictionary.Add(triangle,neighbours);
