@@ -42,21 +42,21 @@ namespace PointsLib.Triangulations
         {
             get
             {
-                PassFail<FSharpSet<Triangle2DRecord>, FSharpList<TwoDEdge>> failPass;
+                PassFail<FSharpSet<Triangle2DRecord>, FSharpList<TwoDEdge>> triangulationResult;
                 // Only the bare 2D keys are triangulated; the lifters map them back through
                 // barePoints and the projection.
-                failPass = DelauneyGrapher.triangulate(SeqModule.ToList<Bare2DPoint>(barePoints.Keys));
+                triangulationResult = DelauneyGrapher.triangulate(SeqModule.ToList<Bare2DPoint>(barePoints.Keys));
                 // A failure result is turned into an exception instead of an empty sequence.
-                if (!(failPass is PassFail<FSharpSet<Triangle2DRecord>, FSharpList<TwoDEdge>>.Fail))
+                if (!(triangulationResult is PassFail<FSharpSet<Triangle2DRecord>, FSharpList<TwoDEdge>>.Fail))
                 {
-                    var assPoints = (PassFail<FSharpSet<Triangle2DRecord>, FSharpList<TwoDEdge>>.Pass)failPass;
+                    var passResult = (PassFail<FSharpSet<Triangle2DRecord>, FSharpList<TwoDEdge>>.Pass)triangulationResult;
 
-                    FSharpFunc<Bare2DPoint, I3DCoordinate> f1;
+                    FSharpFunc<Bare2DPoint, I3DCoordinate> liftBarePoint;
                     FSharpFunc<I2DCoordinate, I3DCoordinate> toSpace = new PlanarGeometryHelpers.ProjectedPointConverter(projection);
-                    f1 = new PlanarGeometryHelpers.BarePointLifter(this, toSpace);
+                    liftBarePoint = new PlanarGeometryHelpers.BarePointLifter(this, toSpace);
 
                     // The mapping is lazy, so each triangle is lifted only when it is enumerated.
-                    return SeqModule.Map<Triangle2DRecord, ITriangle>(new PlanarGeometryHelpers.TriangleLifter(f1), assPoints.item);
+                    return SeqModule.Map<Triangle2DRecord, ITriangle>(new PlanarGeometryHelpers.TriangleLifter(liftBarePoint), passResult.item);
                 }
                 else throw new System.InvalidOperationException("DelauneyTriangulation has failed due to a repeated edge ");
             }
