@@ -29,9 +29,9 @@ namespace PointsLib.Triangulations
             //The reason it's unrestricted <a> is that this function applies to a tree whose annotation type A doesn't need to be known
             //  since it only handles the rectilinear rectangle/geometric parts of those annotations
 
-            FSharpFunc<FSharpOption<Bare2DPoint>, FSharpFunc<Bare2DPoint, FSharpOption<Bare2DPoint>>> g = new NearestLeafSelector(point);
-            //the search we do is a fold, with an initial state of None, to whichever point is returned by g
-            FSharpOption<Bare2DPoint> searchResult = SignPostTrees.firstAttemptThenPrune(CreatePointDirectionChooser<a>(point), g, CreatePointCandidateFilter<a>(point), null, tree);
+            FSharpFunc<FSharpOption<Bare2DPoint>, FSharpFunc<Bare2DPoint, FSharpOption<Bare2DPoint>>> nearestLeafSelector = new NearestLeafSelector(point);
+            //the search we do is a fold, with an initial state of None, to whichever point is returned by nearestLeafSelector
+            FSharpOption<Bare2DPoint> searchResult = SignPostTrees.firstAttemptThenPrune(CreatePointDirectionChooser<a>(point), nearestLeafSelector, CreatePointCandidateFilter<a>(point), null, tree);
             //we just extract the val from the maybe named searchResult
             if (searchResult != null) { 
                 return searchResult.Value; 
@@ -85,8 +85,8 @@ namespace PointsLib.Triangulations
 
                 // The state carries the previous edge and the new one, so that on the next call a
                 // repeat of newEdge is caught by the equality check above.
-                BeginOrConsecutive<TwoDEdge> anEdgeSeq2 = BeginOrConsecutive<TwoDEdge>.NewConsecutive(edge, newEdge);
-                return FSharpOption<Tuple<TwoDEdge, BeginOrConsecutive<TwoDEdge>>>.Some(new Tuple<TwoDEdge, BeginOrConsecutive<TwoDEdge>>(newEdge, anEdgeSeq2));
+                BeginOrConsecutive<TwoDEdge> nextState = BeginOrConsecutive<TwoDEdge>.NewConsecutive(edge, newEdge);
+                return FSharpOption<Tuple<TwoDEdge, BeginOrConsecutive<TwoDEdge>>>.Some(new Tuple<TwoDEdge, BeginOrConsecutive<TwoDEdge>>(newEdge, nextState));
                 
             }
             else {
@@ -101,18 +101,18 @@ namespace PointsLib.Triangulations
         internal static Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>> partition(RectilinearRectangle firstbox, FSharpSet<TriangulationEdge> edgesToHandle)
         {
             FSharpFunc<TriangulationEdge, bool> insideFirstBox = new BothEndsInFirstBox(firstbox);
-            FSharpFunc<TriangulationEdge, bool> insideSecndBox = new EdgeTouchesBox(firstbox);
+            FSharpFunc<TriangulationEdge, bool> touchesFirstBox = new EdgeTouchesBox(firstbox);
             // The first pass takes edges with both ends inside firstbox; only the remainder is
             // tested against the second predicate, so the three returned sets never overlap and
             // together hold every input edge.
-            Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>> hyper = SetModule.Partition(insideFirstBox, edgesToHandle); //first pass splits edges into insideFirstBox, others
-            FSharpSet<TriangulationEdge> other = hyper.Item2; 
-            FSharpSet<TriangulationEdge> insideFirstBox2 = hyper.Item1;
+            Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>> firstPass = SetModule.Partition(insideFirstBox, edgesToHandle); //first pass splits edges into insideFirstBox, others
+            FSharpSet<TriangulationEdge> other = firstPass.Item2; 
+            FSharpSet<TriangulationEdge> edgesInsideFirstBox = firstPass.Item1;
             //second pass splits the other set into the edges that pass the second test, and the rest
-            Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>> hyper2 = SetModule.Partition(insideSecndBox, other); 
+            Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>> secondPass = SetModule.Partition(touchesFirstBox, other); 
             // The order is (both ends in firstbox, touching firstbox, the rest); callers read the
             // tuple by position.
-            return new Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>>(insideFirstBox2, hyper2.Item1, hyper2.Item2) ;
+            return new Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>>(edgesInsideFirstBox, secondPass.Item1, secondPass.Item2) ;
 
         }
         //From a given edge, make the triangle that optimally covers (maximal angle) on the LHS of that edge
@@ -160,7 +160,7 @@ namespace PointsLib.Triangulations
 
 
         //checks whether untiledge is in the list using structural equality
-        internal static bool ListContainsEdge<a>(TwoDEdge untiledge, a e, FSharpList<TwoDEdge> xs1)
+        internal static bool ListContainsEdge<a>(TwoDEdge untiledge, a e, FSharpList<TwoDEdge> remaining)
         {
             // Written as a loop rather than recursion so that long lists do not grow the stack;
             // the parameter e is never read.
@@ -168,20 +168,20 @@ namespace PointsLib.Triangulations
                 
                 // An empty F# list has a null tail, so a null TailOrNull marks the end of the list
                 // and the edge was not found.
-                if ((xs1.TailOrNull as object) == null) // if list is empty then return false
+                if (remaining.TailOrNull == null) // if list is empty then return false
                 {
                     return false;
                 }
                 else
                 {
-                    FSharpList<TwoDEdge> list = xs1;
-                    FSharpList<TwoDEdge> tlOrNull = list.TailOrNull;
-                    TwoDEdge headOrDefault = list.HeadOrDefault;
+                    FSharpList<TwoDEdge> current = remaining;
+                    FSharpList<TwoDEdge> rest = current.TailOrNull;
+                    TwoDEdge candidate = current.HeadOrDefault;
                     
-                    if (untiledge.Equals(headOrDefault)) { return true; } //check it
+                    if (untiledge.Equals(candidate)) { return true; } //check it
                    
                     else {
-                        xs1 = tlOrNull; //recurse
+                        remaining = rest; //recurse
                         continue;
                     } }
                 
