@@ -47,10 +47,10 @@ namespace PointsLib.Triangulations
                 this.point = point;
             }
 
-            public override DirectionChoice Invoke(Tuple<RectilinearRectangle, b, RectilinearRectangle> tupledArg)
+            public override DirectionChoice Invoke(Tuple<RectilinearRectangle, b, RectilinearRectangle> signpost)
             {
-                RectilinearRectangle first = tupledArg.Item1;
-                RectilinearRectangle third = tupledArg.Item3;
+                RectilinearRectangle first = signpost.Item1;
+                RectilinearRectangle third = signpost.Item3;
                 // Both rectangles are scored with alb as tuples and compared lexicographically;
                 // the direction is Left only when the first rectangle scores strictly higher, so a
                 // tie goes Right.
@@ -88,11 +88,11 @@ namespace PointsLib.Triangulations
                 this.cutoff = cutoff;
             }
 
-            public override bool Invoke(Tuple<double, double> y)
+            public override bool Invoke(Tuple<double, double> value)
             {
                 // Strict: a value equal to the cutoff does not pass, and tuples compare by first
                 // element, then second.
-                return LanguagePrimitives.HashCompare.GenericLessThanIntrinsic<Tuple<double, double>>(cutoff, y);
+                return LanguagePrimitives.HashCompare.GenericLessThanIntrinsic<Tuple<double, double>>(cutoff, value);
             }
         }
 
@@ -216,33 +216,33 @@ namespace PointsLib.Triangulations
                     {
                         // The case number (0 for Begin, 1 for Consecutive) is the first sort key,
                         // so cases with different numbers never reach the item comparison.
-                        int num = this is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
-                        int num2 = obj is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
-                        if (num == num2)
+                        int thisTag = this is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
+                        int objTag = obj is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
+                        if (thisTag == objTag)
                         {
                             if (this is BeginOrConsecutive<a>.Begin)
                             {
-                                BeginOrConsecutive<a>.Begin begin = (BeginOrConsecutive<a>.Begin)this;
-                                BeginOrConsecutive<a>.Begin begin2 = (BeginOrConsecutive<a>.Begin)obj;
-                                return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(LanguagePrimitives.GenericComparer, begin.item, begin2.item);
+                                BeginOrConsecutive<a>.Begin thisBegin = (BeginOrConsecutive<a>.Begin)this;
+                                BeginOrConsecutive<a>.Begin objBegin = (BeginOrConsecutive<a>.Begin)obj;
+                                return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(LanguagePrimitives.GenericComparer, thisBegin.item, objBegin.item);
                             }
-                            BeginOrConsecutive<a>.Consecutive consecutive = (BeginOrConsecutive<a>.Consecutive)this;
-                            BeginOrConsecutive<a>.Consecutive consecutive2 = (BeginOrConsecutive<a>.Consecutive)obj;
+                            BeginOrConsecutive<a>.Consecutive thisConsecutive = (BeginOrConsecutive<a>.Consecutive)this;
+                            BeginOrConsecutive<a>.Consecutive objConsecutive = (BeginOrConsecutive<a>.Consecutive)obj;
                             IComparer genericComparer = LanguagePrimitives.GenericComparer;
-                            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(genericComparer, consecutive.item1, consecutive2.item1);
-                            if (num3 < 0)
+                            int firstResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(genericComparer, thisConsecutive.item1, objConsecutive.item1);
+                            if (firstResult < 0)
                             {
-                                return num3;
+                                return firstResult;
                             }
-                            if (num3 > 0)
+                            if (firstResult > 0)
                             {
-                                return num3;
+                                return firstResult;
                             }
                             genericComparer = LanguagePrimitives.GenericComparer;
-                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(genericComparer, consecutive.item2, consecutive2.item2);
+                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(genericComparer, thisConsecutive.item2, objConsecutive.item2);
                         }
                         // Different cases give -1 or 1 here, which puts Begin before Consecutive.
-                        return num - num2;
+                        return thisTag - objTag;
                     }
                     return 1;
                 }
@@ -270,40 +270,40 @@ namespace PointsLib.Triangulations
                 BeginOrConsecutive<a> beginOrConsecutive = (BeginOrConsecutive<a>)obj;
                 if (this != null)
                 {
-                    if ((BeginOrConsecutive<a>)obj != null)
+                    if (obj != null)
                     {
-                        int num = this is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
-                        int num2 = beginOrConsecutive is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
-                        if (num == num2)
+                        int thisTag = this is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
+                        int objTag = beginOrConsecutive is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
+                        if (thisTag == objTag)
                         {
                             if (this is BeginOrConsecutive<a>.Begin)
                             {
-                                BeginOrConsecutive<a>.Begin begin = (BeginOrConsecutive<a>.Begin)this;
-                                BeginOrConsecutive<a>.Begin begin2 = (BeginOrConsecutive<a>.Begin)beginOrConsecutive;
-                                return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, begin.item, begin2.item);
+                                BeginOrConsecutive<a>.Begin thisBegin = (BeginOrConsecutive<a>.Begin)this;
+                                BeginOrConsecutive<a>.Begin objBegin = (BeginOrConsecutive<a>.Begin)beginOrConsecutive;
+                                return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, thisBegin.item, objBegin.item);
                             }
-                            BeginOrConsecutive<a>.Consecutive consecutive = (BeginOrConsecutive<a>.Consecutive)this;
+                            BeginOrConsecutive<a>.Consecutive thisConsecutive = (BeginOrConsecutive<a>.Consecutive)this;
                             // Items are compared through the supplied comp, not GenericComparer,
                             // so a caller's comparer decides the order of both cases.
-                            BeginOrConsecutive<a>.Consecutive consecutive2 = (BeginOrConsecutive<a>.Consecutive)beginOrConsecutive;
-                            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, consecutive.item1, consecutive2.item1);
-                            if (num3 < 0)
+                            BeginOrConsecutive<a>.Consecutive objConsecutive = (BeginOrConsecutive<a>.Consecutive)beginOrConsecutive;
+                            int firstResult = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, thisConsecutive.item1, objConsecutive.item1);
+                            if (firstResult < 0)
                             {
-                                return num3;
+                                return firstResult;
                             }
-                            if (num3 > 0)
+                            if (firstResult > 0)
                             {
-                                return num3;
+                                return firstResult;
                             }
-                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, consecutive.item2, consecutive2.item2);
+                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<a>(comp, thisConsecutive.item2, objConsecutive.item2);
                         }
-                        return num - num2;
+                        return thisTag - objTag;
                     }
                     return 1;
                 }
                 else
                 {
-                    if ((BeginOrConsecutive<a>)obj != null)
+                    if (obj != null)
                     {
                         return -1;
                     }
@@ -315,31 +315,29 @@ namespace PointsLib.Triangulations
             {
                 if (this != null)
                 {
-                    int num = 0;
+                    int hash = 0;
                     BeginOrConsecutive<a>.Begin begin;
                     if (this is BeginOrConsecutive<a>.Begin)
                     {
                         begin = (BeginOrConsecutive<a>.Begin)this;
-                        num = 0;
+                        hash = 0;
                         // The hash mixes the case number (0 here) with the item hash using the
                         // golden-ratio constant and shift-add step; a Begin and a Consecutive
                         // holding the same item therefore hash differently.
-                        return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, begin.item) + ((num << 6) + (num >> 2)));
+                        return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, begin.item) + ((hash << 6) + (hash >> 2)));
                     }
                     BeginOrConsecutive<a>.Consecutive consecutive = (BeginOrConsecutive<a>.Consecutive)this;
-                    num = 1;
-                    int num2 = -1640531527;
+                    hash = 1;
                     // item2 is folded in first and item1 last, so swapping the pair changes the
                     // hash; Consecutive(a, b) and Consecutive(b, a) are distinct both in hash and
                     // in equality.
-                    a item = consecutive.item2;
-                    // Starting from num = 1 keeps a pair apart from Begin, whose mixing starts
+                    a pairItem = consecutive.item2;
+                    // Starting from hash = 1 keeps a pair apart from Begin, whose mixing starts
                     // from 0.
-                    num = num2 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, item) + ((num << 6) + (num >> 2)));
-                    int num3 = -1640531527;
-                    item = consecutive.item1;
-                    num = num3 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, item) + ((num << 6) + (num >> 2)));
-                    return num;
+                    hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, pairItem) + ((hash << 6) + (hash >> 2)));
+                    pairItem = consecutive.item1;
+                    hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<a>(comp, pairItem) + ((hash << 6) + (hash >> 2)));
+                    return hash;
                 }
                 // A null instance hashes to 0, matching Equals, which treats two nulls as equal.
                 return 0;
@@ -359,21 +357,21 @@ namespace PointsLib.Triangulations
                     BeginOrConsecutive<a> beginOrConsecutive = obj as BeginOrConsecutive<a>;
                     if (beginOrConsecutive != null)
                     {
-                        int num = this is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
-                        int num2 = beginOrConsecutive is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
-                        if (num == num2)
+                        int thisTag = this is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
+                        int objTag = beginOrConsecutive is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
+                        if (thisTag == objTag)
                         {
                             if (this is BeginOrConsecutive<a>.Begin)
                             {
-                                BeginOrConsecutive<a>.Begin begin = (BeginOrConsecutive<a>.Begin)this;
-                                BeginOrConsecutive<a>.Begin begin2 = (BeginOrConsecutive<a>.Begin)beginOrConsecutive;
-                                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, begin.item, begin2.item);
+                                BeginOrConsecutive<a>.Begin thisBegin = (BeginOrConsecutive<a>.Begin)this;
+                                BeginOrConsecutive<a>.Begin objBegin = (BeginOrConsecutive<a>.Begin)beginOrConsecutive;
+                                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, thisBegin.item, objBegin.item);
                             }
-                            BeginOrConsecutive<a>.Consecutive consecutive = (BeginOrConsecutive<a>.Consecutive)this;
-                            BeginOrConsecutive<a>.Consecutive consecutive2 = (BeginOrConsecutive<a>.Consecutive)beginOrConsecutive;
-                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, consecutive.item1, consecutive2.item1))
+                            BeginOrConsecutive<a>.Consecutive thisConsecutive = (BeginOrConsecutive<a>.Consecutive)this;
+                            BeginOrConsecutive<a>.Consecutive objConsecutive = (BeginOrConsecutive<a>.Consecutive)beginOrConsecutive;
+                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, thisConsecutive.item1, objConsecutive.item1))
                             {
-                                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, consecutive.item2, consecutive2.item2);
+                                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<a>(comp, thisConsecutive.item2, objConsecutive.item2);
                             }
                             return false;
                         }
@@ -393,24 +391,24 @@ namespace PointsLib.Triangulations
                 {
                     if (obj != null)
                     {
-                        int num = this is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
-                        int num2 = obj is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
-                        if (num == num2)
+                        int thisTag = this is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
+                        int objTag = obj is BeginOrConsecutive<a>.Consecutive ? 1 : 0;
+                        if (thisTag == objTag)
                         {
                             if (this is BeginOrConsecutive<a>.Begin)
                             {
-                                BeginOrConsecutive<a>.Begin begin = (BeginOrConsecutive<a>.Begin)this;
-                                BeginOrConsecutive<a>.Begin begin2 = (BeginOrConsecutive<a>.Begin)obj;
+                                BeginOrConsecutive<a>.Begin thisBegin = (BeginOrConsecutive<a>.Begin)this;
+                                BeginOrConsecutive<a>.Begin objBegin = (BeginOrConsecutive<a>.Begin)obj;
                                 // This overload uses ER equality, under which NaN equals NaN,
                                 // while Equals(object, IEqualityComparer) follows comp; for float
                                 // items the two can disagree.
-                                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(begin.item, begin2.item);
+                                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(thisBegin.item, objBegin.item);
                             }
-                            BeginOrConsecutive<a>.Consecutive consecutive = (BeginOrConsecutive<a>.Consecutive)this;
-                            BeginOrConsecutive<a>.Consecutive consecutive2 = (BeginOrConsecutive<a>.Consecutive)obj;
-                            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(consecutive.item1, consecutive2.item1))
+                            BeginOrConsecutive<a>.Consecutive thisConsecutive = (BeginOrConsecutive<a>.Consecutive)this;
+                            BeginOrConsecutive<a>.Consecutive objConsecutive = (BeginOrConsecutive<a>.Consecutive)obj;
+                            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(thisConsecutive.item1, objConsecutive.item1))
                             {
-                                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(consecutive.item2, consecutive2.item2);
+                                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<a>(thisConsecutive.item2, objConsecutive.item2);
                             }
                             return false;
                         }
