@@ -185,9 +185,9 @@ internal static partial class DelauneyGrapher
         /// The slot order is always (first box, wall-crossing, second box). Swapping arguments here
         /// would mix up the sets with no type error, since all three share one type.
         /// </summary>
-        public override FSharpOption<EdgeSetTriple> Invoke(EdgeSet newWCE)
+        public override FSharpOption<EdgeSetTriple> Invoke(EdgeSet newWallCrossingEdges)
         {
-            return FSharpOption<EdgeSetTriple>.Some(new EdgeSetTriple(firstBoxEdges, newWCE, secondBoxEdges));
+            return FSharpOption<EdgeSetTriple>.Some(new EdgeSetTriple(firstBoxEdges, newWallCrossingEdges, secondBoxEdges));
         }
     }
 
@@ -208,9 +208,9 @@ internal static partial class DelauneyGrapher
             this.secondBoxEdges = secondBoxEdges;
         }
 
-        public override FSharpOption<EdgeSetTriple> Invoke(EdgeSet newFBE)
+        public override FSharpOption<EdgeSetTriple> Invoke(EdgeSet newFirstBoxEdges)
         {
-            return FSharpOption<EdgeSetTriple>.Some(new EdgeSetTriple(newFBE, wallCrossingEdges, secondBoxEdges));
+            return FSharpOption<EdgeSetTriple>.Some(new EdgeSetTriple(newFirstBoxEdges, wallCrossingEdges, secondBoxEdges));
         }
     }
 
@@ -231,9 +231,9 @@ internal static partial class DelauneyGrapher
             this.firstBoxEdges = firstBoxEdges;
         }
 
-        public override FSharpOption<EdgeSetTriple> Invoke(EdgeSet newWCE)
+        public override FSharpOption<EdgeSetTriple> Invoke(EdgeSet newWallCrossingEdges)
         {
-            return FSharpOption<EdgeSetTriple>.Some(new EdgeSetTriple(firstBoxEdges, newWCE, secondBoxEdges));
+            return FSharpOption<EdgeSetTriple>.Some(new EdgeSetTriple(firstBoxEdges, newWallCrossingEdges, secondBoxEdges));
         }
     }
 
@@ -253,9 +253,9 @@ internal static partial class DelauneyGrapher
             this.firstBoxEdges = firstBoxEdges;
         }
 
-        public override FSharpOption<EdgeSetTriple> Invoke(EdgeSet newSBE)
+        public override FSharpOption<EdgeSetTriple> Invoke(EdgeSet newSecondBoxEdges)
         {
-            return FSharpOption<EdgeSetTriple>.Some(new EdgeSetTriple(firstBoxEdges, wallCrossingEdges, newSBE));
+            return FSharpOption<EdgeSetTriple>.Some(new EdgeSetTriple(firstBoxEdges, wallCrossingEdges, newSecondBoxEdges));
         }
     }
 

@@ -19,12 +19,12 @@ namespace PointsLib.Triangulations {
             internal static readonly EdgePartitionFactory Instance = new EdgePartitionFactory();
 
             public override FSharpOption<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>>>
-            Invoke(Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>> _arg1) {
+            Invoke(Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>> edgeSets) {
                 // The fields are read out of order, but the tuple built below restores Item1,
                 // Item2, Item3 to their places, so a change here must keep that order.
-                FSharpSet<TriangulationEdge> second = _arg1.Item2;
-                FSharpSet<TriangulationEdge> third = _arg1.Item3;
-                FSharpSet<TriangulationEdge> first = _arg1.Item1;
+                FSharpSet<TriangulationEdge> second = edgeSets.Item2;
+                FSharpSet<TriangulationEdge> third = edgeSets.Item3;
+                FSharpSet<TriangulationEdge> first = edgeSets.Item1;
                 return FSharpOption<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>>>.Some(
                     new Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>>(first, second, third));
             }
@@ -76,9 +76,9 @@ namespace PointsLib.Triangulations {
                 // Only a Pass state is processed; a Fail state is returned unchanged below, so
                 // after the first failure later edges are skipped and the failing edge is kept.
                 if (state is Expressions.PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>>, TwoDEdge>.Pass pass) {
-                    var emptydictionary = pass.item;
-                    var maybeemptydictionary = FSharpOption<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>>>.Some(emptydictionary);
-                    var processed = CreateEdgeProcessor(firstbox, edge).Invoke(maybeemptydictionary);
+                    var edgeSets = pass.item;
+                    var maybeEdgeSets = FSharpOption<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>>>.Some(edgeSets);
+                    var processed = CreateEdgeProcessor(firstbox, edge).Invoke(maybeEdgeSets);
                     // A null option is None in F#, so this branch is the case where processing the
                     // edge yielded no result.
                     if (processed == null) {
@@ -105,9 +105,9 @@ namespace PointsLib.Triangulations {
             }
 
             public override FSharpOption<bool> Invoke(TTriangle triangle) {
-                FSharpList<TwoDEdge> lst = edges(triangle);
+                FSharpList<TwoDEdge> triangleEdges = edges(triangle);
                 // The stop edge is passed as both of the first two arguments of ListContainsEdge.
-                return FSharpOption<bool>.Some(ListContainsEdge<TwoDEdge>(untiledge, untiledge, lst));
+                return FSharpOption<bool>.Some(ListContainsEdge<TwoDEdge>(untiledge, untiledge, triangleEdges));
             }
         }
 
@@ -188,9 +188,9 @@ namespace PointsLib.Triangulations {
             public override FSharpOption<Tuple<
                 Expressions.PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<Triangle2DRecord>, FSharpSet<TriangulationEdge>>, TwoDEdge>,
                 Tuple<Expressions.PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>>, TwoDEdge>, FSharpSet<Triangle2DRecord>>>>
-            Invoke(Tuple<Expressions.PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>>, TwoDEdge>, FSharpSet<Triangle2DRecord>> tupledArg) {
-                var edgeState = tupledArg.Item1;
-                FSharpSet<Triangle2DRecord> triangles = tupledArg.Item2;
+            Invoke(Tuple<Expressions.PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>>, TwoDEdge>, FSharpSet<Triangle2DRecord>> edgeStateAndTriangles) {
+                var edgeState = edgeStateAndTriangles.Item1;
+                FSharpSet<Triangle2DRecord> triangles = edgeStateAndTriangles.Item2;
                 return wallTriangleGenerator<TOrientation, TwoDEdge>(maybeUntilEdge, tree, firstbox, edgeState, triangles);
             }
         }
@@ -212,10 +212,10 @@ namespace PointsLib.Triangulations {
 
             public override HowToSplit<Tuple<SignPostTree<Tuple<RectilinearRectangle, RectilinearOrientation, RectilinearRectangle>, PlanarGeometry.Bare2DPoint>, FSharpSet<TriangulationEdge>, int>,
                 Expressions.PassFail<FSharpSet<Triangle2DRecord>, TwoDEdge>>
-            Invoke(Tuple<SignPostTree<Tuple<RectilinearRectangle, RectilinearOrientation, RectilinearRectangle>, PlanarGeometry.Bare2DPoint>, FSharpSet<TriangulationEdge>, int> tupledArg) {
-                var tree = tupledArg.Item1;
-                FSharpSet<TriangulationEdge> triangleedge = tupledArg.Item2;
-                int depth = tupledArg.Item3;
+            Invoke(Tuple<SignPostTree<Tuple<RectilinearRectangle, RectilinearOrientation, RectilinearRectangle>, PlanarGeometry.Bare2DPoint>, FSharpSet<TriangulationEdge>, int> treeEdgesAndDepth) {
+                var tree = treeEdgesAndDepth.Item1;
+                FSharpSet<TriangulationEdge> triangleedge = treeEdgesAndDepth.Item2;
+                int depth = treeEdgesAndDepth.Item3;
                 return wallCollectionGenerator<RectilinearOrientation>(maybeUntilEdge, tree, triangleedge, depth);
             }
         }
@@ -252,11 +252,11 @@ namespace PointsLib.Triangulations {
             internal NaNPointFilter() {
             }
 
-            public override bool Invoke(PlanarGeometry.Bare2DPoint _arg1) {
-                if (double.IsNaN(_arg1.XValue)) {
+            public override bool Invoke(PlanarGeometry.Bare2DPoint point) {
+                if (double.IsNaN(point.XValue)) {
                     return true;
                 }
-                return System.Double.IsNaN(_arg1.YValue);
+                return System.Double.IsNaN(point.YValue);
             }
         }
 
