@@ -25,34 +25,34 @@ namespace PointsLib.Triangulations
             int depth,
             SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint> leftchild,
             SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint> rightchild,
-            FSharpOption<Tuple<RectilinearRectangle, a, RectilinearRectangle>> matchValue_1,
+            FSharpOption<Tuple<RectilinearRectangle, a, RectilinearRectangle>> boundaries,
             Unit unitVar)
         {
-            // matchValue_1 must be Some here; wallCollectionGenerator only calls this after
+            // boundaries must be Some here; wallCollectionGenerator only calls this after
             // checking topSignPost is not null.
-            var someBoundaries = matchValue_1;
+            var someBoundaries = boundaries;
             var centralRectangle = someBoundaries.Value.Item1;
-            var tuple6 = partition(centralRectangle, incomingEdges);
-            var leftEdges = tuple6.Item2;
-            var rightEdges = tuple6.Item3;
-            var remainingIncomingEdges = tuple6.Item1;
+            var partitioned = partition(centralRectangle, incomingEdges);
+            var leftEdges = partitioned.Item2;
+            var rightEdges = partitioned.Item3;
+            var remainingIncomingEdges = partitioned.Item1;
 
-            PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<Triangle2DRecord>, FSharpSet<TriangulationEdge>>, TwoDEdge> ccd;
+            PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<Triangle2DRecord>, FSharpSet<TriangulationEdge>>, TwoDEdge> wallResult;
 
             // With no edges on the left side, no wall triangles are built for this box: remaining
             // edges pass through unchanged and the right edges go straight to the right child.
             if (Operators.Equals(leftEdges, SetModule.Empty<TriangulationEdge>()))
             {
-                var rightwalls_2 = SetModule.Empty<Triangle2DRecord>();
-                ccd = PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<Triangle2DRecord>, FSharpSet<TriangulationEdge>>, TwoDEdge>.NewPass(
-                    new Tuple<FSharpSet<TriangulationEdge>, FSharpSet<Triangle2DRecord>, FSharpSet<TriangulationEdge>>(remainingIncomingEdges, rightwalls_2, rightEdges));
+                var emptyWalls = SetModule.Empty<Triangle2DRecord>();
+                wallResult = PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<Triangle2DRecord>, FSharpSet<TriangulationEdge>>, TwoDEdge>.NewPass(
+                    new Tuple<FSharpSet<TriangulationEdge>, FSharpSet<Triangle2DRecord>, FSharpSet<TriangulationEdge>>(remainingIncomingEdges, emptyWalls, rightEdges));
             }
             else
             {
                 // Unfold keeps stepping the wall-triangle state until WallTriangleStep stops it;
                 // only the last state is kept, holding the final edge sets and triangles, or a
                 // failure.
-                var bc_1 = SeqModule.Unfold(
+                var wallStates = SeqModule.Unfold(
                     new WallTriangleStep<a>(maybeUntilEdge, tree, centralRectangle),
                     new Tuple<PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>>, TwoDEdge>, FSharpSet<Triangle2DRecord>>(
                         PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>, FSharpSet<TriangulationEdge>>, TwoDEdge>.NewPass(
@@ -60,43 +60,43 @@ namespace PointsLib.Triangulations
                         SetModule.Empty<Triangle2DRecord>()));
                 // Last throws if the unfolded sequence is empty, so WallTriangleStep must yield at
                 // least one state for a non-empty left edge set.
-                ccd = SeqModule.Last(bc_1);
+                wallResult = SeqModule.Last(wallStates);
             }
 
-            Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int> tuple;
-            PassFail<FSharpSet<Triangle2DRecord>, TwoDEdge> bcd;
-            Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int> tuple2;
-            if (ccd is PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<Triangle2DRecord>, FSharpSet<TriangulationEdge>>, TwoDEdge>.Pass passfail)
+            Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int> leftChildInput;
+            PassFail<FSharpSet<Triangle2DRecord>, TwoDEdge> nodeResult;
+            Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int> rightChildInput;
+            if (wallResult is PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<Triangle2DRecord>, FSharpSet<TriangulationEdge>>, TwoDEdge>.Pass wallPass)
             {
-                var senses = passfail.item.Item2;
-                rightEdges = passfail.item.Item3;
+                var wallTriangles = wallPass.item.Item2;
+                rightEdges = wallPass.item.Item3;
                 // On a pass, Item1 becomes the edge set handed to the left child; the remaining
                 // and left sets from partition are replaced by what the wall step left over.
-                leftEdges = passfail.item.Item1;
-                tuple = new Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int>(leftchild, leftEdges, depth + 1);
-                bcd = PassFail<FSharpSet<Triangle2DRecord>, TwoDEdge>.NewPass(senses);
-                tuple2 = new Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int>(rightchild, rightEdges, depth + 1);
+                leftEdges = wallPass.item.Item1;
+                leftChildInput = new Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int>(leftchild, leftEdges, depth + 1);
+                nodeResult = PassFail<FSharpSet<Triangle2DRecord>, TwoDEdge>.NewPass(wallTriangles);
+                rightChildInput = new Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int>(rightchild, rightEdges, depth + 1);
             }
             else
             {
                 // On failure both children get empty edge sets, so wallCollectionGenerator ends at
                 // them at once and only the failing edge travels up.
-                var fail = (PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<Triangle2DRecord>, FSharpSet<TriangulationEdge>>, TwoDEdge>.Fail)ccd;
-                var dArg_2 = fail.item;
-                tuple = new Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int>(leftchild, SetModule.Empty<TriangulationEdge>(), depth + 1);
-                bcd = PassFail<FSharpSet<Triangle2DRecord>, TwoDEdge>.NewFail(dArg_2);
-                tuple2 = new Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int>(rightchild, SetModule.Empty<TriangulationEdge>(), depth + 1);
+                var fail = (PassFail<Tuple<FSharpSet<TriangulationEdge>, FSharpSet<Triangle2DRecord>, FSharpSet<TriangulationEdge>>, TwoDEdge>.Fail)wallResult;
+                var failedEdge = fail.item;
+                leftChildInput = new Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int>(leftchild, SetModule.Empty<TriangulationEdge>(), depth + 1);
+                nodeResult = PassFail<FSharpSet<Triangle2DRecord>, TwoDEdge>.NewFail(failedEdge);
+                rightChildInput = new Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int>(rightchild, SetModule.Empty<TriangulationEdge>(), depth + 1);
             }
 
             // Negative depth selects a parallel split for both children; zero or positive depth
             // selects a serial split. Both children always get depth + 1.
             if (depth < 0)
             {
-                return HowToSplit<Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int>, PassFail<FSharpSet<Triangle2DRecord>, TwoDEdge>>.NewParallel(tuple, bcd, tuple2);
+                return HowToSplit<Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int>, PassFail<FSharpSet<Triangle2DRecord>, TwoDEdge>>.NewParallel(leftChildInput, nodeResult, rightChildInput);
             }
             else
             {
-                return HowToSplit<Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int>, PassFail<FSharpSet<Triangle2DRecord>, TwoDEdge>>.NewSerial(tuple, bcd, tuple2);
+                return HowToSplit<Tuple<SignPostTree<Tuple<RectilinearRectangle, a, RectilinearRectangle>, Bare2DPoint>, FSharpSet<TriangulationEdge>, int>, PassFail<FSharpSet<Triangle2DRecord>, TwoDEdge>>.NewSerial(leftChildInput, nodeResult, rightChildInput);
             }
         }
 
@@ -139,22 +139,22 @@ namespace PointsLib.Triangulations
         {
             if (pfSet1 is PassFail<FSharpSet<a>, b>.Fail)
             {
-                var maperror = ((PassFail<FSharpSet<a>, b>.Fail)(pfSet1)).item;
-                return PassFail<FSharpSet<a>, b>.NewFail(maperror);
+                var error = ((PassFail<FSharpSet<a>, b>.Fail)(pfSet1)).item;
+                return PassFail<FSharpSet<a>, b>.NewFail(error);
             }
 
-            var mapPass = (PassFail<FSharpSet<a>, b>.Pass)pfSet1;
-            var m3 = mapPass.item;
+            var pass1 = (PassFail<FSharpSet<a>, b>.Pass)pfSet1;
+            var set1 = pass1.item;
 
             if (pfSet2 is PassFail<FSharpSet<a>, b>.Fail)
             {
-                var maperror = ((PassFail<FSharpSet<a>, b>.Fail)(pfSet2)).item;
-                return PassFail<FSharpSet<a>, b>.NewFail(maperror);
+                var error = ((PassFail<FSharpSet<a>, b>.Fail)(pfSet2)).item;
+                return PassFail<FSharpSet<a>, b>.NewFail(error);
             }
 
-            var mapPass2 = (PassFail<FSharpSet<a>, b>.Pass)pfSet2;
-            var m4 = mapPass2.item;
-            return PassFail<FSharpSet<a>, b>.NewPass(SetModule.Union(m3, m4));
+            var pass2 = (PassFail<FSharpSet<a>, b>.Pass)pfSet2;
+            var set2 = pass2.item;
+            return PassFail<FSharpSet<a>, b>.NewPass(SetModule.Union(set1, set2));
         }
 
         /// <summary>
@@ -208,9 +208,9 @@ namespace PointsLib.Triangulations
         {
             // NaN coordinates are checked before the tree is built, since they cannot be ordered
             // along an axis.
-            var ifNaNInList = ListModule.Exists(NaNPointFilter.Instance, points);
+            var containsNaN = ListModule.Exists(NaNPointFilter.Instance, points);
 
-            if (ifNaNInList)
+            if (containsNaN)
             {
                 throw new ArgumentException("the pointset contained NaNs");
             }
@@ -242,9 +242,9 @@ namespace PointsLib.Triangulations
             /// True when the point's ordered pair along the direction is no greater than the
             /// midvalue's, so a point equal to the median counts on this side.
             /// </summary>
-            public override bool Invoke(Bare2DPoint point2)
+            public override bool Invoke(Bare2DPoint point)
             {
-                return LanguagePrimitives.HashCompare.GenericGreaterOrEqualIntrinsic(orderPair(direction, midvalue), orderPair(direction, point2));
+                return LanguagePrimitives.HashCompare.GenericGreaterOrEqualIntrinsic(orderPair(direction, midvalue), orderPair(direction, point));
             }
         }
     }
