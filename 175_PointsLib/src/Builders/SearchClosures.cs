@@ -122,13 +122,13 @@ namespace Builders
                 this.point = point;
             }
             
-            public override Microsoft.FSharp.Core.FSharpOption<Tuple<TPoint,double>> Invoke(Microsoft.FSharp.Core.FSharpOption<Tuple<TPoint,double>> current, Tuple<TPoint,TNodeInfo> tupledArg)
+            public override Microsoft.FSharp.Core.FSharpOption<Tuple<TPoint,double>> Invoke(Microsoft.FSharp.Core.FSharpOption<Tuple<TPoint,double>> current, Tuple<TPoint,TNodeInfo> nodeValue)
             {
-                TPoint candidate = tupledArg.Item1;
+                TPoint candidate = nodeValue.Item1;
                 double sqDistance = PointsLib.CoordinateExtensionsFSharp.SqDistanceToPoint(point, candidate);
                 // A None option is represented as null at run time, so this test means a best
                 // point already exists.
-                if (!object.Equals(current, (object) null))
+                if (!object.Equals(current, null))
                 {
                     double bestSqDistance = current.Value.Item2;
                     // A tie keeps the earlier point, because only a strictly smaller squared
@@ -155,9 +155,9 @@ namespace Builders
             {
             }
             
-            public override bool Invoke(Tuple<TSplitPoint,PointsLib.DataStructures.CoordinateDirection> tupledArg, MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>> branch, Microsoft.FSharp.Core.FSharpOption<Tuple<TFound,double>> current)
+            public override bool Invoke(Tuple<TSplitPoint,PointsLib.DataStructures.CoordinateDirection> split, MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>> branch, Microsoft.FSharp.Core.FSharpOption<Tuple<TFound,double>> current)
             {
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
+                PointsLib.DataStructures.CoordinateDirection direction = split.Item2;
                 // Only Node carries a point. Any other case of the tree is treated as empty and
                 // skipped.
                 if (!(branch is MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>>.Node))
@@ -166,7 +166,7 @@ namespace Builders
                 MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>>.Node node = (MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>>.Node) branch;
                 // With no best point yet there is nothing to compare against, so the branch has to
                 // be searched.
-                if (object.Equals(current, (object) null))
+                if (object.Equals(current, null))
                     return true;
                 
                 double bestSqDistance = current.Value.Item2;
@@ -201,10 +201,10 @@ namespace Builders
             /// Passes the split point and its axis through to the tree's rule. The query point is
             /// fixed when this chooser is created.
             /// </summary>
-            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection> tupledArg)
+            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection> split)
             {
-                PointsLib.I3DCoordinate splitPoint = tupledArg.Item1;
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
+                PointsLib.I3DCoordinate splitPoint = split.Item1;
+                PointsLib.DataStructures.CoordinateDirection direction = split.Item2;
                 return this.@this.downruleTo(point, splitPoint, direction);
             }
         }
@@ -225,10 +225,10 @@ namespace Builders
                 this.inner = inner;
             }
             
-            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<TPoint,PointsLib.DataStructures.CoordinateDirection> tupledArg)
+            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<TPoint,PointsLib.DataStructures.CoordinateDirection> split)
             {
-                TPoint splitPoint = tupledArg.Item1;
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
+                TPoint splitPoint = split.Item1;
+                PointsLib.DataStructures.CoordinateDirection direction = split.Item2;
                 return inner.Invoke(new Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection>(splitPoint, direction));
             }
         }
@@ -250,9 +250,9 @@ namespace Builders
                 this.sqRadius = sqRadius;
             }
             
-            public override Microsoft.FSharp.Collections.FSharpList<TPoint> Invoke(Microsoft.FSharp.Collections.FSharpList<TPoint> list, Tuple<TPoint,TNodeInfo> tupledArg)
+            public override Microsoft.FSharp.Collections.FSharpList<TPoint> Invoke(Microsoft.FSharp.Collections.FSharpList<TPoint> list, Tuple<TPoint,TNodeInfo> nodeValue)
             {
-                TPoint candidate = tupledArg.Item1;
+                TPoint candidate = nodeValue.Item1;
                 // The comparison is strict, so a point exactly on the radius is left out. A
                 // squared radius of zero or less collects nothing.
                 if (PointsLib.CoordinateExtensionsFSharp.SqDistanceToPoint(point, candidate) < sqRadius)
@@ -279,7 +279,7 @@ namespace Builders
                 this.sqRadius = sqRadius;
             }
             
-            public override bool Invoke(Tuple<TSplitPoint,PointsLib.DataStructures.CoordinateDirection> tupledArg, MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>> branch, TState state)
+            public override bool Invoke(Tuple<TSplitPoint,PointsLib.DataStructures.CoordinateDirection> split, MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>> branch, TState state)
             {
                 MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>>.Node node;
                 // A branch that is not a Node holds no point and is never entered.
@@ -303,10 +303,10 @@ namespace Builders
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
             public PointsLib.I3DCoordinate point;
             
-            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection> tupledArg)
+            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection> split)
             {
-                PointsLib.I3DCoordinate splitPoint = tupledArg.Item1;
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
+                PointsLib.I3DCoordinate splitPoint = split.Item1;
+                PointsLib.DataStructures.CoordinateDirection direction = split.Item2;
                 return this.@this.downruleTo(point, splitPoint, direction);
             }
         }
@@ -323,10 +323,10 @@ namespace Builders
                 this.inner = inner;
             }
             
-            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<TPoint,PointsLib.DataStructures.CoordinateDirection> tupledArg)
+            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<TPoint,PointsLib.DataStructures.CoordinateDirection> split)
             {
-                TPoint splitPoint = tupledArg.Item1;
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
+                TPoint splitPoint = split.Item1;
+                PointsLib.DataStructures.CoordinateDirection direction = split.Item2;
                 return inner.Invoke(new Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection>(splitPoint, direction));
             }
         }
@@ -348,11 +348,11 @@ namespace Builders
                 this.sqRadius = sqRadius;
             }
             
-            public override Microsoft.FSharp.Core.FSharpOption<Tuple<TPoint,double>> Invoke(Microsoft.FSharp.Core.FSharpOption<Tuple<TPoint,double>> current, Tuple<TPoint,TNodeInfo> tupledArg)
+            public override Microsoft.FSharp.Core.FSharpOption<Tuple<TPoint,double>> Invoke(Microsoft.FSharp.Core.FSharpOption<Tuple<TPoint,double>> current, Tuple<TPoint,TNodeInfo> nodeValue)
             {
-                TPoint candidate = tupledArg.Item1;
+                TPoint candidate = nodeValue.Item1;
                 double sqDistance = PointsLib.CoordinateExtensionsFSharp.SqDistanceToPoint(point, candidate);
-                if (!object.Equals(current, (object) null))
+                if (!object.Equals(current, null))
                 {
                     double bestSqDistance = current.Value.Item2;
                     // A tie with the current best keeps the earlier point.
@@ -382,9 +382,9 @@ namespace Builders
                 this.sqRadius = sqRadius;
             }
             
-            public override bool Invoke(Tuple<TSplitPoint,PointsLib.DataStructures.CoordinateDirection> tupledArg, MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>> branch, Microsoft.FSharp.Core.FSharpOption<Tuple<TFound,double>> current)
+            public override bool Invoke(Tuple<TSplitPoint,PointsLib.DataStructures.CoordinateDirection> split, MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>> branch, Microsoft.FSharp.Core.FSharpOption<Tuple<TFound,double>> current)
             {
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
+                PointsLib.DataStructures.CoordinateDirection direction = split.Item2;
                 if (!(branch is MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>>.Node))
                     return false;
                 
@@ -393,7 +393,7 @@ namespace Builders
                 double coordinate = direction.Coord<TPoint>(nodePoint);
                 // With no best point yet, the squared radius stands in as the bound, so branches
                 // beyond it are skipped from the start.
-                if (object.Equals(current, (object) null))
+                if (object.Equals(current, null))
                     return coordinate * coordinate < sqRadius;
                 
                 double bestSqDistance = current.Value.Item2;
@@ -408,10 +408,10 @@ namespace Builders
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
             public PointsLib.I3DCoordinate point;
             
-            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection> tupledArg)
+            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection> split)
             {
-                PointsLib.I3DCoordinate splitPoint = tupledArg.Item1;
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
+                PointsLib.I3DCoordinate splitPoint = split.Item1;
+                PointsLib.DataStructures.CoordinateDirection direction = split.Item2;
                 return this.@this.downruleTo(point, splitPoint, direction);
             }
         }
@@ -428,10 +428,10 @@ namespace Builders
                 this.inner = inner;
             }
             
-            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<TPoint,PointsLib.DataStructures.CoordinateDirection> tupledArg)
+            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<TPoint,PointsLib.DataStructures.CoordinateDirection> split)
             {
-                TPoint splitPoint = tupledArg.Item1;
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
+                TPoint splitPoint = split.Item1;
+                PointsLib.DataStructures.CoordinateDirection direction = split.Item2;
                 return inner.Invoke(new Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection>(splitPoint, direction));
             }
         }
@@ -472,9 +472,9 @@ namespace Builders
                 this.containerForNeighbours = containerForNeighbours;
             }
             
-            public override Microsoft.FSharp.Core.Unit Invoke(TState state, Tuple<TNeighbour,TNodeInfo> tupledArg)
+            public override Microsoft.FSharp.Core.Unit Invoke(TState state, Tuple<TNeighbour,TNodeInfo> nodeValue)
             {
-                containerForNeighbours.AddConditional(tupledArg.Item1);
+                containerForNeighbours.AddConditional(nodeValue.Item1);
                 // The unit value is represented as null.
                 return null;
             }
@@ -494,9 +494,9 @@ namespace Builders
                 this.containerForNeighbours = containerForNeighbours;
             }
             
-            public override bool Invoke(Tuple<TSplitPoint,PointsLib.DataStructures.CoordinateDirection> tupledArg, MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>> branch, TState state)
+            public override bool Invoke(Tuple<TSplitPoint,PointsLib.DataStructures.CoordinateDirection> split, MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>> branch, TState state)
             {
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
+                PointsLib.DataStructures.CoordinateDirection direction = split.Item2;
                 MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>>.Node node;
                 if (branch is MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>>.Node)
                     node = (MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>>.Node) branch;
@@ -518,10 +518,10 @@ namespace Builders
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
             public PointsLib.I3DCoordinate point;
             
-            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection> tupledArg)
+            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection> split)
             {
-                PointsLib.I3DCoordinate splitPoint = tupledArg.Item1;
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
+                PointsLib.I3DCoordinate splitPoint = split.Item1;
+                PointsLib.DataStructures.CoordinateDirection direction = split.Item2;
                 return this.@this.downruleTo(point, splitPoint, direction);
             }
         }
@@ -538,10 +538,10 @@ namespace Builders
                 this.inner = inner;
             }
             
-            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<TPoint,PointsLib.DataStructures.CoordinateDirection> tupledArg)
+            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<TPoint,PointsLib.DataStructures.CoordinateDirection> split)
             {
-                TPoint splitPoint = tupledArg.Item1;
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
+                TPoint splitPoint = split.Item1;
+                PointsLib.DataStructures.CoordinateDirection direction = split.Item2;
                 return inner.Invoke(new Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection>(splitPoint, direction));
             }
         }
@@ -583,9 +583,9 @@ namespace Builders
                 this.containerForNeighbours = containerForNeighbours;
             }
             
-            public override Microsoft.FSharp.Core.Unit Invoke(TState state, Tuple<TNeighbour,TNodeInfo> tupledArg)
+            public override Microsoft.FSharp.Core.Unit Invoke(TState state, Tuple<TNeighbour,TNodeInfo> nodeValue)
             {
-                TNeighbour candidate = tupledArg.Item1;
+                TNeighbour candidate = nodeValue.Item1;
                 PointsLib.I3DCoordinate other = candidate;
                 if (PointsLib.CoordinateExtensionsFSharp.SqDistanceToPoint(point, other) < sqRadius)
                 {
@@ -614,9 +614,9 @@ namespace Builders
                 this.containerForNeighbours = containerForNeighbours;
             }
             
-            public override bool Invoke(Tuple<TSplitPoint,PointsLib.DataStructures.CoordinateDirection> tupledArg, MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>> branch, TState state)
+            public override bool Invoke(Tuple<TSplitPoint,PointsLib.DataStructures.CoordinateDirection> split, MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>> branch, TState state)
             {
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
+                PointsLib.DataStructures.CoordinateDirection direction = split.Item2;
                 MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>>.Node node;
                 if (branch is MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>>.Node)
                     node = (MathsLib.DataStructures.BinaryTree<Tuple<TPoint,TNodeInfo>>.Node) branch;
@@ -641,10 +641,10 @@ namespace Builders
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
             public PointsLib.I3DCoordinate point;
             
-            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection> tupledArg)
+            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection> split)
             {
-                PointsLib.I3DCoordinate splitPoint = tupledArg.Item1;
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
+                PointsLib.I3DCoordinate splitPoint = split.Item1;
+                PointsLib.DataStructures.CoordinateDirection direction = split.Item2;
                 return this.@this.downruleTo(point, splitPoint, direction);
             }
         }
@@ -661,10 +661,10 @@ namespace Builders
                 this.inner = inner;
             }
             
-            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<TPoint,PointsLib.DataStructures.CoordinateDirection> tupledArg)
+            public override MathsLib.DataStructures.BinaryTrees.DirectionChoice Invoke(Tuple<TPoint,PointsLib.DataStructures.CoordinateDirection> split)
             {
-                TPoint splitPoint = tupledArg.Item1;
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
+                TPoint splitPoint = split.Item1;
+                PointsLib.DataStructures.CoordinateDirection direction = split.Item2;
                 return inner.Invoke(new Tuple<PointsLib.I3DCoordinate,PointsLib.DataStructures.CoordinateDirection>(splitPoint, direction));
             }
         }
@@ -700,11 +700,11 @@ namespace Builders
             {
             }
             
-            public override MathsLib.DataStructures.BinaryTrees.HowToSplit<Tuple<System.Collections.Generic.IEnumerable<TPoint>,PointsLib.DataStructures.CoordinateDirection,int>,Tuple<TPoint,PointsLib.DataStructures.CoordinateDirection>> Invoke(Tuple<System.Collections.Generic.IEnumerable<TPoint>,PointsLib.DataStructures.CoordinateDirection,int> tupledArg)
+            public override MathsLib.DataStructures.BinaryTrees.HowToSplit<Tuple<System.Collections.Generic.IEnumerable<TPoint>,PointsLib.DataStructures.CoordinateDirection,int>,Tuple<TPoint,PointsLib.DataStructures.CoordinateDirection>> Invoke(Tuple<System.Collections.Generic.IEnumerable<TPoint>,PointsLib.DataStructures.CoordinateDirection,int> splitState)
             {
-                System.Collections.Generic.IEnumerable<TPoint> points = tupledArg.Item1;
-                PointsLib.DataStructures.CoordinateDirection direction = tupledArg.Item2;
-                int depth = tupledArg.Item3;
+                System.Collections.Generic.IEnumerable<TPoint> points = splitState.Item1;
+                PointsLib.DataStructures.CoordinateDirection direction = splitState.Item2;
+                int depth = splitState.Item3;
                 // An empty set ends this branch of the build, so every later step can assume at
                 // least one point.
                 if (Microsoft.FSharp.Collections.SeqModule.IsEmpty<TPoint>(points))
