@@ -18,16 +18,16 @@ namespace Builders
 
             public int offsetZ;
 
-            public override FSharpOption<Tuple<int, int, int>> Invoke(Tuple<int, int, int> tupledArg)
+            public override FSharpOption<Tuple<int, int, int>> Invoke(Tuple<int, int, int> cell)
             {
-                int item = tupledArg.Item1;
-                int item2 = tupledArg.Item2;
-                int item3 = tupledArg.Item3;
+                int cellX = cell.Item1;
+                int cellY = cell.Item2;
+                int cellZ = cell.Item3;
                 // The neighbour at (offset + argument) is returned only if that exact cell is in
                 // the owning set; for example offset (1,0,0) applied to (2,3,4) looks up (3,3,4).
-                if (this.@this.set.Contains(new Tuple<int, int, int>(offsetX + item, offsetY + item2, offsetZ + item3)))
+                if (this.@this.set.Contains(new Tuple<int, int, int>(offsetX + cellX, offsetY + cellY, offsetZ + cellZ)))
                 {
-                    return FSharpOption<Tuple<int, int, int>>.Some(new Tuple<int, int, int>(offsetX + item, offsetY + item2, offsetZ + item3));
+                    return FSharpOption<Tuple<int, int, int>>.Some(new Tuple<int, int, int>(offsetX + cellX, offsetY + cellY, offsetZ + cellZ));
                 }
 
                 // A null reference is how FSharpOption represents None, so callers see a missing
