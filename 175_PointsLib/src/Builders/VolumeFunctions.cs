@@ -108,9 +108,9 @@ namespace Builders
                 this.inner = inner;
             }
 
-            public override string Invoke(string arg20)
+            public override string Invoke(string secondArgument)
             {
-                return this.inner.Invoke(arg20);
+                return this.inner.Invoke(secondArgument);
             }
         }
 
@@ -130,10 +130,10 @@ namespace Builders
                 this.outer = outer;
             }
 
-            public override Microsoft.FSharp.Core.FSharpFunc<string, string> Invoke(string arg10)
+            public override Microsoft.FSharp.Core.FSharpFunc<string, string> Invoke(string firstArgument)
             {
-                Microsoft.FSharp.Core.FSharpFunc<string, string> clo = this.outer.Invoke(arg10);
-                return new VolumeFunctions.ComposedStringFunction(clo);
+                Microsoft.FSharp.Core.FSharpFunc<string, string> partialResult = this.outer.Invoke(firstArgument);
+                return new VolumeFunctions.ComposedStringFunction(partialResult);
             }
         }
 
@@ -149,11 +149,10 @@ namespace Builders
             /// </summary>
             public override Tuple<I3DCoordinate, I3DCoordinate, Vector3d> Invoke(I3DCoordinate x)
             {
-                I3DCoordinate arg0 = x;
-                Plane x2 = this.@this.plane;
+                Plane plane = this.@this.plane;
                 // The normal passed is the normalised one, so the crossing point is computed along
                 // a unit direction.
-                return VolumeFunctions.akp(arg0, x2.crossingPoint1<I3DCoordinate>(x, x2.normalisedNormal));
+                return VolumeFunctions.akp(x, plane.crossingPoint1<I3DCoordinate>(x, plane.normalisedNormal));
             }
         }
 
@@ -174,8 +173,8 @@ namespace Builders
             /// </summary>
             public override PointAssco Invoke(I3DCoordinate x)
             {
-                Tuple<I3DCoordinate, I3DCoordinate, Vector3d> tuple = this.func1.Invoke(x);
-                return new PointAssco(tuple.Item1, tuple.Item2, tuple.Item3);
+                Tuple<I3DCoordinate, I3DCoordinate, Vector3d> parts = this.func1.Invoke(x);
+                return new PointAssco(parts.Item1, parts.Item2, parts.Item3);
             }
         }
 
