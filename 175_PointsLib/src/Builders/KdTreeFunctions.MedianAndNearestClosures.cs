@@ -45,7 +45,7 @@ namespace Builders
             /// The element itself is ignored; it is kept with probability stillToChoose /
             /// possible.Length, so stillToChoose are expected to be kept on average.
             /// </summary>
-            public override bool Invoke(T _arg1)
+            public override bool Invoke(T element)
             {
                 return random.Next(possible.Length) < stillToChoose;
             }

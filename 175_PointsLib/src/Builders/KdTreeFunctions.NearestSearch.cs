@@ -27,35 +27,35 @@ namespace Builders
                 BinaryTree<Tuple<VectorNd,int>> second = null;
                 if (tree is BinaryTree<Tuple<VectorNd,int>>.Node)
                 {
-                    var tree1 = (BinaryTree<Tuple<VectorNd,int>>.Node)tree;
+                    var descentNode = (BinaryTree<Tuple<VectorNd,int>>.Node)tree;
                     // With only one child present, it is searched and there is no far side to
                     // consider.
-                    if (tree1.Item3.IsEmpty)
+                    if (descentNode.Item3.IsEmpty)
                     {
-                        first = tree1.Item1;
+                        first = descentNode.Item1;
                         second = BinaryTree<Tuple<VectorNd,int>>.Empty;
                     }
                     else
                     {
-                        if (tree1.Item1.IsEmpty)
+                        if (descentNode.Item1.IsEmpty)
                         {
-                            first = tree1.Item3;
+                            first = descentNode.Item3;
                             second = BinaryTree<Tuple<VectorNd,int>>.Empty;
                         }
                         else
                         {
-                            int axis = tree1.Item2.Item2;
+                            int axis = descentNode.Item2.Item2;
                             // A split value greater than the query's coordinate puts the query on
                             // the Item1 side, which is searched first.
                             if (splitPoint[axis] - point[axis] > 0)
                             {
-                                first = tree1.Item1;
-                                second = tree1.Item3;
+                                first = descentNode.Item1;
+                                second = descentNode.Item3;
                             }
                             else
                             {
-                                first = tree1.Item3;
-                                second = tree1.Item1;
+                                first = descentNode.Item3;
+                                second = descentNode.Item1;
                             }
                         }
                     }
@@ -69,30 +69,30 @@ namespace Builders
                 // Offered after the near side, so the box cutoff has usually tightened before the
                 // plane test.
                 boxForFarnesses.AddConditional(splitPoint);
-                bool flag;
+                bool searchFarSide;
                 if (tree is BinaryTree<Tuple<VectorNd,int>>.Node)
                 {
-                    var tree2 = (BinaryTree<Tuple<VectorNd,int>>.Node)tree;
-                    if (tree2.Item1.IsEmpty || tree2.Item3.IsEmpty)
+                    var farTestNode = (BinaryTree<Tuple<VectorNd,int>>.Node)tree;
+                    if (farTestNode.Item1.IsEmpty || farTestNode.Item3.IsEmpty)
                     {
-                        flag = false;
+                        searchFarSide = false;
                     }
                     else
                     {
-                        var axis = tree2.Item2.Item2;
-                        var splitPoint1 = tree2.Item2.Item1;
-                        var diff = splitPoint1[axis] - point[axis];
+                        var axis = farTestNode.Item2.Item2;
+                        var nodeSplitPoint = farTestNode.Item2.Item1;
+                        var diff = nodeSplitPoint[axis] - point[axis];
                         // Squared distance from the query to the splitting plane. For example,
                         // with split 5 and query 3, 4 < cutoff decides whether the far side can
                         // hold a closer point.
-                        flag = diff * diff < boxForFarnesses.EntryCutoff();
+                        searchFarSide = diff * diff < boxForFarnesses.EntryCutoff();
                     }
                 }
                 else
                 {
-                    flag = false;
+                    searchFarSide = false;
                 }
-                if (flag)
+                if (searchFarSide)
                 {
                     // The far side is taken by looping instead of recursing, which keeps the
                     // recursion depth down to the near-side descents.

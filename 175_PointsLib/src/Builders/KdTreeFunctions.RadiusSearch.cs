@@ -25,32 +25,32 @@ namespace Builders
                 BinaryTree<Tuple<VectorNd,int>> second = null;
                 if (tree is BinaryTree<Tuple<VectorNd,int>>.Node)
                 {
-                    var tree1 = (BinaryTree<Tuple<VectorNd,int>>.Node)tree;
-                    if (tree1.Item3.IsEmpty)
+                    var descentNode = (BinaryTree<Tuple<VectorNd,int>>.Node)tree;
+                    if (descentNode.Item3.IsEmpty)
                     {
-                        first = tree1.Item1;
+                        first = descentNode.Item1;
                         second = BinaryTree<Tuple<VectorNd,int>>.Empty;
                     }
                     else
                     {
-                        if (tree1.Item1.IsEmpty)
+                        if (descentNode.Item1.IsEmpty)
                         {
-                            first = tree1.Item3;
+                            first = descentNode.Item3;
                             second = BinaryTree<Tuple<VectorNd,int>>.Empty;
                         }
                         else
                         {
-                            int axis = tree1.Item2.Item2;
-                            VectorNd splitPoint = tree1.Item2.Item1;
+                            int axis = descentNode.Item2.Item2;
+                            VectorNd splitPoint = descentNode.Item2.Item1;
                             if (splitPoint[axis] - point[axis] > 0)
                             {
-                                first = tree1.Item1;
-                                second = tree1.Item3;
+                                first = descentNode.Item1;
+                                second = descentNode.Item3;
                             }
                             else
                             {
-                                first = tree1.Item3;
-                                second = tree1.Item1;
+                                first = descentNode.Item3;
+                                second = descentNode.Item1;
                             }
                         }
                     }
@@ -60,52 +60,51 @@ namespace Builders
                     first = BinaryTree<Tuple<VectorNd,int>>.Empty;
                     second = BinaryTree<Tuple<VectorNd,int>>.Empty;
                 }
-                var neighbours1 = RadiusSearch(squareLength, point, sqRadius, first, neighbours);
-                FSharpList<VectorNd> neighbours2;
+                var nearSideFound = RadiusSearch(squareLength, point, sqRadius, first, neighbours);
+                FSharpList<VectorNd> found;
                 // A node is added whenever its point lies within the radius, including nodes
                 // with two empty children.
                 if (tree is BinaryTree<Tuple<VectorNd,int>>.Node && squareLength.Invoke(point - ((BinaryTree<Tuple<VectorNd,int>>.Node)tree).Item2.Item1) < sqRadius)
                 {
-                    neighbours2 = FSharpList<VectorNd>.Cons(((BinaryTree<Tuple<VectorNd,int>>.Node)tree).Item2.Item1, neighbours1);
+                    found = FSharpList<VectorNd>.Cons(((BinaryTree<Tuple<VectorNd,int>>.Node)tree).Item2.Item1, nearSideFound);
                 }
                 else
                 {
-                    neighbours2 = neighbours1;
+                    found = nearSideFound;
                 }
-                var neighbours3 = neighbours2;
-                bool g;
+                bool searchFarSide;
                 if (tree is BinaryTree<Tuple<VectorNd,int>>.Node)
                 {
-                    var tree1 = (BinaryTree<Tuple<VectorNd,int>>.Node)tree;
+                    var farTestNode = (BinaryTree<Tuple<VectorNd,int>>.Node)tree;
                     // With Item1 empty, second is always Empty here, so there is nothing further
                     // to visit.
-                    if (tree1.Item1.IsEmpty)
+                    if (farTestNode.Item1.IsEmpty)
                     {
-                        g = false;
+                        searchFarSide = false;
                     }
                     else
                     {
-                        var axis = tree1.Item2.Item2;
-                        var splitPoint = tree1.Item2.Item1;
+                        var axis = farTestNode.Item2.Item2;
+                        var splitPoint = farTestNode.Item2.Item1;
                         var diff = splitPoint[axis] - point[axis];
                         // The far side is visited only if the splitting plane lies inside the
                         // radius. For example, a plane 2 away with sqRadius 9 gives 4 < 9, so it
                         // is searched.
-                        g = diff * diff < sqRadius;
+                        searchFarSide = diff * diff < sqRadius;
                     }
                 }
                 else
                 {
-                    g = false;
+                    searchFarSide = false;
                 }
-                if (g)
+                if (searchFarSide)
                 {
                     tree = second;
-                    neighbours = neighbours3;
+                    neighbours = found;
                 }
                 else
                 {
-                    return neighbours3;
+                    return found;
                 }
             }
         }
