@@ -102,8 +102,8 @@ namespace PointsLib.DataStructures
         {
             // The radius is squared because the length functions return squared values; radius 2
             // gives a bound of 4.
-            double num = radius * radius;
-            return KdTreeFunctions.RadiusSearch(squareLength, point, num, tree, FSharpList<VectorNd>.Empty);
+            double sqRadius = radius * radius;
+            return KdTreeFunctions.RadiusSearch(squareLength, point, sqRadius, tree, FSharpList<VectorNd>.Empty);
         }
     }
 
