@@ -19,7 +19,7 @@ namespace Builders
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(unitVar =>
             {
                 FSharpAsync<SharedPQImpMsg<a>> received = inbox.Receive(null);
-                FSharpFunc<SharedPQImpMsg<a>,FSharpAsync<Unit>> fSharpFunc = FSharpFunc<SharedPQImpMsg<a>, FSharpAsync<Unit>>.FromConverter((msg) =>
+                FSharpFunc<SharedPQImpMsg<a>,FSharpAsync<Unit>> handleMessage = FSharpFunc<SharedPQImpMsg<a>, FSharpAsync<Unit>>.FromConverter((msg) =>
                 {
                     {
                         // A TryTake reads the front with Peek, pops it, and then replies, so the
@@ -27,12 +27,12 @@ namespace Builders
                         bool tryTake = msg is SharedPQImpMsg<a>.TryTake;
                         if (tryTake)
                         {
-                            var _take = msg as SharedPQImpMsg<a>.TryTake;
+                            var takeMsg = msg as SharedPQImpMsg<a>.TryTake;
 
-                            var take = _take.item;
+                            var replyChannel = takeMsg.item;
                             var front = PQ.Peek();
                             PQ.Pop();
-                            take.Reply(front);
+                            replyChannel.Reply(front);
                             // Each handled message recurses into a new loop step; the loop keeps
                             // running only while messages match a known case.
                             return RunAgentLoop(PQ, inbox, null);
@@ -42,13 +42,13 @@ namespace Builders
                             bool put = msg is SharedPQImpMsg<a>.Put;
                             if (put)
                             {
-                                var _put = msg as SharedPQImpMsg<a>.Put;
+                                var putMsg = msg as SharedPQImpMsg<a>.Put;
 
-                                var value = _put.item2;
-                                var key = _put.item1;
+                                var priority = putMsg.item2;
+                                var element = putMsg.item1;
                                 // Put carries the item and its priority as two fields, and they
                                 // are stored as one (item, priority) tuple.
-                                PQ.Add(new Tuple<a, double>(key, value));
+                                PQ.Add(new Tuple<a, double>(element, priority));
                                 return RunAgentLoop(PQ, inbox, null);
                             }
                             else
@@ -56,9 +56,9 @@ namespace Builders
                                 bool askLength = msg is SharedPQImpMsg<a>.AskLength;
                                 if (askLength)
                                 {
-                                    var _askLength = msg as SharedPQImpMsg<a>.AskLength;
+                                    var askLengthMsg = msg as SharedPQImpMsg<a>.AskLength;
 
-                                    var reply = _askLength.item;
+                                    var reply = askLengthMsg.item;
                                     reply.Reply(PQ.count());
                                     return RunAgentLoop(PQ, inbox, null);
                                 }
@@ -72,7 +72,7 @@ namespace Builders
                         }
                     }
                 });
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(received, fSharpFunc);
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(received, handleMessage);
             }));
         }
 
