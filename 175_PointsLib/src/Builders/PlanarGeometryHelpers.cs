@@ -114,8 +114,7 @@ namespace Builders
             /// </summary>
             public override bool Invoke(T tri)
             {
-                T arg = tri;
-                return arg.Is2DPointInTriangle(this.coord, this.triangulation.TriangulablePointSet);
+                return tri.Is2DPointInTriangle(this.coord, this.triangulation.TriangulablePointSet);
             }
         }
     }
