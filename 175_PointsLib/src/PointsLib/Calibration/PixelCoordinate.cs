@@ -48,7 +48,7 @@ namespace PointsLib.Calibration
             {
                 // Case tests are type checks against the nested subclasses; adding a case means
                 // updating Tag, CompareTo, Equals and GetHashCode together.
-                return (object)this is PixelCoordinate._OutOfBounds;
+                return this is PixelCoordinate._OutOfBounds;
             }
         }
 
@@ -64,7 +64,7 @@ namespace PointsLib.Calibration
         {
             [DebuggerNonUserCode] get
             {
-                return (object)this is PixelCoordinate.Valid;
+                return this is PixelCoordinate.Valid;
             }
         }
 
@@ -76,7 +76,7 @@ namespace PointsLib.Calibration
             {
                 // Tag 0 is OutOfBounds and 1 is Valid; comparison and hashing rely on these
                 // numbers.
-                if ((object)this is PixelCoordinate.Valid)
+                if (this is PixelCoordinate.Valid)
                     return 1;
                 return 0;
             }
@@ -86,7 +86,7 @@ namespace PointsLib.Calibration
         [DebuggerNonUserCode]
         internal object __DebugDisplay()
         {
-            return (object)ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<PixelCoordinate, string>>(new PrintfFormat<FSharpFunc<PixelCoordinate, string>, Unit, string, string, string>("%+0.8A")).Invoke(this);
+            return ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<PixelCoordinate, string>>(new PrintfFormat<FSharpFunc<PixelCoordinate, string>, Unit, string, string, string>("%+0.8A")).Invoke(this);
         }
 
         public override string ToString()
@@ -111,7 +111,7 @@ namespace PointsLib.Calibration
             if (!(this is PixelCoordinate.Valid))
                 return 0;
             // Only reached when both sides are Valid, so the cast of obj cannot fail here.
-            return ((PixelCoordinate.Valid)this).item.CompareTo((object)((PixelCoordinate.Valid)obj).item, LanguagePrimitives.GenericComparer);
+            return ((PixelCoordinate.Valid)this).item.CompareTo(((PixelCoordinate.Valid)obj).item, LanguagePrimitives.GenericComparer);
         }
 
         public int CompareTo(object obj)
@@ -138,26 +138,26 @@ namespace PointsLib.Calibration
                 return 0;
             // The supplied comparer is passed on to the item, unlike the single-argument overload,
             // which always uses the generic comparer.
-            return ((PixelCoordinate.Valid)this).item.CompareTo((object)((PixelCoordinate.Valid)pixelCoordinate).item, comp);
+            return ((PixelCoordinate.Valid)this).item.CompareTo(((PixelCoordinate.Valid)pixelCoordinate).item, comp);
         }
 
         public int GetHashCode(IEqualityComparer comp)
         {
           if (this != null)
           {
-                int hashNum = 0;
-                PixelCoordinate.Valid item;
+                int hash = 0;
+                PixelCoordinate.Valid thisValid;
 
             if (this is PixelCoordinate.Valid)
             {
-                item = (PixelCoordinate.Valid)this;
+                thisValid = (PixelCoordinate.Valid)this;
 
-                hashNum = 1;
+                hash = 1;
                 // Mixes the Valid tag (1) into the item hash, so a Valid value does not hash like
                 // the OutOfBounds case, which hashes to 0.
-                hashNum = -1640531527 + (item.item.GetHashCode(comp) + ((hashNum << 6) + (hashNum >> 2)));
+                hash = -1640531527 + (thisValid.item.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
 
-                return hashNum;
+                return hash;
             }
 
             // Reached only for OutOfBounds, so this always returns 0.
@@ -188,7 +188,7 @@ namespace PointsLib.Calibration
               if ((this is PixelCoordinate.Valid ? 1 : 0) != (pixelCoordinate is PixelCoordinate.Valid ? 1 : 0))
                 return false;
 
-                return !(this is PixelCoordinate.Valid) ? true : ((PixelCoordinate.Valid)this).item.Equals((object)((PixelCoordinate.Valid)pixelCoordinate).item, comp);
+                return !(this is PixelCoordinate.Valid) ? true : ((PixelCoordinate.Valid)this).item.Equals(((PixelCoordinate.Valid)pixelCoordinate).item, comp);
             }
               
             return false;

@@ -173,18 +173,18 @@ namespace PointsLib.Calibration {
         public int CompareTo(RIEGLVZ4000CameraCalibration obj) {
             if (this is RIEGLVZ4000CameraCalibration) {
                 if (obj is RIEGLVZ4000CameraCalibration) {
-                    int num;
-                    int num2 = ColumnCount;
-                    int num3 = obj.ColumnCount;
+                    int columnResult;
+                    int thisColumnCount = ColumnCount;
+                    int objColumnCount = obj.ColumnCount;
                     // Gives -1, 0 or 1 without subtracting the two counts, so counts near the int
                     // limits cannot overflow and flip the sign. For example, 4000 against 3000
                     // gives 1 - 0 = 1.
-                    num = ((num2 > num3) ? 1 : 0) - ((num2 < num3) ? 1 : 0);
-                    if (num < 0) {
-                        return num;
+                    columnResult = ((thisColumnCount > objColumnCount) ? 1 : 0) - ((thisColumnCount < objColumnCount) ? 1 : 0);
+                    if (columnResult < 0) {
+                        return columnResult;
                     }
-                    if (num > 0) {
-                        return num;
+                    if (columnResult > 0) {
+                        return columnResult;
                     }
                     return RieglCalibrationComparison.CompareCalibrationFully(this, obj, null);
                 }
@@ -209,20 +209,20 @@ namespace PointsLib.Calibration {
         /// ordered.
         /// </summary>
         public int CompareTo(object obj, IComparer comp) {
-            RIEGLVZ4000CameraCalibration obj2 = (RIEGLVZ4000CameraCalibration)obj;
+            RIEGLVZ4000CameraCalibration objCalibration = (RIEGLVZ4000CameraCalibration)obj;
             if (this is RIEGLVZ4000CameraCalibration) {
                 if (obj is RIEGLVZ4000CameraCalibration) {
-                    int num;
-                    int num2 = ColumnCount;
-                    int num3 = obj2.ColumnCount;
-                    num = ((num2 > num3) ? 1 : 0) - ((num2 < num3) ? 1 : 0);
-                    if (num < 0) {
-                        return num;
+                    int columnResult;
+                    int thisColumnCount = ColumnCount;
+                    int objColumnCount = objCalibration.ColumnCount;
+                    columnResult = ((thisColumnCount > objColumnCount) ? 1 : 0) - ((thisColumnCount < objColumnCount) ? 1 : 0);
+                    if (columnResult < 0) {
+                        return columnResult;
                     }
-                    if (num > 0) {
-                        return num;
+                    if (columnResult > 0) {
+                        return columnResult;
                     }
-                    return RieglCalibrationComparison.CompareCalibrationBy(comp, this, obj2, null);
+                    return RieglCalibrationComparison.CompareCalibrationBy(comp, this, objCalibration, null);
                 }
                 return 1;
             }

@@ -46,21 +46,21 @@ namespace PointsLib.Calibration {
         public int CompareTo(ValidPixelCoordinate obj) {
             if (this is ValidPixelCoordinate) {
                 if (obj is ValidPixelCoordinate) {
-                    int num;
-                    int num2 = Column;
-                    int num3 = obj.Column;
+                    int columnResult;
+                    int thisValue = Column;
+                    int objValue = obj.Column;
                     // Produces -1, 0 or 1 from two comparisons instead of subtracting, so extreme
                     // int values cannot overflow.
-                    num = ((num2 > num3) ? 1 : 0) - ((num2 < num3) ? 1 : 0);
-                    if (num < 0) {
-                        return num;
+                    columnResult = ((thisValue > objValue) ? 1 : 0) - ((thisValue < objValue) ? 1 : 0);
+                    if (columnResult < 0) {
+                        return columnResult;
                     }
-                    if (num > 0) {
-                        return num;
+                    if (columnResult > 0) {
+                        return columnResult;
                     }
-                    num2 = Row;
-                    num3 = obj.Row;
-                    return ((num2 > num3) ? 1 : 0) - ((num2 < num3) ? 1 : 0);
+                    thisValue = Row;
+                    objValue = obj.Row;
+                    return ((thisValue > objValue) ? 1 : 0) - ((thisValue < objValue) ? 1 : 0);
                 }
                 // A null argument sorts before any instance.
                 return 1;
@@ -78,22 +78,22 @@ namespace PointsLib.Calibration {
         /// The comparer is not used, because plain int comparison already defines the order.
         /// </summary>
         public int CompareTo(object obj, IComparer comp) {
-            ValidPixelCoordinate obj2 = (ValidPixelCoordinate)obj;
+            ValidPixelCoordinate objPixel = (ValidPixelCoordinate)obj;
             if (this is ValidPixelCoordinate) {
                 if (obj is ValidPixelCoordinate) {
-                    int num;
-                    int num2 = Column;
-                    int num3 = obj2.Column;
-                    num = ((num2 > num3) ? 1 : 0) - ((num2 < num3) ? 1 : 0);
-                    if (num < 0) {
-                        return num;
+                    int columnResult;
+                    int thisValue = Column;
+                    int objValue = objPixel.Column;
+                    columnResult = ((thisValue > objValue) ? 1 : 0) - ((thisValue < objValue) ? 1 : 0);
+                    if (columnResult < 0) {
+                        return columnResult;
                     }
-                    if (num > 0) {
-                        return num;
+                    if (columnResult > 0) {
+                        return columnResult;
                     }
-                    num2 = Row;
-                    num3 = obj2.Row;
-                    return ((num2 > num3) ? 1 : 0) - ((num2 < num3) ? 1 : 0);
+                    thisValue = Row;
+                    objValue = objPixel.Row;
+                    return ((thisValue > objValue) ? 1 : 0) - ((thisValue < objValue) ? 1 : 0);
                 }
                 return 1;
             }
@@ -110,10 +110,10 @@ namespace PointsLib.Calibration {
         /// </summary>
         public int GetHashCode(IEqualityComparer comp) {
             if (this is ValidPixelCoordinate) {
-                int num = 0;
+                int hash = 0;
                 // The running value starts at 0 here, so this step reduces to -1640531527 + Row.
-                num = -1640531527 + (Row + ((num << 6) + (num >> 2)));
-                return -1640531527 + (Column + ((num << 6) + (num >> 2)));
+                hash = -1640531527 + (Row + ((hash << 6) + (hash >> 2)));
+                return -1640531527 + (Column + ((hash << 6) + (hash >> 2)));
             }
             return 0;
         }
