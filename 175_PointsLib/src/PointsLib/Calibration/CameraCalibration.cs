@@ -28,8 +28,8 @@ namespace PointsLib.Calibration
         {
 			// Rotates the point into the camera frame first; distortion and intrinsics only apply
 			// in camera coordinates.
-			var coord3 = coord.AsVector3d().AffineTransformBy(imageMatrix.Transpose);
-            var undistortedCoord = reformulateForRadialDistortion(coord3, calibration);
+			var cameraCoord = coord.AsVector3d().AffineTransformBy(imageMatrix.Transpose);
+            var undistortedCoord = reformulateForRadialDistortion(cameraCoord, calibration);
             var calibrationMatrix = generateCalibrationMatrix(calibration);
 			var localCoordinates = calibrationMatrix*undistortedCoord;
 			// Bounds are strict, so pixel row 0 and column 0 are never returned; truncation toward

@@ -58,11 +58,11 @@ namespace PointsLib.Calibration
                 return Builders.RieglCalibrationComparison.MatrixParser;
                 }
             }
-        internal static MathsLib.RealMatrix ToRealMatrix(FParsec.CharParsers.ParserResult<Tuple<Tuple<double, double, double, double>, Tuple<double, double, double, double>, Tuple<double, double, double, double>, Tuple<double, double, double, double>>, UserState> matchValue, UserState unitVar)
+        internal static MathsLib.RealMatrix ToRealMatrix(FParsec.CharParsers.ParserResult<Tuple<Tuple<double, double, double, double>, Tuple<double, double, double, double>, Tuple<double, double, double, double>, Tuple<double, double, double, double>>, UserState> parseResult, UserState unitVar)
             {
-            // The cast throws InvalidCastException if matchValue is a Failure, so callers must
+            // The cast throws InvalidCastException if parseResult is a Failure, so callers must
             // pass only a successful result.
-            var success = (FParsec.CharParsers.ParserResult<Tuple<Tuple<double, double, double, double>, Tuple<double, double, double, double>, Tuple<double, double, double, double>, Tuple<double, double, double, double>>, UserState>.Success)matchValue;
+            var success = (FParsec.CharParsers.ParserResult<Tuple<Tuple<double, double, double, double>, Tuple<double, double, double, double>, Tuple<double, double, double, double>, Tuple<double, double, double, double>>, UserState>.Success)parseResult;
             var rows = success.Item1;
             // The four parsed tuples become the rows of a 4×4 array, so row i of the text is row i
             // of the matrix; for example a first line "1 0 0 5" gives values[0,3] = 5.
@@ -83,11 +83,11 @@ namespace PointsLib.Calibration
                 {
                 this.curriedFunc = curriedFunc;
                 }
-            public override h Invoke(a x1, Tuple<c, d, e, T4, g> tupledArg)
+            public override h Invoke(a first, Tuple<c, d, e, T4, g> rest)
                 {
                 // Applies the first five arguments in one InvokeFast call, then the sixth with a
                 // separate Invoke, because InvokeFast takes at most five arguments.
-                return FSharpFunc<a, c>.InvokeFast<d, e, T4, FSharpFunc<g, h>>(curriedFunc, x1, tupledArg.Item1, tupledArg.Item2, tupledArg.Item3, tupledArg.Item4).Invoke(tupledArg.Item5);
+                return FSharpFunc<a, c>.InvokeFast<d, e, T4, FSharpFunc<g, h>>(curriedFunc, first, rest.Item1, rest.Item2, rest.Item3, rest.Item4).Invoke(rest.Item5);
                 }
             }
         [Serializable]
