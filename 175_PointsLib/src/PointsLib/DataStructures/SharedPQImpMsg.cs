@@ -135,30 +135,27 @@ namespace PointsLib.DataStructures
                 {
                     case 0:
                         {
-                            var _this2 = ((TryTake)(object)_this);
+                            var thisTake = ((TryTake)_this);
                             // The seed is the case number 0, so the shift terms add nothing, and
                             // the hash is the constant plus the channel's hash.
-                            int num4 = 0;
-                            return (((int) -1640531527) + (GenericHashWithComparerIntrinsic(comp, _this2.item) + ((num4 << 6) + (num4 >> 2)))) | 0;
+                            int hash = 0;
+                            return (-1640531527 + (GenericHashWithComparerIntrinsic(comp, thisTake.item) + ((hash << 6) + (hash >> 2)))) | 0;
                         }
                     case 1:
                         {
-                            var _this2 = ((Put)(object)_this);
-                            var patternInput = _this2;
-                            int num2 = 1;
+                            var thisPut = ((Put)_this);
+                            int hash = 1;
                             // Put hashes its fields in reverse order: the priority first, seeded
                             // with tag 1, then the value folded over that result. With tag 1 the
                             // first shift term is (1<<6)+(1>>2) = 64.
-                            int num3 = (((int) -1640531527) + (GenericHashWithComparerIntrinsic(comp, patternInput.item2) + ((num2 << 6) + (num2 >> 2)))) | 0;
-                            var patternInput2 = _this2;
-                            int num5 = (((int) -1640531527) + (GenericHashWithComparerIntrinsic(comp, patternInput2.item1) + ((num3 << 6) + (num3 >> 2)))) | 0;
-                            return num5;
+                            int priorityHash = (-1640531527 + (GenericHashWithComparerIntrinsic(comp, thisPut.item2) + ((hash << 6) + (hash >> 2)))) | 0;
+                            return (-1640531527 + (GenericHashWithComparerIntrinsic(comp, thisPut.item1) + ((priorityHash << 6) + (priorityHash >> 2)))) | 0;
                         }
                     case 2:
                         {
-                            var _this2 = ((AskLength)(object)_this);
-                            int num2 = 2;
-                            return (((int) -1640531527) + (GenericHashWithComparerIntrinsic(comp, _this2.item) + ((num2 << 6) + (num2 >> 2)))) | 0;
+                            var thisAsk = ((AskLength)_this);
+                            int hash = 2;
+                            return (-1640531527 + (GenericHashWithComparerIntrinsic(comp, thisAsk.item) + ((hash << 6) + (hash >> 2)))) | 0;
                         }
                     default:
                         // Only End reaches here. Its hash is its tag, 3, which fits because all
@@ -200,26 +197,24 @@ namespace PointsLib.DataStructures
                         {
                             case 0:
                                 {
-                                    var _this2 = ((TryTake)(object)_this);
-                                    var other2 = ((TryTake)(object)other);
-                                    return GenericEqualityWithComparerIntrinsic(comp, _this2.item, other2.item);
+                                    var thisTake = ((TryTake)_this);
+                                    var otherTake = ((TryTake)other);
+                                    return GenericEqualityWithComparerIntrinsic(comp, thisTake.item, otherTake.item);
                                 }
                             case 1:
                                 {
-                                    var _this2 = ((Put)(object)_this);
-                                    var other2 = ((Put)(object)other);
-                                    var patternInput = _this2;
-                                    var patternInput2 = other2;
-                                    if (!GenericEqualityWithComparerIntrinsic(comp, patternInput.item1, patternInput2.item1))
+                                    var thisPut = ((Put)_this);
+                                    var otherPut = ((Put)other);
+                                    if (!GenericEqualityWithComparerIntrinsic(comp, thisPut.item1, otherPut.item1))
                                         return false;
                                     else
-                                        return patternInput.item2 == patternInput2.item2;
+                                        return thisPut.item2 == otherPut.item2;
                                 }
                             case 2:
                                 {
-                                    var _this2 = ((AskLength)(object)_this);
-                                    var other2 = ((AskLength)(object)other);
-                                    return GenericEqualityWithComparerIntrinsic(comp, _this2.item, other2.item);
+                                    var thisAsk = ((AskLength)_this);
+                                    var otherAsk = ((AskLength)other);
+                                    return GenericEqualityWithComparerIntrinsic(comp, thisAsk.item, otherAsk.item);
                                 }
                             default:
                                 // Tag 3 (End) has no fields, so two End messages are always equal.
@@ -253,26 +248,24 @@ namespace PointsLib.DataStructures
                         {
                             case 0:
                                 {
-                                    var _this2 = ((TryTake)(object)_this);
-                                    var other2 = ((TryTake)(object)other);
-                                    return GenericEqualityERIntrinsic(_this2.item, other2.item);
+                                    var thisTake = ((TryTake)_this);
+                                    var otherTake = ((TryTake)other);
+                                    return GenericEqualityERIntrinsic(thisTake.item, otherTake.item);
                                 }
                             case 1:
                                 {
-                                    var _this2 = ((Put)(object)_this);
-                                    var other2 = ((Put)(object)other);
-                                    var patternInput = _this2;
-                                    var patternInput2 = other2;
-                                    if (!GenericEqualityERIntrinsic(patternInput.item1, patternInput2.item1))
+                                    var thisPut = ((Put)_this);
+                                    var otherPut = ((Put)other);
+                                    if (!GenericEqualityERIntrinsic(thisPut.item1, otherPut.item1))
                                         return false;
                                     else
-                                        return (patternInput.item2 == patternInput2.item2) || (double.IsNaN(patternInput.item2) && double.IsNaN(patternInput2.item2));
+                                        return (thisPut.item2 == otherPut.item2) || (double.IsNaN(thisPut.item2) && double.IsNaN(otherPut.item2));
                                 }
                             case 2:
                                 {
-                                    var _this2 = ((AskLength)(object)_this);
-                                    var other2 = ((AskLength)(object)other);
-                                    return GenericEqualityERIntrinsic(_this2.item, other2.item);
+                                    var thisAsk = ((AskLength)_this);
+                                    var otherAsk = ((AskLength)other);
+                                    return GenericEqualityERIntrinsic(thisAsk.item, otherAsk.item);
                                 }
                             default:
                                 return true;
