@@ -56,14 +56,14 @@ namespace PointsLib.DataStructures
             // handling matches the object and comparer overloads.
             if (this != null) {
                 if (obj != null) {
-                    var tag1 = this.Tag;
-                    var tag2 = obj.Tag;
-                    if (tag1 == tag2) {
+                    var thisTag = this.Tag;
+                    var objTag = obj.Tag;
+                    if (thisTag == objTag) {
                         return 0;
                     } else {
                         // Tags differ here, so this returns the order of the two axis tags, X
                         // before Y before Z.
-                        return Microsoft.FSharp.Core.Operators.Compare(tag1, tag2);
+                        return Microsoft.FSharp.Core.Operators.Compare(thisTag, objTag);
                     }
                 } else {
                     return 1;
@@ -80,36 +80,36 @@ namespace PointsLib.DataStructures
             return CompareTo((CoordinateDirection)obj);
         }
         public int CompareTo(object obj, System.Collections.IComparer comp) {
-            var tupledArg = new Tuple<CoordinateDirection, CoordinateDirection>
+            var pair = new Tuple<CoordinateDirection, CoordinateDirection>
                 (this, (CoordinateDirection)obj);
-            var objTuple = tupledArg.Item1;
-            var tuple = tupledArg.Item2;
-            if (objTuple != null) {
-                if (tuple != null) {
-                    var tag1 = objTuple.Tag;
-                    var tag2 = tuple.Tag;
-                    if (tag1 == tag2) {
+            var thisDirection = pair.Item1;
+            var objDirection = pair.Item2;
+            if (thisDirection != null) {
+                if (objDirection != null) {
+                    var thisTag = thisDirection.Tag;
+                    var objTag = objDirection.Tag;
+                    if (thisTag == objTag) {
                         return 0;
                     } else {
                         // Tag order is delegated to the comparer passed in so that structural
                         // comparison gives the same result as CompareTo.
-                        return comp.Compare(tag1, tag2);
+                        return comp.Compare(thisTag, objTag);
                     }
                 } else {
                     return 1;
                 }
-            } else if (tuple != null) {
+            } else if (objDirection != null) {
                 return -1;
             } else {
                 return 0;
             }
         }
         public int GetHashCode(System.Collections.IEqualityComparer comp) {
-            var objTuple = this;
-            if (objTuple != null) {
+            var thisDirection = this;
+            if (thisDirection != null) {
                 // The tag is the hash, so equal directions always hash alike and the three axes
                 // hash to 0, 1 and 2.
-                return objTuple.Tag;
+                return thisDirection.Tag;
             } else {
                 return 0;
             }
@@ -118,23 +118,23 @@ namespace PointsLib.DataStructures
             return GetHashCode(Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer);
         }
         public bool Equals(object obj, System.Collections.IEqualityComparer comp) {
-            var tupledArg = new Tuple<CoordinateDirection, object>
+            var pair = new Tuple<CoordinateDirection, object>
                 (this, obj);
-            var objTuple = tupledArg.Item1;
-            var obj2 = tupledArg.Item2;
-            if (objTuple != null) {
-                var tuple = obj2 as CoordinateDirection;
-                if (tuple != null) {
-                    var tag1 = objTuple.Tag;
-                    var tag2 = tuple.Tag;
-                    return tag1 == tag2;
+            var thisDirection = pair.Item1;
+            var objValue = pair.Item2;
+            if (thisDirection != null) {
+                var objDirection = objValue as CoordinateDirection;
+                if (objDirection != null) {
+                    var thisTag = thisDirection.Tag;
+                    var objTag = objDirection.Tag;
+                    return thisTag == objTag;
                 } else {
                     return false;
                 }
             } else {
                 // A null receiver equals only null. A non-null one never equals an object of
                 // another type.
-                return obj2 == null;
+                return objValue == null;
             }
         }
         /// <summary>
@@ -180,9 +180,9 @@ namespace PointsLib.DataStructures
         }
 
         public override bool Equals(object obj) {
-            var tmp = obj as CoordinateDirection;
-            if (tmp != null) {
-                return this.Equals(tmp);
+            var objDirection = obj as CoordinateDirection;
+            if (objDirection != null) {
+                return this.Equals(objDirection);
             } else {
                 return false;
             }
