@@ -168,8 +168,8 @@ namespace Geometry
         public sealed override bool Equals(object obj)
         {
             // Anything that is not a Polyhedron, null included, compares unequal.
-            Polyhedron obj2 = obj as Polyhedron;
-            return (obj2 != null) && Equals(obj2);
+            Polyhedron objPolyhedron = obj as Polyhedron;
+            return (objPolyhedron != null) && Equals(objPolyhedron);
         }
     }
 }

@@ -241,8 +241,8 @@ namespace PointsLib
             }
             // Subtracting tags cannot overflow, because the tags lie in 0..5. The result falls in
             // -5..5, for example Up against Backward gives 0 - 5 = -5.
-            int num = this._tag;
-            return num - other._tag;
+            int thisTag = this._tag;
+            return thisTag - other._tag;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -283,15 +283,15 @@ namespace PointsLib
             {
                 if (obj != null)
                 {
-                    int num = this._tag;
-                    int tag = obj._tag;
-                    if (num == tag)
+                    int thisTag = this._tag;
+                    int objTag = obj._tag;
+                    if (thisTag == objTag)
                     {
                         return 0;
                     }
                     // The sign follows tag order: a negative result means this case comes earlier
                     // in All.
-                    return num - tag;
+                    return thisTag - objTag;
                 }
                 return 1;
             }
@@ -310,9 +310,9 @@ namespace PointsLib
             {
                 if (obj != null)
                 {
-                    int num = this._tag;
-                    int tag = obj._tag;
-                    return num == tag;
+                    int thisTag = this._tag;
+                    int objTag = obj._tag;
+                    return thisTag == objTag;
                 }
                 return false;
             }

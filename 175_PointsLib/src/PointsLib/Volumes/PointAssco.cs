@@ -73,18 +73,18 @@ namespace PointsLib.Volumes
 
         /// <summary>
         /// Null-safe hash that mixes DeltaValue, then PlaneAnchor, then TriangulationPoint, each
-        /// step adding the field hash to num shifted left 6 plus num shifted right 2, then the
+        /// step adding the field hash to hash shifted left 6 plus hash shifted right 2, then the
         /// constant. Overflow wraps silently.
         /// </summary>
         public int GetHashCode(System.Collections.IEqualityComparer comp)
         {
             if (this != null)
             {
-                int num = 0;
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Vector3d>(comp, DeltaValue) + ((num << 6) + (num >> 2)));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<I3DCoordinate>(comp, PlaneAnchor) + ((num << 6) + (num >> 2)));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<I3DCoordinate>(comp, TriangulationPoint) + ((num << 6) + (num >> 2)));
-                return num;
+                int hash = 0;
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Vector3d>(comp, DeltaValue) + ((hash << 6) + (hash >> 2)));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<I3DCoordinate>(comp, PlaneAnchor) + ((hash << 6) + (hash >> 2)));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<I3DCoordinate>(comp, TriangulationPoint) + ((hash << 6) + (hash >> 2)));
+                return hash;
             }
             return 0;
         }
@@ -105,7 +105,7 @@ namespace PointsLib.Volumes
             if (this != null)
             {
                 PointAssco pointAssco = obj as PointAssco;
-                if ((PointAssco)(object)pointAssco != null)
+                if (pointAssco != null)
                 {
                     if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<I3DCoordinate>(comp, TriangulationPoint, pointAssco.TriangulationPoint))
                     {
@@ -151,7 +151,7 @@ namespace PointsLib.Volumes
         public sealed override bool Equals(object obj)
         {
             PointAssco pointAssco = obj as PointAssco;
-            if ((PointAssco)(object)pointAssco != null)
+            if (pointAssco != null)
             {
                 return this.Equals(pointAssco);
             }
