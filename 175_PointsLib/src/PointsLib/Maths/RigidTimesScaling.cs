@@ -113,21 +113,21 @@ namespace PointsLib.Maths
         public static RigidTimesScaling FromVectorN(VectorNd scaleThenQuaternionXYZThenVectorXYZ) {
             switch (scaleThenQuaternionXYZThenVectorXYZ.Count - 7) {
                 case 0: {
-                    double item = scaleThenQuaternionXYZThenVectorXYZ[0];
-                    double item1 = scaleThenQuaternionXYZThenVectorXYZ[1];
-                    double item2 = scaleThenQuaternionXYZThenVectorXYZ[2];
-                    double item3 = scaleThenQuaternionXYZThenVectorXYZ[3];
+                    double scale = scaleThenQuaternionXYZThenVectorXYZ[0];
+                    double quaternionX = scaleThenQuaternionXYZThenVectorXYZ[1];
+                    double quaternionY = scaleThenQuaternionXYZThenVectorXYZ[2];
+                    double quaternionZ = scaleThenQuaternionXYZThenVectorXYZ[3];
                     // Recovers the real part as √(1 − x² − y² − z²), assuming a non-negative real
                     // part. For (0.6, 0, 0) this gives 0.8. If the vector part's squared length
                     // exceeds 1, the result is NaN.
-                    double realPartOfQuaternion = Math.Sqrt(1 - (item1 * item1 + item2 * item2 + item3 * item3));
-                    Quaternion quaternionPartOfQuaternion = new Quaternion(realPartOfQuaternion, item1, item2, item3);
-                    double item4 = scaleThenQuaternionXYZThenVectorXYZ[4];
-                    double item5 = scaleThenQuaternionXYZThenVectorXYZ[5];
-                    double item6 = scaleThenQuaternionXYZThenVectorXYZ[6];
+                    double realPartOfQuaternion = Math.Sqrt(1 - (quaternionX * quaternionX + quaternionY * quaternionY + quaternionZ * quaternionZ));
+                    Quaternion quaternionPartOfQuaternion = new Quaternion(realPartOfQuaternion, quaternionX, quaternionY, quaternionZ);
+                    double vectorX = scaleThenQuaternionXYZThenVectorXYZ[4];
+                    double vectorY = scaleThenQuaternionXYZThenVectorXYZ[5];
+                    double vectorZ = scaleThenQuaternionXYZThenVectorXYZ[6];
 
 
-                    return new RigidTimesScaling(item, quaternionPartOfQuaternion, new Vector3d(item4, item5, item6));
+                    return new RigidTimesScaling(scale, quaternionPartOfQuaternion, new Vector3d(vectorX, vectorY, vectorZ));
                 }
 
                 default: {
@@ -147,24 +147,24 @@ namespace PointsLib.Maths
                      when cons.TailOrNull != null
                      && cons.TailOrNull.TailOrNull != null
                      && cons.TailOrNull.TailOrNull.TailOrNull != null: {
-                    var t3 = cons.TailOrNull.TailOrNull.HeadOrDefault;
-                    var t2 = cons.TailOrNull.HeadOrDefault;
-                    var t1 = cons.HeadOrDefault;
-                    var origin = t1.Item1;
-                    var origin1 = t1.Item2;
-                    var origin2 = t2.Item1;
-                    var origin3 = t2.Item2;
-                    var to3 = t3.Item1;
-                    var from3 = t3.Item2;
+                    var thirdPair = cons.TailOrNull.TailOrNull.HeadOrDefault;
+                    var secondPair = cons.TailOrNull.HeadOrDefault;
+                    var firstPair = cons.HeadOrDefault;
+                    var beforeOrigin = firstPair.Item1;
+                    var afterOrigin = firstPair.Item2;
+                    var beforeSecond = secondPair.Item1;
+                    var afterSecond = secondPair.Item2;
+                    var beforeThird = thirdPair.Item1;
+                    var afterThird = thirdPair.Item2;
                     // Each correspondence pairs an Item1 point with an Item2 point. The Item1
                     // points of the three pairs form the before frame and the Item2 points form
                     // the after frame, and both use displacements from the first pair.
-                    return FromPointsWithVectors(origin,
-                                                 CoordinateExtensionsFSharp.DisplacementToPoint(origin, origin2),
-                                                 CoordinateExtensionsFSharp.DisplacementToPoint(origin, to3),
-                                                 origin1,
-                                                 CoordinateExtensionsFSharp.DisplacementToPoint(origin1, origin3),
-                                                 CoordinateExtensionsFSharp.DisplacementToPoint(origin1, from3));
+                    return FromPointsWithVectors(beforeOrigin,
+                                                 CoordinateExtensionsFSharp.DisplacementToPoint(beforeOrigin, beforeSecond),
+                                                 CoordinateExtensionsFSharp.DisplacementToPoint(beforeOrigin, beforeThird),
+                                                 afterOrigin,
+                                                 CoordinateExtensionsFSharp.DisplacementToPoint(afterOrigin, afterSecond),
+                                                 CoordinateExtensionsFSharp.DisplacementToPoint(afterOrigin, afterThird));
                 }
 
                 default: {
