@@ -49,15 +49,15 @@ namespace PointsLib
         /// </summary>
         public IEnumerable<Tuple<int, int, int>> Neighbours(int a, int b, int c)
         {
-            System.Func<Tuple<int, int, int>, FSharpOption<Tuple<int, int, int>>> func =
-              delegate (Tuple<int, int, int> tuple)
+            System.Func<Tuple<int, int, int>, FSharpOption<Tuple<int, int, int>>> offsetToNeighbour =
+              delegate (Tuple<int, int, int> offset)
                {
-                   int item = tuple.Item1;
-                   int item2 = tuple.Item2;
-                   int item3 = tuple.Item3;
-                   Tuple<int, int, int> neighbour = new Tuple<int, int, int>(a + item, b + item2, c + item3);
+                   int dx = offset.Item1;
+                   int dy = offset.Item2;
+                   int dz = offset.Item3;
+                   Tuple<int, int, int> neighbour = new Tuple<int, int, int>(a + dx, b + dy, c + dz);
                    // Only offset (0,0,0) is dropped, which leaves 27 - 1 = 26 cells.
-                   bool notCentre = (item != 0 || item2 != 0) || item3 != 0;
+                   bool notCentre = (dx != 0 || dy != 0) || dz != 0;
                    if (notCentre)
                    {
                        return new FSharpOption<Tuple<int, int, int>>(neighbour);
@@ -66,7 +66,7 @@ namespace PointsLib
                };
             // prod3 over [-1..1] three times gives the 27 offset triples, and Choose keeps only
             // the Some results.
-            return SeqModule.Choose<FSharpOption<Tuple<int, int, int>>, Tuple<int, int, int>>(FuncConvert.FromFunc<FSharpOption<Tuple<int, int, int>>, FSharpOption<Tuple<int, int, int>>>((option) => option), SeqModule.Map<Tuple<int, int, int>, FSharpOption<Tuple<int, int, int>>>(FuncConvert.FromFunc<Tuple<int, int, int>, FSharpOption<Tuple<int, int, int>>>(func), MathsLib.Cartesian.prod3<int, int, int>(Operators.CreateSequence<int>(Operators.OperatorIntrinsics.RangeInt32(-1, 1, 1)).ToList<int>(), Operators.CreateSequence<int>(Operators.OperatorIntrinsics.RangeInt32(-1, 1, 1)).ToList<int>(), Operators.CreateSequence<int>(Operators.OperatorIntrinsics.RangeInt32(-1, 1, 1)).ToList<int>())));
+            return SeqModule.Choose<FSharpOption<Tuple<int, int, int>>, Tuple<int, int, int>>(FuncConvert.FromFunc<FSharpOption<Tuple<int, int, int>>, FSharpOption<Tuple<int, int, int>>>((option) => option), SeqModule.Map<Tuple<int, int, int>, FSharpOption<Tuple<int, int, int>>>(FuncConvert.FromFunc<Tuple<int, int, int>, FSharpOption<Tuple<int, int, int>>>(offsetToNeighbour), MathsLib.Cartesian.prod3<int, int, int>(Operators.CreateSequence<int>(Operators.OperatorIntrinsics.RangeInt32(-1, 1, 1)).ToList<int>(), Operators.CreateSequence<int>(Operators.OperatorIntrinsics.RangeInt32(-1, 1, 1)).ToList<int>(), Operators.CreateSequence<int>(Operators.OperatorIntrinsics.RangeInt32(-1, 1, 1)).ToList<int>())));
         }
 
     }
