@@ -195,7 +195,7 @@ namespace PointsLib
                 this.stillToChoose = stillToChoose;
             }
 
-            public override bool Invoke(T1 _arg1)
+            public override bool Invoke(T1 element)
             {
                 throw new NotSupportedException("Dynamic invocation of Next is not supported");
             }
@@ -234,10 +234,10 @@ namespace PointsLib
             public RandomSampleTypeFunc<a> Sampler;
 
             [DebuggerNonUserCode]
-            internal RandomSampleClosure(a ran, RandomSampleTypeFunc<a> b)
+            internal RandomSampleClosure(a ran, RandomSampleTypeFunc<a> sampler)
             {
                 this.ran = ran;
-                this.Sampler = b;
+                this.Sampler = sampler;
             }
 
             public override T1[] Invoke(T1[] possible, T1[] keepAccumulator, int stillToChoose)
@@ -248,9 +248,9 @@ namespace PointsLib
                 {
                     // Accepted items go to Item1, rejected ones to Item2, with order kept within
                     // each.
-                    var tuple = ArrayModule.Partition(new RandomChoicePredicate<a, T1>(Sampler.ran, possible, stillToChoose), possible);
-                    var removeFromPossible = tuple.Item2;
-                    var correct_Possible = tuple.Item1;
+                    var partitioned = ArrayModule.Partition(new RandomChoicePredicate<a, T1>(Sampler.ran, possible, stillToChoose), possible);
+                    var removeFromPossible = partitioned.Item2;
+                    var correct_Possible = partitioned.Item1;
 
                     if (ArrayModule.Length(correct_Possible) == stillToChoose)
                     {
@@ -265,14 +265,13 @@ namespace PointsLib
                     }
                     else
                     {
-                        var t0 = removeFromPossible;
                         // Too few accepted: all of them are kept and the rest are drawn from the
                         // rejected. Gap between candidates and need stays the same, so candidates
                         // never run out.
-                        var t = ArrayModule.Concat(new[] { keepAccumulator, correct_Possible });
+                        var newAccumulator = ArrayModule.Concat(new[] { keepAccumulator, correct_Possible });
                         stillToChoose = stillToChoose - ArrayModule.Length(correct_Possible);
-                        keepAccumulator = t;
-                        possible = t0;
+                        keepAccumulator = newAccumulator;
+                        possible = removeFromPossible;
                     }
                 }
             }
@@ -299,7 +298,7 @@ namespace PointsLib
                 this.stillToChoose = stillToChoose;
             }
 
-            public override bool Invoke(T1 _arg1)
+            public override bool Invoke(T1 element)
             {
                 // With next returning a whole number in [0, count), each item passes with a chance
                 // of about stillToChoose / count: 3 of 10 gives 0.3 per item.
@@ -346,11 +345,11 @@ namespace PointsLib
             public WeightedSampleTypeFunc<a> Sampler;
 
             [DebuggerNonUserCode]
-            internal WeightedSampleClosure(FSharpFunc<a, FSharpFunc<int, int>> next, a ran, WeightedSampleTypeFunc<a> b)
+            internal WeightedSampleClosure(FSharpFunc<a, FSharpFunc<int, int>> next, a ran, WeightedSampleTypeFunc<a> sampler)
             {
                 this.next = next;
                 this.ran = ran;
-                this.Sampler = b;
+                this.Sampler = sampler;
             }
 
             public override T1[] Invoke(T1[] possible, T1[] keepAccumulator, int stillToChoose)
@@ -361,9 +360,9 @@ namespace PointsLib
                 {
                     // A new predicate each pass so it sees the current candidate count and
                     // remaining need.
-                    var tuple = ArrayModule.Partition(new WeightedChoicePredicate<a, T1>(Sampler.next, Sampler.ran, possible, stillToChoose), possible);
-                    var removeFromPossible = tuple.Item2;
-                    var correct_Possible = tuple.Item1;
+                    var partitioned = ArrayModule.Partition(new WeightedChoicePredicate<a, T1>(Sampler.next, Sampler.ran, possible, stillToChoose), possible);
+                    var removeFromPossible = partitioned.Item2;
+                    var correct_Possible = partitioned.Item1;
 
                     if (ArrayModule.Length(correct_Possible) == stillToChoose)
                     {
@@ -377,13 +376,12 @@ namespace PointsLib
                     }
                     else
                     {
-                        var t0 = removeFromPossible;
                         // Under-accepted, e.g. 10 candidates, need 3, 2 accepted: keep those 2,
                         // need 1 more, and draw from the 8 rejected.
-                        var t = ArrayModule.Concat(new[] { keepAccumulator, correct_Possible });
+                        var newAccumulator = ArrayModule.Concat(new[] { keepAccumulator, correct_Possible });
                         stillToChoose = stillToChoose - ArrayModule.Length(correct_Possible);
-                        keepAccumulator = t;
-                        possible = t0;
+                        keepAccumulator = newAccumulator;
+                        possible = removeFromPossible;
                     }
                 }
             }
