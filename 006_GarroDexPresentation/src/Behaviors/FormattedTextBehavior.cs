@@ -36,14 +36,12 @@ namespace GarroDex.Presentation.Behaviors
             }
 
             var value = (string) e.NewValue;
-            // A null or empty value leaves the existing inlines in place, so clearing the property
-            // does not blank the TextBlock.
+            // A null or empty value clears the TextBlock and adds nothing.
+            target.Inlines.Clear();
             if (string.IsNullOrEmpty(value))
             {
                 return;
             }
-
-            target.Inlines.Clear();
 
             //This splits the string into an array on <b> and </b>
             var substrings = value.Split(new[] {"<b>", "</b>"}, StringSplitOptions.None);
