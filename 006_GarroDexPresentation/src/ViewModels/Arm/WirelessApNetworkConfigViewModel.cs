@@ -311,9 +311,26 @@ namespace GarroDex.Presentation.ViewModels.Arm
             var wiFiApModeStatus =
                 await AsyncTaskHelper.ExecuteTaskWithTimeOutAndException(() => _device.GetWiFiAPModeStatus());
 
-            // This is true only when the device returned a status. The status itself is not copied
-            // into the model here.
-            return wiFiApModeStatus != null;
+            if (wiFiApModeStatus == null)
+            {
+                return false;
+            }
+
+            // The values the device reported become the baseline that undo returns to, and are
+            // validated at once so their errors show and block saving. The device does not report
+            // the password.
+            SetOriginalModel(new WirelessApConfigurationModel
+            {
+                EncryptionType = wiFiApModeStatus.Encryption,
+                IsDhcpEnable = wiFiApModeStatus.DHCP,
+                DhcpRangeStartAddress = wiFiApModeStatus.DHCPRangeStartAddress,
+                DhcpRangeEndAddress = wiFiApModeStatus.DHCPRangeEndAddress,
+                IpAddress = wiFiApModeStatus.IPAddress,
+                SubnetMask = wiFiApModeStatus.SubnetMask
+            });
+            ValidateAllProperties();
+            ConfigurationsLoaded = true;
+            return true;
         }
     
         /// <summary>
@@ -370,8 +387,8 @@ namespace GarroDex.Presentation.ViewModels.Arm
         public async Task SaveBtn()
         {
             _logger.Information("Save Configuration");
-            // HasErrors only reflects fields that have been validated, so untouched fields loaded
-            // with bad values do not block saving here.
+            // HasErrors reflects the fields validated when the device values were loaded and as
+            // they were edited since.
             if (HasErrors)
             {
                 _logger.Error("Invalid fields");
