@@ -217,11 +217,14 @@ namespace Velnonor.Ux.Controls
                     isValidIpAddress = true;
                 }
 
-                // A fully valid value does not clear an earlier invalid state here. That happens
-                // only when a box changes text or loses focus.
+                // A fully valid value clears an earlier invalid state.
                 if (isValidIpAddress)
                 {
                     SetControlAsInvalid();
+                }
+                else
+                {
+                    SetControlAsValid();
                 }
             }
             finally 
@@ -237,8 +240,9 @@ namespace Velnonor.Ux.Controls
 
         private void IpAddressControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Detach only once. Handlers are added again only by OnApplyTemplate.
+            // Detach only once. The next Loaded adds the handlers again through OnApplyTemplate.
             Unloaded -= IpAddressControl_Unloaded;
+            Loaded += IpAddressControl_Loaded;
 
             if (_firstTextBox == null || _secondTextBox == null || _thirdTextBox == null || _fourthTextBox == null)
             {
@@ -290,6 +294,14 @@ namespace Velnonor.Ux.Controls
             DependencyPropertyDescriptor.FromProperty(
                 IpAddressProperty,
                 typeof(IpAddressControl)).RemoveValueChanged(this, IpAddressValueChangedHandler);
+        }
+
+        private void IpAddressControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Loaded again without a new template: wire the same parts as before the unload.
+            Loaded -= IpAddressControl_Loaded;
+            Unloaded += IpAddressControl_Unloaded;
+            OnApplyTemplate();
         }
 
         private void _firstTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
