@@ -42,9 +42,9 @@ namespace UserInterfaceLibrary._3DViewer
                 throw new ArgumentNullException(nameof(point_selection_action));
             }
             _points = points;
-            // ClearSelection writes the field, not the property, so the action, still unassigned
-            // at this point, is not invoked during construction.
-            ClearSelection();
+            // The field is written, not the property, so the action, still unassigned at this
+            // point, is not invoked during construction.
+            _selected_points = Enumerable.Empty<T>().AsI3DPointSet();
             _selection_action = point_selection_action;
         }
 
@@ -92,12 +92,11 @@ namespace UserInterfaceLibrary._3DViewer
 
         #region I3DViewerPointProvider<T>
         /// <summary>
-        /// Unlike assigning SelectedPoints, this neither calls the action nor raises a change
-        /// notification.
+        /// Goes through SelectedPoints, so the action is called and the change is notified.
         /// </summary>
         public void ClearSelection()
         {
-            _selected_points = Enumerable.Empty<T>().AsI3DPointSet();
+            SelectedPoints = Enumerable.Empty<T>().AsI3DPointSet();
         }
         #endregion
 
