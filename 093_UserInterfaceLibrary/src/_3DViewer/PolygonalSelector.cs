@@ -76,9 +76,9 @@ namespace UserInterfaceLibrary._3DViewer
                 return;
             }
 
-            // Consecutive duplicates are ignored. A vertex equal to m_First is accepted here and
-            // marks the boundary as closed.
-            if (!vertex.Equals(m_Last))
+            // Consecutive duplicates are ignored, including a repeat of the lone first vertex. A
+            // vertex equal to m_First is accepted here and marks the boundary as closed.
+            if (m_Last != null && !vertex.Equals(m_Last))
             {
                 m_Last = vertex;
                 m_Points.Add(vertex);
@@ -90,11 +90,11 @@ namespace UserInterfaceLibrary._3DViewer
         /// </summary>
         public void RemoveLastPoint()
         {
-            // Never removes below three vertices. m_Last is not updated here, so it can still
-            // refer to the removed vertex.
+            // Never removes below three vertices. m_Last follows the new last vertex.
             if(CountPoints > 3)
             {
-                m_Points.Remove(m_Points.Last());
+                m_Points.RemoveAt(m_Points.Count - 1);
+                m_Last = m_Points.Last();
             }
         }
 
