@@ -135,13 +135,8 @@ public class UIHandlerAdapter : IControlUIHandlers
     /// <inheritdoc/>
     public void HandleMouseUp(I2DCoordinate position, MouseButtons button, int clickCount, int controlWidth, int controlHeight)
     {
-        if (button == MouseButtons.Left)
-            m_LeftPressed = false;
-        if (button == MouseButtons.Right)
-            m_RightPressed = false;
-
-        // The flags are cleared before dispatch, so the first button released in a chord is sent
-        // as a single-button event, which the grace period then swallows.
+        // The flags are cleared after dispatch, so the first button released in a chord is sent
+        // to the both-buttons behaviour, and the grace period then swallows the second.
         ActionForMouseButton(
             button,
             (b) =>
@@ -164,6 +159,11 @@ public class UIHandlerAdapter : IControlUIHandlers
             {
                 b?.HandleMouseUp(position, clickCount, controlWidth, controlHeight);
             });
+
+        if (button == MouseButtons.Left)
+            m_LeftPressed = false;
+        if (button == MouseButtons.Right)
+            m_RightPressed = false;
     }
 
     /// <inheritdoc/>
