@@ -134,7 +134,7 @@ namespace GarviTor.Tools.RefControlReg.Common
 
             var refFileContents = new GsRefFileContents();
             if (!refFileContents.CreateFromCPRData(referencePointType, Path.GetFileNameWithoutExtension(dotGarviTorFilePath), mountDetails,
-                translation, controlPointNames, translatedCPPoints, scannerPoints.ToList(), out errorMessage)) return false;
+                translation, controlPointNames, translatedCPPoints, translatedScannerPoints, out errorMessage)) return false;
             string filePath = Path.ChangeExtension(Path.Combine(outputFolder, outputFileName), FileTypeUtilities.GsRefFileExtension);
             // Creates the folder if it is missing, and does nothing if it already exists.
             Directory.CreateDirectory(outputFolder);

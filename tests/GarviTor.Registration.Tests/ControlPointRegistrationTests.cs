@@ -115,6 +115,35 @@ namespace GarviTor.Registration.Tests
 		}
 
 		[Fact]
+		public void MatchedPointsFarFromTheOriginAreWrittenInOneFrame()
+		{
+			var far = s_Stops.Select(p => new GeoXYZDataPoint(p.X + 5000, p.Y + 3000, p.Z)).ToList();
+			var known = Scans.KnownTransform();
+			var reference = Scans.WriteTrajectory(Path.Combine(m_Folder, "reference.txt"), Scans.Walk(far.Select(p => known * p).ToList(), 20));
+			var comparison = Scans.WriteTrajectory(Path.Combine(m_Folder, "comparison.txt"), Scans.Walk(far, 20));
+
+			var registration = new ScanToScanControlPointRegistration(null, reference, comparison, Path.Combine(m_Folder, "registered.las"), null, null, null, null,
+				new MountDetails(), new MountDetails(), null, null, null);
+			Assert.True(registration.Register(out var error), error);
+
+			var files = Directory.GetFiles(m_Folder, "*.gs-ref");
+			Assert.Equal(2, files.Length);
+			foreach (var path in files)
+			{
+				var file = new GsRefJsonFile(path);
+				Assert.True(file.Read(out error), error);
+				Assert.NotNull(file.FileContents.GlobalTransform);
+				Assert.Equal(s_Stops.Length, file.FileContents.ReferencePoints.Count);
+				foreach (var point in file.FileContents.ReferencePoints)
+				{
+					Assert.Equal(point.TrajectoryPointData.X, point.ReferencePointData.X, 6);
+					Assert.Equal(point.TrajectoryPointData.Y, point.ReferencePointData.Y, 6);
+					Assert.Equal(point.TrajectoryPointData.Z, point.ReferencePointData.Z, 6);
+				}
+			}
+		}
+
+		[Fact]
 		public void ControlPointExtractorWritesTheStopsOfTheScan()
 		{
 			var trajectory = Scans.WriteTrajectory(Path.Combine(m_Folder, "traj.txt"), Scans.Walk(s_Stops, 20));
