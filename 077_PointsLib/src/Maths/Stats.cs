@@ -5,7 +5,7 @@ using System.Linq;
 namespace PointsLib.Maths
 {
     /// <summary>
-    /// Sample-variance arithmetic: divides by n - 1.
+    /// Population-variance arithmetic: divides by n.
     /// </summary>
     public static class Stats
     {
@@ -19,10 +19,9 @@ namespace PointsLib.Maths
         {
             var n = data.Count();
             var mean = data.Average();
-            // An empty sequence already throws in Average above, before this check; a single value
-            // gives 0 / 0, which is NaN.
+            // An empty sequence already throws in Average above, before this check.
             if (n < 1) { throw new ArgumentException(); }
-            return data.Sum(x => (x - mean) * (x - mean)) / (n - 1);
+            return data.Sum(x => (x - mean) * (x - mean)) / n;
         }
         #endregion
     }
