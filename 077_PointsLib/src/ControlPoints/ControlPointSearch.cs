@@ -516,9 +516,9 @@ namespace PointsLib.ControlPoints
 
       } while (fractional_change > tollerance);
 
-      // The control points are rotated by the same matrix that aligned the candidates onto them,
-      // and this result is what the method returns.
-      return control_points_to_find.Select(cp => cp.Position).AsI3DPointSet().RotateBy(optimal_rotation).AsI3DPointSet();
+      // The matrix aligns the candidates onto the control points, so its inverse (the transpose of
+      // a rotation) carries the control points onto the candidates, and this result is returned.
+      return control_points_to_find.Select(cp => cp.Position).AsI3DPointSet().RotateBy(optimal_rotation.Transpose).AsI3DPointSet();
 
     }
 
