@@ -69,14 +69,14 @@ namespace PointsLib.VTK
             var polydata = vtkPolyData.New();
             polydata.SetPoints(m_Points);
             polydata.Update();
-            // Thinning runs before colours are attached, so the colour array still holds one entry
-            // per original point even when fewer points remain.
+            // Colours are attached before thinning, so the mask keeps each remaining point's colour
+            // with it and the colour array matches the points that remain.
+            polydata.GetPointData().SetScalars(colors);
             if (decimationRatio != 0)
             {
                 polydata = DecimatePoints(polydata, decimationRatio);
                 polydata.Update();
             }
-            polydata.GetPointData().SetScalars(colors);
             polydata.Update();
 
             return polydata;
