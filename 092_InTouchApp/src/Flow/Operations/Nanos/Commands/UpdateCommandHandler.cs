@@ -41,6 +41,7 @@ internal class UpdateCommandHandler : ServiceSideOperationCommandHandler<Request
 			case RequestUpdateStatusCodes.RebootRequired:
 			case RequestUpdateStatusCodes.DownloadFailed:
 			case RequestUpdateStatusCodes.FailedGeneric:
+			case RequestUpdateStatusCodes.Error:
 				return true;
 			default:
 				throw new ArgumentOutOfRangeException(nameof (requestStatus), requestStatus, null);
@@ -66,7 +67,6 @@ internal class UpdateCommandHandler : ServiceSideOperationCommandHandler<Request
 				return new ValueTuple<string, string, PromptType>(text, translations.Resources["Error_DataConsistency"], PromptType.Error);
 			case RequestUpdateStatusCodes.InternalErrorConflictingFullVersion:
 			case RequestUpdateStatusCodes.FailedRegisteringTemporaryCredentials:
-			case RequestUpdateStatusCodes.FailedRegisteringMultipleOperations:
 				return new ValueTuple<string, string, PromptType>(text, translations.Resources["Error_DataConsistency"], PromptType.Error);
 			case RequestUpdateStatusCodes.DownloadFailed:
 				// A failed download shows the data-consistency text as information, not as an
@@ -81,7 +81,8 @@ internal class UpdateCommandHandler : ServiceSideOperationCommandHandler<Request
 			case RequestUpdateStatusCodes.FailedGeneric:
 				return new ValueTuple<string, string, PromptType>(text, string.Format(translations.Resources["Error_Update_FailedGeneric"], command.App), PromptType.Error);
 			case RequestUpdateStatusCodes.FailedIsRunning:
-				// A running app maps to the ongoing-operation text, not an app-is-running message.
+				return new ValueTuple<string, string, PromptType>(text, string.Format(translations.Resources["Error_Install_FailedDueToProcessesRunning"], command.App, command.Version), PromptType.Warning);
+			case RequestUpdateStatusCodes.FailedRegisteringMultipleOperations:
 				return new ValueTuple<string, string, PromptType>(text, translations.Resources["Error_Update_OngoingOperation"], PromptType.Warning);
 			default:
 				// Success codes and unlisted codes yield a default tuple with null strings.
