@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
+using InTouch.Bootstrap.Services.Arguments;
 
 namespace InTouch.Bootstrap.Components.Wizard;
 
@@ -20,9 +21,9 @@ public partial class WizardView : UserControl
 
         InitializeComponent();
 
-        // Subscription to wizard property changes is wired only when the main window is already
-        // visible; otherwise the view never reacts to page index changes.
-        if (Application.Current.MainWindow?.Visibility != Visibility.Visible)
+        // Subscription to wizard property changes is wired only when the main window is to be
+        // shown; a quiet run never shows it, so its pages are never laid out to be animated.
+        if (RunArguments.Quiet)
         {
             return;
         }
@@ -32,6 +33,9 @@ public partial class WizardView : UserControl
             {
                 oldWizard.PropertyChanged -= OnPropertyChanged;
             }
+
+            // A new wizard brings new page containers, so they are dug out of the tree again.
+            _pages = null;
 
             if (args.NewValue is IWizard newWizard)
             {
