@@ -95,9 +95,8 @@ namespace GarviTor.Tools.Flash.Common
             }
             
 
-            // Indexes ScannerPosition without a null check, so a position must be set even when
-            // range filtering is not used.
-            var poseData = new PoseData(m_FlashProcessorSettings.ScannerPosition[0],
+            // Without a scanner position the scan was flashed from the origin, so that is its pose.
+            var poseData = m_FlashProcessorSettings.ScannerPosition == null ? new PoseData() : new PoseData(m_FlashProcessorSettings.ScannerPosition[0],
                 m_FlashProcessorSettings.ScannerPosition[1], m_FlashProcessorSettings.ScannerPosition[2]);
             if (m_FlashProcessorSettings.WriteStructuredE57)
             {

@@ -55,6 +55,17 @@ public class FlashTests : IDisposable
         Assert.All(points, p => Assert.InRange(Math.Max(Math.Abs(p.X) / 3, Math.Abs(p.Y) / 2), 0.9, 1.1));
     }
 
+    // The scanner position is optional: without it the scan is flashed from the origin.
+    [Fact]
+    public void AScanWithNoScannerPositionIsWrittenAsLaz()
+    {
+        var settings = RoomSettings(720);
+        settings.ScannerPosition = null;
+
+        Assert.True(new FlashSingleStaticScanInput(settings, new Logger("flash")).Run(out string error), error);
+        Assert.True(File.Exists(settings.PointCloudFileOutPath));
+    }
+
     private FlashProcessorSettings RoomSettings(int widthResolution, ushort intensity = 100) => new FlashProcessorSettings
     {
         PointCloudFileInPath = WriteRoom(intensity),
