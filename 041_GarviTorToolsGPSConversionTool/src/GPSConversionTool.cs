@@ -196,9 +196,10 @@ namespace GarviTor.Tools.GPSConversion.Tool
                     return false;
                 }
 
-                if (GpsDataTypeOptions.GetGpsDataType(GpsDataTypeOption.Value(), out m_GpsDataType))
+                if (!GpsDataTypeOptions.GetGpsDataType(GpsDataTypeOption.Value(), out m_GpsDataType))
                 {
                     errorMessage = "Invalid GPS data type.";
+                    return false;
                 }
 
                 // NoValue option, so presence alone turns ellipsoidal height on.

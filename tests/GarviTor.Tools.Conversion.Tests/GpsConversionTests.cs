@@ -91,4 +91,23 @@ public class GpsConversionTests : IDisposable
             CultureInfo.CurrentCulture = culture;
         }
     }
+
+    // GPSConversionTool (041) reads its options before its licence check; a data type that maps to
+    // none (here none given) is refused there, and a known one gives no error.
+    [Fact]
+    public void TheToolRefusesAGpsDataTypeThatMapsToNoType()
+    {
+        string input = WriteNmea("$GPGGA,120000.00,5130.0000,N,00007.5000,W,1,10,0.9,45.0,M,47.0,M,,*00");
+        string output = Path.Combine(m_Folder, "gps.txt");
+        var parse = typeof(GarviTor.Tools.GPSConversion.Tool.GPSConversionTool).GetMethod("ParseCommandLine",
+            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!;
+
+        object[] arguments = { new[] { "-g", input, "-o", output }, null };
+        Assert.False((bool)parse.Invoke(new GarviTor.Tools.GPSConversion.Tool.GPSConversionTool(), arguments)!);
+        Assert.Equal("Invalid GPS data type.", arguments[1]);
+
+        arguments = new object[] { new[] { "-g", input, "-o", output, "-f", "GGA" }, null };
+        Assert.True((bool)parse.Invoke(new GarviTor.Tools.GPSConversion.Tool.GPSConversionTool(), arguments)!);
+        Assert.Equal("", arguments[1]);
+    }
 }
