@@ -145,4 +145,33 @@ public class MathsLibTests
             for (int j = 0; j < 3; j++)
                 Assert.Equal(i == j ? 1.0 : 0.0, matrix[i, j], 9);
     }
+
+    [Fact]
+    public void JointWeightsEachConditionalByTheMarginalOfItsCondition()
+    {
+        // Conditional has no public way to set its table, so the test sets the field it reads.
+        var conditional = new Conditional<int, int>();
+        typeof(Conditional<int, int>).GetField("distributions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(conditional, new Dictionary<int, Distribution<int>>
+            {
+                [0] = new Distribution<int>(new Dictionary<int, double> { [0] = 0.5, [1] = 0.5 }),
+                [1] = new Distribution<int>(new Dictionary<int, double> { [0] = 0.2, [1] = 0.8 }),
+            });
+
+        var joint = conditional.Joint(new Distribution<int>(new Dictionary<int, double> { [0] = 0.25, [1] = 0.75 }));
+
+        Assert.Equal(0.125, joint.Probability(Tuple.Create(0, 0)), 9);
+        Assert.Equal(0.125, joint.Probability(Tuple.Create(0, 1)), 9);
+        Assert.Equal(0.15, joint.Probability(Tuple.Create(1, 0)), 9);
+        Assert.Equal(0.6, joint.Probability(Tuple.Create(1, 1)), 9);
+    }
+
+    [Fact]
+    public void MailBoxRandomHasFilledTheBufferWhenNextBytesReturns()
+    {
+        var buffer = new byte[1 << 20];
+        new MailBoxRandom().NextBytes(buffer);
+
+        Assert.Contains(buffer.Skip(buffer.Length - 64), b => b != 0);
+    }
 }

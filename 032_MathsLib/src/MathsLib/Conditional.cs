@@ -23,7 +23,7 @@ namespace MathsLib
         /// Each (condition, event) pair appears once, since conditions are dictionary keys and
         /// events are unique within each distribution, so Add never meets a duplicate.
         /// </summary>
-        public Distribution<Tuple<A, B>> Joint(Distribution<B> dist)
+        public Distribution<Tuple<A, B>> Joint(Distribution<A> dist)
         {
             var dict = new Dictionary<Tuple<A, B>, double>();
             foreach (var conditioned in distributions)
@@ -32,7 +32,7 @@ namespace MathsLib
                 var distribution = conditioned.Value;
                 foreach (var entry in distribution.probabilities)
                 {
-                    dict.Add(new Tuple<A, B>(condition, entry.Key), entry.Value * distribution.Probability(entry.Key));
+                    dict.Add(new Tuple<A, B>(condition, entry.Key), entry.Value * dist.Probability(condition));
                 }
             }
             return new Distribution<Tuple<A, B>>(dict);

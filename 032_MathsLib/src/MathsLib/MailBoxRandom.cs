@@ -8,6 +8,11 @@ namespace MathsLib
     {
         internal FSharpMailboxProcessor<RNGMessage> processor;
 
+        public MailBoxRandom()
+        {
+            processor = FSharpMailboxProcessor<RNGMessage>.Start(new RngAgentSupport.AgentLoopStarter(new System.Random()), null);
+        }
+
         /// <summary>
         /// Each call blocks until the mailbox agent replies, so all draws are serialised through
         /// one agent and callers on different threads never share generator state directly.
@@ -33,12 +38,13 @@ namespace MathsLib
         }
 
         /// <summary>
-        /// Post does not wait for a reply, so this can return before the agent has written into the
-        /// buffer.
+        /// The NextBytes message carries no reply channel, so a draw posted after it is waited on: the
+        /// agent handles messages in order, so its reply means the buffer has been filled.
         /// </summary>
         public void NextBytes(byte[] buffer)
         {
             processor.Post(RNGMessage.NewNextBytes(buffer));
+            processor.PostAndReply<int>(RngAgentSupport.NextIntRequest.Instance, null);
         }
     }
 }
