@@ -51,12 +51,12 @@ namespace PointsLib
         }
 
         /// <summary>
-        /// Median of b under compf, taken as its fractionile at 0.5.
+        /// Median of inarray under compf, taken as its fractionile at 0.5.
         /// </summary>
         [CompilationArgumentCounts(new[] { 1, 1, 1 })]
         public static a median<a>(a[] inarray, Func<a, a, bool> compf, a[] b)
         {
-            return ArrayCustom.fractionile(new ArrayMedianFuncComparer<a>(compf), 0.5, b);
+            return ArrayCustom.fractionile(new ArrayMedianFuncComparer<a>(compf), 0.5, inarray);
         }
 
         [Serializable]

@@ -28,14 +28,14 @@ namespace PointsLib
         }
 
         /// <summary>
-        /// The median is the fractionile at 0.5 of b under compf.
+        /// The median is the fractionile at 0.5 of inlist under compf.
         /// </summary>
         [CompilationArgumentCounts(new[] { 1, 1, 1 })]
         public static a median<a>(FSharpList<a> inlist, Func<a, a, bool> compf, FSharpList<a> b)
         {
             // With an even count, which middle item comes back is decided by
             // ArrayCustom.fractionile at 0.5.
-            return ArrayCustom.fractionile(new ListMedianFuncComparer<a>(compf), 0.5, ListModule.ToArray(b));
+            return ArrayCustom.fractionile(new ListMedianFuncComparer<a>(compf), 0.5, ListModule.ToArray(inlist));
         }
 
         [Serializable]
