@@ -226,13 +226,13 @@ namespace PointsLib.Triangulations
         /// <param name="triangle"></param>
         internal static bool isTowardOrigin<a>(a triangle) where a : ITriangle
         {
-            // This compares the two edges leaving v1. For example, v1=(0,0,0), v2=(1,0,0),
-            // v3=(0,1,0) gives (-1,0,0)·(0,-1,0)=0, so the result is false. A positive dot product
-            // gives true.
+            // The winding's normal (v2-v1)×(v3-v1) faces the origin when it points against v1. For
+            // example, v1=(0,0,1), v2=(1,0,1), v3=(0,1,1) gives (0,0,1)·(0,0,1)=1, so the result is
+            // false, and the reversed triangle gives true.
             var v1 = triangle.Vertex1.AsVector3d();
             var v2 = triangle.Vertex2.AsVector3d();
             var v3 = triangle.Vertex3.AsVector3d();
-            return ((v1 - v2).Dot(v1 - v3)) > 0;
+            return ((v2 - v1).Cross(v3 - v1).Dot(v1)) < 0;
         }
         /// <summary>
         /// returns a list of consistent components. each component is started from a remaining triangle
