@@ -67,7 +67,9 @@ internal class RunningOperationsManager : IManageRunningOperations
   {
     ValidateOperationExecution(command);
     var runningOperation = await ExecuteOperation(command);
-    return AddOrUpdateOperation(command, runningOperation);
+    var descriptor = AddOrUpdateOperation(command, runningOperation);
+    runningOperation.Start();
+    return descriptor;
   }
   
   /// <summary>
@@ -122,8 +124,9 @@ internal class RunningOperationsManager : IManageRunningOperations
     await AnnounceOperationStart(command.Payload);
 
     // The whole MediatR send runs on a dedicated long-running thread. FinishOperation is chained
-    // to it, so cleanup and the end event happen on every completion path.
-    return Task.Factory.StartNew(() =>
+    // to it, so cleanup and the end event happen on every completion path. The task starts only
+    // once RunOperation has added its descriptor, so the cleanup always finds it.
+    return new Task<OperationResult>(() =>
     {
       // When the payload has no cancellation, a fresh token is used that nothing can cancel.
       return _mediatR.Send(command, command.Payload.Cancellation?.Token ?? new CancellationTokenSource().Token)
