@@ -6,7 +6,7 @@ public class CommitBuildManifestsRequest
 {
     #region Properties
 
-    public IEnumerable<CommitBuildManifestsRequest> CommitBuildManifests { get; set; }
+    public IEnumerable<CommitBuildManifestRequest> CommitBuildManifests { get; set; }
 
     #endregion
 }
