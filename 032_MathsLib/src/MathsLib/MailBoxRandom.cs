@@ -38,13 +38,13 @@ namespace MathsLib
         }
 
         /// <summary>
-        /// The NextBytes message carries no reply channel, so a draw posted after it is waited on: the
-        /// agent handles messages in order, so its reply means the buffer has been filled.
+        /// The NextBytes message carries no reply channel, so a Next draw posted after it is waited
+        /// on: the agent handles messages in order, so its reply means the buffer has been filled.
         /// </summary>
         public void NextBytes(byte[] buffer)
         {
             processor.Post(RNGMessage.NewNextBytes(buffer));
-            processor.PostAndReply<int>(RngAgentSupport.NextIntRequest.Instance, null);
+            Next();
         }
     }
 }
