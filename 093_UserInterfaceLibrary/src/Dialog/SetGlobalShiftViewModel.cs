@@ -149,8 +149,8 @@ namespace UserInterfaceLibrary.Dialog
 
         /// <summary>
         /// For Yes, a false answer from the confirmation box returns early and leaves the earlier
-        /// response in place. For No, ticking "apply to future scans" turns the answer into
-        /// YesToAll.
+        /// response in place. A confirmed Yes with "apply to future scans" ticked becomes
+        /// YesToAll. No stays No.
         /// </summary>
         private void PerformResponseCheck(GlobalShiftResponses response)
         {
@@ -160,9 +160,6 @@ namespace UserInterfaceLibrary.Dialog
                 {
                     return;
                 }
-            }
-            else
-            {
                 if (m_ApplyToFutureScans)
                 {
                     response = GlobalShiftResponses.YesToAll;
