@@ -135,9 +135,10 @@ namespace UserInterfaceLibrary._3DViewer
                 }
                 else
                 {
-                    // Removes the closing vertex from m_Points itself, so calling this again works
-                    // on the shortened list.
-                    m_Points.Remove(m_Points.Last());
+                    // Removes the closing vertex from m_Points itself, and m_Last follows the new
+                    // last vertex, so calling this again builds the same polygon.
+                    m_Points.RemoveAt(m_Points.Count - 1);
+                    m_Last = m_Points.Last();
                 }
             }
 
