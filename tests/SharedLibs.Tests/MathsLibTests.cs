@@ -137,6 +137,15 @@ public class MathsLibTests
     }
 
     [Fact]
+    public void RotationsFromTwoVectorPairsApplyTheFirstRotationFirst()
+    {
+        // Like ArbitraryAxisRotationMatrix, the result acts on a row vector on its left.
+        var matrix = Rotations.rotation(Vector3d.Xhat, Vector3d.Yhat, Vector3d.Yhat, Vector3d.Zhat);
+        Assert.Equal(1.0, (new[] { 1.0, 0.0, 0.0 } * matrix)[1], 9);
+        Assert.Equal(1.0, (new[] { 0.0, 1.0, 0.0 } * matrix)[2], 9);
+    }
+
+    [Fact]
     public void IdentityQuaternionGivesTheIdentityRotationMatrix()
     {
         var matrix = RotationRealMatrix.ArbitraryAxisRotationMatrix(new Quaternion(1, 0, 0, 0));

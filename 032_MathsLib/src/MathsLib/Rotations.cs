@@ -47,7 +47,7 @@ namespace MathsLib
             RealMatrix rotationone;
             RealMatrix rotationtwo;
             rotationone = perpendicularRotation(firstfrom, firstto);
-            var secondfrom1 = RealMatrixOps.multiplyVector3d(secondfrom, rotationone.matrix);
+            var secondfrom1 = RealMatrixOps.multiplyVector3d(secondfrom, RealMatrixOps.tranpose(rotationone.matrix));
             // Only the part of the rotated second vector perpendicular to firstto is aligned, so
             // the second rotation never disturbs firstto.
             var from2parallel = secondfrom1.Projection(firstto);
@@ -58,8 +58,8 @@ namespace MathsLib
                 rotationtwo = RotationRealMatrix.ArbitraryAxisRotationMatrix(new Angle(Math.PI), firstto);
             else
                 rotationtwo = perpendicularRotation(from2perpendicular, to2perpendicular);
-            // rotationone is applied first, so it is the right-hand factor.
-            return new RealMatrix(RealMatrixOps.multiplyMatrix(rotationtwo.matrix, rotationone.matrix));
+            // Row vectors multiply on the left, so rotationone, applied first, is the left-hand factor.
+            return new RealMatrix(RealMatrixOps.multiplyMatrix(rotationone.matrix, rotationtwo.matrix));
         }
         
 
