@@ -157,7 +157,7 @@ namespace GarroDex.Presentation.MathUtils
         /// <summary>
         /// Treats aboutVec as the axis and rotates the unit copy of this within the plane of this
         /// and aboutVec x this. It returns a unit vector, so the length is lost. When this is
-        /// parallel to aboutVec, aboutVec itself is returned.
+        /// parallel to aboutVec, it is left unturned.
         /// </summary>
         public Vec3 RotateVec(Vec3 aboutVec, double ang)
         {
@@ -167,7 +167,7 @@ namespace GarroDex.Presentation.MathUtils
             Vec3 vec2 = aboutVec.CrossProduct(vec1);
 
             if (vec2.IsZero())
-                return aboutVec;
+                return vec1;
 
             vec2.Unitize();
 
