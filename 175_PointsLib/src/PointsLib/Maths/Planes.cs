@@ -34,7 +34,8 @@ namespace PointsLib.Maths
             // The cross product of the two normals lies in both planes and gives the direction of
             // their shared line.
             global::MathsLib.Vector3d direction = plane1.normalisedNormal.Cross(plane2.normalisedNormal).Normalised;
-            I3DCoordinate basePoint = plane1.planePoint.AddVector(plane1.planePoint.AsVector3d().PerpendicularProjection(plane1.normalisedNormal));
+            // From plane1's point, the part of plane2's normal that lies in plane1 leads to plane2.
+            I3DCoordinate basePoint = plane2.CrossingPoint(plane1.planePoint, plane2.normalisedNormal.PerpendicularProjection(plane1.normalisedNormal));
             I3DCoordinate linePoint = Lines.closestLinePointTo<I3DCoordinate>(new Line(basePoint, direction), basePoint);
             // A normal dot product near one in size means the normals are parallel. Unless within
             // 1E-09 of that, the line is returned.
