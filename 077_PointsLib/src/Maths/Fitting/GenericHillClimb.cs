@@ -70,20 +70,25 @@ namespace PointsLib.Maths.Fitting
                     // epsilon 0.1, it stops after four failed passes (0.0625).
                     if (step_size < epsilon)
                     {
-                        // This cast means the method only runs when T is Quaternion. For a unit
-                        // quaternion, 2*acos(W) is its rotation angle; W = 0.7071 gives 90
-                        // degrees.
-                        Angle angle = 2.0 * Math.Acos(((CurrentValue as Quaternion).W));
+                        // The angle is printed only when T is Quaternion. For a unit quaternion,
+                        // 2*acos(W) is its rotation angle; W = 0.7071 gives 90 degrees.
+                        if (CurrentValue is Quaternion quaternion)
+                        {
+                            Angle angle = 2.0 * Math.Acos(quaternion.W);
 
-                        System.Console.WriteLine("Angle = " + angle.InDegrees + Environment.NewLine);
+                            System.Console.WriteLine("Angle = " + angle.InDegrees + Environment.NewLine);
+                        }
                         return;
                     }
                 }
             }
 
-            Angle angle2 = 2.0 * Math.Acos(((CurrentValue as Quaternion).W));
+            if (CurrentValue is Quaternion quaternion2)
+            {
+                Angle angle2 = 2.0 * Math.Acos(quaternion2.W);
 
-            System.Console.WriteLine("Angle = " + angle2.InDegrees + Environment.NewLine);
+                System.Console.WriteLine("Angle = " + angle2.InDegrees + Environment.NewLine);
+            }
 
         }
 
@@ -187,8 +192,11 @@ namespace PointsLib.Maths.Fitting
                 System.Console.WriteLine("Residual change: " + diffResidual.ToString());
                 System.Console.WriteLine("Residual change metric: " + diffdiffResidual.ToString() + "(Threshold: " + threshold.ToString() + ")" + Environment.NewLine);
 
-                Angle angle2 = 2.0 * Math.Acos(((CurrentValue as Quaternion).W));
-                System.Console.WriteLine("Angle = " + angle2.InDegrees + Environment.NewLine);
+                if (CurrentValue is Quaternion quaternion)
+                {
+                    Angle angle2 = 2.0 * Math.Acos(quaternion.W);
+                    System.Console.WriteLine("Angle = " + angle2.InDegrees + Environment.NewLine);
+                }
 
                 // If theres no change then we are done
                 if (diffdiffResidual < threshold && new_valid)
