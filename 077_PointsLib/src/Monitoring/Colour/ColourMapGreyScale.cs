@@ -27,9 +27,10 @@ namespace PointsLib.Monitoring.Colour
         { get { return UIStrings.GREYSCALE; } }
 
         /// <summary>
-        /// Leaves limits and colours to the base defaults.
+        /// Leaves the limits at zero, as the base default does, but takes the grey colours.
         /// </summary>
         public ColourMapGreyScale()
+            : base(0.0, 0.0, s_DefaultColours)
         {
         }
 
