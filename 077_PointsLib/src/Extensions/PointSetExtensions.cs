@@ -159,9 +159,9 @@ namespace PointsLib.Extensions
 
                 for (int i = 0; i < faceLim.Count; i++)
                 {
-                    // Math.Sqrt of a negative limit is NaN, so every comparison against limitX
-                    // then fails.
-                    var limitX = faceLim[i] - Math.Sqrt(faceLim[i]); ///<--This constant can be adjusted
+                    // The margin is the square root of the limit's size, so a negative limit
+                    // also gets a margin below it rather than NaN.
+                    var limitX = faceLim[i] - Math.Sqrt(Math.Abs(faceLim[i])); ///<--This constant can be adjusted
                     cloudSections.AddRange(temp.AsParallel().Select(x =>
                     {
                         if (x.Point.Z < heightLimit)
