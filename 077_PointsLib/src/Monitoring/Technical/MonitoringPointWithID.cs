@@ -38,10 +38,11 @@ namespace PointsLib.Monitoring.Technical
         /// <returns>A monitoring point with a unique id</returns>
         public new IMonitorableWithID DeepClone()
         {
-            // Only colour, alpha and ID are copied; intensity falls back to its default in the
-            // clone.
+            // Colour, alpha, both intensities and ID are copied from the source point.
             return new MonitoringPointWithID(this.X, this.Y, this.Z)
             {
+                Intensity16 = this.Intensity16,
+                Intensity = this.Intensity,
                 Red = this.Red,
                 Green = this.Green,
                 Blue = this.Blue,
@@ -59,6 +60,8 @@ namespace PointsLib.Monitoring.Technical
         {
             return new MonitoringPointWithID(coordinate.X, coordinate.Y, coordinate.Z)
             {
+                Intensity16 = this.Intensity16,
+                Intensity = this.Intensity,
                 Red = this.Red,
                 Green = this.Green,
                 Blue = this.Blue,
