@@ -29,15 +29,15 @@ namespace PointsLib.TriangulationTools
         // Volume 
 
         /// <summary>
-        /// Calculate the signed volume of an individual triangle (from the first vertex)
+        /// Calculate the signed volume of an individual triangle (down to the z=0 plane)
         /// </summary>
         /// <typeparam name="T">The type of triangle</typeparam>
         /// <param name="triangle">The triangle to calculate the volume of.</param>
         /// <returns>The volume of the triangle section under the 0 datum plane (z=0).</returns>
         /// <remarks>
-        /// The signed volume of a triangle is calculated by taking the normal of the triangle, 
-        /// duplicating the first vertex and dotting it through the normal, then mutliplying it
-        /// by the area of the trianagle and dividing by 3.
+        /// The signed volume of a triangle is calculated by taking the Z of the triangle's normal
+        /// times its area, which is its footprint on the XY plane, and multiplying it by the
+        /// mean height of its three vertices.
         /// </remarks>
         #region Functional 2
         private static double signedVolume<T>(T triangle) where T : ITriangle
@@ -48,10 +48,9 @@ namespace PointsLib.TriangulationTools
                 return 0;
             }
 
-            // Signed volume of the tetrahedron from the origin to the triangle. Winding sets the
-            // sign. Example: unit normal (0,0,1), Vertex1 at z=2, area 1 gives (0,0,1)·(0,0,-2) =
-            // -2, times 1/3 = -0.667.
-            return triangle.Normal.Dot(-triangle.Vertex1.AsVector3d()) * triangle.Area / 3;
+            // Signed volume of the prism from the triangle down to z=0. Winding sets the sign.
+            // Example: unit normal (0,0,1), all vertices at z=2, area 1 gives 1 x 2 = 2.
+            return triangle.Normal.Z * triangle.Area * (triangle.Vertex1.Z + triangle.Vertex2.Z + triangle.Vertex3.Z) / 3;
         }
         #endregion
 
