@@ -19,9 +19,8 @@ namespace PointsLib
         public PointXYZt(double p_x, double p_y, double p_z, DateTime datetime) : base(p_x, p_y, p_z) => _time = datetime;
 
         /// <summary>
-        /// The result has the default DateTime, not this point's time, because the protected
-        /// constructor sets no time.
+        /// The result keeps this point's time.
         /// </summary>
-        public I4DCoordinate AddVector(Vector3d b) =>new PointXYZt(X + b.X, Y + b.Y, Z + b.Z);
+        public I4DCoordinate AddVector(Vector3d b) =>new PointXYZt(X + b.X, Y + b.Y, Z + b.Z, _time);
     }
 }
