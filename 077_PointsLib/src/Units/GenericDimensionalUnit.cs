@@ -28,8 +28,8 @@ namespace PointsLib.Units
         }
 
         /// <summary>
-        /// Compares only UnitValue; symbol and name are ignored. A larger other value returns 1, so
-        /// an ascending sort puts larger values first. A NaN value never equals or exceeds anything
+        /// Compares only UnitValue; symbol and name are ignored. A smaller other value returns 1, so
+        /// an ascending sort puts smaller values first. A NaN value never equals or exceeds anything
         /// and yields -1. Any non-GenericDimensionalUnit argument, including null, throws.
         /// </summary>
         public int CompareTo(object obj)
@@ -40,7 +40,7 @@ namespace PointsLib.Units
                 {
                     return 0;
                 }
-                else if (unit.UnitValue > UnitValue)
+                else if (UnitValue > unit.UnitValue)
                 {
                     return 1;
                 }
