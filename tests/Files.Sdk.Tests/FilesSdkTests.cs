@@ -1,3 +1,4 @@
+using System.Reactive.Linq;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Web;
@@ -6,6 +7,7 @@ using Files.Api.Contracts.V1.Files.Queries.GetFileByContextAndHash;
 using Files.Api.Sdk;
 using Files.Sdk.Domain;
 using Files.Sdk.Flow.Commands;
+using Files.Sdk.Flow.Nanos;
 using Files.Sdk.Installation;
 using Files.Sdk.Public;
 using Microsoft.Extensions.DependencyInjection;
@@ -168,6 +170,20 @@ public class FilesSdkTests
 
         Assert.Equal("DownloadFailedException", error.GetType().Name);
         Assert.False(File.Exists(Path.Combine(store, HttpUtility.UrlEncode(Sha(bytes)))));
+    }
+
+    [Fact]
+    public void Partition_halves_subscribed_one_after_the_other_both_get_their_items()
+    {
+        var (even, odd) = new[] { 1, 2, 3, 4 }.ToObservable().Partition(i => i % 2 == 0);
+        var evens = new List<int>();
+        var odds = new List<int>();
+
+        even.Subscribe(evens.Add);
+        odd.Subscribe(odds.Add);
+
+        Assert.Equal(new[] { 2, 4 }, evens);
+        Assert.Equal(new[] { 1, 3 }, odds);
     }
 
     private class TestHostEnvironment : IHostEnvironment

@@ -13,8 +13,9 @@ namespace Files.Sdk.Flow.Nanos
             this IObservable<T> source,
             Func<T, bool> partitioner)
         {
-            // Publish with RefCount lets both halves share one subscription to the source.
-            var sources = source.GroupBy(partitioner).Publish().RefCount();
+            // Publish with RefCount(2) lets both halves share one subscription to the source, made
+            // once both halves are subscribed, so neither misses the items of a cold source.
+            var sources = source.GroupBy(partitioner).Publish().RefCount(2);
             var matches = sources.Where(g => g.Key).Merge();
             var notMatches = sources.Where(g => !g.Key).Merge();
             return (matches, notMatches);
