@@ -1,5 +1,9 @@
 using System.Reactive.Concurrency;
+using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using InTouch.IPC.DTOs.ApplicationEvents;
+using InTouch.IPC.Subscriber.Messaging;
+using InTouch.IPC.Subscriber.Messaging.Messages;
 using InTouch.ServiceMonitor.Monitor.Service;
 using InTouch.ServiceMonitor.Services;
 using Xunit;
@@ -22,6 +26,27 @@ public class ServiceMonitorTests
     {
         public IObservable<HeartbeatStatus> Status { get; } = status;
         public void Dispose() { }
+    }
+
+    // Delivers a heartbeat while the subscription is being made.
+    private sealed class BeatOnSubscribe : IMessageAggregator
+    {
+        public Task SubscribeAsync(object subscriber) => SubscribeAsync(subscriber, null, null);
+        public Task SubscribeAsync(object subscriber, string hostName, string topic)
+        {
+            ((IReadMessage<HeartBeat>)subscriber).Read(new HeartBeat());
+            return Task.CompletedTask;
+        }
+        public Task UnsubscribeAsync(object subscriber) => Task.CompletedTask;
+        public void Dispose() { }
+    }
+
+    [Fact]
+    public void Heartbeat_arriving_during_subscription_leaves_the_monitor_healthy()
+    {
+        using var monitor = new ServiceHeartbeatMonitor(new BeatOnSubscribe(), new HistoricalScheduler());
+
+        Assert.Equal(HeartbeatStatus.Healthy, monitor.Status.FirstAsync().Wait());
     }
 
     [Fact]

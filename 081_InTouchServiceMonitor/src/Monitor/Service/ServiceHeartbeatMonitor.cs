@@ -26,10 +26,10 @@ public class ServiceHeartbeatMonitor : IServiceHeartbeatMonitor, IDisposable, IR
     public ServiceHeartbeatMonitor(IMessageAggregator messageAggregator, IScheduler scheduler)
     {
         _messageAggregator = messageAggregator;
-        // Blocks until the aggregator subscription completes; Read can run before
-        // HeartbeatReporter is assigned on the next line.
-        _messageAggregator.SubscribeAsync(this).Wait();
+        // Read can run as soon as the aggregator subscription is made, so HeartbeatReporter is
+        // assigned first; blocks until the subscription completes.
         HeartbeatReporter = new Subject<Unit>();
+        _messageAggregator.SubscribeAsync(this).Wait();
         var timeOuts = new Subject<bool>();
 
         // Timeout errors when no heartbeat arrives within the interval; RetryWhen resubscribes and
