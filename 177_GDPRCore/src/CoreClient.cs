@@ -48,7 +48,6 @@ namespace GDPR.Core
         public void Dispose()
         {
             _settingsManager?.Dispose();
-            _users?.Dispose();
         }
 
         private static IObservable<(bool enabled, bool customized)> DefaultGDPRForUnsupportedOs => Observable.Return((enabled: false, customized: false));
