@@ -29,35 +29,55 @@ internal class RunningOperationsManager : IManageRunningOperations
   private readonly ILogger _logger;
   private readonly IHealingManager _healingManager;
   private IDictionary<string, List<OperationDescriptor>> RunningOperations { get; }
+  /// <summary>
+  /// Held from the validation to the descriptor being added, so two operations for one app cannot
+  /// both pass the already-running check.
+  /// </summary>
+  private readonly SemaphoreSlim _runOperationSemaphore = new(1, 1);
 
 
   /// <summary>
   /// True only when no descriptor under any Id belongs to this app. Names are compared
   /// case-insensitively.
   /// </summary>
-  public bool CanExecuteOperationFor(string app) =>
-    RunningOperations.All(kvp => kvp.Value.All(value => !value.Command.Payload.Manifest.Name.Equals(app, StringComparison.InvariantCultureIgnoreCase)));
+  public bool CanExecuteOperationFor(string app)
+  {
+    lock (RunningOperations)
+      return RunningOperations.All(kvp => kvp.Value.All(value => !value.Command.Payload.Manifest.Name.Equals(app, StringComparison.InvariantCultureIgnoreCase)));
+  }
 
-  public bool AnyOperationRunningFor(string app) =>
-    RunningOperations.Any(kvp => kvp.Value.Any(value => value.Command.Payload.Manifest.Name.Equals(app, StringComparison.InvariantCultureIgnoreCase)));
+  public bool AnyOperationRunningFor(string app)
+  {
+    lock (RunningOperations)
+      return RunningOperations.Any(kvp => kvp.Value.Any(value => value.Command.Payload.Manifest.Name.Equals(app, StringComparison.InvariantCultureIgnoreCase)));
+  }
 
-  public bool AnyOperationRunning() =>
-    RunningOperations.Any();
+  public bool AnyOperationRunning()
+  {
+    lock (RunningOperations)
+      return RunningOperations.Any();
+  }
 
   /// <summary>
   /// Checks the related apps of every running manifest, not the manifest names.
   /// </summary>
-  public bool ExistsAnyOperationThatDependsOn(string app) =>
-    RunningOperations.Any(kvp => kvp.Value.Any(value => value.Command.Payload.Manifest.RelatedApps.Any(ra => ra.Name.Equals(app, StringComparison.InvariantCultureIgnoreCase))));
+  public bool ExistsAnyOperationThatDependsOn(string app)
+  {
+    lock (RunningOperations)
+      return RunningOperations.Any(kvp => kvp.Value.Any(value => value.Command.Payload.Manifest.RelatedApps.Any(ra => ra.Name.Equals(app, StringComparison.InvariantCultureIgnoreCase))));
+  }
 
-  public IList<string> GetOperationsThatDependsOn(string app) =>
-    (from operationKvp in RunningOperations
-      from operation in operationKvp.Value
-      where operation.Command.Payload.Manifest.RelatedApps.Any(ra => ra.Name.Equals(app, StringComparison.InvariantCultureIgnoreCase))
-      select operation.Command.Payload.Manifest.Name)
-    .Distinct()
-    .Select(x => x)
-    .ToList();
+  public IList<string> GetOperationsThatDependsOn(string app)
+  {
+    lock (RunningOperations)
+      return (from operationKvp in RunningOperations
+          from operation in operationKvp.Value
+          where operation.Command.Payload.Manifest.RelatedApps.Any(ra => ra.Name.Equals(app, StringComparison.InvariantCultureIgnoreCase))
+          select operation.Command.Payload.Manifest.Name)
+        .Distinct()
+        .Select(x => x)
+        .ToList();
+  }
 
   /// <summary>
   /// Validation runs before anything starts, so a rejected command leaves no log entry, no start
@@ -65,11 +85,19 @@ internal class RunningOperationsManager : IManageRunningOperations
   /// </summary>
   public async Task<OperationDescriptor> RunOperation(AppWorkflowCommand command)
   {
-    ValidateOperationExecution(command);
-    var runningOperation = await ExecuteOperation(command);
-    var descriptor = AddOrUpdateOperation(command, runningOperation);
-    runningOperation.Start();
-    return descriptor;
+    await _runOperationSemaphore.WaitAsync();
+    try
+    {
+      ValidateOperationExecution(command);
+      var runningOperation = await ExecuteOperation(command);
+      var descriptor = AddOrUpdateOperation(command, runningOperation);
+      runningOperation.Start();
+      return descriptor;
+    }
+    finally
+    {
+      _runOperationSemaphore.Release();
+    }
   }
   
   /// <summary>
@@ -78,7 +106,9 @@ internal class RunningOperationsManager : IManageRunningOperations
   /// </summary>
   public OperationDescriptor CancelOperation(string operationId)
   {
-    var operation = RunningOperations[operationId];
+    List<OperationDescriptor> operation;
+    lock (RunningOperations)
+      operation = RunningOperations[operationId];
     if (operation.First().Command.Payload.Cancellation == null)
     {
       throw new InvalidOperationException("Cannot cancel this operation");
@@ -178,7 +208,7 @@ internal class RunningOperationsManager : IManageRunningOperations
       }
 
       // Healing is re-enabled only once no operation of any app remains.
-      _healingManager.CanHealSystem = !RunningOperations.Any();
+      _healingManager.CanHealSystem = !AnyOperationRunning();
     }
   }
 
@@ -197,55 +227,60 @@ internal class RunningOperationsManager : IManageRunningOperations
   {
     // Removing the last descriptor drops the key entirely. This keeps AnyOperationRunning and the
     // heal flag accurate.
-    if (RunningOperations[id].Count == 1)
-      RunningOperations.Remove(id);
-    else
-      RunningOperations[id].Remove(descriptor);
+    lock (RunningOperations)
+      if (RunningOperations[id].Count == 1)
+        RunningOperations.Remove(id);
+      else
+        RunningOperations[id].Remove(descriptor);
   }
 
   private async Task AnnounceOperationEnd(WorkflowPayload payload, Task<OperationResult> operationEndedTask)
   {
-    // Success means the task did not fault and returned exit code 0. Anything else is published as
-    // a failure.
-    if (operationEndedTask is { IsFaulted: false, Result.ExitCode: 0 })
+    // Success means the task ran to completion and returned exit code 0. Anything else is
+    // published as a failure.
+    if (operationEndedTask is { IsCompletedSuccessfully: true, Result.ExitCode: 0 })
       await _mediatR.Publish(new OperationSuccessEvent(payload));
     else
     {
-      // A faulted task has no result to read. It is reported as UnhandledException with no error
-      // parameters.
-      var exitCode = operationEndedTask.IsFaulted ? OperationExitCodeEnum.UnhandledException : operationEndedTask.Result.ExitCode;
+      // A faulted or cancelled task has no result to read. It is reported as UnhandledException or
+      // Canceled with no error parameters.
+      var exitCode = operationEndedTask.IsFaulted ? OperationExitCodeEnum.UnhandledException : operationEndedTask.IsCanceled ? OperationExitCodeEnum.Canceled : operationEndedTask.Result.ExitCode;
       await _mediatR.Publish(
-        new OperationFailedEvent(payload, exitCode, operationEndedTask.IsFaulted ? null : operationEndedTask.Result?.ErrorParameters));
+        new OperationFailedEvent(payload, exitCode, operationEndedTask.IsCompletedSuccessfully ? operationEndedTask.Result?.ErrorParameters : null));
     }
   }
   /// <summary>
   /// Single throws when the app has no descriptor or has more than one.
   /// </summary>
-  private (string key, OperationDescriptor operation) GetAppDescriptor(string app) =>
-    RunningOperations
-      .SelectMany(operationKvp => operationKvp.Value, (operationKvp, operation) => new { operationKvp, operation })
-      .Where(a => a.operation.Command.Payload.Manifest.Name.Equals(app, StringComparison.InvariantCultureIgnoreCase))
-      .Select(a => (a.operationKvp.Key, a.operation)) //extract key, operation
-      .Single();
+  private (string key, OperationDescriptor operation) GetAppDescriptor(string app)
+  {
+    lock (RunningOperations)
+      return RunningOperations
+        .SelectMany(operationKvp => operationKvp.Value, (operationKvp, operation) => new { operationKvp, operation })
+        .Where(a => a.operation.Command.Payload.Manifest.Name.Equals(app, StringComparison.InvariantCultureIgnoreCase))
+        .Select(a => (a.operationKvp.Key, a.operation)) //extract key, operation
+        .Single();
+  }
   
   private OperationDescriptor AddOrUpdateOperation(AppWorkflowCommand command, Task<OperationResult> task)
   {
     var descriptor = new OperationDescriptor(command, task);
 
-    if (RunningOperations.TryGetValue(command.Payload.Id.ToString(), out var operation))
-    {
-      // Compared by reference. A second descriptor for an existing Id must use the very same
-      // cancellation object.
-      if (operation.First().Command.Payload.Cancellation != descriptor.Command.Payload.Cancellation)
-        throw new InvalidOperationException("Tasks with the same Operation Id must share ParentCancellation");
-      operation.Add(descriptor);
-    }
-    else
-      RunningOperations.Add(command.Payload.Id.ToString(),
-        new List<OperationDescriptor>
-        {
-          descriptor
-        });
+    lock (RunningOperations)
+      if (RunningOperations.TryGetValue(command.Payload.Id.ToString(), out var operation))
+      {
+        // Compared by reference. A second descriptor for an existing Id must use the very same
+        // cancellation object.
+        if (operation.First().Command.Payload.Cancellation != descriptor.Command.Payload.Cancellation)
+          throw new InvalidOperationException("Tasks with the same Operation Id must share ParentCancellation");
+        operation.Add(descriptor);
+      }
+      else
+        RunningOperations.Add(command.Payload.Id.ToString(),
+          new List<OperationDescriptor>
+          {
+            descriptor
+          });
     return descriptor;
   }
 }
