@@ -69,6 +69,7 @@ namespace PointsLib.PointCloudManipulation
 
             reference_sample = reference_sample.TranslateBy(-1*mean_both).AsI3DPointSet();
             moving_sample = moving_sample.TranslateBy(-1*mean_both).AsI3DPointSet();
+            this._displacment -= mean_both;
 
             var current_residual = this.computeNearestNeighbourResidual(moving_sample);
 
@@ -83,7 +84,7 @@ namespace PointsLib.PointCloudManipulation
 
                 moving_sample = moving_sample.TranslateBy(-1 * mean_of_sample).AsI3DPointSet();
                 // Recentring the sample each pass moves it, so the same shift is accumulated into
-                // the reported translation.
+                // the reported translation, which then turns with the sample.
                 this._displacment -= mean_of_sample;
                 Console.WriteLine(mean_of_sample.ToString());
                 // Keyed by the moving point, each paired with its nearest reference point.
@@ -94,6 +95,7 @@ namespace PointsLib.PointCloudManipulation
                 // New rotation is applied after all earlier ones, so the product is built on the
                 // left.
                 this._tilt = rot*this._tilt;
+                this._displacment = rot*this._displacment;
 
                 new_residual = this.computeNearestNeighbourResidual(moving_sample);
                 // Relative change; a residual of zero here divides by zero and the loop compares
@@ -107,7 +109,8 @@ namespace PointsLib.PointCloudManipulation
             //join it back together
             var output = CalibratedPointSet.CreateCalibratedPointSet(this._moving_set);
             output.RotationMatrix = this.RotationMatrix;
-            output.Translation = this._displacment;
+            // The tree holds the reference shifted by its mean, so that mean is added back.
+            output.Translation = this._displacment + this.meanPosition(this._reference_set);
             return output;
         }
 
