@@ -9,7 +9,7 @@ namespace PointsLib.PointCloudManipulation
 {
     /// <summary>
     /// Aligns by fitting rotations to nearest-point pairs between sparse, reflected samples of both
-    /// clouds, then reports a scale from residual distances.
+    /// clouds, then reports a scale from the paired points' distances from the origin.
     /// </summary>
     [PointsLibScanToScanAlignmentMethodologyAttribute("KABSCH_SCAN_TO_SCAN")]
     public class KabschAlignment<T> where T : IDeepCloneable3DCoordinate<T>
@@ -75,8 +75,8 @@ namespace PointsLib.PointCloudManipulation
                 this._matrix_stack.Push(tilt);
             }
 
-            // Scaling is set to the median squared nearest-point distance between the final
-            // samples.
+            // Scaling is set from the median ratio of each reference point's distance from the
+            // origin to its nearest matched point's, taken from the final samples.
             var scale = rcfStep(reference_sample,match_sample);
             var output = CalibratedPointSet.CreateCalibratedPointSet(this._match_set);
             output.RotationMatrix = this.RotationMatrix;
@@ -91,7 +91,9 @@ namespace PointsLib.PointCloudManipulation
             return current_reference_sample.AsParallel()
                                            .Select(rc => new { Original = rc, Match = current_matching_tree.FindClosestPoint(rc) })
                                            .ToDictionary(kvp => kvp.Original, kvp => kvp.Match)
-                                           .Median(kvp=>kvp.Key.SqDistanceToPoint(kvp.Value));
+                                           // Both samples are reflected through the origin, so these distances give their sizes;
+                                           // Scaling is a determinant, so the ratio is cubed.
+                                           .Median(kvp=>Math.Pow(kvp.Key.R / kvp.Value.R, 3));
         }
 
         private Tuple<double,RealMatrix> matchStep(I3DPointSet<T> current_reference_sample, I3DPointSet<T> current_matching_sample, double old_residual)
